@@ -456,7 +456,7 @@ namespace DaldeNix.DAL
                         List<int> lstCurGradeEmp = GetDistinctListOfCurrrentGrade(distinctEmp) ?? new List<int>();
                         if (lstEmployee == null || lstEmployee.Count == 0)
                         {
-                            errMsg = "There is no salary data available for the selected filters. Kindly schedule the salary for the following required months and then try generating paid slip again. Required Month(s):" + string.Join(",", lstPaySlipFilter.Select(x => SylaTec.QuameTia.GetMonthAbbrName(x.MnthYr)).Distinct()) + ", Employees:" + string.Join(",", distinctEmp) + ",  Current Grade(s):" + string.Join(",", lstCurGradeEmp);
+                            errMsg = "There is no salary data available for the selected filters. Kindly schedule the salary for the following required months and then try generating paid slip again. Required Month(s):" + string.Join(",", lstPaySlipFilter.Select(x => SylaTec.QuameTia.GetMonthYearName(x.MnthYr)).Distinct()) + ", Employees:" + string.Join(",", distinctEmp) + ",  Current Grade(s):" + string.Join(",", lstCurGradeEmp);
                         }
                         else
                         {

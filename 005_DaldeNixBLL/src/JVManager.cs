@@ -8,22 +8,22 @@ namespace DaldeNix.BLL
     public partial class JVManager
     {
         private const string MYNAMESPACE = "DaldeNix.BLL.JVManager";
-        private CalriLorCommon.BO.DalriTra objDalriTra = null;
+        private SpinePayCommon.BO.SpineUserIdentity objDalriTra = null;
         private string mCompanyCode = string.Empty;
 
         private DraroTro.DAL.Loan.LoanMasterDB objLoanMasterDB = null;
-        private SelmeZo.SelmeZo objEssData = new SelmeZo.SelmeZo();
+        private SpineEssData.SpineEssData objEssData = new SpineEssData.SpineEssData();
 
         /// <summary>
         /// A null objDalriTra throws NullReferenceException here, because its CompanyCode is read
         /// during construction.
         /// </summary>
-        public JVManager(CalriLorCommon.BO.DalriTra objDalriTra)
+        public JVManager(SpinePayCommon.BO.SpineUserIdentity objDalriTra)
         {
             this.objDalriTra = objDalriTra;
             // mCompanyCode is computed once per instance from the passed CompanyCode, so it stays
             // fixed even if that object changes later.
-            mCompanyCode = SylaTec.GlobalFunctions.BelnoLin(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
+            mCompanyCode = SylaTec.GlobalFunctions.SpineDecrypt(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
         }
 
     }

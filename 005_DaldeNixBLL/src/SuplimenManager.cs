@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using CalriLorCommon.BLL.Loan;
 using DraroTro.BO.Salary;
 using DaldeNix.BLL.Tax;
 using DaldeNix.DAL;
 using DraroTro.BO.Salary.ListView;
 using System.Diagnostics;
-using LanteVo;
-using CalriLorCommon.BO;
+using SpineDBHelper;
+using SpinePayCommon.BO;
 using StandardFilters = DraroTro.BO.StandardFilters;
 
 namespace DaldeNix.BLL
@@ -30,7 +29,7 @@ namespace DaldeNix.BLL
 
         private DaldeNix.DAL.SuplimenDB objSuplimenDB;
         private const string MYNAMESPACE = "DaldeNix.BLL.SuplimenManager"; // this is the namespace
-        private CalriLorCommon.BO.DalriTra objDalriTra = null;
+        private SpinePayCommon.BO.SpineUserIdentity objDalriTra = null;
 
         private string ErrorMsg = "";
         private int retVal = 0;
@@ -41,10 +40,10 @@ namespace DaldeNix.BLL
         /// The company code is derived from the session's company code before the data layer is
         /// created with it.
         /// </summary>
-        public SuplimenManager(CalriLorCommon.BO.DalriTra objDalriTra)
+        public SuplimenManager(SpinePayCommon.BO.SpineUserIdentity objDalriTra)
         {
             this.objDalriTra = objDalriTra;
-            mCompanyCode = SylaTec.GlobalFunctions.BelnoLin(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
+            mCompanyCode = SylaTec.GlobalFunctions.SpineDecrypt(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
             objSuplimenDB = new DaldeNix.DAL.SuplimenDB(mCompanyCode, objDalriTra, (StandardFilters)null);
         }
 
@@ -52,7 +51,7 @@ namespace DaldeNix.BLL
         /// This overload builds the data layer from the provider and database type and leaves the
         /// company code empty.
         /// </summary>
-        public SuplimenManager(string mProvider, CalriLorCommon.BO.DalriTra objDalriTra, int dbType)
+        public SuplimenManager(string mProvider, SpinePayCommon.BO.SpineUserIdentity objDalriTra, int dbType)
         {
             this.objDalriTra = objDalriTra;
             this.mProvider = mProvider;
@@ -77,13 +76,13 @@ namespace DaldeNix.BLL
                 int gradeId = 0;
                 int fromPeriod = 0;
                 var lstSalaryStructure = new List<SalaryStructure>();
-                CalriLorCommon.DAL.AppSetUpDB appSetUpDB = new CalriLorCommon.DAL.AppSetUpDB(mCompanyCode);
+                SpinePayCommon.DAL.AppSetUpDB appSetUpDB = new SpinePayCommon.DAL.AppSetUpDB(mCompanyCode);
                 DaldeNix.DAL.SalaryProcessDB processDB = new DaldeNix.DAL.SalaryProcessDB(mCompanyCode);
                 SalaryStructureManager objSalaryStructureManagerSupplimentary = new SalaryStructureManager(SalaryStructure.SalaryPayType.Supplimentary, objDalriTra);
                 SalaryStructureManager objSalaryStructureManagerMonthly = new SalaryStructureManager(SalaryStructure.SalaryPayType.Monthly, objDalriTra);
                 SalaryStructureManager objSalaryStructureManager = new SalaryStructureManager(SalaryStructure.SalaryPayType.Arrear, objDalriTra);
                 SalaryColumnManager objSalaryColManager = new SalaryColumnManager(objDalriTra);
-                CalriLorCommon.BLL.ColumnSetupManager objColumnSetupManager = new CalriLorCommon.BLL.ColumnSetupManager(objDalriTra);
+                SpinePayCommon.BLL.ColumnSetupManager objColumnSetupManager = new SpinePayCommon.BLL.ColumnSetupManager(objDalriTra);
                 SalaryMonthManager objSalaryMonthManager = new SalaryMonthManager(objDalriTra);
                 List<SalaryColumn> lstSalaryColumn = null;
                 // The financial year starts in April. A month after March belongs to the year that
@@ -113,8 +112,8 @@ namespace DaldeNix.BLL
                     return false;
                 }
 
-                List<CalriLorCommon.BO.AppSetUp> lstAppSetup = appSetUpDB.GetList("Process", false);
-                List<CalriLorCommon.BO.ColumnSetup> lstColSetUp = objColumnSetupManager.GetList(false);
+                List<SpinePayCommon.BO.AppSetUp> lstAppSetup = appSetUpDB.GetList("Process", false);
+                List<SpinePayCommon.BO.ColumnSetup> lstColSetUp = objColumnSetupManager.GetList(false);
                 List<DraroTro.BO.Salary.SalaryStructure> lstSuppysTemp = objSalaryStructureManagerMonthly.GetList(objStandardFilters, 0, 0, 0, 0, false, "", 0);
                 List<DraroTro.BO.Salary.SalaryStructure> lstMonthlys = objSalaryStructureManager.GetList(objStandardFilters, 0, mnth_year, 0, 0, false, "",0);
                 List<SalaryProcessEmployeeListView> lstProcessEmployeeListView = processDB.SalaryProcessEmployeeList(objStandardFilters, mnth_year, "emppayhis");
@@ -125,16 +124,16 @@ namespace DaldeNix.BLL
                 DraroTro.BO.Salary.Helpers.SuplimenSetup objSuplimenSetup = new DraroTro.BO.Salary.Helpers.SuplimenSetup();
                 DraroTro.BO.Salary.SalaryStructure objSalaryStructure = null;
                 List<DraroTro.BO.Employee> lstEmp = empManager.GetList(objStandardFilters);
-                if (LanteVo.CalriLorFilters.International_version || LanteVo.CalriLorFilters.UAE_Version)
+                if (SpineDBHelper.SpinePayFilters.International_version || SpineDBHelper.SpinePayFilters.UAE_Version)
                 {
                     objSuplimenSetup.RestrictPF = (byte)0;
                 }
                 else
                 {
-                    objSuplimenSetup.RestrictPF = Convert.ToByte(CalriLorCommon.BLL.AppSetUpManager.GetSetupValue(lstAppSetup, "RestrictPF") == "1" ? "1" : "0");
+                    objSuplimenSetup.RestrictPF = Convert.ToByte(SpinePayCommon.BLL.AppSetUpManager.GetSetupValue(lstAppSetup, "RestrictPF") == "1" ? "1" : "0");
                 }
-                objSuplimenSetup.TDSAmountBased = (CalriLorCommon.BLL.AppSetUpManager.GetSetupValue(lstAppSetup, "TDSAmountBased") == "1" ? 1 : 0) == 1 ? true : false;
-                objSuplimenSetup.TDSRateBased = (CalriLorCommon.BLL.AppSetUpManager.GetSetupValue(lstAppSetup, "TDSRateBased") == "1" ? 1 : 0) == 1 ? true : false;
+                objSuplimenSetup.TDSAmountBased = (SpinePayCommon.BLL.AppSetUpManager.GetSetupValue(lstAppSetup, "TDSAmountBased") == "1" ? 1 : 0) == 1 ? true : false;
+                objSuplimenSetup.TDSRateBased = (SpinePayCommon.BLL.AppSetUpManager.GetSetupValue(lstAppSetup, "TDSRateBased") == "1" ? 1 : 0) == 1 ? true : false;
                 objSuplimenSetup.DaysBased = DaysBased;
                 List<DraroTro.BO.Salary.SalaryColumn> lstCheckColumn = new List<DraroTro.BO.Salary.SalaryColumn>();
                 foreach (var supplementary in lstSupplementary)
@@ -380,9 +379,9 @@ namespace DaldeNix.BLL
                     }
                     catch (Exception ex)
                     {
-                        CalriLorCommon.BO.UserLog objUserLog = new CalriLorCommon.BO.UserLog();
+                        SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
                         objUserLog.ModuleId = "Supplementary";
-                        objUserLog.ActionId = (byte)CalriLorCommon.BO.UserLog.en_Action.Save;
+                        objUserLog.ActionId = (byte)SpinePayCommon.BO.UserLog.en_Action.Save;
                         objUserLog.Remarks = objUserLog.ModuleId + " : failed to save Supplementary for the Employee Code : " + supplementary.emp_t_code;
                         return false;
                     }
@@ -391,7 +390,7 @@ namespace DaldeNix.BLL
                 // and the method still returns true.
                 if (lstSalaryStructure.Count > 0)
                 {
-                    objBatchMast.BatchFor = (byte)CalriLorCommon.BO.Constants.BatchType.Supplimentary;
+                    objBatchMast.BatchFor = (byte)SpinePayCommon.BO.Constants.BatchType.Supplimentary;
                     objBatchMast.mnth_year = mnth_year;
                     // This local retVal hides the field of the same name. A negative result means
                     // the save failed, and any message from the data layer is appended to the
@@ -453,7 +452,7 @@ namespace DaldeNix.BLL
             {
                 mnthYr = Convert.ToInt32(((SylaTec.QuameTia.GetYearFromMnthYear(fromPeriod) - 1).ToString()) + "04");
             }
-            SelmeZo.SelmeZo spObj = new SelmeZo.SelmeZo();
+            SpineEssData.SpineEssData spObj = new SpineEssData.SpineEssData();
             // For a validated user whose setup has TaxFebtoMarch, the year instead starts in
             // March, with a cutoff after February. For example, 202502 gives 202403 and 202503
             // gives 202503.
@@ -520,7 +519,7 @@ namespace DaldeNix.BLL
             {
                 mnthYr = Convert.ToInt32(((SylaTec.QuameTia.GetYearFromMnthYear(fromPeriod) - 1).ToString()) + "04");
             }
-            SelmeZo.SelmeZo spObj = new SelmeZo.SelmeZo();
+            SpineEssData.SpineEssData spObj = new SpineEssData.SpineEssData();
             if (spObj.ValidateWebPay(objDalriTra.UserKey))
             {
                 if (spObj.TaxFebtoMarch)
@@ -617,7 +616,7 @@ namespace DaldeNix.BLL
                 DraroTro.BLL.EmployeeManager objEmpManager = new DraroTro.BLL.EmployeeManager(objDalriTra);
                 List<DraroTro.BO.Employee> lstEmp = null;
 
-                lstEmp = objEmpManager.GetList(objStandardFilters, SylaTec.QuameTia.GetStartDateOfMonth(PaidIn), SylaTec.QuameTia.GetLastDateOfMonth(mnth_year), LanteVo.CalriLorFilters.EmpSettleType.On_Roll_Emp);
+                lstEmp = objEmpManager.GetList(objStandardFilters, SylaTec.QuameTia.GetStartDateOfMonth(PaidIn), SylaTec.QuameTia.GetLastDateOfMonth(mnth_year), SpineDBHelper.SpinePayFilters.EmpSettleType.On_Roll_Emp);
                 SalaryColumnManager objSalaryColManager = new SalaryColumnManager(objDalriTra);
                 // "Code" and "New Basic" are added as headings that are valid in every grade, on
                 // top of all salary column names.
@@ -869,7 +868,7 @@ namespace DaldeNix.BLL
             var mthfromdt = mth != null ? mth.DtFrom1 : SylaTec.QuameTia.GetStartDateOfMonth(AdjustInMnth_Year);
             var mthtodt = mth != null ? mth.DtTo1 : SylaTec.QuameTia.GetLastDateOfMonth(AdjustInMnth_Year);
             DraroTro.BLL.EmployeeManager empManager = new DraroTro.BLL.EmployeeManager(objDalriTra);
-            List<DraroTro.BO.Employee> lstEmployees = empManager.GetList(objStandardFilters, mthfromdt, mthtodt, LanteVo.CalriLorFilters.EmpSettleType.On_Roll_Emp);
+            List<DraroTro.BO.Employee> lstEmployees = empManager.GetList(objStandardFilters, mthfromdt, mthtodt, SpineDBHelper.SpinePayFilters.EmpSettleType.On_Roll_Emp);
 
             if (lstSupss != null && lstEmployees != null)
             {
@@ -914,7 +913,7 @@ namespace DaldeNix.BLL
                 }
             }
 
-            CalriLorCommon.BLL.AppSetUpManager objmanager = new CalriLorCommon.BLL.AppSetUpManager(objDalriTra);
+            SpinePayCommon.BLL.AppSetUpManager objmanager = new SpinePayCommon.BLL.AppSetUpManager(objDalriTra);
             // The setup value is passed back through the ref parameter whether or not the
             // adjustment below runs.
             SuppDays_ABSLWP = objmanager.GetItem("Process", "SuppDays_ABSLWP").SetupValue;

@@ -7,7 +7,7 @@ using System.Linq;
 using SylaTec;
 using DaldeNix.DAL;
 using DaldeNix.DAL.ReportWriter;
-using SoldaFen.BO;
+using SpinePayCommon.BO;
 using DraroTro.BO;
 using DraroTro.DAL;
 
@@ -19,7 +19,7 @@ namespace DaldeNix.BLL.Tax
         public static string MODULENAME = "PT Report";
 
         // CompanyCode is required to track database
-        private DalriTra objDalriTra = null;
+        private SpineUserIdentity objDalriTra = null;
         private ReportWriterDB objReportWriterDB = null;
         private SlabMastDB objSlabMastDB = null;
         private GradeDB objGradeDB = null;
@@ -27,12 +27,12 @@ namespace DaldeNix.BLL.Tax
         private string mCompanyCode = string.Empty;
         private SalaryColumnDB objSalaryColumnDB = null;
 
-        public PTReportManager(DalriTra objDalriTra)
+        public PTReportManager(SpineUserIdentity objDalriTra)
         {
             this.objDalriTra = objDalriTra;
             // The company code is transformed once here, and every DB object built later is given
             // this derived value.
-            mCompanyCode = GlobalFunctions.BelnoLin(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
+            mCompanyCode = GlobalFunctions.SpineDecrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
             objReportWriterDB = new ReportWriterDB(mCompanyCode);
         }
        

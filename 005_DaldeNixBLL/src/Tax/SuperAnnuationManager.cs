@@ -6,7 +6,7 @@ using System.Linq;
 using SylaTec;
 using DaldeNix.DAL.Tax;
 using DraroTro.BO.Tax;
-using SoldaFen.BO;
+using SpinePayCommon.BO;
 
 #endregion
 
@@ -18,7 +18,7 @@ namespace DaldeNix.BLL.Tax
         // Common Variables
         private const string MYNAMESPACE = "DaldeNix.BLL.Tax.SuperAnnuationManager";
         SuperAnnuationDB objSuperAnnuationDB = null;
-        DalriTra objDalriTra = null;
+        SpineUserIdentity objDalriTra = null;
         DraroTro.BLL.EmployeeManager objEmployeeManager = null;
         public bool IsImport = false;
 
@@ -30,17 +30,17 @@ namespace DaldeNix.BLL.Tax
         #endregion
 
         #region "Methods..."
-        public SuperAnnuationManager(DalriTra objDalriTra)
+        public SuperAnnuationManager(SpineUserIdentity objDalriTra)
         {
             this.objDalriTra = objDalriTra;
             // The company code is transformed with a hash key before it is given to the DB layer
             // and the user log. The second constructor does not set mCompanyCode, so AddLog then
             // gets an empty code.
-            mCompanyCode = GlobalFunctions.BelnoLin(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
+            mCompanyCode = GlobalFunctions.SpineDecrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
             objSuperAnnuationDB = new SuperAnnuationDB(mCompanyCode, objDalriTra);
         }
 
-        public SuperAnnuationManager(string provider, DalriTra objDalriTra, int dbType)
+        public SuperAnnuationManager(string provider, SpineUserIdentity objDalriTra, int dbType)
         {
             this.objDalriTra = objDalriTra;
             objSuperAnnuationDB = new SuperAnnuationDB(provider, objDalriTra, dbType);
@@ -87,7 +87,7 @@ namespace DaldeNix.BLL.Tax
                     // ValidateData loads its own copy, which does not replace this parameter.
                     if (lstPageField == null)
                     {
-                        SoldaFen.BLL.PageFieldManager objPageFieldManager = new SoldaFen.BLL.PageFieldManager(objDalriTra);
+                        SpinePayCommon.BLL.PageFieldManager objPageFieldManager = new SpinePayCommon.BLL.PageFieldManager(objDalriTra);
                         lstPageField = objPageFieldManager.GetList("SuperAnnuation", false, false);
                     }
                     string addLogMsg = FieldCaption(lstPageField, "emp_code") + " " + objSuperAnnuation.emp_t_code + " - " + objSuperAnnuation.emp_name + " for period Apr " + objSuperAnnuation.FromYear + " - Mar " + objSuperAnnuation.ToYear;
@@ -154,7 +154,7 @@ namespace DaldeNix.BLL.Tax
 
                 if (retVal > 0)
                 {
-                    SoldaFen.BLL.PageFieldManager objPageFieldManager = new SoldaFen.BLL.PageFieldManager(objDalriTra);
+                    SpinePayCommon.BLL.PageFieldManager objPageFieldManager = new SpinePayCommon.BLL.PageFieldManager(objDalriTra);
                     List<PageField> lstPageField = objPageFieldManager.GetList("SuperAnnuation", false, false);
                     string delLogMsg = FieldCaption(lstPageField, "emp_t_code") + objSuperAnnuation.emp_t_code + " - " + objSuperAnnuation.emp_name + " for period Apr " + objSuperAnnuation.FromYear + " - Mar " + objSuperAnnuation.ToYear;
                     AddLog(UserLog.UserLogMode.DELETE, delLogMsg);
@@ -209,7 +209,7 @@ namespace DaldeNix.BLL.Tax
                 toDate = new DateTime(Convert.ToInt32(objSuperAnnuation.ToYear), 3, 31);
                 if (lstPageField == null)
                 {
-                    SoldaFen.BLL.PageFieldManager objPageFieldManager = new SoldaFen.BLL.PageFieldManager(objDalriTra);
+                    SpinePayCommon.BLL.PageFieldManager objPageFieldManager = new SpinePayCommon.BLL.PageFieldManager(objDalriTra);
                     lstPageField = objPageFieldManager.GetList("SuperAnnuation", false, false);
                 }
 
@@ -345,7 +345,7 @@ namespace DaldeNix.BLL.Tax
 
         private bool AddLog(UserLog.UserLogMode pAction, string pRemark)
         {
-            SoldaFen.DAL.UserPageDB objUserPageDB = new SoldaFen.DAL.UserPageDB(mCompanyCode);
+            SpinePayCommon.DAL.UserPageDB objUserPageDB = new SpinePayCommon.DAL.UserPageDB(mCompanyCode);
             string ModuleID = objUserPageDB.GetPageHeader("SuperAnnuation");
             UserLog objUserLog = new UserLog();
 
@@ -371,7 +371,7 @@ namespace DaldeNix.BLL.Tax
             {
                 objUserLog.Remarks = objUserLog.ModuleId + " Record deleted: " + pRemark;
             }
-            SoldaFen.BLL.UserLogManager objMgr = new SoldaFen.BLL.UserLogManager(objDalriTra);
+            SpinePayCommon.BLL.UserLogManager objMgr = new SpinePayCommon.BLL.UserLogManager(objDalriTra);
             if (objMgr.Save(objUserLog) == string.Empty)
                 return true;
             else
