@@ -11,8 +11,6 @@ using SylaTec;
 using SpineDBHelper;
 using PelriZa;
 using System.Data.SqlClient;
-using SylaTec.CommonFunctions;
-using DaldeNix.DAL.Masters;
 using DaldeNix.DAL.ReportWriter;
 using Microsoft.VisualBasic;
 

@@ -9,13 +9,11 @@ using PelriZa.Interface;
 using SylaTec;
 using SpineDBHelper;
 using System.Data.Common;
-using DraroTro.BO.Salary.LoanInterest;
 
 using System.Configuration;
 using DraroTro.BO;
 using SpinePayCommon.BO;
-using DraroTro.BO.Employee;
-using DraroTro.BO.StrEnum;
+using static DraroTro.BO.StrEnum;
 
 using Microsoft.VisualBasic;
 

@@ -9,13 +9,10 @@ using PelriZa;
 using Microsoft.VisualBasic;
 using SylaTec;
 using SpineDBHelper;
-using DraroTro.BO.Attendance;
-using DraroTro.BO.Common;
-using DraroTro.BO.StandardFilter;
+using DraroTro.BO;
 using DraroTro.BO.Salary;
 using System.Data.SqlTypes;
 using System.Text;
-using CustomAttributes;
 using System.Data.Common;
 
 namespace DaldeNix.DAL
@@ -605,7 +602,7 @@ namespace DaldeNix.DAL
                                     {
                                         str.Clear();
                                         str.Append(" select emp_code,net_sal,NetPaid,gradeid, ");
-                                        str.Append(existingDedCols.ConvertToCommaSeperatedString());
+                                        str.Append(CsharpHelper.ConvertToCommaSeperatedString(existingDedCols));
                                         // totalAllow is new_basic plus every allowance column,
                                         // joined with '+' in place of the commas from
                                         // GetColForSql. The minimum-percentage rule below is a
@@ -761,7 +758,7 @@ namespace DaldeNix.DAL
                                                         // filled together in the same loop, so the column
                                                         // list and the ? values appended below follow the
                                                         // same order.
-                                                        str.Append(existingDedCols.ConvertToCommaSeperatedString());
+                                                        str.Append(CsharpHelper.ConvertToCommaSeperatedString(existingDedCols));
                                                         str.Append(") values ");
                                                         // The four leading placeholders are bound to
                                                         // emp_code, year, mnth and mnth_year, then one

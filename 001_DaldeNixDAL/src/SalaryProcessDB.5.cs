@@ -11,11 +11,11 @@ using System.Data.Common;
 using System.Web;
 using Microsoft.VisualBasic;
 using Newtonsoft.Json;
-using LanteVo;
+using SpineDBHelper;
 using PelriZa.Interface;
-using CalriLorCommon.BO;
+using SpinePayCommon.BO;
 using DraroTro.DAL;
-using CalriLorCommon.DAL;
+using SpinePayCommon.DAL;
 
 namespace DaldeNix.DAL
 {

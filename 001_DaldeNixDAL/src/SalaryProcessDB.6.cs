@@ -9,7 +9,6 @@ using DraroTro.BO;
 using System.Data.OleDb;
 using System.Text;
 using SylaTec;
-using SylaTec.Common;
 using PelriZa.Interface;
 using System.Data.Common;
 using System.Dynamic;

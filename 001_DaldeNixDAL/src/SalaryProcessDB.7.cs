@@ -11,7 +11,6 @@ using SylaTec;
 using PelriZa;
 using SpineDBHelper;
 using DaldeNix.DAL;
-using DraroTro.DAL.SalComp;
 using DraroTro.BO;
 using SpinePayCommon.BO;
 using DraroTro.DAL;
@@ -105,7 +104,7 @@ namespace DaldeNix.DAL
                 sb.Append(" SELECT distinct mnth_year as mnth_year from atten_basket Where RedProc = 1");
 
                 mCmd1.CommandText = sb.ToString();
-                dr = objDB.ExecReader(mCmd1.CommandText);
+                dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
 
                 if (dr != null)
                 {
@@ -651,7 +650,7 @@ namespace DaldeNix.DAL
                 sb.Append(" and atten_basket.mnth_year = atten.mnth_year where atten.emp_code is null ");
 
                 mCmd1.CommandText = sb.ToString();
-                dr = objDB.ExecReader(mCmd1.CommandText);
+                dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
 
                 if (dr != null)
                 {

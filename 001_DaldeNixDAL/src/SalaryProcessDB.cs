@@ -8,17 +8,14 @@ using System.Web;
 using System.Web.UI;
 using PelriZa;
 using PelriZa.Interface;
-using SoldaFen.BO;
-using SoldaFen.DAL;
+using SpinePayCommon.BO;
+using SpinePayCommon.DAL;
 using DraroTro.BO;
-using DraroTro.BO.Employee;
 using DraroTro.BO.Salary;
 using DraroTro.BO.Salary.ListView;
-using DraroTro.DAL.EmployeeManagement;
 using PelriZa.Factory;
 using SylaTec;
 using Microsoft.VisualBasic;
-using DraroTro.DAL.HRModule;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using System.Data.Common;
@@ -29,7 +26,7 @@ namespace DaldeNix.DAL
     /// Data access over the atten and suplimen tables for the salary run. The methods share the sb,
     /// mCmd1 and dr fields, so one instance must not run two queries at the same time.
     /// </summary>
-    public class SalaryProcessDB
+    public partial class SalaryProcessDB
     {
         private const string MYNAMESPACE = "DaldeNix.DAL.SalaryProcessDB";
         private const string ProcessLogPath = "~/UserData/ProcessLog";
@@ -46,7 +43,7 @@ namespace DaldeNix.DAL
         private SalaryStructureDB objSalaryStructureDB = null;
         private string mCompanyCode = "";
         private int mGDatabaseType = 0;
-        private DalriTra objDalriTra = null;
+        private SpineUserIdentity objSpineUserIdentity = null;
         private StandardFilters objStandardFilters = null;
         // Config Setup
         private byte PLIncFlag = 0;
@@ -123,22 +120,22 @@ namespace DaldeNix.DAL
             mProvider = ConfigurationManager.ConnectionStrings[mCompanyCode].ConnectionString;
             mGDatabaseType = GlobalFunctions.SetDatabaseType(ConfigurationManager.ConnectionStrings[mCompanyCode].ProviderName);
             mProvider = GlobalFunctions.EncodeData(mProvider);
-            objDB = GalroNor.CreateFactory(mProvider, mGDatabaseType);
+            objDB = SpineDatabaseFactory.CreateFactory(mProvider, mGDatabaseType);
             objUserLogDB = new UserLogDB(mCompanyCode);
         }
         /// <summary>
         /// This does the same setup as the single-argument constructor and also keeps the filter
         /// objects passed in.
         /// </summary>
-        public SalaryProcessDB(string mCompanyCode, DalriTra objDalriTra, StandardFilters objStandardFilters)
+        public SalaryProcessDB(string mCompanyCode, SpineUserIdentity objDalriTra, StandardFilters objStandardFilters)
         {
-            this.objDalriTra = objDalriTra;
+            this.objSpineUserIdentity = objDalriTra;
             this.objStandardFilters = objStandardFilters;
             this.mCompanyCode = mCompanyCode;
             mProvider = ConfigurationManager.ConnectionStrings[mCompanyCode].ConnectionString;
             mGDatabaseType = GlobalFunctions.SetDatabaseType(ConfigurationManager.ConnectionStrings[mCompanyCode].ProviderName);
             mProvider = GlobalFunctions.EncodeData(mProvider);
-            objDB = GalroNor.CreateFactory(mProvider, mGDatabaseType);
+            objDB = SpineDatabaseFactory.CreateFactory(mProvider, mGDatabaseType);
             objUserLogDB = new UserLogDB(mCompanyCode);
         }
         /// <summary>
@@ -148,7 +145,7 @@ namespace DaldeNix.DAL
         /// </summary>
         public SalaryProcessDB(string mProvider, int dbType)
         {
-            objDB = GalroNor.CreateFactory(mProvider, dbType);
+            objDB = SpineDatabaseFactory.CreateFactory(mProvider, dbType);
         }
 
         #region List

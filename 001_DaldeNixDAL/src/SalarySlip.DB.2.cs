@@ -16,8 +16,6 @@ using DraroTro.DAL;
 using DraroTro.BO.Reim;
 using DraroTro.DAL.Reim;
 using DraroTro.BO.Salary;
-using DraroTro.DAL.Salary;
-using DraroTro.DAL.Salary.BankTransfer;
 using DaldeNix.DAL.ReportWriter;
 using Microsoft.VisualBasic;
 using Newtonsoft.Json;
@@ -733,7 +731,7 @@ namespace DaldeNix.DAL
                                         bool OldSupplementary = objGetSalarySlip.ReportFilters.Supplementary;
                                         bool OldArrearsPaidIn = objGetSalarySlip.ReportFilters.ArrearsPaidIn;
 
-                                        int _startYear = QuameTia.GetYearAsPerYearPatternFromMnthYear(frmMnth_year);
+                                        int _startYear = QuameTia.GetYearAsPerYearPatternFromMnthYear(frmMnth_year, 0);
                                         objGetSalarySlip.ReportFilters.fromMnth_year = QuameTia.MonthYear(_startYear, (byte)4);
                                         if (objFilter.ReportFilters.PrintSupplementarySeparate)
                                         {

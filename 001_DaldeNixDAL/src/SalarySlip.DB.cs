@@ -8,13 +8,10 @@ using System.Data.Common;
 
 namespace DaldeNix.DAL
 {
-    public class SalarySlipDB
+    public partial class SalarySlipDB
     {
         #region "Variable Declaration"
 
-        StringBuilder sb;
-        PelriZa.Interface.IDatabase objDB;
-        OleDbCommand mCmd1;
 
         #endregion
         #region "Dataview"
@@ -22,7 +19,7 @@ namespace DaldeNix.DAL
         /// Returns one entry per employee and grade for the months to print. Returns null when the
         /// query yields no rows, and also when any exception is thrown.
         /// </summary>
-        public List<DraroTro.BO.Salary.SalaryEmployee> GetDistinctEmp_Grade_Mnth(int fromMnth_year,int toMnth_year, SpinePayCommon.BO.ReportFilters objReportFilters, List<int> lstEmp, DraroTro.BO.StandardFilters objStandardFilters, SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity)
+        public List<DraroTro.BO.Salary.SalaryEmployee> GetDistinctEmp_Grade_Mnth(int fromMnth_year,int toMnth_year, SpinePayCommon.BO.ReportFilters objReportFilters, List<int> lstEmp, DraroTro.BO.StandardFilters objStandardFilters, SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity = null)
         {
             List<DraroTro.BO.Salary.SalaryEmployee> lst = null;
             try

@@ -8,13 +8,12 @@ using System.Web;
 #endregion
 #region Project Specifics.
 using DaldeNix.BO;
-using CalriLorCommon.BO;
+using SpinePayCommon.BO;
 using DraroTro.BO;
 using DraroTro.BO.Salary;
-using Spine.BO.NordeTor;
 using SylaTec;
 using DraroTro.DAL;
-using CalriLorCommon.DAL;
+using SpinePayCommon.DAL;
 using System.Net.Mail;
 using System.Net.Mime;
 using Microsoft.VisualBasic;

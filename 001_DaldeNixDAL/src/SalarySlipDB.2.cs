@@ -458,7 +458,7 @@ namespace DaldeNix.DAL
                         {
                             objReportWriterDB = new DaldeNix.DAL.ReportWriter.ReportWriterDB(this.mCompanyCode);
                         }
-						objOSFilter = new StandardFilters();
+						objOSFilter = new StandardFilters() { BasedOnMasterActual = true };
 						objTable = new DataTable();
 						objTable.Columns.Add(new DataColumn("emp_code", typeof(int)));
 						objTable.Columns.Add(new DataColumn("ench_sk_leave", typeof(string)));
@@ -494,7 +494,7 @@ namespace DaldeNix.DAL
 							// The from and to months are both pforYrMnth, so the figures cover
 							// that month only, not the leave year to date. The actual month's
 							// master is used.
-							objReportWriterTable = objReportWriterDB.GetReportWriter(objYearlyDictionary, objOSFilter, objSpineUserIdentity, pforYrMnth: pforYrMnth,pfromPrdMnth:pforYrMnth, useActualMonthMaster: true);
+							objReportWriterTable = objReportWriterDB.GetReportWriter(objYearlyDictionary, objOSFilter, objSpineUserIdentity, null, null, pforYrMnth, pforYrMnth);
 							
 							// Employees with no report data are skipped and get no row.
 							if (objReportWriterTable == null) {

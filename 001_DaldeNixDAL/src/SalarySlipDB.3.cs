@@ -2,7 +2,7 @@ using Microsoft.VisualBasic;
 using Newtonsoft.Json;
 using SylaTec;
 using PelriZa;
-using LanteVo;
+using SpineDBHelper;
 using System;
 using System.Data;
 using System.Collections.Generic;
@@ -12,6 +12,7 @@ using System.Text.RegularExpressions;
 using DraroTroBO = DraroTro.BO;
 using DraroTroDAL = DraroTro.DAL;
 using DaldeNixDAL = DaldeNix.DAL;
+using SoldaFen = SpinePayCommon;
 using DraroTro.BO.Salary;
 
 namespace DaldeNix.DAL
@@ -25,7 +26,7 @@ namespace DaldeNix.DAL
         /// errMsg is set and null is returned as well. The returned dictionary is keyed by a new
         /// PaySlipFilter per result row, holding EmpCode and MnthYr.
         /// </summary>
-        public Dictionary<SoldaFen.BO.PaySlipFilter, List<SoldaFen.BO.MacroTemplate>> GetSalarySlipData(SoldaFen.BO.FilterAndFields objFilter, SoldaFen.BO.DalriTra objDalriTra, List<SoldaFen.BO.MacroTemplate> lstMacro, List<SoldaFen.BO.PaySlipFilter> lstPaySlipFilter, ref string errMsg, bool isNewReport = false)
+        public Dictionary<SoldaFen.BO.PaySlipFilter, List<SoldaFen.BO.MacroTemplate>> GetSalarySlipData(SoldaFen.BO.FilterAndFields objFilter, SoldaFen.BO.SpineUserIdentity objDalriTra, List<SoldaFen.BO.MacroTemplate> lstMacro, List<SoldaFen.BO.PaySlipFilter> lstPaySlipFilter, ref string errMsg, bool isNewReport = false)
         {
             bool IsEarningsTab = false;
             bool IsEarningsTabWithGross = false;
@@ -197,7 +198,7 @@ namespace DaldeNix.DAL
                     }
                     // ESIC and PF numbers are built only outside the international and UAE
                     // editions. The same condition guards their assembly per row.
-                    if (!LanteVo.AllaTor.International_version && !LanteVo.AllaTor.UAE_Version)
+                    if (!SpineDBHelper.SpinePayFilters.International_version && !SpineDBHelper.SpinePayFilters.UAE_Version)
                     {
                         // The displayed ESIC number is joined from five parts, so each part is
                         // requested as its own macro and column.
@@ -1454,7 +1455,7 @@ namespace DaldeNix.DAL
                                             }
                                             else
                                             {
-                                                if (!(LanteVo.AllaTor.International_version) && !(LanteVo.AllaTor.UAE_Version))
+                                                if (!(SpineDBHelper.SpinePayFilters.International_version) && !(SpineDBHelper.SpinePayFilters.UAE_Version))
                                                 {
                                                     if (Convert.ToString(variable.MacroName ?? "").ToLower().Trim() == "@@disp_esic_no")
                                                     {

@@ -19,7 +19,7 @@ using DraroTro.BO.Salary;
 
 namespace DaldeNix.DAL
 {
-    public class SalarySlipDB
+    public partial class SalarySlipDB
     {
         /// <summary>
         /// Builds the payslip or full-and-final macro values for each employee and month in

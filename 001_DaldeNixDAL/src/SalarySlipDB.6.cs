@@ -8,7 +8,7 @@ using SpinePayCommon.DAL;
 using DraroTro.BO;
 using DraroTro.BO.Loan;
 using DraroTro.BO.Salary;
-using DraroTro.BO.StrEnum;
+using static DraroTro.BO.StrEnum;
 using DraroTro.DAL.Loan;
 using System;
 using System.Collections.Generic;

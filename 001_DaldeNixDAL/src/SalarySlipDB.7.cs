@@ -1,14 +1,9 @@
 using PelriZa;
 using SpinePayCommon.BO;
 using DraroTro.BO;
-using DraroTro.BO.Arrear;
-using DraroTro.BO.Common;
 using DraroTro.BO.InvestmentDeclaration;
 using DraroTro.BO.Loan;
-using DraroTro.BO.Master;
-using DraroTro.BO.ProjectionSheet;
 using DraroTro.BO.Reim;
-using DraroTro.BO.SalaryProcess;
 using SylaTec;
 using Microsoft.VisualBasic;
 using System;

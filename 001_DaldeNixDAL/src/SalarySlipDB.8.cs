@@ -7,7 +7,6 @@ using SpinePayCommon.DAL;
 using DraroTro.BO;
 using DraroTro.BO.Salary;
 using DaldeNix.BO;
-using DaldeNix.BO.Attendance;
 using System;
 using System.Collections.Generic;
 using System.Data;

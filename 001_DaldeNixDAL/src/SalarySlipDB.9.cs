@@ -7,7 +7,6 @@ using DraroTro.BO;
 using DraroTro.BO.Reim;
 using DraroTro.BO.Salary;
 using DraroTro.DAL;
-using DraroTro.DAL.Admin;
 using DaldeNix.BO;
 using DaldeNix.BO.ReportWriter;
 using DaldeNix.DAL.ReportWriter;

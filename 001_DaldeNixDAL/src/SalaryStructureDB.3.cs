@@ -13,7 +13,6 @@ using PelriZa.Interface;
 using SpineDBHelper;
 using SpinePayCommon.BO;
 using SpinePayCommon.DAL;
-using DraroTro.DAL.Salary;
 using DraroTro.BO.Salary;
 using DraroTro.BO;
 
@@ -23,16 +22,9 @@ namespace DaldeNix.DAL
     /// <summary>
     /// DataBase Class for Salary Structure
     /// </summary>
-    public class SalaryStructureDB
+    public partial class SalaryStructureDB
     {
-        private const string MYNAMESPACE = "DaldeNix.DAL.SalaryStructureDB";
-        private StringBuilder sb;
-        private IDatabase objDB;
-        private OleDbCommand mCmd1;
-        private string mCompanyCode;
-        private SpineUserIdentity objSpineUserIdentity; 
 
-        private string tabName { get; set; }
 
         #region "SaveTrans method 1"
         /// <summary>
@@ -434,7 +426,7 @@ namespace DaldeNix.DAL
             return GetList(objStandardFilters, pColumn, null, mnth_year, batchId, DoNotShowProcessedEmp, extraCondition,isMultiStruct);
         }
 
-        public DataTable GetList(StandardFilters objStandardFilters, List<string> plstColumns, int mnth_year, int batchId)
+        public DataTable GetList(StandardFilters objStandardFilters, List<string> plstColumns, int mnth_year = 0, int batchId = 0)
         {
             return GetList(objStandardFilters, String.Empty, plstColumns, mnth_year, batchId, false);
         }

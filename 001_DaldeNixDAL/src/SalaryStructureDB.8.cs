@@ -14,7 +14,7 @@ using SpinePayCommon.DAL;
 using DraroTro.BO;
 using DraroTro.BO.Atten;
 using DraroTro.BO.Salary;
-using DraroTro.BO.StrEnum;
+using static DraroTro.BO.StrEnum;
 
 #endregion
 

@@ -13,15 +13,10 @@ using Microsoft.VisualBasic;
 
 namespace DaldeNix.DAL
 {
-    public class SalaryStructureDB
+    public partial class SalaryStructureDB
     {
 
         #region '           Variable declaration                    '
-        private const string MYNAMESPACE = "DaldeNix.DAL.SalaryStructureDB";
-        StringBuilder sb;
-        PelriZa.Interface.IDatabase objDB;
-        OleDbCommand mCmd1;
-        SpineUserIdentity objSpineUserIdentity;
 
         #endregion '-----
 

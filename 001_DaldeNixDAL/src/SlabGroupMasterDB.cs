@@ -4,8 +4,8 @@ using System.Configuration;
 using System.Data.OleDb;
 using System.Text;
 using DraroTro.BO.Salary;
-using SoldaFen.BO;
-using LanteVo;
+using SpinePayCommon.BO;
+using SpineDBHelper;
 using SylaTec;
 using PelriZa;
 using DraroTro.DAL;
@@ -26,13 +26,13 @@ namespace DaldeNix.DAL
         private System.Data.OleDb.OleDbCommand mCmd1 = null;
         private System.Data.Common.DbDataReader dr = null;
         DraroTro.BO.Salary.SlabGroupMaster obj = null;
-        DalriTra objDalriTra = null;
+        SpineUserIdentity objDalriTra = null;
 
         string mCompanyCode = "";
 
         string mProvider = "";
         int mGDatabaseType = 0;
-        public SlabGroupMasterDB(string mCompanyCode, DalriTra objDalriTra)
+        public SlabGroupMasterDB(string mCompanyCode, SpineUserIdentity objDalriTra)
         {
             this.mCompanyCode = mCompanyCode;
             this.objDalriTra = objDalriTra;
@@ -42,7 +42,7 @@ namespace DaldeNix.DAL
             mProvider = ConfigurationManager.ConnectionStrings[mCompanyCode].ConnectionString;
             mGDatabaseType = GlobalFunctions.SetDatabaseType(ConfigurationManager.ConnectionStrings[mCompanyCode].ProviderName);
             mProvider = SylaTec.GlobalFunctions.EncodeData(mProvider);
-            objDB = PelriZa.Factory.GalroNor.CreateFactory(mProvider, mGDatabaseType);
+            objDB = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(mProvider, mGDatabaseType);
         }
 
         public bool IsSlabGroupExists(string SlabGroupName)
@@ -71,7 +71,7 @@ namespace DaldeNix.DAL
             // This local objDB hides the field, so the transaction runs on its own connection.
             // Every slab delete, slab save and the header write below go through it, so they
             // commit or roll back together.
-            PelriZa.Interface.IDatabase objDB = PelriZa.Factory.GalroNor.CreateFactory(mProvider, mGDatabaseType);
+            PelriZa.Interface.IDatabase objDB = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(mProvider, mGDatabaseType);
             objDB.BeginTrans();
 
             try
@@ -313,7 +313,7 @@ namespace DaldeNix.DAL
             // for_col rather than whatever the caller passed in.
             obj = GetItem(obj.SlabGroupId);
 
-            PelriZa.Interface.IDatabase objDB = PelriZa.Factory.GalroNor.CreateFactory(mProvider, mGDatabaseType);
+            PelriZa.Interface.IDatabase objDB = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(mProvider, mGDatabaseType);
             objDB.BeginTrans();
             sb = new System.Text.StringBuilder();
             PelriZa.DBCommon.GetCommand(ref mCmd1);

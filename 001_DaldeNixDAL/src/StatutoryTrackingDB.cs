@@ -14,8 +14,6 @@ using System.Data.SqlClient;
 using System.Data;
 using SpinePayCommon.DAL;
 using SpinePayCommon.BO;
-using SpinePayCommon.BO.Common;
-using SpinePayCommon.BO.Pay;
 using System.Data.Common;
 
 namespace DaldeNix.DAL
@@ -62,7 +60,7 @@ namespace DaldeNix.DAL
             mGDatabaseType = GlobalFunctions.SetDatabaseType(ConfigurationManager.ConnectionStrings[mCompanyCode].ProviderName);
             // The encoded string is what both the database factory and GetMaxID receive.
             mProvider = GlobalFunctions.EncodeData(mProvider);
-            objDB = Factory.SpineDatabaseFactory.CreateFactory(mProvider, mGDatabaseType);
+            objDB = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(mProvider, mGDatabaseType);
         }
         
         /// <summary>

@@ -322,7 +322,7 @@ namespace DaldeNix.DAL
                         if (suplimen.SupType == "A")
                         {
                             objUserLog.ModuleId = objUserPageDB.GetPageHeader("RunArrears");
-                            objUserLog.ActionId = Convert.ToByte((int)LogDatatable.ActionDetail.Save);
+                            objUserLog.ActionId = Convert.ToByte((int)SpinePayCommon.BO.UserLog.UserLogMode.Add);
                             objUserLog.Remarks = "Arrear with Batch Remark : " + objBatchMast.Remark 
                                 + " is given to " + empFieldCaption + " - " + suplimen.objEmployee.emp_t_code + " for " + amt
                                 + " and paid in " + QuameTia.GetMonthYearName(suplimen.AdjustIn.Value, "MMM");
@@ -331,7 +331,7 @@ namespace DaldeNix.DAL
                         else if (suplimen.SupType == "S")
                         {
                             objUserLog.ModuleId = objUserPageDB.GetPageHeader("RunSupp");
-                            objUserLog.ActionId = Convert.ToByte((int)LogDatatable.ActionDetail.Save);
+                            objUserLog.ActionId = Convert.ToByte((int)SpinePayCommon.BO.UserLog.UserLogMode.Add);
                             objUserLog.Remarks = "Supplimentary with Batch Remark : " + objBatchMast.Remark
                                 + " is given to " + empFieldCaption + " - " + suplimen.objEmployee.emp_t_code + " for " + amt
                                 + " and adjust in " + QuameTia.GetMonthYearName(suplimen.AdjustIn.Value, "MMM");
@@ -483,7 +483,7 @@ namespace DaldeNix.DAL
                     if (SupType == "A")
                     {
                         objUserLog.ModuleId = objUserPageDB.GetPageHeader("DeleteArrears");
-                        objUserLog.ActionId = Convert.ToByte((int)LogDatatable.ActionDetail.Delete);
+                        objUserLog.ActionId = Convert.ToByte((int)SpinePayCommon.BO.UserLog.UserLogMode.Delete);
                         objUserLog.Remarks = "Record is deleted for " + empFieldCaption + " - " + suplimen.emp_t_code + " for " + amt +
                           " and paid in " + QuameTia.GetMonthYearName(suplimen.objBatchMast.objStandardFilters.BatchToMnthYear, "MMM") +
                           " having Batch Remark : " + suplimen.objBatchMast.Remark;
@@ -492,7 +492,7 @@ namespace DaldeNix.DAL
                     else if (SupType == "S")
                     {
                         objUserLog.ModuleId = objUserPageDB.GetPageHeader("DelSupp");
-                        objUserLog.ActionId = Convert.ToByte((int)LogDatatable.ActionDetail.Delete);
+                        objUserLog.ActionId = Convert.ToByte((int)SpinePayCommon.BO.UserLog.UserLogMode.Delete);
                         objUserLog.Remarks = SuppBasedOn + " record is deleted for " + empFieldCaption + " - " + suplimen.emp_t_code + " for " + amt +
                            " and adjust in " + QuameTia.GetMonthYearName(suplimen.objBatchMast.objStandardFilters.BatchToMnthYear, "MMM") +
                            " having Batch Remark : " + suplimen.objBatchMast.Remark;

@@ -1,8 +1,4 @@
-using SpinePayCommon.DAL.DALBase;
 using DraroTro.BO.Helper.DataUpgrade;
-using DraroTro.BO.Models;
-using SpinePayCommon.BO.View;
-using SpinePayCommon.DAL.DALSettings;
 using SylaTec.Util;
 using System;
 using System.Data;

@@ -10,7 +10,7 @@ using PelriZa;
 using PelriZa.Interface;
 using System.Data.Common;
 using SylaTec.Util;
-using CalriLorCommon.BO;
+using SpinePayCommon.BO;
 using DraroTro.BO;
 using DraroTro.DAL.Loan;
 using DraroTro.BO.Loan;
@@ -30,10 +30,10 @@ namespace DraroTro.DAL
         /// </summary>
         public void Saudi_Arabia_Phase_2(string userName)
         {
-            String countryName = SylaTec.SpineCountryCode.GetCountryName(SpineDBHelper.CalriLorFilters.CountryCode);
+            String countryName = SylaTec.SpineCountryCode.GetCountryName(SpineDBHelper.SpinePayFilters.CountryCode);
             // FirstOrDefault yields null when no entry has this Function name, and reading
             // .Version then throws before any change is made.
-            string version = SpineDBHelper.CalriLorFilters.lstCountryWiseDataBaseVersion.Where(a => a.Function == "Saudi_Arabia_Phase_2").FirstOrDefault().Version;
+            string version = SpineDBHelper.SpinePayFilters.lstCountryWiseDataBaseVersion.Where(a => a.Function == "Saudi_Arabia_Phase_2").FirstOrDefault().Version;
             StringBuilder sbQuery = new StringBuilder();
 
             // Progress is reported at 0, 3, 6 and 10 of 10. The final call sends its own message
@@ -158,7 +158,7 @@ namespace DraroTro.DAL
             // Update Version
             execQuery(sbQuery.ToString(), null);
 
-            Functions.SendProgress(userName, "Congratulations, " + SpineDBHelper.CalriLorFilters.ProductName + "-" + SpineDBHelper.CalriLorFilters.ProductSuffixName + " upgraded to " + countryName + " " + version + " version.", 10, 10);
+            Functions.SendProgress(userName, "Congratulations, " + SpineDBHelper.SpinePayFilters.ProductName + "-" + SpineDBHelper.SpinePayFilters.ProductSuffixName + " upgraded to " + countryName + " " + version + " version.", 10, 10);
         }
 
         #endregion
@@ -170,10 +170,10 @@ namespace DraroTro.DAL
         /// </summary>
         public void Bahrain_Phase_1(string userName)
         {
-            String countryName = SylaTec.SpineCountryCode.GetCountryName(SpineDBHelper.CalriLorFilters.CountryCode);
+            String countryName = SylaTec.SpineCountryCode.GetCountryName(SpineDBHelper.SpinePayFilters.CountryCode);
             // Throws NullReferenceException if lstCountryWiseDataBaseVersion has no
             // "Bahrain_Phase_1" entry.
-            string version = SpineDBHelper.CalriLorFilters.lstCountryWiseDataBaseVersion.Where(a => a.Function == "Bahrain_Phase_1").FirstOrDefault().Version;
+            string version = SpineDBHelper.SpinePayFilters.lstCountryWiseDataBaseVersion.Where(a => a.Function == "Bahrain_Phase_1").FirstOrDefault().Version;
             StringBuilder sbQuery = new StringBuilder();
 
             Functions.SendProgress(userName, GetProgressText(countryName + " " + version, 0, 10), 0, 10);
@@ -275,7 +275,7 @@ namespace DraroTro.DAL
             // Update Version
             execQuery(sbQuery.ToString(), null);
 
-            Functions.SendProgress(userName, "Congratulations, " + SpineDBHelper.CalriLorFilters.ProductName + "-" + SpineDBHelper.CalriLorFilters.ProductSuffixName + " upgraded to " + countryName + " " + version + " version.", 10, 10);
+            Functions.SendProgress(userName, "Congratulations, " + SpineDBHelper.SpinePayFilters.ProductName + "-" + SpineDBHelper.SpinePayFilters.ProductSuffixName + " upgraded to " + countryName + " " + version + " version.", 10, 10);
         }
 
         #endregion
@@ -287,10 +287,10 @@ namespace DraroTro.DAL
         /// </summary>
         public void Oman_Phase_1(string userName)
         {
-            String countryName = SylaTec.SpineCountryCode.GetCountryName(SpineDBHelper.CalriLorFilters.CountryCode);
+            String countryName = SylaTec.SpineCountryCode.GetCountryName(SpineDBHelper.SpinePayFilters.CountryCode);
             // Throws NullReferenceException if lstCountryWiseDataBaseVersion has no "Oman_Phase_1"
             // entry.
-            string version = SpineDBHelper.CalriLorFilters.lstCountryWiseDataBaseVersion.Where(a => a.Function == "Oman_Phase_1").FirstOrDefault().Version;
+            string version = SpineDBHelper.SpinePayFilters.lstCountryWiseDataBaseVersion.Where(a => a.Function == "Oman_Phase_1").FirstOrDefault().Version;
             StringBuilder sbQuery = new StringBuilder();
 
             Functions.SendProgress(userName, GetProgressText(countryName + " " + version, 0, 10), 0, 10);
@@ -308,7 +308,7 @@ namespace DraroTro.DAL
             // Update Version
             execQuery(sbQuery.ToString(), null);
 
-            Functions.SendProgress(userName, "Congratulations, " + SpineDBHelper.CalriLorFilters.ProductName + "-" + SpineDBHelper.CalriLorFilters.ProductSuffixName + " upgraded to " + countryName + " " + version + " version.", 10, 10);
+            Functions.SendProgress(userName, "Congratulations, " + SpineDBHelper.SpinePayFilters.ProductName + "-" + SpineDBHelper.SpinePayFilters.ProductSuffixName + " upgraded to " + countryName + " " + version + " version.", 10, 10);
         }
 
         /// <summary>
@@ -531,7 +531,7 @@ namespace DraroTro.DAL
                     return false;
                 }
 
-                if (SpineDBHelper.CalriLorFilters.UAE_Version)
+                if (SpineDBHelper.SpinePayFilters.UAE_Version)
                 {
                     if (IsRecordExist(" Select 1 from sys.tables where name =  'SponsorMaster' "))
                     {
@@ -626,7 +626,7 @@ namespace DraroTro.DAL
                     }
                 }
 
-                if (SpineDBHelper.CalriLorFilters.International_version)
+                if (SpineDBHelper.SpinePayFilters.International_version)
                 {
                     // For the international version, Caste and SubCaste must not be active on
                     // PersonalDetail.
@@ -641,7 +641,7 @@ namespace DraroTro.DAL
                 }
 
                 // Handle country wise upgrade list.
-                List<DataBaseVersion> lstCountryWiseVersion = SpineDBHelper.CalriLorFilters.lstCountryWiseDataBaseVersion.Where(a => a.CountryCode == SpineDBHelper.CalriLorFilters.CountryCode).ToList();
+                List<DataBaseVersion> lstCountryWiseVersion = SpineDBHelper.SpinePayFilters.lstCountryWiseDataBaseVersion.Where(a => a.CountryCode == SpineDBHelper.SpinePayFilters.CountryCode).ToList();
                 if (lstCountryWiseVersion != null)
                 {
                     // Every lookup query for the current country must return a row. With no

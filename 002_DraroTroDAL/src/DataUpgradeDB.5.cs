@@ -1,25 +1,18 @@
 using System;
-using DraroTro.BO.Statutory_Report;
 using SpinePayCommon.BO;
 using System.Data.OleDb;
 using SylaTec;
 using PelriZa;
 using SpineDBHelper;
 using SpinePayCommon.DAL;
-using SpinePayCommon.BO.Setup;
 using DraroTro.BO;
 using System.Data;
 using System.Text;
-using DraroTro.BO.GLIntegration;
 using System.Data.Common;
 using DraroTro.BO.Helper.DataUpgrade;
-using DraroTro.BO.PrequisiteManagement;
 using Microsoft.VisualBasic;
 using System.Linq;
 using DraroTro.BO.Loan;
-using SpinePayCommon.BO.FormManagement;
-using DraroTro.DAL.Common;
-using static DraroTro.DAL.Common.ActiveCompany;
 
 namespace DraroTro.DAL
 {

@@ -1,6 +1,5 @@
 using DraroTro.BO;
 using DraroTro.BO.Helper.DataUpgrade;
-using DraroTro.BO.Prelogin;
 using PelriZa;
 using System;
 using System.Linq;

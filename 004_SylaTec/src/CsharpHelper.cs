@@ -4,9 +4,9 @@ using System.Linq;
 
 namespace SylaTec
 {
-    public class CsharpHelper
+    public static class CsharpHelper
     {
-        public static List<int> ConvertToListInt(string stringNum)
+        public static List<int> ConvertToListInt(this string stringNum)
         {
             List<int> lstInt = null;
             if (!string.IsNullOrEmpty(stringNum))
@@ -46,7 +46,7 @@ namespace SylaTec
             return resStr;
         }
 
-        public static string ConvertToCommaSeperatedString(List<string> lstString)
+        public static string ConvertToCommaSeperatedString(this List<string> lstString)
         {
             var resStr = string.Empty;
             if (lstString != null && lstString.Count > 0)

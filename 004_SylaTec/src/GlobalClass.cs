@@ -885,11 +885,13 @@ namespace SylaTec
             DatabaseException,
             DependencyException,
             E,
+            E0002,
+            Error_Level_3,
+            Type3,
             ERROR,
             EXCEPTION,
             Error,
             ErrorLog,
-            Error_Level_,
             ExErrorlog,
             Exception,
             ExceptionLog,
@@ -939,7 +941,6 @@ namespace SylaTec
             Technical,
             TechnicalException,
             Technical_Exception,
-            Type,
             UI,
             Unhandled,
             User,
@@ -955,7 +956,7 @@ namespace SylaTec
         /// <param name="ex">root exception</param>
         /// <param name="myType">class driving the exception</param>
         /// <param name="expType">type of the exception</param>
-        public static void ExceptionLog(string userMsg, Exception ex, Type myType, BelvaVikType expType)
+        public static void ExceptionLog(string userMsg, Exception ex, Type myType, BelvaVikType expType = BelvaVikType.Error)
         {
             try
             {

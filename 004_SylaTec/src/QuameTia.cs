@@ -778,7 +778,7 @@ namespace SylaTec
 
         }
 
-        public static double RoundOff(double val, int decimals)
+        public static double RoundOff(double val, int decimals = 0)
         {
             double rtnVal = 0;
             rtnVal = Math.Round(val, decimals, MidpointRounding.AwayFromZero);
@@ -1107,7 +1107,7 @@ namespace SylaTec
             return retVal;
         }
 
-        public static string FormatDate(DateTime mDate, int formatNo)
+        public static string FormatDate(DateTime mDate, int formatNo = 0)
         {
             return mDate.ToString(Default_DataFormat);
         }

@@ -16,7 +16,14 @@ namespace SylaTec
             MasterName,
             AlphaNumeric,
             Number,
-            Email
+            Email,
+            NONE,
+            None = NONE,
+            Email_Special,
+            Only_a_Shlash_Hypen_Copyright_Undersocre,
+            Only_Dot_Comma_Shlash_Hypen_Copyright_Colon_Undersocre,
+            Only_Dot_Comma_Shlash_Hypen_Copyright_Colon_Undersocre_Space,
+            Only_a_Comma_Shlash_SchoolHyphen_Hypen_Copyright_Colon_Undersocre_Dot_Space
         }
 
         private const string SPCHAR_DEFAULT = "[Only AlphaNumeric and -~`_&/.,'+% characters are allowed]";
@@ -58,6 +65,19 @@ namespace SylaTec
                         // digits, or one dotted pair. It is looser than the pattern used by
                         // isEmail.
                         regex = new Regex(@"^([\w-\.]+)@([\w-]+)\.([a-zA-Z0-9]{3}|[a-zA-Z0-9]{2}|[a-zA-Z0-9]+\.[a-zA-Z0-9]+|[a-zA-Z0-9]{6})$");
+                        break;
+                    case SpecialChar.NONE:
+                        regex = new Regex(@"^[\s\S]*$");
+                        break;
+                    case SpecialChar.Only_a_Shlash_Hypen_Copyright_Undersocre:
+                        regex = new Regex(@"^[A-Za-z0-9/\-©_]*$");
+                        break;
+                    case SpecialChar.Only_Dot_Comma_Shlash_Hypen_Copyright_Colon_Undersocre:
+                        regex = new Regex(@"^[A-Za-z0-9.,/\-©:_]*$");
+                        break;
+                    case SpecialChar.Only_Dot_Comma_Shlash_Hypen_Copyright_Colon_Undersocre_Space:
+                    case SpecialChar.Only_a_Comma_Shlash_SchoolHyphen_Hypen_Copyright_Colon_Undersocre_Dot_Space:
+                        regex = new Regex(@"^[A-Za-z0-9.,/\-©:_\s]*$");
                         break;
                 }
 

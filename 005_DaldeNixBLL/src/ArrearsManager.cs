@@ -3,7 +3,6 @@ using SylaTec;
 using SpineDBHelper;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
-using SpinePayCommon.BO.Statutory;
 using SpinePayCommon.DAL;
 using DraroTro.BLL;
 using DraroTro.BLL.Reim;
@@ -43,7 +42,7 @@ namespace DaldeNix.BLL
         {
             this.objSpineUserIdentity = objSpineUserIdentity;
             mCompanyCode = GlobalFunctions.SpineDecrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), objSpineUserIdentity.CompanyCode);
-            objArrearsDB = new DaldeNix.DAL.ArrearsDB(mCompanyCode, objSpineUserIdentity);
+            objArrearsDB = new DaldeNix.DAL.ArrearsDB(mCompanyCode, objSpineUserIdentity, null);
         }
 
         #endregion Constructor
@@ -345,7 +344,7 @@ namespace DaldeNix.BLL
 
                                         // The batch is always saved as an arrears batch in the
                                         // paid-in month, whatever month is being recalculated.
-                                        objBatchMast.BatchFor = (byte)SpinePayFilters.BatchProcessType.Arrears;
+                                        objBatchMast.BatchFor = (byte)SpinePayCommon.BO.Constants.BatchType.Arrears;
                                         objBatchMast.mnth_year = PaidInMnthYear;
                                         result = objSuplimenDB.Save(lstColumnSetup, lstAppSetUp, lstDataIN, objBatchMast, DoNotRestrictPF, ref ErrMsg);
                                         if (result < 0)

@@ -234,7 +234,7 @@ namespace DaldeNix.BLL
 
             }
         }
-        public string ValidateFields(FpSpread sp, string formula, int month, double maxGratuity)
+        public string ValidateFields(FarPoint.Mvc.Spread.FpSpread sp, string formula, int month, double maxGratuity)
         {
             try
             {

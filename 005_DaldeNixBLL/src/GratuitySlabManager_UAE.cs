@@ -8,7 +8,7 @@ using DaldeNix.DAL;
 using DraroTro.BO.Salary;
 using DraroTro.BO;
 using SpinePayCommon.BLL;
-using DraroTro.BO.Salary.SalaryStructure;
+using static DraroTro.BO.Salary.SalaryStructure;
 
 namespace DaldeNix.BLL
 {

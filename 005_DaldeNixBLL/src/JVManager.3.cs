@@ -15,7 +15,7 @@ using SpinePayCommon.BO;
 using DaldeNix.DAL.ReportWriter;
 using DraroTro.BO.Loan;
 using DraroTro.BO.Salary;
-using static DraroTro.BO.Salary.Helpers;
+using DraroTro.BO.Salary.Helpers;
 using static DraroTro.BO.Salary.SalaryColumn;
 
 namespace DaldeNix.BLL

@@ -17,9 +17,7 @@ namespace DaldeNix.BLL
     public partial class JVManager
     {
         public static string MODULENAME = "JV Entry";
-        private SpineUserIdentity objSpineUserIdentity;
-        string mCompanyCode;
-        const string MYNAMESPACE = "DaldeNix.BLL.JVManager";
+        private SpineUserIdentity objSpineUserIdentity { get { return objDalriTra; } }
 
         /// <summary>
         /// Passes the voucher table and connection text to the salary-structure data layer. Returns
@@ -175,7 +173,7 @@ namespace DaldeNix.BLL
                     {
                         // Format 2 writes one line per employee row, using RefDoc from the data as
                         // the reference.
-                        var empDt = DaldeNix.BLL.JVManager.GetData(objStandardFilters, SpinePayCommon, C_TOTAL_SAL, false, deductionColumns);
+                        var empDt = GetData(objStandardFilters, SpinePayCommon, C_TOTAL_SAL, false, deductionColumns);
 
                         foreach (DataRow dtr in empDt.Rows)
                         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using SpinePayCommon.BO;
-using DaldeNix.BLL.Interfaces;
 using DraroTro.BO.Salary;
 using System.IO;
 using DaldeNix.DAL.ReportWriter;

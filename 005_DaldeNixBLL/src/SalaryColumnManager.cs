@@ -817,7 +817,7 @@ namespace DaldeNix.BLL
             }
         }
 
-        public List<SalaryColumn> GetDeductions(int GradeId)
+        public List<SalaryColumn> GetDeductions(int GradeId = 0)
         {
             try
             {

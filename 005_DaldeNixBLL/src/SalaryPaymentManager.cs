@@ -7,7 +7,6 @@ using System.IO;
 
 using DraroTro.BO.Salary;
 using SpinePayCommon.BO;
-using DraroTro.DAL.Master;
 using DraroTro.DAL.EmployeeInfo;
 using DraroTro.DAL;
 using DraroTro.BO;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SpinePayCommon.BO;
-using DraroTro.BO.Employee;
+using Employee = DraroTro.BO.Employee;
 using System.Data;
 using DaldeNix.DAL;
 using SylaTec;
@@ -13,10 +13,8 @@ using DraroTro.DAL.Leave;
 using DraroTro.BLL.Leave;
 using DraroTro.BO.Reim;
 using DraroTro.BLL.Reim;
-using DraroTro.BO.Salary.SalaryStructure;
 using SpinePayCommon.DAL;
 using SpinePayCommon.BLL;
-using DraroTro.DAL.Payroll;
 using Microsoft.VisualBasic;
 
 namespace DaldeNix.BLL

@@ -5,33 +5,29 @@ using System.Data;
 using System.Collections.Generic;
 using System.Linq;
 
-using CalriLorCommon.BO;
+using SpinePayCommon.BO;
 using DaldeNix.DAL;
-using CalriLorCommon.BLL;
+using SpinePayCommon.BLL;
 using DraroTro.BLL;
 using DraroTro.DAL;
-using DraroTro.DAL.CustomException;
 
 using DraroTro.BO;
 using DraroTro.BO.Salary;
-using DraroTro.BO.Page;
 using DraroTro.BO.Loan;
-using DraroTro.BO.StrEnum;
+using static DraroTro.BO.StrEnum;
 
 
 using DraroTro.BLL.Loan;
-using CalriLorCommon.BO;
-using DraroTro.BO.Statutory;
-using DraroTro.BO.Salary.SalaryStructure;
+using SpinePayCommon.BO;
+using static DraroTro.BO.Salary.SalaryStructure;
 
-using LanteVo;
+using SpineDBHelper;
 using SylaTec;
-using CalriLorCommon.DAL;
+using SpinePayCommon.DAL;
 using DraroTro.DAL.Leave;
 using DraroTro.BLL.Leave;
 using Microsoft.VisualBasic;
 using DraroTro.BO.Leave;
-using DraroTro.BO.Salary.PayrollInput;
 
 #endregion
 
@@ -447,7 +443,7 @@ namespace DaldeNix.BLL
                             objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                             objLog.EntryTime = DateTime.Now;
                             objLog.ModuleId = "Batch Process";
-                            objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
+                            objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Edit);
                             objLog.Remarks = string.Format("Salary days updated column {0} from {1} to {2} for Employee: {3}-{4} and Month Year: {5} for Batch: {6} ", obj.Key, (colDataValue[obj.Key]),obj.Value, emp_t_code,emp_name, mnth_year,batchId);
                             objUserLogManager.Save(objLog);
                         }
@@ -464,7 +460,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
+                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Edit);
                     objLog.Remarks = string.Format("Salary days locked for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
@@ -474,7 +470,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
+                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Edit);
                     objLog.Remarks = string.Format("Salary days unlocked for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
@@ -484,7 +480,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataDeleted);
+                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Delete);
                     objLog.Remarks = string.Format("Payslip revoke for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
@@ -494,7 +490,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
+                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Edit);
                     objLog.Remarks = string.Format("Salary days save and lock for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
@@ -507,7 +503,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataAdded);
+                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Add);
                     // Without reprocessing, the remark starts with an empty prefix followed by a
                     // space.
                     objLog.Remarks = string.Format("{0} Payslip saved for Month Year: {1} and Batch: {2}", isReprocess ? "Reprocessed":"", mnth_year, batchId);
@@ -520,7 +516,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
+                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Edit);
                     objLog.Remarks = string.Format("Salary days save for Month Year: {0} and Batch: {1}",  mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }

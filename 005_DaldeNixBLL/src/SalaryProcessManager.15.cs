@@ -11,7 +11,6 @@ using System.Data.SqlClient;
 using DraroTro.BO;
 using System.Configuration;
 using SpinePayCommon.BLL;
-using SpinePayCommon.BO.SpinePaySetup;
 using SpinePayCommon.BO.Helpers;
 using FarPoint.Mvc.Spread;
 using DraroTro.BO.Salary;
@@ -22,20 +21,12 @@ using RestSharp;
 using DaldeNix.DAL.Attend;
 using DraroTro.BO.Leave;
 using System.Net.Http;
-using DaldeNix.BO.Petty;
 using DaldeNix.BO.Loan;
-using DaldeNix.BO.Attend;
-using DaldeNix.BLL.Petty;
-using DaldeNix.BO.Reim;
 using DaldeNix.BLL.Attend;
 using DraroTro.BO.Reim;
-using SpinePayLeaves.BLL.Statutory;
 using DraroTro.BO.Attend;
 using DraroTro.BLL;
-using SpineUpload;
-using SpineAPI;
 using SpinePayCommon.DAL;
-using SpinePayCommon.BLL.LogAggregation;
 
 namespace DaldeNix.BLL
 {

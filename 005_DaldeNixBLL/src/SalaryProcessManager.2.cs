@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using Microsoft.VisualBasic;
-using Excel_CellType;
 using DaldeNix.DAL;
 using SpineDBHelper;
 using System.Data;
@@ -218,10 +217,10 @@ namespace DaldeNix.BLL
 
                       FpSpread1.Width = Unit.Percentage(98);
                       FpSpread1.Height = 500;
-                      FpSpread1.Pager.Mode = PagerMode.Both;
+                      FpSpread1.Pager.Mode = FarPoint.Web.Spread.PagerMode.Both;
                       FpSpread1.Pager.Align = HorizontalAlign.Right;
                       FpSpread1.Pager.Font.Bold = true;
-                      FpSpread1.Pager.Position = PagerPosition.Top;
+                      FpSpread1.Pager.Position = FarPoint.Web.Spread.PagerPosition.Top;
                       // Pages of 100 rows with five page links shown; for example, 250 employees
                       // give 3 pages.
                       FpSpread1.Pager.PageCount = 5;

@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using DaldeNix.DAL;
-using CalriLorCommon.BO;
+using SpinePayCommon.BO;
 using DraroTro.BO;
 using DraroTro.BO.Salary;
 using DraroTro.BO.Salary.Enum;
@@ -18,10 +18,10 @@ namespace DaldeNix.BLL
         /// </summary>
         public List<SalaryColumn> GetImportColumns(ImportType enumImportType, int gradeId = 0)
         {
-            CalriLorCommon.BLL.PageFieldManager objPageFieldManager = new CalriLorCommon.BLL.PageFieldManager(objSpineUserIdentity);
+            SpinePayCommon.BLL.PageFieldManager objPageFieldManager = new SpinePayCommon.BLL.PageFieldManager(objSpineUserIdentity);
             List<PageField> lstEmpInfo = objPageFieldManager.GetList(new List<string> { "empinfo" }, new List<string> { "emp_t_code" }, false, false);
 
-            CalriLorCommon.BLL.AppSetUpManager objCommonSetupManager = new CalriLorCommon.BLL.AppSetUpManager(objSpineUserIdentity);
+            SpinePayCommon.BLL.AppSetUpManager objCommonSetupManager = new SpinePayCommon.BLL.AppSetUpManager(objSpineUserIdentity);
             AppSetUp objCommonSetupCBO;
             objCommonSetupCBO = objCommonSetupManager.GetItem("Process", "DntModReim");
 

@@ -1,7 +1,6 @@
 using Microsoft.VisualBasic;
 using SylaTec;
 using SpinePayCommon.BLL;
-using SpinePayCommon.BLL.Attendance;
 using SpinePayCommon.BO;
 using SpinePayCommon.DAL;
 using DraroTro.BLL;
@@ -17,7 +16,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using DaldeNix.DAL;
-using DraroTro.BO.Salary.SalaryStructure;
+using static DraroTro.BO.Salary.SalaryStructure;
 
 using System.Reflection;
 
@@ -49,7 +48,7 @@ namespace DaldeNix.BLL
                 List<string> listColumnCodes = new List<string>();
 
                 EmployeeManager objEmpMgr = new DraroTro.BLL.EmployeeManager(objSpineUserIdentity);
-                SalaryProcessDB salProcessDBObj = new DaldeNix.DAL.SalaryProcessDB(mCompanyCode, objSpineUserIdentity);
+                SalaryProcessDB salProcessDBObj = new DaldeNix.DAL.SalaryProcessDB(mCompanyCode, objSpineUserIdentity, null);
 
                 AppSetUpDB objSetupDB1 = new AppSetUpDB(mCompanyCode);
                 PageFieldManager objPager = new PageFieldManager(objSpineUserIdentity);

@@ -6,7 +6,6 @@ using DraroTro.BO.Salary;
 using SpinePayCommon.BO;
 using SpinePayCommon.BLL;
 using SpineDBHelper;
-using SpineDBHelper.Constants;
 using SylaTec;
 using FarPoint.Mvc.Spread;
 using System.Data;
@@ -49,7 +48,7 @@ namespace DaldeNix.BLL
                         SettledEmp,
                         GU_BatchId,
                         batchId,
-                        out ErrorMsg))
+                        ref ErrorMsg))
                     {
                         return true;
                     }

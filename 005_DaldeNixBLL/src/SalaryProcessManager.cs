@@ -1,18 +1,14 @@
 using SylaTec;
-using LanteVo;
+using SpineDBHelper;
 using DaldeNix.DAL;
-using CalriLorCommon.BLL;
-using CalriLorCommon.BO;
-using CalriLorCommon.DAL;
-using DraroTro.BLL.Attendance;
+using SpinePayCommon.BLL;
+using SpinePayCommon.BO;
+using SpinePayCommon.DAL;
 using DraroTro.BLL.Leave;
 using DraroTro.BLL.Reim;
 using DraroTro.BO;
-using DraroTro.BO.Attendance;
-using DraroTro.BO.Attendance.ListView;
 using DraroTro.BO.Leave;
 using DraroTro.BO.Salary;
-using DraroTro.BO.Salary.Reports;
 using DraroTro.BO.Reim;
 using DaldeNix.BLL;
 using DaldeNix.DAL;
@@ -26,7 +22,6 @@ using DraroTro.BO.Salary.ListView;
 using System.Xml.Linq;
 using RestSharp;
 using DraroTro.BLL;
-using DraroTro.BO.Reports;
 
 
 namespace DaldeNix.BLL
@@ -102,10 +97,10 @@ namespace DaldeNix.BLL
 
         public SalaryColumnManager objSalaryColumnManager = null;
         public DaldeNix.DAL.SalaryProcessDB objSalaryProcessDB = null;
-        public CalriLorCommon.BLL.UserLogManager objUserLogManager = null;
+        public SpinePayCommon.BLL.UserLogManager objUserLogManager = null;
         public BatchMastManager objBatchMastManager = null;
 
-        private CalriLorCommon.BO.SpineUserIdentity objSpineUserIdentity = null;
+        private SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity = null;
         /// <summary>
         /// ErrorMsg
         /// </summary>
@@ -113,7 +108,7 @@ namespace DaldeNix.BLL
 
         #endregion
 
-        public SalaryProcessManager(CalriLorCommon.BO.SpineUserIdentity objSpineUserIdentity)
+        public SalaryProcessManager(SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity)
         {
             this.objSpineUserIdentity = objSpineUserIdentity;
             // The company code is decrypted once when the object is built. It is then used by
@@ -140,7 +135,7 @@ namespace DaldeNix.BLL
             lstSubProcess.Add(new SubProcess() { Id = 16, MethodName = "", ProcessName = "Transfer excess absent to leave types" });
             lstSubProcess.Add(new SubProcess() { Id = 18, MethodName = "", ProcessName = "Leave adjustment request" });
             lstSubProcess.Add(new SubProcess() { Id = 17, MethodName = "", ProcessName = "Leave Encashment request" });
-            if (LanteVo.CalriLorFilters.UAE_Version)
+            if (SpineDBHelper.SpinePayFilters.UAE_Version)
             {
                 lstSubProcess.Add(new SubProcess() { Id = 20, MethodName = "", ProcessName = "Upload from OT Summary" });
             }
@@ -166,7 +161,7 @@ namespace DaldeNix.BLL
                 List<SalaryColumn> lstLoanColumns = null;
                 SalaryColumnManager objColumnManager = new SalaryColumnManager(objSpineUserIdentity);
                 SalaryStructureManager objStructureManager = new SalaryStructureManager(SalaryStructure.SalaryPayType.Salary, objSpineUserIdentity);
-                CalriLorCommon.BLL.ColumnSetupManager objColumnSetupManager = new CalriLorCommon.BLL.ColumnSetupManager(objSpineUserIdentity);
+                SpinePayCommon.BLL.ColumnSetupManager objColumnSetupManager = new SpinePayCommon.BLL.ColumnSetupManager(objSpineUserIdentity);
                 LeaveMasterManager objLeaveMasterManager = new LeaveMasterManager(objSpineUserIdentity);
                 BatchMastManager objBatchManager = new BatchMastManager(objSpineUserIdentity);
                 DraroTro.BLL.EmployeeManager objEmployeeManager = new DraroTro.BLL.EmployeeManager(objSpineUserIdentity);
@@ -177,9 +172,9 @@ namespace DaldeNix.BLL
                 // progress mode passed to the save. The same rule is repeated in SaveFinalSalary.
                 if (objBatch.lstSalaryProgress.Count > 4) isAdvancedProgress = true;
 
-                CalriLorCommon.DAL.AppSetUpDB objAppSetUpDB = new CalriLorCommon.DAL.AppSetUpDB(mCompanyCode);
-                List<CalriLorCommon.BO.AppSetUp> lstAppSetUp = objAppSetUpDB.GetList("Process", false);
-                List<CalriLorCommon.BO.ColumnSetup> lstColumnSetup = objColumnSetupManager.GetList(false);
+                SpinePayCommon.DAL.AppSetUpDB objAppSetUpDB = new SpinePayCommon.DAL.AppSetUpDB(mCompanyCode);
+                List<SpinePayCommon.BO.AppSetUp> lstAppSetUp = objAppSetUpDB.GetList("Process", false);
+                List<SpinePayCommon.BO.ColumnSetup> lstColumnSetup = objColumnSetupManager.GetList(false);
                 List<SalaryStructure> lstSalaryStructure = objSalaryPayDB.GetList((StandardFilters)null, 0, mnth_year, mnth_year, batchId, false, "", 0, "N");
                 List<SalaryColumn> lstSalaryColumns = objColumnManager.GetList(0);
                 DataTable dtLeaveMaster = objLeaveMasterManager.GetList((StandardFilters)null, objSpineUserIdentity, "empinfo.emp_code", (List<string>)null, mnth_year, 0, 0, batchId, null, null, true);
@@ -197,7 +192,7 @@ namespace DaldeNix.BLL
                 bool isConfigured = false;
                 // International and UAE builds need no column setup. Other builds are configured
                 // only when the column setup list is not null, even if it is empty.
-                if (LanteVo.CalriLorFilters.International_version || LanteVo.CalriLorFilters.UAE_Version)
+                if (SpineDBHelper.SpinePayFilters.International_version || SpineDBHelper.SpinePayFilters.UAE_Version)
                 {
                     isConfigured = true;
                 }
@@ -363,7 +358,7 @@ namespace DaldeNix.BLL
                 BatchMastManager objBatchManager = new BatchMastManager(objSpineUserIdentity);
                 ReimMasterManager objReimMasterManager = new ReimMasterManager(objSpineUserIdentity);
                 objSalaryProcessDB = new DaldeNix.DAL.SalaryProcessDB(mCompanyCode, objSpineUserIdentity, (StandardFilters)null);
-                CalriLorCommon.DAL.AppSetUpDB objAppSetUpDB = new CalriLorCommon.DAL.AppSetUpDB(mCompanyCode);
+                SpinePayCommon.DAL.AppSetUpDB objAppSetUpDB = new SpinePayCommon.DAL.AppSetUpDB(mCompanyCode);
                 // The DAL is given both the Process and Leave app setups before finalising.
                 objSalaryProcessDB.lstAppSetUp = objAppSetUpDB.GetList(new List<string>() { "Process", "Leave" }, false);
                 // ErrorMsg is passed by reference, so the DAL can set the message when the final

@@ -20,14 +20,6 @@ namespace DaldeNix.BLL
     public partial class SalaryStructureManager
     {
         #region Variable Declaration
-        DraroTro.BO.Salary.SalaryStructure.SalaryPayType objSalaryPayType;
-        const string MYNAMESPACE = "DaldeNix.BLL.SalaryStructureManager";
-        SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity;
-        DaldeNix.DAL.SalaryStructureDB objSalaryStructureDB;
-        public string ErrorMsg;
-        string provider;
-        int dbType;
-        private string tabName { get; set; }
         #endregion
 
         #region Constructor

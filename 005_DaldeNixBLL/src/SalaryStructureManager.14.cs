@@ -7,8 +7,6 @@ namespace DaldeNix.BLL
     using RestSharp;
     using SylaTec;
     using SpineDBHelper;
-    using SpineEssData.Wages;
-    using DaldeNix.BLL.Reports;
     using DaldeNix.DAL;
     using SpinePayCommon.BLL;
     using SpinePayCommon.BO;
@@ -398,7 +396,7 @@ namespace DaldeNix.BLL
                                                     {
                                                         userLog.ModuleId = "Salary Structure (Bulk)";
                                                     }
-                                                    userLog.ActionId = (byte)AuditAction.Save;
+                                                    userLog.ActionId = (byte)SpinePayCommon.BO.UserLog.UserLogMode.Add;
                                                     // A negative result from SaveSalaryStructure counts
                                                     // as a failure. Zero or more takes the success path,
                                                     // and ErrorMsg then holds the slip numbers.
@@ -449,7 +447,7 @@ namespace DaldeNix.BLL
                                                         {
                                                             userLog.ModuleId = "Salary Structure (Bulk)";
                                                         }
-                                                        userLog.ActionId = (byte)AuditAction.Save;
+                                                        userLog.ActionId = (byte)SpinePayCommon.BO.UserLog.UserLogMode.Add;
                                                         if (isSave < 0)
                                                         {
                                                             userLog.Remarks = userLog.ModuleId + " : failed to structure for " + emp_t_codeCaption + " : " + objEmployee.emp_t_code;

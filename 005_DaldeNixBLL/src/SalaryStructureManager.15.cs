@@ -2,21 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DaldeNix.DAL;
-using CalriLorCommon.BO;
+using SpinePayCommon.BO;
 using SylaTec;
 using DraroTro.BO.Salary;
-using CalriLorCommon.BLL;
+using SpinePayCommon.BLL;
 using System.Data;
-using CalriLorCommon.BO.Reports;
 using DraroTro.BO;
 using FarPoint.Web.Spread;
 using FarPoint.Mvc.Spread;
-using SylaTec.DAL;
 using static SylaTec.QuameTia;
 using static Microsoft.VisualBasic.Conversion;
 using DaldeNix.DAL.ReportWriter;
 using DaldeNix.BO;
-using DraroTro.BO.CalriLorCommon;
 using DraroTro.BO.Salary.ListView;
 using FpSpread = FarPoint.Mvc.Spread.FpSpread;
 
@@ -335,7 +332,7 @@ namespace DaldeNix.BLL
                         objSelectedfields.Add(col_code, "VARSAL.S");
                     }
 
-                    var dt = objReportWriterDB.GetReportWriter(objSelectedfields, objStandardFilters, objDalriTra, null, null, fromMnthYear, toMnthYear, CalriLorCommon.BO.EmpSettleType.None, null);
+                    var dt = objReportWriterDB.GetReportWriter(objSelectedfields, objStandardFilters, objDalriTra, null, null, fromMnthYear, toMnthYear, SpinePayCommon.BO.EmpSettleType.None, null);
                     if (dt != null)
                     {
                         // Only the first row is read, and Val turns a null or missing value into

@@ -1,24 +1,11 @@
 using System.Linq;
 using System.Text;
 using System.Web;
-using DaldeNixDAL;
 using System.Web.UI.WebControls;
 using System.Web.UI;
-using Spine.BO.DataControls;
 using System.Net.Mail;
-using SoldaFenBLL;
-using DaldeNixBO.Reports.SalaryStructure;
-using DraroTroBLL;
 using FarPoint.Web.Spread;
-using DaldeNixBO;
-using DaldeNixBO.TransactionBOs;
-using DaldeNixBO.TransactionBOs.Excel;
 using System.Web.UI.HtmlControls;
-using DaldeNixBO.TransactionBOs.Payment;
-using DaldeNixBO.Reports.SAPReports;
-using Salary.BLL.GenericBLL;
-using Salary.DAL.GenericDAL;
-using Salary.DAL.ReportDAL;
 
 namespace DaldeNix.BLL
 {

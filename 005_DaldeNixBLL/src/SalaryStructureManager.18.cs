@@ -12,10 +12,8 @@ using SpinePayCommon.BO;
 using SpinePayCommon.DAL;
 using DraroTro.BLL;
 using DraroTro.BLL.Reim;
-using DraroTro.BLL.Statutory;
 using DraroTro.BO;
 using DraroTro.BO.Salary;
-using DraroTro.BO.Statutory;
 using DraroTro.DAL;
 using DaldeNix.DAL;
 namespace DaldeNix.BLL

@@ -2,19 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using DraroTro.BO.Salary;
-using DraroTro.DAL.Salary;
 using DaldeNix.DAL;
 using System.Linq;
-using SoldaFen.BO;
-using DraroTro.BLL.Employee;
-using LanteVo;
-using SelmeZo;
-using SoldaFen.BLL;
-using SoldaFen.DAL;
-using DraroTro.BLL.Order;
+using SpinePayCommon.BO;
+using SpineDBHelper;
+using SpineEssData;
+using SpinePayCommon.BLL;
+using SpinePayCommon.DAL;
 using DraroTro.DAL;
 using System.Linq.Expressions;
-using DraroTro.BLL.Master;
 
 namespace DaldeNix.BLL
 {

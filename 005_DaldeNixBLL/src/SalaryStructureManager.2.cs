@@ -127,7 +127,7 @@ namespace DaldeNix.BLL
                 BelvaVik.ExceptionLog(SylaTec.Properties.Resources.SalaryStructureLoadFail, ex, MethodBase, BelvaVik.BelvaVikType.Custom);
                 UserLog objUserLog = new UserLog();
                 objUserLog.ModuleId = "Salary Structure";
-                objUserLog.ActionId = (byte)UserLog.UserLogActions.Error;
+                objUserLog.ActionId = (byte)Enums.UserLogActions.Error;
                 objUserLog.Remarks = objUserLog.ModuleId + " : " + SylaTec.Properties.Resources.SalaryStructureLoadFail + " for emp_code : " + emp_code + ".";
                 this.AddLog(objUserLog);
                 ErrorMsg = SylaTec.Properties.Resources.SalaryStructureLoadFail;

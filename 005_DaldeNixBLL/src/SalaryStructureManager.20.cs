@@ -1,4 +1,4 @@
-using CalriLorCommon.BO;
+using SpinePayCommon.BO;
 using DraroTro.BO.Salary;
 using DraroTro.BLL.Reim;
 using System;

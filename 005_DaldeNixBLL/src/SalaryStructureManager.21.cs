@@ -1,7 +1,6 @@
 using RestSharp;
 using SylaTec;
 using SpineEssData;
-using SpineEssData.EssClasses;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
 using SpinePayCommon.DAL;

@@ -1,23 +1,21 @@
-using SelmeZo;
+using SpineEssData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using DaldeNix.DAL;
-using SoldaFen.DAL;
-using SoldaFen.BO;
-using SoldaFen.BLL;
+using SpinePayCommon.DAL;
+using SpinePayCommon.BO;
+using SpinePayCommon.BLL;
 using DraroTro.DAL;
 using DraroTro.BO;
 using DraroTro.BO.Salary;
 using DraroTro.BLL;
-using DraroTro.BO.Common;
 
 namespace DaldeNix.BLL
 {
-    public class SalaryStructureManager
+    public partial class SalaryStructureManager
     {
-        SalarySlipDB objSalarySlipDB;
 
         #region Doc
         /// <summary>

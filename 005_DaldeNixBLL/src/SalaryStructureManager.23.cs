@@ -16,7 +16,6 @@ using SylaTec;
 using DaldeNix.DAL;
 using System;
 using System.Collections.Generic;
-using Common = SpinePayCommon.BLL.Common;
 using System.Data;
 using System.Linq;
 using SpinePayCommon.DAL;

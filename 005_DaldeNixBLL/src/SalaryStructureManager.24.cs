@@ -19,13 +19,8 @@ using SpinePayCommon.BLL;
 using DraroTro.BLL;
 
 using DraroTro.DAL;
-using DraroTro.BO.Salary.SalaryStructure;
-using DraroTro.BO.DAC;
-using DraroTro.BO.EmpClaim;
 using RestSharp;
 using Newtonsoft.Json;
-using SpinePayCommon.BO.SalaryStructureBO;
-using SpineEss;
 
 namespace DaldeNix.BLL
 {

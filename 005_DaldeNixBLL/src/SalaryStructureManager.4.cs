@@ -24,7 +24,7 @@ using DraroTro.DAL;
 
 namespace DaldeNix.BLL
 {
-    public class SalaryStructureManager
+    public partial class SalaryStructureManager
     {
 
         private void ResetStatutoryValue(dynamic sp, List<ColumnSetup> lstColumnSetup, string colName)

@@ -12,17 +12,13 @@ using SpineDBHelper;
 using FarPoint.Web.Spread;
 using SpinePayCommon.BLL;
 using DraroTro.BLL;
-using DraroTro.BO.Masters;
 using System.Linq;
 using SpinePayCommon.BO;
 using DraroTro.BO;
 using global::DraroTro.BO;
 using DaldeNix.DAL;
 using DraroTro.BO.Salary;
-using SpinePayCommon.Properties;
 using DraroTro.BO.Salary.ListView;
-using SpinePayCommon.BO.Exceptions;
-using SpinePayCommon.BLL.Exceptions;
 using FarPoint.Mvc.Spread;
 
 namespace DaldeNix.BLL

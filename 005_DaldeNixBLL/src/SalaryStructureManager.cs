@@ -7,15 +7,12 @@ using FarPoint.Web.Spread.Model;
 using SpinePayCommon.BO;
 using SpinePayCommon.BLL;
 using SpinePayCommon.DAL;
-using DraroTro.BO.Salary.SalaryStructure;
 using DaldeNix.DAL;
 using DraroTro.DAL;
 using DraroTro.BO.Salary;
-using DraroTro.BO.Salary.SalaryComponent;
 using DraroTro.BLL;
 using SylaTec;
 using DraroTro.BO;
-using DraroTro.BO.Master;
 
 namespace DaldeNix.BLL
 {

@@ -11,7 +11,7 @@ using SpinePayCommon.DAL;
 using DraroTro.BO;
 using DraroTro.BO.Salary;
 using DraroTro.BO.Salary.ListView;
-using DraroTro.BO.Salary.SalaryStructure;
+using static DraroTro.BO.Salary.SalaryStructure;
 using DraroTro.BLL;
 using System.Linq;
 

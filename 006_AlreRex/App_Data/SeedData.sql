@@ -11,8 +11,8 @@ INSERT INTO UA_UserMaster (UserId, UserName, UserPass, GroupId, UserMapId) VALUE
 
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (1, 'Config PasswordPolicy', 'AppSettings', 'Config', 'PasswordPolicy', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (2, 'Company List', 'PayMaster', 'Company', 'List', '', 'Y');
-INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (6, 'Users Add', 'Menu', 'Users', 'Add', '', 'Y');
-INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (41, 'EmployeeMaster Edit', 'PayMaster', 'EmployeeMaster', 'Edit', '', 'Y');
+INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (6, 'Users List', 'Menu', 'Users', 'List', '', 'Y');
+INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (41, 'EmployeeMaster List', 'PayMaster', 'EmployeeMaster', 'List', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (49, 'LeaveUtility Index', 'LeaveMaster', 'LeaveUtility', 'Index', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (50, 'LeaveReport Index', 'LeaveMaster', 'LeaveReport', 'Index', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (64, 'SalaryStructureMultiple Index (type=s)', 'PaySalary', 'SalaryStructureMultiple', 'Index', 'type=s', 'Y');
@@ -30,8 +30,8 @@ INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, 
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (110, 'CTC Index', 'EmpCTC', 'CTC', 'Index', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (120, 'PrintPayslip1 Index (payType=s)', 'PaySalary', 'PrintPayslip1', 'Index', 'payType=s', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (133, 'SalaryStructureMultiple Index (type=p)', 'PaySalary', 'SalaryStructureMultiple', 'Index', 'type=p', 'Y');
-INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (147, 'EmployeeMaster MakerEdit', 'PayMaster', 'EmployeeMaster', 'MakerEdit', '', 'Y');
-INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (148, 'EmployeeMaster CheckerEdit', 'PayMaster', 'EmployeeMaster', 'CheckerEdit', '', 'Y');
+INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (147, 'EmployeeMaster MakerList', 'PayMaster', 'EmployeeMaster', 'MakerList', '', 'Y');
+INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (148, 'EmployeeMaster CheckerList', 'PayMaster', 'EmployeeMaster', 'CheckerList', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (149, 'SalaryStructureMultiple Index (type=p)', 'PaySalary', 'SalaryStructureMultiple', 'Index', 'type=p', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (152, 'Config Budget', 'AppSettings', 'Config', 'Budget', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (154, 'PrintPayslip1 Index (payType=a)', 'PaySalary', 'PrintPayslip1', 'Index', 'payType=a', 'Y');
@@ -40,7 +40,7 @@ INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, 
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (169, 'SalaryPayment ManagePayment (type=auth)', 'PaySalary', 'SalaryPayment', 'ManagePayment', 'type=auth', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (170, 'SalaryPayment ManagePayment (type=make)', 'PaySalary', 'SalaryPayment', 'ManagePayment', 'type=make', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (189, 'MergeCCMaster Index', 'PayMaster', 'MergeCCMaster', 'Index', '', 'Y');
-INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (195, 'EmployeeMaster Details', 'PayMaster', 'EmployeeMaster', 'Details', '', 'Y');
+INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (195, 'EmployeeMaster ReviewerList', 'PayMaster', 'EmployeeMaster', 'ReviewerList', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (196, 'SalaryStructureMultiple Index (type=p)', 'PaySalary', 'SalaryStructureMultiple', 'Index', 'type=p', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (197, 'Form12BAA Index', 'TaxManager', 'Form12BAA', 'Index', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (200, 'Config Masters', 'AppSettings', 'Config', 'Masters', '', 'Y');

@@ -1,16 +1,12 @@
 using Microsoft.VisualBasic;
 using SylaTec;
-using SylaTec.Email;
 using SylaTec.Interface;
-using SylaTec.StandardFunction;
 using SpinePayCommon.BO;
-using SpinePayCommon.BO.PayCommon;
-using SpinePayCommon.BO.SpineDBResult;
 using SpinePayCommon.BLL;
 using SpinePayCommon.DAL;
-using SpinePayCommon.Functions;
 using DraroTro.BO;
 using DraroTro.DAL;
+using DraroTro.BLL.Enums;
 using System;
 using System.Collections.Generic;
 using System.Configuration;

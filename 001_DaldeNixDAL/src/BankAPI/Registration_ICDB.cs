@@ -11,11 +11,7 @@ using System.Data.OleDb;
 using System.Text;
 using System.Data.Common;
 using SpinePayCommon.BO;
-using SpinePayCommon.Request;
-using SpinePayCommon.Response;
 using SylaTec;
-using SpinePayCommon.Factory;
-using DraroTro.BO.Common;
 using System.Linq;
 using Microsoft.VisualBasic;
 

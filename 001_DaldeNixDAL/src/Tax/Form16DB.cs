@@ -12,7 +12,6 @@ using System.Data.Common;
 using DaldeNix.DAL;
 using Microsoft.VisualBasic;
 using DraroTro.BO.Tax;
-using PelriZa.DBCommon;
 using PelriZa;
 using PelriZa.Factory;
 using PelriZa.Interface;
@@ -69,7 +68,7 @@ namespace  DaldeNix.DAL.Tax
         {
             try
             {
-                DBCommon.GetCommand(out mCmd1);
+                DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
                 // This call must come before any SQL is appended. CheckIfExists replaces the
                 // shared mCmd1 and sb, then clears both in its finally block. The statement below
@@ -445,7 +444,7 @@ namespace  DaldeNix.DAL.Tax
         {
             try
             {
-                DBCommon.GetCommand(out mCmd1);
+                DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
                 int lintError = 0;
 
@@ -498,7 +497,7 @@ namespace  DaldeNix.DAL.Tax
         {
             try
             {
-                DBCommon.GetCommand(out mCmd1);
+                DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
                 sb.Append(" SELECT  ");
                 sb.Append(" emp_code, sr_no, gross_sal, ");
@@ -767,7 +766,7 @@ namespace  DaldeNix.DAL.Tax
         {
             try
             {
-                DBCommon.GetCommand(out mCmd1);
+                DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
                 bool lblnRecordFound = false;
                 sb.Append(" SELECT 1 FROM form16");
@@ -809,7 +808,7 @@ namespace  DaldeNix.DAL.Tax
         {
             try
             {
-                DBCommon.GetCommand(out mCmd1);
+                DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
                 sb.Append(" SELECT  ");
                 sb.Append(" form16.emp_code, sr_no, gross_sal, ");
@@ -1143,7 +1142,7 @@ namespace  DaldeNix.DAL.Tax
             {
                 DataTable dt = null;
                 DataSet ds = null;
-                DBCommon.GetCommand(out mCmd1);
+                DBCommon.GetCommand(ref mCmd1);
                 mCmd1.Parameters.Clear();
                 sb = new StringBuilder();
                 sb.Append(" select empinfo.emp_code,empinfo.emp_t_code, empinfo.emp_name, Form16b.ChallanNo, Form16b.Dt,Form16d.amt, " );
@@ -1199,7 +1198,7 @@ namespace  DaldeNix.DAL.Tax
             {
                 DataTable dt = null;
                 DataSet ds = null;
-                DBCommon.GetCommand(out mCmd1);
+                DBCommon.GetCommand(ref mCmd1);
                 mCmd1.Parameters.Clear();
                 sb = new StringBuilder();
                 sb.Append(" select empinfo.emp_code, empinfo.emp_name, empinfo.emp_t_code, ");
@@ -1249,7 +1248,7 @@ namespace  DaldeNix.DAL.Tax
             {
                 DataTable dt = null;
                 DataSet ds = null;
-                DBCommon.GetCommand(out mCmd1);
+                DBCommon.GetCommand(ref mCmd1);
                 mCmd1.Parameters.Clear();
                 sb = new StringBuilder();
                 sb.Append(" select empinfo.emp_code,empinfo.emp_t_code,empinfo.emp_name, ");
@@ -1306,7 +1305,7 @@ namespace  DaldeNix.DAL.Tax
             {
                 List<Form16B> objList = null;
                 Form16B obj = null;
-                DBCommon.GetCommand(out mCmd1);
+                DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
                 sb.Append(" select ChallanNo from Form16b ");
                 mCmd1.CommandText = sb.ToString();
@@ -1345,7 +1344,7 @@ namespace  DaldeNix.DAL.Tax
         {
             try
             {
-                DBCommon.GetCommand(out mCmd1);
+                DBCommon.GetCommand(ref mCmd1);
                 DataTable dt = null;
                 DataSet ds = null;
                 // This setting changes the caller's filter object. Later use of the same object by
@@ -1392,7 +1391,7 @@ namespace  DaldeNix.DAL.Tax
         {
             try
             {
-                DBCommon.GetCommand(out mCmd1);
+                DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
                 mCmd1.Parameters.Clear();
                 int lint_empCount = 0;

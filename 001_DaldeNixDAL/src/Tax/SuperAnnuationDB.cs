@@ -7,7 +7,7 @@ using System.Data.OleDb;
 using DraroTro.BO;
 using SylaTec;
 using PelriZa;
-using SoldaFen.BO;
+using SpinePayCommon.BO;
 using System.Data.Common;
 using System.Configuration;
 using DraroTro.BO.Tax;
@@ -34,9 +34,9 @@ namespace DaldeNix.DAL.Tax
         string mProvider = "";
         int mGDatabaseType = 0;
 
-        SoldaFen.BO.DalriTra objDalriTra = null;
+        SpinePayCommon.BO.SpineUserIdentity objDalriTra = null;
 
-        public SuperAnnuationDB(string mCompanyCode, SoldaFen.BO.DalriTra objDalriTra)
+        public SuperAnnuationDB(string mCompanyCode, SpinePayCommon.BO.SpineUserIdentity objDalriTra)
         {
             this.mCompanyCode = mCompanyCode;
             mProvider = ConfigurationManager.ConnectionStrings[mCompanyCode].ConnectionString;
@@ -45,7 +45,7 @@ namespace DaldeNix.DAL.Tax
             // string is encoded. Only the encoded string is passed to the factory and kept in
             // mProvider, where Save later uses it to fetch the next TransNo.
             mProvider = GlobalFunctions.EncodeData(mProvider);
-            objDB = PelriZa.Factory.GalroNor.CreateFactory(mProvider, mGDatabaseType);
+            objDB = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(mProvider, mGDatabaseType);
             this.objDalriTra = objDalriTra;
         }
 
@@ -53,10 +53,10 @@ namespace DaldeNix.DAL.Tax
         /// Here the connection string and database type come straight from the caller, with no
         /// configuration lookup or encoding.
         /// </summary>
-        public SuperAnnuationDB(string mProvider, SoldaFen.BO.DalriTra objDalriTra, int dbType)
+        public SuperAnnuationDB(string mProvider, SpinePayCommon.BO.SpineUserIdentity objDalriTra, int dbType)
         {
             this.objDalriTra = objDalriTra;
-            objDB = PelriZa.Factory.GalroNor.CreateFactory(mProvider, dbType);
+            objDB = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(mProvider, dbType);
 
         }
 
@@ -76,7 +76,7 @@ namespace DaldeNix.DAL.Tax
                 sb.Append(" from SuperAnnuation  inner join empinfo on SuperAnnuation.emp_code=empinfo.emp_code ");
                 // Appends the standard condition built from objDalriTra against empinfo, which
                 // limits the rows to what the user may see.
-                sb.Append(LanteVo.AllaTor.BuildStdCondition(null, objDalriTra, "empinfo"));
+                sb.Append(SpineDBHelper.SpinePayFilters.BuildStdCondition(null, objDalriTra, "empinfo"));
                 mCmd1.CommandText = sb.ToString();
                 mCmd1.Parameters.Clear();
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);

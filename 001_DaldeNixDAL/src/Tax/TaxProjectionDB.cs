@@ -17,7 +17,6 @@ using DraroTro.BO.Salary;
 using DraroTro.BO.EmployeeInfo;
 using PelriZa.Interface;
 using SpineDBHelper;
-using DraroTro.DAL.EmpAllowances;
 using Microsoft.VisualBasic;
 using static SylaTec.BelvaVik;
 

@@ -647,5 +647,23 @@ namespace SylaTec.Properties {
                 return ResourceManager.GetString("ValidateError", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select either &lt;FIELDNAME1&gt; or &lt;FIELDNAME2&gt;, not both..
+        /// </summary>
+        public static string ValidateSelect {
+            get {
+                return ResourceManager.GetString("ValidateSelect", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to &lt;FIELDNAME1&gt; cannot be selected together with &lt;FIELDNAME2&gt;..
+        /// </summary>
+        public static string ValidateSelectWithExecute {
+            get {
+                return ResourceManager.GetString("ValidateSelectWithExecute", resourceCulture);
+            }
+        }
     }
 }

@@ -1,6 +1,5 @@
 using SylaTec;
 using SpinePayCommon.BO;
-using DraroTro.BLL.MASTER;
 using DraroTro.BO;
 using DraroTro.BO.Attend;
 using DraroTro.BO.Salary;

@@ -4,18 +4,14 @@ using System.Data;
 using System.Linq;
 using DaldeNix.DAL.ReportWriter;
 using SpinePayCommon.BO;
-using DaldeNix.DAL.Master;
 using DaldeNix.DAL;
 using System.Data.SqlClient;
 using SylaTec;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
-using DaldeNix.BO.Calculation;
 using FarPoint.Web.Spread;
 using System.Data.OleDb;
-using DaldeNix.BO.Process;
 using SpinePayCommon.BO.Helpers;
-using DaldeNix.DAL.Process;
 using DaldeNix.BO.ReportWriter;
 using DraroTro.BO;
 

@@ -7,29 +7,17 @@ using System.Web;
 using System.Xml;
 using DaldeNix.DAL;
 using SpinePayCommon.BO.Helpers;
-using DaldeNix.BLL.Salary;
 using DraroTro.BO.Salary;
 using SpinePayCommon.BO;
 using DaldeNix.BLL.Attend;
-using DaldeNix.BLL.Employee;
-using DraroTro.BO.SelfService;
-using DaldeNix.BLL.SelfService;
-using DraroTro.BO.FnF;
-using DaldeNix.BLL.FnF;
-using DraroTro.BO.Common;
 using DraroTro.BLL;
-using DaldeNix.BLL.PayHold;
 using System.Text.RegularExpressions;
 using System.Security;
 using System.Web.UI;
 using Microsoft.VisualBasic;
 using DraroTro.BO;
 using DraroTro.BO.Attend;
-using DraroTro.BO.Employee;
-using DraroTro.BO.OnLineEntry;
-using DraroTro.BO.PaySlip;
 using DraroTro.BO.Loan;
-using DraroTro.BO.HR;
 
 namespace DaldeNix.BLL.ReportWriter
 {
@@ -65,7 +53,7 @@ namespace DaldeNix.BLL.ReportWriter
                 Currency currency = new Currency(); List<Bank> lstBank = new List<Bank>();
                 sponsor = new Sponsor();
                 var objSalarySlipDB = new DAL.SalarySlipDB(mCompanyCode);
-                var salMnthManager = new Salary.SalaryMonthManager(objSpineUserIdentity);
+                var salMnthManager = new SalaryMonthManager(objSpineUserIdentity);
                 var dailyAttenManager = new Attend.DailyAttenManager(objSpineUserIdentity);
                 int prevmnth_year = 0;
                 int prev_month = 0;

@@ -11,7 +11,7 @@ namespace DaldeNix.BLL.ReportWriter
         /// fromDt..toDt inclusive; otherwise default(DateTime), and null when the date cannot be
         /// built.
         /// </summary>
-        private object GetDate(int day, int mnthYear, DateTime fromDt, DateTime toDt)
+        private DateTime? GetDate(int day, int mnthYear, DateTime fromDt, DateTime toDt)
         {
             try
             {

@@ -1,9 +1,9 @@
 using Microsoft.VisualBasic;
 using SylaTec;
-using LanteVo;
-using SoldaFen.BLL;
-using SoldaFen.BO;
-using SoldaFen.BO.Helpers;
+using SpineDBHelper;
+using SpinePayCommon.BLL;
+using SpinePayCommon.BO;
+using SpinePayCommon.BO.Helpers;
 using DraroTro.BLL;
 using DraroTro.BO;
 using DraroTro.BO.Attend;
@@ -472,7 +472,7 @@ namespace DaldeNix.BLL.ReportWriter
                         // Sponsor fields are used only for country codes 974 and 973. Every other
                         // header is read from the company object by reflection, and a field name
                         // with no matching property throws.
-                        if (lstDBMacro.Where(x => x.TabName.ToUpper() == "sponsormaster".ToUpper() && x.MacroName.ToUpper() == header.ToUpper()).Count() > 0 && (AllaTor.CountryCode == "974" || AllaTor.CountryCode == "973"))
+                        if (lstDBMacro.Where(x => x.TabName.ToUpper() == "sponsormaster".ToUpper() && x.MacroName.ToUpper() == header.ToUpper()).Count() > 0 && (SpinePayFilters.CountryCode == "974" || SpinePayFilters.CountryCode == "973"))
                         {
                             headerData.Add(header.ToLower(), Convert.ToString(objSponsor.GetType().GetProperty(fieldName).GetValue(objSponsor)));
                         }

@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Xml;
-using CalriLorCommon.BO;
+using SpinePayCommon.BO;
 using DaldeNix.BLL;
 using DaldeNix.BLL.Attend;
-using DaldeNix.BLL.Base;
 using System.Runtime.Serialization.Formatters.Binary;
 
 using System.Xml.XPath;
@@ -20,7 +19,7 @@ namespace DaldeNix.BLL.ReportWriter
 
         private void GetCommonData(ReportFilters objReportFilters, DraroTro.BO.StandardFilters objStandardFilters, List<string> macroList, List<string> headerMacroList, bool includeSalary, bool includeStructure, bool includeAttendence, bool includeFNF, ref string msg, ref List<MacroMaster> lstSalaryMacro, ref List<MacroMaster> lstEmployeeMacro, ref List<MacroMaster> headerMacro, ref DataTable salaryDt, ref DataTable empDt, ref List<DraroTro.BO.Salary.ConstantMaster> constList, ref DraroTro.BO.Company objCompany, ref List<DraroTro.BO.Attend.DailyAtten> lstDailyAtten, ref List<DraroTro.BO.Attend.DailyAtten> lstDailyAttenPrev, ref List<DraroTro.BO.Currency> lstCurrency, ref DraroTro.BO.Salary.SalaryMonth objSalaryMonth, ref DraroTro.BO.Salary.SalaryMonth objSalaryMonthPrev, ref List<MacroMaster> lstMacro,ref DraroTro.BO.Sponsor sponsor,ref List<DraroTro.BO.Bank> lstBank)
         {
-            CalriLorCommon.BLL.MacroMasterManager objMacroMasterManager = new CalriLorCommon.BLL.MacroMasterManager(objDalriTra);
+            SpinePayCommon.BLL.MacroMasterManager objMacroMasterManager = new SpinePayCommon.BLL.MacroMasterManager(objDalriTra);
             DaldeNix.BLL.SalaryMonthManager objSalaryMonthManager = new DaldeNix.BLL.SalaryMonthManager(objDalriTra);
             DraroTro.BLL.EmployeeManager objEmployeeManager = new DraroTro.BLL.EmployeeManager(objDalriTra);
             DaldeNix.BLL.ReportWriter.ReportWriterManager objReportWriterManager = new DaldeNix.BLL.ReportWriter.ReportWriterManager(objDalriTra);

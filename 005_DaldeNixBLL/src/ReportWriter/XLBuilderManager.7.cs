@@ -9,7 +9,6 @@ using SpinePayCommon.BO;
 using DraroTro.BO;
 using System.Data;
 using SylaTec;
-using DaldeNix.BLL.Salary;
 using Microsoft.VisualBasic;
 using DraroTro.BO.Attend;
 using DraroTro.BO.Salary;

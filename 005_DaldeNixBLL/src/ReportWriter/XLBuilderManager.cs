@@ -4,8 +4,6 @@ using System.Web;
 using System.Data.SqlTypes;
 using System.Data.SqlClient;
 using Microsoft.VisualBasic;
-using DaldeNix.BLL.Loan;
-using SpinePayCommon.BLL.Common;
 using DraroTro.BLL;
 
 namespace DaldeNix.BLL.ReportWriter

@@ -310,7 +310,7 @@ namespace DaldeNix.BLL.Tax
                 objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
                 objUserLog.EntryTime = DateTime.Now; ;
                 objUserLog.ModuleId = forModule;
-                objUserLog.ActionId = ((byte)SpineActions.Modified);
+                objUserLog.ActionId = ((byte)SpinePayCommon.BO.UserLog.UserLogMode.Modify);
                 // The remark format depends on the exact field label that Save passes in, so a
                 // label changed in Save must also be changed here. Staying In treats "M" as metro
                 // and any other value as non-metro.

@@ -10,14 +10,11 @@ using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
 using SpinePayCommon.DAL;
 using DraroTro.BLL.EmployeeInfo;
-using DraroTro.BLL.FinalIT;
-using DraroTro.BLL.IncomeTax;
 using DraroTro.BO;
 using DraroTro.BO.EmployeeInfo;
 using DraroTro.BO.Tax;
 using DraroTro.DAL;
 using DaldeNix.BLL.Tax;
-using DbHelper;
 using System.Data;
 using DaldeNix.DAL;
 using System.Globalization;
@@ -103,8 +100,8 @@ namespace DaldeNix.BLL.Tax
                 // Age is judged at the month of the period start against do_birth. A missing
                 // employee row (dr null) or a DBNull birth date throws here and sends the method
                 // to the catch.
-                objForm16.IsSeniorCitizen = objTaxProjectionManager.IsSeniorCitizen(objForm16.FromDate.MonthYear(), Convert.ToDateTime(dr["do_birth"]));
-                objForm16.IsSuperSeniorCitizen = objTaxProjectionManager.IsSuperSeniorCitizen(objForm16.FromDate.MonthYear(), Convert.ToDateTime(dr["do_birth"]));
+                objForm16.IsSeniorCitizen = objTaxProjectionManager.IsSeniorCitizen(QuameTia.MonthYear(objForm16.FromDate), Convert.ToDateTime(dr["do_birth"]));
+                objForm16.IsSuperSeniorCitizen = objTaxProjectionManager.IsSuperSeniorCitizen(QuameTia.MonthYear(objForm16.FromDate), Convert.ToDateTime(dr["do_birth"]));
 
                 int includePrevSalForm24Q = 0, PrevJob;
 

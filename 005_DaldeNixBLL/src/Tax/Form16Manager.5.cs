@@ -168,16 +168,16 @@ namespace DaldeNix.BLL.Tax
                 sb.Append("<p class='text-black text-left'>" + "" + lstForm12BA[i].PerkName + "</p>");
                 sb.Append("</td>");
                 sb.Append("<td class='col-lg-2'>");//Max Width 130 px (1 char=5px)
-                sb.Append("<p class='text-black text-center'>" + objSalarySlipDB.formatData(Wages_Perks_Amt, 11) + "</p>");
+                sb.Append("<p class='text-black text-center'>" + objSalarySlipDB.formatData(Wages_Perks_Amt, 11, "") + "</p>");
                 sb.Append("</td>");
                 sb.Append("<td class='col-lg-2'>");//Max Width 130 px (1 char=5px)
                 // A zero-value row shows 0 recovered. This keeps column (5) from going negative
                 // when there is nothing to recover against.
-                sb.Append("<p class='text-black text-center'>" + objSalarySlipDB.formatData(Wages_Perks_Amt == 0 ? 0 : lstForm12BA[i].RecoveredAmt, 11) + "</p>");
+                sb.Append("<p class='text-black text-center'>" + objSalarySlipDB.formatData(Wages_Perks_Amt == 0 ? 0 : lstForm12BA[i].RecoveredAmt, 11, "") + "</p>");
                 sb.Append("</td>");
                 sb.Append("<td class='col-lg-2'>");//Max Width 130 px (1 char=5px)
                 // Column (5) is column (3) minus column (4), using the same zero rule as above.
-                sb.Append("<p class='text-black text-center'>" + objSalarySlipDB.formatData((Wages_Perks_Amt - (Wages_Perks_Amt == 0 ? 0 : lstForm12BA[i].RecoveredAmt)), 11) + "</p>");
+                sb.Append("<p class='text-black text-center'>" + objSalarySlipDB.formatData((Wages_Perks_Amt - (Wages_Perks_Amt == 0 ? 0 : lstForm12BA[i].RecoveredAmt)), 11, "") + "</p>");
                 sb.Append("</td>");
                 sb.Append("</tr>");
             }

@@ -6,14 +6,12 @@ using SpinePayCommon.BO;
 using DaldeNix.DAL;
 using DaldeNix.DAL.Tax;
 using SpinePayCommon.DAL;
-using SpinePayCommon.BO.Tax;
 using DraroTro.BO;
 using DraroTro.BO.Tax;
 using DraroTro.DAL;
 using SylaTec;
 using SpinePayCommon.BLL;
 using Microsoft.VisualBasic;
-using SpinePayCommon.BLL.Tax;
 namespace DaldeNix.BLL.Tax
 {
 

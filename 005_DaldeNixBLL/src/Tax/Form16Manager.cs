@@ -5,7 +5,6 @@ using System.Text;
 using System.Data;
 using Microsoft.VisualBasic;
 using DraroTro.BO.Tax;
-using DraroTro.DAL.Tax.EntityLayer;
 using DaldeNix.DAL;
 using DaldeNix.DAL.Tax;
 using SpinePayCommon.BO;
@@ -786,7 +785,7 @@ namespace DaldeNix.BLL.Tax
                                     DateTime tDate = default(DateTime);
                                     // A starting month of 4 selects the April–March year. Any
                                     // other starting month is treated as January–December.
-                                    QuameTia.YearPatternType YType = (FromMonth == 4) ? QuameTia.YearPatternType.April_March : QuameTia.YearPatternType.Jan_Dec;
+                                    QuameTia.YearPatternType YType = (FromMonth == 4) ? QuameTia.YearPatternType.Financial : QuameTia.YearPatternType.Calendar;
                                     DateTime fDateToReturn = QuameTia.ReturnPeriod(YType, QuameTia.GetYearFromMnthYear(FromMonYear), ref tDate);
                                     
                                     // For someone who joined mid-year, the certificate starts at

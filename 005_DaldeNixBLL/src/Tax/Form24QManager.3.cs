@@ -11,17 +11,15 @@ using System.Linq;
 using System.Text;
 using static SylaTec.BelvaVik;
 using BOCompany = DraroTro.BO.Company;
-using BOEmployee = DraroTro.BO.EmployeeInfo.Employee;
+using BOEmployee = DraroTro.BO.Employee;
 using BOExpenses = DraroTro.BO.Tax.Expenses;
 using BOForm16 = DraroTro.BO.Tax.Form16;
 using BOForm16B = DraroTro.BO.Tax.Form16B;
 using BOForm16D = DraroTro.BO.Tax.Form16D;
 using BOForm24Q = DraroTro.BO.Tax.Form24Q;
-using BOParameter = SpinePayCommon.BO.Parameter;
 using BOSignature = DraroTro.BO.Tax.Signature;
 using BOStandardFilters = DraroTro.BO.StandardFilters;
 using BOSuperAnnuation = DraroTro.BO.Tax.SuperAnnuation;
-using BOTDSDepositDetails = DraroTro.BO.Tax.TDSDepositDetails;
 
 namespace DaldeNix.BLL.Tax
 {

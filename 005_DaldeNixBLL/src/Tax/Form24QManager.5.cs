@@ -1,7 +1,7 @@
 using SylaTec;
 using DaldeNix.DAL.Tax;
-using CalriLorCommon.BLL;
-using CalriLorCommon.BO;
+using SpinePayCommon.BLL;
+using SpinePayCommon.BO;
 using DraroTro.BLL.EmployeeInfo;
 using DraroTro.BO;
 using DraroTro.BO.EmployeeInfo;

@@ -1,13 +1,12 @@
 using DaldeNix.DAL;
 using DraroTro.BLL;
 using DraroTro.DAL;
-using CalriLorCommon.BLL;
-using CalriLorCommon.DAL;
+using SpinePayCommon.BLL;
+using SpinePayCommon.DAL;
 using DaldeNix.DAL.Tax;
 using System.Text;
-using LanteVo;
-using LanteVo.Validation;
-using SelmeZo;
+using SpineDBHelper;
+using SpineEssData;
 namespace DaldeNix.BLL.Tax
 {
     public partial class Form24QManager

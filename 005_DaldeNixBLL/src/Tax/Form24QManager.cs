@@ -7,7 +7,6 @@ using SylaTec;
 
 using DaldeNix.BO;
 using DaldeNix.DAL.Tax;
-using DaldeNix.BO.Tax;
 
 namespace DaldeNix.BLL.Tax
 {

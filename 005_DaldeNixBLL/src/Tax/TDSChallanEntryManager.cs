@@ -2,7 +2,7 @@ using FarPoint.Web.Spread;
 using FarPoint.Web.Spread.Model;
 using Microsoft.VisualBasic;
 using SylaTec;
-using SpineDB;
+using DaldeNix.DAL;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
 using SpinePayCommon.DAL;
@@ -12,7 +12,6 @@ using DraroTro.BO.Salary;
 using DraroTro.BO.Tax;
 using DraroTro.DAL;
 using DraroTro.DAL.EmployeeInfo;
-using DaldeNix.BLL.EmployeeInfo;
 using DaldeNix.DAL.Tax;
 using System;
 using System.Collections;
@@ -1430,12 +1429,12 @@ namespace DaldeNix.BLL.Tax
 
                 foreach (TDSAdjustment item in lstTDSAdjustment)
                 {
-                    if (!Validate.InputDouble(item.TDSAmt, ref ErrorMsg, reqd: false, negativeAllow: true))
+                    if (!Validate.InputDouble(item.TDSAmt, ref ErrorMsg, isRequired: false))
                     {
                         ErrorMsg = item.Month + ErrorMsg;
                         retVal = false;
                     }
-                    else if (!Validate.InputDouble(item.TDSAdj, ref ErrorMsg, reqd: false, negativeAllow: true))
+                    else if (!Validate.InputDouble(item.TDSAdj, ref ErrorMsg, isRequired: false))
                     {
                         ErrorMsg = item.Month + ErrorMsg;
                         retVal = false;

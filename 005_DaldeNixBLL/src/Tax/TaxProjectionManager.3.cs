@@ -5,26 +5,18 @@ using System.Text;
 using System.Data;
 using DaldeNix.DAL.Tax;
 
-using DaldeNix.BLL.SalaryProcess;
-using DaldeNix.DAL.SalaryProcess;
-using DaldeNix.BO.SalaryProcess;
 
 using DraroTro.BO.Tax;
 using DaldeNix.DAL;
 
-using DaldeNix.DAL.SalaryProcessOLD;
-using DaldeNix.DAL.AttendView;
 using DaldeNix.DAL;
 using DaldeNix.DAL.Tax;
 
-using DraroTro.BLL.InvestmentDeclaration;
 using DraroTro.BO.InvestmentDeclaration;
-using DraroTro.DAL.InvestmentDeclaration;
 using DraroTro.BO.EmployeeInfo;
 
 using DraroTro.DAL.EmployeeInfo;
 using DraroTro.BLL.EmployeeInfo;
-using SpinePayCommon.Resource;
 using SpinePayCommon.BLL;
 using SylaTec;
 using System.Data.SqlClient;

@@ -14,7 +14,6 @@ using System.Data;
 //Common Library 
 using SylaTec;
 using SpineDBHelper;
-using SpineDBHelper.Input_Param;
 
 //Business Object required
 using DaldeNix.DAL.Tax;
@@ -23,8 +22,6 @@ using DraroTro.BO;
 using SpinePayCommon.DAL;
 using SpinePayCommon.BO;
 using SpinePayCommon.BLL;
-using DraroTro.BLL.Employee;
-using DraroTro.BO.Employee;
 using DaldeNix.DAL;
 using DraroTro.BO.Salary;
 using DaldeNix.DAL.ReportWriter;
@@ -642,7 +639,7 @@ namespace DaldeNix.BLL.Tax
                                 objRWField.ReportFilters.fromMnth_year = mLatestProcessedMnthYr;
                                 objRWField.ReportFilters.toMnth_year = mLatestProcessedMnthYr;
                                 objRWField.Filters.EmployeeID = Convert.ToString(objtax.objEmployee.emp_code);
-                                DataTable dt = objReportWriterDB.GetReportWriterData_New(objRWField, objSpineUserIdentity, ref _err);
+                                DataTable dt = objReportWriterDB.GetReportWriterDataNew(objRWField, objSpineUserIdentity, ref _err);
                                 // Net paid is read for the last processed month. If the report
                                 // returns no row, FirstOrDefault gives 0. Any non-negative TDS
                                 // then fails the check below, so nothing is saved.

@@ -9,7 +9,6 @@ using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
 using SpinePayCommon.DAL;
 using DraroTro.BO;
-using DraroTro.BO.MasterSetup;
 using DraroTro.BO.Salary;
 using DraroTro.BO.Tax;
 using DraroTro.DAL;
@@ -18,11 +17,9 @@ using DaldeNix.DAL;
 using DaldeNix.DAL.Tax;
 using DaldeNix.DAL.ReportWriter;
 using static SpinePayCommon.BO.Enums;
-using static DraroTro.BO.MasterEnums;
 using static DraroTro.BO.Tax.TaxProjection;
 using static SylaTec.BelvaVik;
 using Microsoft.VisualBasic;
-using DraroTro.BO.Salary.SalaryStructure;
 using System.Security.Policy;
 
 namespace DaldeNix.BLL.Tax

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data;
 using System.Data.Common;
 using DaldeNix.DAL.Tax;
-using DraroTro.DAL.Common;
 using DraroTro.BLL.Loan;
 using DraroTro.BO.Loan;
 

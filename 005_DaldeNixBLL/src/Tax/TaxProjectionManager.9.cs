@@ -9,7 +9,6 @@ using DaldeNix.DAL;
 using DraroTro.BO;
 using DraroTro.DAL;
 using DraroTro.BO.Tax;
-using SpinePayCommon.DAL.Reports;
 using SpineEssData;
 using SylaTec;
 using SpineDBHelper;

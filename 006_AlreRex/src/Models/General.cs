@@ -5,9 +5,9 @@ using SylaTec;
 using System.Security.Cryptography;
 using DraroTro.BO;
 using DraroTro.BLL;
-using CalriLorCommon.BO;
+using SpinePayCommon.BO;
 using System.Configuration;
-using CalriLorCommon.BLL;
+using SpinePayCommon.BLL;
 using AlreRex.Models;
 
 namespace AlreRex.Models
@@ -118,9 +118,9 @@ namespace AlreRex.Models
             return regularEx;
         }
 
-        public static SelmeZo.SelmeZo GetEssData(string userKey)
+        public static SpineEssData.SpineEssData GetEssData(string userKey)
         {
-            var essDataClass = new SelmeZo.SelmeZo();
+            var essDataClass = new SpineEssData.SpineEssData();
 
             // Returns null when ValidateWebPay rejects the key, so callers must check before use.
             if (essDataClass.ValidateWebPay(userKey))

@@ -4,7 +4,7 @@ using System.Web.Mvc;
 using SylaTec;
 using System.Linq;
 using System.Collections.Generic;
-using CalriLorCommon.BO;
+using SpinePayCommon.BO;
 using System.Web.Routing;
 using System.Data;
 

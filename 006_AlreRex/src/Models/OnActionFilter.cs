@@ -1,7 +1,7 @@
 using System;
 using System.Web.Mvc;
 using SylaTec;
-using CalriLorCommon.BO;
+using SpinePayCommon.BO;
 using System.Web;
 using System.Web.Routing;
 

@@ -9,7 +9,7 @@ namespace AlreRex.Models
 {
     public class SpineSMS
     {
-        public const string apiBaseUrl = "http://smsjust.com/blank/sms/user/urlsms.php";
+        public static readonly string apiBaseUrl = System.Configuration.ConfigurationManager.AppSettings["SMS:URL"] ?? "http://smsjust.com/blank/sms/user/urlsms.php";
         public const string userName = "SMS_USERNAME";
         public const string password = "SMS_PASSWORD";
         public const string senderid = "SENDERID";
@@ -76,7 +76,7 @@ namespace AlreRex.Models
             bool isSuccess=false;
             try
             {
-                string baseUrl = "https://gate.whapi.cloud/messages/text";
+                string baseUrl = System.Configuration.ConfigurationManager.AppSettings["WhatsApp:URL"] ?? "https://gate.whapi.cloud/messages/text";
                 string authorizationToken= "Bearer WHAPI_TOKEN";
 
                 //for SMS there should no HTML tags :)

@@ -5,7 +5,6 @@ using System.Linq;
 using SpinePayCommon.DAL;
 using System.Data;
 using SpinePayCommon.BLL;
-using SylaTec.ValidationEngine;
 using SpinePayCommon.BO;
 
 using DraroTro.BO;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SylaTec;
 using SpinePayCommon.DAL;
 using SpinePayCommon.BLL;
-using SylaTec.ValidationEngine;
 using SpinePayCommon.BO;
 
 using DraroTro.BO.Salary;

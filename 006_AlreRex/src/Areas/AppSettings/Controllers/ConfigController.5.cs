@@ -7,7 +7,6 @@ using System.Reflection;
 
 using SylaTec;
 using SylaTec.Properties;
-using SpinePayCommon;
 using SpinePayCommon.BO;
 using SpinePayCommon.BLL;
 using DraroTro.BLL;

@@ -5,7 +5,6 @@ using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
 using SpinePayCommon.BO.Helpers;
 using DraroTro.BLL;
-using DraroTro.BLL.MasterBLLData;
 using DraroTro.BO;
 using DraroTro.BO.Salary;
 using DaldeNix.BLL;

@@ -15,7 +15,6 @@ using SpinePayCommon.BLL;
 using AlreRex.Areas.Attendance.Controllers;
 using DraroTro.BO;
 using DraroTro.BLL;
-using DraroTro.BO.Helpers;
 using AlreRex.Areas.Leave.Controllers;
 using AlreRex.Areas.Payroll.Controllers;
 using AlreRex.Areas.SalaryMaster;

@@ -3,7 +3,6 @@ using SylaTec;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
 using DraroTro.BLL;
-using DraroTro.BLL.Salary;
 using DraroTro.BO;
 using DraroTro.BO.Salary;
 using DaldeNix.BLL;

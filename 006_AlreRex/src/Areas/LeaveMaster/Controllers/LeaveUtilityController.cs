@@ -308,7 +308,7 @@ namespace AlreRex.Areas.LeaveMaster.Controllers
                 objLeaveMasterManager = new LeaveMasterManager(objSpineUserIdentity);
                 status = objLeaveMasterManager.DeleteLeaveMasterRecords(lstLeave, (int)leaveUtilityFor.Delete_Leave_Records, ref retMesg);
 
-                objLeaveMasterManager.InsertToTableHistoryPage(objSpineUserIdentity.userID, "Route: LeaveUtility->DeleteLeaveRecords", lstLeave, true);
+                objLeaveMasterManager.InsertToTableHistoryPage(objSpineUserIdentity.UserId, "Route: LeaveUtility->DeleteLeaveRecords", lstLeave, true);
                     return Json(new { status = status, retMesg = retMesg }, JsonRequestBehavior.AllowGet);
             }
             catch (Exception)

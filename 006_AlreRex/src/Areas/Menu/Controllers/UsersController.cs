@@ -63,7 +63,7 @@ namespace AlreRex.Areas.Menu.Controllers
         {
             objUserSpineManager = new UserSpineManager(objSpineUserIdentity);
 
-            EssData.SpineEssData objEssData = General.GetEssData(objSpineUserIdentity.UserKey);
+            SpineEssData.SpineEssData objEssData = General.GetEssData(objSpineUserIdentity.UserKey);
 
             if (objEssData == null)
             {

@@ -32,7 +32,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
         /// Loads the record for the checker screen. When the preceding checker save set the checker
         /// flag, it redirects to the checker list instead of showing the form.
         /// </summary>
-        [MenuAccessFilterAttribute(UserAction.Edit, 148)]
+        [MenuAccessFilter(UserAction.Edit, 148)]
         public ActionResult CheckerEdit(int Emp_code)
         {
             bool isChecker = false;

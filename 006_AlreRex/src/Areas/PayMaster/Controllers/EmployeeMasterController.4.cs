@@ -1,7 +1,7 @@
 using Microsoft.VisualBasic;
 using SylaTec;
-using SoldaFen.BLL;
-using SoldaFen.BO;
+using SpinePayCommon.BLL;
+using SpinePayCommon.BO;
 using DraroTro.BLL;
 using DraroTro.BO;
 using DaldeNix.BLL;
@@ -87,7 +87,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
             // IsMendatory set to 1. If the list is null or empty, the result is false.
             ViewBag.IsMultiGroup = objemployee?.lstGroupMultiMast != null && objemployee.lstGroupMultiMast.Any(x => x.IsMendatory == 1);
 
-            AppSetUpManager appSetUpManager = new AppSetUpManager(objDalriTra);
+            AppSetUpManager appSetUpManager = new AppSetUpManager(objSpineUserIdentity);
             List<AppSetUp> AppSetups = appSetUpManager.GetList("Masters");
             
             ViewBag.ModifyExistingEmpNameFormat = AppSetUpManager.GetSetupValue(AppSetups, "ModifyExistingEmpNameFormat");
@@ -107,7 +107,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
             if (objemployee.emp_code > 0)
             {
                 string processDate = "";
-                objSalaryMonthManager = new SalaryMonthManager(objDalriTra);
+                objSalaryMonthManager = new SalaryMonthManager(objSpineUserIdentity);
 
                 // Both checks write into the same processDate. The second call overwrites what the
                 // first one wrote.
@@ -128,7 +128,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
                     ViewBag.EmpCodeRestrict = false;
                 if (AppSetUpManager.GetSetupValue(AppSetups, "CompWiseLetterTemplate") == "1")
                 {
-                    objLetterMailLogManager = new LetterMailLogManager(objDalriTra);
+                    objLetterMailLogManager = new LetterMailLogManager(objSpineUserIdentity);
                     List<LetterMailLog> AddTemplateNameList = new List<LetterMailLog>();
                     // Template files are named "<eCode>_<template>.<ext>". For example, eCode
                     // "C01" matches "C01_Offer.docx", which gives the template name "Offer".
@@ -185,11 +185,11 @@ namespace AlreRex.Areas.PayMaster.Controllers
                 else
                     ViewBag.CompWiseLetterTemplate = false;
             }
-            objSalaryColumnManager = new SalaryColumnManager(objDalriTra);
+            objSalaryColumnManager = new SalaryColumnManager(objSpineUserIdentity);
             // The salary variable codes are de-duplicated so each one shows once in the column
             // setup list. They reuse the local named months, which does not hold months;
             // ViewBag.Months is built separately.
-            List<string> VarList = objSalaryColumnManager?.GetVariables()?.Select(x => x.col_code)?.Distinct()?.ToList();
+            List<string> VarList = objSalaryColumnManager?.GetVariables(0)?.Select(x => x.col_code)?.Distinct()?.ToList();
             if (VarList != null)
             {
                 foreach (var item in VarList)
@@ -208,7 +208,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
             GetLanguageDropDown();
             GetSkillDropDown(objemployee);
             GetNomineeDropDown();
-            objEmployeeManager = new EmployeeManager(objDalriTra);
+            objEmployeeManager = new EmployeeManager(objSpineUserIdentity);
             // Dictionary keys become the option text and values become the option value. The
             // employee's stored WebUserGroupIds, turned into integers, mark which roles are
             // preselected.
@@ -222,8 +222,8 @@ namespace AlreRex.Areas.PayMaster.Controllers
             List<SelectListItem> sponsorIdList = new List<SelectListItem>();
             List<SelectListItem> countryIdList = new List<SelectListItem>();
 
-            SponsorManager sponsorManager = new SponsorManager(objDalriTra);
-            CountryManager countryManager = new CountryManager(objDalriTra);
+            SponsorManager sponsorManager = new SponsorManager(objSpineUserIdentity);
+            CountryManager countryManager = new CountryManager(objSpineUserIdentity);
             List<Sponsor> sponsorList = sponsorManager.GetList();
             List<Country> countryList = countryManager.GetList();
 
@@ -258,7 +258,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
             ViewBag.ExitType_UAE = CommonController.FillConstMasterDropDown("EmpInfo_Int", "ExitType_UAE", objemployee.objEmpInfo_Int.ExitType_UAE);
             ViewBag.ContractType_UAE = CommonController.FillConstMasterDropDown("EmpInfo_Int", "ContractType_UAE", objemployee.objEmpInfo_Int.ContractType_UAE);
 
-            var ReviewerReqList = new AppSetUpManager(objDalriTra);
+            var ReviewerReqList = new AppSetUpManager(objSpineUserIdentity);
             var ReviewerReq = ReviewerReqList.GetItem("Masters", "ReviewerReq");
             // Conversion.Val takes the leading number of the setup value, and a missing setup
             // gives 0. Any non-zero number turns the reviewer requirement on.

@@ -1,7 +1,6 @@
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
 using DraroTro.BO;
-using AlreRex.Areas.Configuration.Models;
 using AlreRex.Models;
 using System;
 using System.Collections.Generic;

@@ -39,7 +39,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                 ViewBag.Title = objUserPageManager.GetPageHeader("JV");
             }
         }
-        [MenuAccessFilter(Models.UserAction.View, 98)]
+        [MenuAccessFilter(AlreRex.Models.UserAction.View, 98)]
         public ActionResult Index()
         {
             FillDropDown();
@@ -49,7 +49,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
 
             return View(objStandardFilters);
         }
-        [MenuAccessFilter(Models.UserAction.View, 98)]
+        [MenuAccessFilter(AlreRex.Models.UserAction.View, 98)]
         public ActionResult GetJVTableStucture(string formatNo, string ForMonthYear)
         {
             try
@@ -178,7 +178,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             dicColumns.Add("TrfFlag", "TrfFlag");
             dicColumns.Add("user_code", "user_code");
         }
-        [MenuAccessFilter(Models.UserAction.View, 98)]
+        [MenuAccessFilter(AlreRex.Models.UserAction.View, 98)]
         public ActionResult GetJVData(StandardFilters objStandardFilters, ReportFilters objReportFilters, string jvWith, string jvFormat, DateTime selectedDate, string[] variableColumns= null, bool combineNameCode = false, bool ConsiderZeroSal =false)
         {
             try
@@ -226,7 +226,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
         {
             return Json(new { ienu = true, sf = GethdnCtrlsList() }, JsonRequestBehavior.AllowGet);
         }
-        [MenuAccessFilter(Models.UserAction.View, 98)]
+        [MenuAccessFilter(AlreRex.Models.UserAction.View, 98)]
         public ActionResult SaveJVSql(StandardFilters objStandardFilters, ReportFilters objReportFilters, string jvWith, string jvFormat, DateTime selectedDate, string[] variableColumns = null, bool combineNameCode = false, bool ConsiderZeroSal = false)
         {
             string msg = "";
@@ -261,7 +261,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                 return Json(new { success = result, Msg = msg }, JsonRequestBehavior.AllowGet);
             }
         }
-        [MenuAccessFilter(Models.UserAction.View, 98)]
+        [MenuAccessFilter(AlreRex.Models.UserAction.View, 98)]
         public ActionResult SaveJVJson(StandardFilters objStandardFilters, ReportFilters objReportFilters, string jvWith, string jvFormat, DateTime selectedDate, string[] variableColumns = null, bool combineNameCode = false, bool ConsiderZeroSal = false)
         {
             string msg = "";

@@ -20,7 +20,6 @@ using System.Text;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.UI;
-using DraroTro.BO.CommonReportSetup;
 using AlreRex.Areas.TaxManager.Controllers;
 using System.IO.Compression;
 

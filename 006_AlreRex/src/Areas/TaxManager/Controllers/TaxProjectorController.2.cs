@@ -1,11 +1,7 @@
 using SpinePayCommon.BLL;
-using SpinePayCommon.BLL.Employees;
 using SpinePayCommon.BO;
-using SpinePayCommon.BO.Employees;
-using DraroTro.BLL.TaxManager;
 using DraroTro.BO;
 using DaldeNix.BLL.Tax;
-using DaldeNix.BO.Tax;
 using AlreRex.Areas.GeneralUtility.Controllers;
 using AlreRex.Areas.TaxManager.Models;
 using AlreRex.Common;

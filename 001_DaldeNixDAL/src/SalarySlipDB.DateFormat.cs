@@ -1,0 +1,10 @@
+namespace DaldeNix.DAL
+{
+    public partial class SalarySlipDB
+    {
+        /// <summary>
+        /// Date format of the @@todaydate macro; empty takes QuameTia's default date format.
+        /// </summary>
+        private string datefrmt = "";
+    }
+}

@@ -1,0 +1,6 @@
+namespace DraroTro.BO.BankAPI
+{
+    public class BalInquiryResponse
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DraroTro.BO.BankAPI
+{
+    public class CreateOTPResponse
+    {
+        public string UNIQUEID { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DraroTro.BO
+{
+    public class BudgetBase
+    {
+        public int FieldId { get; set; }
+    }
+}

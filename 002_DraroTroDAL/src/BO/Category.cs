@@ -1,0 +1,7 @@
+namespace DraroTro.BO
+{
+    public class Category
+    {
+        public int? CategoryID { get; set; }
+    }
+}

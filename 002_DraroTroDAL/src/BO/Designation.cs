@@ -1,0 +1,7 @@
+namespace DraroTro.BO
+{
+    public class Designation
+    {
+        public int? DesigId { get; set; }
+    }
+}

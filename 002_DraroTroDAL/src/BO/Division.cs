@@ -1,0 +1,7 @@
+namespace DraroTro.BO
+{
+    public class Division
+    {
+        public int? DivisionId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DraroTro.BO
+{
+    public class EmpUnit
+    {
+        public int? UnitID { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DraroTro.BO.EmployeeInfo
+{
+    public class MilestoneInfo
+    {
+        public FileUploder objFileUploader { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace DraroTro.BO.EmployeeInfo
+{
+    public class Qualification
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DraroTro.BO
+{
+    public class Group
+    {
+        public int GroupID { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace DraroTro.BO.Loan
+{
+    public class LoanDist
+    {
+        public int Code { get; set; }
+        public string Name { get; set; }
+    }
+}

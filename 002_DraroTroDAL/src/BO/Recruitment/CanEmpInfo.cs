@@ -1,0 +1,6 @@
+namespace DraroTro.BO.Recruitment
+{
+    public class CanEmpInfo
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DraroTro.BO.Recruitment
+{
+    public class CanEmpPay
+    {
+        public int CandidateID { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DraroTro.BO.Recruitment
+{
+    public class CandidateMaster
+    {
+        public string CanName { get; set; }
+    }
+}

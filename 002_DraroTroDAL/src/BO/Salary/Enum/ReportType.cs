@@ -1,0 +1,8 @@
+namespace DraroTro.BO.Salary.Enum
+{
+    public enum ReportType
+    {
+        Horizontal,
+        Vertical
+    }
+}

@@ -1,0 +1,6 @@
+namespace DraroTro.BO.Tax
+{
+    public class MonthlyHeadList
+    {
+    }
+}

@@ -1,0 +1,24 @@
+namespace DaldeNix.BLL
+{
+    public partial class SalaryStructureManager
+    {
+        /// <summary>
+        /// The pieces of this class that name the signed-in identity objDalriTra read the one
+        /// that the constructor keeps.
+        /// </summary>
+        private SpinePayCommon.BO.SpineUserIdentity objDalriTra { get { return objSpineUserIdentity; } }
+
+        /// <summary>A salary column's code and name (GetMultipleStructImportCol).</summary>
+        private class q<TCode, TName>
+        {
+            public q(TCode col_code, TName col_name)
+            {
+                this.col_code = col_code;
+                this.col_name = col_name;
+            }
+
+            public TCode col_code { get; set; }
+            public TName col_name { get; set; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace SpinePayCommon.BO
+{
+    public class AuthenChecker
+    {
+        public enum ActionCode
+        {
+            Select = 1
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SpinePayCommon.BO
+{
+    public class MacroTemplates
+    {
+        public string MacroName { get; set; }
+    }
+}
