@@ -64,6 +64,7 @@ namespace DraroTro.DAL
                         {
                             Category obj = new Category();
                             obj.CategoryID = dr["CategoryId"] == DBNull.Value ? (int?)null : Convert.ToInt32(Conversion.Val(dr["CategoryId"] + ""));
+                            obj.CategoryName = Convert.ToString(dr["CategoryName"] + "");
                             objList.Add(obj);
                         }
                     }

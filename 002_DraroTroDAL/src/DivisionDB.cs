@@ -126,6 +126,7 @@ namespace DraroTro.DAL
                         {
                             Division obj = new Division();
                             obj.DivisionId = dr["DivisionId"] == DBNull.Value ? (int?)null : Convert.ToInt32(Conversion.Val(dr["DivisionId"] + ""));
+                            obj.DivisionName = Convert.ToString(dr["DivisionName"] + "");
                             objList.Add(obj);
                         }
                     }

@@ -216,6 +216,68 @@ namespace DraroTro.DAL
         }
 
         /// <summary>
+        /// The employee of this employee code (emp_t_code); null when none has it or on error.
+        /// </summary>
+        public Employee GetItem(string emp_t_code)
+        {
+            try
+            {
+                PelriZa.DBCommon.GetCommand(ref mCmd1);
+                mCmd1.Parameters.Clear();
+                mCmd1.Parameters.Add("@emp_t_code", OleDbType.VarChar).Value = (emp_t_code + "").Trim();
+                return ReadEmployees(" AND empinfo.emp_t_code = ? ").FirstOrDefault();
+            }
+            catch (Exception ex)
+            {
+                Type type = Type.GetType(MYNAMESPACE);
+                BelvaVik.ExceptionLog("Cannot fetch employee by employee code.", ex, type, BelvaVik.BelvaVikType.BOL);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The employees that the filters select (company, grade, employee lists) and the user may
+        /// see, by staff code. Null on error.
+        /// </summary>
+        public List<Employee> GetList(StandardFilters objStandardFilters)
+        {
+            try
+            {
+                PelriZa.DBCommon.GetCommand(ref mCmd1);
+                mCmd1.Parameters.Clear();
+                return ReadEmployees(SpineDBHelper.SpinePayFilters.BuildStdCondition(objStandardFilters, null, "empinfo"));
+            }
+            catch (Exception ex)
+            {
+                Type type = Type.GetType(MYNAMESPACE);
+                BelvaVik.ExceptionLog("Cannot fetch employee list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// As GetList(objStandardFilters), keeping the employees current between dtFrom and dtTo
+        /// in the sense of empSettleType. Null on error.
+        /// </summary>
+        public List<Employee> GetList(StandardFilters objStandardFilters, DateTime dtFrom, DateTime dtTo, SpineDBHelper.SpinePayFilters.EmpSettleType empSettleType)
+        {
+            try
+            {
+                PelriZa.DBCommon.GetCommand(ref mCmd1);
+                mCmd1.Parameters.Clear();
+                string condition = SpineDBHelper.SpinePayFilters.BuildStdCondition(objStandardFilters, null, "empinfo");
+                condition += SpineDBHelper.SpinePayFilters.BuildCurrentEmpCond(ref mCmd1, dtFrom, dtTo, empSettleType);
+                return ReadEmployees(condition);
+            }
+            catch (Exception ex)
+            {
+                Type type = Type.GetType(MYNAMESPACE);
+                BelvaVik.ExceptionLog("Cannot fetch current employee list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Every employee the user may see, by staff code. Null on error.
         /// </summary>
         public List<Employee> GetList()
@@ -807,7 +869,8 @@ namespace DraroTro.DAL
         /// name); the filters' ExtraFilterCond "M" keeps those not yet submitted by a maker, "R"
         /// those submitted by a maker, "C" those waiting for the checker. totalRows gets the number
         /// of rows; with isPaging (and not isExport) only the filters' page (PageIndex from 0,
-        /// PageSize rows) is returned. Null on error.
+        /// PageSize rows) is returned. Each row is a column name -> value dictionary (emp_code,
+        /// emp_t_code, emp_name, GradeId, BranchId). Null on error.
         /// </summary>
         public List<object> GetEmployeeGridList(StandardFilters objStandardFilters, ref int totalRows, bool isPaging, string searchText, bool isExport)
         {
@@ -845,7 +908,11 @@ namespace DraroTro.DAL
                 {
                     lstEmployee = lstEmployee.Skip(objStandardFilters.PageIndex * objStandardFilters.PageSize).Take(objStandardFilters.PageSize).ToList();
                 }
-                return lstEmployee.Cast<object>().ToList();
+                return lstEmployee.Select(x => (object)new Dictionary<string, object>()
+                {
+                    { "emp_code", x.emp_code }, { "emp_t_code", x.emp_t_code }, { "emp_name", x.emp_name },
+                    { "GradeId", x.GradeId }, { "BranchId", x.BranchId }
+                }).ToList();
             }
             catch (Exception ex)
             {

@@ -64,6 +64,7 @@ namespace DraroTro.DAL
                         {
                             Group obj = new Group();
                             obj.GroupID = Convert.ToInt32(Conversion.Val(dr["GroupId"] + ""));
+                            obj.GroupName = Convert.ToString(dr["GroupName"] + "");
                             objList.Add(obj);
                         }
                     }

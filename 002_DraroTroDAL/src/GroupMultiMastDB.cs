@@ -126,7 +126,7 @@ namespace DraroTro.DAL
                         while (dr.Read())
                         {
                             GroupMultiMast obj = new GroupMultiMast();
-                            obj.FlagVal = Convert.ToString(dr["FlagVal"] + "");
+                            obj.FlagVal = Convert.ToInt32(Conversion.Val(dr["FlagVal"] + ""));
                             obj.IsMendatory = Convert.ToInt32(Conversion.Val(dr["IsMendatory"] + ""));
                             objList.Add(obj);
                         }

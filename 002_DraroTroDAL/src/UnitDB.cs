@@ -64,6 +64,7 @@ namespace DraroTro.DAL
                         {
                             EmpUnit obj = new EmpUnit();
                             obj.UnitID = dr["UnitId"] == DBNull.Value ? (int?)null : Convert.ToInt32(Conversion.Val(dr["UnitId"] + ""));
+                            obj.UnitName = Convert.ToString(dr["UnitName"] + "");
                             objList.Add(obj);
                         }
                     }

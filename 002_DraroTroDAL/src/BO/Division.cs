@@ -3,5 +3,6 @@ namespace DraroTro.BO
     public class Division
     {
         public int? DivisionId { get; set; }
+        public string DivisionName { get; set; }
     }
 }

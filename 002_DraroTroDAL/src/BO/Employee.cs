@@ -77,7 +77,7 @@ namespace DraroTro.BO
         public List<DraroTro.BO.EmployeeInfo.VisaInfo> lstVisaInfo { get; set; }
         public string marital_status { get; set; }
         public string mode { get; set; }
-        public DraroTro.BO.EmployeeInfo.EmpInfo_Int objEmpInfo_Int { get; set; }
+        public DraroTro.BO.EmployeeInfo.EmpInfo_Int objEmpInfo_Int { get; set; } = new DraroTro.BO.EmployeeInfo.EmpInfo_Int();
         public DraroTro.BO.EmployeeInfo.PersonalDetail objPersonalDetails { get; set; } = new DraroTro.BO.EmployeeInfo.PersonalDetail();
         public decimal other_ame { get; set; }
         public string pan_no { get; set; }

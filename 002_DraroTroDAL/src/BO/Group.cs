@@ -3,5 +3,6 @@ namespace DraroTro.BO
     public class Group
     {
         public int GroupID { get; set; }
+        public string GroupName { get; set; }
     }
 }

@@ -2,7 +2,7 @@ namespace DraroTro.BO
 {
     public class GroupMultiMast
     {
-        public string FlagVal { get; set; }
+        public int FlagVal { get; set; }
         public int IsMendatory { get; set; }
     }
 }

@@ -36,5 +36,29 @@ namespace DraroTro.DAL.EmployeeInfo
             mProvider = GlobalFunctions.EncodeData(mProvider);
             objDB = SpineDatabaseFactory.CreateFactory(mProvider, mGDatabaseType);
         }
+
+        /// <summary>
+        /// Deletes the employee's personal details (PersonalDetail). The affected row count, or -1
+        /// on error.
+        /// </summary>
+        public int Delete(int emp_code)
+        {
+            try
+            {
+                PelriZa.DBCommon.GetCommand(ref mCmd1);
+                sb = new System.Text.StringBuilder();
+                sb.Append(" DELETE FROM PersonalDetail WHERE emp_code = ? ");
+                mCmd1.CommandText = sb.ToString();
+                mCmd1.Parameters.Clear();
+                mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
+                return objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
+            }
+            catch (Exception ex)
+            {
+                Type type = Type.GetType(MYNAMESPACE);
+                BelvaVik.ExceptionLog("Cannot delete personal details.", ex, type, BelvaVik.BelvaVikType.BOL);
+                return -1;
+            }
+        }
     }
 }

@@ -162,8 +162,8 @@ namespace DraroTro.DAL.Leave
         }
 
         /// <summary>
-        /// The leave master rows (one per employee and leave year, with emp_code, emp_t_code and
-        /// emp_name) of the filtered employees. Each filter applies when given: emp_t_code,
+        /// The leave master rows (one per employee and leave year, with emp_code, emp_t_code,
+        /// emp_name and the closing balances bal_*) of the filtered employees. Each filter applies when given: emp_t_code,
         /// mnth_year (the leave year holding that month), year1/year2, batchId (the employees of
         /// that batch in the month's attendance: Atten_Basket when inBasket, else atten),
         /// lstEmpCode and emp_name. orderBy names the sort column(s). Null on error.
@@ -177,7 +177,8 @@ namespace DraroTro.DAL.Leave
                 sb = new System.Text.StringBuilder();
                 mCmd1.Parameters.Clear();
 
-                sb.Append(" SELECT empinfo.emp_t_code, empinfo.emp_name, " + LeaveMastColumns);
+                sb.Append(" SELECT empinfo.emp_t_code, empinfo.emp_name, " + LeaveMastColumns + ", ");
+                sb.Append(string.Join(", ", LeaveMastCols.Values.Select(x => "leave_mast." + x[3])));
                 sb.Append(" FROM leave_mast INNER JOIN empinfo ON empinfo.emp_code = leave_mast.emp_code ");
                 sb.Append(" WHERE 1=1 ");
                 if (!string.IsNullOrEmpty(emp_t_code))
@@ -251,29 +252,31 @@ namespace DraroTro.DAL.Leave
         }
 
         /// <summary>
-        /// For each leave code: its opening column in leave_mast, the credit (increment) and the
-        /// used column(s) in the monthly attendance (atten).
+        /// For each leave code: its opening column in leave_mast, the credit (increment), the
+        /// used and the encashed column(s) in the monthly attendance (atten).
         /// </summary>
         private static readonly Dictionary<string, string[]> LeaveColumns = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
         {
-            { "SL", new[] { "sk_leave", "atten.sk_increm", "atten.sk_leave" } },
-            { "PL", new[] { "priv_leave", "atten.priv_increm", "atten.priv_leave" } },
-            { "CL", new[] { "cas_leave", "atten.cas_increm", "atten.cas_leave" } },
-            { "CO", new[] { "compen_leave", "atten.compen_increm + atten.compen_leave_accrued", "atten.compen_leave_enjoy" } },
-            { "OL", new[] { "OthLeave", "atten.OthIncrement", "atten.OthLeave" } },
-            { "L1", new[] { "L1_leave", "atten.L1_increm", "atten.L1" } },
-            { "L2", new[] { "L2_leave", "atten.L2_increm", "atten.L2" } },
-            { "L3", new[] { "L3_leave", "atten.L3_increm", "atten.L3" } },
-            { "L4", new[] { "L4_leave", "atten.L4_increm", "atten.L4" } },
-            { "L5", new[] { "L5_leave", "atten.L5_increm", "atten.L5" } }
+            { "SL", new[] { "sk_leave", "atten.sk_increm", "atten.sk_leave", "atten.skench" } },
+            { "PL", new[] { "priv_leave", "atten.priv_increm", "atten.priv_leave", "atten.plench" } },
+            { "CL", new[] { "cas_leave", "atten.cas_increm", "atten.cas_leave", "atten.clench" } },
+            { "CO", new[] { "compen_leave", "atten.compen_increm + atten.compen_leave_accrued", "atten.compen_leave_enjoy", "atten.coench" } },
+            { "OL", new[] { "OthLeave", "atten.OthIncrement", "atten.OthLeave", "atten.otench" } },
+            { "L1", new[] { "L1_leave", "atten.L1_increm", "atten.L1", "atten.L1_ench" } },
+            { "L2", new[] { "L2_leave", "atten.L2_increm", "atten.L2", "atten.L2_ench" } },
+            { "L3", new[] { "L3_leave", "atten.L3_increm", "atten.L3", "atten.L3_ench" } },
+            { "L4", new[] { "L4_leave", "atten.L4_increm", "atten.L4", "atten.L4_ench" } },
+            { "L5", new[] { "L5_leave", "atten.L5_increm", "atten.L5", "atten.L5_ench" } }
         };
 
         /// <summary>
         /// The leave balance of the filtered employees for the leave year fromPeriod..toPeriod
         /// (month-years), one row per employee and leave code of leaveTypes (comma separated, e.g.
-        /// "SL,PL"): emp_code, LeaveType, Opening (leave master of that year), Credit and Used (the
-        /// attendance months of the period) and Bal_Leave = Opening + Credit - Used. Unknown codes
-        /// are skipped. Null on error.
+        /// "SL,PL"): emp_code, emp_T_code, emp_name, LeaveType, Open_Leave (opening of the leave
+        /// master of that year), Credit_Leave (its yearly entitlement), Incr_Leave, Used_Leave and
+        /// Ench_Leave (increments, used and encashed leave of the attendance months of the period)
+        /// and Bal_Leave = Open + Credit + Incr - Used - Ench. Unknown codes are skipped. Null on
+        /// error.
         /// </summary>
         public DataTable GetLeaveBalanceSummaryReport(StandardFilters objStandardFilters, SpineUserIdentity objSpineUserIdentity, int fromPeriod, int toPeriod, string leaveTypes)
         {
@@ -296,17 +299,20 @@ namespace DraroTro.DAL.Leave
                     {
                         sb.Append(" UNION ALL ");
                     }
+                    string yearly = LeaveMastCols[leaveType.Trim()][1];
                     string opening = "ISNULL(leave_mast." + cols[0] + ", 0)";
-                    string credit = "ISNULL(SUM(" + cols[1] + "), 0)";
+                    string credit = "ISNULL(leave_mast." + yearly + ", 0)";
+                    string incr = "ISNULL(SUM(" + cols[1] + "), 0)";
                     string used = "ISNULL(SUM(" + cols[2] + "), 0)";
-                    sb.Append(" SELECT leave_mast.emp_code, '" + leaveType.Trim().ToUpper() + "' LeaveType, ");
-                    sb.Append(opening + " Opening, " + credit + " Credit, " + used + " Used, ");
-                    sb.Append(opening + " + " + credit + " - " + used + " Bal_Leave ");
+                    string ench = "ISNULL(SUM(" + cols[3] + "), 0)";
+                    sb.Append(" SELECT leave_mast.emp_code, empinfo.emp_t_code emp_T_code, empinfo.emp_name, '" + leaveType.Trim().ToUpper() + "' LeaveType, ");
+                    sb.Append(opening + " Open_Leave, " + incr + " Incr_Leave, " + credit + " Credit_Leave, " + used + " Used_Leave, " + ench + " Ench_Leave, ");
+                    sb.Append(opening + " + " + credit + " + " + incr + " - " + used + " - " + ench + " Bal_Leave ");
                     sb.Append(" FROM leave_mast INNER JOIN empinfo ON empinfo.emp_code = leave_mast.emp_code ");
                     sb.Append(" LEFT JOIN atten ON atten.emp_code = leave_mast.emp_code AND atten.mnth_year >= ? AND atten.mnth_year <= ? ");
                     sb.Append(" WHERE leave_mast.year1 = ? ");
                     sb.Append(stdCondition);
-                    sb.Append(" GROUP BY leave_mast.emp_code, leave_mast." + cols[0] + " ");
+                    sb.Append(" GROUP BY leave_mast.emp_code, empinfo.emp_t_code, empinfo.emp_name, leave_mast." + cols[0] + ", leave_mast." + yearly + " ");
                     mCmd1.Parameters.Add("@fromPeriod" + mCmd1.Parameters.Count, OleDbType.Integer).Value = fromPeriod;
                     mCmd1.Parameters.Add("@toPeriod" + mCmd1.Parameters.Count, OleDbType.Integer).Value = toPeriod;
                     mCmd1.Parameters.Add("@year1" + mCmd1.Parameters.Count, OleDbType.Integer).Value = fromPeriod;
@@ -429,9 +435,12 @@ namespace DraroTro.DAL.Leave
 
         /// <summary>
         /// The month by month movement of the filtered employees' leave over fromPeriod..toPeriod
-        /// (month-years): emp_code, LeaveType, mnth_year, Credit and Used (attendance) for each code
-        /// of leaveTypes (comma separated). showNonZeroRecords leaves out the months without any
-        /// movement. Null on error.
+        /// (month-years, the leave year starting at fromPeriod) for each code of leaveTypes (comma
+        /// separated): emp_code, emp_T_code, emp_name, leavetype, mnth (attendance month), opening
+        /// (the balance before that month), credit (the yearly entitlement, in the leave year's
+        /// first month), monthlyincr, used and encashment (attendance) and balance. As in the
+        /// summary, balance = opening + credit + monthlyincr - used - encashment.
+        /// showNonZeroRecords leaves out the months without any movement. Null on error.
         /// </summary>
         public DataTable GetLeaveBalanceDetailReport(StandardFilters objStandardFilters, SpineUserIdentity objSpineUserIdentity, int fromPeriod, int toPeriod, string leaveTypes, bool showNonZeroRecords)
         {
@@ -454,16 +463,29 @@ namespace DraroTro.DAL.Leave
                     {
                         sb.Append(" UNION ALL ");
                     }
-                    sb.Append(" SELECT atten.emp_code, '" + leaveType.Trim().ToUpper() + "' LeaveType, atten.mnth_year, ");
-                    sb.Append(" ISNULL(SUM(" + cols[1] + "), 0) Credit, ISNULL(SUM(" + cols[2] + "), 0) Used ");
+                    string yearly = "ISNULL(leave_mast." + LeaveMastCols[leaveType.Trim()][1] + ", 0)";
+                    string incr = "ISNULL(SUM(" + cols[1] + "), 0)";
+                    string used = "ISNULL(SUM(" + cols[2] + "), 0)";
+                    string ench = "ISNULL(SUM(" + cols[3] + "), 0)";
+                    // opening: the leave master's opening, the entitlement once the first month is
+                    // past, and the movement of the earlier attendance months of the leave year
+                    string earlier = "(SELECT " + incr.Replace("atten.", "a.") + " - " + used.Replace("atten.", "a.") + " - " + ench.Replace("atten.", "a.")
+                                   + " FROM atten a WHERE a.emp_code = atten.emp_code AND a.mnth_year >= leave_mast.year1 AND a.mnth_year < atten.mnth_year)";
+                    string opening = "(ISNULL(leave_mast." + cols[0] + ", 0) + CASE WHEN atten.mnth_year > leave_mast.year1 THEN " + yearly + " ELSE 0 END + " + earlier + ")";
+                    string credit = "(CASE WHEN atten.mnth_year = leave_mast.year1 THEN " + yearly + " ELSE 0 END)";
+                    sb.Append(" SELECT atten.emp_code emp_code, empinfo.emp_t_code emp_T_code, empinfo.emp_name, '" + leaveType.Trim().ToUpper() + "' leavetype, atten.mnth_year mnth, ");
+                    sb.Append(opening + " opening, " + credit + " credit, " + incr + " monthlyincr, " + used + " used, " + ench + " encashment, ");
+                    sb.Append(opening + " + " + credit + " + " + incr + " - " + used + " - " + ench + " balance ");
                     sb.Append(" FROM atten INNER JOIN empinfo ON empinfo.emp_code = atten.emp_code ");
+                    sb.Append(" INNER JOIN leave_mast ON leave_mast.emp_code = atten.emp_code AND leave_mast.year1 = ? ");
                     sb.Append(" WHERE atten.mnth_year >= ? AND atten.mnth_year <= ? ");
                     sb.Append(stdCondition);
-                    sb.Append(" GROUP BY atten.emp_code, atten.mnth_year ");
+                    sb.Append(" GROUP BY atten.emp_code, empinfo.emp_t_code, empinfo.emp_name, atten.mnth_year, leave_mast.year1, leave_mast." + cols[0] + ", leave_mast." + LeaveMastCols[leaveType.Trim()][1] + " ");
                     if (showNonZeroRecords)
                     {
-                        sb.Append(" HAVING ISNULL(SUM(" + cols[1] + "), 0) <> 0 OR ISNULL(SUM(" + cols[2] + "), 0) <> 0 ");
+                        sb.Append(" HAVING " + incr + " <> 0 OR " + used + " <> 0 OR " + ench + " <> 0 ");
                     }
+                    mCmd1.Parameters.Add("@year1" + mCmd1.Parameters.Count, OleDbType.Integer).Value = fromPeriod;
                     mCmd1.Parameters.Add("@fromPeriod" + mCmd1.Parameters.Count, OleDbType.Integer).Value = fromPeriod;
                     mCmd1.Parameters.Add("@toPeriod" + mCmd1.Parameters.Count, OleDbType.Integer).Value = toPeriod;
                 }
@@ -471,7 +493,7 @@ namespace DraroTro.DAL.Leave
                 {
                     return null;
                 }
-                sb.Append(" ORDER BY emp_code, LeaveType, mnth_year ");
+                sb.Append(" ORDER BY emp_code, leavetype, mnth ");
 
                 mCmd1.CommandText = sb.ToString();
                 DataSet dsDetail = objDB.ExecDataSet(mCmd1.CommandText, mCmd1.Parameters);

@@ -7,7 +7,6 @@ using SpinePayCommon.BO;
 using DaldeNix.DAL;
 using System.Data.SqlClient;
 using SylaTec;
-using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using FarPoint.Web.Spread;
 using System.Data.OleDb;

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using SylaTec;
 using SpinePayCommon.BO;
 using DraroTro.BO;
 using DraroTro.BO.EmployeeInfo;
+using DraroTro.DAL;
 using DraroTro.DAL.EmployeeInfo;
 
 namespace DraroTro.BLL.EmployeeInfo
@@ -36,7 +39,21 @@ namespace DraroTro.BLL.EmployeeInfo
         {
             try
             {
-                return objNomineeInfoDB.GetList(emp_code, objStandardFilters, objSpineUserIdentity);
+                List<NomineeInfo> lstNominee = objNomineeInfoDB.GetList(emp_code);
+                if (lstNominee == null)
+                {
+                    return null;
+                }
+                // The employees the filters and the user's grade rights select; nominees of other
+                // employees are left out.
+                EmployeeDB objEmployeeDB = new EmployeeDB(mCompanyCode, objSpineUserIdentity);
+                DataTable dtEmployee = objEmployeeDB.GetList(objStandardFilters, new Dictionary<string, string>() { { "emp_code", "empinfo" } }, 0);
+                if (dtEmployee == null)
+                {
+                    return null;
+                }
+                HashSet<int> lstEmpCode = new HashSet<int>(dtEmployee.AsEnumerable().Select(x => Convert.ToInt32(x["emp_code"])));
+                return lstNominee.Where(x => x.objEmployee != null && lstEmpCode.Contains(x.objEmployee.emp_code)).ToList();
             }
             catch (Exception ex)
             {

@@ -27,6 +27,12 @@ namespace SpinePayCommon.DAL
         int mGDatabaseType = 0;
         String mCompanyCode = "";
 
+        private const string SELECTFIELDS = " SELECT f.FieldId, f.FieldName, f.FieldCaption, f.DefaultCaption, f.TabName, f.IsActive, f.IsMendatory, "
+            + " f.FieldSize, f.KeyInfo, f.GridDisp, f.GridOrder, r.TabName AS RefTabName, t.FieldTypeName, t.UserDisplayName "
+            + " FROM UA_PageFieldMaster f "
+            + " LEFT OUTER JOIN UA_PageFieldMaster r ON r.FieldId = f.RefFieldID "
+            + " LEFT OUTER JOIN UA_FieldTypeMaster t ON t.FieldTypeId = f.FieldTypeId ";
+
         public PageFieldDB(String mCompanyCode)
         {
             this.mCompanyCode = mCompanyCode;
@@ -54,11 +60,7 @@ namespace SpinePayCommon.DAL
             {
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
                 sb = new System.Text.StringBuilder();
-                sb.Append(" SELECT f.FieldId, f.FieldName, f.FieldCaption, f.DefaultCaption, f.TabName, f.IsActive, f.IsMendatory, ");
-                sb.Append(" f.FieldSize, f.KeyInfo, f.GridDisp, f.GridOrder, r.TabName AS RefTabName, t.FieldTypeName, t.UserDisplayName ");
-                sb.Append(" FROM UA_PageFieldMaster f ");
-                sb.Append(" LEFT OUTER JOIN UA_PageFieldMaster r ON r.FieldId = f.RefFieldID ");
-                sb.Append(" LEFT OUTER JOIN UA_FieldTypeMaster t ON t.FieldTypeId = f.FieldTypeId ");
+                sb.Append(SELECTFIELDS);
                 sb.Append(" WHERE ( f.TabName IN (" + Markers("@TabName", grp) + ") ");
                 if (isLocal)
                 {
@@ -78,8 +80,57 @@ namespace SpinePayCommon.DAL
                     sb.Append(" ORDER BY f.FieldId ");
                 }
 
+                return ReadList(sb.ToString());
+            }
+            catch (Exception ex)
+            {
+                Type type = Type.GetType(MYNAMESPACE);
+                BelvaVik.ExceptionLog("Cannot fetch page field list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The fields of the page with the code pageCode (UA_UserPageMaster.PageCode), only those
+        /// of the table tabName when it is given and, unless includeInactive, only the active
+        /// ones; in FieldId order. Null on error.
+        /// </summary>
+        public List<PageField> GetListByPage(string pageCode, string tabName, bool includeInactive)
+        {
+            try
+            {
+                PelriZa.DBCommon.GetCommand(ref mCmd1);
+                sb = new System.Text.StringBuilder();
+                sb.Append(SELECTFIELDS);
+                sb.Append(" INNER JOIN UA_UserPageMaster p ON p.PageId = f.PageId ");
+                sb.Append(" WHERE p.PageCode = ? ");
+                mCmd1.Parameters.Add("@PageCode", OleDbType.VarChar).Value = pageCode;
+                if (!includeInactive)
+                {
+                    sb.Append(" AND f.IsActive = 1 ");
+                }
+                if (!string.IsNullOrEmpty(tabName))
+                {
+                    sb.Append(" AND f.TabName = ? ");
+                    mCmd1.Parameters.Add("@TabName", OleDbType.VarChar).Value = tabName;
+                }
+                sb.Append(" ORDER BY f.FieldId ");
+                return ReadList(sb.ToString());
+            }
+            catch (Exception ex)
+            {
+                Type type = Type.GetType(MYNAMESPACE);
+                BelvaVik.ExceptionLog("Cannot fetch page field list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                return null;
+            }
+        }
+
+        private List<PageField> ReadList(string commandText)
+        {
+            try
+            {
                 List<PageField> objList = new List<PageField>();
-                dr = objDB.ExecReader(sb.ToString(), mCmd1.Parameters);
+                dr = objDB.ExecReader(commandText, mCmd1.Parameters);
                 if (dr != null)
                 {
                     while (dr.Read())
@@ -105,12 +156,6 @@ namespace SpinePayCommon.DAL
                     dr.Close();
                 }
                 return objList;
-            }
-            catch (Exception ex)
-            {
-                Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch page field list.", ex, type, BelvaVik.BelvaVikType.BOL);
-                return null;
             }
             finally
             {

@@ -1,6 +1,5 @@
 using Microsoft.VisualBasic;
 using SylaTec;
-using SylaTec.DomainModels;
 using SpineEssData;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;

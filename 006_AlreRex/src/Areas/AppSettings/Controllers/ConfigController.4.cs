@@ -5,7 +5,6 @@ using DraroTro.BO;
 using DaldeNix.BLL;
 using AlreRex.Areas.GeneralUtility.Controllers;
 using SylaTec;
-using AlreRex.BindingModels;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;

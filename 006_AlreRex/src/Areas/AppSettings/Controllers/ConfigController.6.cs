@@ -1,5 +1,4 @@
 using Microsoft.VisualBasic;
-using OpenXmlPowerTools;
 using SylaTec;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
@@ -8,8 +7,6 @@ using DraroTro.BLL;
 using DraroTro.BO;
 using DraroTro.BO.Salary;
 using DaldeNix.BLL;
-using AlreRex.Areas.AccessControl;
-using AlreRex.Controllers;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,7 +35,7 @@ namespace AlreRex.Areas.AppSettings.Controllers
       // The special labelling only applies when both SetupType is a known key and DisplayValue is
       // a known value of DicAppSetup. They are checked separately, not as one key/value pair. If
       // this check fails, the outer chain below handles the setup.
-      if (this.DicAppSetup.Keys.Contains<string>(obj.SetupType) && this.DicAppSetup.Values.Contains<string>(obj.DisplayValue))
+      if (DicAppSetup.Keys.Contains<string>(obj.SetupType) && DicAppSetup.Values.Contains<string>(obj.DisplayValue))
       {
         if (obj.DisplayValue == "Process")
         {
@@ -86,13 +83,13 @@ namespace AlreRex.Areas.AppSettings.Controllers
             // comparing exact strings, so "1" and " 1" count as different values.
             lstAddedAppSetupValues = lstAddedAppSetupValues == null ? (List<string>) null : subProcessList?.Where<SubProcess>((Func<SubProcess, bool>) (x => lstAddedAppSetupValues.Any<string>((Func<string, bool>) (y => y.Equals(Convert.ToString(x.Id)))))).Select<SubProcess, string>((Func<SubProcess, string>) (z => z.ProcessName)).ToList<string>();
             if (lstRemovedAppSetupValues != null && lstRemovedAppSetupValues.Count > 0)
-              remark = string.Format("{0} has been removed ", (object) CsharpHelper.ConvertToCommaSeperatedString((IEnumerable<string>) lstRemovedAppSetupValues));
+              remark = string.Format("{0} has been removed ", (object) CsharpHelper.ConvertToCommaSeperatedString(lstRemovedAppSetupValues));
             // When both lists are non-empty, the removed text is kept in front and joined with
             // "and". For example, removed A and added B gives "A has been removed and B has been
             // added". With no removals the first argument is "", so the sentence starts with a
             // space.
             if (lstAddedAppSetupValues != null && lstAddedAppSetupValues.Count > 0)
-              remark = string.Format("{0} {1} has been added", lstRemovedAppSetupValues == null || lstRemovedAppSetupValues.Count <= 0 ? (object) "" : (object) (remark + "and"), (object) CsharpHelper.ConvertToCommaSeperatedString((IEnumerable<string>) lstAddedAppSetupValues));
+              remark = string.Format("{0} {1} has been added", lstRemovedAppSetupValues == null || lstRemovedAppSetupValues.Count <= 0 ? (object) "" : (object) (remark + "and"), (object) CsharpHelper.ConvertToCommaSeperatedString(lstAddedAppSetupValues));
             // If nothing was added or removed, remark is still empty here and the sentence ends
             // right after SetupRemark.
             remark = string.Format("For {0} {1} {2}", (object) ForModule, (object) obj.SetupRemark, (object) remark);

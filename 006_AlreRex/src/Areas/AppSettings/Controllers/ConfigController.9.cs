@@ -8,7 +8,6 @@ using System.Web.Routing;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
 using SpinePayCommon.BO.Helpers;
-using AlreRex.Filters;
 using System.Threading.Tasks;
 
 namespace AlreRex.Areas.AppSettings.Controllers

@@ -127,7 +127,7 @@ namespace AlreRex.Areas.GeneralUtility.Controllers
         /// <summary>
         /// The constant values (ConstMast) of a table's field, e.g. ("EMPINFO", "SEX").
         /// </summary>
-        public static SelectList FillConstMasterDropDown(string tabName, string fieldName, string selectedValue = null)
+        public static SelectList FillConstMasterDropDown(string tabName, string fieldName, object selectedValue = null)
         {
             ConstantMasterManager objConstantMasterManager = new ConstantMasterManager(GetSpineUserIdentity());
             List<ConstantMaster> lstConstantMaster = objConstantMasterManager.GetList(tabName, fieldName) ?? new List<ConstantMaster>();

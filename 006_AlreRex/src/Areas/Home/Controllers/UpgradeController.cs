@@ -1,7 +1,5 @@
 using FarPoint.Web.Spread.Charting;
 using SylaTec;
-using SylaTec.Attribute;
-using SylaTec.Enum;
 using SpineDBHelper;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;

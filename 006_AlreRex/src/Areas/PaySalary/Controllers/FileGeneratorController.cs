@@ -1,11 +1,8 @@
-using DocumentFormat.OpenXml.Packaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SpineCommon.Util;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
 using AlreRex.Areas.PaySalary.Models;
-using AlreRex.Areas.WebPay.Controllers;
 using System.Collections.Generic;
 using System.Data.OleDb;
 using System.IO.Compression;

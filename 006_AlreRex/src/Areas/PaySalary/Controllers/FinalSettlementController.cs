@@ -1,7 +1,6 @@
 #region "NamespacesUsed"
 
 using FarPoint.Excel;
-using HiQPdf;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -18,6 +17,7 @@ using AlreRex.Areas.GeneralUtility.Controllers;
 using AlreRex.Models;
 using System.Text;
 using System.Data;
+using System.IO.Compression;
 
 #endregion "NamespacesUsed"
 
@@ -98,7 +98,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                 List<SpinePayCommon.BO.PaySlipFilter> lstForEachPaySlipFilter = new List<SpinePayCommon.BO.PaySlipFilter>();
                 lstForEachPaySlipFilter.Add(item);
                 
-                Dictionary<SpinePayCommon.BO.PaySlipFilter, List<SpinePayCommon.BO.MacroTemplate>> resultData = objFinalSettlementManager.GetFinalSettlementData(objSpineUserIdentity, lstMacro, lstForEachPaySlipFilter, UnpaidAmount, PaymentSalaryHead, out hasMultipleDvTable, out strError);
+                Dictionary<SpinePayCommon.BO.PaySlipFilter, List<SpinePayCommon.BO.MacroTemplate>> resultData = objFinalSettlementManager.GetFinalSettlementData(objSpineUserIdentity, lstMacro, lstForEachPaySlipFilter, UnpaidAmount, PaymentSalaryHead, ref hasMultipleDvTable, ref strError);
 
                 if (resultData != null)
                 {
@@ -181,7 +181,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             string errLogFileName = "FinalSettlementErr" + DateTime.Now.Year + DateTime.Now.Millisecond + ".txt";
             StringBuilder sbErr = new StringBuilder();
 
-            List<SpinePayCommon.BO.PaySlipFilter> lstPaySlipFilter = finalSettlementManager.GetEmployeeList(obj, out sbErr);
+            List<SpinePayCommon.BO.PaySlipFilter> lstPaySlipFilter = finalSettlementManager.GetEmployeeList(obj, ref sbErr);
             if (lstPaySlipFilter != null)
             {
                 foreach (var item in lstPaySlipFilter)

@@ -1,4 +1,3 @@
-using OpenXmlPowerTools;
 using SylaTec;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
@@ -10,7 +9,6 @@ using DaldeNix.BLL;
 using DaldeNix.BO;
 using DaldeNix.BLL.Tax;
 using AlreRex.Areas.GeneralUtility.Controllers;
-using AlreRex.Areas.PayRoll.Controllers;
 using AlreRex.Models;
 using System;
 using System.Collections.Generic;

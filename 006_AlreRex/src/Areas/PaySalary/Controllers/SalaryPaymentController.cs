@@ -38,7 +38,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             if (System.Web.HttpContext.Current.Session["SpineUserIdentity" + System.Web.HttpContext.Current.Session.SessionID] != null)
             {
                 objSpineUserIdentity = SylaTec.Validate.Decrypt_Deserialize_Object<SpinePayCommon.BO.SpineUserIdentity>(System.Web.HttpContext.Current.Session["SpineUserIdentity" + System.Web.HttpContext.Current.Session.SessionID]);
-                mGenrate = Convert.ToString(HttpContext.Current.Request["type"] ?? "");
+                mGenrate = Convert.ToString(System.Web.HttpContext.Current.Request["type"] ?? "");
                 if (System.Web.HttpContext.Current.Request.RequestContext.RouteData.Route != null)
                 {
                     string Action = System.Web.HttpContext.Current.Request.RequestContext.RouteData.GetRequiredString("action");
@@ -143,7 +143,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                 lstPaymentDetail = null;
                 objAppSetUpManager = new SpinePayCommon.BLL.AppSetUpManager(objSpineUserIdentity);
                 ShowBalAmtPayment = Convert.ToBoolean(Conversion.Val(objAppSetUpManager.GetItem("Process", "ShwBalAmtPayment")?.SetupValue ?? ""));
-                lstPaymentDetail = objSalaryPaymentManager.GetEmployeesDetail(BatchId, out FileName, out FileName1);
+                lstPaymentDetail = objSalaryPaymentManager.GetEmployeesDetail(BatchId, ref FileName, ref FileName1);
                 objPaymentMast = objSalaryPaymentManager.GetList("", "All")?.Where(x => x.BatchId == BatchId)?.FirstOrDefault();
                 if (lstPaymentDetail == null || lstPaymentDetail.Count == 0)
                 {
@@ -225,7 +225,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                     }
                 }
 
-                lstPaymentDetail = objSalaryPaymentManager.LoadAddEmployees(objGenerateStatement, objSingleSelection, isPayable, filePath, iMappingFile, out msg, out FileName);
+                lstPaymentDetail = objSalaryPaymentManager.LoadAddEmployees(objGenerateStatement, objSingleSelection, isPayable, filePath, iMappingFile, ref msg, ref FileName);
 
                 if (lstPaymentDetail == null || lstPaymentDetail.Count == 0)
                 {
@@ -337,7 +337,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                 bool flaq = false;
                 DaldeNix.BLL.SalaryPaymentManager objSalaryPaymentManager = new DaldeNix.BLL.SalaryPaymentManager(objSpineUserIdentity);
                 string exception = "";
-                flaq = objSalaryPaymentManager.ApproveRejectBatch(batchIds,type, out exception);
+                flaq = objSalaryPaymentManager.ApproveRejectBatch(batchIds,type, ref exception);
                
                 return Json(new { status = true, flaq = flaq,exception = exception }, JsonRequestBehavior.AllowGet);
             }
@@ -684,7 +684,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
 
             objFaf.PageFieldList.Add(new scbo.PageField() { FieldName = "paidin", TabName = "allowsal", FieldCaption = "mnth_year" });
 
-            DataTable dt = objRWManager.GetReportWriterData(objFaf, out msg);
+            DataTable dt = objRWManager.GetReportWriterData(objFaf, ref msg);
 
             return dt;
         }

@@ -1,5 +1,4 @@
 using RestSharp;
-using SoftwareLock;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,9 +18,6 @@ using System.Web.UI.WebControls;
 using DraroTro.BO;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
-using SylaTec.BLL;
-using SylaTec.Classes.ReportFormat;
-using SylaTec.Classes.File.PDF;
 using SpineDBHelper;
 using DaldeNix.BLL;
 using AlreRex.Areas.PaySalary.Models;
@@ -151,7 +147,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
 
                 bool blnLockedSalStruct = false;
 
-                objModel.NoOfEmployees = objSalaryStructureManager.FillSpreadMultipleSalary(FpSpreadAllEmployees, objStandardFilters, ref blnLockedSalStruct, makerCheckerType, true);
+                objModel.NoOfEmployees = objSalaryStructureManager.FillSpreadMultipleSalary(FpSpreadAllEmployees, objStandardFilters, out blnLockedSalStruct, makerCheckerType, true);
                 
                 if (objModel.NoOfEmployees > 0)
                 {
@@ -212,7 +208,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
 
             bool blnLockedSalStruct = false;
 
-            objModel.NoOfEmployees = objSalaryStructureManager.FillSpreadMultipleSalary(FpSpreadAllEmployees, objStandardFilters, ref blnLockedSalStruct, makerCheckerType, true);
+            objModel.NoOfEmployees = objSalaryStructureManager.FillSpreadMultipleSalary(FpSpreadAllEmployees, objStandardFilters, out blnLockedSalStruct, makerCheckerType, true);
 
             TempData["MakerCheckerTemp"] = objStandardFilters.ExtraFilterCond;
 

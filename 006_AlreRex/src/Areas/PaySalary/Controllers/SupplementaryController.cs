@@ -12,7 +12,6 @@ using DaldeNix.BLL;
 using DaldeNix.BLL.ReportWriter;
 using AlreRex.Areas.GeneralUtility.Controllers;
 using AlreRex.Areas.PaySalary.Models;
-using AlreRex.CustomHtmlHelpers;
 using AlreRex.Models;
 using System;
 using System.Collections.Generic;
@@ -34,13 +33,13 @@ namespace AlreRex.Areas.PaySalary.Controllers
         string mDbName = string.Empty;
         public SupplementaryController()
         {
-            if (System.Web.HttpContext.Current.Session[string.Format("SpineUserIdentity{0}", HttpContext.Current.Session.SessionID)] != null)
+            if (System.Web.HttpContext.Current.Session[string.Format("SpineUserIdentity{0}", System.Web.HttpContext.Current.Session.SessionID)] != null)
             {
-                objSpineUserIdentity = SylaTec.Validate.Decrypt_Deserialize_Object<SpineUserIdentity>(System.Web.HttpContext.Current.Session[string.Format("SpineUserIdentity{0}", HttpContext.Current.Session.SessionID)]);
+                objSpineUserIdentity = SylaTec.Validate.Decrypt_Deserialize_Object<SpineUserIdentity>(System.Web.HttpContext.Current.Session[string.Format("SpineUserIdentity{0}", System.Web.HttpContext.Current.Session.SessionID)]);
 
-                if (HttpContext.Current.Request.RequestContext.RouteData.Route != null)
+                if (System.Web.HttpContext.Current.Request.RequestContext.RouteData.Route != null)
                 {
-                    string actionName = HttpContext.Current.Request.RequestContext.RouteData.GetRequiredString("action");
+                    string actionName = System.Web.HttpContext.Current.Request.RequestContext.RouteData.GetRequiredString("action");
 
                     UserPageManager objUserPageManager = new UserPageManager(objSpineUserIdentity);
                     bool isActionDelete = false;

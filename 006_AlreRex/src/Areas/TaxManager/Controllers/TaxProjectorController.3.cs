@@ -8,8 +8,6 @@ using System.Web.Mvc;
 using FarPoint.Mvc.Spread;
 using Newtonsoft.Json;
 using SylaTec;
-using AlreRex.Areas.Import.Controllers;
-using AlreRex.Areas.LockerAdmin.Controllers;
 
 
 namespace AlreRex.Areas.TaxManager.Controllers

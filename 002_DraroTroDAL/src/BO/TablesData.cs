@@ -1,0 +1,6 @@
+namespace DraroTro.BO
+{
+    public class TablesData
+    {
+    }
+}
