@@ -389,6 +389,7 @@ namespace DaldeNix.DAL
                         dr.Close();
                     }
                 }
+                sb.Clear();
             }
         }
         #endregion

@@ -703,7 +703,7 @@ namespace DaldeNix.DAL
                                                 // could be reduced.
                                                 if (mdlEmpSal.Count > 0)
                                                 {
-                                                    objSalaryStructureDB = new SalaryStructureDB(SalaryStructure.SalaryPayType.Salary, objSpineUserIdentity);
+                                                    objSalaryStructureDB = new SalaryStructureDB(SalaryStructure.SalaryPayType.ATTEN, objSpineUserIdentity);
                                                     i = objSalaryStructureDB.SaveTrans(mdlEmpSal, objSalaryMonth.mnth_year, emp_code, objDB, "", batchId, 0);
 
                                                     #region set Loan balance as per priority deduction

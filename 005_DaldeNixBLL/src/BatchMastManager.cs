@@ -283,7 +283,7 @@ namespace DaldeNix.BLL
                 }
                 else if (obj.lstBatchTrans.Count > 0)
                 {
-                    SalaryStructureDB objSalaryStructureDB = new SalaryStructureDB(SalaryStructure.SalaryPayType.SalaryStructure, objSpineUserIdentity);
+                    SalaryStructureDB objSalaryStructureDB = new SalaryStructureDB(SalaryStructure.SalaryPayType.Atten, objSpineUserIdentity);
                     DataTable dtSalaryEntries = objSalaryStructureDB.GetList(obj.objStandardFilters, new List<string>() { "atten.emp_code", "emp_t_code", }, obj.mnth_year);
                     if (dtSalaryEntries != null)
                     {

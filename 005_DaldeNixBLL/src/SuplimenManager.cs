@@ -79,7 +79,7 @@ namespace DaldeNix.BLL
                 SpinePayCommon.DAL.AppSetUpDB appSetUpDB = new SpinePayCommon.DAL.AppSetUpDB(mCompanyCode);
                 DaldeNix.DAL.SalaryProcessDB processDB = new DaldeNix.DAL.SalaryProcessDB(mCompanyCode);
                 SalaryStructureManager objSalaryStructureManagerSupplimentary = new SalaryStructureManager(SalaryStructure.SalaryPayType.Supplimentary, objDalriTra);
-                SalaryStructureManager objSalaryStructureManagerMonthly = new SalaryStructureManager(SalaryStructure.SalaryPayType.Monthly, objDalriTra);
+                SalaryStructureManager objSalaryStructureManagerMonthly = new SalaryStructureManager(SalaryStructure.SalaryPayType.EmpPay, objDalriTra);
                 SalaryStructureManager objSalaryStructureManager = new SalaryStructureManager(SalaryStructure.SalaryPayType.Arrear, objDalriTra);
                 SalaryColumnManager objSalaryColManager = new SalaryColumnManager(objDalriTra);
                 SpinePayCommon.BLL.ColumnSetupManager objColumnSetupManager = new SpinePayCommon.BLL.ColumnSetupManager(objDalriTra);

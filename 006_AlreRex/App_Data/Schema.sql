@@ -5,77 +5,6 @@
 -- salary heads a1..a60 (earnings), d1..d60 (deductions), v1..v200 (variables) on the salary
 -- tables, tax-section limits per financial year, monthly slab and leave-rate columns.
 
-CREATE TABLE AllowSal (
-    a1 float NULL,
-    a2 float NULL,
-    a3 float NULL,
-    a4 float NULL,
-    a5 float NULL,
-    a6 float NULL,
-    a7 float NULL,
-    a8 float NULL,
-    a9 float NULL,
-    a10 float NULL,
-    a11 float NULL,
-    a12 float NULL,
-    a13 float NULL,
-    a14 float NULL,
-    a15 float NULL,
-    a16 float NULL,
-    a17 float NULL,
-    a18 float NULL,
-    a19 float NULL,
-    a20 float NULL,
-    a21 float NULL,
-    a22 float NULL,
-    a23 float NULL,
-    a24 float NULL,
-    a25 float NULL,
-    a26 float NULL,
-    a27 float NULL,
-    a28 float NULL,
-    a29 float NULL,
-    a30 float NULL,
-    a31 float NULL,
-    a32 float NULL,
-    a33 float NULL,
-    a34 float NULL,
-    a35 float NULL,
-    a36 float NULL,
-    a37 float NULL,
-    a38 float NULL,
-    a39 float NULL,
-    a40 float NULL,
-    a41 float NULL,
-    a42 float NULL,
-    a43 float NULL,
-    a44 float NULL,
-    a45 float NULL,
-    a46 float NULL,
-    a47 float NULL,
-    a48 float NULL,
-    a49 float NULL,
-    a50 float NULL,
-    a51 float NULL,
-    a52 float NULL,
-    a53 float NULL,
-    a54 float NULL,
-    a55 float NULL,
-    a56 float NULL,
-    a57 float NULL,
-    a58 float NULL,
-    a59 float NULL,
-    a60 float NULL,
-    batchid int NULL,
-    emp_code int NULL,
-    mnth_year int NULL,
-    netpaid float NULL,
-    new_basic float NULL,
-    PaidIn int NULL,
-    SupSubType nvarchar(255) NULL,
-    suptype nvarchar(255) NULL
-);
-
 CREATE TABLE AppSetUp (
     DefaultValue nvarchar(255) NULL,
     DisplayOrder int NULL,
@@ -1482,12 +1411,16 @@ CREATE TABLE BankDetail (
     BankId int NULL,
     BenefiName nvarchar(255) NULL,
     EMP_CODE int NULL,
-    TransType nvarchar(255) NULL
+    TransType nvarchar(255) NULL,
+    CardNo nvarchar(255) NULL,
+    IFSCCode nvarchar(255) NULL,
+    BranchName nvarchar(255) NULL
 );
 
 CREATE TABLE BankMaster (
     Bankid int NULL,
-    BankName nvarchar(255) NULL
+    BankName nvarchar(255) NULL,
+    IFSCCode nvarchar(255) NULL
 );
 
 CREATE TABLE BatchMast (
@@ -1784,110 +1717,6 @@ CREATE TABLE DataNo_WebNew (
     TransNo int NULL
 );
 
-CREATE TABLE DAYSSAL (
-    Batchid int NULL,
-    BRANCHID int NULL,
-    cas_leave float NULL,
-    CATEGORYID int NULL,
-    compen_leave_enjoy float NULL,
-    day_present float NULL,
-    DEPTID int NULL,
-    DESIGID int NULL,
-    DIVISIONID int NULL,
-    emp_code int NULL,
-    Freeze nvarchar(255) NULL,
-    GradeId int NULL,
-    GROUPID int NULL,
-    L1 float NULL,
-    L2 float NULL,
-    L3 float NULL,
-    L4 float NULL,
-    L5 float NULL,
-    mnth int NULL,
-    mnth_year int NULL,
-    Mode_Pay nvarchar(255) NULL,
-    month_daily nvarchar(255) NULL,
-    OthLeave float NULL,
-    paidin int NULL,
-    priv_leave float NULL,
-    Processed nvarchar(255) NULL,
-    sk_leave float NULL,
-    SupSuBType nvarchar(255) NULL,
-    SupType nvarchar(255) NULL,
-    tot_day float NULL,
-    UNITID int NULL,
-    year int NULL
-);
-
-CREATE TABLE DEDSAL (
-    BATCHID int NULL,
-    d1 float NULL,
-    d2 float NULL,
-    d3 float NULL,
-    d4 float NULL,
-    d5 float NULL,
-    d6 float NULL,
-    d7 float NULL,
-    d8 float NULL,
-    d9 float NULL,
-    d10 float NULL,
-    d11 float NULL,
-    d12 float NULL,
-    d13 float NULL,
-    d14 float NULL,
-    d15 float NULL,
-    d16 float NULL,
-    d17 float NULL,
-    d18 float NULL,
-    d19 float NULL,
-    d20 float NULL,
-    d21 float NULL,
-    d22 float NULL,
-    d23 float NULL,
-    d24 float NULL,
-    d25 float NULL,
-    d26 float NULL,
-    d27 float NULL,
-    d28 float NULL,
-    d29 float NULL,
-    d30 float NULL,
-    d31 float NULL,
-    d32 float NULL,
-    d33 float NULL,
-    d34 float NULL,
-    d35 float NULL,
-    d36 float NULL,
-    d37 float NULL,
-    d38 float NULL,
-    d39 float NULL,
-    d40 float NULL,
-    d41 float NULL,
-    d42 float NULL,
-    d43 float NULL,
-    d44 float NULL,
-    d45 float NULL,
-    d46 float NULL,
-    d47 float NULL,
-    d48 float NULL,
-    d49 float NULL,
-    d50 float NULL,
-    d51 float NULL,
-    d52 float NULL,
-    d53 float NULL,
-    d54 float NULL,
-    d55 float NULL,
-    d56 float NULL,
-    d57 float NULL,
-    d58 float NULL,
-    d59 float NULL,
-    d60 float NULL,
-    EMP_CODE int NULL,
-    mnth_year int NULL,
-    PaidIn int NULL,
-    SupSubType nvarchar(255) NULL,
-    SupType nvarchar(255) NULL
-);
-
 CREATE TABLE DeptTrf (
     DeptId int NULL,
     emp_code int NULL,
@@ -2070,7 +1899,8 @@ CREATE TABLE empinfo (
     UnitFlagVal int NULL,
     unitid int NULL,
     webflag int NULL,
-    WklyOff nvarchar(255) NULL
+    WklyOff nvarchar(255) NULL,
+    AccountCode nvarchar(255) NULL
 );
 
 CREATE TABLE EmpInfo_Int (
@@ -6571,6 +6401,7 @@ CREATE TABLE user_info (
     Gstn nvarchar(255) NULL,
     IsDefault int NULL,
     IsRetire tinyint NULL,
+    Logo1 nvarchar(255) NULL,
     MaxBud float NULL,
     MSME_Attachment nvarchar(255) NULL,
     msme_no nvarchar(30) NULL,
@@ -6585,6 +6416,7 @@ CREATE TABLE user_info (
     pin_code nvarchar(255) NULL,
     PTREG_Attachment nvarchar(255) NULL,
     PTRegNo nvarchar(255) NULL,
+    StateName nvarchar(255) NULL,
     stdcode nvarchar(255) NULL,
     T_Address nvarchar(255) NULL,
     T_Area nvarchar(255) NULL,
@@ -6611,211 +6443,77 @@ CREATE TABLE UserLog (
     UserId int NULL
 );
 
-CREATE TABLE VARSAL (
-    Batchid int NULL,
-    emp_code int NULL,
-    mnth_year int NULL,
-    PaidIn int NULL,
-    SupSubType nvarchar(255) NULL,
-    SupType nvarchar(255) NULL,
-    v1 float NULL,
-    v2 float NULL,
-    v3 float NULL,
-    v4 float NULL,
-    v5 float NULL,
-    v6 float NULL,
-    v7 float NULL,
-    v8 float NULL,
-    v9 float NULL,
-    v10 float NULL,
-    v11 float NULL,
-    v12 float NULL,
-    v13 float NULL,
-    v14 float NULL,
-    v15 float NULL,
-    v16 float NULL,
-    v17 float NULL,
-    v18 float NULL,
-    v19 float NULL,
-    v20 float NULL,
-    v21 float NULL,
-    v22 float NULL,
-    v23 float NULL,
-    v24 float NULL,
-    v25 float NULL,
-    v26 float NULL,
-    v27 float NULL,
-    v28 float NULL,
-    v29 float NULL,
-    v30 float NULL,
-    v31 float NULL,
-    v32 float NULL,
-    v33 float NULL,
-    v34 float NULL,
-    v35 float NULL,
-    v36 float NULL,
-    v37 float NULL,
-    v38 float NULL,
-    v39 float NULL,
-    v40 float NULL,
-    v41 float NULL,
-    v42 float NULL,
-    v43 float NULL,
-    v44 float NULL,
-    v45 float NULL,
-    v46 float NULL,
-    v47 float NULL,
-    v48 float NULL,
-    v49 float NULL,
-    v50 float NULL,
-    v51 float NULL,
-    v52 float NULL,
-    v53 float NULL,
-    v54 float NULL,
-    v55 float NULL,
-    v56 float NULL,
-    v57 float NULL,
-    v58 float NULL,
-    v59 float NULL,
-    v60 float NULL,
-    v61 float NULL,
-    v62 float NULL,
-    v63 float NULL,
-    v64 float NULL,
-    v65 float NULL,
-    v66 float NULL,
-    v67 float NULL,
-    v68 float NULL,
-    v69 float NULL,
-    v70 float NULL,
-    v71 float NULL,
-    v72 float NULL,
-    v73 float NULL,
-    v74 float NULL,
-    v75 float NULL,
-    v76 float NULL,
-    v77 float NULL,
-    v78 float NULL,
-    v79 float NULL,
-    v80 float NULL,
-    v81 float NULL,
-    v82 float NULL,
-    v83 float NULL,
-    v84 float NULL,
-    v85 float NULL,
-    v86 float NULL,
-    v87 float NULL,
-    v88 float NULL,
-    v89 float NULL,
-    v90 float NULL,
-    v91 float NULL,
-    v92 float NULL,
-    v93 float NULL,
-    v94 float NULL,
-    v95 float NULL,
-    v96 float NULL,
-    v97 float NULL,
-    v98 float NULL,
-    v99 float NULL,
-    v100 float NULL,
-    v101 float NULL,
-    v102 float NULL,
-    v103 float NULL,
-    v104 float NULL,
-    v105 float NULL,
-    v106 float NULL,
-    v107 float NULL,
-    v108 float NULL,
-    v109 float NULL,
-    v110 float NULL,
-    v111 float NULL,
-    v112 float NULL,
-    v113 float NULL,
-    v114 float NULL,
-    v115 float NULL,
-    v116 float NULL,
-    v117 float NULL,
-    v118 float NULL,
-    v119 float NULL,
-    v120 float NULL,
-    v121 float NULL,
-    v122 float NULL,
-    v123 float NULL,
-    v124 float NULL,
-    v125 float NULL,
-    v126 float NULL,
-    v127 float NULL,
-    v128 float NULL,
-    v129 float NULL,
-    v130 float NULL,
-    v131 float NULL,
-    v132 float NULL,
-    v133 float NULL,
-    v134 float NULL,
-    v135 float NULL,
-    v136 float NULL,
-    v137 float NULL,
-    v138 float NULL,
-    v139 float NULL,
-    v140 float NULL,
-    v141 float NULL,
-    v142 float NULL,
-    v143 float NULL,
-    v144 float NULL,
-    v145 float NULL,
-    v146 float NULL,
-    v147 float NULL,
-    v148 float NULL,
-    v149 float NULL,
-    v150 float NULL,
-    v151 float NULL,
-    v152 float NULL,
-    v153 float NULL,
-    v154 float NULL,
-    v155 float NULL,
-    v156 float NULL,
-    v157 float NULL,
-    v158 float NULL,
-    v159 float NULL,
-    v160 float NULL,
-    v161 float NULL,
-    v162 float NULL,
-    v163 float NULL,
-    v164 float NULL,
-    v165 float NULL,
-    v166 float NULL,
-    v167 float NULL,
-    v168 float NULL,
-    v169 float NULL,
-    v170 float NULL,
-    v171 float NULL,
-    v172 float NULL,
-    v173 float NULL,
-    v174 float NULL,
-    v175 float NULL,
-    v176 float NULL,
-    v177 float NULL,
-    v178 float NULL,
-    v179 float NULL,
-    v180 float NULL,
-    v181 float NULL,
-    v182 float NULL,
-    v183 float NULL,
-    v184 float NULL,
-    v185 float NULL,
-    v186 float NULL,
-    v187 float NULL,
-    v188 float NULL,
-    v189 float NULL,
-    v190 float NULL,
-    v191 float NULL,
-    v192 float NULL,
-    v193 float NULL,
-    v194 float NULL,
-    v195 float NULL,
-    v196 float NULL,
-    v197 float NULL,
-    v198 float NULL,
-    v199 float NULL,
-    v200 float NULL
-);
+-- Views: the names the code reads as tables over the processed pay (overrides.json "_views").
+
+-- DAYSSAL: days, leave and organisation of each processed pay row: the month's salary (atten, SupType/SupSubType 'P') and the supplementary and arrears rows (Suplimen, SupType 'S'/'A'); payslip, Form16, TDS, report writer base table
+GO
+CREATE VIEW DAYSSAL AS
+SELECT emp_code, mnth, year, mnth_year, PaidIn, BatchId, 'P' AS SupType, 'P' AS SupSubType, Processed, GradeId, BranchId, DeptId, DesigId, DivisionId, UnitId, CategoryId, GroupId, CurrencyId, Mode_Pay, month_daily, Freeze, tot_day, day_present, day_paid, day_absent, wkly_off, paid_holiday, leave_wo_pay, sk_leave, priv_leave, cas_leave, compen_leave_enjoy, compen_leave_accrued, OthLeave, L1, L2, L3, L4, L5, sk_increm, priv_increm, cas_increm, compen_increm, OthIncrement, L1_increm, L2_increm, L3_increm, L4_increm, L5_increm, skench, plench, clench, coench, otench, L1_ench, L2_ench, L3_ench, L4_ench, L5_ench
+FROM atten
+UNION ALL
+SELECT emp_code, mnth, year, mnth_year, PaidIn, BatchId, SupType, SupSubType, Processed, GradeId, BranchId, DeptId, DesigId, DivisionId, UnitId, CategoryId, GroupId, CurrencyId, Mode_Pay, month_daily, Freeze, tot_day, day_present, day_paid, day_absent, wkly_off, paid_holiday, leave_wo_pay, sk_leave, priv_leave, cas_leave, compen_leave_enjoy, compen_leave_accrued, OthLeave, L1, L2, L3, L4, L5, sk_increm, priv_increm, cas_increm, compen_increm, OthIncrement, L1_increm, L2_increm, L3_increm, L4_increm, L5_increm, skench, plench, clench, coench, otench, L1_ench, L2_ench, L3_ench, L4_ench, L5_ench
+FROM Suplimen;
+
+-- ALLOWSAL: earnings of the same rows
+GO
+CREATE VIEW ALLOWSAL AS
+SELECT emp_code, mnth_year, PaidIn, BatchId, 'P' AS SupType, 'P' AS SupSubType, new_basic, net_sal, NetPaid, a1, a2, a3, a4, a5, a6, a7, a8, a9, a10, a11, a12, a13, a14, a15, a16, a17, a18, a19, a20, a21, a22, a23, a24, a25, a26, a27, a28, a29, a30, a31, a32, a33, a34, a35, a36, a37, a38, a39, a40, a41, a42, a43, a44, a45, a46, a47, a48, a49, a50, a51, a52, a53, a54, a55, a56, a57, a58, a59, a60
+FROM atten
+UNION ALL
+SELECT emp_code, mnth_year, PaidIn, BatchId, SupType, SupSubType, new_basic, net_sal, NetPaid, a1, a2, a3, a4, a5, a6, a7, a8, a9, a10, a11, a12, a13, a14, a15, a16, a17, a18, a19, a20, a21, a22, a23, a24, a25, a26, a27, a28, a29, a30, a31, a32, a33, a34, a35, a36, a37, a38, a39, a40, a41, a42, a43, a44, a45, a46, a47, a48, a49, a50, a51, a52, a53, a54, a55, a56, a57, a58, a59, a60
+FROM Suplimen;
+
+-- DEDSAL: deductions of the same rows
+GO
+CREATE VIEW DEDSAL AS
+SELECT emp_code, mnth_year, PaidIn, BatchId, 'P' AS SupType, 'P' AS SupSubType, d1, d2, d3, d4, d5, d6, d7, d8, d9, d10, d11, d12, d13, d14, d15, d16, d17, d18, d19, d20, d21, d22, d23, d24, d25, d26, d27, d28, d29, d30, d31, d32, d33, d34, d35, d36, d37, d38, d39, d40, d41, d42, d43, d44, d45, d46, d47, d48, d49, d50, d51, d52, d53, d54, d55, d56, d57, d58, d59, d60
+FROM atten
+UNION ALL
+SELECT emp_code, mnth_year, PaidIn, BatchId, SupType, SupSubType, d1, d2, d3, d4, d5, d6, d7, d8, d9, d10, d11, d12, d13, d14, d15, d16, d17, d18, d19, d20, d21, d22, d23, d24, d25, d26, d27, d28, d29, d30, d31, d32, d33, d34, d35, d36, d37, d38, d39, d40, d41, d42, d43, d44, d45, d46, d47, d48, d49, d50, d51, d52, d53, d54, d55, d56, d57, d58, d59, d60
+FROM Suplimen;
+
+-- VARSAL: variables of the same rows
+GO
+CREATE VIEW VARSAL AS
+SELECT emp_code, mnth_year, PaidIn, BatchId, 'P' AS SupType, 'P' AS SupSubType, v1, v2, v3, v4, v5, v6, v7, v8, v9, v10, v11, v12, v13, v14, v15, v16, v17, v18, v19, v20, v21, v22, v23, v24, v25, v26, v27, v28, v29, v30, v31, v32, v33, v34, v35, v36, v37, v38, v39, v40, v41, v42, v43, v44, v45, v46, v47, v48, v49, v50, v51, v52, v53, v54, v55, v56, v57, v58, v59, v60, v61, v62, v63, v64, v65, v66, v67, v68, v69, v70, v71, v72, v73, v74, v75, v76, v77, v78, v79, v80, v81, v82, v83, v84, v85, v86, v87, v88, v89, v90, v91, v92, v93, v94, v95, v96, v97, v98, v99, v100, v101, v102, v103, v104, v105, v106, v107, v108, v109, v110, v111, v112, v113, v114, v115, v116, v117, v118, v119, v120, v121, v122, v123, v124, v125, v126, v127, v128, v129, v130, v131, v132, v133, v134, v135, v136, v137, v138, v139, v140, v141, v142, v143, v144, v145, v146, v147, v148, v149, v150, v151, v152, v153, v154, v155, v156, v157, v158, v159, v160, v161, v162, v163, v164, v165, v166, v167, v168, v169, v170, v171, v172, v173, v174, v175, v176, v177, v178, v179, v180, v181, v182, v183, v184, v185, v186, v187, v188, v189, v190, v191, v192, v193, v194, v195, v196, v197, v198, v199, v200
+FROM atten
+UNION ALL
+SELECT emp_code, mnth_year, PaidIn, BatchId, SupType, SupSubType, v1, v2, v3, v4, v5, v6, v7, v8, v9, v10, v11, v12, v13, v14, v15, v16, v17, v18, v19, v20, v21, v22, v23, v24, v25, v26, v27, v28, v29, v30, v31, v32, v33, v34, v35, v36, v37, v38, v39, v40, v41, v42, v43, v44, v45, v46, v47, v48, v49, v50, v51, v52, v53, v54, v55, v56, v57, v58, v59, v60, v61, v62, v63, v64, v65, v66, v67, v68, v69, v70, v71, v72, v73, v74, v75, v76, v77, v78, v79, v80, v81, v82, v83, v84, v85, v86, v87, v88, v89, v90, v91, v92, v93, v94, v95, v96, v97, v98, v99, v100, v101, v102, v103, v104, v105, v106, v107, v108, v109, v110, v111, v112, v113, v114, v115, v116, v117, v118, v119, v120, v121, v122, v123, v124, v125, v126, v127, v128, v129, v130, v131, v132, v133, v134, v135, v136, v137, v138, v139, v140, v141, v142, v143, v144, v145, v146, v147, v148, v149, v150, v151, v152, v153, v154, v155, v156, v157, v158, v159, v160, v161, v162, v163, v164, v165, v166, v167, v168, v169, v170, v171, v172, v173, v174, v175, v176, v177, v178, v179, v180, v181, v182, v183, v184, v185, v186, v187, v188, v189, v190, v191, v192, v193, v194, v195, v196, v197, v198, v199, v200
+FROM Suplimen;
+
+-- DAYSSAL_PROC: report writer's separate regular/supplementary/arrears columns
+GO
+CREATE VIEW DAYSSAL_PROC AS SELECT * FROM DAYSSAL WHERE SupType = 'P';
+
+GO
+CREATE VIEW ALLOWSAL_PROC AS SELECT * FROM ALLOWSAL WHERE SupType = 'P';
+
+GO
+CREATE VIEW DEDSAL_PROC AS SELECT * FROM DEDSAL WHERE SupType = 'P';
+
+GO
+CREATE VIEW VARSAL_PROC AS SELECT * FROM VARSAL WHERE SupType = 'P';
+
+GO
+CREATE VIEW DAYSSAL_SUP AS SELECT * FROM DAYSSAL WHERE SupType = 'S';
+
+GO
+CREATE VIEW ALLOWSAL_SUP AS SELECT * FROM ALLOWSAL WHERE SupType = 'S';
+
+GO
+CREATE VIEW DEDSAL_SUP AS SELECT * FROM DEDSAL WHERE SupType = 'S';
+
+GO
+CREATE VIEW VARSAL_SUP AS SELECT * FROM VARSAL WHERE SupType = 'S';
+
+GO
+CREATE VIEW DAYSSAL_ARR AS SELECT * FROM DAYSSAL WHERE SupType = 'A';
+
+GO
+CREATE VIEW ALLOWSAL_ARR AS SELECT * FROM ALLOWSAL WHERE SupType = 'A';
+
+GO
+CREATE VIEW DEDSAL_ARR AS SELECT * FROM DEDSAL WHERE SupType = 'A';
+
+GO
+CREATE VIEW VARSAL_ARR AS SELECT * FROM VARSAL WHERE SupType = 'A';

@@ -141,7 +141,7 @@ INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRe
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('CalTDSArrears', 'Process', '0', '0', 'Cal TDSArrears', NULL, 3, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('CalculatePTaxWhileArrear', 'Process', '0', '0', 'Calculate PTax While Arrear', NULL, 4, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('ConsiderStructureForArrear', 'Process', '0', '0', 'Consider Latest Salary Structure While Calculating Arrear(s)', NULL, 5, 1, 1);
-INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('ConsiderTotalDaysforMonth', 'Process', '0', '0', 'Consider Total Daysfor Month', NULL, 6, 1, 1);
+INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('ConsiderTotalDaysforMonth', 'Process', '1', '1', 'Consider Total Daysfor Month', NULL, 6, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DedPriBasedOn', 'Process', '', '', 'Ded Pri Based On', NULL, 7, 1, 0);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DedPriority', 'Process', '0', '0', 'Ded Priority', NULL, 8, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DefaultDaysZeroForAttendance', 'Process', '0', '0', 'Consider Default (Day Present/Day Paid/Weekly Off/Paid Holiday) Days As 0 while populating salary days data', NULL, 9, 1, 1);
@@ -216,3 +216,68 @@ INSERT INTO col_mast (GradeId, gr_code, col_code, col_name, col_amt, f_slab, f_s
 
 INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, br_code, deptId, dept, DesigId, desig, DO_BIRTH, do_join, sex, EmpStatus, Checker, Freeze, mode, ticket_no, esic_flag, pf_flag, lab_flag, pf_noncont, webflag) VALUES (1, 'E0001', 'First Employee', 1, 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 'Manager', '1990-01-15', '2024-04-01', 'M', 'E', 'Y', 'N', 'Bank', 1, 0, 0, 0, 0, 0);
 INSERT INTO EmpPay (emp_code, SlipSrNo, SlipType, month_daily, GradeId, gr_code, BranchId, br_code, DeptId, dept, desigid, ticket_no, Mode_Pay, Freeze, basic, new_basic, a1, a2, d1, d2, net_sal, NetPaid, WebFlag, RedProc, P_Count) VALUES (1, 1, 'M', 'M', 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 1, 'Bank', 'N', 30000, 30000, 12000, 8000, 1800, 200, 48000, 48000, 0, 0, 0);
+
+INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (901, 'grade', 'Grade', 'Grade', 'empgrade', 1, 0);
+INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (902, 'branch', 'Branch', 'Branch', 'empbranch', 1, 0);
+INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (903, 'dept', 'Department', 'Department', 'empdept', 1, 0);
+INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (904, 'designame', 'Designation', 'Designation', 'desigmaster', 1, 0);
+INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (905, 'divisionName', 'Division', 'Division', 'divisionmaster', 1, 0);
+INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (906, 'unitname', 'Unit', 'Unit', 'empunit', 1, 0);
+INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (907, 'categoryname', 'Category', 'Category', 'empcategory', 1, 0);
+INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (908, 'groupname', 'Group', 'Group', 'empgroup', 1, 0);
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (901, 'user_info', 'Company');
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (902, 'UA_UserMaster', 'Users');
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (903, 'Merge Master', 'Merge Masters');
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (904, 'pfnominee', 'Nominee Report');
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (905, 'emp_ctc', 'Employee CTC');
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (906, 'leave_report', 'Leave Report');
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (907, 'leave_utility', 'Leave Utility');
+INSERT INTO ConstMast (TabName, FieldName, ItemVal, ItemText) VALUES ('EMPINFO', 'SEX', 'M', 'Male');
+INSERT INTO ConstMast (TabName, FieldName, ItemVal, ItemText) VALUES ('EMPINFO', 'SEX', 'F', 'Female');
+INSERT INTO ConstMast (TabName, FieldName, ItemVal, ItemText) VALUES ('EMPINFO', 'MODE', 'B', 'Bank');
+INSERT INTO ConstMast (TabName, FieldName, ItemVal, ItemText) VALUES ('EMPINFO', 'MODE', 'C', 'Cash');
+INSERT INTO ConstMast (TabName, FieldName, ItemVal, ItemText) VALUES ('EMPINFO', 'MARITAL_STATUS', 'S', 'Single');
+INSERT INTO ConstMast (TabName, FieldName, ItemVal, ItemText) VALUES ('EMPINFO', 'MARITAL_STATUS', 'M', 'Married');
+INSERT INTO leave_info (gradeid, gr_code, cal, y_sk_leave, y_priv_leave, y_cas_leave, y_compen_leave, y_oth_leave, y_l1_leave, y_l2_leave, y_l3_leave, y_l4_leave, y_l5_leave) VALUES (1, 'Staff', 0, 7, 15, 7, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO NomineeInfo (emp_code, NomineeType, NomineeName, NomineeRel, NomineeBirthDate, NomineePer, NomineeAddress) VALUES (1, 'PF', 'Asha Devi', 'Mother', '1965-03-10', '100', 'Pune');
+
+-- Issue 10 screens (payslip, final settlement, JV, salary payment, Form 12BAA): the employee's salary of
+-- December 2026 as the salary process leaves it (batch 1; EmpPayHis; atten, which the views DAYSSAL, ALLOWSAL, DEDSAL show), and the
+-- attendance row (atten) that marks the month processed, and the macros the shipped templates (Templates/PaySlip, FinalSettlement, Form12BAA) name.
+INSERT INTO BatchMast (batchId, BatchCode, BatchFor, Batchsrno, mnth_year, Remark, Date_of_process, FromDate, ToDate, TotalEmps, SettledEmp, Userid, Emp_codes, GradeIds) VALUES (1, 'P_Dec_2026_1', 0, 1, 202612, 'December 2026', '2026-12-31', '2026-12-01', '2026-12-31', 1, 0, 1, '1', '1');
+INSERT INTO EmpPayHis (emp_code, mnth_year, mnth, year, PaidIn, BatchId, SlipSrNo, SlipType, month_daily, GradeId, gr_code, BranchId, br_code, DeptId, dept, desigid, ticket_no, Mode_Pay, Freeze, basic, new_basic, a1, a2, d1, d2, net_sal, NetPaid, tot_day, day_present, day_paid, processed, SupType, SupSubType, WebFlag, RedProc, P_Count) VALUES (1, 202612, 12, 2026, 202612, 1, 1, 'M', 'M', 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 1, 'Bank', 'N', 30000, 30000, 12000, 8000, 1800, 200, 48000, 48000, 31, 31, 31, 'Y', 'P', 'P', 0, 0, 0);
+INSERT INTO atten (emp_code, mnth_year, mnth, year, PaidIn, BatchId, gradeid, gr_code, BranchId, DeptId, desigid, ticket_no, Mode_Pay, month_daily, Freeze, basic, new_basic, a1, a2, d1, d2, net_sal, NetPaid, tot_day, day_present, day_paid, processed, SupType, SupSubType, WebFlag, RedProc, P_Count) VALUES (1, 202612, 12, 2026, 202612, 1, 1, 'Staff', 1, 1, 1, 1, 'Bank', 'M', 'N', 30000, 30000, 12000, 8000, 1800, 200, 48000, 48000, 31, 31, 31, 'Y', 'P', 'P', 0, 0, 0);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('PaySlip', '@@emp_code', 'EMPINFO', 'emp_code', 'emp_code', 'MASTER', 0, 0);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('PaySlip', '@@EmpCode', 'EMPINFO', 'emp_t_code', 'Employee Code', 'MASTER', 1, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('PaySlip', '@@EmpName', 'EMPINFO', 'emp_name', 'Employee Name', 'MASTER', 2, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('PaySlip', '@@ForMonth', 'DAYSSAL', 'PaidIn', 'For Month', 'MASTER', 3, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('PaySlip', '@@Grade', 'EMPGRADE', 'grade', 'Grade', 'MASTER', 4, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('PaySlip', '@@AllowTab', NULL, NULL, 'Earnings', NULL, 5, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('PaySlip', '@@DedTab', NULL, NULL, 'Deductions', NULL, 6, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('Form12BAA', '@@emp_t_code', 'empinfo', 'emp_t_code', 'Employee Code', 'MASTER', 1, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('Form12BAA', '@@EmpName', 'empinfo', 'emp_name', 'Employee Name', 'MASTER', 2, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('Form12BAA', '@@Form12BAAData', NULL, NULL, 'Form 12BA table', NULL, 3, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('Form12BAA', '@@fn_year', NULL, NULL, 'Financial Year', NULL, 4, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('Form12BAA', '@@place', NULL, NULL, 'Place', NULL, 5, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('Form12BAA', '@@date', NULL, NULL, 'Date', NULL, 6, 1);
+INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('Form12BAA', '@@SignImage', NULL, NULL, 'Signature', NULL, 7, 1);
+INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('EMPPAY', 'SAL_TYPE', 'Net Paid', '1');
+INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('EMPPAY', 'SAL_TYPE', 'Net Salary', '2');
+INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('EMPPAY', 'SAL_TYPE', 'Non Salary', '3');
+INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('GratuitySlab_UAE', 'ContractType', 'Limited', '1');
+INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('GratuitySlab_UAE', 'ContractType', 'Unlimited', '2');
+INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('GratuitySlab_UAE', 'ExitType', 'Resignation', '1');
+INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('GratuitySlab_UAE', 'ExitType', 'Termination', '2');
+-- The gratuity slab list reads the same contract and exit types under EmpInfo_Int, and the two countries the slab screen offers.
+INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('EmpInfo_Int', 'ContractType_UAE', 'Limited', '1');
+INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('EmpInfo_Int', 'ContractType_UAE', 'Unlimited', '2');
+INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('EmpInfo_Int', 'ExitType_UAE', 'Resignation', '1');
+INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('EmpInfo_Int', 'ExitType_UAE', 'Termination', '2');
+INSERT INTO CountryMaster (CountryId, CountryName) VALUES (1, 'India');
+INSERT INTO CountryMaster (CountryId, CountryName) VALUES (2, 'UAE');
+INSERT INTO BankDetail (EMP_CODE, ACCBASETYPE, BankId, BenefiName, TransType, CardNo, IFSCCode, BranchName) VALUES (1, 0, 0, 'First Employee', 'NEFT', '123456789012', 'ABCD0000001', 'Main Branch');
+-- Pages of issue 10 that no filter attribute names, linked from the menu page.
+INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (210, 'Gratuity Slabs', 'PaySalary', 'GratuitySlab_UAE', 'List', '', 'Y');
+INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (211, 'Final Settlement Projection', 'PaySalary', 'FinalSettlement', 'Projection', '', 'Y');
+INSERT INTO UA_GroupMenuRights (GroupId, MenuId, AllowAdd, AllowEdit, AllowDel, AllowView, AllowPrint) VALUES (1, 210, 1, 1, 1, 1, 1);
+INSERT INTO UA_GroupMenuRights (GroupId, MenuId, AllowAdd, AllowEdit, AllowDel, AllowView, AllowPrint) VALUES (1, 211, 1, 1, 1, 1, 1);

@@ -21,6 +21,7 @@ class Session
     int packetSize = 4096;
     bool fmtOnly;
     long transaction;
+    bool wrote;     // the open transaction has written (or made a save point): it keeps SQLite's write lock and snapshot
 
     public Session(TcpClient client, string dbPath)
     {
@@ -203,7 +204,8 @@ class Session
             switch (request)
             {
                 case 5:                                              // TM_BEGIN_XACT
-                    Exec("BEGIN IMMEDIATE");
+                    Exec("BEGIN");                                   // deferred: the write lock is taken at the first write
+                    wrote = false;
                     transaction = Interlocked.Increment(ref lastTransaction);
                     w.EnvChangeBytes(8, BitConverter.GetBytes(transaction), none);
                     break;
@@ -219,6 +221,7 @@ class Session
                     break;
                 case 9:                                              // TM_SAVE_XACT
                     Exec($"SAVEPOINT \"{r.BVarChar()}\"");
+                    wrote = true;
                     break;
                 default:
                     Fail(w, 0xFD, $"Transaction request {request} is not supported by the SQL Server stand-in.");
@@ -272,6 +275,12 @@ class Session
 
     bool Statement(sqlite3_stmt stmt, Dictionary<string, object> pars, bool schemaOnly, int doneToken, TdsWriter w)
     {
+        // READ COMMITTED, as SQL Server's default: until a transaction writes, each statement starts
+        // it on the latest committed data (a new read snapshot), so a write of another connection
+        // in the meantime is seen, and the first write takes the lock afresh (waiting for it)
+        // instead of failing on a stale snapshot. Once it has written, nobody else can commit.
+        if (raw.sqlite3_get_autocommit(h) != 0) wrote = false;
+        else if (!wrote) { Exec("COMMIT"); Exec("BEGIN"); }
         for (int i = 1; i <= raw.sqlite3_bind_parameter_count(stmt); i++)
         {
             string name = raw.sqlite3_bind_parameter_name(stmt, i).utf8_to_string();
@@ -284,7 +293,10 @@ class Session
         if (ncol == 0)
         {
             if (!schemaOnly && (rc = raw.sqlite3_step(stmt)) != raw.SQLITE_DONE && rc != raw.SQLITE_ROW) return Fail(w, doneToken, Error(), Number());
-            string verb = raw.sqlite3_sql(stmt).utf8_to_string().TrimStart().Split(' ', '\t', '\r', '\n')[0].ToUpperInvariant();
+            if (!schemaOnly && raw.sqlite3_stmt_readonly(stmt) == 0) wrote = true;
+            string text = raw.sqlite3_sql(stmt).utf8_to_string();
+            string verb = text.TrimStart().Split(' ', '\t', '\r', '\n')[0].ToUpperInvariant();
+            if (verb is "CREATE" or "ALTER" && !schemaOnly && TSql.TableOf(text) is string table) TSql.ConvertOnWrite(h, table);
             int curCmd = verb switch { "INSERT" => 0xC3, "UPDATE" => 0xC5, "DELETE" => 0xC4, _ => 0 };
             if (curCmd != 0 && !schemaOnly) w.Done(doneToken, 0x11, curCmd, raw.sqlite3_changes(h));
             else w.Done(doneToken, 0x01, 0, 0);
@@ -308,6 +320,7 @@ class Session
                 rows.Add(row);
             }
             if (rc != raw.SQLITE_DONE) return Fail(w, doneToken, Error(), Number());
+            if (raw.sqlite3_stmt_readonly(stmt) == 0) wrote = true;
         }
         var cols = new Column[ncol];
         try
@@ -351,6 +364,8 @@ class Session
         raw.SQLITE_CONSTRAINT_PRIMARYKEY or raw.SQLITE_CONSTRAINT_UNIQUE => 2627,
         raw.SQLITE_CONSTRAINT_NOTNULL => 515,
         raw.SQLITE_CONSTRAINT_FOREIGNKEY => 547,
+        raw.SQLITE_CONSTRAINT_TRIGGER => 8114,                   // TSql.ConvertOnWrite refusing text for a numeric column
+        int code when (code & 0xFF) == raw.SQLITE_BUSY => 1222,  // lock request time out period exceeded
         _ => 50000
     };
 }

@@ -3,7 +3,9 @@
 // only what a function cannot do is rewritten in the statement text (outside string literals).
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
+using SQLitePCL;
 
 namespace SqlServerStandIn;
 
@@ -79,6 +81,7 @@ static class TSql
         if (v is long l) return l;
         if (v is double d) return (long)Math.Truncate(d);
         string s = ToText(v).Trim();
+        if (s == "") return 0;                                  // CAST('' AS int) is 0
         if (long.TryParse(s, NumberStyles.Integer, Inv, out l)) return l;
         throw new FormatException($"Conversion failed when converting the nvarchar value '{s}' to data type {type}.");
     }
@@ -88,10 +91,12 @@ static class TSql
         if (v is long l) return l;
         if (v is double d) return d;
         string s = ToText(v).Trim();
+        if (s == "") return 0;                                  // CAST('' AS float) is 0, and so for bit
         if (double.TryParse(s, NumberStyles.Float, Inv, out d)) return d;
         throw new FormatException($"Error converting data type nvarchar to numeric ('{s}').");
     }
 
+    /// <summary>Decimal/numeric refuse blank text (money takes it as 0, see Money).</summary>
     public static decimal ToDecimal(object v)
     {
         if (v is long l) return l;
@@ -101,6 +106,9 @@ static class TSql
         throw new FormatException($"Error converting data type nvarchar to numeric ('{s}').");
     }
 
+    /// <summary>CAST('' AS money) is 0.</summary>
+    public static decimal ToMoney(object v) => v is string s && s.Trim() == "" ? 0m : ToDecimal(v);
+
     static readonly string[] DateFormats = { "yyyy-MM-dd", "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm:ss.FFFFFFF", "yyyy-MM-ddTHH:mm:ss.FFFFFFF", "yyyyMMdd", "yyyy-MM-dd HH:mm" };
 
     public static DateTime ToDate(object v, long style = -1)
@@ -108,10 +116,73 @@ static class TSql
         if (v is DateTime dt) return dt;
         if (v is long || v is double) return Tds.Epoch1900.AddDays(ToDouble(v)); // T-SQL: number = days since 1900-01-01
         string s = ToText(v).Trim();
+        if (s == "") return Tds.Epoch1900;                      // CAST('' AS datetime) is 1900-01-01
         if (style is 103 or 104 or 105 && DateTime.TryParseExact(s, new[] { "dd/MM/yyyy", "dd.MM.yyyy", "dd-MM-yyyy", "dd/MM/yyyy HH:mm:ss" }, Inv, DateTimeStyles.None, out dt)) return dt;
         if (DateTime.TryParseExact(s, DateFormats, Inv, DateTimeStyles.None, out dt)) return dt;
         if (DateTime.TryParse(s, Inv, DateTimeStyles.None, out dt)) return dt;
         throw new FormatException($"Conversion failed when converting date and/or time from character string ('{s}').");
+    }
+
+    // ---------------------------------------------------------------- conversion on write
+
+    /// <summary>SQL Server converts what is written into a column to the column's type; SQLite keeps
+    /// text that is not a number as text. The code writes blank text ('' or spaces) into numeric and
+    /// date columns, which SQL Server stores as 0 (int, bit, float, money types) or 1900-01-01
+    /// (datetime, smalldatetime) and refuses for decimal/numeric. Two triggers on the table, after
+    /// INSERT and after UPDATE of those columns, do the same to the row just written. Made again
+    /// whenever the table is created or altered; a table without such columns gets none.</summary>
+    public static void ConvertOnWrite(sqlite3 h, string table)
+    {
+        var set = new List<(string column, string value)>();
+        var refuse = new List<string>();
+        string schema = "main";                             // a trigger is made in its table's database
+        raw.sqlite3_prepare_v2(h, "SELECT schema FROM pragma_table_list(?) WHERE schema <> 'temp'", out sqlite3_stmt where);
+        using (where)
+        {
+            raw.sqlite3_bind_text(where, 1, table);
+            if (raw.sqlite3_step(where) == raw.SQLITE_ROW) schema = raw.sqlite3_column_text(where, 0).utf8_to_string();
+        }
+        raw.sqlite3_prepare_v2(h, "SELECT name, type FROM pragma_table_info(?)", out sqlite3_stmt columns);
+        using (columns)
+        {
+            raw.sqlite3_bind_text(columns, 1, table);
+            while (raw.sqlite3_step(columns) == raw.SQLITE_ROW)
+            {
+                string column = raw.sqlite3_column_text(columns, 0).utf8_to_string(), type = raw.sqlite3_column_text(columns, 1).utf8_to_string() ?? "";
+                switch (ParseType(type).name)
+                {
+                    case "int": case "integer": case "bigint": case "smallint": case "tinyint": case "bit":
+                    case "float": case "real": case "money": case "smallmoney":
+                        set.Add((column, "0")); break;
+                    case "datetime": case "smalldatetime": set.Add((column, "'1900-01-01'")); break;
+                    case "decimal": case "numeric": refuse.Add(column); break;
+                }
+            }
+        }
+        string Id(string name) => "\"" + name.Replace("\"", "\"\"") + "\"";
+        string Blank(string column) => $"trim(NEW.{Id(column)}) = ''";
+        string Any(List<string> c, int from, int to) =>     // balanced OR: a table has hundreds of such columns
+            to - from == 1 ? c[from] : $"({Any(c, from, (from + to) / 2)} OR {Any(c, (from + to) / 2, to)})";
+        var all = set.Select(x => x.column).Concat(refuse).ToList();
+        string body = (refuse.Count == 0 ? "" : $"SELECT RAISE(ABORT, 'Error converting data type nvarchar to numeric.') WHERE {Any(refuse.Select(Blank).ToList(), 0, refuse.Count)}; ")
+            + (set.Count == 0 ? "" : $"UPDATE {Id(table)} SET {string.Join(", ", set.Select(x => $"{Id(x.column)} = CASE WHEN trim({Id(x.column)}) = '' THEN {x.value} ELSE {Id(x.column)} END"))} WHERE rowid = NEW.rowid; ");
+        string when = all.Count == 0 ? null : Any(all.Select(Blank).ToList(), 0, all.Count);
+        var sql = new StringBuilder();
+        foreach (var (suffix, on) in new[] { ("$blank_insert", "INSERT"), ("$blank_update", $"UPDATE OF {string.Join(", ", all.Select(Id))}") })
+        {
+            sql.Append($"DROP TRIGGER IF EXISTS {Id(schema)}.{Id(table + suffix)}; ");
+            if (when != null) sql.Append($"CREATE TRIGGER {Id(schema)}.{Id(table + suffix)} AFTER {on} ON {Id(table)} WHEN {when} BEGIN {body}END; ");
+        }
+        if (raw.sqlite3_exec(h, sql.ToString()) != raw.SQLITE_OK) throw new InvalidOperationException(raw.sqlite3_errmsg(h).utf8_to_string());
+    }
+
+    static readonly Regex TableStatement = new(@"^\s*(?:CREATE\s+(?:TEMP(?:ORARY)?\s+)?TABLE\s+(?:IF\s+NOT\s+EXISTS\s+)?|ALTER\s+TABLE\s+)(?:\w+\.)?(""[^""]+""|\[[^\]]+\]|[^\s(]+)", RegexOptions.IgnoreCase);
+
+    /// <summary>The table a CREATE TABLE or ALTER TABLE statement names (without its database), else null.</summary>
+    public static string TableOf(string statement)
+    {
+        var m = TableStatement.Match(statement);
+        return m.Success ? m.Groups[1].Value.Trim('"', '[', ']') : null;
     }
 
     // ---------------------------------------------------------------- date functions
@@ -195,7 +266,7 @@ static class TSql
             case "decimal": case "numeric": case "money": case "smallmoney":
                 {
                     int scale = name.EndsWith("money") ? 4 : args.Length > 1 ? args[1] : 0;
-                    return (double)Math.Round(ToDecimal(v), scale, MidpointRounding.AwayFromZero);
+                    return (double)Math.Round(name.EndsWith("money") ? ToMoney(v) : ToDecimal(v), scale, MidpointRounding.AwayFromZero);
                 }
             case "date": return ToDate(v, style).ToString("yyyy-MM-dd", Inv);
             case "datetime": case "smalldatetime": case "datetime2": return DateText(ToDate(v, style));
@@ -404,13 +475,29 @@ static class TSql
         }
     }
 
+    /// <summary>The id counter table (PelriZa.DBCommon.GetMaxID) is kept in a database file of its
+    /// own, attached to every connection as "counters" (Program.Open), and found there by the
+    /// statements' unqualified name. SQL Server gives out numbers on a second connection while
+    /// the caller's transaction, which has already written, stays open (row locks, another table);
+    /// SQLite has one writer per file, so in the same file the counter's insert would wait for that
+    /// transaction until it timed out. A transaction that writes both files still commits or rolls
+    /// back both together.</summary>
+    public const string CounterTable = "DataNo_WebNew", CounterSchema = "counters";
+
+    /// <summary>The counter table's file beside the database: SpinePay.db -> SpinePay.counters.db.</summary>
+    public static string CounterPath(string dbPath) => Path.ChangeExtension(dbPath, ".counters.db");
+
     static string Quote(string s) => "'" + s.Replace("'", "''") + "'";
 
     /// <summary>CREATE TABLE: an IDENTITY column becomes INTEGER PRIMARY KEY AUTOINCREMENT, text
     /// columns compare case-insensitively (as the reported collation, *_CI_AS), DEFAULT GETDATE()
-    /// gets the parentheses SQLite needs, CLUSTERED and ON [PRIMARY] go.</summary>
+    /// gets the parentheses SQLite needs, CLUSTERED and ON [PRIMARY] go; the counter table is made
+    /// in the counters database.</summary>
     static void CreateTable(List<Tok> t, int nameAt)
     {
+        int name = At(t, nameAt + 1, ".") ? Next(t, nameAt + 1) : nameAt;          // [dbo.]name
+        if (t[name].Text.Trim('[', ']', '"').Equals(CounterTable, StringComparison.OrdinalIgnoreCase) && !t[nameAt].Is(CounterSchema))
+            t.Insert(name, new(K.Word, CounterSchema + "."));                       // see CounterTable
         int open = nameAt; while (open < t.Count && !t[open].Is("(")) open++;
         if (open >= t.Count) return;
         int close = Match(t, open);

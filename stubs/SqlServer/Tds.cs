@@ -439,7 +439,7 @@ static class Tds
                 return TSql.ToDouble(v) != 0 ? 1L : 0L;
             case Kind.Float: return TSql.ToDouble(v);
             case Kind.Decimal: return Math.Round(TSql.ToDecimal(v), c.Scale, MidpointRounding.AwayFromZero);
-            case Kind.Money: return TSql.ToDecimal(v);
+            case Kind.Money: return TSql.ToMoney(v);
             case Kind.DateTime: case Kind.SmallDateTime: case Kind.DateTime2: return TSql.ToDate(v);
             case Kind.Date: return TSql.ToDate(v).Date;
             case Kind.Time: return v is string ts && TimeSpan.TryParse(ts, inv, out var t) ? t : TSql.ToDate(v).TimeOfDay;

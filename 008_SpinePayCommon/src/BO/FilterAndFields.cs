@@ -11,11 +11,11 @@ namespace SpinePayCommon.BO
     {
         public string AccBaseType { get; set; }
         public string CompCode { get; set; }
-        public CurrentEmpFilter CurrentEmpFilter { get; set; }
-        public ExtraFilterCondition ExtraFilterCondition { get; set; }
-        public StandardFilters Filters { get; set; }
-        public List<PageField> PageFieldList { get; set; }
-        public ReportFilters ReportFilters { get; set; }
-        public ReportTitle RpTitle { get; set; }
+        public CurrentEmpFilter CurrentEmpFilter { get; set; } = new CurrentEmpFilter();
+        public ExtraFilterCondition ExtraFilterCondition { get; set; } = new ExtraFilterCondition();
+        public StandardFilters Filters { get; set; } = new StandardFilters();
+        public List<PageField> PageFieldList { get; set; } = new List<PageField>();
+        public ReportFilters ReportFilters { get; set; } = new ReportFilters();
+        public ReportTitle RpTitle { get; set; } = new ReportTitle();
     }
 }

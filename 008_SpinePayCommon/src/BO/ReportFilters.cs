@@ -21,7 +21,7 @@ namespace SpinePayCommon.BO
         public bool GetFinalSettlementData { get; set; }
         public bool GetSupplementaryPayslipData { get; set; }
         public bool GetYearlyPayslip { get; set; }
-        public bool InclusiveAmt { get; set; }
+        public bool InclusiveAmt { get; set; } = true;
         public bool IsPaidIn { get; set; }
         public DraroTro.BO.Tax.TaxProjectionFilters objTaxProjectionFilters { get; set; }
         public string payMode { get; set; }

@@ -2,5 +2,6 @@ namespace DraroTro.BO.BankAPI
 {
     public class BalInquiryResponse
     {
+        public string EFFECTIVEBAL { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace DraroTro.BO.BankAPI
 {
     public class BalanceInquiry
     {
+        public string ACCOUNTNO { get; set; }
     }
 }

@@ -74,5 +74,11 @@ namespace AlreRex.Areas.Home.Controllers
         {
             return View();
         }
+
+        public ActionResult ShowErrorLog(string filename)
+        {
+            ViewBag.Log = ExceptionController.ReadLog(filename);
+            return View();
+        }
     }
 }

@@ -1,0 +1,397 @@
+using System;
+using System.Collections.Generic;
+using DaldeNix.BLL;
+using DaldeNix.BLL.Tax;
+using DraroTro.BO;
+using DraroTro.BO.Salary;
+using DraroTro.BO.Salary.ListView;
+using DraroTro.BO.Tax;
+using PelriZa.Factory;
+using PelriZa.Interface;
+using SpinePayCommon.BO;
+using SylaTec;
+using Xunit;
+
+namespace AlreRex.Tests
+{
+    /// <summary>The signed-in admin of the stand-in's company, as the managers take it, and the stand-in's database.</summary>
+    internal static class Bll
+    {
+        public static SpineUserIdentity Admin()
+        {
+            return new SpineUserIdentity
+            {
+                UserId = 1,
+                UserName = "admin",
+                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+            };
+        }
+
+        public static IDatabase Db()
+        {
+            return SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+        }
+
+        public static void Exec(string sql)
+        {
+            Db().ExecNonQuery(sql, null);
+        }
+
+        public static TaxSlab Slab(double from, double to, double rate, double surcharge = 0, double cess = 0)
+        {
+            return new TaxSlab { IncomeFrom = from, IncomeTo = to, Rate = rate, Surcharge = surcharge, Cess = cess };
+        }
+
+        /// <summary>Old regime slabs of 2024-25: nil to 2.5 lakh, 5 % to 5 lakh, 20 % to 10 lakh, 30 % above.</summary>
+        public static List<TaxSlab> OldSlabs(double cess = 0)
+        {
+            return new List<TaxSlab> { Slab(0, 250000, 0, 0, cess), Slab(250001, 500000, 5, 0, cess), Slab(500001, 1000000, 20, 0, cess), Slab(1000001, 999999999, 30, 0, cess) };
+        }
+
+        /// <summary>New regime slabs of 2023-24 and 2024-25: nil to 3 lakh, 5 % to 7, 10 % to 10, 15 % to 12, 20 % to 15, 30 % above.</summary>
+        public static List<TaxSlab> NewSlabs(double cess = 0)
+        {
+            return new List<TaxSlab> { Slab(0, 300000, 0, 0, cess), Slab(300001, 700000, 5, 0, cess), Slab(700001, 1000000, 10, 0, cess), Slab(1000001, 1200000, 15, 0, cess), Slab(1200001, 1500000, 20, 0, cess), Slab(1500001, 999999999, 30, 0, cess) };
+        }
+    }
+
+    /// <summary>Rules of 005_DaldeNixBLL that the tax and salary jobs rest on, worked out without the database.</summary>
+    [Collection("db")]
+    public class DaldeNixBllTests
+    {
+        private const byte Old = 0, New = 1;
+
+        private static IncomeTaxComp Tax(double income, List<TaxSlab> slabs, int fromPeriod, byte regime, bool senior = false, bool superSenior = false, double rebateLimit = 2500)
+        {
+            return new TaxProjectionManager(Bll.Admin()).CalculateIncomeTax(income, slabs, false, senior, superSenior, false, fromPeriod, 0, 0, rebateLimit, regime);
+        }
+
+        [Fact]
+        public void SlabTaxChargesAFullSlabOnItsWidthPlusOneAndThePartSlabOnIncomeAboveItsStartPlusOne()
+        {
+            // Income 10,00,000, old regime 2024-25:
+            //   0..2,50,000 at 0 %                                  = 0
+            //   2,50,001..5,00,000 full: width 2,49,999 + 1 = 2,50,000 at 5 %  = 12,500
+            //   5,00,001..10,00,000 reached: 10,00,000 - 5,00,001 + 1 = 5,00,000 at 20 % = 1,00,000
+            //   10,00,001.. starts above the income: not charged
+            // Tax 1,12,500; no rebate above 5,00,000; no surcharge or cess in these slabs.
+            // The last slab reached gives LastTaxRate 20, LastIncomeSlab 5,00,001 - 1 and the tax below it 12,500.
+            IncomeTaxComp tax = Tax(1000000, Bll.OldSlabs(), 202404, Old, rebateLimit: 12500);
+            Assert.Equal(112500, tax.TaxAmt);
+            Assert.Equal(112500, tax.TotalTaxPayableAmt);
+            Assert.Equal(20, tax.LastTaxRate);
+            Assert.Equal(500000, tax.LastIncomeSlab);
+            Assert.Equal(12500, tax.LastTaxCharged);
+        }
+
+        [Fact]
+        public void OldRegimeWidensTheNilSlabTo300000ForSeniorsAnd500000ForSuperSeniors()
+        {
+            // Income 6,00,000, old regime:
+            //   below 60: 2,50,000 at 5 % = 12,500 + (6,00,000 - 5,00,001 + 1) = 1,00,000 at 20 % = 20,000 -> 32,500
+            //   senior: nil slab to 3,00,000, 5 % slab from 3,00,001: 2,00,000 at 5 % = 10,000 + 20,000 -> 30,000
+            //   super senior: nil slab to 5,00,000, the 2,50,001 slab skipped -> only 20,000
+            //   senior under the new regime: no shift -> 32,500
+            Assert.Equal(32500, Tax(600000, Bll.OldSlabs(), 202404, Old).TaxAmt);
+            Assert.Equal(30000, Tax(600000, Bll.OldSlabs(), 202404, Old, senior: true).TaxAmt);
+            Assert.Equal(20000, Tax(600000, Bll.OldSlabs(), 202404, Old, senior: true, superSenior: true).TaxAmt);
+            Assert.Equal(32500, Tax(600000, Bll.OldSlabs(), 202404, New, senior: true).TaxAmt);
+        }
+
+        [Fact]
+        public void Rebate87AAppliesUpToTheIncomeCeilingOfThePeriodAndRegime()
+        {
+            // Old regime 2024-25, ceiling 5,00,000, rebate up to the 87A limit (12,500):
+            //   5,00,000: 2,50,000 at 5 % = 12,500, rebate 12,500 -> 0
+            //   5,00,003: 12,500 + (5,00,003 - 5,00,001 + 1) = 3 at 20 % = 0.6 -> 12,500.6 rounds to 12,501; above the ceiling, no rebate
+            IncomeTaxComp atCeiling = Tax(500000, Bll.OldSlabs(), 202404, Old, rebateLimit: 12500);
+            Assert.Equal(12500, atCeiling.RebateAmt);
+            Assert.Equal(0, atCeiling.TotalTaxPayableAmt);
+            IncomeTaxComp above = Tax(500003, Bll.OldSlabs(), 202404, Old, rebateLimit: 12500);
+            Assert.Equal(0, above.RebateAmt);
+            Assert.Equal(12501, above.TotalTaxPayableAmt);
+            // Before 201904 the ceiling is 3,50,000: 4,00,000 -> 1,50,000 at 5 % = 7,500, no rebate;
+            // from 201904 the same income is under 5,00,000: rebate min(7,500, 2,500) -> 5,000.
+            Assert.Equal(7500, Tax(400000, Bll.OldSlabs(), 201804, Old).TotalTaxPayableAmt);
+            Assert.Equal(5000, Tax(400000, Bll.OldSlabs(), 201904, Old).TotalTaxPayableAmt);
+            // New regime from 202304: ceiling 7,00,000, rebate up to 25,000. 7,00,000 -> 4,00,000 at 5 % = 20,000 -> 0.
+            // The same income in the new regime of 2022-23 has the 5,00,000 ceiling -> 20,000 stays.
+            Assert.Equal(0, Tax(700000, Bll.NewSlabs(), 202404, New).TotalTaxPayableAmt);
+            Assert.Equal(20000, Tax(700000, Bll.NewSlabs(), 202204, New).TotalTaxPayableAmt);
+        }
+
+        [Fact]
+        public void NewRegimeMarginalReliefCapsTheTaxAtTheIncomeAbove700000()
+        {
+            // New regime 2024-25, income 7,10,000: 4,00,000 at 5 % = 20,000 + (7,10,000 - 7,00,001 + 1) = 10,000 at 10 % = 1,000
+            // -> 21,000. Relief band 7,00,000 < income <= 7,27,778: tax = min(21,000, 7,10,000 - 7,00,000) = 10,000,
+            // cess a fixed 4 % of it = 400, payable 10,400.
+            IncomeTaxComp relieved = Tax(710000, Bll.NewSlabs(), 202404, New);
+            Assert.Equal(10000, relieved.TaxAmt);
+            Assert.Equal(400, relieved.CessAmt);
+            Assert.Equal(10400, relieved.TotalTaxPayableAmt);
+            // 7,27,779 is above the band: 20,000 + 27,779 at 10 % = 2,777.9 -> 22,778, no relief (no cess in these slabs).
+            Assert.Equal(22778, Tax(727779, Bll.NewSlabs(), 202404, New).TotalTaxPayableAmt);
+        }
+
+        [Fact]
+        public void SurchargeIsCappedAtTheIncomeAboveTheThresholdLessTheTaxOnIt()
+        {
+            // Old regime with a 10 % surcharge from 50,00,001. Income 50,00,100:
+            //   12,500 + 1,00,000 + (10,00,001..50,00,000 full: 40,00,000 at 30 %) 12,00,000 = 13,12,500 below the top slab
+            //   top slab: (50,00,100 - 50,00,001 + 1) = 100 at 30 % = 30 -> tax 13,12,530
+            // Surcharge = min(10 % of 13,12,530 = 1,31,253, 50,00,100 - 50,00,000 - (13,12,530 - 13,12,500) = 70) = 70.
+            var slabs = new List<TaxSlab> { Bll.Slab(0, 250000, 0), Bll.Slab(250001, 500000, 5), Bll.Slab(500001, 1000000, 20), Bll.Slab(1000001, 5000000, 30), Bll.Slab(5000001, 10000000, 30, 10) };
+            IncomeTaxComp tax = Tax(5000100, slabs, 202404, Old);
+            Assert.Equal(1312530, tax.TaxAmt);
+            Assert.Equal(70, tax.SurchargeAmt);
+            Assert.Equal(1312600, tax.TotalTaxPayableAmt);
+        }
+
+        [Fact]
+        public void From2025TheNewRegimeRebateReaches1200000AndMarginalReliefFollowsTo1270588()
+        {
+            // 2025-26 new regime (regime 1): nil to 4 lakh, 5 % to 8, 10 % to 12, 15 % to 16, 20 % to 20, 25 % to 24, 30 % above.
+            var slabs = new List<TaxSlab> { Bll.Slab(0, 400000, 0), Bll.Slab(400001, 800000, 5), Bll.Slab(800001, 1200000, 10), Bll.Slab(1200001, 1600000, 15), Bll.Slab(1600001, 2000000, 20), Bll.Slab(2000001, 2400000, 25), Bll.Slab(2400001, 999999999, 30) };
+            var manager = new TaxProjectionManager(Bll.Admin());
+            Func<double, IncomeTaxComp> tax = income => manager.CalculateIncomeTax_2025_26(income, slabs, new TaxInfo(), 202504, 0, 0, 2500, 1);
+            // 12,00,000: 4,00,000 at 5 % = 20,000 + 4,00,000 at 10 % = 40,000 -> 60,000; rebate min(60,000, 62,400) -> 0.
+            IncomeTaxComp atCeiling = tax(1200000);
+            Assert.Equal(60000, atCeiling.RebateAmt);
+            Assert.Equal(0, atCeiling.TotalTaxPayableAmt);
+            // 12,50,000: 60,000 + (12,50,000 - 12,00,001 + 1) = 50,000 at 15 % = 7,500 -> 67,500; relief caps it at
+            // 12,50,000 - 12,00,000 = 50,000, cess 4 % = 2,000 -> 52,000.
+            IncomeTaxComp relieved = tax(1250000);
+            Assert.Equal(50000, relieved.TaxAmt);
+            Assert.Equal(52000, relieved.TotalTaxPayableAmt);
+            // 13,00,000 is above 12,70,588.2: 60,000 + 1,00,000 at 15 % = 15,000 -> 75,000, no relief.
+            Assert.Equal(75000, tax(1300000).TotalTaxPayableAmt);
+        }
+
+        /// <summary>
+        /// One employee's pay sheet as the salary process fills it (GeneratePayslip: processing, no
+        /// supplementary setup), for May 2024 (31 days), 27 days present and 2 days privilege leave,
+        /// basic 30,000 monthly, basic mode "N" (paid days without deducting weekly offs).
+        /// </summary>
+        private static FarPoint.Mvc.Spread.FpSpread ProcessedSheet(string roundNetSalary)
+        {
+            var manager = new SalaryStructureManager(SalaryStructure.SalaryPayType.Salary, Bll.Admin());
+            var sp = new FarPoint.Mvc.Spread.FpSpread();
+            var employee = new SalaryProcessEmployeeListView { emp_code = 1, mnth_year = 202405, month_daily = "M", wkly_off = "N", do_join = new DateTime(2024, 4, 1), pf_flag = 1 };
+            var days = new SalaryStructure { mnth_year = 202405, month_daily = "M", basic = 30000, tot_day = 31, day_present = 27, priv_leave = 2, a2 = 5000, d2 = 205.70 };
+            var columns = new List<SalaryColumn>
+            {
+                new SalaryColumn { col_code = "a1", col_name = "HRA", f_slab = SalaryColumn.SalaryColumnType.FIXED, frmla = "new_basic*40/100", p_day = SalaryColumn.CalcOnPresentDay.No, w_day = SalaryColumn.ConsiderWeeklyOff.No, round_to = SalaryColumn.RoundOff.Nearest },
+                new SalaryColumn { col_code = "a2", col_name = "Special", f_slab = SalaryColumn.SalaryColumnType.FIXED, frmla = "", p_day = SalaryColumn.CalcOnPresentDay.Yes, w_day = SalaryColumn.ConsiderWeeklyOff.No, round_to = SalaryColumn.RoundOff.Floor, AllowDecimal = 1 },
+                new SalaryColumn { col_code = "d1", col_name = "PF", f_slab = SalaryColumn.SalaryColumnType.FIXED, frmla = "new_basic*12/100", p_day = SalaryColumn.CalcOnPresentDay.No, w_day = SalaryColumn.ConsiderWeeklyOff.No, round_to = SalaryColumn.RoundOff.Ceiling },
+                new SalaryColumn { col_code = "d2", col_name = "Canteen", f_slab = SalaryColumn.SalaryColumnType.FIXED, frmla = "", p_day = SalaryColumn.CalcOnPresentDay.No, w_day = SalaryColumn.ConsiderWeeklyOff.No, round_to = SalaryColumn.RoundOff.Nearest, AllowDecimal = 1 },
+            };
+            var setup = new List<AppSetUp> { new AppSetUp { SetupType = "RoundNetSalary", SetupValue = roundNetSalary } };
+            manager.salarySpreadLoad(sp);
+            Assert.True(manager.salarySpreadFill(sp, columns, employee, days, null, setup, null, true, false, false), manager.ErrorMsg);
+            return sp;
+        }
+
+        private static double Cell(FarPoint.Mvc.Spread.FpSpread sp, int row, int col)
+        {
+            return Convert.ToDouble(sp.Sheets[0].Cells[row, col].Value);
+        }
+
+        [Fact]
+        public void ProcessedPayProratesBasicAndPresentDayHeadsOnPaidDaysAndRoundsEachHeadAsItsColumnSays()
+        {
+            // Cells as saveCalculatedSalary reads them: new_basic (0,6), a1 (0,1), a2 (1,1), d1 (0,3), d2 (1,3), net_sal (1,14).
+            // Paid days = present 27 + privilege leave 2 = 29 of 31 (mode "N" deducts no weekly off).
+            //   new_basic = 30,000 / 31 * 29 = 28,064.516.. -> 2 decimals 28,064.52
+            //   a1 HRA "new_basic*40/100", not on present days: 11,225.808 -> nearest rupee 11,226
+            //   a2 fixed 5,000 on present days: 5,000 * 29 / 31 = 4,677.419.. -> floor at 2 decimals 4,677.41
+            //   d1 PF "new_basic*12/100": 3,367.7424 -> ceiling rupee 3,368
+            //   d2 fixed 205.70, not on present days: 205.70
+            //   net_sal = 28,064.52 + 11,226 + 4,677.41 - 3,368 - 205.70 = 40,394.23
+            var sp = ProcessedSheet("0");
+            Assert.Equal(28064.52, Cell(sp, 0, 6), 6);
+            Assert.Equal(11226, Cell(sp, 0, 1), 6);
+            Assert.Equal(4677.41, Cell(sp, 1, 1), 6);
+            Assert.Equal(3368, Cell(sp, 0, 3), 6);
+            Assert.Equal(205.70, Cell(sp, 1, 3), 6);
+            Assert.Equal(40394.23, Cell(sp, 1, 14), 6);
+        }
+
+        [Fact]
+        public void NetPaidIsRoundedAsTheRoundNetSalarySettingSays()
+        {
+            // NetPaid (0,14) of the net salary 40,394.23 above, as QuameTia.RoundOffNetSalary states the modes:
+            //   0 none: 40,394.23
+            //   1 near rupee, round(x + 0.01): round(40,394.24) = 40,394
+            //   2 next rupee, round(x + 0.49): round(40,394.72) = 40,395
+            //   3 prior rupee, round(x - 0.49): round(40,393.74) = 40,394
+            //   4 near ten, round(round(x - 0.50) / 10) * 10: round(40,393.73) = 40,394 -> round(4,039.4) * 10 = 40,390
+            //   5 next ten, ceiling to 10: 40,400
+            Assert.Equal(40394.23, Cell(ProcessedSheet("0"), 0, 14), 6);
+            Assert.Equal(40394, Cell(ProcessedSheet("1"), 0, 14), 6);
+            Assert.Equal(40395, Cell(ProcessedSheet("2"), 0, 14), 6);
+            Assert.Equal(40394, Cell(ProcessedSheet("3"), 0, 14), 6);
+            Assert.Equal(40390, Cell(ProcessedSheet("4"), 0, 14), 6);
+            Assert.Equal(40400, Cell(ProcessedSheet("5"), 0, 14), 6);
+        }
+    }
+
+    /// <summary>Rules of 005_DaldeNixBLL that need the database, through the real managers and the stand-in.</summary>
+    [Collection("db")]
+    public class DaldeNixBllDbTests
+    {
+        /// <summary>Old and new regime slabs of tax year 2024 (cess 4 %) and the 87A limit 12,500 of that year.</summary>
+        private static void AddTaxYear2024()
+        {
+            foreach (TaxSlab s in Bll.OldSlabs(4))
+                Bll.Exec($"INSERT INTO TaxSlab (f_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (2024, {s.IncomeFrom}, {s.IncomeTo}, {s.Rate}, 0, 4, 0)");
+            foreach (TaxSlab s in Bll.NewSlabs(4))
+                Bll.Exec($"INSERT INTO TaxSlabNew (f_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (2024, {s.IncomeFrom}, {s.IncomeTo}, {s.Rate}, 0, 4, 0)");
+            Bll.Exec("INSERT INTO TaxSectionMaster (SectionHead, SectionDetails, SectionDesc, ExeptionLimit_2024, IsActive_2024) VALUES ('87A', '87A', 'Rebate', 12500, 1)");
+        }
+
+        private static void RemoveTaxYear2024()
+        {
+            Bll.Exec("DELETE FROM TaxSlab WHERE f_year = 2024");
+            Bll.Exec("DELETE FROM TaxSlabNew WHERE f_year = 2024");
+            Bll.Exec("DELETE FROM TaxSectionMaster WHERE SectionHead = '87A'");
+        }
+
+        [Fact]
+        public void TdsRndOffRoundsThePayableToTenRupeesAndPutsTheDifferenceInCess()
+        {
+            // Old regime, income 10,00,100, cess 4 %:
+            //   12,500 + 1,00,000 + (10,00,100 - 10,00,001 + 1) = 100 at 30 % = 30 -> tax 1,12,530
+            //   cess 4 % = 4,501.2 -> 4,501; payable 1,17,031
+            // Setting Form16/TdsRndOff "0" leaves it; "1" rounds through roundRupee to the nearest ten (unit 1 < 5: down) -> 1,17,030
+            // and the difference -1 goes into cess -> 4,500.
+            var manager = new TaxProjectionManager(Bll.Admin());
+            IncomeTaxComp unrounded = manager.CalculateIncomeTax(1000100, Bll.OldSlabs(4), false, false, false, false, 202404, 0, 0, 12500, 0);
+            Assert.Equal(4501, unrounded.CessAmt);
+            Assert.Equal(117031, unrounded.TotalTaxPayableAmt);
+            try
+            {
+                Bll.Exec("UPDATE AppSetUp SET SetupValue = '1' WHERE DisplayValue = 'Form16' AND SetupType = 'TdsRndOff'");
+                IncomeTaxComp rounded = manager.CalculateIncomeTax(1000100, Bll.OldSlabs(4), false, false, false, false, 202404, 0, 0, 12500, 0);
+                Assert.Equal(117030, rounded.TotalTaxPayableAmt);
+                Assert.Equal(4500, rounded.CessAmt);
+                Assert.Equal(4500, rounded.TotalCessAmt);
+            }
+            finally
+            {
+                Bll.Exec("UPDATE AppSetUp SET SetupValue = '0' WHERE DisplayValue = 'Form16' AND SetupType = 'TdsRndOff'");
+            }
+        }
+
+        [Fact]
+        public void SupplementaryTdsIsTheYearsTaxOnTheTotalLessTheTaxAlreadyPayableAndNeverNegative()
+        {
+            // fromPeriod 202502 (February) belongs to the tax year that began April 2024, so the 2024 slabs apply,
+            // in the regime the employee chose for 2024-25 (Taxregime_2425).
+            // Total income 10,00,000:
+            //   new regime: 4,00,000 at 5 % = 20,000 + (10,00,000 - 7,00,001 + 1) = 3,00,000 at 10 % = 30,000 -> 50,000 + cess 2,000 = 52,000
+            //   old regime: 12,500 + 1,00,000 = 1,12,500 + cess 4,500 = 1,17,000
+            // TDS = year's tax - TotalTaxPayable already worked out, less any TDS deducted beyond that, at least 0.
+            AddTaxYear2024();
+            try
+            {
+                var manager = new SuplimenManager(Bll.Admin());
+                Func<byte, double, double, SalaryProcessEmployeeListView> emp = (regime, payable, deducted) => new SalaryProcessEmployeeListView
+                {
+                    emp_code = 1, sex = "M", do_birth = new DateTime(1990, 1, 15), Taxregime_2425 = regime, TotalTaxPayable = payable, TDSAmt = deducted
+                };
+                Assert.Equal(32000, manager.GetTDSAmount(1000000, emp(1, 20000, 0), 202502));          // 52,000 - 20,000
+                Assert.Equal(97000, manager.GetTDSAmount(1000000, emp(0, 20000, 0), 202502));          // 1,17,000 - 20,000
+                Assert.Equal(27000, manager.GetTDSAmount(1000000, emp(1, 20000, 25000), 202502));      // 32,000 - (25,000 - 20,000)
+                Assert.Equal(0, manager.GetTDSAmount(1000000, emp(1, 60000, 0), 202502));              // 52,000 - 60,000 < 0
+            }
+            finally
+            {
+                RemoveTaxYear2024();
+            }
+        }
+
+        [Fact]
+        public void SupplementarySaveNeedsTheSlabsOfTheTaxYearThatBeganTheAprilBefore()
+        {
+            // Slabs and limits exist for the tax year 2024 only (April 2024 .. March 2025).
+            // 202403 -> April 2023: refused; 202404 and 202503 -> April 2024: pass the check and stop at the next one
+            // (a remark over 150 characters); 202504 -> April 2025: refused.
+            AddTaxYear2024();
+            try
+            {
+                var manager = new SuplimenManager(Bll.Admin());
+                Func<int, string> save = mnthYear =>
+                {
+                    string msg = "";
+                    Assert.False(manager.Save(null, null, new StandardFilters(), new BatchMast { Remark = new string('x', 151) }, mnthYear, 0, false, 0, ref msg));
+                    return msg;
+                };
+                Assert.Equal("Tax Slab / Tax Limit does not exist for FY 2023-2024", save(202403));
+                Assert.Equal("Batch Remark should be less than 150 characters.", save(202404));
+                Assert.Equal("Batch Remark should be less than 150 characters.", save(202503));
+                Assert.Equal("Tax Slab / Tax Limit does not exist for FY 2025-2026", save(202504));
+            }
+            finally
+            {
+                RemoveTaxYear2024();
+            }
+        }
+
+        [Fact]
+        public void TallyJvPostsTheNetPayOfEachGradeOrOfEachEmployeeAsOneDebitAndOneBankCredit()
+        {
+            // May 2024 processed pay (atten): E0001 grade 1 net 40,000, E0002 grade 1 net 20,000, E0003 grade 2 net 10,000.
+            // Net pay debit (Dr 1) to the grade's net salary ledger (Aggregate), credit (Cr 1) to the bank.
+            //   JvType 1, one block per grade in grade order: grade 1 40,000 + 20,000 = 60,000, grade 2 10,000
+            //   any other JvType, one block per employee in code order: 40,000, 20,000, 10,000, the ledger upper-cased
+            //   last, the total row: 70,000 on both sides
+            Bll.Exec("UPDATE empgrade SET TlyNetSalName = 'Staff Salary Payable' WHERE GradeId = 1");
+            Bll.Exec("INSERT INTO empgrade (GradeId, grade, TlyNetSalName) VALUES (2, 'Workers', 'Workers Salary Payable')");
+            Bll.Exec("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, deptId, DesigId, do_join, sex, EmpStatus, Checker) VALUES (2, 'E0002', 'Second Employee', 1, 1, 'Staff', 1, 1, 1, '2024-04-01', 'F', 'E', 'Y')");
+            Bll.Exec("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, deptId, DesigId, do_join, sex, EmpStatus, Checker) VALUES (3, 'E0003', 'Third Employee', 1, 2, 'Workers', 1, 1, 1, '2024-04-01', 'M', 'E', 'Y')");
+            foreach (string row in new[] { "1, 1, 40000", "2, 1, 20000", "3, 2, 10000" })
+                Bll.Exec("INSERT INTO atten (emp_code, GradeId, net_sal, mnth_year, BatchId, BranchId, DeptId) VALUES (" + row + ", 202405, 0, 1, 1)");
+            try
+            {
+                var filters = new DraroTro.BO.Salary.Helpers.JvFilters { JvType = 1, JvFor = 1, Dr = 1, DrAccountName = DraroTro.BO.Salary.Helpers.JvAccNameType.Aggregate, Cr = 1, mnth_year = 202405, objStandardFilters = new StandardFilters { BankName = "HDFC" } };
+                Func<System.Data.DataTable, string[]> lines = dt => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Data.DataRow>(dt.Rows),
+                    r => string.Join("|", r["DR/CR"], r["DebitAmt"], r["CreditAmt"], r["Tally A/c Name"])));
+
+                Assert.Equal(new[]
+                {
+                    "DR|60000||Staff Salary Payable", "CR||60000|HDFC",
+                    "DR|10000||Workers Salary Payable", "CR||10000|HDFC",
+                    "<b>Total<b>|70000|70000|",
+                }, lines(new JVManager(Bll.Admin()).GetJVTallyData(filters)));
+
+                filters.JvType = 2;
+                Assert.Equal(new[]
+                {
+                    "DR|40000||STAFF SALARY PAYABLE", "CR||40000|HDFC",
+                    "DR|20000||STAFF SALARY PAYABLE", "CR||20000|HDFC",
+                    "DR|10000||WORKERS SALARY PAYABLE", "CR||10000|HDFC",
+                    "<b>Total<b>|70000|70000|",
+                }, lines(new JVManager(Bll.Admin()).GetJVTallyData(filters)));
+            }
+            finally
+            {
+                Bll.Exec("DELETE FROM atten WHERE mnth_year = 202405");
+                Bll.Exec("DELETE FROM empinfo WHERE emp_code IN (2, 3)");
+                Bll.Exec("DELETE FROM empgrade WHERE GradeId = 2");
+                Bll.Exec("UPDATE empgrade SET TlyNetSalName = NULL WHERE GradeId = 1");
+            }
+        }
+
+        [Fact]
+        public void OpeningASalaryMonthIsRefusedWithoutAValidLicence()
+        {
+            // SalaryMonthManager.Save checks the licence before anything else of the month; the
+            // licence check refuses, so the save ends in the code's own message and writes nothing.
+            var manager = new SalaryMonthManager(Bll.Admin());
+            var month = new SalaryMonth { mnth = 4, year = 2025, mnth_year = 202504, tot_day = 30, status = 1, lock_st = "N", DTFrom = new DateTime(2025, 4, 1), DTto = new DateTime(2025, 4, 30), DtFrom1 = new DateTime(2025, 4, 1), DtTo1 = new DateTime(2025, 4, 30) };
+            Assert.Equal("Invalid license key !!", manager.Save(month, false, new List<PageField>()));
+            Assert.Null(manager.GetItem((byte)4, 2025));
+        }
+    }
+}

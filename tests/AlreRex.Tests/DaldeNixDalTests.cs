@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DaldeNix.DAL;
+using DraroTro.BO;
+using DraroTro.BO.Salary;
+using DraroTro.DAL.Loan;
+using PelriZa.Factory;
+using PelriZa.Interface;
+using SpinePayCommon.BO;
+using SylaTec;
+using Xunit;
+
+namespace AlreRex.Tests
+{
+    /// <summary>Rows a test needs that no DAL class of the job writes, put in as plain SQL through the application's database class.</summary>
+    internal static class DalData
+    {
+        private static IDatabase Db
+        {
+            get { return SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString), (int)GlobalFunctions.GetDatabaseType.SqlServer); }
+        }
+
+        public static void Run(string sql) { Db.ExecNonQuery(sql, null); }
+
+        public static object Value(string sql) { return Db.ExecDataSet(sql, null).Tables[0].Rows[0][0]; }
+    }
+
+    /// <summary>Rules of 001_DaldeNixDAL that the month, slab, constant and payslip jobs rest on. Each test keeps to its own months and codes.</summary>
+    [Collection("db")]
+    public class DaldeNixDalTests
+    {
+        private static SalaryMonth Month(int year, byte mnth, double totDay = 31)
+        {
+            var from = new DateTime(year, mnth, 1);
+            return new SalaryMonth
+            {
+                year = year, mnth = mnth, tot_day = totDay, lock_st = "N", Checker = "", mnth_pass = "",
+                ProcessDT = from, DTFrom = from, DTto = from.AddMonths(1).AddDays(-1), DtFrom1 = from, DtTo1 = from.AddMonths(1).AddDays(-1)
+            };
+        }
+
+        [Fact]
+        public void SalaryMonthSaveAddsAMonthOnceAndThenEditsIt()
+        {
+            var db = new SalaryMonthDB(StandIn.CompanyCode);
+            var march = Month(2031, 3);
+            Assert.False(db.IsMonthExist(3, 2031));
+
+            Assert.Equal(1, db.Save(march));
+            Assert.True(db.IsMonthExist(3, 2031));
+
+            march.tot_day = 30;
+            Assert.Equal(1, db.Save(march));
+            SalaryMonth listed = Assert.Single(db.GetList(2031, 2031));
+            Assert.Equal(30, listed.tot_day);
+            Assert.Equal(203103, listed.mnth_year);
+        }
+
+        [Fact]
+        public void SalaryMonthDeleteIsRefusedWhileALoanRequestUsesTheMonth()
+        {
+            var months = new SalaryMonthDB(StandIn.CompanyCode);
+            var requests = new EmpRequestDB(StandIn.CompanyCode);
+            var may = Month(2032, 5);
+            months.Save(may);
+            var request = new DraroTro.BO.Loan.EmpRequest { emp_code = 9301, loan_no = 9301, mnth_year = 203205, RequestDt = new DateTime(2032, 5, 10), Amount = 500, Processed = "N", EntryType = "R", Narration = "" };
+            Assert.Equal(1, requests.Save(request));
+
+            Assert.Equal(-2, months.Delete(may, new SpineUserIdentity()));
+            Assert.True(months.IsMonthExist(5, 2032));
+
+            requests.Delete(request.RequestID);
+            Assert.Equal(1, months.Delete(may, new SpineUserIdentity()));
+            Assert.False(months.IsMonthExist(5, 2032));
+        }
+
+        [Fact]
+        public void PayslipDeleteListLeavesOutALockedMonth()
+        {
+            DalData.Run("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Checker) VALUES (9401, 'T9401', 'Payslip Test', 'Y')");
+            DalData.Run("INSERT INTO atten (emp_code, mnth, year, mnth_year, PaidIn) VALUES (9401, 1, 2033, 203301, 203301), (9401, 2, 2033, 203302, 203302)");
+            var months = new SalaryMonthDB(StandIn.CompanyCode);
+            var january = Month(2033, 1);
+            months.Save(january);
+            months.Save(Month(2033, 2));
+            january.lock_st = "Y";
+            Assert.Equal(1, months.LockUnlockMonth(january));
+
+            var slips = new SalarySlipDB(StandIn.CompanyCode);
+            var period = new ReportFilters { fromMnth_year = 203301, toMnth_year = 203302 };
+            string err = "";
+            List<PaySlipFilter> printable = slips.GetSalariedEmployeesList(period, new StandardFilters { EmployeeID = "9401" }, null, false, ref err);
+            List<PaySlipFilter> deletable = slips.GetSalariedEmployeesList(period, new StandardFilters { EmployeeID = "9401" }, null, true, ref err);
+
+            Assert.Equal(new[] { 203301, 203302 }, printable.Select(p => p.MnthYr).OrderBy(m => m));
+            Assert.Equal(new[] { 203302 }, deletable.Select(p => p.MnthYr));
+        }
+
+        [Fact]
+        public void ConstantMasterSaveOnAnExistingKeyChangesItsValue()
+        {
+            var db = new ConstantMasterDB(StandIn.CompanyCode);
+            var item = new ConstantMaster { TabName = "DALTEST", FieldName = "KEYED", ItemText = "Weekly", ItemVal = "W" };
+            Assert.True(db.IsRecordUnique(item));
+
+            Assert.Equal(1, db.Save(item));
+            Assert.False(db.IsRecordUnique(new ConstantMaster { TabName = "daltest", FieldName = "KEYED", ItemText = "Weekly", ItemVal = "X" }));
+
+            item.ItemVal = "WK";
+            Assert.Equal(1, db.Save(item));
+            Assert.Equal("WK", Assert.Single(db.GetList("DALTEST", "KEYED")).ItemVal);
+        }
+
+        [Fact]
+        public void ConstantMasterListGivesOneFieldsItemsInValueOrder()
+        {
+            var db = new ConstantMasterDB(StandIn.CompanyCode);
+            db.Save(new ConstantMaster { TabName = "DALLIST", FieldName = "KIND", ItemText = "Second", ItemVal = "2" });
+            db.Save(new ConstantMaster { TabName = "DALLIST", FieldName = "KIND", ItemText = "First", ItemVal = "1" });
+            db.Save(new ConstantMaster { TabName = "DALLIST", FieldName = "OTHER", ItemText = "Other", ItemVal = "0" });
+
+            Assert.Equal(new[] { "First", "Second" }, db.GetList("DALLIST", "KIND").Select(c => c.ItemText));
+            Assert.Equal(3, db.GetList("DALLIST", "").Count);
+        }
+
+        private static SlabMast Band(string forCol, int mnthYr, double from, double to, double frmla)
+        {
+            var band = new SlabMast
+            {
+                for_col = forCol, mnth_yr = mnthYr, mnth = (byte)(mnthYr % 100), year_1 = mnthYr / 100, sal_from = from, sal_to = to, frmla = frmla,
+                calc_on = "a1", branch = "", MnthList = ""
+            };
+            band.objGrade.GradeId = 91;
+            band.objGrade.grade = "Grade91";
+            band.objState.State_ID = 91;
+            return band;
+        }
+
+        [Fact]
+        public void SlabSaveOnAnExistingBandUpdatesIt()
+        {
+            var db = new SlabMastDB(StandIn.CompanyCode);
+            Assert.Equal(1, db.Save(Band("d52", 203204, 0, 99999, 200)));
+            Assert.Equal(1, db.Save(Band("d52", 203204, 0, 99999, 210)));
+
+            SlabMast saved = Assert.Single(db.GetList(203204, true));
+            Assert.Equal(210, saved.frmla);
+        }
+
+        [Fact]
+        public void SlabValueComesFromTheLatestDefinitionsBandThatHoldsThePay()
+        {
+            DalData.Run("INSERT INTO StateMast (State_ID, State_name) VALUES (91, 'Slab Test State')");
+            DalData.Run("INSERT INTO EmpPay (emp_code, a1) VALUES (9201, 15000), (9202, 5000)");
+            var db = new SlabMastDB(StandIn.CompanyCode);
+            db.Save(Band("d51", 203004, 0, 9999.99, 50));
+            SlabMast upper = Band("d51", 203004, 10000, 999999, 200);
+            upper.frmla_02 = 100;
+            upper.frmla_W = 150;
+            db.Save(upper);
+            db.Save(Band("d51", 203104, 10000, 999999, 250));
+
+            Assert.Equal(300, db.CalculateSlabValue("d51", 91, 91, 203102, 9201, "M", false));
+            Assert.Equal(150, db.CalculateSlabValue("d51", 91, 91, 203102, 9201, "F", false));
+            Assert.Equal(50, db.CalculateSlabValue("d51", 91, 91, 203102, 9202, "M", false));
+            Assert.Equal(250, db.CalculateSlabValue("d51", 91, 91, 203106, 9201, "M", false));
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Linq;
+using DraroTro.BO.Loan;
+using DraroTro.DAL.Loan;
+using Xunit;
+
+namespace AlreRex.Tests
+{
+    /// <summary>Rules of 002_DraroTroDAL that the loan request and salary process jobs rest on. Each test keeps to its own employees, loans and months.</summary>
+    [Collection("db")]
+    public class DraroTroDalTests
+    {
+        private static EmpRequest Request(int loanNo, string processed)
+        {
+            return new EmpRequest { emp_code = 9501, loan_no = loanNo, mnth_year = 203401, RequestDt = new DateTime(2034, 1, 5), Amount = 700, Processed = processed, EntryType = "R", Narration = "" };
+        }
+
+        [Fact]
+        public void EmpRequestSaveAddsWithANewNumberEditsByThatNumberAndRefusesARequestWithoutALoan()
+        {
+            var db = new EmpRequestDB(StandIn.CompanyCode);
+            EmpRequest request = Request(9501, "N");
+            Assert.Equal(1, db.Save(request));
+            Assert.True(request.RequestID > 0);
+
+            request.Amount = 900;
+            Assert.Equal(1, db.Save(request));
+            Assert.Equal(900, Assert.Single(db.GetList(9501, 9501)).Amount);
+
+            Assert.Equal(-1, db.Save(Request(0, "N")));
+            Assert.Single(db.GetList(9501, 0));
+        }
+
+        [Fact]
+        public void UnprocessedRequestsOfAMonthTakeBlankAndNullAsNotProcessed()
+        {
+            DalData.Run("INSERT INTO EmpRequest (RequestID, emp_code, loan_no, mnth_year, Amount, Processed) VALUES "
+                + "(950001, 9502, 9502, 203402, 100, 'N'), (950002, 9502, 9502, 203402, 200, ''), (950003, 9502, 9502, 203402, 300, NULL), (950004, 9502, 9502, 203402, 400, 'Y')");
+            var db = new EmpRequestDB(StandIn.CompanyCode);
+
+            Assert.Equal(new[] { 100.0, 200, 300 }, db.GetList(203402, "N").Select(r => r.Amount).OrderBy(a => a));
+            Assert.Equal(400, Assert.Single(db.GetList(203402, "Y")).Amount);
+        }
+
+        [Fact]
+        public void LoanPostingLowersTheBalanceItsReversalRestoresItAndAFurtherLoanRaisesIt()
+        {
+            DalData.Run("INSERT INTO emploan (loan_no, emp_code, bal_loan) VALUES (9601, 9601, 10000)");
+            var db = new LoanMasterDB(StandIn.CompanyCode);
+            Func<double> balance = () => Convert.ToDouble(DalData.Value("SELECT bal_loan FROM emploan WHERE loan_no = 9601"));
+
+            Assert.Equal(1, db.UpdateLoanMast(9601, 9601, 1000, "A", "I", null));
+            Assert.Equal(9000, balance());
+            Assert.Equal(1, db.UpdateLoanMast(9601, 9601, 1000, "S", "I", null));
+            Assert.Equal(10000, balance());
+            Assert.Equal(1, db.UpdateLoanMast(9601, 9601, 5000, "A", "F", null));
+            Assert.Equal(15000, balance());
+        }
+    }
+}

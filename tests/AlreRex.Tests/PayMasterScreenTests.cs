@@ -1,0 +1,93 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web.Mvc;
+using AlreRex.Areas.PayMaster.Controllers;
+using DraroTro.BLL;
+using DraroTro.BO;
+using PelriZa.Factory;
+using SylaTec;
+using Xunit;
+
+namespace AlreRex.Tests
+{
+    /// <summary>The PayMaster screens: company master, employee master, merging masters, nominee report.</summary>
+    [Collection("db")]
+    public class PayMasterScreenTests
+    {
+        [Fact]
+        public void ACompanyIsSavedAndListedAndOneWithoutANameIsRefused()
+        {
+            var saved = ScreenRequest.Open<CompanyController>("PayMaster", "Company", "Add")
+                .Add(new Company { CompCode = "TC1", com_name = "Test Company", BusinessCategory = "1", OrgType = "1" });
+            Assert.Equal("List", Assert.IsType<RedirectToRouteResult>(saved).RouteValues["action"]);
+
+            var refused = ScreenRequest.Open<CompanyController>("PayMaster", "Company", "Add")
+                .Add(new Company { CompCode = "TC2", com_name = "", BusinessCategory = "1", OrgType = "1" });
+            Assert.IsType<ViewResult>(refused);
+
+            // What the list page lists (CompanyController.List; the page itself also reads the statutory
+            // files' folder, which has no physical path outside a host).
+            var list = new CompanyManager(Identity()).GetList();
+            Assert.Contains(list, x => x.CompCode == "TC1" && x.com_name == "Test Company");
+            Assert.DoesNotContain(list, x => x.CompCode == "TC2");
+        }
+
+        [Fact]
+        public void AnEmployeeIsSavedAndListedAndOneWithoutANameIsRefused()
+        {
+            var saved = ScreenRequest.Open<EmployeeMasterController>("PayMaster", "EmployeeMaster", "Add")
+                .Add(new Employee { emp_t_code = "TE1", emp_name = "Test Employee", GradeId = 1, BranchId = 1, DeptId = 1, Compid = 1 }, null, null);
+            Assert.Equal("List", Assert.IsType<RedirectToRouteResult>(saved).RouteValues["action"]);
+
+            var refused = ScreenRequest.Open<EmployeeMasterController>("PayMaster", "EmployeeMaster", "Add")
+                .Add(new Employee { emp_t_code = "TE2", emp_name = "", GradeId = 1, Compid = 1 }, null, null);
+            Assert.IsType<ViewResult>(refused);
+
+            // The employee list page lists the rows of the employee grid.
+            var screen = ScreenRequest.Open<EmployeeMasterController>("PayMaster", "EmployeeMaster", "List");
+            Assert.IsType<ViewResult>(screen.List(null));
+            int total = 0;
+            var rows = new EmployeeManager(Identity()).GetEmployeeGridList(new StandardFilters(), ref total, false, "", false)
+                .Cast<IDictionary<string, object>>().ToList();
+            Assert.Contains(rows, x => (string)x["emp_t_code"] == "TE1" && (string)x["emp_name"] == "Test Employee");
+            Assert.DoesNotContain(rows, x => (string)x["emp_t_code"] == "TE2");
+        }
+
+        [Fact]
+        public void MergingAGradeMovesItsEmployeesAndRemovesIt()
+        {
+            var db = SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+            db.ExecNonQuery("INSERT INTO empgrade (GradeId, grade) VALUES (77, 'Merged Grade')", null);
+            db.ExecNonQuery("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, GradeId, Compid) VALUES (77, 'TM1', 'Merged Employee', 77, 1)", null);
+
+            var result = ScreenRequest.Open<MergeCCMasterController>("PayMaster", "MergeCCMaster", "UpdateCCMasters")
+                .UpdateCCMasters("Grade", "Staff", "1", "Merged Grade", "77", true);
+
+            Assert.Equal(true, ScreenRequest.Json(result, "success"));
+            Assert.Equal(1, System.Convert.ToInt32(db.ExecDataSet("SELECT GradeId FROM empinfo WHERE emp_code = 77", null).Tables[0].Rows[0][0]));
+            Assert.Equal(0, db.ExecDataSet("SELECT GradeId FROM empgrade WHERE GradeId = 77", null).Tables[0].Rows.Count);
+        }
+
+        [Fact]
+        public void TheNomineeReportListsTheNomineesOfTheCurrentEmployees()
+        {
+            var result = ScreenRequest.Open<NomineeReportController>("PayMaster", "NomineeReport", "GetReport")
+                .GetReport(new StandardFilters { EmployeeStatus = "Current" });
+
+            Assert.Equal(true, ScreenRequest.Json(result, "success"));
+            var nominees = Assert.IsAssignableFrom<IEnumerable>(ScreenRequest.Json(result, "data")).Cast<DraroTro.BO.EmployeeInfo.NomineeInfo>();
+            Assert.Contains(nominees, x => x.NomineeName == "Asha Devi" && x.NomineeType == "PF");
+        }
+
+        private static SpinePayCommon.BO.SpineUserIdentity Identity()
+        {
+            return new SpinePayCommon.BO.SpineUserIdentity
+            {
+                UserId = 1,
+                UserName = "admin",
+                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+            };
+        }
+    }
+}

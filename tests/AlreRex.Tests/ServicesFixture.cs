@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace AlreRex.Tests
+{
+    /// <summary>
+    /// Starts the outside-services stand-in (stubs/Services, built by .ci/run) on the test ports that
+    /// App.config names (bank 18191, SMTP 12525; SMS 18192, API1 off), receiving into a fresh folder.
+    /// </summary>
+    public class ServicesFixture : IDisposable
+    {
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "alrerex-services-" + Guid.NewGuid().ToString("N"));
+        private readonly Process process;
+
+        public ServicesFixture()
+        {
+            string dll = Path.Combine(StandIn.Root, "stubs/Services/bin/Release/net10.0/ServicesStandIn.dll");
+            var info = new ProcessStartInfo("dotnet", $"\"{dll}\" --dir \"{Dir}\" --bank-port 18191 --sms-port 18192 --smtp-port 12525 --api1-port off")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            process = Process.Start(info);
+            var errors = new System.Text.StringBuilder();
+            process.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
+            process.BeginErrorReadLine();
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null && !line.Contains("listening")) { }
+            if (line == null) { process.WaitForExit(); lock (errors) throw new InvalidOperationException("The services stand-in did not start: " + dll + Environment.NewLine + errors); }
+        }
+
+        /// <summary>The OTP the bank issued to a registration (its state at GET /state).</summary>
+        public string IssuedOtp(string aggrId, string corpId, string userId, string urn)
+        {
+            using (var client = new System.Net.WebClient())
+            {
+                var state = JObject.Parse(client.DownloadString("http://127.0.0.1:18191/state"));
+                return (string)state["registrations"][aggrId + "|" + corpId + "|" + userId.ToUpperInvariant() + "|" + urn];
+            }
+        }
+
+        /// <summary>The messages the SMTP receiver stored, as written.</summary>
+        public string[] Mails()
+        {
+            string folder = Path.Combine(Dir, "mail");
+            return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.eml").Select(File.ReadAllText).ToArray() : new string[0];
+        }
+
+        public void Dispose()
+        {
+            try { process.Kill(); } catch { }
+        }
+    }
+}
