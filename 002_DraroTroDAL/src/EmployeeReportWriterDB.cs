@@ -84,11 +84,12 @@ namespace DraroTro.DAL
 
         /// <summary>
         /// The employee query of a report: the fields (TabName.FieldName, each column named by its
-        /// field; fields of other tables are left out, an empty list selects the employee's code,
-        /// staff code and name), the joins they need and the conditions: standard filters, the
-        /// current-employee filter (objCurrentEmpFilter when given, else the filters' own dates and
-        /// status when their CurrentEmpFilter is set), the caller's extra condition with its
-        /// parameters and emp_code above 0. Parameters are added to mCmd1 in text order.
+        /// caption, else by its field, as the report writer names them; fields of other tables are
+        /// left out, an empty list selects the employee's code, staff code and name), the joins
+        /// they need and the conditions: standard filters, the current-employee filter
+        /// (objCurrentEmpFilter when given, else the filters' own dates and status when their
+        /// CurrentEmpFilter is set), the caller's extra condition with its parameters and emp_code
+        /// above 0. Parameters are added to mCmd1 in text order.
         /// </summary>
         internal static string BuildEmployeeQuery(ref OleDbCommand mCmd1, List<PageField> lstPageField, StandardFilters objStandardFilters,
             CurrentEmpFilter objCurrentEmpFilter, ExtraFilterCondition objExtraFilter, SpineUserIdentity objSpineUserIdentity, int emp_code)
@@ -105,6 +106,10 @@ namespace DraroTro.DAL
                 }
                 sbSelect.Append(sbSelect.Length == 0 ? " " : ", ");
                 sbSelect.Append(tabName + "." + field.FieldName);
+                if (!string.IsNullOrWhiteSpace(field.FieldCaption))
+                {
+                    sbSelect.Append(" AS [" + field.FieldCaption.Trim() + "]");
+                }
                 if (tabName.ToLower() != "empinfo" && !lstTables.Contains(tabName.ToLower()))
                 {
                     lstTables.Add(tabName.ToLower());

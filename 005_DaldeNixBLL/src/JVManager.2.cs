@@ -576,7 +576,7 @@ namespace DaldeNix.BLL
                             objGradeList = objGradeManager.GetList();
 
                        var SalColumnMgr = new SalaryColumnManager(objSpineUserIdentity);
-                       var ObjSalColumnList = SalColumnMgr.GetList();
+                       var ObjSalColumnList = SalColumnMgr.GetList(0);
 
 
                             foreach (DataRow row in dtReportData.Rows)

@@ -119,7 +119,7 @@ namespace DaldeNix.BLL
         /// the statutory heads the employee is not covered by set to 0, and the net salary. When
         /// processing (bIsProcessing) or on a days-based supplementary (objSetup, a
         /// SuplimenSetup), the heads are prorated on the attendance as each column says; on a
-        /// salary structure (bIsSalaryStructure) the fixed amounts stay editable. Returns false
+        /// salary structure (bIsSalaryStructure) or a supplementary sheet the fixed amounts stay editable. Returns false
         /// with ErrorMsg set when the sheet cannot be filled.
         /// </summary>
         public bool salarySpreadFill(FarPoint.Web.Spread.FpSpread sp, List<SalaryColumn> lstSalaryColumn, SalaryProcessEmployeeListView objEmp, SalaryStructure salDays, List<ColumnSetup> lstColumnSetup, List<AppSetUp> lstAppSetUp, object objSetup = null, bool bIsProcessing = false, bool bIsArrears = false, bool bIsSalaryStructure = true)
@@ -277,7 +277,7 @@ namespace DaldeNix.BLL
                         formula = "IF(tdsrate>0,ROUND((new_basic+SUM(" + CellName(0, cAllowance_amt) + ":" + CellName(59, cAllowance_amt) + "))*tdsrate/100,0)," + storedAmt.ToString(CultureInfo.InvariantCulture) + ")";
                     }
                     sheet.Cells[row, amtCol].Formula = formula;
-                    if (bIsSalaryStructure && isFixed)
+                    if ((bIsSalaryStructure || objSuplimenSetup != null) && isFixed)
                     {
                         sheet.Cells[row, amtCol].Locked = false;
                     }

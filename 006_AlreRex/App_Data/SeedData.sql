@@ -82,7 +82,7 @@ INSERT INTO UA_GroupMenuRights (GroupId, MenuId, AllowAdd, AllowEdit, AllowDel, 
 INSERT INTO UA_GroupMenuRights (GroupId, MenuId, AllowAdd, AllowEdit, AllowDel, AllowView, AllowPrint) VALUES (1, 197, 1, 1, 1, 1, 1);
 INSERT INTO UA_GroupMenuRights (GroupId, MenuId, AllowAdd, AllowEdit, AllowDel, AllowView, AllowPrint) VALUES (1, 200, 1, 1, 1, 1, 1);
 
-INSERT INTO month (mnth, year, tot_day, wkly_off, paidholiday, lock_st, status, DTFrom, DTto, DtFrom1, DtTo1) VALUES (12, 2026, 31, 0, 0, '', 0, '2026-12-01', '2026-12-31', '2026-12-01', '2026-12-31');
+INSERT INTO month (mnth, year, tot_day, wkly_off, paidholiday, lock_st, status, DTFrom, DTto, DtFrom1, DtTo1) VALUES (12, 2026, 31, 0, 0, 'N', 0, '2026-12-01', '2026-12-31', '2026-12-01', '2026-12-31');
 
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('BudgExpenditure', 'Budget', '0', '0', 'Budg Expenditure', NULL, 1, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('BudgExpenditureAmt', 'Budget', '0', '0', 'Budg Expenditure Amt', NULL, 2, 1, 0);
@@ -149,7 +149,7 @@ INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRe
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DispSuplimen', 'Process', '0', '0', 'Disp Suplimen', NULL, 11, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DntAllowDupBatchCode', 'Process', '0', '0', 'Do Not Allow Duplicate Batch Code', NULL, 12, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DntModReim', 'Process', '0', '0', 'Do not allow to modify reimbursement amount while salary processing', NULL, 13, 1, 1);
-INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DoNotRestrictPF', 'Process', '0', '0', 'Do Not Restrict PF', NULL, 14, 1, 1);
+INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DoNotRestrictPF', 'Process', '1', '0', 'Do Not Restrict PF', NULL, 14, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('EmpWiseTotalDays', 'Process', '0', '0', 'Emp Wise Total Days', NULL, 15, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('FinalSett', 'Process', '0', '0', 'Final Sett', NULL, 16, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('InternationalPayHierarchy', 'Process', '0', '0', 'International Pay Hierarchy', NULL, 17, 1, 1);
@@ -165,7 +165,7 @@ INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRe
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('LeaveAdjPLVarCode', 'Process', '', '', 'Leave Adj PLVar Code', NULL, 27, 1, 0);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('LeaveAdjSLVarCode', 'Process', '', '', 'Leave Adj SLVar Code', NULL, 28, 1, 0);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('LeaveAdjVariableCode', 'Process', '', '', 'Leave Adj Variable Code', NULL, 29, 1, 0);
-INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('PaymentCol', 'Process', '', '', 'Payment Col', NULL, 30, 1, 0);
+INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('PaymentCol', 'Process', 'Net Paid,Net Salary,Non Salary', '', 'Payment Col', NULL, 30, 1, 0);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('ProcTotDays', 'Process', '0', '0', 'Proc Tot Days', NULL, 31, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('RemoveHistory', 'Process', '0', '0', 'Remove History', NULL, 32, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('RestrictPF', 'Process', '0', '0', 'Restrict PF', NULL, 33, 1, 1);
@@ -205,7 +205,8 @@ INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRe
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('ShowSlabWiseCalNoteInTaxProjection', 'TaxProjection', '0', '0', 'Show Slab Wise Cal Note In Tax Projection', NULL, 13, 1, 1);
 
 INSERT INTO empgrade (GradeId, grade, WklyOff) VALUES (1, 'Staff', 'Y');
-INSERT INTO empbranch (branchid, branch, esic_flag) VALUES (1, 'Head Office', 0);
+INSERT INTO StateMast (State_ID, State_name) VALUES (1, 'Maharashtra');
+INSERT INTO empbranch (branchid, branch, esic_flag, State_ID) VALUES (1, 'Head Office', 0, 1);
 INSERT INTO empdept (DeptId, dept) VALUES (1, 'Administration');
 INSERT INTO DesigMaster (DesigId, DesigName) VALUES (1, 'Manager');
 
@@ -214,7 +215,8 @@ INSERT INTO col_mast (GradeId, gr_code, col_code, col_name, col_amt, f_slab, f_s
 INSERT INTO col_mast (GradeId, gr_code, col_code, col_name, col_amt, f_slab, f_slab_Arrears, slip, loan_part, taxable, tax_percent, round_to, p_day, w_day, perk, ex_limit, sal_reg, AccountCode, LoanInt, ActualBasis, frmla, ItIntRate, HugLoan, TlyColName, OppAccountCode, Alias, FBTFlag, LIBFlag, Remark, PrintOrder, AllowDecimal, IsExclCTC, IsMatrix, Matrix_Combination, IsAtpaytime, SaveEmppayHis, ColNarr, MonthlyMax, MonthlyMin, MonthlySelAmt, IsFlexi, DontOverride, ForMacro, dedPriOrder) VALUES (1, 'Staff', 'd1', 'Provident Fund', 0, 'F', 'F', 1, 0, 0, 0, 0, 0, 0, 0, 0, '', '', 0, 'N', '', 0, '', '', '', '', 0, 0, '', 3, 0, 0, 0, '', 0, 1, '', 0, 0, '', 0, 0, 0, 1000);
 INSERT INTO col_mast (GradeId, gr_code, col_code, col_name, col_amt, f_slab, f_slab_Arrears, slip, loan_part, taxable, tax_percent, round_to, p_day, w_day, perk, ex_limit, sal_reg, AccountCode, LoanInt, ActualBasis, frmla, ItIntRate, HugLoan, TlyColName, OppAccountCode, Alias, FBTFlag, LIBFlag, Remark, PrintOrder, AllowDecimal, IsExclCTC, IsMatrix, Matrix_Combination, IsAtpaytime, SaveEmppayHis, ColNarr, MonthlyMax, MonthlyMin, MonthlySelAmt, IsFlexi, DontOverride, ForMacro, dedPriOrder) VALUES (1, 'Staff', 'd2', 'Professional Tax', 0, 'F', 'F', 1, 0, 0, 0, 0, 0, 0, 0, 0, '', '', 0, 'N', '', 0, '', '', '', '', 0, 0, '', 4, 0, 0, 0, '', 0, 1, '', 0, 0, '', 0, 0, 0, 1000);
 
-INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, br_code, deptId, dept, DesigId, desig, DO_BIRTH, do_join, sex, EmpStatus, Checker, Freeze, mode, ticket_no, esic_flag, pf_flag, lab_flag, pf_noncont, webflag) VALUES (1, 'E0001', 'First Employee', 1, 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 'Manager', '1990-01-15', '2024-04-01', 'M', 'E', 'Y', 'N', 'Bank', 1, 0, 0, 0, 0, 0);
+INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, br_code, deptId, dept, DesigId, desig, DO_BIRTH, do_join, sex, EmpStatus, Checker, Freeze, mode, ticket_no, esic_flag, pf_flag, lab_flag, pf_noncont, webflag, DivisionId, UnitId, CategoryId, GroupId) VALUES (1, 'E0001', 'First Employee', 1, 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 'Manager', '1990-01-15', '2024-04-01', 'M', 'E', 'Y', 'N', 'Bank', 1, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+INSERT INTO EmpUserLogin (emp_code) VALUES (1);
 INSERT INTO EmpPay (emp_code, SlipSrNo, SlipType, month_daily, GradeId, gr_code, BranchId, br_code, DeptId, dept, desigid, ticket_no, Mode_Pay, Freeze, basic, new_basic, a1, a2, d1, d2, net_sal, NetPaid, WebFlag, RedProc, P_Count) VALUES (1, 1, 'M', 'M', 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 1, 'Bank', 'N', 30000, 30000, 12000, 8000, 1800, 200, 48000, 48000, 0, 0, 0);
 
 INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (901, 'grade', 'Grade', 'Grade', 'empgrade', 1, 0);
@@ -273,6 +275,7 @@ INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('EmpInfo_I
 INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('EmpInfo_Int', 'ContractType_UAE', 'Unlimited', '2');
 INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('EmpInfo_Int', 'ExitType_UAE', 'Resignation', '1');
 INSERT INTO ConstMast (TabName, FieldName, ItemText, ItemVal) VALUES ('EmpInfo_Int', 'ExitType_UAE', 'Termination', '2');
+INSERT INTO EntityConstant (TabName, FieldName, ItemText, ItemVal) VALUES ('BankDetail', 'AccBaseType', 'Salary Account', '0');
 INSERT INTO CountryMaster (CountryId, CountryName) VALUES (1, 'India');
 INSERT INTO CountryMaster (CountryId, CountryName) VALUES (2, 'UAE');
 INSERT INTO BankDetail (EMP_CODE, ACCBASETYPE, BankId, BenefiName, TransType, CardNo, IFSCCode, BranchName) VALUES (1, 0, 0, 'First Employee', 'NEFT', '123456789012', 'ABCD0000001', 'Main Branch');
@@ -281,3 +284,9 @@ INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, 
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (211, 'Final Settlement Projection', 'PaySalary', 'FinalSettlement', 'Projection', '', 'Y');
 INSERT INTO UA_GroupMenuRights (GroupId, MenuId, AllowAdd, AllowEdit, AllowDel, AllowView, AllowPrint) VALUES (1, 210, 1, 1, 1, 1, 1);
 INSERT INTO UA_GroupMenuRights (GroupId, MenuId, AllowAdd, AllowEdit, AllowDel, AllowView, AllowPrint) VALUES (1, 211, 1, 1, 1, 1, 1);
+-- Supplementary run: the tax slabs (old regime, the employee's regime) and a tax limit of FY 2026-27 (f_year 2026), which the run requires.
+INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (1, 2026, 2027, 0, 250000, 0, 0, 4, 0);
+INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (2, 2026, 2027, 250001, 500000, 5, 0, 4, 0);
+INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (3, 2026, 2027, 500001, 1000000, 20, 0, 4, 0);
+INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (4, 2026, 2027, 1000001, 999999999, 30, 0, 4, 0);
+INSERT INTO TaxSectionMaster (SectionId, SectionHead, SectionDetails, SectionDesc, ExeptionLimit_2026, IsActive_2026) VALUES (1, '80C', '80C', 'Deduction under section 80C', 150000, 1);

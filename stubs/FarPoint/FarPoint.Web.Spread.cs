@@ -337,6 +337,7 @@ namespace FarPoint.Web.Spread
                 string posted = form[key];
                 if (posted == cell.EditText) continue;
                 BaseCellType type = CellTypeOf(r, c);
+                cell.Formula = "";   // a value typed into a formula cell takes the formula's place
                 cell.Value = type != null ? type.Parse(posted) : posted;
             }
         }

@@ -38,6 +38,7 @@ static class TSql
         c.CreateFunction("datediff", (string part, object a, object b) => Null(a) || Null(b) ? null : (object)DateDiff(part, ToDate(a), ToDate(b)));
         c.CreateFunction("convert", (string type, object v) => Convert(type, v, -1));
         c.CreateFunction("convert", (string type, object v, long style) => Convert(type, v, style));
+        c.CreateFunction("schema_name", (object id) => "dbo");   // every table is in dbo (schema id 1, see sys.tables)
     }
 
     static bool Null(object v) => v == null || v is DBNull;
@@ -371,6 +372,9 @@ static class TSql
             int n = Next(t, i);
             // dbo.table, [dbo].[table] -> table
             if ((tk.Is("dbo") || tk.Text.Equals("[dbo]", StringComparison.OrdinalIgnoreCase)) && At(t, i + 1, ".")) { t.RemoveRange(i, 2); i--; }
+            // sys.tables (the catalog, as a table of a FROM) -> the SQLite tables, all in schema dbo (id 1)
+            else if (tk.Is("sys") && At(t, i + 1, ".") && At(t, i + 2, "tables") && !At(t, i + 3, "."))
+            { t.RemoveRange(i, 3); t.Insert(i, new(K.Word, "(SELECT name, 1 AS schema_id FROM sqlite_master WHERE type = 'table') AS tables")); }
             // WITH (NOLOCK) -> nothing
             else if (tk.Is("with") && At(t, n, "(") && At(t, Next(t, n), "nolock")) { t.RemoveRange(i, Match(t, n) - i + 1); i--; }
             // SET NOCOUNT ON, SET IDENTITY_INSERT t ON, SET ANSI_NULLS OFF ... -> nothing
@@ -456,7 +460,72 @@ static class TSql
         }
         Separate(t);
         Concatenation(t);
+        CompoundOrderBy(t);
         return string.Concat(t.Select(x => x.Text));
+    }
+
+    /// <summary>The ORDER BY of a UNION/EXCEPT/INTERSECT names result columns; T-SQL finds a column of
+    /// the first SELECT by its name also when that SELECT writes it qualified (t.c), SQLite only by an
+    /// alias or the same expression. A term that is a bare name of such a column becomes its position.</summary>
+    static void CompoundOrderBy(List<Tok> t)
+    {
+        for (int o = 0; o < t.Count; o++)
+        {
+            if (!t[o].Is("order") || !At(t, Next(t, o), "by")) continue;
+            // the compound the ORDER BY ends: back to its opening "(" or ";", its first SELECT at that depth
+            int first = -1;
+            bool compound = false;
+            for (int j = o - 1, depth = 0; j >= 0; j--)
+            {
+                if (t[j].Is(")")) depth++;
+                else if (t[j].Is("(")) { if (depth-- == 0) break; }
+                else if (depth == 0 && t[j].Is(";")) break;
+                else if (depth == 0 && (t[j].Is("union") || t[j].Is("except") || t[j].Is("intersect"))) compound = true;
+                else if (depth == 0 && t[j].Is("select")) first = j;
+            }
+            if (!compound || first < 0) continue;
+            // the first SELECT's result names: its alias, else the column's name after the last "."
+            int listStart = Next(t, first);
+            if (At(t, listStart, "distinct") || At(t, listStart, "all")) listStart = Next(t, listStart);
+            int listEnd = Find(t, listStart, o, "from", "union", "except", "intersect");
+            var names = new List<string>();
+            foreach (var (a, b) in Items(t, listStart, listEnd))
+            {
+                var words = t.Skip(a).Take(b - a).Where(w => w.Kind != K.Ws).ToList();
+                int n = words.Count;
+                bool named = n > 0 && words[^1].Kind is K.Word or K.QIdent                   // c, t.c, x AS c, x c
+                    && (n == 1 || (n == 3 && words[1].Is(".")) || words[^2].Is("as") || words[^2].Kind is K.Word or K.QIdent or K.Num or K.Str || words[^2].Is(")"));
+                names.Add(named ? words[^1].Text.Trim('[', ']', '"') : null);
+            }
+            // the terms: up to the end of the statement (";", the closing ")", LIMIT)
+            int termsEnd = Next(t, o);
+            for (int depth = 0; ++termsEnd < t.Count;)
+            {
+                if (t[termsEnd].Is("(")) depth++;
+                else if (t[termsEnd].Is(")") && depth-- == 0) break;
+                else if (depth == 0 && (t[termsEnd].Is(";") || t[termsEnd].Is("limit") || t[termsEnd].Text == "")) break;
+            }
+            foreach (var (a, b) in Items(t, Next(t, Next(t, o)), termsEnd))
+            {
+                int name = a; while (name < b && t[name].Kind == K.Ws) name++;
+                int after = Next(t, name);
+                if (name >= b || t[name].Kind is not (K.Word or K.QIdent) || !(after >= b || t[after].Is("asc") || t[after].Is("desc"))) continue;
+                int at = names.FindIndex(x => string.Equals(x, t[name].Text.Trim('[', ']', '"'), StringComparison.OrdinalIgnoreCase));
+                if (at >= 0) t[name] = new(K.Num, (at + 1).ToString(Inv));
+            }
+        }
+    }
+
+    /// <summary>The comma-separated items between from and to at depth 0, as (start, end) token ranges.</summary>
+    static List<(int a, int b)> Items(List<Tok> t, int from, int to)
+    {
+        var items = new List<(int a, int b)>();
+        for (int j = from, a = from, depth = 0; j <= to; j++)
+        {
+            if (j < to && t[j].Is("(")) depth++; else if (j < to && t[j].Is(")")) depth--;
+            else if (j == to || depth == 0 && t[j].Is(",")) { items.Add((a, j)); a = j + 1; }
+        }
+        return items;
     }
 
     /// <summary>T-SQL runs "INSERT .. UPDATE .." without ";" between statements; SQLite needs it.</summary>

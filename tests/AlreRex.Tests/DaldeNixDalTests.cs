@@ -166,5 +166,19 @@ namespace AlreRex.Tests
             Assert.Equal(50, db.CalculateSlabValue("d51", 91, 91, 203102, 9202, "M", false));
             Assert.Equal(250, db.CalculateSlabValue("d51", 91, 91, 203106, 9201, "M", false));
         }
+
+        [Fact]
+        public void TdsAdjustmentsListTheYearsRegularAndSupplementaryRowsNewestMonthFirst()
+        {
+            DalData.Run("INSERT INTO atten (emp_code, mnth, mnth_year, PaidIn, BatchId, GradeId, d5, d6) VALUES (9301, 5, 203505, 203505, 0, 1, 900, 100)");
+            DalData.Run("INSERT INTO Suplimen (emp_code, mnth, mnth_year, PaidIn, BatchId, SupType, SupSubType, processed, GradeId, d5, d6) VALUES (9301, 6, 203506, 203507, 1, 'S', 'S', 'Y', 1, 300, 0)");
+
+            var list = new DaldeNix.DAL.Tax.TDSChallanEntryDB(StandIn.CompanyCode, new SpineUserIdentity()).GetTdsAdjList("9301", "d6", "2035", "2036", "d5");
+
+            Assert.NotNull(list);
+            Assert.Equal(new[] { 203506, 203505 }, list.Select(x => x.mnth_year).ToArray());
+            Assert.Equal(new[] { "S", "P" }, list.Select(x => x.SupType).ToArray());
+            Assert.Equal(1000, list[1].OrgTotal);
+        }
     }
 }

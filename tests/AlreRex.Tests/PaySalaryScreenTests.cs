@@ -36,6 +36,77 @@ namespace AlreRex.Tests
             return html;
         }
 
+        /// <summary>The controller of a request to url as MVC makes it after routing (the PaySalary controllers read the
+        /// query, e.g. type=s, in their constructor only when the request has its route).</summary>
+        private static T Routed<T>(string url, string action) where T : Controller, new()
+        {
+            var route = ScreenSession10.SignedIn(url).Request.RequestContext.RouteData;
+            route.Route = new System.Web.Routing.Route("PaySalary/{controller}/{action}", new MvcRouteHandler());
+            route.Values["controller"] = typeof(T).Name.Replace("Controller", "");
+            route.Values["action"] = action;
+            return ScreenSession10.Controller<T>("PaySalary", action);
+        }
+
+        private static List<AlreRex.Models.ToastMessage> Toasts(Controller controller)
+        {
+            return (List<AlreRex.Models.ToastMessage>)controller.TempData["Toasts"] ?? new List<AlreRex.Models.ToastMessage>();
+        }
+
+        [Fact]
+        public void TheMultipleSalaryStructureGridSavesAChangedBasicAndListsItBack()
+        {
+            var grid = new FarPoint.Mvc.Spread.FpSpread();
+            Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/LoadForm?type=s&makerCheckerType=", "LoadForm").LoadFormPostMethod(grid, new StandardFilters { EmployeeStatus = "Current" });
+            int basic = Enumerable.Range(0, grid.ActiveSheetView.ColumnCount).Single(c => (string)grid.ActiveSheetView.ColumnHeader.Cells[0, c].Tag == "basic");
+            Assert.Equal("E0001", grid.ActiveSheetView.Cells[0, 5].Value);
+            grid.ActiveSheetView.Cells[0, basic].Value = 31000;
+
+            var save = Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/Save?type=s&makerCheckerType=&saveIfBudgetExceed=False", "Save");
+            save.Save(grid, new FarPoint.Mvc.Spread.FpSpread());
+
+            Assert.Contains(Toasts(save), t => t.ToastType == AlreRex.Models.ToastType.Success);
+            var listed = new FarPoint.Mvc.Spread.FpSpread();
+            Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/LoadForm?type=s&makerCheckerType=", "LoadForm").LoadFormPostMethod(listed, new StandardFilters { EmployeeStatus = "Current" });
+            Assert.Equal(31000.0, System.Convert.ToDouble(listed.ActiveSheetView.Cells[0, basic].Value));
+        }
+
+        [Fact]
+        public void ASupplementaryOfTheProcessedMonthIsRunEditedAndDeleted()
+        {
+            // Run: the employees of December 2026 (adjusted in December), 5000 of HRA (a1), saved as one batch, as the page posts it.
+            var run = Routed<SupplementaryController>("/PaySalary/Supplementary/Run", "Run");
+            var month = new AlreRex.Areas.PaySalary.Models.PaySalaryBO { mnth_year = 202612, AdjustInMnth_Year = 202612, DoNotRestrictPF = (byte)Assert.IsType<ViewResult>(run.Run()).ViewBag.DoNotRestrictPF };
+            var loaded = (JsonResult)run.LoadAddEmployees(month.objStandardFilters, month, new List<string> { "a1" }, null, false, month.DoNotRestrictPF);
+            var batch = new DraroTro.BO.Salary.BatchMast { BatchCode = (string)Member(loaded, "BatchCode"), Remark = "HRA arrears", GU_BatchId = (string)Member(loaded, "batchId"),
+                FromDate = ((System.DateTime?)Member(loaded, "monthOfFrom")).Value, ToDate = ((System.DateTime?)Member(loaded, "monthOfTo")).Value,
+                lstBatchTrans = new List<DraroTro.BO.Salary.BatchTrans> { new DraroTro.BO.Salary.BatchTrans { mnth_year = 202612, objEmployee = new Employee { emp_code = 1 } } } };
+            var rows = new List<DraroTro.BO.Salary.SuplementaryMultiple> { new DraroTro.BO.Salary.SuplementaryMultiple { emp_code = 1, emp_t_code = "E0001",
+                lstSalaryColumn = new List<DraroTro.BO.Salary.SalaryColumn> { new DraroTro.BO.Salary.SalaryColumn { col_code = "a1", col_name = "HRA", col_amt = 5000 } } } };
+            var saved = (JsonResult)Routed<SupplementaryController>("/PaySalary/Supplementary/Save", "Save").Save(new FarPoint.Mvc.Spread.FpSpread(), month, rows, batch);
+            Assert.True((bool)Member(saved, "status"), (string)Member(saved, "message"));
+
+            // Edit: the batch's grid of the employee, HRA typed over with 6000.
+            var edit = Routed<SupplementaryController>("/PaySalary/Supplementary/LoadSpread", "LoadSpread");
+            var grid = new FarPoint.Mvc.Spread.FpSpread();
+            var batchId = ((List<object>)Member((JsonResult)edit.LoadEditEmployees(new StandardFilters()), "rows")).Select(r => (int)r.GetType().GetProperty("Item8").GetValue(r)).Single();
+            edit.LoadSpread(grid, "1", batchId.ToString());
+            Assert.Equal(5000.0, System.Convert.ToDouble(grid.ActiveSheetView.Cells[0, 1].Value));
+            grid.ActiveSheetView.Cells[0, 1].Formula = "";
+            grid.ActiveSheetView.Cells[0, 1].Value = 6000;
+            var edited = Routed<SupplementaryController>("/PaySalary/Supplementary/Edit", "Edit");
+            edited.Edit(grid, new SingleSelection { Sngl_EmployeeID = "E0001" }, (double?)edit.ViewBag.basic, batchId);
+            Assert.True((bool)edited.ViewBag.bStructureFilled);
+
+            // Delete: the month's supplementary list shows the edited amount; deleting the row empties it.
+            var delete = Routed<SupplementaryController>("/PaySalary/Supplementary/LoadDeleteEmployees", "LoadDeleteEmployees");
+            var listed = (List<DraroTro.BO.Salary.SalaryStructure>)Member((JsonResult)delete.LoadDeleteEmployees(new StandardFilters(), month, false), "rows");
+            Assert.Equal(6000.0, listed.Single(x => x.objEmployee.emp_t_code == "E0001").a1);
+            var deleted = (JsonResult)delete.Delete(listed.Select(x => new DraroTro.BO.Salary.ListView.SalaryDaysListView { emp_code = 1, emp_t_code = "E0001",
+                objBatchMast = new DraroTro.BO.Salary.BatchMast { mnth_year = x.mnth_year, Batchid = x.objBatch.Batchid } }).ToList(), 202612, "A");
+            Assert.True((bool)Member(deleted, "status"));
+            Assert.Empty((List<DraroTro.BO.Salary.SalaryStructure>)Member((JsonResult)delete.LoadDeleteEmployees(new StandardFilters(), month, false), "rows") ?? new List<DraroTro.BO.Salary.SalaryStructure>());
+        }
+
         [Fact]
         public void TheMonthlyPayslipOfAProcessedMonthIsFilledFromTheTemplateAndWrittenAsAPdf()
         {
@@ -87,6 +158,41 @@ namespace AlreRex.Tests
             Assert.Contains(rows, r => (string)r["Particular"] == "Provident Fund" && (string)r["CreditAmt"] == "1800");
             Assert.Equal("<b>50000</b>", rows.Last()["DebitAmt"]);
             Assert.Equal("<b>50000</b>", rows.Last()["CreditAmt"]);
+        }
+
+        [Fact]
+        public void TheJsonJournalVoucherGivesOneRowPerEmployeeHeadWithItsSide()
+        {
+            ScreenSession10.SignedIn("/PaySalary/JV/GetJVData");
+            var controller = ScreenSession10.Controller<JVController>("PaySalary", "GetJVData");
+
+            var result = Assert.IsType<JsonResult>(controller.GetJVData(new StandardFilters { EmployeeStatus = "Current" }, new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, "WithEmp", "4", new System.DateTime(2026, 12, 31)));
+
+            var rows = (List<Dictionary<string, object>>)Member(result, "Yt");
+            Assert.Contains(rows, r => (string)r["emp_t_code"] == "E0001" && (string)r["SalaryCode"] == "a1" && (string)r["Amount"] == "12000" && (string)r["DRCR"] == "DR" && (string)r["Branch"] == "Head Office");
+            Assert.Contains(rows, r => (string)r["SalaryCode"] == "d1" && (string)r["Amount"] == "1800" && (string)r["DRCR"] == "CR");
+            Assert.Contains(rows, r => (string)r["SalaryCode"] == "net_paid" && (string)r["Amount"] == "48000" && (string)r["DRCR"] == "CR");
+        }
+
+        [Fact]
+        public void APaymentBatchOfTheProcessedMonthIsLoadedSavedAndListed()
+        {
+            ScreenSession10.SignedIn("/PaySalary/SalaryPayment/Add");
+            var controller = ScreenSession10.Controller<SalaryPaymentController>("PaySalary", "Add");
+            var add = Assert.IsType<ViewResult>(controller.Add());
+            string head = ((IEnumerable<SelectListItem>)add.ViewBag.PaymentCol).First().Value;
+            string accBase = ((SelectList)add.ViewBag.AccBaseType).First().Value;
+            var statement = new GenerateStatement { objReportFilters = new ReportFilters { fromMnth_year = 202612 }, objStandardFilters = new StandardFilters(),
+                SalaryType = head, PaymentSalaryHead = head, OrderBy = "EmpCode", PayMode = "Bank", AccBaseType = accBase };
+
+            var loaded = Assert.IsType<JsonResult>(controller.LoadAddEmployees(statement, new SingleSelection(), true));
+            var details = (List<DraroTro.BO.Salary.PaymentDetail>)Member(loaded, "lstPaymentDetail");
+            Assert.Contains(details, d => d.emp_t_code == "E0001" && d.PayAmt == 48000 && d.BankAccNo == "123456789012");
+            var saved = Assert.IsType<JsonResult>(controller.Save(details, new DraroTro.BO.Salary.PaymentMast { BatchName = "Net pay Dec 2026", PayMode = "Bank", VarName = head, mnth_year = 202612, AccBaseType = accBase }));
+
+            Assert.True((bool)Member(saved, "status"), saved.Data.ToString());
+            var batches = (List<DraroTro.BO.Salary.PaymentMast>)Assert.IsType<ViewResult>(controller.List(null)).Model;
+            Assert.Contains(batches, b => b.BatchName == "Net pay Dec 2026" && b.TotalPayAmt == 48000 && b.VarName == "Net Paid" && b.mnth_year == 202612);
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace DraroTro.BO.Salary
         public int BatchId { get; set; }
         public string BatchName { get; set; }
         public string BenefiName { get; set; }
-        public DateTime ChequeDate { get; set; }
+        public DateTime? ChequeDate { get; set; }
         public string ChequeNo { get; set; }
         public string CompEmail { get; set; }
         public byte IsMaxRecExist { get; set; }

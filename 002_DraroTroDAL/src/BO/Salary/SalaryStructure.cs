@@ -442,8 +442,9 @@ namespace DraroTro.BO.Salary
         {
             // One pay table under several names: the screens, the managers (EmpPay ...) and the data access (EMPPAY ...)
             // name the same table; those names share its value.
-            // Apart (no table of their own): AttendencePosting and ForApproval are modes the managers test; BONUS, CurrentMonth,
-            // EmployeeCTC, GENERAL, Month and REPORT reach no query that names the table.
+            // Apart (no table of their own): AttendencePosting and ForApproval are modes the managers test; BONUS,
+            // EmployeeCTC, GENERAL, Month and REPORT reach no query that names the table. CurrentMonth reads a supplementary
+            // batch's row (SalaryStructureManager.SupplimentarySpreadFill).
             A = Atten_Basket,
             AMOUNT = EmpPay,
             ARREARS_BASKET = Arrears_Basket,
@@ -470,7 +471,7 @@ namespace DraroTro.BO.Salary
             CalculationStructure = Atten_Basket,
             Confirmed = EmpPay,
             Current = EmpPayHis,
-            CurrentMonth = 26,
+            CurrentMonth = Suplimen,
             DAILY_SALARY = Atten_Basket,
             EMPPAY = EmpPay,
             EMPPAYARREARS = EmpPayHisArrears,
