@@ -20,11 +20,9 @@ namespace DraroTro.DAL
     {
         private const string MYNAMESPACE = "DraroTro.DAL.EmployeeReportWriterDB";
 
-        System.Text.StringBuilder sb = null;
         PelriZa.Interface.IDatabase objDB = null;
 
         OleDbCommand mCmd1 = null;
-        System.Data.Common.DbDataReader dr = null;
         string mProvider = "";
         int mGDatabaseType = 0;
         String mCompanyCode = "";

@@ -884,7 +884,6 @@ namespace SylaTec
             DatabaseErrors,
             DatabaseException,
             DependencyException,
-            E,
             E0002,
             Error_Level_3,
             Type3,

@@ -10,8 +10,6 @@ namespace DraroTro.BLL
     /// </summary>
     public class DashboardManager
     {
-        private const string MYNAMESPACE = "DraroTro.BLL.DashboardManager";
-
         SpineUserIdentity objSpineUserIdentity = null;
 
         private string mCompanyCode = string.Empty;

@@ -19,9 +19,7 @@ namespace System.Data.OleDb
 
     public class OleDbParameter : DbParameter
     {
-        public OleDbParameter() { }
         public OleDbParameter(string name, OleDbType type) { ParameterName = name; OleDbType = type; }
-        public OleDbParameter(string name, OleDbType type, int size) : this(name, type) { Size = size; }
         public OleDbParameter(string name, object value) { ParameterName = name; Value = value; }
 
         public OleDbType OleDbType { get; set; } = OleDbType.VarWChar;
@@ -43,8 +41,6 @@ namespace System.Data.OleDb
 
         public OleDbParameter Add(OleDbParameter value) { items.Add(value); return value; }
         public OleDbParameter Add(string name, OleDbType type) { return Add(new OleDbParameter(name, type)); }
-        public OleDbParameter Add(string name, OleDbType type, int size) { return Add(new OleDbParameter(name, type, size)); }
-        public OleDbParameter Add(string name, object value) { return Add(new OleDbParameter(name, value)); }
         public OleDbParameter AddWithValue(string name, object value) { return Add(new OleDbParameter(name, value)); }
 
         public new OleDbParameter this[int index] { get { return items[index]; } set { items[index] = value; } }

@@ -23,7 +23,6 @@ namespace DraroTro.DAL.EmployeeInfo
         PelriZa.Interface.IDatabase objDB = null;
 
         OleDbCommand mCmd1 = null;
-        System.Data.Common.DbDataReader dr = null;
         string mProvider = "";
         int mGDatabaseType = 0;
         String mCompanyCode = "";

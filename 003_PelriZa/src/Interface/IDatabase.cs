@@ -8,9 +8,7 @@ namespace PelriZa.Interface
     /// </summary>
     public interface IDatabase
     {
-        string db_Name { get; set; }
         int queryTimeOut { get; set; }
-        CommandType commandType { get; set; }
 
         DataSet ExecDataSet(string cmdText, DbParameterCollection paraList);
         DbDataReader ExecReader(string cmdText, DbParameterCollection paraList);

@@ -10,8 +10,6 @@ namespace SpinePayCommon.BLL
     /// <summary>Contains the business logic of the column setup (which salary column each statutory setup uses).</summary>
     public class ColumnSetupManager
     {
-        private const string MYNAMESPACE = "SpinePayCommon.BLL.ColumnSetupManager";
-
         private ColumnSetupDB objColumnSetupDB = null;
         SpineUserIdentity objSpineUserIdentity = null;
         private string mCompanyCode = string.Empty;

@@ -10,8 +10,6 @@ namespace SpinePayCommon.BLL
     /// <summary>Contains the business logic of the fixed lists (EntityConstant).</summary>
     public class EntityConstantManager
     {
-        private const string MYNAMESPACE = "SpinePayCommon.BLL.EntityConstantManager";
-
         private EntityConstantDB objEntityConstantDB = null;
         SpineUserIdentity objSpineUserIdentity = null;
         private string mCompanyCode = string.Empty;

@@ -10,8 +10,6 @@ namespace SpinePayCommon.BLL
     /// <summary>Contains the business logic of the template macros (MacroMaster).</summary>
     public class MacroMasterManager
     {
-        private const string MYNAMESPACE = "SpinePayCommon.BLL.MacroMasterManager";
-
         private MacroMasterDB objMacroMasterDB = null;
         SpineUserIdentity objSpineUserIdentity = null;
         private string mCompanyCode = string.Empty;

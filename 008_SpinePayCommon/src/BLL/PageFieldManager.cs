@@ -10,8 +10,6 @@ namespace SpinePayCommon.BLL
     /// <summary>Contains the business logic of the page fields and their captions.</summary>
     public class PageFieldManager
     {
-        private const string MYNAMESPACE = "SpinePayCommon.BLL.PageFieldManager";
-
         private PageFieldDB objPageFieldDB = null;
         SpineUserIdentity objSpineUserIdentity = null;
         private string mCompanyCode = string.Empty;

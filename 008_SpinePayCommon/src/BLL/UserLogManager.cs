@@ -10,8 +10,6 @@ namespace SpinePayCommon.BLL
     /// <summary>Contains the business logic of the user activity log.</summary>
     public class UserLogManager
     {
-        private const string MYNAMESPACE = "SpinePayCommon.BLL.UserLogManager";
-
         private UserLogDB objUserLogDB = null;
         SpineUserIdentity objSpineUserIdentity = null;
         private string mCompanyCode = string.Empty;

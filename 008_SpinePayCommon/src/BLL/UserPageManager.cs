@@ -10,8 +10,6 @@ namespace SpinePayCommon.BLL
     /// <summary>Contains the business logic of the pages of the application.</summary>
     public class UserPageManager
     {
-        private const string MYNAMESPACE = "SpinePayCommon.BLL.UserPageManager";
-
         private UserPageDB objUserPageDB = null;
         SpineUserIdentity objSpineUserIdentity = null;
         private string mCompanyCode = string.Empty;

@@ -10,8 +10,6 @@ namespace SpinePayCommon.BLL
     /// <summary>Contains the business logic of the users' password state and history.</summary>
     public class UserPassPolicyManager
     {
-        private const string MYNAMESPACE = "SpinePayCommon.BLL.UserPassPolicyManager";
-
         private UserPassPolicyDB objUserPassPolicyDB = null;
         SpineUserIdentity objSpineUserIdentity = null;
         private string mCompanyCode = string.Empty;
