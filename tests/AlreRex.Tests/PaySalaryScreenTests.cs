@@ -58,8 +58,12 @@ namespace AlreRex.Tests
             var grid = new FarPoint.Mvc.Spread.FpSpread();
             Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/LoadForm?type=s&makerCheckerType=", "LoadForm").LoadFormPostMethod(grid, new StandardFilters { EmployeeStatus = "Current" });
             int basic = Enumerable.Range(0, grid.ActiveSheetView.ColumnCount).Single(c => (string)grid.ActiveSheetView.ColumnHeader.Cells[0, c].Tag == "basic");
+            // The grade's heads (col_mast) are columns of the grid with the employee's EmpPay amounts.
+            var heads = new[] { "a1", "a2", "d1", "d2" }.ToDictionary(h => h, h => Enumerable.Range(0, grid.ActiveSheetView.ColumnCount).Single(c => (string)grid.ActiveSheetView.ColumnHeader.Cells[0, c].Tag == h));
+            Assert.Equal(new[] { 12000.0, 8000.0, 1800.0, 200.0 }, heads.Values.Select(c => System.Convert.ToDouble(grid.ActiveSheetView.Cells[0, c].Value)));
             Assert.Equal("E0001", grid.ActiveSheetView.Cells[0, 5].Value);
             grid.ActiveSheetView.Cells[0, basic].Value = 31000;
+            grid.ActiveSheetView.Cells[0, heads["a1"]].Value = 12400;
 
             var save = Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/Save?type=s&makerCheckerType=&saveIfBudgetExceed=False", "Save");
             save.Save(grid, new FarPoint.Mvc.Spread.FpSpread());
@@ -68,6 +72,7 @@ namespace AlreRex.Tests
             var listed = new FarPoint.Mvc.Spread.FpSpread();
             Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/LoadForm?type=s&makerCheckerType=", "LoadForm").LoadFormPostMethod(listed, new StandardFilters { EmployeeStatus = "Current" });
             Assert.Equal(31000.0, System.Convert.ToDouble(listed.ActiveSheetView.Cells[0, basic].Value));
+            Assert.Equal(12400.0, System.Convert.ToDouble(listed.ActiveSheetView.Cells[0, heads["a1"]].Value));
         }
 
         [Fact]
