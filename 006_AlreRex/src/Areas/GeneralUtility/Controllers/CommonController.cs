@@ -280,6 +280,32 @@ namespace AlreRex.Areas.GeneralUtility.Controllers
 
         #endregion
 
+        #region Upload
+
+        /// <summary>
+        /// Saves a file chosen on a screen (~/Views/Shared/_FileUploder.cshtml) into the upload folder
+        /// that the screen's FileUploder names, and answers the saved name that the screen's import reads.
+        /// </summary>
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        public JsonResult UploadFile(HttpPostedFileBase file, FileUploder objFileUploder)
+        {
+            string path = objFileUploder.uploadPath ?? "";
+            string extension = file == null ? "" : Path.GetExtension(file.FileName).ToLower();
+            if (GetSpineUserIdentity() == null || file == null || !path.StartsWith(UploadPath) || path.Contains(".."))
+                return Json(new { status = false, msg = "Invalid request" });
+            if (!string.IsNullOrEmpty(objFileUploder.AcceptedExtensions) && !objFileUploder.AcceptedExtensions.ToLower().Split(',').Contains(extension))
+                return Json(new { status = false, msg = "Only " + objFileUploder.AcceptedExtensions + " files can be uploaded" });
+
+            Directory.CreateDirectory(GetServerMapPath(path));
+            objFileUploder.userFileName = Path.GetFileName(file.FileName);
+            objFileUploder.savedFileName = DateTime.Now.ToString("yyyyMMddHHmmssfff") + extension;
+            file.SaveAs(Path.Combine(GetServerMapPath(path), objFileUploder.savedFileName));
+            return Json(new { status = true, objFileUploder.savedFileName, objFileUploder.userFileName });
+        }
+
+        #endregion
+
         private static SpineUserIdentity GetSpineUserIdentity()
         {
             return Validate.Decrypt_Deserialize_Object<SpineUserIdentity>(System.Web.HttpContext.Current.Session[string.Format("SpineUserIdentity{0}", System.Web.HttpContext.Current.Session.SessionID)]);
