@@ -443,7 +443,7 @@ namespace DaldeNix.BLL
                             objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                             objLog.EntryTime = DateTime.Now;
                             objLog.ModuleId = "Batch Process";
-                            objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Edit);
+                            objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
                             objLog.Remarks = string.Format("Salary days updated column {0} from {1} to {2} for Employee: {3}-{4} and Month Year: {5} for Batch: {6} ", obj.Key, (colDataValue[obj.Key]),obj.Value, emp_t_code,emp_name, mnth_year,batchId);
                             objUserLogManager.Save(objLog);
                         }
@@ -460,7 +460,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Edit);
+                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
                     objLog.Remarks = string.Format("Salary days locked for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
@@ -470,7 +470,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Edit);
+                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
                     objLog.Remarks = string.Format("Salary days unlocked for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
@@ -480,7 +480,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Delete);
+                    objLog.ActionId = Convert.ToByte(LorlaBex.DataDeleted);
                     objLog.Remarks = string.Format("Payslip revoke for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
@@ -490,7 +490,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Edit);
+                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
                     objLog.Remarks = string.Format("Salary days save and lock for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
@@ -503,7 +503,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Add);
+                    objLog.ActionId = Convert.ToByte(LorlaBex.DataAdded);
                     // Without reprocessing, the remark starts with an empty prefix followed by a
                     // space.
                     objLog.Remarks = string.Format("{0} Payslip saved for Month Year: {1} and Batch: {2}", isReprocess ? "Reprocessed":"", mnth_year, batchId);
@@ -516,7 +516,7 @@ namespace DaldeNix.BLL
                     objLog.UserId = Convert.ToByte(objDalriTra.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(UserLog.UserLogMode.Edit);
+                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
                     objLog.Remarks = string.Format("Salary days save for Month Year: {0} and Batch: {1}",  mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }

@@ -250,15 +250,6 @@ namespace DaldeNix.BLL
         }
 
         /// <summary>
-        /// The structure of one employee in one batch (the supplementary edit screen); isApp is
-        /// passed by that screen and reads the same rows.
-        /// </summary>
-        public List<DraroTro.BO.Salary.SalaryStructure> GetList(int emp_code, int batchId, bool isApp)
-        {
-            return GetList(new DraroTro.BO.StandardFilters(), emp_code, 0, 0, batchId);
-        }
-
-        /// <summary>
         /// Returns true only when UserLogManager.Save returns an empty string. Convert.ToByte
         /// throws an OverflowException for a UserId above 255.
         /// </summary>
