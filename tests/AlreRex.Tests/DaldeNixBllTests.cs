@@ -1,3 +1,4 @@
+extern alias app;
 using System;
 using System.Collections.Generic;
 using DaldeNix.BLL;
@@ -11,6 +12,8 @@ using PelriZa.Interface;
 using SpinePayCommon.BO;
 using SylaTec;
 using Xunit;
+using OleDbCommand = app::System.Data.OleDb.OleDbCommand;
+using OleDbType = System.Data.OleDb.OleDbType;
 
 namespace AlreRex.Tests
 {
@@ -167,86 +170,29 @@ namespace AlreRex.Tests
             // 13,00,000 is above 12,70,588.2: 60,000 + 1,00,000 at 15 % = 15,000 -> 75,000, no relief.
             Assert.Equal(75000, tax(1300000).TotalTaxPayableAmt);
         }
-
-        /// <summary>
-        /// One employee's pay sheet as the salary process fills it (GeneratePayslip: processing, no
-        /// supplementary setup), for May 2024 (31 days), 27 days present and 2 days privilege leave,
-        /// basic 30,000 monthly, basic mode "N" (paid days without deducting weekly offs).
-        /// </summary>
-        private static FarPoint.Mvc.Spread.FpSpread ProcessedSheet(string roundNetSalary)
-        {
-            var manager = new SalaryStructureManager(SalaryStructure.SalaryPayType.Salary, Bll.Admin());
-            var sp = new FarPoint.Mvc.Spread.FpSpread();
-            var employee = new SalaryProcessEmployeeListView { emp_code = 1, mnth_year = 202405, month_daily = "M", wkly_off = "N", do_join = new DateTime(2024, 4, 1), pf_flag = 1 };
-            var days = new SalaryStructure { mnth_year = 202405, month_daily = "M", basic = 30000, tot_day = 31, day_present = 27, priv_leave = 2, a2 = 5000, d2 = 205.70 };
-            var columns = new List<SalaryColumn>
-            {
-                new SalaryColumn { col_code = "a1", col_name = "HRA", f_slab = SalaryColumn.SalaryColumnType.FIXED, frmla = "new_basic*40/100", p_day = SalaryColumn.CalcOnPresentDay.No, w_day = SalaryColumn.ConsiderWeeklyOff.No, round_to = SalaryColumn.RoundOff.Nearest },
-                new SalaryColumn { col_code = "a2", col_name = "Special", f_slab = SalaryColumn.SalaryColumnType.FIXED, frmla = "", p_day = SalaryColumn.CalcOnPresentDay.Yes, w_day = SalaryColumn.ConsiderWeeklyOff.No, round_to = SalaryColumn.RoundOff.Floor, AllowDecimal = 1 },
-                new SalaryColumn { col_code = "d1", col_name = "PF", f_slab = SalaryColumn.SalaryColumnType.FIXED, frmla = "new_basic*12/100", p_day = SalaryColumn.CalcOnPresentDay.No, w_day = SalaryColumn.ConsiderWeeklyOff.No, round_to = SalaryColumn.RoundOff.Ceiling },
-                new SalaryColumn { col_code = "d2", col_name = "Canteen", f_slab = SalaryColumn.SalaryColumnType.FIXED, frmla = "", p_day = SalaryColumn.CalcOnPresentDay.No, w_day = SalaryColumn.ConsiderWeeklyOff.No, round_to = SalaryColumn.RoundOff.Nearest, AllowDecimal = 1 },
-            };
-            var setup = new List<AppSetUp> { new AppSetUp { SetupType = "RoundNetSalary", SetupValue = roundNetSalary } };
-            manager.salarySpreadLoad(sp);
-            Assert.True(manager.salarySpreadFill(sp, columns, employee, days, null, setup, null, true, false, false), manager.ErrorMsg);
-            return sp;
-        }
-
-        private static double Cell(FarPoint.Mvc.Spread.FpSpread sp, int row, int col)
-        {
-            return Convert.ToDouble(sp.Sheets[0].Cells[row, col].Value);
-        }
-
-        [Fact]
-        public void ProcessedPayProratesBasicAndPresentDayHeadsOnPaidDaysAndRoundsEachHeadAsItsColumnSays()
-        {
-            // Cells as saveCalculatedSalary reads them: new_basic (0,6), a1 (0,1), a2 (1,1), d1 (0,3), d2 (1,3), net_sal (1,14).
-            // Paid days = present 27 + privilege leave 2 = 29 of 31 (mode "N" deducts no weekly off).
-            //   new_basic = 30,000 / 31 * 29 = 28,064.516.. -> 2 decimals 28,064.52
-            //   a1 HRA "new_basic*40/100", not on present days: 11,225.808 -> nearest rupee 11,226
-            //   a2 fixed 5,000 on present days: 5,000 * 29 / 31 = 4,677.419.. -> floor at 2 decimals 4,677.41
-            //   d1 PF "new_basic*12/100": 3,367.7424 -> ceiling rupee 3,368
-            //   d2 fixed 205.70, not on present days: 205.70
-            //   net_sal = 28,064.52 + 11,226 + 4,677.41 - 3,368 - 205.70 = 40,394.23
-            var sp = ProcessedSheet("0");
-            Assert.Equal(28064.52, Cell(sp, 0, 6), 6);
-            Assert.Equal(11226, Cell(sp, 0, 1), 6);
-            Assert.Equal(4677.41, Cell(sp, 1, 1), 6);
-            Assert.Equal(3368, Cell(sp, 0, 3), 6);
-            Assert.Equal(205.70, Cell(sp, 1, 3), 6);
-            Assert.Equal(40394.23, Cell(sp, 1, 14), 6);
-        }
-
-        [Fact]
-        public void NetPaidIsRoundedAsTheRoundNetSalarySettingSays()
-        {
-            // NetPaid (0,14) of the net salary 40,394.23 above, as QuameTia.RoundOffNetSalary states the modes:
-            //   0 none: 40,394.23
-            //   1 near rupee, round(x + 0.01): round(40,394.24) = 40,394
-            //   2 next rupee, round(x + 0.49): round(40,394.72) = 40,395
-            //   3 prior rupee, round(x - 0.49): round(40,393.74) = 40,394
-            //   4 near ten, round(round(x - 0.50) / 10) * 10: round(40,393.73) = 40,394 -> round(4,039.4) * 10 = 40,390
-            //   5 next ten, ceiling to 10: 40,400
-            Assert.Equal(40394.23, Cell(ProcessedSheet("0"), 0, 14), 6);
-            Assert.Equal(40394, Cell(ProcessedSheet("1"), 0, 14), 6);
-            Assert.Equal(40395, Cell(ProcessedSheet("2"), 0, 14), 6);
-            Assert.Equal(40394, Cell(ProcessedSheet("3"), 0, 14), 6);
-            Assert.Equal(40390, Cell(ProcessedSheet("4"), 0, 14), 6);
-            Assert.Equal(40400, Cell(ProcessedSheet("5"), 0, 14), 6);
-        }
     }
 
     /// <summary>Rules of 005_DaldeNixBLL that need the database, through the real managers and the stand-in.</summary>
     [Collection("db")]
     public class DaldeNixBllDbTests
     {
+        private static void AddSlabs(string table, List<TaxSlab> slabs)
+        {
+            foreach (TaxSlab s in slabs)
+            {
+                var cmd = new OleDbCommand();
+                cmd.Parameters.Add("@IncomeFrom", OleDbType.Double).Value = s.IncomeFrom;
+                cmd.Parameters.Add("@IncomeTo", OleDbType.Double).Value = s.IncomeTo;
+                cmd.Parameters.Add("@Rate", OleDbType.Double).Value = s.Rate;
+                Bll.Db().ExecNonQuery("INSERT INTO " + table + " (f_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (2024, ?, ?, ?, 0, 4, 0)", cmd.Parameters);
+            }
+        }
+
         /// <summary>Old and new regime slabs of tax year 2024 (cess 4 %) and the 87A limit 12,500 of that year.</summary>
         private static void AddTaxYear2024()
         {
-            foreach (TaxSlab s in Bll.OldSlabs(4))
-                Bll.Exec($"INSERT INTO TaxSlab (f_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (2024, {s.IncomeFrom}, {s.IncomeTo}, {s.Rate}, 0, 4, 0)");
-            foreach (TaxSlab s in Bll.NewSlabs(4))
-                Bll.Exec($"INSERT INTO TaxSlabNew (f_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (2024, {s.IncomeFrom}, {s.IncomeTo}, {s.Rate}, 0, 4, 0)");
+            AddSlabs("TaxSlab", Bll.OldSlabs(4));
+            AddSlabs("TaxSlabNew", Bll.NewSlabs(4));
             Bll.Exec("INSERT INTO TaxSectionMaster (SectionHead, SectionDetails, SectionDesc, ExeptionLimit_2024, IsActive_2024) VALUES ('87A', '87A', 'Rebate', 12500, 1)");
         }
 

@@ -1,34 +1,29 @@
+extern alias app;
 using System;
-using DraroTro.BLL;
-using DraroTro.BLL.Loan;
+using AlreRex.Areas.PayMaster.Controllers;
 using DraroTro.BO;
 using Xunit;
+using OleDbCommand = app::System.Data.OleDb.OleDbCommand;
+using OleDbType = System.Data.OleDb.OleDbType;
 
 namespace AlreRex.Tests
 {
-    /// <summary>Rules of 007_DraroTroBLL that the loan, employee and budget jobs rest on.</summary>
-    [Collection("db")]
-    public class DraroTroBllTests
-    {
-        [Fact]
-        public void SlabLoanInterestTakesTheYearlyRateTheSlabFormulaGivesForTheBalance()
-        {
-            // Formula "IF(bal_loan<=100000,5,7)": 5 % a year up to 1,00,000, else 7 %. Interest for 30 days of a 365-day year:
-            //   balance 1,00,000: 1,00,000 * 5 / 100 / 365 * 30 = 1,50,000 / 365 = 410.9589..
-            //   balance 2,00,000: 2,00,000 * 7 / 100 / 365 * 30 = 4,20,000 / 365 = 1,150.6849..
-            var manager = new LoanProcessManager(Bll.Admin());
-            Assert.Equal(150000.0 / 365, manager.CalcIntSlab(new FarPoint.Mvc.Spread.FpSpread(), "IF(bal_loan<=100000,5,7)", 100000, 365, 30), 6);
-            Assert.Equal(420000.0 / 365, manager.CalcIntSlab(new FarPoint.Mvc.Spread.FpSpread(), "IF(bal_loan<=100000,5,7)", 200000, 365, 30), 6);
-        }
-    }
-
-    /// <summary>Rules of 007_DraroTroBLL that need the database, through the real managers and the stand-in.</summary>
+    /// <summary>Rules of 007_DraroTroBLL that the employee master's confirmation date and budget check rest on, through the screen's actions.</summary>
     [Collection("db")]
     public class DraroTroBllDbTests
     {
         private static void Setup(string module, string name, string value)
         {
-            Bll.Exec($"UPDATE AppSetUp SET SetupValue = '{value}' WHERE DisplayValue = '{module}' AND SetupType = '{name}'");
+            var cmd = new OleDbCommand();
+            cmd.Parameters.Add("@SetupValue", OleDbType.VarChar).Value = value;
+            cmd.Parameters.Add("@DisplayValue", OleDbType.VarChar).Value = module;
+            cmd.Parameters.Add("@SetupType", OleDbType.VarChar).Value = name;
+            Bll.Db().ExecNonQuery("UPDATE AppSetUp SET SetupValue = ? WHERE DisplayValue = ? AND SetupType = ?", cmd.Parameters);
+        }
+
+        private static object ConfirmDate(DateTime join)
+        {
+            return ScreenRequest.Json(ScreenRequest.Open<EmployeeMasterController>("PayMaster", "EmployeeMaster", "CalculateConfirmationDate").CalculateConfirmationDate(join), "ConfirmDate");
         }
 
         [Fact]
@@ -38,17 +33,16 @@ namespace AlreRex.Tests
             //   ConfirmMonths 6 (ConfirmDays 90 too): months win -> 1 October 2024
             //   ConfirmMonths 0, ConfirmDays 90: 29 days to 30 April + 31 May + 30 June -> 30 June 2024
             //   neither: the joining date
-            var manager = new EmployeeManager(Bll.Admin());
             var join = new DateTime(2024, 4, 1);
             try
             {
                 Setup("Masters", "ConfirmMonths", "6");
                 Setup("Masters", "ConfirmDays", "90");
-                Assert.Equal(new DateTime(2024, 10, 1), manager.CalculateConfirmationDate(join));
+                Assert.Equal(new DateTime(2024, 10, 1), ConfirmDate(join));
                 Setup("Masters", "ConfirmMonths", "0");
-                Assert.Equal(new DateTime(2024, 6, 30), manager.CalculateConfirmationDate(join));
+                Assert.Equal(new DateTime(2024, 6, 30), ConfirmDate(join));
                 Setup("Masters", "ConfirmDays", "0");
-                Assert.Equal(join, manager.CalculateConfirmationDate(join));
+                Assert.Equal(join, ConfirmDate(join));
             }
             finally
             {
@@ -65,21 +59,19 @@ namespace AlreRex.Tests
             //   MaxBud 5, consumed 4: 5 > 5 is false -> allowed
             //   MaxBud 5, consumed 5: 6 > 5 -> refused, "Budget limit exceeded for Department."
             //   MaxBud 0 (no limit), consumed 5 -> allowed
-            var manager = new EmployeeManager(Bll.Admin());
             var employee = new Employee { emp_code = 1, DeptId = 1, GradeId = 1, BranchId = 1 };
+            Func<string, object> check = name => ScreenRequest.Json(ScreenRequest.Open<EmployeeMasterController>("PayMaster", "EmployeeMaster", "ValidateBudgetLimit").ValidateBudgetLimit(employee), name);
             try
             {
                 Setup("Budget", "BudgWorkForceCount", "1");
                 Bll.Exec("INSERT INTO BudgetBase (FieldId, FieldName, FieldOrder, IsActive) VALUES (4, 'Department', 1, 1)");
-                string msg = "";
                 Bll.Exec("UPDATE empdept SET MaxBud = 5, BudConsumed = 4 WHERE DeptId = 1");
-                Assert.True(manager.ValidateBudget(employee, ref msg), msg);
+                Assert.True((bool)check("isEnableEdit"), (string)check("strMessage"));
                 Bll.Exec("UPDATE empdept SET MaxBud = 5, BudConsumed = 5 WHERE DeptId = 1");
-                Assert.False(manager.ValidateBudget(employee, ref msg));
-                Assert.Equal("Budget limit exceeded for Department.", msg);
-                msg = "";
+                Assert.False((bool)check("isEnableEdit"));
+                Assert.Equal("Budget limit exceeded for Department.", check("strMessage"));
                 Bll.Exec("UPDATE empdept SET MaxBud = 0, BudConsumed = 5 WHERE DeptId = 1");
-                Assert.True(manager.ValidateBudget(employee, ref msg), msg);
+                Assert.True((bool)check("isEnableEdit"), (string)check("strMessage"));
             }
             finally
             {

@@ -1,12 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DraroTro.BO.Loan;
 using DraroTro.DAL.Loan;
+using SpinePayCommon.BO;
 using Xunit;
 
 namespace AlreRex.Tests
 {
-    /// <summary>Rules of 002_DraroTroDAL that the loan request and salary process jobs rest on. Each test keeps to its own employees, loans and months.</summary>
+    /// <summary>Rules of 002_DraroTroDAL that the loan request and payslip delete jobs rest on. Each test keeps to its own employees, loans and months.</summary>
     [Collection("db")]
     public class DraroTroDalTests
     {
@@ -43,18 +45,18 @@ namespace AlreRex.Tests
         }
 
         [Fact]
-        public void LoanPostingLowersTheBalanceItsReversalRestoresItAndAFurtherLoanRaisesIt()
+        public void DeletingAPayslipPutsTheMonthsLoanRecoveryBackOnTheBalanceButNotItsInterest()
         {
-            DalData.Run("INSERT INTO emploan (loan_no, emp_code, bal_loan) VALUES (9601, 9601, 10000)");
-            var db = new LoanMasterDB(StandIn.CompanyCode);
-            Func<double> balance = () => Convert.ToDouble(DalData.Value("SELECT bal_loan FROM emploan WHERE loan_no = 9601"));
+            // Balance 9,000 after the month's instalment of 1,000 and interest of 100; DontDeductInterest is 0 (seeded),
+            // so deleting the payslip (SalarySlipManager.DeletePayslip, PrintPayslip1's delete) restores 10,000 only.
+            DalData.Run("INSERT INTO emploan (loan_no, emp_code, bal_loan) VALUES (9601, 9601, 9000)");
+            DalData.Run("INSERT INTO LoanTrans (Loan_No, loan_mnth_year, entrytype, amt) VALUES (9601, 203403, 'S', 1000), (9601, 203403, 'I', 100)");
+            string msg = "";
 
-            Assert.Equal(1, db.UpdateLoanMast(9601, 9601, 1000, "A", "I", null));
-            Assert.Equal(9000, balance());
-            Assert.Equal(1, db.UpdateLoanMast(9601, 9601, 1000, "S", "I", null));
-            Assert.Equal(10000, balance());
-            Assert.Equal(1, db.UpdateLoanMast(9601, 9601, 5000, "A", "F", null));
-            Assert.Equal(15000, balance());
+            Assert.True(new DaldeNix.BLL.SalarySlipManager(Bll.Admin()).DeletePayslip(new List<PaySlipFilter> { new PaySlipFilter { EmpCode = 9601, MnthYr = 203403 } }, true, true, ref msg), msg);
+
+            Assert.Equal(10000, Convert.ToDouble(DalData.Value("SELECT bal_loan FROM emploan WHERE loan_no = 9601")));
+            Assert.Equal(0, Convert.ToInt32(DalData.Value("SELECT COUNT(*) FROM LoanTrans WHERE Loan_No = 9601")));
         }
     }
 }

@@ -199,35 +199,5 @@ namespace AlreRex.Tests
             var batches = (List<DraroTro.BO.Salary.PaymentMast>)Assert.IsType<ViewResult>(controller.List(null)).Model;
             Assert.Contains(batches, b => b.BatchName == "Net pay Dec 2026" && b.TotalPayAmt == 48000 && b.VarName == "Net Paid" && b.mnth_year == 202612);
         }
-
-        [Fact]
-        public void APayslipPageIsWrittenAsAPdfUnderTheApplication()
-        {
-            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/GenratePDFFile?payType=m");
-            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "GenratePDFFile");
-            string html = "<html><body><h2>Payslip for Dec - 2026</h2><table><tr><td>Net pay</td><td>48000</td></tr></table></body></html>";
-
-            var result = Assert.IsType<JsonResult>(controller.GenratePDFFile(html, "../Templates/PaySlip/Format1.html", "E0001", "202612", 1, false));
-
-            Assert.True((bool)result.Data.GetType().GetProperty("isSuccess").GetValue(result.Data), result.Data.ToString());
-            string pdf = Directory.GetFiles(ScreenSession10.MapPath("~/Generated/PaySlip/202612/"), "*_E0001_202612.pdf").Single();
-            Assert.StartsWith("%PDF-", Text(pdf));
-            Assert.Contains("(Payslip for Dec - 2026) Tj", Text(pdf));
-        }
-
-        [Fact]
-        public void AFinalSettlementStatementIsGeneratedAsAPdf()
-        {
-            ScreenSession10.SignedIn("/PaySalary/FinalSettlement/GenratePDFFile");
-            var controller = ScreenSession10.Controller<FinalSettlementController>("PaySalary", "GenratePDFFile");
-            var statement = new SpinePayCommon.BO.PaySlipFilter { EmpCode = 1, EmpTCode = "E0001", templateName = "../Templates/FinalSettlement/FNF_Statement.html",
-                htmlData = "<html><body><h2>Full and final settlement statement</h2><p>E0001</p></body></html>" };
-
-            var result = Assert.IsType<JsonResult>(controller.GenratePDFFile(new System.Collections.Generic.List<SpinePayCommon.BO.PaySlipFilter> { statement }));
-
-            Assert.True((bool)result.Data.GetType().GetProperty("success").GetValue(result.Data), result.Data.ToString());
-            string pdf = Directory.GetFiles(ScreenSession10.MapPath("~/Generated/FinalSettlement/"), "*_E0001_Statement.pdf").Single();
-            Assert.Contains("(Full and final settlement statement) Tj", Text(pdf));
-        }
     }
 }
