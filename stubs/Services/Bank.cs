@@ -4,13 +4,13 @@
 // whose fields are the response objects' property names (no encryption: no line of the code
 // encrypts what it sends to the bank). Registrations (AGGRID, CORPID, USERID,
 // URN), balances (by debit account) and transactions (by UNIQUEID) are kept in memory:
-//   Create              issues an OTP to the registration (written to bank.jsonl, shown at GET /state)
+//   Create              issues an OTP to the registration (written to bank.jsonl as "otp")
 //   TransactionOTP      CUSTOMERINDUCED "Y" needs that OTP (else ERRORCODE 107889); the AMOUNT is
 //                       taken from DEBITACC's balance (more than it holds: ERRORCODE "INSUFFICIENT
 //                       BALANCE"); a UNIQUEID already paid answers STATUS DUPLICATE
 //   TransactionInquiry  the transaction recorded under UNIQUEID
 //   BalanceInquiry      EFFECTIVEBAL of ACCOUNTNO
-// Every call is appended to bank.jsonl; GET /state lists registrations, balances and transactions.
+// Every call is appended to bank.jsonl in the folder of received things.
 using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -29,19 +29,6 @@ static class Bank
 
     public static async Task Handle(HttpContext ctx)
     {
-        if (ctx.Request.Method == "GET")
-        {
-            JsonObject state;
-            lock (gate)
-                state = new JsonObject
-                {
-                    ["registrations"] = JsonSerializer.SerializeToNode(otps),
-                    ["balances"] = JsonSerializer.SerializeToNode(balances),
-                    ["transactions"] = new JsonArray(transactions.Values.Select(t => (JsonNode)t.DeepClone()).ToArray()),
-                };
-            await Program.Json(ctx, state);
-            return;
-        }
         string action = ctx.Request.Path.ToString().TrimEnd('/');
         action = action.Substring(action.LastIndexOf('/') + 1);
         string body = await Program.Body(ctx);

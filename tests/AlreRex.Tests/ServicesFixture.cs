@@ -33,14 +33,12 @@ namespace AlreRex.Tests
             if (line == null) { process.WaitForExit(); lock (errors) throw new InvalidOperationException("The services stand-in did not start: " + dll + Environment.NewLine + errors); }
         }
 
-        /// <summary>The OTP the bank issued to a registration (its state at GET /state).</summary>
+        /// <summary>The OTP the bank last issued to a registration, as its log bank.jsonl records it.</summary>
         public string IssuedOtp(string aggrId, string corpId, string userId, string urn)
         {
-            using (var client = new System.Net.WebClient())
-            {
-                var state = JObject.Parse(client.DownloadString("http://127.0.0.1:18191/state"));
-                return (string)state["registrations"][aggrId + "|" + corpId + "|" + userId.ToUpperInvariant() + "|" + urn];
-            }
+            return File.ReadAllLines(Path.Combine(Dir, "bank.jsonl")).Select(JObject.Parse)
+                .Last(x => (string)x["action"] == "Create" && (string)x["request"]["AGGRID"] == aggrId && (string)x["request"]["CORPID"] == corpId
+                    && ((string)x["request"]["USERID"]).ToUpperInvariant() == userId.ToUpperInvariant() && (string)x["request"]["URN"] == urn)["otp"].ToString();
         }
 
         /// <summary>The messages the SMTP receiver stored, as written.</summary>
