@@ -296,8 +296,7 @@ namespace AlreRex.Tests
             Bll.Exec("INSERT INTO empgrade (GradeId, grade, TlyNetSalName) VALUES (2, 'Workers', 'Workers Salary Payable')");
             Bll.Exec("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, deptId, DesigId, do_join, sex, EmpStatus, Checker) VALUES (2, 'E0002', 'Second Employee', 1, 1, 'Staff', 1, 1, 1, '2024-04-01', 'F', 'E', 'Y')");
             Bll.Exec("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, deptId, DesigId, do_join, sex, EmpStatus, Checker) VALUES (3, 'E0003', 'Third Employee', 1, 2, 'Workers', 1, 1, 1, '2024-04-01', 'M', 'E', 'Y')");
-            foreach (string row in new[] { "1, 1, 40000", "2, 1, 20000", "3, 2, 10000" })
-                Bll.Exec("INSERT INTO atten (emp_code, GradeId, net_sal, mnth_year, BatchId, BranchId, DeptId) VALUES (" + row + ", 202405, 0, 1, 1)");
+            Bll.Exec("INSERT INTO atten (emp_code, GradeId, net_sal, mnth_year, BatchId, BranchId, DeptId) VALUES (1, 1, 40000, 202405, 0, 1, 1), (2, 1, 20000, 202405, 0, 1, 1), (3, 2, 10000, 202405, 0, 1, 1)");
             try
             {
                 var filters = new DraroTro.BO.Salary.Helpers.JvFilters { JvType = 1, JvFor = 1, Dr = 1, DrAccountName = DraroTro.BO.Salary.Helpers.JvAccNameType.Aggregate, Cr = 1, mnth_year = 202405, objStandardFilters = new StandardFilters { BankName = "HDFC" } };
