@@ -35,7 +35,7 @@ namespace AlreRex.Areas.AppSettings.Controllers
             Configuration config = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration("~");
             var showForgotPasswordLink = config.AppSettings.Settings["ShowForgotPasswordLink"]?.Value;
             showForgotPasswordLink = showForgotPasswordLink == "Y" ? "1" : "0";
-            if (data.ClientID == 6555 || data.ClientID == 10409 || data.isDemo)
+            if (data != null && (data.ClientID == 6555 || data.ClientID == 10409 || data.isDemo))
             {
                 ViewBag.IsReviewerClient = true;
             }
@@ -205,7 +205,7 @@ namespace AlreRex.Areas.AppSettings.Controllers
                 var data = Models.General.GetEssData(objSpineUserIdentity.UserKey);
                 objAppSetUpManager = new AppSetUpManager(objSpineUserIdentity);
 
-                result = objAppSetUpManager.SetIsMandatory(lstPageFields, data.MultiGroup);
+                result = objAppSetUpManager.SetIsMandatory(lstPageFields, data != null && data.MultiGroup);
             }
             if (string.IsNullOrEmpty(result))
             {

@@ -99,7 +99,7 @@ namespace AlreRex.Areas.AppSettings.Controllers
 
                 // The flag is set on every path that reaches here, including failed saves, so the
                 // view can read it regardless of the outcome; an exception skips it.
-                if ((Convert.ToInt64(objSpineEssData.ClientID) == 6555 || Convert.ToInt64(objSpineEssData.ClientID) == 10409) || objSpineEssData.isDemo) ViewBag.IsReviewerClient = true;
+                if (objSpineEssData != null && ((Convert.ToInt64(objSpineEssData.ClientID) == 6555 || Convert.ToInt64(objSpineEssData.ClientID) == 10409) || objSpineEssData.isDemo)) ViewBag.IsReviewerClient = true;
                 else ViewBag.IsReviewerClient = false;
 
                     return blnResult;

@@ -266,8 +266,9 @@ namespace AlreRex.Areas.AppSettings.Controllers
             // value ("") gives 0, which is false.
             ViewBag.ReviewerReq = Convert.ToBoolean(Conversion.Val(appsetupmanager.GetItem("Masters", "ReviewerReq")?.SetupValue ?? ""));
 
-            // Reviewer options are shown only for these two client ids or a demo data set.
-            if (spineEssData.ClientID == 6555 || spineEssData.ClientID == 10409 || spineEssData.isDemo)
+            // Reviewer options are shown only for these two client ids or a demo data set; a refused
+            // licence (null) licenses none of them.
+            if (spineEssData != null && (spineEssData.ClientID == 6555 || spineEssData.ClientID == 10409 || spineEssData.isDemo))
             {
                 ViewBag.IsReviewerClient = true;
             }
