@@ -203,6 +203,13 @@ INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRe
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('ShowLoanPerkCalNoteInTaxProjection', 'TaxProjection', '0', '0', 'Show Loan Perk Cal Note In Tax Projection', NULL, 11, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('ShowRefundCol', 'TaxProjection', '0', '0', 'Show Refund Col', NULL, 12, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('ShowSlabWiseCalNoteInTaxProjection', 'TaxProjection', '0', '0', 'Show Slab Wise Cal Note In Tax Projection', NULL, 13, 1, 1);
+-- Users and Application settings: the employee default settings of the Masters page, as the data upgrade inserts them.
+INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DefaultPasswordWeb', 'EmpDefaultSetting', '0', '0', 'Update web password as date of birth', 'Update web password as date of birth', 0, 1, 1);
+INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DefaultWebRole', 'EmpDefaultSetting', '0', '0', 'Update web user role as employee', 'Update web user role as employee', 0, 1, 1);
+INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DefaultShift', 'EmpDefaultSetting', NULL, NULL, 'Assign default shift', 'Assign default shift', 0, 1, 0);
+INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DefaultAltShiftDay', 'EmpDefaultSetting', NULL, NULL, 'Assign default alternate shift day', 'Assign default alternate shift day', 0, 1, 0);
+INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('DefaultAltShift', 'EmpDefaultSetting', NULL, NULL, 'Assign default alternate shift', 'Assign default alternate shift', 0, 1, 0);
+INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('AssignDefaultShift', 'EmpDefaultSetting', '0', '0', 'Assign default shift to employee', 'Assign default shift to employee', 0, 1, 1);
 
 INSERT INTO empgrade (GradeId, grade, WklyOff) VALUES (1, 'Staff', 'Y');
 INSERT INTO StateMast (State_ID, State_name) VALUES (1, 'Maharashtra');
@@ -290,3 +297,6 @@ INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge
 INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (3, 2026, 2027, 500001, 1000000, 20, 0, 4, 0);
 INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (4, 2026, 2027, 1000001, 999999999, 30, 0, 4, 0);
 INSERT INTO TaxSectionMaster (SectionId, SectionHead, SectionDetails, SectionDesc, ExeptionLimit_2026, IsActive_2026) VALUES (1, '80C', '80C', 'Deduction under section 80C', 150000, 1);
+
+-- Users and Application settings: a shift for the default shift of the Masters page.
+INSERT INTO ShiftMaster (ShiftId, ShiftCode) VALUES (1, 'GEN');
