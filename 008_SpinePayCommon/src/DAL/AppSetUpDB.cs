@@ -178,7 +178,13 @@ namespace SpinePayCommon.DAL
                     PelriZa.DBCommon.GetCommand(ref mCmd1);
                     sb = new System.Text.StringBuilder();
                     sb.Append(" UPDATE AppSetUp SET SetupValue = ? WHERE SetupType = ? AND DisplayValue = ? ");
-                    mCmd1.Parameters.Add("@SetupValue", OleDbType.VarChar).Value = obj.SetupValue == null ? (object)DBNull.Value : obj.SetupValue.Trim();
+                    string value = obj.SetupValue == null ? null : obj.SetupValue.Trim();
+                    // The server user name of the reports is kept encrypted, as its readers decrypt it.
+                    if (!string.IsNullOrEmpty(value) && obj.SetupType == AppSetUp.CommonSetupType.ServerUserName.ToString() && obj.DisplayValue == "Reports")
+                    {
+                        value = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), value);
+                    }
+                    mCmd1.Parameters.Add("@SetupValue", OleDbType.VarChar).Value = value == null ? (object)DBNull.Value : value;
                     mCmd1.Parameters.Add("@SetupType", OleDbType.VarChar).Value = obj.SetupType;
                     mCmd1.Parameters.Add("@DisplayValue", OleDbType.VarChar).Value = obj.DisplayValue;
                     count += objDB.ExecTrans(sb.ToString(), mCmd1.Parameters);
