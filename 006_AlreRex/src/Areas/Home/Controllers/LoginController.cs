@@ -62,6 +62,13 @@ namespace AlreRex.Areas.Home.Controllers
             Session["App_GrpMnuRights"] = Validate.Serialize_Encrypt_Object(lstGroupMenuRights);
             Session[string.Format("SpineUserIdentity{0}", Session.SessionID)] = Validate.Serialize_Encrypt_Object(objSpineUserIdentity);
 
+            // A user to change the password at first sign-in (Password policy) is led to the change-password form.
+            if (objUserSpine.objUserPassPolicy != null && objUserSpine.objUserPassPolicy.FirstLogFlag == "Y")
+            {
+                Session["ChngPassFirstTime"] = "Y";
+                return RedirectToAction("ChangePassword", "Users", new { area = "Menu" });
+            }
+
             return RedirectToAction("Index", "Dashboard");
         }
 

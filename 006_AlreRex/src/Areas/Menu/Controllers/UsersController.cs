@@ -214,6 +214,11 @@ namespace AlreRex.Areas.Menu.Controllers
             return View(GetList());
         }
 
+        public ActionResult ChangePassword()
+        {
+            return View(new UserSpine() { UserName = objSpineUserIdentity.UserName });
+        }
+
         [HttpPost]
         public ActionResult ChangePassword(UserSpine obj)
         {
