@@ -96,7 +96,7 @@ namespace SpinePayCommon.DAL
                 sb.Append(" UPDATE UA_UserMaster SET PassLock = ?, FirstLogFlag = ?, ExpDate = ? WHERE UserId = ? ");
                 mCmd1.Parameters.Add("@PassLock", OleDbType.VarChar).Value = obj.PassLock == null ? (object)DBNull.Value : obj.PassLock;
                 mCmd1.Parameters.Add("@FirstLogFlag", OleDbType.VarChar).Value = obj.FirstLogFlag == null ? (object)DBNull.Value : obj.FirstLogFlag;
-                mCmd1.Parameters.Add("@ExpDate", OleDbType.Date).Value = obj.ExpDate == DateTime.MinValue ? (object)DBNull.Value : obj.ExpDate;
+                mCmd1.Parameters.Add("@ExpDate", OleDbType.DBDate).Value = obj.ExpDate == DateTime.MinValue ? (object)DBNull.Value : obj.ExpDate;
                 mCmd1.Parameters.Add("@UserId", OleDbType.Integer).Value = obj.UserId;
                 return objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
             }
