@@ -69,7 +69,8 @@ namespace DraroTro.DAL
             + " empinfo.EmpStatus, empinfo.Emp_Type, empinfo.Checker, empinfo.MakerCheckerType, empinfo.MakerCode, empinfo.ReviewerCode, "
             + " empinfo.email, empinfo.AltEmailID, empinfo.sex, empinfo.pan_no, empinfo.esic_flag, empinfo.pf_flag, empinfo.lab_flag, "
             + " empinfo.NRIFlag, empinfo.IsProfessional, empinfo.surchargeapp, empinfo.TDSRate, empinfo.webflag, empinfo.mode, "
-            + " empinfo.Freeze, empinfo.ticket_no, empinfo.pf_noncont, empinfo.Old_Emp_Code ";
+            + " empinfo.Freeze, empinfo.ticket_no, empinfo.pf_noncont, empinfo.Old_Emp_Code, empinfo.pf_no, empinfo.NameTitle, "
+            + " empinfo.marital_status, empinfo.EsicRemarks, empinfo.child, empinfo.ChildInHostel, empinfo.VaccineName ";
 
         /// <summary>
         /// The employees matching the condition (text starting with AND, its parameters already in
@@ -144,6 +145,13 @@ namespace DraroTro.DAL
                             obj.ticket_no = Convert.ToInt32(Conversion.Val(dr["ticket_no"] + ""));
                             obj.pf_noncont = Convert.ToInt32(Conversion.Val(dr["pf_noncont"] + ""));
                             obj.Old_Emp_Code = Convert.ToInt32(Conversion.Val(dr["Old_Emp_Code"] + ""));
+                            obj.pf_no = Convert.ToString(dr["pf_no"] + "");
+                            obj.NameTitle = Convert.ToString(dr["NameTitle"] + "");
+                            obj.marital_status = Convert.ToString(dr["marital_status"] + "");
+                            obj.EsicRemarks = Convert.ToString(dr["EsicRemarks"] + "");
+                            obj.child = Convert.ToInt32(Conversion.Val(dr["child"] + ""));
+                            obj.ChildInHostel = Convert.ToInt32(Conversion.Val(dr["ChildInHostel"] + ""));
+                            obj.VaccineName = Convert.ToString(dr["VaccineName"] + "");
                             objList.Add(obj);
                         }
                     }
@@ -316,25 +324,34 @@ namespace DraroTro.DAL
             {
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
                 sb = new System.Text.StringBuilder();
-                if (obj.emp_code == 0)
+                // The maker-checker stage (Checker, MakerCheckerType and the maker, reviewer and
+                // checker codes) is moved by ApproveEmployee and SaveMakerChecker only: an update
+                // keeps it, an insert starts with the given Checker.
+                string columns = "emp_t_code, emp_name, NameTitle, GradeId, BranchId, DeptId, DesigId, DivisionId, UnitId, CategoryId, GroupId, Compid, BankId, "
+                    + "DO_BIRTH, do_join, do_left, do_resign, dt_promot, ProcessStartDt, sex, marital_status, mode, email, AltEmailID, pan_no, pf_no, pf_flag, "
+                    + "pf_noncont, esic_flag, EsicRemarks, lab_flag, NRIFlag, IsProfessional, surchargeapp, TDSRate, webflag, Emp_Type, EmpStatus, ticket_no, "
+                    + "child, ChildInHostel, VaccineName";
+                bool isInsert = obj.emp_code == 0;
+                if (isInsert)
                 {
-                    sb.Append(" INSERT INTO empinfo (emp_t_code, emp_name, GradeId, BranchId, DeptId, DesigId, DivisionId, UnitId, ");
-                    sb.Append(" CategoryId, GroupId, Compid, BankId, DO_BIRTH, do_join, do_left, sex, email, pan_no, Emp_Type, Checker, emp_code) ");
-                    sb.Append(" VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?) ");
+                    sb.Append(" INSERT INTO empinfo (" + columns + ", Checker, emp_code) ");
+                    sb.Append(" VALUES (" + string.Join(", ", Enumerable.Repeat("?", columns.Split(',').Length + 2)) + ") ");
                     obj.emp_code = DBCommon.GetMaxID("empinfo", "emp_code", mProvider);
                 }
                 else
                 {
-                    sb.Append(" UPDATE empinfo SET emp_t_code = ?, emp_name = ?, GradeId = ?, BranchId = ?, DeptId = ?, DesigId = ?, ");
-                    sb.Append(" DivisionId = ?, UnitId = ?, CategoryId = ?, GroupId = ?, Compid = ?, BankId = ?, DO_BIRTH = ?, do_join = ?, ");
-                    sb.Append(" do_left = ?, sex = ?, email = ?, pan_no = ?, Emp_Type = ?, Checker = ? ");
+                    // The leaving and resignation dates are kept: the employee form does not change
+                    // them (its session check refuses another value).
+                    sb.Append(" UPDATE empinfo SET " + string.Join(", ", columns.Replace(" do_left, do_resign,", "").Split(',').Select(x => x.Trim() + " = ?")));
                     sb.Append(" WHERE emp_code = ? ");
                 }
                 mCmd1.CommandText = sb.ToString();
-                // Positional parameters: emp_code last fits both the insert and the update's WHERE.
+                // Positional parameters in the order of columns; emp_code last fits both the
+                // insert and the update's WHERE.
                 mCmd1.Parameters.Clear();
                 mCmd1.Parameters.Add("@emp_t_code", OleDbType.VarChar).Value = (obj.emp_t_code + "").Trim();
                 mCmd1.Parameters.Add("@emp_name", OleDbType.VarChar).Value = (obj.emp_name + "").Trim();
+                mCmd1.Parameters.Add("@NameTitle", OleDbType.VarChar).Value = obj.NameTitle + "";
                 mCmd1.Parameters.Add("@GradeId", OleDbType.Integer).Value = obj.GradeId;
                 mCmd1.Parameters.Add("@BranchId", OleDbType.Integer).Value = obj.BranchId;
                 mCmd1.Parameters.Add("@DeptId", OleDbType.Integer).Value = obj.DeptId;
@@ -347,12 +364,40 @@ namespace DraroTro.DAL
                 mCmd1.Parameters.Add("@BankId", OleDbType.Integer).Value = obj.BankId;
                 mCmd1.Parameters.Add("@DO_BIRTH", OleDbType.Date).Value = (object)obj.do_birth ?? DBNull.Value;
                 mCmd1.Parameters.Add("@do_join", OleDbType.Date).Value = (object)obj.do_join ?? DBNull.Value;
-                mCmd1.Parameters.Add("@do_left", OleDbType.Date).Value = (object)obj.do_left ?? DBNull.Value;
+                if (isInsert)
+                {
+                    mCmd1.Parameters.Add("@do_left", OleDbType.Date).Value = (object)obj.do_left ?? DBNull.Value;
+                    mCmd1.Parameters.Add("@do_resign", OleDbType.Date).Value = obj.do_resign == DateTime.MinValue ? DBNull.Value : (object)obj.do_resign;
+                }
+                mCmd1.Parameters.Add("@dt_promot", OleDbType.Date).Value = (object)obj.dt_promot ?? DBNull.Value;
+                mCmd1.Parameters.Add("@ProcessStartDt", OleDbType.Date).Value = obj.ProcessStartDt == DateTime.MinValue ? DBNull.Value : (object)obj.ProcessStartDt;
                 mCmd1.Parameters.Add("@sex", OleDbType.VarChar).Value = obj.sex + "";
+                mCmd1.Parameters.Add("@marital_status", OleDbType.VarChar).Value = obj.marital_status + "";
+                mCmd1.Parameters.Add("@mode", OleDbType.VarChar).Value = obj.mode + "";
                 mCmd1.Parameters.Add("@email", OleDbType.VarChar).Value = obj.Email + "";
+                mCmd1.Parameters.Add("@AltEmailID", OleDbType.VarChar).Value = obj.AltEmailID + "";
                 mCmd1.Parameters.Add("@pan_no", OleDbType.VarChar).Value = obj.pan_no + "";
+                mCmd1.Parameters.Add("@pf_no", OleDbType.VarChar).Value = obj.pf_no + "";
+                mCmd1.Parameters.Add("@pf_flag", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(obj.pf_flag + ""));
+                mCmd1.Parameters.Add("@pf_noncont", OleDbType.Integer).Value = obj.pf_noncont;
+                mCmd1.Parameters.Add("@esic_flag", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(obj.esic_flag + ""));
+                mCmd1.Parameters.Add("@EsicRemarks", OleDbType.VarChar).Value = obj.EsicRemarks + "";
+                mCmd1.Parameters.Add("@lab_flag", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(obj.lab_flag + ""));
+                mCmd1.Parameters.Add("@NRIFlag", OleDbType.VarChar).Value = obj.NRIFlag + "";
+                mCmd1.Parameters.Add("@IsProfessional", OleDbType.VarChar).Value = obj.IsProfessional + "";
+                mCmd1.Parameters.Add("@surchargeapp", OleDbType.VarChar).Value = obj.SurchargeApp + "";
+                mCmd1.Parameters.Add("@TDSRate", OleDbType.Decimal).Value = (object)obj.TDSRate ?? DBNull.Value;
+                mCmd1.Parameters.Add("@webflag", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(obj.WebFlag + ""));
                 mCmd1.Parameters.Add("@Emp_Type", OleDbType.VarChar).Value = obj.Emp_Type + "";
-                mCmd1.Parameters.Add("@Checker", OleDbType.VarChar).Value = obj.Checker + "";
+                mCmd1.Parameters.Add("@EmpStatus", OleDbType.VarChar).Value = obj.EmpStatus + "";
+                mCmd1.Parameters.Add("@ticket_no", OleDbType.Integer).Value = obj.ticket_no;
+                mCmd1.Parameters.Add("@child", OleDbType.Integer).Value = obj.child;
+                mCmd1.Parameters.Add("@ChildInHostel", OleDbType.Integer).Value = obj.ChildInHostel;
+                mCmd1.Parameters.Add("@VaccineName", OleDbType.VarChar).Value = obj.VaccineName + "";
+                if (isInsert)
+                {
+                    mCmd1.Parameters.Add("@Checker", OleDbType.VarChar).Value = obj.Checker + "";
+                }
                 mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = obj.emp_code;
                 return objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
             }
@@ -938,7 +983,7 @@ namespace DraroTro.DAL
                 List<DraroTro.BO.Salary.SalaryCard> objList = new List<DraroTro.BO.Salary.SalaryCard>();
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
                 sb = new System.Text.StringBuilder();
-                sb.Append(" SELECT TOP " + Math.Max(1, month) + " mnth_year, ISNULL(" + col_code + ", 0) * 12 yearly_ctc ");
+                sb.Append(" SELECT mnth_year, ISNULL(" + col_code + ", 0) * 12 yearly_ctc ");
                 sb.Append(" FROM EmpPayHis WHERE emp_code = ? ORDER BY mnth_year DESC ");
                 mCmd1.CommandText = sb.ToString();
                 mCmd1.Parameters.Clear();
@@ -949,7 +994,8 @@ namespace DraroTro.DAL
                 {
                     if (dr.HasRows)
                     {
-                        while (dr.Read())
+                        // Only the latest `month` months are kept, read in turn rather than limited in the SQL text.
+                        while (objList.Count < Math.Max(1, month) && dr.Read())
                         {
                             DraroTro.BO.Salary.SalaryCard obj = new DraroTro.BO.Salary.SalaryCard();
                             obj.mnth_year = Convert.ToInt32(Conversion.Val(dr["mnth_year"] + ""));

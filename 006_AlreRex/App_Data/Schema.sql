@@ -6517,3 +6517,14 @@ CREATE VIEW DEDSAL_ARR AS SELECT * FROM DEDSAL WHERE SupType = 'A';
 
 GO
 CREATE VIEW VARSAL_ARR AS SELECT * FROM VARSAL WHERE SupType = 'A';
+
+GO
+-- Employee Master: the fields of the employee form that empinfo lacked, and the photo's file name (Uploads/EmpPhotoes/, read as "photo" by the report writer's @@photo).
+ALTER TABLE empinfo ADD pf_no nvarchar(255) NULL;
+ALTER TABLE empinfo ADD NameTitle nvarchar(255) NULL;
+ALTER TABLE empinfo ADD marital_status nvarchar(255) NULL;
+ALTER TABLE empinfo ADD EsicRemarks nvarchar(255) NULL;
+ALTER TABLE empinfo ADD child int NULL;
+ALTER TABLE empinfo ADD ChildInHostel int NULL;
+ALTER TABLE empinfo ADD VaccineName nvarchar(255) NULL;
+ALTER TABLE empinfo ADD photo nvarchar(255) NULL;

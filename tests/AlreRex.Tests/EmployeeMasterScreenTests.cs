@@ -1,0 +1,56 @@
+using System;
+using System.Web.Mvc;
+using AlreRex.Areas.PayMaster.Controllers;
+using DraroTro.BLL;
+using DraroTro.BO;
+using SylaTec;
+using Xunit;
+
+namespace AlreRex.Tests
+{
+    /// <summary>The employee master screens: the whole record, its sections, the maker/reviewer/checker flow.</summary>
+    [Collection("db")]
+    public class EmployeeMasterScreenTests
+    {
+        [Fact]
+        public void AnEditedEmployeeReadsBackWithTheFieldsOfTheFormAndKeepsItsStage()
+        {
+            Employee posted = Manager().GetItem(22);
+            posted.pf_no = "PF/22";
+            posted.AltEmailID = "two@example.in";
+            posted.mode = "C";
+            posted.pf_flag = "1";
+            posted.esic_flag = "1";
+            posted.lab_flag = "1";
+            posted.NRIFlag = "N";
+            posted.ticket_no = 222;
+            posted.ProcessStartDt = new DateTime(2026, 5, 1);
+            posted.EmpStatus = "P";
+            posted.marital_status = "M";
+            posted.Checker = null;
+            ScreenRequest.Open<EmployeeMasterController>("PayMaster", "EmployeeMaster", "Edit").Edit(posted, null, null, null);
+
+            Employee saved = Manager().GetItem(22);
+            Assert.Equal(new object[] { "PF/22", "two@example.in", "C", "1", "1", "1", "N", 222, new DateTime(2026, 5, 1), "P", "M" },
+                new object[] { saved.pf_no, saved.AltEmailID, saved.mode, saved.pf_flag, saved.esic_flag, saved.lab_flag, saved.NRIFlag, saved.ticket_no, saved.ProcessStartDt, saved.EmpStatus, saved.marital_status });
+            Assert.Equal("N", saved.Checker);
+
+            // An employee code that another employee has is refused, and nothing is written.
+            saved.emp_t_code = "E0001";
+            saved.pf_no = "PF/X";
+            ScreenRequest.Open<EmployeeMasterController>("PayMaster", "EmployeeMaster", "Edit").Edit(saved, null, null, null);
+            Assert.Equal("PF/22", Manager().GetItem(22).pf_no);
+        }
+
+        private static EmployeeManager Manager()
+        {
+            return new EmployeeManager(new SpinePayCommon.BO.SpineUserIdentity
+            {
+                UserId = 1,
+                UserName = "admin",
+                UserMapId = 1,
+                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+            });
+        }
+    }
+}
