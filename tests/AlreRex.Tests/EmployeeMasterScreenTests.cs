@@ -42,6 +42,32 @@ namespace AlreRex.Tests
             Assert.Equal("PF/22", Manager().GetItem(22).pf_no);
         }
 
+        [Fact]
+        public void TheMakerSubmitsTheReviewerReviewsAndTheCheckerApprovesAnEmployee()
+        {
+            Func<string, int, object> approve = (type, emp_code) => ScreenRequest.Json(SignedInAsFirstEmployee("ApproveEmployee")
+                .ApproveEmployee(emp_code == 0 ? null : new System.Collections.Generic.List<int> { emp_code }, type), "status");
+            Assert.Equal(true, approve("M", 21));
+            Assert.Equal(new object[] { "N", "M", 1 }, new object[] { Manager().GetItem(21).Checker, Manager().GetItem(21).MakerCheckerType, Manager().GetItem(21).MakerCode });
+            Assert.Equal(true, approve("R", 21));
+            Assert.Equal(true, approve("C", 21));
+            Employee approved = Manager().GetItem(21);
+            Assert.Equal(new object[] { "Y", "C", 1 }, new object[] { approved.Checker, approved.MakerCheckerType, approved.ReviewerCode });
+
+            // Nothing selected is refused.
+            Assert.Equal(false, approve("C", 0));
+        }
+
+        /// <summary>The screen as the admin linked to the first employee (the seed's UserMapId) opens it.</summary>
+        private static EmployeeMasterController SignedInAsFirstEmployee(string action)
+        {
+            var screen = ScreenRequest.Open<EmployeeMasterController>("PayMaster", "EmployeeMaster", action);
+            var identity = (SpinePayCommon.BO.SpineUserIdentity)typeof(EmployeeMasterController)
+                .GetField("objSpineUserIdentity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(screen);
+            identity.UserMapId = 1;
+            return screen;
+        }
+
         private static EmployeeManager Manager()
         {
             return new EmployeeManager(new SpinePayCommon.BO.SpineUserIdentity
