@@ -835,9 +835,10 @@ namespace DraroTro.DAL
         }
 
         /// <summary>
-        /// One employee with the details of the employee master: the main record (GetItem), the
-        /// international details (EmpInfo_Int) and the personal details (PersonalDetail). Null when
-        /// none has this code or on error.
+        /// One employee with the details of the employee master: the main record (GetItem) and its
+        /// sections, the personal (PersonalDetail) and international (EmpInfo_Int) details, the
+        /// family members (FamilyMem), policies (Policies), qualifications (Qualification) and
+        /// visas (VisaInfo). Null when none has this code or on error.
         /// </summary>
         public Employee GetEmpMasterItem(int emp_code)
         {
@@ -848,36 +849,13 @@ namespace DraroTro.DAL
                 {
                     return null;
                 }
-                PelriZa.DBCommon.GetCommand(ref mCmd1);
-                sb = new System.Text.StringBuilder();
-                sb.Append(" SELECT EmpInfo_Int.CountryId, EmpInfo_Int.SponsorId_UAE, EmpInfo_Int.ContractType_UAE, EmpInfo_Int.PayMode_UAE, ");
-                sb.Append(" EmpInfo_Int.ExitType_UAE, PersonalDetail.Nationality, PersonalDetail.PF_Nationality, PersonalDetail.PF_OriginCountry ");
-                sb.Append(" FROM empinfo LEFT JOIN EmpInfo_Int ON EmpInfo_Int.emp_code = empinfo.emp_code ");
-                sb.Append(" LEFT JOIN PersonalDetail ON PersonalDetail.emp_code = empinfo.emp_code ");
-                sb.Append(" WHERE empinfo.emp_code = ? ");
-                mCmd1.CommandText = sb.ToString();
-                mCmd1.Parameters.Clear();
-                mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
-
-                dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
-                if (dr != null)
-                {
-                    if (dr.HasRows)
-                    {
-                        dr.Read();
-                        objEmployee.objEmpInfo_Int = new DraroTro.BO.EmployeeInfo.EmpInfo_Int();
-                        objEmployee.objEmpInfo_Int.CountryId = Convert.ToInt32(Conversion.Val(dr["CountryId"] + ""));
-                        objEmployee.objEmpInfo_Int.SponsorId_UAE = Convert.ToInt32(Conversion.Val(dr["SponsorId_UAE"] + ""));
-                        objEmployee.objEmpInfo_Int.ContractType_UAE = Convert.ToString(dr["ContractType_UAE"] + "");
-                        objEmployee.objEmpInfo_Int.PayMode_UAE = Convert.ToString(dr["PayMode_UAE"] + "");
-                        objEmployee.objEmpInfo_Int.ExitType_UAE = Convert.ToString(dr["ExitType_UAE"] + "");
-                        objEmployee.objPersonalDetails = new DraroTro.BO.EmployeeInfo.PersonalDetail();
-                        objEmployee.objPersonalDetails.Nationality = Convert.ToString(dr["Nationality"] + "");
-                        objEmployee.objPersonalDetails.PF_Nationality = Convert.ToString(dr["PF_Nationality"] + "");
-                        objEmployee.objPersonalDetails.PF_OriginCountry = Convert.ToString(dr["PF_OriginCountry"] + "");
-                    }
-                    dr.Close();
-                }
+                objEmployee.objPersonalDetails = GetDetails<DraroTro.BO.EmployeeInfo.PersonalDetail>("PersonalDetail", emp_code).FirstOrDefault() ?? new DraroTro.BO.EmployeeInfo.PersonalDetail();
+                objEmployee.objEmpInfo_Int = GetDetails<DraroTro.BO.EmployeeInfo.EmpInfo_Int>("EmpInfo_Int", emp_code).FirstOrDefault() ?? new DraroTro.BO.EmployeeInfo.EmpInfo_Int();
+                objEmployee.lstFamily = GetDetails<DraroTro.BO.EmployeeInfo.FamilyMembers>("FamilyMem", emp_code);
+                objEmployee.lstFamily.ForEach(x => x.objEmployee = new Employee() { emp_code = emp_code });
+                objEmployee.lstPoliciesDetail = GetDetails<DraroTro.BO.EmployeeInfo.Policies>("Policies", emp_code);
+                objEmployee.lstQualification = GetDetails<DraroTro.BO.EmployeeInfo.Qualification>("Qualification", emp_code);
+                objEmployee.lstVisaInfo = GetDetails<DraroTro.BO.EmployeeInfo.VisaInfo>("VisaInfo", emp_code);
                 return objEmployee;
             }
             catch (Exception ex)
@@ -886,15 +864,82 @@ namespace DraroTro.DAL
                 BelvaVik.ExceptionLog("Cannot fetch employee master details.", ex, type, BelvaVik.BelvaVikType.BOL);
                 return null;
             }
-            finally
+        }
+
+        /// <summary>
+        /// The employee's rows of a section table (keyed by emp_code), each as a T whose properties
+        /// of the same names as the columns get the row's values.
+        /// </summary>
+        private List<T> GetDetails<T>(string tabName, int emp_code) where T : new()
+        {
+            List<T> objList = new List<T>();
+            PelriZa.DBCommon.GetCommand(ref mCmd1);
+            mCmd1.CommandText = " SELECT * FROM " + tabName + " WHERE emp_code = ? ";
+            mCmd1.Parameters.Clear();
+            mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
+            DataSet ds = objDB.ExecDataSet(mCmd1.CommandText, mCmd1.Parameters);
+            if (ds != null && ds.Tables.Count > 0)
             {
-                if (dr != null)
+                foreach (DataRow row in ds.Tables[0].Rows)
                 {
-                    if (!dr.IsClosed)
+                    T item = new T();
+                    foreach (System.Reflection.PropertyInfo pInfo in typeof(T).GetProperties())
                     {
-                        dr.Close();
+                        Type pType = Nullable.GetUnderlyingType(pInfo.PropertyType) ?? pInfo.PropertyType;
+                        if (ds.Tables[0].Columns.Contains(pInfo.Name) && row[pInfo.Name] != DBNull.Value && (pType == typeof(string) || pType.IsPrimitive || pType == typeof(DateTime)))
+                        {
+                            object value = pType == typeof(string) || pType == typeof(DateTime) ? row[pInfo.Name] : Conversion.Val(row[pInfo.Name] + "");
+                            pInfo.SetValue(item, Convert.ChangeType(value, pType));
+                        }
                     }
+                    objList.Add(item);
                 }
+            }
+            return objList;
+        }
+
+        /// <summary>
+        /// Replaces the employee's rows of a section table (PersonalDetail, EmpInfo_Int, FamilyMem,
+        /// Policies, Qualification, VisaInfo) with the given items: each item's text, number and
+        /// date properties go to the columns of the same names. The number of rows written, or -1
+        /// on error.
+        /// </summary>
+        public int SaveDetails(string tabName, int emp_code, IEnumerable<object> items)
+        {
+            try
+            {
+                PelriZa.DBCommon.GetCommand(ref mCmd1);
+                mCmd1.CommandText = " DELETE FROM " + tabName + " WHERE emp_code = ? ";
+                mCmd1.Parameters.Clear();
+                mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
+                objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
+                int count = 0;
+                foreach (object item in items ?? new List<object>())
+                {
+                    List<System.Reflection.PropertyInfo> lstProp = item.GetType().GetProperties().Where(x => x.Name != "emp_code"
+                        && ((Nullable.GetUnderlyingType(x.PropertyType) ?? x.PropertyType).IsPrimitive || x.PropertyType == typeof(string) || (Nullable.GetUnderlyingType(x.PropertyType) ?? x.PropertyType) == typeof(DateTime))).ToList();
+                    sb = new System.Text.StringBuilder();
+                    sb.Append(" INSERT INTO " + tabName + " (emp_code, " + string.Join(", ", lstProp.Select(x => x.Name)) + ") ");
+                    sb.Append(" VALUES (?" + string.Concat(lstProp.Select(x => ", ?")) + ") ");
+                    mCmd1.CommandText = sb.ToString();
+                    mCmd1.Parameters.Clear();
+                    mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
+                    foreach (System.Reflection.PropertyInfo pInfo in lstProp)
+                    {
+                        Type pType = Nullable.GetUnderlyingType(pInfo.PropertyType) ?? pInfo.PropertyType;
+                        OleDbType paraType = pType == typeof(string) ? OleDbType.VarChar : pType == typeof(DateTime) ? OleDbType.Date
+                                           : (pType == typeof(double) || pType == typeof(decimal) || pType == typeof(float)) ? OleDbType.Double : OleDbType.Integer;
+                        mCmd1.Parameters.Add("@" + pInfo.Name, paraType).Value = pInfo.GetValue(item) ?? DBNull.Value;
+                    }
+                    count += objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
+                }
+                return count;
+            }
+            catch (Exception ex)
+            {
+                Type type = Type.GetType(MYNAMESPACE);
+                BelvaVik.ExceptionLog("Cannot save employee details.", ex, type, BelvaVik.BelvaVikType.BOL);
+                return -1;
             }
         }
 

@@ -6528,3 +6528,6 @@ ALTER TABLE empinfo ADD child int NULL;
 ALTER TABLE empinfo ADD ChildInHostel int NULL;
 ALTER TABLE empinfo ADD VaccineName nvarchar(255) NULL;
 ALTER TABLE empinfo ADD photo nvarchar(255) NULL;
+-- Employee Master: the qualification and visa sections of the employee page.
+CREATE TABLE Qualification (emp_code int NULL, QualName nvarchar(255) NULL, Institute nvarchar(255) NULL, PassingYear int NULL);
+CREATE TABLE VisaInfo (emp_code int NULL, Mem_Id int NULL, MemName nvarchar(255) NULL, VisaNo nvarchar(255) NULL, VisaDoc nvarchar(255) NULL);

@@ -150,6 +150,42 @@ namespace DraroTro.BLL
         #endregion
 
         /// <summary>
+        /// Saves one section of the employee page, named by its table: PersonalDetail, EmpInfo_Int,
+        /// FamilyMem, Policies, Qualification or VisaInfo; the rows the employee carries for it
+        /// replace the stored ones. Returns an empty string on success, otherwise the message.
+        /// </summary>
+        public string SaveDetails(Employee obj, string tabName)
+        {
+            try
+            {
+                IEnumerable<object> items = tabName == "PersonalDetail" ? new object[] { obj.objPersonalDetails }
+                    : tabName == "EmpInfo_Int" ? new object[] { obj.objEmpInfo_Int }
+                    : tabName == "FamilyMem" ? obj.lstFamily
+                    : tabName == "Policies" ? obj.lstPoliciesDetail
+                    : tabName == "Qualification" ? obj.lstQualification
+                    : (IEnumerable<object>)obj.lstVisaInfo;
+                if (obj.emp_code <= 0 || !new[] { "PersonalDetail", "EmpInfo_Int", "FamilyMem", "Policies", "Qualification", "VisaInfo" }.Contains(tabName))
+                {
+                    return SylaTec.Properties.Resources.SaveError;
+                }
+                retVal = objEmployeeDB.SaveDetails(tabName, obj.emp_code, (items ?? new object[0]).Where(x => x != null));
+                if (retVal >= 0)
+                {
+                    AddLog((byte)SpinePayCommon.BO.UserLog.UserLogMode.Edit,
+                        string.Format("{0} : Employee Code - {1}, Employee Name - {2}", tabName, obj.emp_t_code, obj.emp_name), ModuleText);
+                    return string.Empty;
+                }
+                return SylaTec.Properties.Resources.SaveError;
+            }
+            catch (Exception ex)
+            {
+                System.Type objType = System.Type.GetType(MYNAMESPACE);
+                BelvaVik.ExceptionLog("Cannot save employee details.", ex, objType, BelvaVik.BelvaVikType.Major);
+                return SylaTec.Properties.Resources.SaveError;
+            }
+        }
+
+        /// <summary>
         /// One employee by the employee code shown to users (emp_t_code). Null on error.
         /// </summary>
         public Employee GetItem(string emp_t_code)

@@ -58,6 +58,53 @@ namespace AlreRex.Tests
             Assert.Equal(false, approve("C", 0));
         }
 
+        [Fact]
+        public void TheSectionsOfAnEmployeeAreStoredAndReadBackAndThePersonalDetailsDeleted()
+        {
+            var posted = new Employee
+            {
+                emp_code = 21,
+                objPersonalDetails = new DraroTro.BO.EmployeeInfo.PersonalDetail { Nationality = "Indian", PF_Nationality = "Indian", PF_OriginCountry = "INDIA" },
+                lstQualification = new System.Collections.Generic.List<DraroTro.BO.EmployeeInfo.Qualification> { new DraroTro.BO.EmployeeInfo.Qualification { QualName = "B.Com", PassingYear = 2013 } },
+                lstVisaInfo = new System.Collections.Generic.List<DraroTro.BO.EmployeeInfo.VisaInfo> { new DraroTro.BO.EmployeeInfo.VisaInfo { MemName = "SELF", VisaNo = "V-1" } }
+            };
+            FromTheEmployeePage("PersonalDetailsPartial").PersonalDetailsPartial(posted, null);
+            FromTheEmployeePage("QualificationDetailsPartial").QualificationDetailsPartial(posted, null);
+            FromTheEmployeePage("VisaDetailPartial").VisaDetailPartial(posted, null);
+
+            Employee saved = Manager().GetEmpMasterItem(21);
+            Assert.Equal("INDIA", saved.objPersonalDetails.PF_OriginCountry);
+            Assert.Equal(2013, Assert.Single(saved.lstQualification).PassingYear);
+            Assert.Equal("V-1", Assert.Single(saved.lstVisaInfo).VisaNo);
+
+            FromTheEmployeePage("DeletePersonalDetails").DeletePersonalDetails(new Employee { emp_code = 21 }, null);
+            Assert.Null(Manager().GetEmpMasterItem(21).objPersonalDetails.PF_OriginCountry);
+
+            // A section of no employee is refused.
+            Assert.NotEqual(string.Empty, Manager().SaveDetails(new Employee { lstQualification = posted.lstQualification }, "Qualification"));
+        }
+
+        /// <summary>A section's action as the employee page posts it: its answer goes back to the page (the referrer).</summary>
+        private static EmployeeMasterController FromTheEmployeePage(string action)
+        {
+            var screen = ScreenRequest.Open<EmployeeMasterController>("PayMaster", "EmployeeMaster", action);
+            screen.ControllerContext = new ControllerContext(new PageRequest(System.Web.HttpContext.Current), screen.ControllerContext.RouteData, screen);
+            return screen;
+        }
+
+        private class PageRequest : System.Web.HttpContextWrapper
+        {
+            private readonly System.Web.HttpRequestBase request;
+            public PageRequest(System.Web.HttpContext context) : base(context) { request = new Referred(context.Request); }
+            public override System.Web.HttpRequestBase Request { get { return request; } }
+        }
+
+        private class Referred : System.Web.HttpRequestWrapper
+        {
+            public Referred(System.Web.HttpRequest request) : base(request) { }
+            public override Uri UrlReferrer { get { return new Uri("http://127.0.0.1/PayMaster/EmployeeMaster/Edit"); } }
+        }
+
         /// <summary>The screen as the admin linked to the first employee (the seed's UserMapId) opens it.</summary>
         private static EmployeeMasterController SignedInAsFirstEmployee(string action)
         {

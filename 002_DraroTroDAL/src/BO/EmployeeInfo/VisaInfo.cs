@@ -5,5 +5,6 @@ namespace DraroTro.BO.EmployeeInfo
         public string VisaDoc { get; set; }
         public string MemName { get; set; }
         public int Mem_Id { get; set; }
+        public string VisaNo { get; set; }
     }
 }

@@ -79,7 +79,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
         private Employee GetDetails(int emp_code)
         {
             objEmployeeManager = new EmployeeManager(objSpineUserIdentity);
-            return objEmployeeManager.GetItem(emp_code);
+            return objEmployeeManager.GetEmpMasterItem(emp_code);
         }
 
         private PersonalDetail GetPersonalDetails(int emp_code)
@@ -182,49 +182,50 @@ namespace AlreRex.Areas.PayMaster.Controllers
         }
 
         /// <summary>
-        /// A section form posts one part of the employee: the stored employee gets that part and
-        /// is saved again.
+        /// A section form posts one part of the employee (the employee code and that section's
+        /// rows), stored in the section's table; the manager's message is shown to the user.
         /// </summary>
-        private bool SaveSection(Employee obj, Action<Employee> setSection)
+        private bool SaveSection(Employee obj, string tabName)
         {
-            Employee objStored = GetDetails(obj.emp_code);
-            if (objStored == null)
+            objEmployeeManager = new EmployeeManager(objSpineUserIdentity);
+            string result = Convert.ToString(objEmployeeManager.SaveDetails(obj, tabName) ?? "").Trim();
+            if (result == string.Empty)
             {
-                this.AddToastMessage("Error", SylaTec.Properties.Resources.SaveError, ToastType.Error);
-                return false;
+                this.AddToastMessage("Success", SylaTec.Properties.Resources.SaveSuccess, ToastType.Success);
+                return true;
             }
-            setSection(objStored);
-            return SaveEmployee(objStored);
+            this.AddToastMessage("Error", result, ToastType.Error);
+            return false;
         }
 
         private bool SavePersonalDetails(Employee obj)
         {
-            return SaveSection(obj, x => x.objPersonalDetails = obj.objPersonalDetails);
+            return SaveSection(obj, "PersonalDetail");
         }
 
         private bool SaveEmpInfo_IntDetails(Employee obj)
         {
-            return SaveSection(obj, x => x.objEmpInfo_Int = obj.objEmpInfo_Int);
+            return SaveSection(obj, "EmpInfo_Int");
         }
 
         private bool SaveQualificationDetails(Employee obj)
         {
-            return SaveSection(obj, x => x.lstQualification = obj.lstQualification);
+            return SaveSection(obj, "Qualification");
         }
 
         private bool SaveFamilyDetails(Employee obj)
         {
-            return SaveSection(obj, x => x.lstFamily = obj.lstFamily);
+            return SaveSection(obj, "FamilyMem");
         }
 
         private bool SavePolicyDetails(Employee obj)
         {
-            return SaveSection(obj, x => x.lstPoliciesDetail = obj.lstPoliciesDetail);
+            return SaveSection(obj, "Policies");
         }
 
         private bool SaveVisaDetails(Employee obj)
         {
-            return SaveSection(obj, x => x.lstVisaInfo = obj.lstVisaInfo);
+            return SaveSection(obj, "VisaInfo");
         }
 
         /// <summary>
@@ -232,16 +233,20 @@ namespace AlreRex.Areas.PayMaster.Controllers
         /// </summary>
         private bool SaveSatutoryDetails(Employee obj)
         {
-            return SaveSection(obj, x =>
+            Employee x = GetDetails(obj.emp_code);
+            if (x == null)
             {
-                x.pf_flag = obj.pf_flag;
-                x.pf_no = obj.pf_no;
-                x.pf_noncont = obj.pf_noncont;
-                x.esic_flag = obj.esic_flag;
-                x.EsicRemarks = obj.EsicRemarks;
-                x.lab_flag = obj.lab_flag;
-                x.pan_no = obj.pan_no;
-            });
+                this.AddToastMessage("Error", SylaTec.Properties.Resources.SaveError, ToastType.Error);
+                return false;
+            }
+            x.pf_flag = obj.pf_flag;
+            x.pf_no = obj.pf_no;
+            x.pf_noncont = obj.pf_noncont;
+            x.esic_flag = obj.esic_flag;
+            x.EsicRemarks = obj.EsicRemarks;
+            x.lab_flag = obj.lab_flag;
+            x.pan_no = obj.pan_no;
+            return SaveEmployee(x);
         }
 
         /// <summary>
