@@ -70,7 +70,7 @@ namespace DraroTro.DAL
             + " empinfo.email, empinfo.AltEmailID, empinfo.sex, empinfo.pan_no, empinfo.esic_flag, empinfo.pf_flag, empinfo.lab_flag, "
             + " empinfo.NRIFlag, empinfo.IsProfessional, empinfo.surchargeapp, empinfo.TDSRate, empinfo.webflag, empinfo.mode, "
             + " empinfo.Freeze, empinfo.ticket_no, empinfo.pf_noncont, empinfo.Old_Emp_Code, empinfo.pf_no, empinfo.NameTitle, "
-            + " empinfo.marital_status, empinfo.EsicRemarks, empinfo.child, empinfo.ChildInHostel, empinfo.VaccineName ";
+            + " empinfo.marital_status, empinfo.EsicRemarks, empinfo.child, empinfo.ChildInHostel, empinfo.VaccineName, empinfo.photo ";
 
         /// <summary>
         /// The employees matching the condition (text starting with AND, its parameters already in
@@ -152,6 +152,7 @@ namespace DraroTro.DAL
                             obj.child = Convert.ToInt32(Conversion.Val(dr["child"] + ""));
                             obj.ChildInHostel = Convert.ToInt32(Conversion.Val(dr["ChildInHostel"] + ""));
                             obj.VaccineName = Convert.ToString(dr["VaccineName"] + "");
+                            obj.photo = Convert.ToString(dr["photo"] + "");
                             objList.Add(obj);
                         }
                     }
@@ -330,7 +331,7 @@ namespace DraroTro.DAL
                 string columns = "emp_t_code, emp_name, NameTitle, GradeId, BranchId, DeptId, DesigId, DivisionId, UnitId, CategoryId, GroupId, Compid, BankId, "
                     + "DO_BIRTH, do_join, do_left, do_resign, dt_promot, ProcessStartDt, sex, marital_status, mode, email, AltEmailID, pan_no, pf_no, pf_flag, "
                     + "pf_noncont, esic_flag, EsicRemarks, lab_flag, NRIFlag, IsProfessional, surchargeapp, TDSRate, webflag, Emp_Type, EmpStatus, ticket_no, "
-                    + "child, ChildInHostel, VaccineName";
+                    + "child, ChildInHostel, VaccineName, photo";
                 bool isInsert = obj.emp_code == 0;
                 if (isInsert)
                 {
@@ -394,6 +395,7 @@ namespace DraroTro.DAL
                 mCmd1.Parameters.Add("@child", OleDbType.Integer).Value = obj.child;
                 mCmd1.Parameters.Add("@ChildInHostel", OleDbType.Integer).Value = obj.ChildInHostel;
                 mCmd1.Parameters.Add("@VaccineName", OleDbType.VarChar).Value = obj.VaccineName + "";
+                mCmd1.Parameters.Add("@photo", OleDbType.VarChar).Value = obj.photo + "";
                 if (isInsert)
                 {
                     mCmd1.Parameters.Add("@Checker", OleDbType.VarChar).Value = obj.Checker + "";

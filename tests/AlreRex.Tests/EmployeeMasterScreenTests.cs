@@ -45,7 +45,7 @@ namespace AlreRex.Tests
         [Fact]
         public void TheMakerSubmitsTheReviewerReviewsAndTheCheckerApprovesAnEmployee()
         {
-            Func<string, int, object> approve = (type, emp_code) => ScreenRequest.Json(SignedInAsFirstEmployee("ApproveEmployee")
+            Func<string, int, object> approve = (type, emp_code) => ScreenRequest.Json(SignedIn("ApproveEmployee")
                 .ApproveEmployee(emp_code == 0 ? null : new System.Collections.Generic.List<int> { emp_code }, type), "status");
             Assert.Equal(true, approve("M", 21));
             Assert.Equal(new object[] { "N", "M", 1 }, new object[] { Manager().GetItem(21).Checker, Manager().GetItem(21).MakerCheckerType, Manager().GetItem(21).MakerCode });
@@ -84,6 +84,28 @@ namespace AlreRex.Tests
             Assert.NotEqual(string.Empty, Manager().SaveDetails(new Employee { lstQualification = posted.lstQualification }, "Qualification"));
         }
 
+        [Fact]
+        public void ThePhotoChosenOnTheFormIsKeptWhereThePayslipReadsItAndAnotherFileIsRefused()
+        {
+            Employee posted = Manager().GetItem(1);
+            SignedIn("Edit").Edit(posted, null, new Photo("me.txt"), null);
+            Assert.Equal("", Manager().GetItem(1).photo);
+
+            SignedIn("Edit").Edit(posted, null, new Photo("me.jpg"), null);
+            string photo = Manager().GetItem(1).photo;
+            Assert.EndsWith(".jpg", photo);
+            Assert.True(System.IO.File.Exists(ScreenSession10.MapPath("~/Uploads/EmpPhotoes/" + photo)));
+        }
+
+        private class Photo : System.Web.HttpPostedFileBase
+        {
+            private readonly string name;
+            public Photo(string name) { this.name = name; }
+            public override string FileName { get { return name; } }
+            public override int ContentLength { get { return 4; } }
+            public override void SaveAs(string filename) { System.IO.File.WriteAllText(filename, "jpeg"); }
+        }
+
         /// <summary>A section's action as the employee page posts it: its answer goes back to the page (the referrer).</summary>
         private static EmployeeMasterController FromTheEmployeePage(string action)
         {
@@ -105,14 +127,11 @@ namespace AlreRex.Tests
             public override Uri UrlReferrer { get { return new Uri("http://127.0.0.1/PayMaster/EmployeeMaster/Edit"); } }
         }
 
-        /// <summary>The screen as the admin linked to the first employee (the seed's UserMapId) opens it.</summary>
-        private static EmployeeMasterController SignedInAsFirstEmployee(string action)
+        /// <summary>The screen as the admin, whom the seed links to the first employee, opens it after signing in.</summary>
+        private static EmployeeMasterController SignedIn(string action)
         {
-            var screen = ScreenRequest.Open<EmployeeMasterController>("PayMaster", "EmployeeMaster", action);
-            var identity = (SpinePayCommon.BO.SpineUserIdentity)typeof(EmployeeMasterController)
-                .GetField("objSpineUserIdentity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(screen);
-            identity.UserMapId = 1;
-            return screen;
+            ScreenSession10.SignedIn("/PayMaster/EmployeeMaster/" + action).Request.RequestContext.RouteData.Values["action"] = action;
+            return ScreenSession10.Controller<EmployeeMasterController>("PayMaster", action);
         }
 
         private static EmployeeManager Manager()

@@ -95,6 +95,7 @@ namespace DraroTro.BO
         public int? UnionId { get; set; }
         public string WebPass { get; set; }
         public int ticket_no { get; set; }
+        public string photo { get; set; }
         public FileUploder CovidCertificate1 { get; set; } = new FileUploder();
         public FileUploder CovidCertificate2 { get; set; } = new FileUploder();
         public FileUploder CovidCertificate3 { get; set; } = new FileUploder();

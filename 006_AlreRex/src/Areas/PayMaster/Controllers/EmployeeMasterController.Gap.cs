@@ -54,6 +54,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
         const string DuplicateLogGeneratePath = "~/Generated/ErrorLog/Duplicate";
         const string DuplicateLogfileName = "Duplicate_";
         const string AllowedExtensionsForCerti = ".png,.jpg,.jpeg,.pdf";
+        const string AllowedExtensionsForPhoto = ".png,.jpg,.jpeg";
         const string CovidCert1Suffix = "_Vac1";
         const string CovidCert2Suffix = "_Vac2";
         const string CovidCert3Suffix = "_Booster1";
@@ -160,9 +161,30 @@ namespace AlreRex.Areas.PayMaster.Controllers
             }
         }
 
+        /// <summary>
+        /// The photo chosen on the form is kept in Uploads/EmpPhotoes/, where the payslip's @@photo
+        /// reads it, and its file name goes into the employee; another kind of file is refused.
+        /// </summary>
+        private void SavePhoto(Employee obj, HttpPostedFileBase BrowsePhoto)
+        {
+            if (BrowsePhoto == null || BrowsePhoto.ContentLength == 0)
+            {
+                return;
+            }
+            string extension = System.IO.Path.GetExtension(BrowsePhoto.FileName).ToLower();
+            if (!AllowedExtensionsForPhoto.Split(',').Contains(extension))
+            {
+                this.AddToastMessage("Error", "Only " + AllowedExtensionsForPhoto + " files can be uploaded", ToastType.Error);
+                return;
+            }
+            obj.photo = DateTime.Now.ToString("yyyyMMddHHmmssfff") + extension;
+            BrowsePhoto.SaveAs(System.IO.Path.Combine(CommonController.GetServerMapPath(CommonController.GetFinalPath("EmpPhotoes/")), obj.photo));
+        }
+
         private Employee SaveEmployeeDetails(Employee obj, SingleSelection objSingleSelection, HttpPostedFileBase BrowsePhoto, ref bool blnResult, List<HttpPostedFileBase> CustomFieldAttachement)
         {
             obj = PopulateSingleSelection(obj, objSingleSelection);
+            SavePhoto(obj, BrowsePhoto);
             blnResult = SaveEmployee(obj);
             if (!blnResult)
             {
@@ -177,6 +199,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
             IsDOJChange = objOld != null && objOld.do_join != obj.do_join;
             IsGradeChange = objOld != null && objOld.GradeId != obj.GradeId;
             obj = PopulateSingleSelection(obj, objSingleSelection);
+            SavePhoto(obj, BrowsePhoto);
             SaveEmployee(obj);
             return obj;
         }
