@@ -97,6 +97,22 @@ namespace AlreRex.Tests
             Assert.True(System.IO.File.Exists(ScreenSession10.MapPath("~/Uploads/EmpPhotoes/" + photo)));
         }
 
+        [Fact]
+        public void ASelectedCandidateIsTransferredToTheEmployeesAndAnUnknownOneIsReported()
+        {
+            Func<System.Collections.Generic.List<DraroTro.BO.Recruitment.CanEmpInfo>> candidates = () => (System.Collections.Generic.List<DraroTro.BO.Recruitment.CanEmpInfo>)
+                ScreenRequest.Json(SignedIn("GetCandidateEmpList").GetCandidateEmpList("2026-11-01", "2026-11-30"), "data");
+            var candidate = Assert.Single(candidates(), x => x.CandidateID == 2);
+
+            var saved = SignedIn("SaveCandidateRecords").SaveCandidateRecords(new System.Collections.Generic.List<DraroTro.BO.Recruitment.CanEmpInfo> { candidate }, true);
+            Assert.Equal(true, ScreenRequest.Json(saved, "valid"));
+            Assert.Equal(new object[] { "Candidate Two", "N" }, new object[] { Manager().GetItem("C0002").emp_name, Manager().GetItem("C0002").Checker });
+            Assert.DoesNotContain(candidates(), x => x.CandidateID == 2);
+
+            var unknown = SignedIn("SaveCandidateRecords").SaveCandidateRecords(new System.Collections.Generic.List<DraroTro.BO.Recruitment.CanEmpInfo> { new DraroTro.BO.Recruitment.CanEmpInfo { CandidateID = 99, CanName = "Nobody" } }, true);
+            Assert.Equal(false, ScreenRequest.Json(unknown, "valid"));
+        }
+
         private class Photo : System.Web.HttpPostedFileBase
         {
             private readonly string name;
