@@ -69,7 +69,8 @@ namespace DraroTro.DAL
             + " empinfo.EmpStatus, empinfo.Emp_Type, empinfo.Checker, empinfo.MakerCheckerType, empinfo.MakerCode, empinfo.ReviewerCode, "
             + " empinfo.email, empinfo.AltEmailID, empinfo.sex, empinfo.pan_no, empinfo.esic_flag, empinfo.pf_flag, empinfo.lab_flag, "
             + " empinfo.NRIFlag, empinfo.IsProfessional, empinfo.surchargeapp, empinfo.TDSRate, empinfo.webflag, empinfo.mode, "
-            + " empinfo.Freeze, empinfo.ticket_no, empinfo.pf_noncont, empinfo.Old_Emp_Code ";
+            + " empinfo.Freeze, empinfo.ticket_no, empinfo.pf_noncont, empinfo.Old_Emp_Code, empinfo.pf_no, empinfo.NameTitle, "
+            + " empinfo.marital_status, empinfo.EsicRemarks, empinfo.child, empinfo.ChildInHostel, empinfo.VaccineName, empinfo.photo ";
 
         /// <summary>
         /// The employees matching the condition (text starting with AND, its parameters already in
@@ -144,6 +145,14 @@ namespace DraroTro.DAL
                             obj.ticket_no = Convert.ToInt32(Conversion.Val(dr["ticket_no"] + ""));
                             obj.pf_noncont = Convert.ToInt32(Conversion.Val(dr["pf_noncont"] + ""));
                             obj.Old_Emp_Code = Convert.ToInt32(Conversion.Val(dr["Old_Emp_Code"] + ""));
+                            obj.pf_no = Convert.ToString(dr["pf_no"] + "");
+                            obj.NameTitle = Convert.ToString(dr["NameTitle"] + "");
+                            obj.marital_status = Convert.ToString(dr["marital_status"] + "");
+                            obj.EsicRemarks = Convert.ToString(dr["EsicRemarks"] + "");
+                            obj.child = Convert.ToInt32(Conversion.Val(dr["child"] + ""));
+                            obj.ChildInHostel = Convert.ToInt32(Conversion.Val(dr["ChildInHostel"] + ""));
+                            obj.VaccineName = Convert.ToString(dr["VaccineName"] + "");
+                            obj.photo = Convert.ToString(dr["photo"] + "");
                             objList.Add(obj);
                         }
                     }
@@ -316,25 +325,34 @@ namespace DraroTro.DAL
             {
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
                 sb = new System.Text.StringBuilder();
-                if (obj.emp_code == 0)
+                // The maker-checker stage (Checker, MakerCheckerType and the maker, reviewer and
+                // checker codes) is moved by ApproveEmployee and SaveMakerChecker only: an update
+                // keeps it, an insert starts with the given Checker.
+                string columns = "emp_t_code, emp_name, NameTitle, GradeId, BranchId, DeptId, DesigId, DivisionId, UnitId, CategoryId, GroupId, Compid, BankId, "
+                    + "DO_BIRTH, do_join, do_left, do_resign, dt_promot, ProcessStartDt, sex, marital_status, mode, email, AltEmailID, pan_no, pf_no, pf_flag, "
+                    + "pf_noncont, esic_flag, EsicRemarks, lab_flag, NRIFlag, IsProfessional, surchargeapp, TDSRate, webflag, Emp_Type, EmpStatus, ticket_no, "
+                    + "child, ChildInHostel, VaccineName, photo";
+                bool isInsert = obj.emp_code == 0;
+                if (isInsert)
                 {
-                    sb.Append(" INSERT INTO empinfo (emp_t_code, emp_name, GradeId, BranchId, DeptId, DesigId, DivisionId, UnitId, ");
-                    sb.Append(" CategoryId, GroupId, Compid, BankId, DO_BIRTH, do_join, do_left, sex, email, pan_no, Emp_Type, Checker, emp_code) ");
-                    sb.Append(" VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?) ");
+                    sb.Append(" INSERT INTO empinfo (" + columns + ", Checker, emp_code) ");
+                    sb.Append(" VALUES (" + string.Join(", ", Enumerable.Repeat("?", columns.Split(',').Length + 2)) + ") ");
                     obj.emp_code = DBCommon.GetMaxID("empinfo", "emp_code", mProvider);
                 }
                 else
                 {
-                    sb.Append(" UPDATE empinfo SET emp_t_code = ?, emp_name = ?, GradeId = ?, BranchId = ?, DeptId = ?, DesigId = ?, ");
-                    sb.Append(" DivisionId = ?, UnitId = ?, CategoryId = ?, GroupId = ?, Compid = ?, BankId = ?, DO_BIRTH = ?, do_join = ?, ");
-                    sb.Append(" do_left = ?, sex = ?, email = ?, pan_no = ?, Emp_Type = ?, Checker = ? ");
+                    // The leaving and resignation dates are kept: the employee form does not change
+                    // them (its session check refuses another value).
+                    sb.Append(" UPDATE empinfo SET " + string.Join(", ", columns.Replace(" do_left, do_resign,", "").Split(',').Select(x => x.Trim() + " = ?")));
                     sb.Append(" WHERE emp_code = ? ");
                 }
                 mCmd1.CommandText = sb.ToString();
-                // Positional parameters: emp_code last fits both the insert and the update's WHERE.
+                // Positional parameters in the order of columns; emp_code last fits both the
+                // insert and the update's WHERE.
                 mCmd1.Parameters.Clear();
                 mCmd1.Parameters.Add("@emp_t_code", OleDbType.VarChar).Value = (obj.emp_t_code + "").Trim();
                 mCmd1.Parameters.Add("@emp_name", OleDbType.VarChar).Value = (obj.emp_name + "").Trim();
+                mCmd1.Parameters.Add("@NameTitle", OleDbType.VarChar).Value = obj.NameTitle + "";
                 mCmd1.Parameters.Add("@GradeId", OleDbType.Integer).Value = obj.GradeId;
                 mCmd1.Parameters.Add("@BranchId", OleDbType.Integer).Value = obj.BranchId;
                 mCmd1.Parameters.Add("@DeptId", OleDbType.Integer).Value = obj.DeptId;
@@ -347,12 +365,41 @@ namespace DraroTro.DAL
                 mCmd1.Parameters.Add("@BankId", OleDbType.Integer).Value = obj.BankId;
                 mCmd1.Parameters.Add("@DO_BIRTH", OleDbType.Date).Value = (object)obj.do_birth ?? DBNull.Value;
                 mCmd1.Parameters.Add("@do_join", OleDbType.Date).Value = (object)obj.do_join ?? DBNull.Value;
-                mCmd1.Parameters.Add("@do_left", OleDbType.Date).Value = (object)obj.do_left ?? DBNull.Value;
+                if (isInsert)
+                {
+                    mCmd1.Parameters.Add("@do_left", OleDbType.Date).Value = (object)obj.do_left ?? DBNull.Value;
+                    mCmd1.Parameters.Add("@do_resign", OleDbType.Date).Value = obj.do_resign == DateTime.MinValue ? DBNull.Value : (object)obj.do_resign;
+                }
+                mCmd1.Parameters.Add("@dt_promot", OleDbType.Date).Value = (object)obj.dt_promot ?? DBNull.Value;
+                mCmd1.Parameters.Add("@ProcessStartDt", OleDbType.Date).Value = obj.ProcessStartDt == DateTime.MinValue ? DBNull.Value : (object)obj.ProcessStartDt;
                 mCmd1.Parameters.Add("@sex", OleDbType.VarChar).Value = obj.sex + "";
+                mCmd1.Parameters.Add("@marital_status", OleDbType.VarChar).Value = obj.marital_status + "";
+                mCmd1.Parameters.Add("@mode", OleDbType.VarChar).Value = obj.mode + "";
                 mCmd1.Parameters.Add("@email", OleDbType.VarChar).Value = obj.Email + "";
+                mCmd1.Parameters.Add("@AltEmailID", OleDbType.VarChar).Value = obj.AltEmailID + "";
                 mCmd1.Parameters.Add("@pan_no", OleDbType.VarChar).Value = obj.pan_no + "";
+                mCmd1.Parameters.Add("@pf_no", OleDbType.VarChar).Value = obj.pf_no + "";
+                mCmd1.Parameters.Add("@pf_flag", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(obj.pf_flag + ""));
+                mCmd1.Parameters.Add("@pf_noncont", OleDbType.Integer).Value = obj.pf_noncont;
+                mCmd1.Parameters.Add("@esic_flag", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(obj.esic_flag + ""));
+                mCmd1.Parameters.Add("@EsicRemarks", OleDbType.VarChar).Value = obj.EsicRemarks + "";
+                mCmd1.Parameters.Add("@lab_flag", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(obj.lab_flag + ""));
+                mCmd1.Parameters.Add("@NRIFlag", OleDbType.VarChar).Value = obj.NRIFlag + "";
+                mCmd1.Parameters.Add("@IsProfessional", OleDbType.VarChar).Value = obj.IsProfessional + "";
+                mCmd1.Parameters.Add("@surchargeapp", OleDbType.VarChar).Value = obj.SurchargeApp + "";
+                mCmd1.Parameters.Add("@TDSRate", OleDbType.Decimal).Value = (object)obj.TDSRate ?? DBNull.Value;
+                mCmd1.Parameters.Add("@webflag", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(obj.WebFlag + ""));
                 mCmd1.Parameters.Add("@Emp_Type", OleDbType.VarChar).Value = obj.Emp_Type + "";
-                mCmd1.Parameters.Add("@Checker", OleDbType.VarChar).Value = obj.Checker + "";
+                mCmd1.Parameters.Add("@EmpStatus", OleDbType.VarChar).Value = obj.EmpStatus + "";
+                mCmd1.Parameters.Add("@ticket_no", OleDbType.Integer).Value = obj.ticket_no;
+                mCmd1.Parameters.Add("@child", OleDbType.Integer).Value = obj.child;
+                mCmd1.Parameters.Add("@ChildInHostel", OleDbType.Integer).Value = obj.ChildInHostel;
+                mCmd1.Parameters.Add("@VaccineName", OleDbType.VarChar).Value = obj.VaccineName + "";
+                mCmd1.Parameters.Add("@photo", OleDbType.VarChar).Value = obj.photo + "";
+                if (isInsert)
+                {
+                    mCmd1.Parameters.Add("@Checker", OleDbType.VarChar).Value = obj.Checker + "";
+                }
                 mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = obj.emp_code;
                 return objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
             }
@@ -790,9 +837,10 @@ namespace DraroTro.DAL
         }
 
         /// <summary>
-        /// One employee with the details of the employee master: the main record (GetItem), the
-        /// international details (EmpInfo_Int) and the personal details (PersonalDetail). Null when
-        /// none has this code or on error.
+        /// One employee with the details of the employee master: the main record (GetItem) and its
+        /// sections, the personal (PersonalDetail) and international (EmpInfo_Int) details, the
+        /// family members (FamilyMem), policies (Policies), qualifications (Qualification) and
+        /// visas (VisaInfo). Null when none has this code or on error.
         /// </summary>
         public Employee GetEmpMasterItem(int emp_code)
         {
@@ -803,36 +851,13 @@ namespace DraroTro.DAL
                 {
                     return null;
                 }
-                PelriZa.DBCommon.GetCommand(ref mCmd1);
-                sb = new System.Text.StringBuilder();
-                sb.Append(" SELECT EmpInfo_Int.CountryId, EmpInfo_Int.SponsorId_UAE, EmpInfo_Int.ContractType_UAE, EmpInfo_Int.PayMode_UAE, ");
-                sb.Append(" EmpInfo_Int.ExitType_UAE, PersonalDetail.Nationality, PersonalDetail.PF_Nationality, PersonalDetail.PF_OriginCountry ");
-                sb.Append(" FROM empinfo LEFT JOIN EmpInfo_Int ON EmpInfo_Int.emp_code = empinfo.emp_code ");
-                sb.Append(" LEFT JOIN PersonalDetail ON PersonalDetail.emp_code = empinfo.emp_code ");
-                sb.Append(" WHERE empinfo.emp_code = ? ");
-                mCmd1.CommandText = sb.ToString();
-                mCmd1.Parameters.Clear();
-                mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
-
-                dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
-                if (dr != null)
-                {
-                    if (dr.HasRows)
-                    {
-                        dr.Read();
-                        objEmployee.objEmpInfo_Int = new DraroTro.BO.EmployeeInfo.EmpInfo_Int();
-                        objEmployee.objEmpInfo_Int.CountryId = Convert.ToInt32(Conversion.Val(dr["CountryId"] + ""));
-                        objEmployee.objEmpInfo_Int.SponsorId_UAE = Convert.ToInt32(Conversion.Val(dr["SponsorId_UAE"] + ""));
-                        objEmployee.objEmpInfo_Int.ContractType_UAE = Convert.ToString(dr["ContractType_UAE"] + "");
-                        objEmployee.objEmpInfo_Int.PayMode_UAE = Convert.ToString(dr["PayMode_UAE"] + "");
-                        objEmployee.objEmpInfo_Int.ExitType_UAE = Convert.ToString(dr["ExitType_UAE"] + "");
-                        objEmployee.objPersonalDetails = new DraroTro.BO.EmployeeInfo.PersonalDetail();
-                        objEmployee.objPersonalDetails.Nationality = Convert.ToString(dr["Nationality"] + "");
-                        objEmployee.objPersonalDetails.PF_Nationality = Convert.ToString(dr["PF_Nationality"] + "");
-                        objEmployee.objPersonalDetails.PF_OriginCountry = Convert.ToString(dr["PF_OriginCountry"] + "");
-                    }
-                    dr.Close();
-                }
+                objEmployee.objPersonalDetails = GetDetails<DraroTro.BO.EmployeeInfo.PersonalDetail>("PersonalDetail", emp_code).FirstOrDefault() ?? new DraroTro.BO.EmployeeInfo.PersonalDetail();
+                objEmployee.objEmpInfo_Int = GetDetails<DraroTro.BO.EmployeeInfo.EmpInfo_Int>("EmpInfo_Int", emp_code).FirstOrDefault() ?? new DraroTro.BO.EmployeeInfo.EmpInfo_Int();
+                objEmployee.lstFamily = GetDetails<DraroTro.BO.EmployeeInfo.FamilyMembers>("FamilyMem", emp_code);
+                objEmployee.lstFamily.ForEach(x => x.objEmployee = new Employee() { emp_code = emp_code });
+                objEmployee.lstPoliciesDetail = GetDetails<DraroTro.BO.EmployeeInfo.Policies>("Policies", emp_code);
+                objEmployee.lstQualification = GetDetails<DraroTro.BO.EmployeeInfo.Qualification>("Qualification", emp_code);
+                objEmployee.lstVisaInfo = GetDetails<DraroTro.BO.EmployeeInfo.VisaInfo>("VisaInfo", emp_code);
                 return objEmployee;
             }
             catch (Exception ex)
@@ -841,15 +866,82 @@ namespace DraroTro.DAL
                 BelvaVik.ExceptionLog("Cannot fetch employee master details.", ex, type, BelvaVik.BelvaVikType.BOL);
                 return null;
             }
-            finally
+        }
+
+        /// <summary>
+        /// The employee's rows of a section table (keyed by emp_code), each as a T whose properties
+        /// of the same names as the columns get the row's values.
+        /// </summary>
+        private List<T> GetDetails<T>(string tabName, int emp_code) where T : new()
+        {
+            List<T> objList = new List<T>();
+            PelriZa.DBCommon.GetCommand(ref mCmd1);
+            mCmd1.CommandText = " SELECT * FROM " + tabName + " WHERE emp_code = ? ";
+            mCmd1.Parameters.Clear();
+            mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
+            DataSet ds = objDB.ExecDataSet(mCmd1.CommandText, mCmd1.Parameters);
+            if (ds != null && ds.Tables.Count > 0)
             {
-                if (dr != null)
+                foreach (DataRow row in ds.Tables[0].Rows)
                 {
-                    if (!dr.IsClosed)
+                    T item = new T();
+                    foreach (System.Reflection.PropertyInfo pInfo in typeof(T).GetProperties())
                     {
-                        dr.Close();
+                        Type pType = Nullable.GetUnderlyingType(pInfo.PropertyType) ?? pInfo.PropertyType;
+                        if (ds.Tables[0].Columns.Contains(pInfo.Name) && row[pInfo.Name] != DBNull.Value && (pType == typeof(string) || pType.IsPrimitive || pType == typeof(DateTime)))
+                        {
+                            object value = pType == typeof(string) || pType == typeof(DateTime) ? row[pInfo.Name] : Conversion.Val(row[pInfo.Name] + "");
+                            pInfo.SetValue(item, Convert.ChangeType(value, pType));
+                        }
                     }
+                    objList.Add(item);
                 }
+            }
+            return objList;
+        }
+
+        /// <summary>
+        /// Replaces the employee's rows of a section table (PersonalDetail, EmpInfo_Int, FamilyMem,
+        /// Policies, Qualification, VisaInfo) with the given items: each item's text, number and
+        /// date properties go to the columns of the same names. The number of rows written, or -1
+        /// on error.
+        /// </summary>
+        public int SaveDetails(string tabName, int emp_code, IEnumerable<object> items)
+        {
+            try
+            {
+                PelriZa.DBCommon.GetCommand(ref mCmd1);
+                mCmd1.CommandText = " DELETE FROM " + tabName + " WHERE emp_code = ? ";
+                mCmd1.Parameters.Clear();
+                mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
+                objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
+                int count = 0;
+                foreach (object item in items ?? new List<object>())
+                {
+                    List<System.Reflection.PropertyInfo> lstProp = item.GetType().GetProperties().Where(x => x.Name != "emp_code"
+                        && ((Nullable.GetUnderlyingType(x.PropertyType) ?? x.PropertyType).IsPrimitive || x.PropertyType == typeof(string) || (Nullable.GetUnderlyingType(x.PropertyType) ?? x.PropertyType) == typeof(DateTime))).ToList();
+                    sb = new System.Text.StringBuilder();
+                    sb.Append(" INSERT INTO " + tabName + " (emp_code, " + string.Join(", ", lstProp.Select(x => x.Name)) + ") ");
+                    sb.Append(" VALUES (?" + string.Concat(lstProp.Select(x => ", ?")) + ") ");
+                    mCmd1.CommandText = sb.ToString();
+                    mCmd1.Parameters.Clear();
+                    mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
+                    foreach (System.Reflection.PropertyInfo pInfo in lstProp)
+                    {
+                        Type pType = Nullable.GetUnderlyingType(pInfo.PropertyType) ?? pInfo.PropertyType;
+                        OleDbType paraType = pType == typeof(string) ? OleDbType.VarChar : pType == typeof(DateTime) ? OleDbType.Date
+                                           : (pType == typeof(double) || pType == typeof(decimal) || pType == typeof(float)) ? OleDbType.Double : OleDbType.Integer;
+                        mCmd1.Parameters.Add("@" + pInfo.Name, paraType).Value = pInfo.GetValue(item) ?? DBNull.Value;
+                    }
+                    count += objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
+                }
+                return count;
+            }
+            catch (Exception ex)
+            {
+                Type type = Type.GetType(MYNAMESPACE);
+                BelvaVik.ExceptionLog("Cannot save employee details.", ex, type, BelvaVik.BelvaVikType.BOL);
+                return -1;
             }
         }
 
@@ -938,7 +1030,7 @@ namespace DraroTro.DAL
                 List<DraroTro.BO.Salary.SalaryCard> objList = new List<DraroTro.BO.Salary.SalaryCard>();
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
                 sb = new System.Text.StringBuilder();
-                sb.Append(" SELECT TOP " + Math.Max(1, month) + " mnth_year, ISNULL(" + col_code + ", 0) * 12 yearly_ctc ");
+                sb.Append(" SELECT mnth_year, ISNULL(" + col_code + ", 0) * 12 yearly_ctc ");
                 sb.Append(" FROM EmpPayHis WHERE emp_code = ? ORDER BY mnth_year DESC ");
                 mCmd1.CommandText = sb.ToString();
                 mCmd1.Parameters.Clear();
@@ -949,7 +1041,8 @@ namespace DraroTro.DAL
                 {
                     if (dr.HasRows)
                     {
-                        while (dr.Read())
+                        // Only the latest `month` months are kept, read in turn rather than limited in the SQL text.
+                        while (objList.Count < Math.Max(1, month) && dr.Read())
                         {
                             DraroTro.BO.Salary.SalaryCard obj = new DraroTro.BO.Salary.SalaryCard();
                             obj.mnth_year = Convert.ToInt32(Conversion.Val(dr["mnth_year"] + ""));

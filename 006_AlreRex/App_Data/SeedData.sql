@@ -300,3 +300,12 @@ INSERT INTO TaxSectionMaster (SectionId, SectionHead, SectionDetails, SectionDes
 
 -- Users and Application settings: a shift for the default shift of the Masters page.
 INSERT INTO ShiftMaster (ShiftId, ShiftCode) VALUES (1, 'GEN');
+-- Employee Master: admin is linked to the first employee (the maker, reviewer and checker steps name the signed-in user's employee), and two employees entered by a maker, not yet approved, go through the maker -> reviewer -> checker flow.
+UPDATE UA_UserMaster SET UserMapId = 1 WHERE UserId = 1;
+INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, br_code, deptId, dept, DesigId, desig, DO_BIRTH, do_join, sex, EmpStatus, Checker, MakerCheckerType, Freeze, mode, ticket_no, esic_flag, pf_flag, lab_flag, pf_noncont, webflag) VALUES (21, 'E0021', 'Maker Employee One', 1, 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 'Manager', '1992-03-10', '2026-04-01', 'F', 'E', 'N', '', 'N', 'Bank', 21, 0, 0, 0, 0, 0);
+INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, br_code, deptId, dept, DesigId, desig, DO_BIRTH, do_join, sex, EmpStatus, Checker, MakerCheckerType, Freeze, mode, ticket_no, esic_flag, pf_flag, lab_flag, pf_noncont, webflag) VALUES (22, 'E0022', 'Maker Employee Two', 1, 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 'Manager', '1994-07-22', '2026-04-01', 'M', 'E', 'N', '', 'N', 'Bank', 22, 0, 0, 0, 0, 0);
+-- Employee Master: two selected candidates waiting to be transferred to the employee master.
+INSERT INTO CandidateMaster (CandidateID, CanDob, CanName, gender) VALUES (1, '1996-02-11', 'Candidate One', 'F');
+INSERT INTO CandidateMaster (CandidateID, CanDob, CanName, gender) VALUES (2, '1997-09-30', 'Candidate Two', 'M');
+INSERT INTO CanEmpInfo (CandidateID, Emp_t_code, do_join, gr_code, br_code, dept, desigId, Compid, esic_flag, pf_flag, lab_flag) VALUES (1, 'C0001', '2026-11-01', 'Staff', 'Head Office', 'Administration', 1, 1, 0, 0, 0);
+INSERT INTO CanEmpInfo (CandidateID, Emp_t_code, do_join, gr_code, br_code, dept, desigId, Compid, esic_flag, pf_flag, lab_flag) VALUES (2, 'C0002', '2026-11-15', 'Staff', 'Head Office', 'Administration', 1, 1, 0, 0, 0);
