@@ -120,7 +120,7 @@ namespace DraroTro.BO.Tax
         public double LeaveEnch_Exem { get; set; }
         public double Loss { get; set; }
         public double LTA_Exem { get; set; }
-        public Employee objEmployee { get; set; }
+        public Employee objEmployee { get; set; } = new Employee();
         public double OthIncomeTotal { get; set; }
         public double Pension_Exem { get; set; }
         public double Perks { get; set; }

@@ -55,7 +55,7 @@ namespace DraroTro.BO.Tax
         public double NPSPFActual { get; set; }
         public double NPSPFProjected { get; set; }
         public double NPSPFTotal { get; set; }
-        public Employee objEmployee { get; set; }
+        public Employee objEmployee { get; set; } = new Employee();
         public FileUploder objFileUploader { get; set; }
         public IncomeTaxComp objIncomeTaxComp { get; set; }
         public PreviousJobSalary objPreviousJobSalary { get; set; }
