@@ -6517,3 +6517,7 @@ CREATE VIEW DEDSAL_ARR AS SELECT * FROM DEDSAL WHERE SupType = 'A';
 
 GO
 CREATE VIEW VARSAL_ARR AS SELECT * FROM VARSAL WHERE SupType = 'A';
+
+GO
+-- Employee CTC: the remarks of an employee, which the CTC report of type 1 and 2 shows.
+ALTER TABLE empinfo ADD Remarks nvarchar(255) NULL;

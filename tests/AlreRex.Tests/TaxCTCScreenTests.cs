@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Web.Mvc;
+using AlreRex.Areas.EmpCTC.Controllers;
 using AlreRex.Areas.TaxManager.Controllers;
 using DraroTro.BO;
 using DraroTro.BO.Tax;
@@ -10,8 +11,8 @@ using Xunit;
 
 namespace AlreRex.Tests
 {
-    /// <summary>The tax projection's report, utilities and TDS rate import, Form 12BAA's employee list on E0001's
-    /// seeded projection of FY 2026-27 and its form16 row.</summary>
+    /// <summary>The tax projection's report, utilities and TDS rate import, Form 12BAA's employee list and the CTC
+    /// of an employee, on E0001's seeded projection of FY 2026-27 and its form16 row.</summary>
     [Collection("db")]
     public class TaxCTCScreenTests
     {
@@ -74,6 +75,36 @@ namespace AlreRex.Tests
 
             Assert.Equal("E0001", Assert.Single((List<SpinePayCommon.BO.PaySlipFilter>)ScreenRequest.Json(listed, "lstEmpList")).EmpTCode);
             Assert.Equal("No employee found", ScreenRequest.Json(none, "ErrorMsg"));
+        }
+
+        [Fact]
+        public void TheCTCStatementOfAnEmployeeCarriesTheMacrosOfTheTemplate()
+        {
+            ScreenSession10.SignedIn("/EmpCTC/CTC/GetEmpCTC");
+            var controller = ScreenSession10.Controller<CTCController>("EmpCTC", "GetEmpCTC");
+            var ctc = new DraroTro.BO.Salary.EmployeeCTC { CTCReportType = 1 };
+
+            var result = controller.GetEmpCTC(new StandardFilters { EmployeeID = "1", EmployeeStatus = "Current" }, ctc);
+
+            Assert.Equal(true, ScreenRequest.Json(result, "isSuccess"));
+            var macros = ((Dictionary<string, List<SpinePayCommon.BO.MacroTemplate>>)ScreenRequest.Json(result, "data"))["1"];
+            Assert.Equal("E0001", macros.Single(x => x.MacroName == "emp_t_code").MacroValue);
+            Assert.Contains("First Employee", macros.Single(x => x.MacroName == "emp_details").MacroValue.ToString());
+            Assert.Contains("Cost To Company p.a.", macros.Single(x => x.MacroName == "cost_to_company_pa").MacroValue.ToString());
+        }
+
+        [Fact]
+        public void TheCTCStatementIsWrittenAsAPdfOfTheYear()
+        {
+            ScreenSession10.SignedIn("/EmpCTC/CTC/GenratePDFFile");
+            var controller = ScreenSession10.Controller<CTCController>("EmpCTC", "GenratePDFFile");
+            string html = "<html><body><h3>Cost to company</h3><p>Cost To Company p.a. 600000.00</p></body></html>";
+
+            var result = controller.GenratePDFFile(html, "../Templates/EmpCTC/Format1.html", "E0001", "", 1);
+
+            Assert.Equal(true, ScreenRequest.Json(result, "isSuccess"));
+            string pdf = Directory.GetFiles(ScreenSession10.MapPath("~/Generated/EmpCTC/" + DateTime.Now.Year + "/"), "*_E0001.pdf").Single();
+            Assert.Contains("Cost To Company p.a. 600000.00", System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(pdf)));
         }
     }
 }
