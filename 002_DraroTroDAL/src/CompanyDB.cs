@@ -75,7 +75,7 @@ namespace DraroTro.DAL
                 sb.Append(" MSME_Attachment, OrgType, PAN_Attachment, PAOCode, PF_Attachment, PTREG_Attachment, PTRegNo, PayNxNo, ");
                 sb.Append(" TAN_Attachment, T_Address, T_Area, T_Building, T_City, T_FlatNo, T_Pin, T_Road, ");
                 sb.Append(" UpgradeVersion, add1, add2, add3, city, com_name, email, pan_no, ");
-                sb.Append(" phone, pin_code, stdcode, tan_no ");
+                sb.Append(" phone, pin_code, stdcode, tan_no, Logo1 ");
                 sb.Append(" FROM user_info WHERE 1=1 ");
                 if (CompId > 0)
                 {
@@ -164,6 +164,7 @@ namespace DraroTro.DAL
             obj.pin_code = Convert.ToString(dr["pin_code"] + "");
             obj.stdcode = Convert.ToString(dr["stdcode"] + "");
             obj.tan_no = Convert.ToString(dr["tan_no"] + "");
+            obj.Logo1 = Convert.ToString(dr["Logo1"] + "");
             return obj;
         }
 
@@ -185,8 +186,8 @@ namespace DraroTro.DAL
                     sb.Append(" OrgType, PAN_Attachment, PAOCode, PF_Attachment, PTREG_Attachment, PTRegNo, PayNxNo, TAN_Attachment, ");
                     sb.Append(" T_Address, T_Area, T_Building, T_City, T_FlatNo, T_Pin, T_Road, UpgradeVersion, ");
                     sb.Append(" add1, add2, add3, city, com_name, email, pan_no, phone, ");
-                    sb.Append(" pin_code, stdcode, tan_no, ");
-                    sb.Append(" Compid ) VALUES ( ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ? ) ");
+                    sb.Append(" pin_code, stdcode, tan_no, Logo1, ");
+                    sb.Append(" Compid ) VALUES ( ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ? ) ");
                     obj.CompId = DBCommon.GetMaxID("user_info", "Compid", mProvider);
                 }
                 else
@@ -199,7 +200,7 @@ namespace DraroTro.DAL
                     sb.Append(" T_Address = ?, T_Area = ?, T_Building = ?, T_City = ?, T_FlatNo = ?, T_Pin = ?, ");
                     sb.Append(" T_Road = ?, UpgradeVersion = ?, add1 = ?, add2 = ?, add3 = ?, city = ?, ");
                     sb.Append(" com_name = ?, email = ?, pan_no = ?, phone = ?, pin_code = ?, stdcode = ?, ");
-                    sb.Append(" tan_no = ? ");
+                    sb.Append(" tan_no = ?, Logo1 = ? ");
                     sb.Append(" WHERE Compid = ? ");
                 }
                 mCmd1.CommandText = sb.ToString();
@@ -248,6 +249,7 @@ namespace DraroTro.DAL
                 mCmd1.Parameters.Add("@pin_code", OleDbType.VarChar).Value = obj.pin_code + "";
                 mCmd1.Parameters.Add("@stdcode", OleDbType.VarChar).Value = obj.stdcode + "";
                 mCmd1.Parameters.Add("@tan_no", OleDbType.VarChar).Value = obj.tan_no + "";
+                mCmd1.Parameters.Add("@Logo1", OleDbType.VarChar).Value = obj.Logo1 + "";
                 mCmd1.Parameters.Add("@Compid", OleDbType.Integer).Value = obj.CompId;
                 return objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
             }

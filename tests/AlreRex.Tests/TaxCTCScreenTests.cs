@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Web.Mvc;
 using AlreRex.Areas.EmpCTC.Controllers;
+using AlreRex.Areas.PayMaster.Controllers;
 using AlreRex.Areas.TaxManager.Controllers;
 using DraroTro.BO;
 using DraroTro.BO.Tax;
@@ -12,7 +13,7 @@ using Xunit;
 namespace AlreRex.Tests
 {
     /// <summary>The tax projection's report, utilities and TDS rate import, Form 12BAA's employee list and the CTC
-    /// of an employee, on E0001's seeded projection of FY 2026-27 and its form16 row.</summary>
+    /// of an employee, on E0001's seeded projection of FY 2026-27 and its form16 row; the company logo of Company Edit.</summary>
     [Collection("db")]
     public class TaxCTCScreenTests
     {
@@ -105,6 +106,35 @@ namespace AlreRex.Tests
             Assert.Equal(true, ScreenRequest.Json(result, "isSuccess"));
             string pdf = Directory.GetFiles(ScreenSession10.MapPath("~/Generated/EmpCTC/" + DateTime.Now.Year + "/"), "*_E0001.pdf").Single();
             Assert.Contains("Cost To Company p.a. 600000.00", System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(pdf)));
+        }
+
+        private class Upload : System.Web.HttpPostedFileBase
+        {
+            private readonly byte[] data;
+            public Upload(byte[] data) { this.data = data; }
+            public override int ContentLength { get { return data.Length; } }
+            public override string FileName { get { return "logo.png"; } }
+            public override void SaveAs(string filename) { File.WriteAllBytes(filename, data); }
+        }
+
+        [Fact]
+        public void TheCompanyLogoIsUploadedAsLogoOfTheCodeKeptWithTheCompanyAndDeleted()
+        {
+            ScreenSession10.SignedIn("/PayMaster/Company/UploadLogo").Request.RequestContext.RouteData.Values["action"] = "UploadLogo";
+            var controller = ScreenSession10.Controller<CompanyController>("PayMaster", "UploadLogo");
+
+            Assert.Equal("Uploaded File is of zero length.", ScreenRequest.Json(controller.UploadLogo(new Upload(new byte[0]), "SPINE"), "name"));
+            var uploaded = controller.UploadLogo(new Upload(new byte[] { 137, 80, 78, 71 }), "SPINE");
+            Assert.Equal("Logo_SPINE.png", ScreenRequest.Json(uploaded, "name"));
+
+            var companies = new DraroTro.BLL.CompanyManager(Bll.Admin());
+            DraroTro.BO.Company company = companies.GetItem(1);
+            company.Logo1 = "Logo_SPINE.png";
+            Assert.Equal("", companies.Save(company, null));
+            Assert.Equal("Logo_SPINE.png", companies.GetItem(1).Logo1);
+
+            Assert.True(controller.DeleteLogo("Logo_SPINE.png"));
+            Assert.False(File.Exists(ScreenSession10.MapPath("~/Uploads/CompanyLogo/Logo_SPINE.png")));
         }
     }
 }

@@ -8,6 +8,7 @@ namespace DraroTro.BO
         public string BusinessCategory { get; set; }
         public string CompAlias { get; set; }
         public string CompCode { get; set; }
+        public string Logo1 { get; set; }
         public int CompId { get; set; }
         public string DDOCode { get; set; }
         public string EHSNo { get; set; }
