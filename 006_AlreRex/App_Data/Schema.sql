@@ -6531,3 +6531,5 @@ ALTER TABLE empinfo ADD photo nvarchar(255) NULL;
 -- Employee Master: the qualification and visa sections of the employee page.
 CREATE TABLE Qualification (emp_code int NULL, QualName nvarchar(255) NULL, Institute nvarchar(255) NULL, PassingYear int NULL);
 CREATE TABLE VisaInfo (emp_code int NULL, Mem_Id int NULL, MemName nvarchar(255) NULL, VisaNo nvarchar(255) NULL, VisaDoc nvarchar(255) NULL);
+-- Employee CTC: the remarks of an employee, which the CTC report of type 1 and 2 shows.
+ALTER TABLE empinfo ADD Remarks nvarchar(255) NULL;

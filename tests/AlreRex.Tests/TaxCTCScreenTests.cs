@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Web.Mvc;
+using AlreRex.Areas.EmpCTC.Controllers;
+using AlreRex.Areas.PayMaster.Controllers;
+using AlreRex.Areas.TaxManager.Controllers;
+using DraroTro.BO;
+using DraroTro.BO.Tax;
+using Xunit;
+
+namespace AlreRex.Tests
+{
+    /// <summary>The tax projection's report, utilities and TDS rate import, Form 12BAA's employee list and the CTC
+    /// of an employee, on E0001's seeded projection of FY 2026-27 and its form16 row; the company logo of Company Edit.</summary>
+    [Collection("db")]
+    public class TaxCTCScreenTests
+    {
+        private static StandardFilters Current()
+        {
+            return new StandardFilters { EmployeeStatus = "Current", EmpFromDate = DateTime.Today, EmpToDate = DateTime.Today };
+        }
+
+        private static TaxProjectorController TaxProjector(string action)
+        {
+            ScreenSession10.SignedIn("/TaxManager/TaxProjector/" + action);
+            return ScreenSession10.Controller<TaxProjectorController>("TaxManager", action);
+        }
+
+        [Fact]
+        public void TheReportShowsTheStoredProjectionOfTheYear()
+        {
+            var result = TaxProjector("Report").Report(Current(), 2026, 4, 3, 2027, "M", false, false, false, false, true, true, false, false, false, false, "");
+
+            var list = Assert.IsType<List<TaxProjection>>(ScreenRequest.Json(result, "taxProjectionList"));
+            TaxProjection e0001 = Assert.Single(list);
+            Assert.Equal("E0001", e0001.objEmployee.emp_t_code);
+            Assert.Equal(18408, e0001.BalanceTaxAmt);
+            Assert.Equal("Old Regime", e0001.Taxregime);
+        }
+
+        [Fact]
+        public void TransferTDSToSalarySettingPutsTheMonthlyBalanceInTheTDSColumnOfTheStructure()
+        {
+            var result = Assert.IsType<JsonResult>(TaxProjector("TransferTDStoSalarySetting").TransferTDStoSalarySetting(Current(), 2026, 4, 3, 2027, false));
+
+            Assert.Equal(true, ScreenRequest.Json(result, "issave"));
+            Assert.Equal(6136.0, Convert.ToDouble(DalData.Value("SELECT d3 FROM EmpPay WHERE emp_code = 1")));
+        }
+
+        [Fact]
+        public void TheTDSRateImportSetsTheRateAndRefusesAFileWithoutItsColumns()
+        {
+            string folder = ScreenSession10.MapPath(AlreRex.Areas.GeneralUtility.Controllers.CommonController.taxProjectionImportFileUploadPath);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "rates.csv"), "Code,TDS Rate\nE0001,12\n");
+            File.WriteAllText(Path.Combine(folder, "wrong.csv"), "Code,Rate\nE0001,30\n");
+
+            var wrong = TaxProjector("ImportTDSRate").ImportTDSRate(new FileUploder { savedFileName = "wrong.csv" });
+            Assert.Equal("'TDS Rate' column is not present. Please refer the name in given table.", ScreenRequest.Json(wrong, "Msg"));
+
+            var imported = TaxProjector("ImportTDSRate").ImportTDSRate(new FileUploder { savedFileName = "rates.csv" });
+            Assert.Equal("Success", ScreenRequest.Json(imported, "Type"));
+            Assert.Equal(12.0, Convert.ToDouble(DalData.Value("SELECT TDSRate FROM empinfo WHERE emp_code = 1")));
+        }
+
+        [Fact]
+        public void Form12BAAListsTheEmployeesWithAForm16AndAProjectionOfTheYearOnly()
+        {
+            ScreenSession10.SignedIn("/TaxManager/Form12BAA/GetForm16EmployeeList");
+            var controller = ScreenSession10.Controller<Form12BAAController>("TaxManager", "GetForm16EmployeeList");
+
+            var listed = controller.GetForm16EmployeeList(new StandardFilters(), 2026, 2027, 0);
+            var none = controller.GetForm16EmployeeList(new StandardFilters(), 2025, 2026, 0);
+
+            Assert.Equal("E0001", Assert.Single((List<SpinePayCommon.BO.PaySlipFilter>)ScreenRequest.Json(listed, "lstEmpList")).EmpTCode);
+            Assert.Equal("No employee found", ScreenRequest.Json(none, "ErrorMsg"));
+        }
+
+        [Fact]
+        public void TheCTCStatementOfAnEmployeeCarriesTheMacrosOfTheTemplate()
+        {
+            ScreenSession10.SignedIn("/EmpCTC/CTC/GetEmpCTC");
+            var controller = ScreenSession10.Controller<CTCController>("EmpCTC", "GetEmpCTC");
+            var ctc = new DraroTro.BO.Salary.EmployeeCTC { CTCReportType = 1 };
+
+            var result = controller.GetEmpCTC(new StandardFilters { EmployeeID = "1", EmployeeStatus = "Current" }, ctc);
+
+            Assert.Equal(true, ScreenRequest.Json(result, "isSuccess"));
+            var macros = ((Dictionary<string, List<SpinePayCommon.BO.MacroTemplate>>)ScreenRequest.Json(result, "data"))["1"];
+            Assert.Equal("E0001", macros.Single(x => x.MacroName == "emp_t_code").MacroValue);
+            Assert.Contains("First Employee", macros.Single(x => x.MacroName == "emp_details").MacroValue.ToString());
+            Assert.Contains("Cost To Company p.a.", macros.Single(x => x.MacroName == "cost_to_company_pa").MacroValue.ToString());
+        }
+
+        [Fact]
+        public void TheCTCStatementIsWrittenAsAPdfOfTheYear()
+        {
+            ScreenSession10.SignedIn("/EmpCTC/CTC/GenratePDFFile");
+            var controller = ScreenSession10.Controller<CTCController>("EmpCTC", "GenratePDFFile");
+            string html = "<html><body><h3>Cost to company</h3><p>Cost To Company p.a. 600000.00</p></body></html>";
+
+            var result = controller.GenratePDFFile(html, "../Templates/EmpCTC/Format1.html", "E0001", "", 1);
+
+            Assert.Equal(true, ScreenRequest.Json(result, "isSuccess"));
+            string pdf = Directory.GetFiles(ScreenSession10.MapPath("~/Generated/EmpCTC/" + DateTime.Now.Year + "/"), "*_E0001.pdf").Single();
+            Assert.Contains("Cost To Company p.a. 600000.00", System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(pdf)));
+        }
+
+        private class Upload : System.Web.HttpPostedFileBase
+        {
+            private readonly byte[] data;
+            public Upload(byte[] data) { this.data = data; }
+            public override int ContentLength { get { return data.Length; } }
+            public override string FileName { get { return "logo.png"; } }
+            public override void SaveAs(string filename) { File.WriteAllBytes(filename, data); }
+        }
+
+        [Fact]
+        public void TheCompanyLogoIsUploadedAsLogoOfTheCodeKeptWithTheCompanyAndDeleted()
+        {
+            ScreenSession10.SignedIn("/PayMaster/Company/UploadLogo").Request.RequestContext.RouteData.Values["action"] = "UploadLogo";
+            var controller = ScreenSession10.Controller<CompanyController>("PayMaster", "UploadLogo");
+
+            Assert.Equal("Uploaded File is of zero length.", ScreenRequest.Json(controller.UploadLogo(new Upload(new byte[0]), "SPINE"), "name"));
+            var uploaded = controller.UploadLogo(new Upload(new byte[] { 137, 80, 78, 71 }), "SPINE");
+            Assert.Equal("Logo_SPINE.png", ScreenRequest.Json(uploaded, "name"));
+
+            var companies = new DraroTro.BLL.CompanyManager(Bll.Admin());
+            DraroTro.BO.Company company = companies.GetItem(1);
+            company.Logo1 = "Logo_SPINE.png";
+            Assert.Equal("", companies.Save(company, null));
+            Assert.Equal("Logo_SPINE.png", companies.GetItem(1).Logo1);
+
+            Assert.True(controller.DeleteLogo("Logo_SPINE.png"));
+            Assert.False(File.Exists(ScreenSession10.MapPath("~/Uploads/CompanyLogo/Logo_SPINE.png")));
+        }
+    }
+}
