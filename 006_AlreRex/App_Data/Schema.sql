@@ -6454,13 +6454,13 @@ UNION ALL
 SELECT emp_code, mnth, year, mnth_year, PaidIn, BatchId, SupType, SupSubType, Processed, GradeId, BranchId, DeptId, DesigId, DivisionId, UnitId, CategoryId, GroupId, CurrencyId, Mode_Pay, month_daily, Freeze, tot_day, day_present, day_paid, day_absent, wkly_off, paid_holiday, leave_wo_pay, sk_leave, priv_leave, cas_leave, compen_leave_enjoy, compen_leave_accrued, OthLeave, L1, L2, L3, L4, L5, sk_increm, priv_increm, cas_increm, compen_increm, OthIncrement, L1_increm, L2_increm, L3_increm, L4_increm, L5_increm, skench, plench, clench, coench, otench, L1_ench, L2_ench, L3_ench, L4_ench, L5_ench
 FROM Suplimen;
 
--- ALLOWSAL: earnings of the same rows
+-- ALLOWSAL: earnings of the same rows, and the month each is adjusted in (AdjustIn; a month's own salary: its PaidIn)
 GO
 CREATE VIEW ALLOWSAL AS
-SELECT emp_code, mnth_year, PaidIn, BatchId, 'P' AS SupType, 'P' AS SupSubType, new_basic, net_sal, NetPaid, a1, a2, a3, a4, a5, a6, a7, a8, a9, a10, a11, a12, a13, a14, a15, a16, a17, a18, a19, a20, a21, a22, a23, a24, a25, a26, a27, a28, a29, a30, a31, a32, a33, a34, a35, a36, a37, a38, a39, a40, a41, a42, a43, a44, a45, a46, a47, a48, a49, a50, a51, a52, a53, a54, a55, a56, a57, a58, a59, a60
+SELECT emp_code, mnth_year, PaidIn, BatchId, 'P' AS SupType, 'P' AS SupSubType, PaidIn AS AdjustIn, new_basic, net_sal, NetPaid, a1, a2, a3, a4, a5, a6, a7, a8, a9, a10, a11, a12, a13, a14, a15, a16, a17, a18, a19, a20, a21, a22, a23, a24, a25, a26, a27, a28, a29, a30, a31, a32, a33, a34, a35, a36, a37, a38, a39, a40, a41, a42, a43, a44, a45, a46, a47, a48, a49, a50, a51, a52, a53, a54, a55, a56, a57, a58, a59, a60
 FROM atten
 UNION ALL
-SELECT emp_code, mnth_year, PaidIn, BatchId, SupType, SupSubType, new_basic, net_sal, NetPaid, a1, a2, a3, a4, a5, a6, a7, a8, a9, a10, a11, a12, a13, a14, a15, a16, a17, a18, a19, a20, a21, a22, a23, a24, a25, a26, a27, a28, a29, a30, a31, a32, a33, a34, a35, a36, a37, a38, a39, a40, a41, a42, a43, a44, a45, a46, a47, a48, a49, a50, a51, a52, a53, a54, a55, a56, a57, a58, a59, a60
+SELECT emp_code, mnth_year, PaidIn, BatchId, SupType, SupSubType, AdjustIn, new_basic, net_sal, NetPaid, a1, a2, a3, a4, a5, a6, a7, a8, a9, a10, a11, a12, a13, a14, a15, a16, a17, a18, a19, a20, a21, a22, a23, a24, a25, a26, a27, a28, a29, a30, a31, a32, a33, a34, a35, a36, a37, a38, a39, a40, a41, a42, a43, a44, a45, a46, a47, a48, a49, a50, a51, a52, a53, a54, a55, a56, a57, a58, a59, a60
 FROM Suplimen;
 
 -- DEDSAL: deductions of the same rows

@@ -152,13 +152,15 @@ namespace DraroTro.BO.Salary
 
         /// <summary>
         /// Col_Mast.f_slab. The column stores the [StringValue] text (the DAL maps both ways with
-        /// StrEnum.StringValueAttribute); the tax code reads "F" as the monthly fixed heads and "R" as reimbursements.
+        /// StrEnum.StringValueAttribute); the tax code reads "F" as the monthly fixed heads and "R" as reimbursements. The structure's
+        /// fixed heads are "F" under every name the readers ask for them by: FIXED (CTC, with col_code a/d telling
+        /// allowance from deduction), Earning/Deduction (structure grid and import), Allow/deduct (import columns).
         /// </summary>
         public enum SalaryColumnType
         {
             [StrEnum.StringValue("Actual")] Actual,
             [StrEnum.StringValue("ActualAfterCalculation")] ActualAfterCalculation,
-            [StrEnum.StringValue("Allow")] Allow,
+            [StrEnum.StringValue("F")] Allow,
             [StrEnum.StringValue("Allowance")] Allowance,
             [StrEnum.StringValue("AtPaySalary")] AtPaySalary,
             [StrEnum.StringValue("AtPayTime")] AtPayTime,
@@ -173,9 +175,9 @@ namespace DraroTro.BO.Salary
             [StrEnum.StringValue("Component")] Component,
             [StrEnum.StringValue("Credit")] Credit,
             [StrEnum.StringValue("CreditReimburse")] CreditReimburse,
-            [StrEnum.StringValue("Deduction")] Deduction,
+            [StrEnum.StringValue("F")] Deduction,
             [StrEnum.StringValue("Deductions")] Deductions,
-            [StrEnum.StringValue("Earning")] Earning,
+            [StrEnum.StringValue("F")] Earning,
             [StrEnum.StringValue("Earnings")] Earnings,
             [StrEnum.StringValue("Emp")] Emp,
             [StrEnum.StringValue("Employee")] Employee,
@@ -207,7 +209,7 @@ namespace DraroTro.BO.Salary
             [StrEnum.StringValue("Variables")] Variables,
             [StrEnum.StringValue("additional")] additional,
             [StrEnum.StringValue("ctcComp")] ctcComp,
-            [StrEnum.StringValue("deduct")] deduct,
+            [StrEnum.StringValue("F")] deduct,
             [StrEnum.StringValue("reimb")] reimb
         }
 

@@ -469,8 +469,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                     throw new UnauthorizedAccessException("File is outside the sample folder.");
                 }
 
-                string fullPath = sSampleFileUploadPath + FileName;
-                return File(fullPath, "text/plain", FileName);
+                return File(requestedPath, "text/plain", FileName);
             }
             catch (Exception ex)
             {
