@@ -8,7 +8,7 @@
 
 INSERT INTO user_info (Compid, com_name, CompCode, CompAlias, IsDefault, IsRetire, PayNxNo, UpgradeVersion) VALUES (1, 'My Company', 'SPINE', 'SPINE', 1, 0, '11.0.0.0', '11.0.0.0');
 
-INSERT INTO UA_UserMaster (UserId, UserName, UserPass, GroupId, UserMapId) VALUES (1, 'admin', 'VLMrCfor4uJzSVa4ygjnMQ==', 1, 0);
+INSERT INTO UA_UserMaster (UserId, UserName, UserPass, GroupId, UserMapId) VALUES (1, 'admin', 'VLMrCfor4uJzSVa4ygjnMQ==', 1, 1);
 
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (1, 'Application Settings', 'AppSettings', 'Config', 'Index', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (2, 'Company', 'PayMaster', 'Company', 'List', '', 'Y');
@@ -30,10 +30,10 @@ INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, 
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (106, 'Final Settlement Data', 'PaySalary', 'FinalSettlement', '', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (110, 'Employee CTC', 'EmpCTC', 'CTC', 'Index', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (120, 'Supplementary Payslip', 'PaySalary', 'PrintPayslip1', 'Index', 'payType=s', 'Y');
-INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (133, 'Salary Structure Maker', 'PaySalary', 'SalaryStructureMultiple', 'Index', 'type=p', 'Y');
+INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (133, 'Salary Structure Maker', 'PaySalary', 'SalaryStructureMultiple', 'Index', 'type=p&makerCheckerType=M', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (147, 'Employee Maker', 'PayMaster', 'EmployeeMaster', 'MakerList', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (148, 'Employee Checker', 'PayMaster', 'EmployeeMaster', 'CheckerList', '', 'Y');
-INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (149, 'Salary Structure Checker', 'PaySalary', 'SalaryStructureMultiple', 'Index', 'type=p', 'Y');
+INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (149, 'Salary Structure Checker', 'PaySalary', 'SalaryStructureMultiple', 'Index', 'type=p&makerCheckerType=C', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (152, 'Budget Settings', 'AppSettings', 'Config', 'Budget', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (154, 'Arrears Payslip', 'PaySalary', 'PrintPayslip1', 'Index', 'payType=a', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (166, 'Nominee Report', 'PayMaster', 'NomineeReport', 'Report', '', 'Y');
@@ -42,7 +42,7 @@ INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, 
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (170, 'Salary Payment Make', 'PaySalary', 'SalaryPayment', 'ManagePayment', 'type=make', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (189, 'Merge Masters', 'PayMaster', 'MergeCCMaster', 'Index', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (195, 'Employee Reviewer', 'PayMaster', 'EmployeeMaster', 'ReviewerList', '', 'Y');
-INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (196, 'Salary Structure Reviewer', 'PaySalary', 'SalaryStructureMultiple', 'Index', 'type=p', 'Y');
+INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (196, 'Salary Structure Reviewer', 'PaySalary', 'SalaryStructureMultiple', 'Index', 'type=p&makerCheckerType=R', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (197, 'Form 12BAA', 'TaxManager', 'Form12BAA', 'Index', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (200, 'Company Settings', 'AppSettings', 'Config', 'Company', '', 'Y');
 
@@ -130,7 +130,7 @@ INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRe
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('MinimumAge', 'Masters', '0', '0', 'Minimum Age', NULL, 11, 1, 0);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('ModifyExistingEmpNameFormat', 'Masters', '0', '0', 'Modify Existing Emp Name Format', NULL, 12, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('ReviewerReq', 'Masters', '0', '0', 'Reviewer Req', NULL, 13, 1, 1);
-INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('SalaryMakerChecker', 'Masters', '0', '0', 'Salary Maker Checker', NULL, 14, 1, 1);
+INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('SalaryMakerChecker', 'Masters', '1', '0', 'Salary Maker Checker', NULL, 14, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('ShowAdharPanWithMasking', 'Masters', '0', '0', 'Show Adhar Pan With Masking', NULL, 15, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('FirstLogChangePass', 'PasswordPolicy', '0', '0', 'First Log Change Pass', NULL, 1, 1, 1);
 INSERT INTO AppSetUp (SetupType, DisplayValue, SetupValue, DefaultValue, SetupRemark, SetupDesc, DisplayOrder, IsActive, ValueType) VALUES ('PassExpiryDays', 'PasswordPolicy', '0', '0', 'Pass Expiry Days', NULL, 2, 1, 0);
@@ -300,8 +300,7 @@ INSERT INTO TaxSectionMaster (SectionId, SectionHead, SectionDetails, SectionDes
 
 -- Users and Application settings: a shift for the default shift of the Masters page.
 INSERT INTO ShiftMaster (ShiftId, ShiftCode) VALUES (1, 'GEN');
--- Employee Master: admin is linked to the first employee (the maker, reviewer and checker steps name the signed-in user's employee), and two employees entered by a maker, not yet approved, go through the maker -> reviewer -> checker flow.
-UPDATE UA_UserMaster SET UserMapId = 1 WHERE UserId = 1;
+-- Employee Master: two employees entered by a maker, not yet approved, go through the maker -> reviewer -> checker flow.
 INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, br_code, deptId, dept, DesigId, desig, DO_BIRTH, do_join, sex, EmpStatus, Checker, MakerCheckerType, Freeze, mode, ticket_no, esic_flag, pf_flag, lab_flag, pf_noncont, webflag) VALUES (21, 'E0021', 'Maker Employee One', 1, 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 'Manager', '1992-03-10', '2026-04-01', 'F', 'E', 'N', '', 'N', 'Bank', 21, 0, 0, 0, 0, 0);
 INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, br_code, deptId, dept, DesigId, desig, DO_BIRTH, do_join, sex, EmpStatus, Checker, MakerCheckerType, Freeze, mode, ticket_no, esic_flag, pf_flag, lab_flag, pf_noncont, webflag) VALUES (22, 'E0022', 'Maker Employee Two', 1, 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 'Manager', '1994-07-22', '2026-04-01', 'M', 'E', 'N', '', 'N', 'Bank', 22, 0, 0, 0, 0, 0);
 -- Employee Master: two selected candidates waiting to be transferred to the employee master.
@@ -324,14 +323,9 @@ INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption
 INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (963, 'com_name', 'Company', 'Company', 'user_info', 1, 0);
 INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (964, 'add1', 'Address', 'Address', 'user_info', 1, 0);
 INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (965, 'Logo1', 'Logo', 'Logo', 'user_info', 1, 0);
--- Salary structure, salary payment, supplementary (issue 17): the menus' maker/checker/reviewer step, the salary structure's
--- authorisation rule on with admin mapped to the first employee (CheckUserAuth), the employee code's caption (the imports' first
+-- Salary structure, salary payment, supplementary:
+-- the employee code's caption (the imports' first
 -- column), two more employees with their structures, and the bank that the employees' bank details name (payment report).
-UPDATE UA_MenuInfo SET menu_para = 'type=p&makerCheckerType=M' WHERE MenuId = 133;
-UPDATE UA_MenuInfo SET menu_para = 'type=p&makerCheckerType=C' WHERE MenuId = 149;
-UPDATE UA_MenuInfo SET menu_para = 'type=p&makerCheckerType=R' WHERE MenuId = 196;
-UPDATE AppSetUp SET SetupValue = '1' WHERE SetupType = 'SalaryMakerChecker' AND DisplayValue = 'Masters';
-UPDATE UA_UserMaster SET UserMapId = 1 WHERE UserId = 1;
 INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (1701, 'emp_t_code', 'Code', 'Code', 'empinfo', 1, 0);
 INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, br_code, deptId, dept, DesigId, desig, DO_BIRTH, do_join, sex, EmpStatus, Checker, Freeze, mode, ticket_no, esic_flag, pf_flag, lab_flag, pf_noncont, webflag, DivisionId, UnitId, CategoryId, GroupId) VALUES (41, 'E0041', 'Second Employee', 1, 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 'Manager', '1991-05-20', '2025-04-01', 'F', 'E', 'Y', 'N', 'Bank', 41, 0, 0, 0, 0, 0, 0, 0, 0, 0);
 INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, br_code, deptId, dept, DesigId, desig, DO_BIRTH, do_join, sex, EmpStatus, Checker, Freeze, mode, ticket_no, esic_flag, pf_flag, lab_flag, pf_noncont, webflag, DivisionId, UnitId, CategoryId, GroupId) VALUES (42, 'E0042', 'Third Employee', 1, 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 'Manager', '1993-08-11', '2025-06-01', 'M', 'E', 'Y', 'N', 'Bank', 42, 0, 0, 0, 0, 0, 0, 0, 0, 0);
