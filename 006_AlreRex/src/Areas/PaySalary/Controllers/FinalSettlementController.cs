@@ -163,7 +163,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
         {
             FillDropDown();
             ViewBag.IsProjectionPage = true;
-            return View("index", new DraroTro.BO.StandardFilters());
+            return View("Index", new DraroTro.BO.StandardFilters());
         }
 
         public JsonResult GethdnCtrls()

@@ -69,7 +69,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             obj = objSlabManager.GetItem(SlabId);
             CommomMethods(obj);
             ViewBag.IsDetail = "false";
-            return View("index", obj);
+            return View("Index", obj);
         }
         public ActionResult Details(int SlabId)
         {
@@ -78,7 +78,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             obj = objSlabManager.GetItem(SlabId);
             CommomMethods(obj);
             ViewBag.IsDetail = "true";
-            return View("index", obj);
+            return View("Index", obj);
         }
         public JsonResult GethdnCtrls()
         {

@@ -574,7 +574,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
 
                 foreach (PaySlipFilter item in lstPaySlipFilter)
                 {
-                    mnthyr = item.MnthYr.ToString();
+                    mnthyr = item.MnthYr > 0 ? item.MnthYr.ToString() : $"{item.FrmMnthYr}_{item.ToMnthYr}";
 
                     string fileName = $"{mDbName}_{item.EmpTCode}_{mnthyr}";
 

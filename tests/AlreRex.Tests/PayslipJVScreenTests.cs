@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Web.Mvc;
+using AlreRex.Areas.AppSettings.Controllers;
+using AlreRex.Areas.PaySalary.Controllers;
+using DraroTro.BO;
+using SpinePayCommon.BO;
+using Xunit;
+
+namespace AlreRex.Tests
+{
+    /// <summary>The payslip and JV screens' jobs of issue 18, through their controllers in a signed-in request.</summary>
+    [Collection("db")]
+    public class PayslipJVScreenTests
+    {
+        private static object Member(JsonResult result, string name)
+        {
+            return result.Data.GetType().GetProperty(name).GetValue(result.Data);
+        }
+
+        [Fact]
+        public void TheYearlyPayslipListsEachEmployeeOverTheYearAndItsDataIsKeyedByTheFirstMonth()
+        {
+            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/Index?payType=y");
+            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "Index");
+            var employees = (List<PaySlipFilter>)Member(controller.GetSalariedEmployeeList(new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612, GetYearlyPayslip = true }, new StandardFilters { EmployeeStatus = "Current" }), "lstEmp");
+            var first = employees.Single(x => x.EmpTCode == "E0001");
+            Assert.Equal(new[] { 0, 202612, 202612 }, new[] { first.MnthYr, first.FrmMnthYr, first.ToMnthYr });
+            var filter = new FilterAndFields();
+            filter.ReportFilters.fromMnth_year = 202612;
+            filter.ReportFilters.toMnth_year = 202612;
+            var macros = new List<MacroTemplate> { new MacroTemplate { MacroName = "@@EmpCode", MacroField = "emp_t_code", MacroTabName = "EMPINFO" } };
+
+            var data = (Dictionary<string, List<MacroTemplate>>)Member(controller.GetSalarySlipData(macros, new List<PaySlipFilter> { first }, filter), "lstMacrowithEmp");
+
+            Assert.Equal("E0001", data["1|202612"].First(x => x.MacroName == "@@EmpCode").MacroValue);
+        }
+
+        [Fact]
+        public void PayslipNotesImportedFromAnUploadedFileShowOnTheListAndAnUnknownCodeIsRefused()
+        {
+            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/ImportNote?payType=m");
+            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "ImportNote");
+            Directory.CreateDirectory(ScreenSession10.MapPath("~/Uploads/Import/PaySlip/"));
+            File.WriteAllText(ScreenSession10.MapPath("~/Uploads/Import/PaySlip/notes.csv"), "Employee Code,Month Year,Note\nE0001,202612,Bonus paid separately\n");
+            File.WriteAllText(ScreenSession10.MapPath("~/Uploads/Import/PaySlip/unknown.csv"), "Employee Code,Month Year,Note\nE0999,202612,Nobody\n");
+
+            var imported = Assert.IsType<JsonResult>(controller.ImportNote(new FileUploder { savedFileName = "notes.csv" }, "M"));
+            var refused = Assert.IsType<JsonResult>(controller.ImportNote(new FileUploder { savedFileName = "unknown.csv" }, "M"));
+
+            Assert.Equal("Success", Member(imported, "status"));
+            Assert.Equal("Employee Code is incorrect at line no. 2.", Member(refused, "message"));
+            var employees = (List<PaySlipFilter>)Member(controller.GetSalariedEmployeeList(new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, new StandardFilters()), "lstEmp");
+            Assert.Equal("Bonus paid separately", employees.Single(x => x.EmpTCode == "E0001").objAtten1_Notes.Notes);
+        }
+
+        [Fact]
+        public void TheJsonJournalVoucherNamesEachMasterByItsCaption()
+        {
+            ScreenSession10.SignedIn("/AppSettings/Config/Reports");
+            var config = ScreenSession10.Controller<ConfigController>("AppSettings", "Reports");
+            var shown = (Dictionary<string, AppSetUp>)Assert.IsType<ViewResult>(config.Reports()).Model;
+            List<AppSetUp> posted = shown.Values.Select(x => new AppSetUp { SetupType = x.SetupType, DisplayValue = x.DisplayValue, OldSetupValue = x.SetupValue, SetupValue = x.SetupType.StartsWith("Server") ? "http://127.0.0.1/jv" : x.SetupValue, SetupRemark = x.SetupRemark, ValueType = x.ValueType }).ToList();
+            config.Reports(posted);
+            ScreenSession10.SignedIn("/PaySalary/JV/SaveJVJson");
+            var controller = ScreenSession10.Controller<JVController>("PaySalary", "SaveJVJson");
+
+            var result = Assert.IsType<JsonResult>(controller.SaveJVJson(new StandardFilters { EmployeeStatus = "Current" }, new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, "WithEmp", "4", new System.DateTime(2026, 12, 31)));
+
+            Assert.True((bool)Member(result, "success"), (string)Member(result, "Msg"));
+            string json = File.ReadAllText(ScreenSession10.MapPath("~/Uploads/JV/JV_202612.JSON"));
+            Assert.Contains("\"Grade\": \"Staff\"", json);
+            Assert.Contains("\"Branch\": \"Head Office\"", json);
+            Assert.Contains("\"Department\": \"Administration\"", json);
+            Assert.Contains("\"Designation\": \"Manager\"", json);
+        }
+    }
+}
