@@ -290,7 +290,7 @@ INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge
 INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (3, 2026, 2027, 500001, 1000000, 20, 0, 4, 0);
 INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (4, 2026, 2027, 1000001, 999999999, 30, 0, 4, 0);
 INSERT INTO TaxSectionMaster (SectionId, SectionHead, SectionDetails, SectionDesc, ExeptionLimit_2026, IsActive_2026) VALUES (1, '80C', '80C', 'Deduction under section 80C', 150000, 1);
--- Issue 18 (payslips, JV, final settlement, file generator): the captions of the employee, salary head
+-- Issue 18 (payslips, JV, final settlement, file generator): the page headers of these screens; the captions of the employee, salary head
 -- and bank fields that JV names its columns by; the payslip note fields (atten1, its employee code
 -- through emp_code's reference) that the note import reads; the file generator's page, whose fields
 -- (number or text by field type) its extra filter condition offers; and an employee who left in
@@ -298,6 +298,11 @@ INSERT INTO TaxSectionMaster (SectionId, SectionHead, SectionDetails, SectionDes
 INSERT INTO UA_FieldTypeMaster (FieldTypeId, FieldTypeName, UserDisplayName) VALUES (1801, 'System.String', 'Text');
 INSERT INTO UA_FieldTypeMaster (FieldTypeId, FieldTypeName, UserDisplayName) VALUES (1802, 'System.Int32', 'Number');
 INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (1801, 'FileGenerator', 'File Generator');
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (1802, 'month_payslip', 'Monthly Payslip');
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (1803, 'delete_payslip', 'Delete Payslip');
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (1804, 'JV', 'JV');
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (1805, 'FNFStatement', 'Final Settlement Statement');
+INSERT INTO UA_UserPageMaster (PageId, PageCode, Pagename) VALUES (1806, 'FinalSettProjection', 'Final Settlement Projection');
 INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory, GridDisp, GridOrder, FieldTypeId, PageId) VALUES (1801, 'emp_t_code', 'Employee Code', 'Employee Code', 'empinfo', 1, 1, 1, 1, 1801, 1801);
 INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory, GridDisp, GridOrder, FieldTypeId, PageId) VALUES (1802, 'emp_name', 'Employee Name', 'Employee Name', 'empinfo', 1, 1, 0, 0, 1801, 1801);
 INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory, GridDisp, GridOrder, FieldTypeId, PageId) VALUES (1803, 'ticket_no', 'Ticket No', 'Ticket No', 'empinfo', 1, 0, 0, 0, 1802, 1801);
