@@ -38,6 +38,22 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void YearlyPayslipPdfsGeneratedAtOnceAreZippedFromTheirYearFolder()
+        {
+            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/GenratePDFFileNew?payType=y");
+            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "GenratePDFFileNew");
+            var payslip = new PaySlipFilter { EmpCode = 1, EmpTCode = "E0001", EmpName = "First Employee", FrmMnthYr = 202612, ToMnthYr = 202612,
+                templateName = "../Templates/YearlyPaySlip/Format1.html", htmlData = "<html><body><p>Yearly payslip of E0001</p></body></html>" };
+
+            var generated = Assert.IsType<JsonResult>(controller.GenratePDFFileNew(new List<PaySlipFilter> { payslip }, false));
+            var zipped = controller.GetListFileUploader(new List<PaySlipFilter> { payslip }, "YearlyTest");
+
+            Assert.True((bool)Member(generated, "isSuccess"), generated.Data.ToString());
+            Assert.True((bool)Member(zipped, "iszipFileCreated"), zipped.Data.ToString());
+            Assert.Contains("SpinePay_E0001_202612_202612.pdf", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(ScreenSession10.MapPath("~/Generated/Zip/YearlyTest.zip"))));
+        }
+
+        [Fact]
         public void PayslipNotesImportedFromAnUploadedFileShowOnTheListAndAnUnknownCodeIsRefused()
         {
             ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/ImportNote?payType=m");
