@@ -1,4 +1,8 @@
+using System;
+using System.IO;
+using System.Reflection;
 using System.Web;
+using System.Web.Configuration;
 using System.Web.Mvc;
 using System.Web.Routing;
 using AlreRex.Models;
@@ -11,11 +15,29 @@ namespace AlreRex
     /// </summary>
     public class MvcApplication : HttpApplication
     {
+        static FileSystemWatcher appConfigWatcher;
+
         protected void Application_Start()
         {
+            // Web.config's appSettings join App_Data/Configs/AppConfig.xml, which AppSettings -> API
+            // configuration writes: read them again when it changes.
+            appConfigWatcher = new FileSystemWatcher(Server.MapPath("~/App_Data/Configs"), "AppConfig.xml");
+            appConfigWatcher.Changed += (s, e) => ReadConfigAgain();
+            appConfigWatcher.EnableRaisingEvents = true;
             AreaRegistration.RegisterAllAreas();
             RegisterGlobalFilters(GlobalFilters.Filters);
             RegisterRoutes(RouteTable.Routes);
+        }
+
+        /// <summary>Mono's WebConfigurationManager keeps what it has read (ConfigurationManager.RefreshSection
+        /// does not reach it): dropping it makes the next read take the files again.</summary>
+        static void ReadConfigAgain()
+        {
+            foreach (string name in new[] { "configurations", "sectionCache" })
+            {
+                object cache = typeof(WebConfigurationManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
+                cache?.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(cache, null);
+            }
         }
 
         public static void RegisterGlobalFilters(GlobalFilterCollection filters)
