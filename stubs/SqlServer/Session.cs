@@ -13,6 +13,9 @@ namespace SqlServerStandIn;
 class Session
 {
     static long lastTransaction;
+    static readonly List<Session> sessions = new();
+    readonly object gate = new();                                   // one request at a time on this session's connection
+    readonly List<(string sql, Dictionary<string, object> pars)> lent = new();   // other sessions' writes run in this transaction
     readonly TcpClient client;
     readonly Stream net;
     readonly string dbPath;
@@ -35,6 +38,7 @@ class Session
         try
         {
             while (ReadMessage(out byte type, out bool reset, out byte[] payload))
+            lock (gate)
             {
                 if (reset) Reset();
                 var w = new TdsWriter();
@@ -57,7 +61,9 @@ class Session
         catch (Exception e) { Console.Error.WriteLine("session ended: " + e); }
         finally
         {
-            db?.Dispose();   // closing the SQLite connection rolls back an open transaction
+            lock (sessions) sessions.Remove(this);
+            lock (gate) if (h != null && raw.sqlite3_get_autocommit(h) == 0) { raw.sqlite3_exec(h, "ROLLBACK"); Relend(); }
+            db?.Dispose();
             client.Dispose();
         }
     }
@@ -124,6 +130,7 @@ class Session
         {
             db = Program.Open(dbPath);
             h = db.Handle;
+            lock (sessions) sessions.Add(this);
         }
         catch (Exception e)
         {
@@ -144,7 +151,7 @@ class Session
     void Reset()
     {
         fmtOnly = false;
-        if (h != null && raw.sqlite3_get_autocommit(h) == 0) raw.sqlite3_exec(h, "ROLLBACK");
+        if (h != null && raw.sqlite3_get_autocommit(h) == 0) { raw.sqlite3_exec(h, "ROLLBACK"); Relend(); }
     }
 
     // ------------------------------------------------------------------ requests
@@ -211,12 +218,13 @@ class Session
                     break;
                 case 7:                                              // TM_COMMIT_XACT
                     if (open) Exec("COMMIT");
+                    lent.Clear();
                     w.EnvChangeBytes(9, none, id);
                     break;
                 case 8:                                              // TM_ROLLBACK_XACT [to a save point]
                     string name = r.BVarChar();
                     if (name != "") { Exec($"ROLLBACK TO \"{name}\""); break; }
-                    if (open) Exec("ROLLBACK");
+                    if (open) { Exec("ROLLBACK"); Relend(); }
                     w.EnvChangeBytes(10, none, id);
                     break;
                 case 9:                                              // TM_SAVE_XACT
@@ -279,20 +287,28 @@ class Session
         // it on the latest committed data (a new read snapshot), so a write of another connection
         // in the meantime is seen, and the first write takes the lock afresh (waiting for it)
         // instead of failing on a stale snapshot. Once it has written, nobody else can commit.
-        if (raw.sqlite3_get_autocommit(h) != 0) wrote = false;
+        if (raw.sqlite3_get_autocommit(h) != 0) { wrote = false; lent.Clear(); }
         else if (!wrote) { Exec("COMMIT"); Exec("BEGIN"); }
-        for (int i = 1; i <= raw.sqlite3_bind_parameter_count(stmt); i++)
-        {
-            string name = raw.sqlite3_bind_parameter_name(stmt, i).utf8_to_string();
-            if (name == null || pars == null || !pars.TryGetValue(name, out object v))
-                return Fail(w, doneToken, $"Must declare the scalar variable \"{name ?? "?"}\".", 137);
-            Bind(stmt, i, v);
-        }
+        if (BindAll(stmt, pars) is string missing) return Fail(w, doneToken, $"Must declare the scalar variable \"{missing}\".", 137);
         int ncol = raw.sqlite3_column_count(stmt);
         int rc;
         if (ncol == 0)
         {
-            if (!schemaOnly && (rc = raw.sqlite3_step(stmt)) != raw.SQLITE_DONE && rc != raw.SQLITE_ROW) return Fail(w, doneToken, Error(), Number());
+            if (!schemaOnly && raw.sqlite3_get_autocommit(h) != 0 && raw.sqlite3_stmt_readonly(stmt) == 0 && Holder() is Session holder)
+            {
+                // another session's open transaction holds SQLite's write lock: don't wait for it
+                raw.sqlite3_busy_timeout(h, 0);
+                rc = raw.sqlite3_step(stmt);
+                raw.sqlite3_busy_timeout(h, 5000);
+                if ((rc & 0xFF) == raw.SQLITE_BUSY)
+                {
+                    raw.sqlite3_reset(stmt);
+                    if (holder.Lend(raw.sqlite3_sql(stmt).utf8_to_string(), pars, w, doneToken) is bool done) return done;
+                    rc = raw.sqlite3_step(stmt);
+                }
+                if (rc != raw.SQLITE_DONE && rc != raw.SQLITE_ROW) return Fail(w, doneToken, Error(), Number());
+            }
+            else if (!schemaOnly && (rc = raw.sqlite3_step(stmt)) != raw.SQLITE_DONE && rc != raw.SQLITE_ROW) return Fail(w, doneToken, Error(), Number());
             if (!schemaOnly && raw.sqlite3_stmt_readonly(stmt) == 0) wrote = true;
             string text = raw.sqlite3_sql(stmt).utf8_to_string();
             string verb = text.TrimStart().Split(' ', '\t', '\r', '\n')[0].ToUpperInvariant();
@@ -338,6 +354,66 @@ class Session
         foreach (var row in rows) w.Row(cols, row);
         w.Done(doneToken, 0x11, 0xC1, rows.Count);
         return true;
+    }
+
+    /// <summary>Binds the statement's parameters; the name of one not given, else null.</summary>
+    static string BindAll(sqlite3_stmt stmt, Dictionary<string, object> pars)
+    {
+        for (int i = 1; i <= raw.sqlite3_bind_parameter_count(stmt); i++)
+        {
+            string name = raw.sqlite3_bind_parameter_name(stmt, i).utf8_to_string();
+            if (name == null || pars == null || !pars.TryGetValue(name, out object v)) return name ?? "?";
+            Bind(stmt, i, v);
+        }
+        return null;
+    }
+
+    // ------------------------------------------------------------------ a write beside another's open transaction
+
+    // SQL Server locks rows: a write outside any transaction goes through while another connection's
+    // transaction holds rows it wrote (GratuitySlab_UAE's save inserts so beside its own transaction's
+    // delete, SalaryPayment's approval logs so). SQLite has one writer at a time: such a write that finds
+    // the lock taken by another session's transaction is run inside that transaction, and run again on
+    // its own when that transaction is rolled back, so it stays either way as on SQL Server.
+
+    /// <summary>Another session whose open transaction has written, so holds SQLite's write lock.</summary>
+    Session Holder()
+    {
+        lock (sessions) return sessions.Find(s => s != this && s.wrote && raw.sqlite3_get_autocommit(s.h) == 0);
+    }
+
+    /// <summary>Runs another session's write in this session's open transaction and answers it to that
+    /// session; null when this session no longer holds the lock.</summary>
+    bool? Lend(string sql, Dictionary<string, object> pars, TdsWriter w, int doneToken)
+    {
+        lock (gate)
+        {
+            if (!wrote || raw.sqlite3_get_autocommit(h) != 0) return null;
+            raw.sqlite3_prepare_v2(h, sql, out sqlite3_stmt stmt);
+            using (stmt)
+            {
+                BindAll(stmt, pars);
+                int rc = raw.sqlite3_step(stmt);
+                if (rc != raw.SQLITE_DONE && rc != raw.SQLITE_ROW) return Fail(w, doneToken, Error(), Number());
+            }
+            lent.Add((sql, pars));
+            string verb = sql.TrimStart().Split(' ', '\t', '\r', '\n')[0].ToUpperInvariant();
+            int curCmd = verb switch { "INSERT" => 0xC3, "UPDATE" => 0xC5, "DELETE" => 0xC4, _ => 0 };
+            if (curCmd != 0) w.Done(doneToken, 0x11, curCmd, raw.sqlite3_changes(h));
+            else w.Done(doneToken, 0x01, 0, 0);
+            return true;
+        }
+    }
+
+    /// <summary>After this session's transaction is rolled back: the other sessions' writes run in it again.</summary>
+    void Relend()
+    {
+        foreach (var (sql, pars) in lent)
+        {
+            raw.sqlite3_prepare_v2(h, sql, out sqlite3_stmt stmt);
+            using (stmt) { BindAll(stmt, pars); raw.sqlite3_step(stmt); }
+        }
+        lent.Clear();
     }
 
     static void Bind(sqlite3_stmt stmt, int i, object v)

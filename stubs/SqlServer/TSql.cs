@@ -39,6 +39,7 @@ static class TSql
         c.CreateFunction("convert", (string type, object v) => Convert(type, v, -1));
         c.CreateFunction("convert", (string type, object v, long style) => Convert(type, v, style));
         c.CreateFunction("schema_name", (object id) => "dbo");   // every table is in dbo (schema id 1, see sys.tables)
+        c.CreateFunction("object_id", (object name) => Null(name) ? null : ToText(name).Split('.')[^1].Trim('[', ']', '"').ToLowerInvariant());   // see Catalog
     }
 
     static bool Null(object v) => v == null || v is DBNull;
@@ -361,6 +362,16 @@ static class TSql
         { "left", "right", "substring", "substr", "replace", "upper", "lower", "ltrim", "rtrim", "trim", "concat", "space", "replicate", "char", "nchar" };
     static readonly HashSet<string> CharTypes = new(StringComparer.OrdinalIgnoreCase) { "char", "varchar", "nchar", "nvarchar", "text", "ntext", "varbinary", "binary" };
 
+    /// <summary>The catalog views the code reads, from SQLite's: every object in schema dbo (id 1), named
+    /// without regard to case as on SQL Server; an object's id is its name in lower case (see object_id).</summary>
+    static readonly Dictionary<string, string> Catalog = new(StringComparer.OrdinalIgnoreCase)
+    {
+        ["tables"] = "SELECT name COLLATE NOCASE AS name, 1 AS schema_id, lower(name) AS object_id FROM sqlite_master WHERE type = 'table'",
+        ["views"] = "SELECT name COLLATE NOCASE AS name, 1 AS schema_id, lower(name) AS object_id FROM sqlite_master WHERE type = 'view'",
+        ["objects"] = "SELECT name COLLATE NOCASE AS name, 1 AS schema_id, lower(name) AS object_id, CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS type FROM sqlite_master WHERE type IN ('table', 'view')",
+        ["columns"] = "SELECT c.name COLLATE NOCASE AS name, lower(m.name) AS object_id, c.cid + 1 AS column_id FROM sqlite_master m, pragma_table_info(m.name) c WHERE m.type IN ('table', 'view')",
+    };
+
     /// <summary>Rewrites the T-SQL spellings that SQLite can't parse; the rest goes through as written.</summary>
     public static string Rewrite(string sql)
     {
@@ -372,9 +383,13 @@ static class TSql
             int n = Next(t, i);
             // dbo.table, [dbo].[table] -> table
             if ((tk.Is("dbo") || tk.Text.Equals("[dbo]", StringComparison.OrdinalIgnoreCase)) && At(t, i + 1, ".")) { t.RemoveRange(i, 2); i--; }
-            // sys.tables (the catalog, as a table of a FROM) -> the SQLite tables, all in schema dbo (id 1)
-            else if (tk.Is("sys") && At(t, i + 1, ".") && At(t, i + 2, "tables") && !At(t, i + 3, "."))
-            { t.RemoveRange(i, 3); t.Insert(i, new(K.Word, "(SELECT name, 1 AS schema_id FROM sqlite_master WHERE type = 'table') AS tables")); }
+            // sys.tables, sys.views, sys.objects, sys.columns (the catalog, as a table of a FROM) -> SQLite's catalog
+            else if (tk.Is("sys") && At(t, i + 1, ".") && i + 2 < t.Count && Catalog.TryGetValue(t[i + 2].Text, out string view) && !At(t, i + 3, "."))
+            { string name = t[i + 2].Text.ToLowerInvariant(); t.RemoveRange(i, 3); t.Insert(i, new(K.Word, $"({view}) AS {name}")); }
+            // ALTER TABLE t ALTER COLUMN c <text type> -> nothing: SQLite keeps text of any length in a text column
+            else if (tk.Is("alter") && At(t, n, "table") && Find(t, Next(t, n), StatementEnd(t, i), "alter") is int at && At(t, Next(t, at), "column")
+                     && Next(t, Next(t, Next(t, at))) is int to && to < t.Count && CharTypes.Contains(t[to].Text))
+            { t.RemoveRange(i, StatementEnd(t, i) - i); i--; }
             // WITH (NOLOCK) -> nothing
             else if (tk.Is("with") && At(t, n, "(") && At(t, Next(t, n), "nolock")) { t.RemoveRange(i, Match(t, n) - i + 1); i--; }
             // SET NOCOUNT ON, SET IDENTITY_INSERT t ON, SET ANSI_NULLS OFF ... -> nothing

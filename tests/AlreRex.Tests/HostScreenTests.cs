@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Web.Mvc;
+using AlreRex.Areas.PaySalary.Controllers;
+using DaldeNix.BLL;
+using DraroTro.BO;
+using DraroTro.BO.Salary;
+using SpinePayCommon.BO;
+using Xunit;
+
+namespace AlreRex.Tests
+{
+    /// <summary>Jobs that rested on the host and the SQL Server stand-in (issue 14) and the leave delete with OTP.</summary>
+    [Collection("db")]
+    public class HostScreenTests
+    {
+        [Fact]
+        public void AGratuitySlabSavedAgainReplacesItsDays()
+        {
+            ScreenSession10.SignedIn("/PaySalary/GratuitySlab_UAE/Save");
+            var controller = ScreenSession10.Controller<GratuitySlab_UAEController>("PaySalary", "Save");
+            GratuitySlab_UAE Slab(int id, int days)
+            {
+                var slab = new GratuitySlab_UAE { SlabID = id, CountryId = 2, ContractType = 1, ExitType = 1, col_code = "v1",
+                    lstSlabMast = new List<SlabMast_UAE> { new SlabMast_UAE { FromDays = 1, ToDays = 365, Graduity = days } } };
+                slab.objSingleSelection.Sngl_GradeID = "1";
+                return slab;
+            }
+            Assert.True((bool)ScreenRequest.Json(controller.Save(Slab(0, 7)), "SaveStatus"));
+            int id = ((List<GratuitySlab_UAE>)Assert.IsType<ViewResult>(controller.List()).Model).Single(x => x.ContractTypeName == "Limited" && x.ExitTypeName == "Resignation").SlabID;
+
+            // the save deletes the old days inside its transaction and inserts the new ones on another connection
+            var saved = controller.Save(Slab(id, 10));
+
+            Assert.True((bool)ScreenRequest.Json(saved, "SaveStatus"), (string)ScreenRequest.Json(saved, "SaveMessage"));
+            Assert.Equal(10, new GratuitySlabManager_UAE(Bll.Admin()).GetItem(id).lstSlabMast.Single().Graduity);
+        }
+
+        [Fact]
+        public void TheJVIsSavedToSqlAgainOverTheTableItMade()
+        {
+            var jv = new JVManager(Bll.Admin());
+            System.Data.DataTable data = jv.GetJVData(new StandardFilters { EmployeeStatus = "Current" }, new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, "WithEmp", new System.DateTime(2026, 12, 31), "2");
+            string msg = "";
+
+            // the first save makes table JVData; the next widens its SalaryHead and looks for OppAccountCode in sys.columns
+            Assert.True(jv.SaveJVSql(data, StandIn.ConnectionString, ref msg), msg);
+            Assert.True(jv.SaveJVSql(data, StandIn.ConnectionString, ref msg), msg);
+        }
+    }
+}
