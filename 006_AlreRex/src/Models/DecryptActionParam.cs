@@ -26,7 +26,9 @@ namespace AlreRex.Models
                 if (value == null || (type != typeof(string) && !type.IsPrimitive))
                     continue;
 
-                string plain = GlobalFunctions.SpineDecryptURL(value);
+                // a link that carries the cipher text unencoded (e.g. SuplimenDB's row links) gets each of
+                // its '+' back from the query string as a space, which the cipher text never holds
+                string plain = GlobalFunctions.SpineDecryptURL(value.Replace(' ', '+'));
                 if (plain != string.Empty)
                     filterContext.ActionParameters[param.ParameterName] = Convert.ChangeType(plain, type);
             }
