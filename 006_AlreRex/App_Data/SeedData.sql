@@ -290,3 +290,6 @@ INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge
 INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (3, 2026, 2027, 500001, 1000000, 20, 0, 4, 0);
 INSERT INTO TaxSlab (srno, f_year, t_year, IncomeFrom, IncomeTo, Rate, Surcharge, Cess, HCess) VALUES (4, 2026, 2027, 1000001, 999999999, 30, 0, 4, 0);
 INSERT INTO TaxSectionMaster (SectionId, SectionHead, SectionDetails, SectionDesc, ExeptionLimit_2026, IsActive_2026) VALUES (1, '80C', '80C', 'Deduction under section 80C', 150000, 1);
+
+-- Leave utility (delete leave records with OTP): the admin's mobile number, where the OTP is sent
+UPDATE UA_UserMaster SET Mobile = '9800000001' WHERE UserId = 1;

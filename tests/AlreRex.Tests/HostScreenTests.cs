@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
+using AlreRex.Areas.LeaveMaster.Controllers;
 using AlreRex.Areas.PaySalary.Controllers;
 using DaldeNix.BLL;
 using DraroTro.BO;
+using DraroTro.BO.Leave.ListView;
 using DraroTro.BO.Salary;
 using SpinePayCommon.BO;
 using Xunit;
@@ -46,6 +48,24 @@ namespace AlreRex.Tests
             // the first save makes table JVData; the next widens its SalaryHead and looks for OppAccountCode in sys.columns
             Assert.True(jv.SaveJVSql(data, StandIn.ConnectionString, ref msg), msg);
             Assert.True(jv.SaveJVSql(data, StandIn.ConnectionString, ref msg), msg);
+        }
+
+        [Fact]
+        public void LeaveRecordsAreDeletedOnceTheOtpIsConfirmedAndKeptInTheHistory()
+        {
+            DalData.Run("INSERT INTO leave_mast (emp_code, year1, year2) VALUES (1, 203101, 203112)");
+            DalData.Run("INSERT INTO leave_mast (emp_code, year1, year2) VALUES (1, 203104, 203203)");
+            var utility = ScreenRequest.Open<LeaveUtilityController>("LeaveMaster", "LeaveUtility", "StartProcess");
+            var records = (List<LeaveMasterListView>)ScreenRequest.Json(utility.StartProcess(new StandardFilters { EmployeeStatus = "Current" }, 2031, 9, 0), "lstduplicateindividualleave");
+            Assert.Equal(new[] { 203101, 203104 }, records.Select(x => x.year1));
+            System.Web.HttpContext.Current.Session["OTPDeleteLeaveRecords"] = "482913";   // as CommonController.SendOTP keeps it
+
+            Assert.Equal(false, ScreenRequest.Json(utility.CompareValidateOTP("482914", "DeleteLeaveRecords"), "isValid"));
+            Assert.Equal(true, ScreenRequest.Json(utility.CompareValidateOTP("482913", "DeleteLeaveRecords"), "isValid"));
+            Assert.Equal(true, ScreenRequest.Json(utility.DeleteLeaveRecords(records.Take(1).ToList()), "status"));
+
+            Assert.Equal(1L, System.Convert.ToInt64(DalData.Value("SELECT COUNT(*) FROM leave_mast WHERE emp_code = 1 AND year1 BETWEEN 203101 AND 203112")));
+            Assert.Equal(1L, System.Convert.ToInt64(DalData.Value("SELECT COUNT(*) FROM leave_mast_history WHERE emp_code = 1 AND year1 = 203101 AND IsDeleted = 1")));
         }
     }
 }

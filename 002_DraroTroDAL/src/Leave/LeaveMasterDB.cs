@@ -305,7 +305,7 @@ namespace DraroTro.DAL.Leave
                     string incr = "ISNULL(SUM(" + cols[1] + "), 0)";
                     string used = "ISNULL(SUM(" + cols[2] + "), 0)";
                     string ench = "ISNULL(SUM(" + cols[3] + "), 0)";
-                    sb.Append(" SELECT leave_mast.emp_code, empinfo.emp_t_code emp_T_code, empinfo.emp_name, '" + leaveType.Trim().ToUpper() + "' LeaveType, ");
+                    sb.Append(" SELECT leave_mast.emp_code, empinfo.emp_t_code emp_T_code, empinfo.emp_name, ? LeaveType, ");
                     sb.Append(opening + " Open_Leave, " + incr + " Incr_Leave, " + credit + " Credit_Leave, " + used + " Used_Leave, " + ench + " Ench_Leave, ");
                     sb.Append(opening + " + " + credit + " + " + incr + " - " + used + " - " + ench + " Bal_Leave ");
                     sb.Append(" FROM leave_mast INNER JOIN empinfo ON empinfo.emp_code = leave_mast.emp_code ");
@@ -313,6 +313,7 @@ namespace DraroTro.DAL.Leave
                     sb.Append(" WHERE leave_mast.year1 = ? ");
                     sb.Append(stdCondition);
                     sb.Append(" GROUP BY leave_mast.emp_code, empinfo.emp_t_code, empinfo.emp_name, leave_mast." + cols[0] + ", leave_mast." + yearly + " ");
+                    mCmd1.Parameters.Add("@LeaveType" + mCmd1.Parameters.Count, OleDbType.VarChar).Value = leaveType.Trim().ToUpper();
                     mCmd1.Parameters.Add("@fromPeriod" + mCmd1.Parameters.Count, OleDbType.Integer).Value = fromPeriod;
                     mCmd1.Parameters.Add("@toPeriod" + mCmd1.Parameters.Count, OleDbType.Integer).Value = toPeriod;
                     mCmd1.Parameters.Add("@year1" + mCmd1.Parameters.Count, OleDbType.Integer).Value = fromPeriod;
@@ -416,19 +417,21 @@ namespace DraroTro.DAL.Leave
         }
 
         /// <summary>
-        /// Runs one statement with the given values as its parameters, in order. The affected row
-        /// count.
+        /// A new command for ExecLeave or RunLeaveUtility, its parameters then added in the order
+        /// of the statement's "?".
         /// </summary>
-        private int ExecLeave(string query, params object[] values)
+        private void NewLeaveCommand()
         {
             PelriZa.DBCommon.GetCommand(ref mCmd1);
             mCmd1.Parameters.Clear();
-            foreach (object value in values)
-            {
-                OleDbType paraType = value is int ? OleDbType.Integer : value is double ? OleDbType.Double
-                                   : value is DateTime ? OleDbType.Date : OleDbType.VarChar;
-                mCmd1.Parameters.Add("@p" + mCmd1.Parameters.Count, paraType).Value = value ?? DBNull.Value;
-            }
+        }
+
+        /// <summary>
+        /// Runs one statement with the parameters of mCmd1 (see NewLeaveCommand). The affected row
+        /// count.
+        /// </summary>
+        private int ExecLeave(string query)
+        {
             mCmd1.CommandText = query;
             return objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
         }
@@ -473,7 +476,7 @@ namespace DraroTro.DAL.Leave
                                    + " FROM atten a WHERE a.emp_code = atten.emp_code AND a.mnth_year >= leave_mast.year1 AND a.mnth_year < atten.mnth_year)";
                     string opening = "(ISNULL(leave_mast." + cols[0] + ", 0) + CASE WHEN atten.mnth_year > leave_mast.year1 THEN " + yearly + " ELSE 0 END + " + earlier + ")";
                     string credit = "(CASE WHEN atten.mnth_year = leave_mast.year1 THEN " + yearly + " ELSE 0 END)";
-                    sb.Append(" SELECT atten.emp_code emp_code, empinfo.emp_t_code emp_T_code, empinfo.emp_name, '" + leaveType.Trim().ToUpper() + "' leavetype, atten.mnth_year mnth, ");
+                    sb.Append(" SELECT atten.emp_code emp_code, empinfo.emp_t_code emp_T_code, empinfo.emp_name, ? leavetype, atten.mnth_year mnth, ");
                     sb.Append(opening + " opening, " + credit + " credit, " + incr + " monthlyincr, " + used + " used, " + ench + " encashment, ");
                     sb.Append(opening + " + " + credit + " + " + incr + " - " + used + " - " + ench + " balance ");
                     sb.Append(" FROM atten INNER JOIN empinfo ON empinfo.emp_code = atten.emp_code ");
@@ -485,6 +488,7 @@ namespace DraroTro.DAL.Leave
                     {
                         sb.Append(" HAVING " + incr + " <> 0 OR " + used + " <> 0 OR " + ench + " <> 0 ");
                     }
+                    mCmd1.Parameters.Add("@leavetype" + mCmd1.Parameters.Count, OleDbType.VarChar).Value = leaveType.Trim().ToUpper();
                     mCmd1.Parameters.Add("@year1" + mCmd1.Parameters.Count, OleDbType.Integer).Value = fromPeriod;
                     mCmd1.Parameters.Add("@fromPeriod" + mCmd1.Parameters.Count, OleDbType.Integer).Value = fromPeriod;
                     mCmd1.Parameters.Add("@toPeriod" + mCmd1.Parameters.Count, OleDbType.Integer).Value = toPeriod;
@@ -635,7 +639,10 @@ namespace DraroTro.DAL.Leave
                 int count = 0;
                 foreach (LeaveMasterListView obj in lstLeave ?? new List<LeaveMasterListView>())
                 {
-                    count += ExecLeave(" DELETE FROM leave_mast WHERE emp_code = ? AND year1 = ? ", obj.emp_code, obj.year1);
+                    NewLeaveCommand();
+                    mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = obj.emp_code;
+                    mCmd1.Parameters.Add("@year1", OleDbType.Integer).Value = obj.year1;
+                    count += ExecLeave(" DELETE FROM leave_mast WHERE emp_code = ? AND year1 = ? ");
                 }
                 return count;
             }
@@ -648,19 +655,23 @@ namespace DraroTro.DAL.Leave
         }
 
         /// <summary>
-        /// Keeps a copy of the given leave master rows in leave_mast_history with the user, the
-        /// route (page) and whether they are being deleted, dated now. Errors are logged.
+        /// Writes the given leave master rows (employee and leave year) to leave_mast_history with
+        /// the user, the route (page) and whether they were deleted, dated now. Errors are logged.
         /// </summary>
         public void InsertToTableHistoryPage(int userId, string route, List<LeaveMasterListView> lstLeave, bool isDeleted)
         {
             try
             {
-                string cols = string.Join(", ", LeaveMastCols.Values.SelectMany(x => x));
                 foreach (LeaveMasterListView obj in lstLeave ?? new List<LeaveMasterListView>())
                 {
-                    ExecLeave(" INSERT INTO leave_mast_history (emp_code, year1, year2, " + cols + ", UserId, Route, IsDeleted, EntryDate) "
-                            + " SELECT emp_code, year1, year2, " + cols + ", ?, ?, ?, ? FROM leave_mast WHERE emp_code = ? AND year1 = ? ",
-                            userId, route + "", isDeleted ? 1 : 0, DateTime.Now, obj.emp_code, obj.year1);
+                    NewLeaveCommand();
+                    mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = obj.emp_code;
+                    mCmd1.Parameters.Add("@year1", OleDbType.Integer).Value = obj.year1;
+                    mCmd1.Parameters.Add("@UserId", OleDbType.Integer).Value = userId;
+                    mCmd1.Parameters.Add("@Route", OleDbType.VarChar).Value = route + "";
+                    mCmd1.Parameters.Add("@IsDeleted", OleDbType.Integer).Value = isDeleted ? 1 : 0;
+                    mCmd1.Parameters.Add("@EntryDate", OleDbType.Date).Value = DateTime.Now;
+                    ExecLeave(" INSERT INTO leave_mast_history (emp_code, year1, UserId, Route, IsDeleted, EntryDate) VALUES (?, ?, ?, ?, ?, ?) ");
                 }
             }
             catch (Exception ex)
@@ -711,31 +722,36 @@ namespace DraroTro.DAL.Leave
 
                     // Each column takes the grade's standard value (leave_info) by subquery.
                     System.Text.StringBuilder sbSet = new System.Text.StringBuilder();
-                    List<object> values = new List<object>();
+                    NewLeaveCommand();
                     foreach (string col in yearlyCols)
                     {
                         sbSet.Append((sbSet.Length == 0 ? "" : ", ") + col + " = (SELECT ISNULL(" + col + ", 0) FROM leave_info WHERE gradeid = ?)");
-                        values.Add(gradeId);
+                        mCmd1.Parameters.Add("@gradeId" + mCmd1.Parameters.Count, OleDbType.Integer).Value = gradeId;
                         if (overwriteOpening)
                         {
                             string opening = LeaveMastCols.Values.First(x => x[1] == col)[0];
                             sbSet.Append(", " + opening + " = (SELECT ISNULL(" + col + ", 0) FROM leave_info WHERE gradeid = ?)");
-                            values.Add(gradeId);
+                            mCmd1.Parameters.Add("@gradeId" + mCmd1.Parameters.Count, OleDbType.Integer).Value = gradeId;
                         }
                     }
-                    values.Add(emp_code);
-                    values.Add(year1);
-                    if (ExecLeave(" UPDATE leave_mast SET " + sbSet.ToString() + " WHERE emp_code = ? AND year1 = ? ", values.ToArray()) > 0)
+                    mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
+                    mCmd1.Parameters.Add("@year1", OleDbType.Integer).Value = year1;
+                    if (ExecLeave(" UPDATE leave_mast SET " + sbSet.ToString() + " WHERE emp_code = ? AND year1 = ? ") > 0)
                     {
                         updated_count++;
                         continue;
                     }
                     string cols = string.Join(", ", yearlyCols);
                     string openCols = string.Join(", ", LeaveMastCols.Values.Select(x => x[0]));
+                    NewLeaveCommand();
+                    mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
+                    mCmd1.Parameters.Add("@year1", OleDbType.Integer).Value = year1;
+                    mCmd1.Parameters.Add("@year2", OleDbType.Integer).Value = year2;
+                    mCmd1.Parameters.Add("@gradeId", OleDbType.Integer).Value = gradeId;
                     ExecLeave(" INSERT INTO leave_mast (emp_code, year1, year2, " + cols + ", " + openCols + ") "
                             + " SELECT ?, ?, ?, " + string.Join(", ", yearlyCols.Select(x => "ISNULL(" + x + ", 0)")) + ", "
                             + (overwriteOpening ? string.Join(", ", yearlyCols.Select(x => "ISNULL(" + x + ", 0)")) : string.Join(", ", yearlyCols.Select(x => "0")))
-                            + " FROM leave_info WHERE gradeid = ? ", emp_code, year1, year2, gradeId);
+                            + " FROM leave_info WHERE gradeid = ? ");
                     inserted_count++;
                 }
                 return true;
@@ -780,7 +796,7 @@ namespace DraroTro.DAL.Leave
                     int emp_code = Convert.ToInt32(Conversion.Val(row["emp_code"] + ""));
                     int gradeId = Convert.ToInt32(Conversion.Val(row["GradeId"] + ""));
                     System.Text.StringBuilder sbSet = new System.Text.StringBuilder();
-                    List<object> values = new List<object>();
+                    NewLeaveCommand();
                     foreach (KeyValuePair<string, string[]> leave in LeaveMastCols)
                     {
                         string[] att = LeaveColumns[leave.Key];
@@ -789,15 +805,18 @@ namespace DraroTro.DAL.Leave
                                        + " - (SELECT ISNULL(SUM(" + att[2] + "), 0) FROM atten WHERE atten.emp_code = p.emp_code AND atten.mnth_year BETWEEN p.year1 AND p.year2))";
                         string limit = "(SELECT ISNULL(" + limitCols[leave.Key] + ", 0) FROM leave_info WHERE gradeid = ?)";
                         // limit appears three times in the statement, each with its own value.
-                        values.AddRange(new object[] { gradeId, gradeId, gradeId });
+                        for (int i = 0; i < 3; i++)
+                        {
+                            mCmd1.Parameters.Add("@gradeId" + mCmd1.Parameters.Count, OleDbType.Integer).Value = gradeId;
+                        }
                         sbSet.Append((sbSet.Length == 0 ? "" : ", ") + leave.Value[0] + " = (SELECT CASE WHEN " + limit + " > 0 AND " + closing + " > " + limit
                                      + " THEN " + limit + " ELSE " + closing + " END FROM leave_mast p WHERE p.emp_code = leave_mast.emp_code AND p.year2 < leave_mast.year1 "
                                      + " AND p.year1 = (SELECT MAX(q.year1) FROM leave_mast q WHERE q.emp_code = leave_mast.emp_code AND q.year2 < leave_mast.year1))");
                     }
-                    values.Add(emp_code);
-                    values.Add(year1);
+                    mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
+                    mCmd1.Parameters.Add("@year1", OleDbType.Integer).Value = year1;
                     int count = ExecLeave(" UPDATE leave_mast SET " + sbSet.ToString() + " WHERE emp_code = ? AND year1 = ? "
-                                        + " AND EXISTS (SELECT 1 FROM leave_mast p WHERE p.emp_code = leave_mast.emp_code AND p.year2 < leave_mast.year1) ", values.ToArray());
+                                        + " AND EXISTS (SELECT 1 FROM leave_mast p WHERE p.emp_code = leave_mast.emp_code AND p.year2 < leave_mast.year1) ");
                     if (count > 0)
                     {
                         totEffEmp++;
@@ -819,25 +838,20 @@ namespace DraroTro.DAL.Leave
         }
 
         /// <summary>
-        /// Runs one set-based leave utility (a SET list of leave_mast) over the leave master rows
+        /// Runs one set-based leave utility (a SET list of leave_mast, its parameters already in
+        /// mCmd1: see NewLeaveCommand) over the leave master rows
         /// of forYear of the filtered employees; extraCondition (starting with AND) narrows the
         /// rows. totEffEmp gets the rows changed; the filtered employees without such a row are
         /// counted in totNonEffEmp and listed.
         /// </summary>
         private void RunLeaveUtility(StandardFilters objStandardFilters, SpineUserIdentity objSpineUserIdentity, int forYear, string setList, string extraCondition,
-            ref int totEffEmp, ref int totNonEffEmp, ref List<EmpInfoListView> empNonEffectedList, params object[] setValues)
+            ref int totEffEmp, ref int totNonEffEmp, ref List<EmpInfoListView> empNonEffectedList)
         {
             if (empNonEffectedList == null)
             {
                 empNonEffectedList = new List<EmpInfoListView>();
             }
             string stdCondition = SpineDBHelper.SpinePayFilters.BuildStdCondition(objStandardFilters, objSpineUserIdentity, "empinfo");
-            PelriZa.DBCommon.GetCommand(ref mCmd1);
-            mCmd1.Parameters.Clear();
-            foreach (object value in setValues)
-            {
-                mCmd1.Parameters.Add("@v" + mCmd1.Parameters.Count, value is double ? OleDbType.Double : OleDbType.Integer).Value = value;
-            }
             string yearCond = LeaveYearCond(forYear);
             mCmd1.CommandText = " UPDATE leave_mast SET " + setList + " WHERE " + yearCond + extraCondition
                               + " AND leave_mast.emp_code IN (SELECT emp_code FROM empinfo WHERE 1=1 " + stdCondition + ") ";
@@ -889,6 +903,7 @@ namespace DraroTro.DAL.Leave
                         sbSet.Append(", " + leave.Value[3] + " = ISNULL(" + leave.Value[0] + ", 0) + ISNULL(" + leave.Value[1] + ", 0) + " + credit + " - " + used);
                     }
                 }
+                NewLeaveCommand();
                 RunLeaveUtility(objStandardFilters, objSpineUserIdentity, forYear, sbSet.ToString(), "", ref totEffEmp, ref totNonEffEmp, ref empNonEffectedList);
                 return true;
             }
@@ -910,11 +925,14 @@ namespace DraroTro.DAL.Leave
             try
             {
                 System.Text.StringBuilder sbSet = new System.Text.StringBuilder();
+                NewLeaveCommand();
                 foreach (KeyValuePair<string, string[]> leave in LeaveMastCols)
                 {
                     sbSet.Append((sbSet.Length == 0 ? "" : ", ") + leave.Value[2] + " = (SELECT ISNULL(SUM("
-                        + "CASE WHEN DailyAtten.DAType1 = '" + leave.Key + "' THEN 0.5 ELSE 0 END + CASE WHEN DailyAtten.DAType2 = '" + leave.Key + "' THEN 0.5 ELSE 0 END), 0) "
+                        + "CASE WHEN DailyAtten.DAType1 = ? THEN 0.5 ELSE 0 END + CASE WHEN DailyAtten.DAType2 = ? THEN 0.5 ELSE 0 END), 0) "
                         + " FROM DailyAtten WHERE DailyAtten.emp_code = leave_mast.emp_code AND DailyAtten.mnth_year BETWEEN leave_mast.year1 AND leave_mast.year2)");
+                    mCmd1.Parameters.Add("@DAType1" + mCmd1.Parameters.Count, OleDbType.VarChar).Value = leave.Key;
+                    mCmd1.Parameters.Add("@DAType2" + mCmd1.Parameters.Count, OleDbType.VarChar).Value = leave.Key;
                 }
                 RunLeaveUtility(objStandardFilters, objSpineUserIdentity, forYear, sbSet.ToString(), "", ref totEffEmp, ref totNonEffEmp, ref empNonEffectedList);
                 return true;
@@ -944,7 +962,9 @@ namespace DraroTro.DAL.Leave
                 // A month-year minus 100 is the same month a year earlier.
                 string setList = " y_priv_leave = FLOOR((SELECT ISNULL(SUM(day_present), 0) FROM atten WHERE atten.emp_code = leave_mast.emp_code "
                                + " AND atten.mnth_year BETWEEN leave_mast.year1 - 100 AND leave_mast.year2 - 100) / ?) ";
-                RunLeaveUtility(objStandardFilters, objSpineUserIdentity, forYear, setList, "", ref totEffEmp, ref totNonEffEmp, ref empNonEffectedList, (double)noOfDaysPLCalc);
+                NewLeaveCommand();
+                mCmd1.Parameters.Add("@noOfDaysPLCalc", OleDbType.Double).Value = (double)noOfDaysPLCalc;
+                RunLeaveUtility(objStandardFilters, objSpineUserIdentity, forYear, setList, "", ref totEffEmp, ref totNonEffEmp, ref empNonEffectedList);
                 return true;
             }
             catch (Exception ex)
@@ -969,6 +989,7 @@ namespace DraroTro.DAL.Leave
                 if (reset)
                 {
                     string setList = string.Join(", ", LeaveMastCols.Values.SelectMany(x => x).Select(x => x + " = 0"));
+                    NewLeaveCommand();
                     RunLeaveUtility(objStandardFilters, objSpineUserIdentity, forYear, setList, notProcessed, ref totEffEmp, ref totNonEffEmp, ref empNonEffectedList);
                     return true;
                 }
@@ -1023,8 +1044,13 @@ namespace DraroTro.DAL.Leave
                     {
                         int year1, year2;
                         LeaveYearBounds(calendarYear, Convert.ToInt32(Conversion.Val(row["cal"] + "")), out year1, out year2);
-                        count = ExecLeave(" UPDATE leave_mast SET year1 = ?, year2 = ? WHERE emp_code = ? AND year1 BETWEEN ? AND ? ",
-                                          year1, year2, Convert.ToInt32(Conversion.Val(row["emp_code"] + "")), calendarYear * 100 + 1, calendarYear * 100 + 12);
+                        NewLeaveCommand();
+                        mCmd1.Parameters.Add("@year1", OleDbType.Integer).Value = year1;
+                        mCmd1.Parameters.Add("@year2", OleDbType.Integer).Value = year2;
+                        mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(row["emp_code"] + ""));
+                        mCmd1.Parameters.Add("@year1From", OleDbType.Integer).Value = calendarYear * 100 + 1;
+                        mCmd1.Parameters.Add("@year1To", OleDbType.Integer).Value = calendarYear * 100 + 12;
+                        count = ExecLeave(" UPDATE leave_mast SET year1 = ?, year2 = ? WHERE emp_code = ? AND year1 BETWEEN ? AND ? ");
                     }
                     if (count > 0)
                     {
@@ -1074,9 +1100,13 @@ namespace DraroTro.DAL.Leave
                     int cal = Convert.ToInt32(Conversion.Val(row["cal"] + ""));
                     int year2 = 0;
                     int year1 = QuameTia.ReturnPeriod((QuameTia.YearPatternType)cal, QuameTia.GetYearAsPerYearPatternFromMnthYear(mnth_year, cal), ref year2);
+                    NewLeaveCommand();
+                    mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(row["emp_code"] + ""));
+                    mCmd1.Parameters.Add("@year1", OleDbType.Integer).Value = year1;
+                    mCmd1.Parameters.Add("@year2", OleDbType.Integer).Value = year2;
+                    mCmd1.Parameters.Add("@gradeId", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(row["GradeId"] + ""));
                     totEffEmp += ExecLeave(" INSERT INTO leave_mast (emp_code, year1, year2, " + string.Join(", ", yearlyCols) + ") "
-                                         + " SELECT ?, ?, ?, " + string.Join(", ", yearlyCols.Select(x => "ISNULL(" + x + ", 0)")) + " FROM leave_info WHERE gradeid = ? ",
-                                           Convert.ToInt32(Conversion.Val(row["emp_code"] + "")), year1, year2, Convert.ToInt32(Conversion.Val(row["GradeId"] + "")));
+                                         + " SELECT ?, ?, ?, " + string.Join(", ", yearlyCols.Select(x => "ISNULL(" + x + ", 0)")) + " FROM leave_info WHERE gradeid = ? ");
                 }
                 return true;
             }

@@ -2,7 +2,7 @@ namespace SpinePayCommon.BO
 {
     /// <summary>
     /// One user of the application (the UA_UserMaster table): login name, password (stored with
-    /// GlobalFunctions.SpineEncrypt), the employee it is mapped to and its mail addresses.
+    /// GlobalFunctions.SpineEncrypt), the employee it is mapped to, its mail addresses and mobile.
     /// </summary>
     public class UserSpine
     {
@@ -10,6 +10,7 @@ namespace SpinePayCommon.BO
         public string Email { get; set; }
         public bool isChangePassword { get; set; }
         public int IsOTPAuth { get; set; }
+        public string Mobile { get; set; }
         public DraroTro.BO.SingleSelection objSingleSelection { get; set; }
         public UserPassPolicy objUserPassPolicy { get; set; }
         public string OldUserPass { get; set; }

@@ -64,7 +64,7 @@ namespace SpinePayCommon.DAL
                 sb = new System.Text.StringBuilder();
                 sb.Append(" SELECT UA_UserMaster.UserId, UA_UserMaster.UserName, UA_UserMaster.UserPass, UA_UserMaster.UserMapId, ");
                 sb.Append(" UA_UserMaster.Email, UA_UserMaster.IsOTPAuth, UA_UserMaster.Checker_Email_Id, UA_UserMaster.Reviewer_Email_Id, ");
-                sb.Append(" UA_UserMaster.PassLock, UA_UserMaster.FirstLogFlag, UA_UserMaster.ExpDate, empinfo.emp_t_code ");
+                sb.Append(" UA_UserMaster.PassLock, UA_UserMaster.FirstLogFlag, UA_UserMaster.ExpDate, UA_UserMaster.Mobile, empinfo.emp_t_code ");
                 sb.Append(" FROM UA_UserMaster LEFT OUTER JOIN empinfo ON empinfo.emp_code = UA_UserMaster.UserMapId ");
                 sb.Append(" WHERE " + condition);
                 mCmd1.Parameters.Add(paramName, paramType).Value = value;
@@ -84,6 +84,7 @@ namespace SpinePayCommon.DAL
                         obj.UserMapCode = Convert.ToString(dr["emp_t_code"] + "");
                         obj.Email = dr["Email"] == DBNull.Value ? null : Convert.ToString(dr["Email"]);
                         obj.IsOTPAuth = Convert.ToInt32(Conversion.Val(dr["IsOTPAuth"] + ""));
+                        obj.Mobile = Convert.ToString(dr["Mobile"] + "");
                         obj.Checker_Email_Id = dr["Checker_Email_Id"] == DBNull.Value ? null : Convert.ToString(dr["Checker_Email_Id"]);
                         obj.Reviewer_Email_Id = dr["Reviewer_Email_Id"] == DBNull.Value ? null : Convert.ToString(dr["Reviewer_Email_Id"]);
                         obj.objSingleSelection = new DraroTro.BO.SingleSelection();

@@ -266,6 +266,24 @@ namespace AlreRex.Areas.GeneralUtility.Controllers
         }
 
         /// <summary>
+        /// Makes a one-time password for a use of a screen (usedFor), keeps it in the session where
+        /// ValidateOTP compares it, and sends it by SMS to the signed-in user's mobile number.
+        /// </summary>
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        public JsonResult SendOTP(string usedFor)
+        {
+            SpineUserIdentity objSpineUserIdentity = GetSpineUserIdentity();
+            string mobile = objSpineUserIdentity == null ? null : new SpinePayCommon.BLL.UserSpineManager(objSpineUserIdentity).GetItem(objSpineUserIdentity.UserId)?.Mobile;
+            if (string.IsNullOrWhiteSpace(mobile))
+                return Json(new { status = false, msg = "No mobile number is set for the user" });
+            string otp = new Random().Next(100000, 1000000).ToString();
+            Session["OTP" + usedFor] = otp;
+            bool sent = SpineSMS.SendSMS(mobile, string.Format("{0} is your OTP to confirm {1}.", otp, usedFor));
+            return Json(new { status = sent, msg = sent ? "The OTP is sent to your mobile" : "The OTP could not be sent" });
+        }
+
+        /// <summary>
         /// Adds or sets an appSettings key in Web.config.
         /// </summary>
         public static void AddKeyInAppSettings(string key, string value)
