@@ -87,10 +87,10 @@ namespace AlreRex.Tests
             controller.Index();
             var sample = Assert.IsType<FilePathResult>(controller.DownloadSample((string)controller.ViewBag.sampleFileName));
             string header = File.ReadAllLines(sample.FileName)[0];
-            Assert.Equal("Code\tSYS_Basic\tHRA\tSpecial Allowance\tProvident Fund\tProfessional Tax", header);
+            Assert.Equal("Code\tSYS_Basic\tHRA\tSpecial Allowance\tProvident Fund\tProfessional Tax\tTDS", header);
             string folder = CommonController.GetServerMapPath(CommonController.SalaryStructurePath);
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "h4import.txt"), header + "\nE0041\t26000\t10400\t5200\t1560\t200\nE0042\t21000\t8400\t4200\t1260\t200\n");
+            File.WriteAllText(Path.Combine(folder, "h4import.txt"), header + "\nE0041\t26000\t10400\t5200\t1560\t200\t0\nE0042\t21000\t8400\t4200\t1260\t200\t0\n");
             File.WriteAllText(Path.Combine(folder, "h4wrong.txt"), "Code\tBonus\nE0041\t100\n");
 
             var import = Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/Import?type=s&makerCheckerType=", "Import");

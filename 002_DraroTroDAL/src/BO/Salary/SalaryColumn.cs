@@ -52,7 +52,10 @@ namespace DraroTro.BO.Salary
 
         /// <summary>
         /// What a salary head is attached to (Col_Mast.loan_part, a tinyint). The code treats values 11 to 30 as the
-        /// increment/encashment heads (GetIncrEnchValues maps exactly these twenty) and 0 as None.
+        /// increment/encashment heads (GetIncrEnchValues maps exactly these twenty) and 0 as None. The tax projection
+        /// adds heads of loan_part 7 and 8 to the sums it adds the Grauity and RetrenchmentComp premiums to, and heads
+        /// of 10 to the basic of HRA (as the payslip's last basic takes the Basic heads); PF_ADVANCE is the value 1000
+        /// that no tinyint holds (saved as 0 with LoanInt 1).
         /// </summary>
         public enum AttachAs
         {
@@ -63,10 +66,10 @@ namespace DraroTro.BO.Salary
             CtcMonthly = 4,
             CtcAnnual = 5,
             CTCYearly = 6,
-            Company = 7,
-            NON_CASH = 8,
-            Basic = 9,
-            Bonus = 10,
+            Company = 36,
+            NON_CASH = 49,
+            Basic = 10,
+            Bonus = 9,
             PLEnch = 11,
             CLEnch = 12,
             SKEnch = 13,
@@ -92,7 +95,7 @@ namespace DraroTro.BO.Salary
             CED = 33,
             EMPVAR = 34,
             EncashPerDay = 35,
-            Grauity = 36,
+            Grauity = 7,
             LOAN = 37,
             Leave_Encashment = 38,
             Loan = 39,
@@ -102,10 +105,10 @@ namespace DraroTro.BO.Salary
             Loan_MCloan = 43,
             Loan_PF_interest = 44,
             Loan_PfDeduct = 45,
-            PF_ADVANCE = 46,
+            PF_ADVANCE = 1000,
             PTax = 47,
             PersonalLoan = 48,
-            RetrenchmentComp = 49,
+            RetrenchmentComp = 8,
             UCloan = 50
         }
 
