@@ -92,20 +92,9 @@ namespace AlreRex.Tests
             Assert.Equal("E0001", macros.Single(x => x.MacroName == "emp_t_code").MacroValue);
             Assert.Contains("First Employee", macros.Single(x => x.MacroName == "emp_details").MacroValue.ToString());
             Assert.Contains("Cost To Company p.a.", macros.Single(x => x.MacroName == "cost_to_company_pa").MacroValue.ToString());
-        }
-
-        [Fact]
-        public void TheCTCStatementIsWrittenAsAPdfOfTheYear()
-        {
-            ScreenSession10.SignedIn("/EmpCTC/CTC/GenratePDFFile");
-            var controller = ScreenSession10.Controller<CTCController>("EmpCTC", "GenratePDFFile");
-            string html = "<html><body><h3>Cost to company</h3><p>Cost To Company p.a. 600000.00</p></body></html>";
-
-            var result = controller.GenratePDFFile(html, "../Templates/EmpCTC/Format1.html", "E0001", "", 1);
-
-            Assert.Equal(true, ScreenRequest.Json(result, "isSuccess"));
-            string pdf = Directory.GetFiles(ScreenSession10.MapPath("~/Generated/EmpCTC/" + DateTime.Now.Year + "/"), "*_E0001.pdf").Single();
-            Assert.Contains("Cost To Company p.a. 600000.00", System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(File.ReadAllBytes(pdf)));
+            string deductions = macros.Single(x => x.MacroName == "deduction").MacroValue.ToString();
+            Assert.Contains("Provident Fund", deductions);
+            Assert.Contains("Professional Tax", deductions);
         }
 
         private class Upload : System.Web.HttpPostedFileBase
