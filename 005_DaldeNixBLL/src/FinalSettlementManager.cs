@@ -84,7 +84,7 @@ namespace DaldeNix.BLL
                         objpaySlipFilter.EmpName = Convert.ToString(dr.ItemArray[2]);
                         objpaySlipFilter.Email = Convert.ToString(dr.ItemArray[4]);
                         objpaySlipFilter.AltEmailID = Convert.ToString(dr.ItemArray[5]);
-                        DoResign = (Convert.ToDateTime(dr.ItemArray[3]));
+                        DoResign = dr.IsNull(3) ? (DateTime?)null : Convert.ToDateTime(dr.ItemArray[3]);
                         isPaid = false;
                         int mnthYr = QuameTia.MonthYear(Convert.ToDateTime(DoResign));
                         int latestMnthYr = objSalaryMonthDB.GetLatestProcessedMnthYr(objpaySlipFilter.EmpCode, mnthYr, mnthYr);

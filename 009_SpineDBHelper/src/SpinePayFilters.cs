@@ -131,10 +131,13 @@ namespace SpineDBHelper
             return sb.ToString();
         }
 
-        /// <summary>The current-employee condition for the dates and status of the filters.</summary>
+        /// <summary>
+        /// The current-employee condition for the dates and status of the filters; empty unless
+        /// the filters ask for it (CurrentEmpFilter).
+        /// </summary>
         public static string BuildCurrentEmpCond(ref OleDbCommand mCmd1, StandardFilters objStandardFilters, string paramSuffix = "")
         {
-            if (objStandardFilters == null)
+            if (objStandardFilters == null || !objStandardFilters.CurrentEmpFilter)
             {
                 return "";
             }

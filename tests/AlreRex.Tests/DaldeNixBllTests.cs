@@ -287,16 +287,16 @@ namespace AlreRex.Tests
         [Fact]
         public void TallyJvPostsTheNetPayOfEachGradeOrOfEachEmployeeAsOneDebitAndOneBankCredit()
         {
-            // May 2024 processed pay (atten): E0001 grade 1 net 40,000, E0002 grade 1 net 20,000, E0003 grade 2 net 10,000.
+            // May 2024 processed pay (atten): E0001 grade 1 net 40,000, E0008 grade 1 net 20,000, E0009 grade 2 net 10,000.
             // Net pay debit (Dr 1) to the grade's net salary ledger (Aggregate), credit (Cr 1) to the bank.
             //   JvType 1, one block per grade in grade order: grade 1 40,000 + 20,000 = 60,000, grade 2 10,000
             //   any other JvType, one block per employee in code order: 40,000, 20,000, 10,000, the ledger upper-cased
             //   last, the total row: 70,000 on both sides
             Bll.Exec("UPDATE empgrade SET TlyNetSalName = 'Staff Salary Payable' WHERE GradeId = 1");
             Bll.Exec("INSERT INTO empgrade (GradeId, grade, TlyNetSalName) VALUES (2, 'Workers', 'Workers Salary Payable')");
-            Bll.Exec("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, deptId, DesigId, do_join, sex, EmpStatus, Checker) VALUES (2, 'E0002', 'Second Employee', 1, 1, 'Staff', 1, 1, 1, '2024-04-01', 'F', 'E', 'Y')");
-            Bll.Exec("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, deptId, DesigId, do_join, sex, EmpStatus, Checker) VALUES (3, 'E0003', 'Third Employee', 1, 2, 'Workers', 1, 1, 1, '2024-04-01', 'M', 'E', 'Y')");
-            Bll.Exec("INSERT INTO atten (emp_code, GradeId, net_sal, mnth_year, BatchId, BranchId, DeptId) VALUES (1, 1, 40000, 202405, 0, 1, 1), (2, 1, 20000, 202405, 0, 1, 1), (3, 2, 10000, 202405, 0, 1, 1)");
+            Bll.Exec("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, deptId, DesigId, do_join, sex, EmpStatus, Checker) VALUES (8, 'E0008', 'Eighth Employee', 1, 1, 'Staff', 1, 1, 1, '2024-04-01', 'F', 'E', 'Y')");
+            Bll.Exec("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, deptId, DesigId, do_join, sex, EmpStatus, Checker) VALUES (9, 'E0009', 'Ninth Employee', 1, 2, 'Workers', 1, 1, 1, '2024-04-01', 'M', 'E', 'Y')");
+            Bll.Exec("INSERT INTO atten (emp_code, GradeId, net_sal, mnth_year, BatchId, BranchId, DeptId) VALUES (1, 1, 40000, 202405, 0, 1, 1), (8, 1, 20000, 202405, 0, 1, 1), (9, 2, 10000, 202405, 0, 1, 1)");
             try
             {
                 var filters = new DraroTro.BO.Salary.Helpers.JvFilters { JvType = 1, JvFor = 1, Dr = 1, DrAccountName = DraroTro.BO.Salary.Helpers.JvAccNameType.Aggregate, Cr = 1, mnth_year = 202405, objStandardFilters = new StandardFilters { BankName = "HDFC" } };
@@ -322,7 +322,7 @@ namespace AlreRex.Tests
             finally
             {
                 Bll.Exec("DELETE FROM atten WHERE mnth_year = 202405");
-                Bll.Exec("DELETE FROM empinfo WHERE emp_code IN (2, 3)");
+                Bll.Exec("DELETE FROM empinfo WHERE emp_code IN (8, 9)");
                 Bll.Exec("DELETE FROM empgrade WHERE GradeId = 2");
                 Bll.Exec("UPDATE empgrade SET TlyNetSalName = NULL WHERE GradeId = 1");
             }

@@ -56,7 +56,7 @@ namespace AlreRex.Tests
         public void TheMultipleSalaryStructureGridSavesAChangedBasicAndListsItBack()
         {
             var grid = new FarPoint.Mvc.Spread.FpSpread();
-            Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/LoadForm?type=s&makerCheckerType=", "LoadForm").LoadFormPostMethod(grid, new StandardFilters { EmployeeStatus = "Current" });
+            Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/LoadForm?type=s&makerCheckerType=", "LoadForm").LoadFormPostMethod(grid, new StandardFilters { EmployeeStatus = "Current", CurrentEmpFilter = true });
             int basic = Enumerable.Range(0, grid.ActiveSheetView.ColumnCount).Single(c => (string)grid.ActiveSheetView.ColumnHeader.Cells[0, c].Tag == "basic");
             // The grade's heads (col_mast) are columns of the grid with the employee's EmpPay amounts.
             var heads = new[] { "a1", "a2", "d1", "d2" }.ToDictionary(h => h, h => Enumerable.Range(0, grid.ActiveSheetView.ColumnCount).Single(c => (string)grid.ActiveSheetView.ColumnHeader.Cells[0, c].Tag == h));
@@ -70,7 +70,7 @@ namespace AlreRex.Tests
 
             Assert.Contains(Toasts(save), t => t.ToastType == AlreRex.Models.ToastType.Success);
             var listed = new FarPoint.Mvc.Spread.FpSpread();
-            Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/LoadForm?type=s&makerCheckerType=", "LoadForm").LoadFormPostMethod(listed, new StandardFilters { EmployeeStatus = "Current" });
+            Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/LoadForm?type=s&makerCheckerType=", "LoadForm").LoadFormPostMethod(listed, new StandardFilters { EmployeeStatus = "Current", CurrentEmpFilter = true });
             Assert.Equal(31000.0, System.Convert.ToDouble(listed.ActiveSheetView.Cells[0, basic].Value));
             Assert.Equal(12400.0, System.Convert.ToDouble(listed.ActiveSheetView.Cells[0, heads["a1"]].Value));
         }

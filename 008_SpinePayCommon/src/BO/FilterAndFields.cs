@@ -11,7 +11,7 @@ namespace SpinePayCommon.BO
     {
         public string AccBaseType { get; set; }
         public string CompCode { get; set; }
-        public CurrentEmpFilter CurrentEmpFilter { get; set; } = new CurrentEmpFilter();
+        public CurrentEmpFilter CurrentEmpFilter { get; set; }
         public ExtraFilterCondition ExtraFilterCondition { get; set; } = new ExtraFilterCondition();
         public StandardFilters Filters { get; set; } = new StandardFilters();
         public List<PageField> PageFieldList { get; set; } = new List<PageField>();
