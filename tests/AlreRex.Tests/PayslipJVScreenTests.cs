@@ -14,17 +14,12 @@ namespace AlreRex.Tests
     [Collection("db")]
     public class PayslipJVScreenTests
     {
-        private static object Member(JsonResult result, string name)
-        {
-            return result.Data.GetType().GetProperty(name).GetValue(result.Data);
-        }
-
         [Fact]
         public void TheYearlyPayslipListsEachEmployeeOverTheYearAndItsDataIsKeyedByTheFirstMonth()
         {
             ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/Index?payType=y");
             var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "Index");
-            var employees = (List<PaySlipFilter>)Member(controller.GetSalariedEmployeeList(new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612, GetYearlyPayslip = true }, new StandardFilters { EmployeeStatus = "Current" }), "lstEmp");
+            var employees = (List<PaySlipFilter>)ScreenRequest.Json(controller.GetSalariedEmployeeList(new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612, GetYearlyPayslip = true }, new StandardFilters { EmployeeStatus = "Current" }), "lstEmp");
             var first = employees.Single(x => x.EmpTCode == "E0001");
             Assert.Equal(new[] { 0, 202612, 202612 }, new[] { first.MnthYr, first.FrmMnthYr, first.ToMnthYr });
             var filter = new FilterAndFields();
@@ -32,7 +27,7 @@ namespace AlreRex.Tests
             filter.ReportFilters.toMnth_year = 202612;
             var macros = new List<MacroTemplate> { new MacroTemplate { MacroName = "@@EmpCode", MacroField = "emp_t_code", MacroTabName = "EMPINFO" } };
 
-            var data = (Dictionary<string, List<MacroTemplate>>)Member(controller.GetSalarySlipData(macros, new List<PaySlipFilter> { first }, filter), "lstMacrowithEmp");
+            var data = (Dictionary<string, List<MacroTemplate>>)ScreenRequest.Json(controller.GetSalarySlipData(macros, new List<PaySlipFilter> { first }, filter), "lstMacrowithEmp");
 
             Assert.Equal("E0001", data["1|202612"].First(x => x.MacroName == "@@EmpCode").MacroValue);
         }
@@ -48,8 +43,8 @@ namespace AlreRex.Tests
             var generated = Assert.IsType<JsonResult>(controller.GenratePDFFileNew(new List<PaySlipFilter> { payslip }, false));
             var zipped = controller.GetListFileUploader(new List<PaySlipFilter> { payslip }, "YearlyTest");
 
-            Assert.True((bool)Member(generated, "isSuccess"), generated.Data.ToString());
-            Assert.True((bool)Member(zipped, "iszipFileCreated"), zipped.Data.ToString());
+            Assert.True((bool)ScreenRequest.Json(generated, "isSuccess"), generated.Data.ToString());
+            Assert.True((bool)ScreenRequest.Json(zipped, "iszipFileCreated"), zipped.Data.ToString());
             Assert.Contains("SpinePay_E0001_202612_202612.pdf", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(ScreenSession10.MapPath("~/Generated/Zip/YearlyTest.zip"))));
         }
 
@@ -65,9 +60,9 @@ namespace AlreRex.Tests
             var imported = Assert.IsType<JsonResult>(controller.ImportNote(new FileUploder { savedFileName = "notes.csv" }, "M"));
             var refused = Assert.IsType<JsonResult>(controller.ImportNote(new FileUploder { savedFileName = "unknown.csv" }, "M"));
 
-            Assert.Equal("Success", Member(imported, "status"));
-            Assert.Equal("Employee Code is incorrect at line no. 2.", Member(refused, "message"));
-            var employees = (List<PaySlipFilter>)Member(controller.GetSalariedEmployeeList(new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, new StandardFilters()), "lstEmp");
+            Assert.Equal("Success", ScreenRequest.Json(imported, "status"));
+            Assert.Equal("Employee Code is incorrect at line no. 2.", ScreenRequest.Json(refused, "message"));
+            var employees = (List<PaySlipFilter>)ScreenRequest.Json(controller.GetSalariedEmployeeList(new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, new StandardFilters()), "lstEmp");
             Assert.Equal("Bonus paid separately", employees.Single(x => x.EmpTCode == "E0001").objAtten1_Notes.Notes);
         }
 
@@ -84,7 +79,7 @@ namespace AlreRex.Tests
 
             var result = Assert.IsType<JsonResult>(controller.SaveJVJson(new StandardFilters { EmployeeStatus = "Current" }, new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, "WithEmp", "4", new System.DateTime(2026, 12, 31)));
 
-            Assert.True((bool)Member(result, "success"), (string)Member(result, "Msg"));
+            Assert.True((bool)ScreenRequest.Json(result, "success"), (string)ScreenRequest.Json(result, "Msg"));
             string json = File.ReadAllText(ScreenSession10.MapPath("~/Uploads/JV/JV_202612.JSON"));
             Assert.Contains("\"Grade\": \"Staff\"", json);
             Assert.Contains("\"Branch\": \"Head Office\"", json);

@@ -15,11 +15,6 @@ namespace AlreRex.Tests
     [Collection("db")]
     public class SalaryStructureScreenTests
     {
-        private static object Member(JsonResult result, string name)
-        {
-            return result.Data.GetType().GetProperty(name).GetValue(result.Data);
-        }
-
         /// <summary>The controller of a request to url as MVC makes it after routing (the constructor reads the query).</summary>
         private static T Routed<T>(string url, string action) where T : Controller, new()
         {
@@ -76,8 +71,8 @@ namespace AlreRex.Tests
         {
             var controller = Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple?type=p&makerCheckerType=R", "Index");
 
-            Assert.Equal("Reviewer Setup is not activated. Contact to your administrator.", Member((JsonResult)controller.CheckUserAuth("R"), "errMsg"));
-            Assert.Equal("", Member((JsonResult)controller.CheckUserAuth("C"), "errMsg"));
+            Assert.Equal("Reviewer Setup is not activated. Contact to your administrator.", ScreenRequest.Json((JsonResult)controller.CheckUserAuth("R"), "errMsg"));
+            Assert.Equal("", ScreenRequest.Json((JsonResult)controller.CheckUserAuth("C"), "errMsg"));
         }
 
         [Fact]
@@ -94,12 +89,12 @@ namespace AlreRex.Tests
             File.WriteAllText(Path.Combine(folder, "h4wrong.txt"), "Code\tBonus\nE0041\t100\n");
 
             var import = Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/Import?type=s&makerCheckerType=", "Import");
-            Assert.Equal("Success", Member((JsonResult)import.Import(new FarPoint.Mvc.Spread.FpSpread(), new FileUploder { savedFileName = "h4import.txt" }), "type"));
+            Assert.Equal("Success", ScreenRequest.Json((JsonResult)import.Import(new FarPoint.Mvc.Spread.FpSpread(), new FileUploder { savedFileName = "h4import.txt" }), "type"));
             var wrong = (JsonResult)import.Import(new FarPoint.Mvc.Spread.FpSpread(), new FileUploder { savedFileName = "h4wrong.txt" });
 
             Assert.Equal(26000.0, Basic("E0041"));
             Assert.Equal(21000.0, Basic("E0042"));
-            Assert.Equal("Column 'Bonus' is an invalid column. Please refer the name in given table.", Member(wrong, "content"));
+            Assert.Equal("Column 'Bonus' is an invalid column. Please refer the name in given table.", ScreenRequest.Json(wrong, "content"));
         }
 
         [Fact]
@@ -114,8 +109,8 @@ namespace AlreRex.Tests
             }
             var statement = new GenerateStatement { objStandardFilters = new StandardFilters { EmployeeStatus = "Current" } };
 
-            var rows = (List<Dictionary<string, object>>)Member((JsonResult)controller.PaymentReport(statement, new SingleSelection { Sngl_BatchFromMnthYear = 202612, Sngl_BatchToMnthYear = 202612 }, ""), "data");
-            var none = (List<Dictionary<string, object>>)Member((JsonResult)controller.PaymentReport(statement, new SingleSelection { Sngl_BatchFromMnthYear = 202611, Sngl_BatchToMnthYear = 202611 }, ""), "data");
+            var rows = (List<Dictionary<string, object>>)ScreenRequest.Json((JsonResult)controller.PaymentReport(statement, new SingleSelection { Sngl_BatchFromMnthYear = 202612, Sngl_BatchToMnthYear = 202612 }, ""), "data");
+            var none = (List<Dictionary<string, object>>)ScreenRequest.Json((JsonResult)controller.PaymentReport(statement, new SingleSelection { Sngl_BatchFromMnthYear = 202611, Sngl_BatchToMnthYear = 202611 }, ""), "data");
 
             Assert.Equal(new[] { "H4 part 1", "H4 part 2" }, rows.Where(r => ((string)r["BatchName"]).StartsWith("H4")).Select(r => (string)r["BatchName"]).OrderBy(x => x));
             Assert.All(rows, r => Assert.Equal("State Bank", r["BankName"]));
@@ -133,12 +128,12 @@ namespace AlreRex.Tests
             var month = new AlreRex.Areas.PaySalary.Models.PaySalaryBO { mnth_year = 202612, AdjustInMnth_Year = 202612 };
 
             month.objFileUploder = new FileUploder { savedFileName = "h4supp.txt" };
-            var rows = (List<DraroTro.BO.Salary.SuplementaryMultiple>)Member((JsonResult)controller.Import(month, false), "rows");
+            var rows = (List<DraroTro.BO.Salary.SuplementaryMultiple>)ScreenRequest.Json((JsonResult)controller.Import(month, false), "rows");
             month.objFileUploder = new FileUploder { savedFileName = "h4suppwrong.txt" };
             var wrong = (JsonResult)controller.Import(month, false);
 
             Assert.Equal(new[] { "E0041:HRA=500", "E0042:HRA=400" }, rows.Select(r => r.emp_t_code + ":" + r.lstSalaryColumn.Single().col_name + "=" + r.lstSalaryColumn.Single().col_amt));
-            Assert.Equal("No such employee code: 'E9999' exists, at line no.1.", Member(wrong, "message"));
+            Assert.Equal("No such employee code: 'E9999' exists, at line no.1.", ScreenRequest.Json(wrong, "message"));
         }
 
         [Fact]
@@ -148,24 +143,24 @@ namespace AlreRex.Tests
             var month = new AlreRex.Areas.PaySalary.Models.PaySalaryBO { mnth_year = 202612, AdjustInMnth_Year = 202612, DoNotRestrictPF = 1 };
             month.objStandardFilters.EmployeeID = "41";
             var loaded = (JsonResult)run.LoadAddEmployees(month.objStandardFilters, month, new List<string> { "a1" }, null, false, 1);
-            var batch = new DraroTro.BO.Salary.BatchMast { BatchCode = (string)Member(loaded, "BatchCode"), Remark = "H4", GU_BatchId = (string)Member(loaded, "batchId"),
-                FromDate = ((System.DateTime?)Member(loaded, "monthOfFrom")).Value, ToDate = ((System.DateTime?)Member(loaded, "monthOfTo")).Value,
+            var batch = new DraroTro.BO.Salary.BatchMast { BatchCode = (string)ScreenRequest.Json(loaded, "BatchCode"), Remark = "H4", GU_BatchId = (string)ScreenRequest.Json(loaded, "batchId"),
+                FromDate = ((System.DateTime?)ScreenRequest.Json(loaded, "monthOfFrom")).Value, ToDate = ((System.DateTime?)ScreenRequest.Json(loaded, "monthOfTo")).Value,
                 lstBatchTrans = new List<DraroTro.BO.Salary.BatchTrans> { new DraroTro.BO.Salary.BatchTrans { mnth_year = 202612, objEmployee = new Employee { emp_code = 41 } } } };
             var rows = new List<DraroTro.BO.Salary.SuplementaryMultiple> { new DraroTro.BO.Salary.SuplementaryMultiple { emp_code = 41, emp_t_code = "E0041",
                 lstSalaryColumn = new List<DraroTro.BO.Salary.SalaryColumn> { new DraroTro.BO.Salary.SalaryColumn { col_code = "a1", col_name = "HRA", col_amt = 700 } } } };
             Routed<SupplementaryController>("/PaySalary/Supplementary/Save", "Save").Save(new FarPoint.Mvc.Spread.FpSpread(), month, rows, batch);
             var helpers = Routed<SupplementaryController>("/PaySalary/Supplementary/GetForMonthYr", "GetForMonthYr");
 
-            var adjustIn = (SelectList)Member(helpers.GetAdjustInMonthYr(202612), "AdjustInMonthList");
+            var adjustIn = (SelectList)ScreenRequest.Json(helpers.GetAdjustInMonthYr(202612), "AdjustInMonthList");
             var forMonths = helpers.GetForMonthYr(202612);
             var delete = Routed<SupplementaryController>("/PaySalary/Supplementary/LoadDeleteEmployees", "LoadDeleteEmployees");
-            var saved = (List<DraroTro.BO.Salary.SalaryStructure>)Member((JsonResult)delete.LoadDeleteEmployees(new StandardFilters(), month, false), "rows");
+            var saved = (List<DraroTro.BO.Salary.SalaryStructure>)ScreenRequest.Json((JsonResult)delete.LoadDeleteEmployees(new StandardFilters(), month, false), "rows");
             delete.Delete(saved.Where(x => x.objEmployee.emp_code == 41).Select(x => new DraroTro.BO.Salary.ListView.SalaryDaysListView { emp_code = 41, emp_t_code = "E0041",
                 objBatchMast = new DraroTro.BO.Salary.BatchMast { mnth_year = x.mnth_year, Batchid = x.objBatch.Batchid } }).ToList(), 202612, "A");
 
             Assert.Equal(new[] { "202612" }, adjustIn.Select(x => x.Value));
-            Assert.Equal(202612, Member(forMonths, "min"));
-            Assert.Equal(202612, Member(forMonths, "max"));
+            Assert.Equal(202612, ScreenRequest.Json(forMonths, "min"));
+            Assert.Equal(202612, ScreenRequest.Json(forMonths, "max"));
         }
     }
 }
