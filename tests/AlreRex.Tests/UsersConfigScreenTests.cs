@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -11,15 +12,23 @@ using AlreRex.Areas.Home.Controllers;
 using AlreRex.Areas.Menu.Controllers;
 using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
+using SpinePayCommon.BO.Helpers;
 using SylaTec;
 using Xunit;
 
 namespace AlreRex.Tests
 {
-    /// <summary>The Users screen's password change and the Masters, Reports and Password policy settings, with the licence refused.</summary>
+    /// <summary>The Users screen's password change, the Masters, Reports and Password policy settings, with the licence refused, and the SMTP page.</summary>
     [Collection("db")]
-    public class UsersConfigScreenTests
+    public class UsersConfigScreenTests : IClassFixture<ServicesFixture>
     {
+        private readonly ServicesFixture services;
+
+        public UsersConfigScreenTests(ServicesFixture services)
+        {
+            this.services = services;
+        }
+
         private static SpineUserIdentity Identity()
         {
             return Validate.Decrypt_Deserialize_Object<SpineUserIdentity>(HttpContext.Current.Session["SpineUserIdentity" + HttpContext.Current.Session.SessionID]);
@@ -132,6 +141,30 @@ namespace AlreRex.Tests
 
             login.ControllerContext = new ControllerContext(new HttpContextWrapper(WebRequest.New()), new RouteData(), login);
             Assert.Equal("Dashboard", Assert.IsType<RedirectToRouteResult>(login.Index(StandIn.CompanyCode, "firstlog", "second123")).RouteValues["controller"]);
+        }
+
+        [Fact]
+        public async Task TheSmtpPageSendsATestMailFromThePostedSenderThroughThePostedServer()
+        {
+            ScreenSession10.SignedIn("/AppSettings/Config/CheckSMTP");
+            var controller = ScreenSession10.Controller<ConfigController>("AppSettings", "CheckSMTP");
+
+            var answer = await controller.CheckSMTP(new SMTPSettings { Host = "127.0.0.1", Port = 12525, UserName = "mailer", Password = "secret", FromAddress = "hr.desk@payroll.test" });
+
+            Assert.Equal(true, ScreenRequest.Json(answer, "IsValidate"));
+            Assert.Contains("Subject: Test Mail", Assert.Single(services.Mails(), m => m.Contains("X-Envelope-From: hr.desk@payroll.test")));
+        }
+
+        [Fact]
+        public void TheSmtpPageRefusesAMalformedSenderAndSavesNothing()
+        {
+            ScreenSession10.SignedIn("/AppSettings/Config/Smtp");
+            var controller = ScreenSession10.Controller<ConfigController>("AppSettings", "Smtp");
+
+            controller.Smtp(new SMTPSettings { Host = "127.0.0.1", Port = 12525, UserName = "payroll", FromAddress = "not-an-email" });
+
+            Assert.Equal("From Address is not valid", ((List<AlreRex.Models.ToastMessage>)controller.TempData["Toasts"])[0].Message);
+            Assert.NotEqual("not-an-email", ((SMTPSettings)Assert.IsType<ViewResult>(controller.Smtp()).Model).FromAddress);
         }
     }
 }

@@ -104,7 +104,7 @@ namespace AlreRex.Areas.AppSettings.Controllers
             mailSettings.Smtp.Network.Password = new_Password;
             mailSettings.Smtp.Network.EnableSsl = objSMTPSettings.EnableSsl;
 
-            if (Validate.InputString(objSMTPSettings.FromAddress, ref result, true, false, false, 0, General.ValidateEmailPatter() == "Y", false))
+            if (Validate.InputString(objSMTPSettings.FromAddress, ref result, true, false, false, 0, General.ValidateEmailPatter() == "Y" ? false : true, false))
             {
 
                 if (config.AppSettings.Settings["FromAddress"] != null)

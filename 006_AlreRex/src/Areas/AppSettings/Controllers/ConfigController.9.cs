@@ -9,6 +9,7 @@ using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
 using SpinePayCommon.BO.Helpers;
 using System.Threading.Tasks;
+using AlreRex.Models;
 
 namespace AlreRex.Areas.AppSettings.Controllers
 {
@@ -32,7 +33,10 @@ namespace AlreRex.Areas.AppSettings.Controllers
         public static Dictionary<string, string> DicAppSetup = new Dictionary<string, string>();
 
 
-        async Task<ActionResult> CheckSMTP(SpinePayCommon.BO.Helpers.SMTPSettings objSMTPSettings)
+        [MenuAccessFilter(UserAction.Add, 1)]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        public async Task<ActionResult> CheckSMTP(SpinePayCommon.BO.Helpers.SMTPSettings objSMTPSettings)
         {
             bool IsValidate = false;
             string Val = string.Empty;
