@@ -19,7 +19,7 @@ namespace AlreRex
 
         protected void Application_Start()
         {
-            // Web.config's appSettings join App_Data/Configs/AppConfig.xml, which AppSettings -> API
+            // Web.config's appSettings are kept in App_Data/Configs/AppConfig.xml, which AppSettings -> API
             // configuration writes: read them again when it changes.
             appConfigWatcher = new FileSystemWatcher(Server.MapPath("~/App_Data/Configs"), "AppConfig.xml");
             appConfigWatcher.Changed += (s, e) => ReadConfigAgain();
