@@ -22,18 +22,25 @@ namespace AlreRex
             // Web.config's appSettings are kept in App_Data/Configs/AppConfig.xml, which AppSettings -> API
             // configuration writes: read them again when it changes.
             appConfigWatcher = new FileSystemWatcher(Server.MapPath("~/App_Data/Configs"), "AppConfig.xml");
-            appConfigWatcher.Changed += (s, e) => ReadConfigAgain();
+            appConfigWatcher.Changed += (s, e) => ReadConfigAgain("configurations", "sectionCache");
             appConfigWatcher.EnableRaisingEvents = true;
             AreaRegistration.RegisterAllAreas();
             RegisterGlobalFilters(GlobalFilters.Filters);
             RegisterRoutes(RouteTable.Routes);
         }
 
+        /// <summary>Mono hands every OpenWebConfiguration("~") the one configuration object it keeps, so a save
+        /// that its own check refuses (AppSettings -> SMTP) would leave its values there: each request opens its own.</summary>
+        protected void Application_BeginRequest()
+        {
+            ReadConfigAgain("configurations");
+        }
+
         /// <summary>Mono's WebConfigurationManager keeps what it has read (ConfigurationManager.RefreshSection
         /// does not reach it): dropping it makes the next read take the files again.</summary>
-        static void ReadConfigAgain()
+        static void ReadConfigAgain(params string[] caches)
         {
-            foreach (string name in new[] { "configurations", "sectionCache" })
+            foreach (string name in caches)
             {
                 object cache = typeof(WebConfigurationManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
                 cache?.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(cache, null);
