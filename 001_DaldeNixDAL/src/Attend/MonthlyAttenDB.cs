@@ -414,6 +414,7 @@ namespace DaldeNix.DAL.Attend
                 // Binding order must follow the WHERE clause: mnth_year, then emp_code.
                 mCmd1.Parameters.Add("@mnth_year", OleDbType.Integer).Value = mnth_year;
                 mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
+                obj = null;
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
                 if (dr != null)
                 {
@@ -1027,9 +1028,10 @@ namespace DaldeNix.DAL.Attend
                     objDB.RollbackTrans(true);
                     return 0;
                 }
-                // The insert happens only when srno is 0. A non-zero srno takes the update branch,
-                // which targets a row that the delete above may already have removed. When the
-                // update affects 0 rows, the whole replacement is rolled back and 0 is returned.
+                // srno is set to 0 so the save inserts the replacement row after the delete above.
+                // When the insert affects 0 rows, the whole replacement is rolled back and 0 is
+                // returned.
+                ObjMonthlyAtten.srno = 0;
                 i = SaveMonthlyAttendance(ObjMonthlyAtten, ref mCmd1);
                 
                 // Only a positive affected-row count commits. A result of 0 or -1 from the save
@@ -1076,13 +1078,14 @@ namespace DaldeNix.DAL.Attend
 
                 // The table name comes from SpinePayFilters.Attendence_Summary and is joined into
                 // the text, because SQL parameters cannot stand in for a table name. The WHERE
-                // keyword is added before it is known whether any condition follows.
+                // keyword is followed by 1 = 1, so each condition below starts with AND.
                 sb.Append(" select emp_t_code as emp_t_code,mnth_year as mnth_year,day_present as day_present,day_absent as day_absent, leave_wo_pay as leave_wo_pay, cas_leave as cas_leave, sk_leave as sk_leave, priv_leave as priv_leave,   compen_leave_enjoy as compen_leave_enjoy, compen_leave_accrued as compen_leave_accrued, OthLeave as OthLeave, wkly_off, paid_holiday, Wkly_Off_paid as Wkly_Off_paid,  Paid_Holiday_Paid as Paid_Holiday_Paid, Extra_Off as Extra_Off, TotHrs as TotHrs, LateHrs as LateHrs,  EarlyHrs as EarlyHrs, ExtraHrs as ExtraHrs, ot_hours, LateMark as LateMark,   WklyOffHrs, EffectiveHrsShift as EffectiveHrsShift, EffectiveHrsOT as EffectiveHrsOT,  CompMinHrs as CompMinHrs, LatemarkIn as LatemarkIn, LatemarkOut as LatemarkOut, L1 as L1, L2 as L2,  L3 as L3, L4 as L4, L5 as L5 from dbo." + SpinePayFilters.Attendence_Summary + " WHERE  ");
       
+                sb.Append(" 1 = 1 ");
                 // A month of 0 or less adds no month condition.
                 if (mnth_year > 0)
                 {
-                    sb.Append(" mnth_year = @mnth_year ");
+                    sb.Append(" AND mnth_year = @mnth_year ");
                     Cmd.Parameters.Add("@mnth_year", SqlDbType.Int).Value = mnth_year;
                 }
                 if (!string.IsNullOrWhiteSpace(lstEmp_codes))
