@@ -546,7 +546,7 @@ namespace DaldeNix.DAL.BankAPI
 
                         if (result > 0)
                         {
-                            if (item.STATUS.ToUpper() == "SUCCESS" || item.STATUS.ToUpper() == "PENDING FOR PROCESSING" || item.STATUS.ToUpper() == "PENDING FOR APPROVAL" || item.STATUS.ToUpper() == "PENDING" || item.STATUS.ToUpper() == "DUPLICATE" || item.STATUS.ToUpper() == "PROCESSING")
+                            if (item.STATUS != null && (item.STATUS.ToUpper() == "SUCCESS" || item.STATUS.ToUpper() == "PENDING FOR PROCESSING" || item.STATUS.ToUpper() == "PENDING FOR APPROVAL" || item.STATUS.ToUpper() == "PENDING" || item.STATUS.ToUpper() == "DUPLICATE" || item.STATUS.ToUpper() == "PROCESSING"))
                             {
                                 successcount = successcount + 1;
                             }
@@ -666,7 +666,7 @@ namespace DaldeNix.DAL.BankAPI
                 mCmd1.Parameters.Clear();
 
                 sb.Append(" SELECT  ");
-                sb.Append($" SUBSTRING(MAX(BATCHCODE), {startIndex}, {digitlen})  as BatchCode ");
+                sb.Append($" MAX(TRY_CAST(SUBSTRING(BATCHCODE, {startIndex}, {digitlen}) AS INT))  as BatchCode ");
                 sb.Append(" FROM BANKAPI_BATCH_IC ");
                 sb.Append(" WHERE 1=1 ");
                 if (Mnth_year > 0)
