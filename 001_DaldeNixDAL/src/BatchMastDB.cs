@@ -716,6 +716,11 @@ namespace DaldeNix.DAL
                     sb.Append(", FromDate = ?, ToDate = ? ");
                     sb.Append(" Where Batchid = ?  ");
                     mCmd1.Parameters.Clear();
+
+                    if (objDbTrans != null)
+                    {
+                        objDB = objDbTrans;
+                    }
                 }
 
                 mCmd1.CommandText = sb.ToString();
@@ -1043,7 +1048,7 @@ namespace DaldeNix.DAL
                 //UAE
                 if (SpinePayFilters.UAE_Version && !String.IsNullOrEmpty(objBatchMast.objStandardFilters.SponsorID))
                 {
-                    sb.Append(" AND  empinfo_int.SponsorId_UAE IN (" + objBatchMast.objStandardFilters.SponsorID + ")  ");
+                    sb.Append(" AND  empinfo_int.SponsorId_UAE IN (" + ToIdList(objBatchMast.objStandardFilters.SponsorID) + ")  ");
                 }
                 //End
 
