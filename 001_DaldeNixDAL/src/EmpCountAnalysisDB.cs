@@ -686,7 +686,7 @@ namespace DaldeNix.DAL
                 mCmd1.Parameters.Add("@month_year_PR1", OleDbType.Integer).Value = month_year;
 
                 mCmd1.Parameters.Add("@to_date_NP1", OleDbType.Date).Value = last_date;
-                mCmd1.Parameters.Add("@to_date2_NP1", OleDbType.Date).Value = last_date;
+                mCmd1.Parameters.Add("@to_date2_NP1", OleDbType.Date).Value = start_date;
                 mCmd1.Parameters.Add("@month_year_NP1", OleDbType.Integer).Value = month_year;
 
                 mCmd1.Parameters.Add("@to_date2_FNF", OleDbType.Date).Value = last_date;
