@@ -107,7 +107,7 @@ namespace DaldeNix.DAL
                 }
                 else
                 {
-                    DeleteSlabDetails(obj.SlabID);
+                    if (DeleteSlabDetails(obj.SlabID) < 0) throw new Exception("Can not delete slab details.");
 
                 }
 
@@ -315,7 +315,7 @@ namespace DaldeNix.DAL
                 objDB.BeginTrans();
                 foreach (int SlabId in slabIds)
                 {
-                    DeleteSlabDetails(SlabId);
+                    if (DeleteSlabDetails(SlabId) < 0) throw new Exception("Can not delete slab details.");
                 }
 
                 objDB.CommitTrans(true);
