@@ -93,23 +93,23 @@ namespace DaldeNix.DAL
                 }
                 else if (groupBy == "division")
                 {
-                    sb.Append(" ,DivisionMaster.DivisionName GroupBy");
-                    fromTables = " LEFT JOIN DivisionMaster ON empinfo.DivisionId = DivisionMaster.DivisionId ";
+                    sb.Append(" ,GrpDivision.DivisionName GroupBy");
+                    fromTables = " LEFT JOIN DivisionMaster GrpDivision ON empinfo.DivisionId = GrpDivision.DivisionId ";
                 }
                 else if (groupBy == "unit")
                 {
-                    sb.Append(" ,EmpUnit.UnitName GroupBy");
-                    fromTables = " LEFT JOIN EmpUnit ON empinfo.UnitId = EmpUnit.UnitId ";
+                    sb.Append(" ,GrpUnit.UnitName GroupBy");
+                    fromTables = " LEFT JOIN EmpUnit GrpUnit ON empinfo.UnitId = GrpUnit.UnitId ";
                 }
                 else if (groupBy == "group")
                 {
-                    sb.Append(" ,EmpGroup.GroupName GroupBy");
-                    fromTables = " LEFT JOIN EmpGroup ON empinfo.GroupId = EmpGroup.GroupId ";
+                    sb.Append(" ,GrpGroup.GroupName GroupBy");
+                    fromTables = " LEFT JOIN EmpGroup GrpGroup ON empinfo.GroupId = GrpGroup.GroupId ";
                 }
                 else if (groupBy == "category")
                 {
-                    sb.Append(" ,EmpCategory.CategoryName GroupBy");
-                    fromTables = " LEFT JOIN EmpCategory ON empinfo.CategoryId = EmpCategory.CategoryId ";
+                    sb.Append(" ,GrpCategory.CategoryName GroupBy");
+                    fromTables = " LEFT JOIN EmpCategory GrpCategory ON empinfo.CategoryId = GrpCategory.CategoryId ";
                 }
                 else if (groupBy == "bank")
                 {
@@ -121,8 +121,8 @@ namespace DaldeNix.DAL
                     sb.Append(" ,StateMast.State_name GroupBy");
                     // State is reached through the employee's branch, and the inner joins drop
                     // employees with no branch or state.
-                    fromTables = " INNER JOIN empbranch ON empinfo.BranchId = empbranch.BranchId ";
-                    fromTables += " INNER JOIN StateMast ON StateMast.State_Id = empbranch.State_Id ";
+                    fromTables = " INNER JOIN empbranch GrpBranch ON empinfo.BranchId = GrpBranch.BranchId ";
+                    fromTables += " INNER JOIN StateMast ON StateMast.State_Id = GrpBranch.State_Id ";
                 }
                 else if (groupBy == "salaryMonth")
                 {
@@ -554,7 +554,7 @@ namespace DaldeNix.DAL
             {
                 Type objType = Type.GetType(MYNAMESPACE);
                 BelvaVik.ExceptionLog("Cannot fetch record of Proportinate Master.", ex, objType, BelvaVik.BelvaVikType.Business);
-                return false;
+                throw;
             }
             finally
             {
