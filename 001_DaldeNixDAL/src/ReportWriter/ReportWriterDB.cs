@@ -911,7 +911,7 @@ namespace DaldeNix.DAL.ReportWriter
                         obj.ExtraFilterCondition.FilterCondition.ToLower().Contains("varsal.") ||
                         obj.ExtraFilterCondition.FilterCondition.ToLower().Contains("dayssal.")))
                     {
-                        var splitcondition = obj.ExtraFilterCondition.FilterCondition.ToLower().Split(new[] { "and", "or" }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                        var splitcondition = System.Text.RegularExpressions.Regex.Split(obj.ExtraFilterCondition.FilterCondition.ToLower(), @"\band\b|\bor\b").Where(s => s.Length > 0).ToList();
                         var strsplitcondition = obj.ExtraFilterCondition.FilterCondition.ToLower().Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
                         foreach (var item in strsplitcondition)
@@ -931,7 +931,7 @@ namespace DaldeNix.DAL.ReportWriter
                             else if ((str.ToLower().Contains("allowsal.") ||
                             str.ToLower().Contains("dedsal.") ||
                             str.ToLower().Contains("varsal.") ||
-                             obj.ExtraFilterCondition.FilterCondition.ToLower().Contains("dayssal.")) && !str.ToLower().Contains("cnt^"))
+                             str.ToLower().Contains("dayssal.")) && !str.ToLower().Contains("cnt^"))
                             {
                                 useOrClause = true;
 
@@ -948,7 +948,7 @@ namespace DaldeNix.DAL.ReportWriter
                             else if ((str.ToLower().Contains("allowsal.") ||
                             str.ToLower().Contains("dedsal.") ||
                             str.ToLower().Contains("varsal.") ||
-                            obj.ExtraFilterCondition.FilterCondition.ToLower().Contains("dayssal."))
+                            str.ToLower().Contains("dayssal."))
                             && str.ToLower().Contains("cnt^"))
                             {
                                 useOrClause = true;
