@@ -66,11 +66,12 @@ namespace DaldeNix.DAL
                     {
                         sb.Append(", ");
                     }
-                    // The parameter type is chosen from the runtime type of the value. Only
-                    // string, double and int values get a parameter.
+                    // The parameter type is chosen from the runtime type of the value. String,
+                    // double and int values get an explicit type; any other value is added as is.
                     if (kp.Value.GetType() == typeof(string)) mCmd1.Parameters.Add("@" + kp.Key, OleDbType.VarChar).Value = kp.Value;
                     else if (kp.Value.GetType() == typeof(double)) mCmd1.Parameters.Add("@" + kp.Key, OleDbType.Double).Value = kp.Value;
                     else if (kp.Value.GetType() == typeof(int)) mCmd1.Parameters.Add("@" + kp.Key, OleDbType.Integer).Value = kp.Value;
+                    else mCmd1.Parameters.AddWithValue("@" + kp.Key, kp.Value);
                     ctr += 1;
                 }
 
