@@ -339,6 +339,8 @@ namespace DaldeNix.DAL
                         // check Usage of Columns in standard reimbusement
                         if (Convert.ToInt32(Conversion.Val(Convert.ToString(dr[RecordCount]))) > 0)
                             return -2;
+                        else
+                            dr.Close();
                     }
                 }
 
