@@ -543,8 +543,8 @@ namespace DaldeNix.DAL
                             {
                                 obj.ActiveEmpCount = GetEmpCountByProcessStartDate(obj);
                                 obj.ProcessedEmpCount = GetProcessedEmpCountForMonth(obj);
-                                // Example: 40 active and 25 processed give 15 pending.
-                                obj.PendingEmpCount = obj.ActiveEmpCount - obj.ProcessedEmpCount;
+                                // The active count already excludes processed employees, so it is the pending count.
+                                obj.PendingEmpCount = obj.ActiveEmpCount;
                             }
 
                             lstobj.Add(obj);
