@@ -922,6 +922,7 @@ namespace DaldeNix.DAL
                             {
                                 if(Convert.ToInt32(dr["IsAuthorized"]) == 1)
                                 {
+                                    dr.Close();
                                     return true;
                                 }                                
                             }
