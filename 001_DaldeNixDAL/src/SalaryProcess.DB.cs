@@ -710,7 +710,7 @@ namespace DaldeNix.DAL
 
                                                     if (lstLoanBasket != null && lstLoanBasket?.Count > 0)
                                                     {
-                                                        List<DraroTro.BO.Loan.LoanTransaction> lstLoanTransTemp = lstLoanBasket?.Where(ltb => ltb.EntryType != "S" && ltb.objEmployee.emp_code == emp_code).ToList();
+                                                        List<DraroTro.BO.Loan.LoanTransaction> lstLoanTransTemp = lstLoanBasket?.Where(ltb => ltb.objEmployee.emp_code == emp_code).ToList();
 
                                                         // Each loan basket entry for this employee whose
                                                         // deduction column was reduced has its transaction
@@ -796,7 +796,7 @@ namespace DaldeNix.DAL
                                             // Net salary and net paid are rounded again because
                                             // the deduction changes above altered the slips.
                                             keeptracks["in rounding off net salary"] = false;
-                                            if (UpdateNetSalary(objSalaryMonth.mnth_year, 0, RoundNetSalary, objDB, "ATTEN", "", 0) < 0)
+                                            if (UpdateNetSalary(objSalaryMonth.mnth_year, 0, RoundNetSalary, objDB, "ATTEN", "", batchId) < 0)
                                             {
                                                 string key = keeptracks.FirstOrDefault(c1 => c1.Value == false).Key;
                                                 ErrorMsg = "Failed " + key + " for all employees.";
@@ -808,13 +808,14 @@ namespace DaldeNix.DAL
                                             dt = null;
                                             keeptracks["in rounding off net paid"] = false;
                                             str.Clear();
-                                            str.Append(" SELECT distinct gradeid from atten where mnth_year = ?  ");
+                                            str.Append(" SELECT distinct gradeid from atten where mnth_year = ? AND batchId = ? ");
                                             mCmd1.Parameters.Clear();
                                             mCmd1.Parameters.Add("@mnth_year", OleDbType.Integer).Value = objSalaryMonth.mnth_year;
+                                            mCmd1.Parameters.Add("@batchId", OleDbType.Integer).Value = batchId;
                                             dt = objDB.TransDataSet(str.ToString(), mCmd1.Parameters).Tables[0];
                                             foreach (DataRow dr in dt.Rows)
                                             {
-                                                if (UpdateNetPaid(objSalaryMonth.mnth_year, 0, Convert.ToInt32(dr["gradeid"]), RoundNetSalary, objDB, "ATTEN", "", 0, leaveAE) < 0)
+                                                if (UpdateNetPaid(objSalaryMonth.mnth_year, 0, Convert.ToInt32(dr["gradeid"]), RoundNetSalary, objDB, "ATTEN", "", batchId, leaveAE) < 0)
                                                 {
                                                     string key = keeptracks.FirstOrDefault(c1 => c1.Value == false).Key;
                                                     ErrorMsg = "Failed " + key + " for all employees.";
