@@ -694,7 +694,7 @@ namespace DaldeNix.DAL
                             // June gives 4. This runs after P19, so someone who both joined and
                             // left gets their hr_rate reset to the join gap only.
                             sb.Append(" set hr_rate= CONVERT(integer,(b.do_join - ?)) ");
-                            if (DefaultDaysZero) { sb.Append(" , day_absent = day_absent - CONVERT(integer,(b.do_join - ?)) "); }
+                            if (DefaultDaysZero) { sb.Append(" , day_absent = day_absent - CASE WHEN b.do_resign >= ? And b.do_resign < ? THEN 0 ELSE CONVERT(integer,(b.do_join - ?)) END "); }
                             sb.Append("  from Atten_Basket a, empinfo b  ");
                             sb.Append("  where b.emp_code = a.emp_code and ( netpaid = 0 or netpaid is null)  and  ");
                             sb.Append("  b.do_join > ? And b.do_join <= ?  ");
@@ -705,6 +705,8 @@ namespace DaldeNix.DAL
                             mCmd1.Parameters.Add("@do_join1", OleDbType.DBDate).Value = objSalaryMonth.DtFrom1;
                             if (DefaultDaysZero)
                             {
+                                mCmd1.Parameters.Add("@do_resign_1", OleDbType.DBDate).Value = objSalaryMonth.DtFrom1;
+                                mCmd1.Parameters.Add("@do_resign_2", OleDbType.DBDate).Value = objSalaryMonth.DtTo1;
                                 mCmd1.Parameters.Add("@do_join_1", OleDbType.DBDate).Value = objSalaryMonth.DtFrom1;
                             }
                             mCmd1.Parameters.Add("@do_join2", OleDbType.DBDate).Value = objSalaryMonth.DtFrom1;
@@ -721,7 +723,7 @@ namespace DaldeNix.DAL
                             // already set the join gap, the result is join gap plus exit gap
                             // again. Left 20 June in a 30-day month adds 10.
                             sb.Append(" set hr_rate= hr_rate + CONVERT(integer,(? - b.do_resign)) ");
-                            if (DefaultDaysZero) { sb.Append(" , day_absent = day_absent - CONVERT(integer,(? - b.do_resign)) "); }
+                            if (DefaultDaysZero) { sb.Append(" , day_absent = day_absent - CASE WHEN b.do_join > ? And b.do_join <= ? THEN 0 ELSE CONVERT(integer,(? - b.do_resign)) END "); }
                             sb.Append("  from Atten_Basket a, empinfo b  ");
                             sb.Append("  where b.emp_code = a.emp_code and ( netpaid = 0 or netpaid is null)  and  ");
                             sb.Append("  b.do_resign >= ? And b.do_resign < ? ");
@@ -732,6 +734,8 @@ namespace DaldeNix.DAL
                             mCmd1.Parameters.Add("@do_resign1", OleDbType.DBDate).Value = objSalaryMonth.DtTo1;
                             if (DefaultDaysZero)
                             {
+                                mCmd1.Parameters.Add("@do_join_1", OleDbType.DBDate).Value = objSalaryMonth.DtFrom1;
+                                mCmd1.Parameters.Add("@do_join_2", OleDbType.DBDate).Value = objSalaryMonth.DtTo1;
                                 mCmd1.Parameters.Add("@do_resign_1", OleDbType.DBDate).Value = objSalaryMonth.DtTo1;
                             }
                             mCmd1.Parameters.Add("@do_resign2", OleDbType.DBDate).Value = objSalaryMonth.DtFrom1;
