@@ -208,6 +208,7 @@ namespace DaldeNix.DAL
                 foreach (DataRow dr in dt.Rows)
                 {
                     strBuilder.Clear();
+                    AmtPension = 0; acAdminChg = 0; acEdli21 = 0; cEdli22 = 0; amtPfCont = 0; acPfCont = 0;
                     if (ForBatch == 0)
                     {
                         strBuilder.Append("UPDATE ATTEN SET ");
