@@ -195,6 +195,7 @@ namespace DaldeNix.DAL
                 double dblPFSalAmt = 0, dblPFContriAmt = 0, dbladCurAdminChg = 0, dblAdminChg = 0;
                 foreach (DataRow dr in dt.Rows) {
                     sbSQL.Clear();
+                    dblPensionCont = 0; dblEdli21AppAmt = 0; dblEdli22AppAmt = 0;
                     if (ForBatch == 0) {
                         sbSQL.Append("UPDATE ATTEN SET ");
                     }
@@ -248,6 +249,9 @@ namespace DaldeNix.DAL
                             // 1249.5 before rounding.
                             dblPensionCont = QuameTia.RoundOff(dblPensionSalary * 8.33 / 100, strIntlValue);
                         }
+                        else {
+                            dblPensionCont = 0;
+                        }
 
                         //Calculation of Pension Salary
                         dblPensionSalary = QuameTia.RoundOff(dblPensionSalary, strIntlValue);
@@ -258,14 +262,14 @@ namespace DaldeNix.DAL
                         if (Val(dr["s" + Edli21Code] + "") > 0) {
                             // EDLI scales in proportion to the fixed cap. For example, 7500 of a
                             // 15000 ceiling gives 57 × 0.5 = 28.5. A ceiling of zero from the
-                            // employee's structure would divide by zero here.
-                            dblEdli21AppAmt = dblPensionSalary * maxEdli21Amt / maxPensionSalAmt;
+                            // employee's structure gives zero here.
+                            dblEdli21AppAmt = maxPensionSalAmt != 0 ? dblPensionSalary * maxEdli21Amt / maxPensionSalAmt : 0;
                             dblEdli21AppAmt = QuameTia.RoundOff(dblEdli21AppAmt, strIntlValue);
                         }
 
                         //Calculation of EDLI Admin Charges
                         if (Val(dr["s" + Edli22Code] + "") > 0) {
-                            dblEdli22AppAmt = dblPensionSalary * maxEdli22Amt / maxPensionSalAmt;
+                            dblEdli22AppAmt = maxPensionSalAmt != 0 ? dblPensionSalary * maxEdli22Amt / maxPensionSalAmt : 0;
                             dblEdli22AppAmt = QuameTia.RoundOff(dblEdli22AppAmt, strIntlValue);
                         }
 
@@ -288,8 +292,7 @@ namespace DaldeNix.DAL
                     }
 
                     // This repeats the age cutoff so that the PF contribution calculated below
-                    // also sees zero pension when IsPensionChange was false. dblPensionCont
-                    // otherwise carries over from the previous employee.
+                    // also sees zero pension when IsPensionChange was false.
                     if (dblDaysbetween > 58) {
                         dblPensionSalary = 0;
                         dblPensionCont = 0;
@@ -325,13 +328,19 @@ namespace DaldeNix.DAL
                                     dblPFAppAmt = dblPFAppAmt - QuameTia.RoundOff((dblPFAppAmt + (Val(dr["s" + PFCode] + "") - Val(dr["cur" + PFCode] + ""))) - dblPFAppAmt_My, strIntlValue);
                                 }
                             }
+                            else {
+                                dblPFAppAmt = 0;
+                            }
 
                             //Calculation of PF Contribution
                             if (Val(dr["s" + PfContCode] + "") > 0) {
                                 // The employer PF share is the remainder after the pension
-                                // contribution. This and the admin charge keep their earlier
-                                // values for employees where the related sum is zero.
+                                // contribution. This and the admin charge are zero for
+                                // employees where the related sum is zero.
                                 dblPFContriAmt = dblPFAppAmt - dblPensionCont;
+                            }
+                            else {
+                                dblPFContriAmt = 0;
                             }
 
                             //Calculation of Admin Charges
@@ -339,6 +348,9 @@ namespace DaldeNix.DAL
                                 // Admin charge is 0.5 percent of the restricted salary, for
                                 // example 15000 gives 75.
                                 dblAdminChg = QuameTia.RoundOff(dblRestrictedPFSalary * 0.5 / 100, strIntlValue);
+                            }
+                            else {
+                                dblAdminChg = 0;
                             }
 
                             dblPFSalAmt = dblRestrictedPFSalary;
