@@ -61,12 +61,20 @@ namespace DaldeNix.DAL
             {
                 sb.Append(" wkly_off + paid_holiday ");
             }
+            else
+            {
+                sb.Append(" 0 ");
+            }
             sb.Append(" )) * ");
             sb.Append(YearlyLeave);
             sb.Append(" / (tot_day - (");
             if (WeeklyOffFlag == 0)
             {
                 sb.Append("wkly_off + paid_holiday");
+            }
+            else
+            {
+                sb.Append(" 0 ");
             }
             // LeaveRoundOff sets the number of decimal places passed to ROUND.
             sb.Append(string.Format(" )),{0})  From Atten_Basket a,leave_mast b ,leave_info c, empinfo d ", LeaveRoundOff));
@@ -83,6 +91,10 @@ namespace DaldeNix.DAL
             if (WeeklyOffFlag == 0)
             {
                 sb.Append(" wkly_off + paid_holiday ");
+            }
+            else
+            {
+                sb.Append(" 0 ");
             }
             // Rows with no working days are excluded, so the division above never divides by zero.
             sb.Append(" )) > 0 ");
