@@ -333,6 +333,7 @@ namespace DaldeNix.DAL
                     List<MacroMaster> lstBalMacroMaster = lstPayslipMacroMaster.Where(x => x.TabName == null && x.FieldName != null && Convert.ToString(x.FieldName ?? "").ToLower().StartsWith("bal")).ToList();
                     List<MacroMaster> lstMacroMasterDaysSal = null;
                     List<ReimbursementMaster> lstReimbursementbefore = null;
+                    HashSet<string> lstReimGrades = new HashSet<string>();
 
                     blnMacroDaysSal = lstPayslipMacroMaster.Any(x => x.TabName != null && x.TabName.ToUpper() == "DAYSSAL");
                     if (blnMacroDaysSal)
@@ -544,9 +545,8 @@ namespace DaldeNix.DAL
                                     lstPageFields = dicColumnMast_Grade[Convert.ToString(GradeId)];
 
                                     // Reimbursement columns are added only for ordinary monthly
-                                    // slips. lstReimbursementbefore is overwritten for each grade,
-                                    // so the later reimbursement check sees the list of the last
-                                    // grade loaded.
+                                    // slips. Grades that have reimbursement heads are recorded, so
+                                    // the later reimbursement check looks at the row's own grade.
                                     if ((blnMacroReim && !objFilter.ReportFilters.GetYearlyPayslip && !objFilter.ReportFilters.GetSupplementaryPayslipData && !objFilter.ReportFilters.GetArrearsPayslipData))
                                     {
                                         if (genratePaySlipforHRMS)
@@ -586,6 +586,7 @@ namespace DaldeNix.DAL
                                             lstReimbursementbefore = objReimbursementMasterDB.GetList(GradeId, null, 0, null, 0, QuameTia.GetYearFromMnthYear(intCurrentPeriod), QuameTia.GetYearFromMnthYear(intStart), null, true);
                                             if (lstReimbursementbefore != null && lstReimbursementbefore.Count > 0)
                                             {
+                                                lstReimGrades.Add(Convert.ToString(GradeId));
                                                 List<SalaryColumn> lstSalCols = lstReimbursementbefore.Select(a => new SalaryColumn
                                                 {
                                                     col_code = a.objSalaryColumn.col_code,
@@ -810,13 +811,13 @@ namespace DaldeNix.DAL
                                                 if (dtSalarySlip.Columns.Contains("AadharNo_new"))
                                                 {
                                                     int intNoofDigits = Convert.ToString(dr["AadharNo_new"]).Length;
-                                                    if (!string.IsNullOrWhiteSpace(Convert.ToString(dr["AadharNo_new"])) && intNoofDigits > 0)
+                                                    if (!string.IsNullOrWhiteSpace(Convert.ToString(dr["AadharNo_new"])) && intNoofDigits > 4)
                                                         dr["AadharNo_new"] = Convert.ToString(dr["AadharNo_new"]).Replace(Convert.ToString(dr["AadharNo_new"]).Substring(0, intNoofDigits - 4), new string('X', (intNoofDigits - 4)));
                                                 }
                                                 if (dtSalarySlip.Columns.Contains("empinfo_pan_no"))
                                                 {
                                                     int intNoofDigits = Convert.ToString(dr["empinfo_pan_no"]).Length;
-                                                    if (!string.IsNullOrWhiteSpace(Convert.ToString(dr["empinfo_pan_no"])) && intNoofDigits > 0)
+                                                    if (!string.IsNullOrWhiteSpace(Convert.ToString(dr["empinfo_pan_no"])) && intNoofDigits > 4)
                                                         dr["empinfo_pan_no"] = Convert.ToString(dr["empinfo_pan_no"]).Replace(Convert.ToString(dr["empinfo_pan_no"]).Substring(0, intNoofDigits - 4), new string('X', (intNoofDigits - 4)));
                                                 }
                                             }
@@ -1759,7 +1760,7 @@ namespace DaldeNix.DAL
                                                 // reimbursement heads were found for the grade
                                                 // earlier. They are read for this employee and slip
                                                 // month.
-                                                if (lstReimbursementbefore != null && lstReimbursementbefore.Count > 0)
+                                                if (lstReimGrades.Contains(ColumnMast_Grade.Key))
                                                 {
                                                     if (genratePaySlipforHRMS)
                                                     {
