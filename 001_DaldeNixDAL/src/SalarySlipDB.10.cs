@@ -142,7 +142,7 @@ namespace DaldeNix.DAL
                     if (!string.IsNullOrEmpty(allowanceSalaryHeadingArrear.DiffrenceHead))
                     {
                         sooutStr.Append("<td class='" + allwRow + " text-right'>");
-                        sooutStr.Append(string.Format((Conversion.Val(lstAllowanceAmtArrear[i].DiffrenceAmount.ToString()) > 0) ? "{0:0.00}" : "{0:.}", Conversion.Val(lstAllowanceAmtArrear[i].DiffrenceAmount.ToString())));
+                        sooutStr.Append(string.Format((Conversion.Val(lstAllowanceAmtArrear[i].DiffrenceAmount.ToString()) != 0) ? "{0:0.00}" : "{0:.}", Conversion.Val(lstAllowanceAmtArrear[i].DiffrenceAmount.ToString())));
                         sooutStr.Append("</td>");
                     }
                     // The allowance totals are accumulated from every entry, even when its column
@@ -183,7 +183,7 @@ namespace DaldeNix.DAL
                 if (!string.IsNullOrEmpty(allowanceSalaryHeadingArrear.DiffrenceHead))
                 {
                     sooutStr.Append("<td class='text-right'>");
-                    sooutStr.Append(string.Format((Conversion.Val(netDiffrenceAmt) >0) ? "{0:0.00}" : "{0:.}", Conversion.Val(netDiffrenceAmt)));
+                    sooutStr.Append(string.Format((Conversion.Val(netDiffrenceAmt) != 0) ? "{0:0.00}" : "{0:.}", Conversion.Val(netDiffrenceAmt)));
                     sooutStr.Append("</td>");
                 }
             }
@@ -259,7 +259,7 @@ namespace DaldeNix.DAL
                     if (!string.IsNullOrEmpty(deductionSalaryHeadingArrear.DiffrenceHead))
                     {
                         sooutStr.Append("<td class='" + dedRow + " text-right'>");
-                        sooutStr.Append(string.Format((Conversion.Val(lstDeductionAmtArrear[i].DiffrenceAmount.ToString())>0) ? "{0:0.00}" : "{0:.}", Conversion.Val(lstDeductionAmtArrear[i].DiffrenceAmount.ToString())));
+                        sooutStr.Append(string.Format((Conversion.Val(lstDeductionAmtArrear[i].DiffrenceAmount.ToString()) != 0) ? "{0:0.00}" : "{0:.}", Conversion.Val(lstDeductionAmtArrear[i].DiffrenceAmount.ToString())));
                         sooutStr.Append("</td>");
                     }
                     // The deduction totals are kept apart from the allowance totals so the net row
@@ -298,7 +298,7 @@ namespace DaldeNix.DAL
                 if (!string.IsNullOrEmpty(deductionSalaryHeadingArrear.DiffrenceHead))
                 {
                     sooutStr.Append("<td class='text-right'>");
-                    sooutStr.Append(string.Format((Conversion.Val(dDiffrence) > 0) ? "{0:0.00}" : "{0:.}", Conversion.Val(dDiffrence)));
+                    sooutStr.Append(string.Format((Conversion.Val(dDiffrence) != 0) ? "{0:0.00}" : "{0:.}", Conversion.Val(dDiffrence)));
                     sooutStr.Append("</td>");
                 }
             }
@@ -319,15 +319,15 @@ namespace DaldeNix.DAL
             sooutStr.Append("NET SALARY : ");
             sooutStr.Append("</td>");
             sooutStr.Append("<td class='text-right'>");
-            // When net is not positive, for example because deductions exceed allowances, the same
-            // "{0:.}" rule applies. A result of -150 prints as "-150" and 0 prints as blank.
-            sooutStr.Append(string.Format((Conversion.Val(netPaid-dPaid) > 0) ? "{0:0.00}" : "{0:.}", Conversion.Val((netPaid-dPaid))));
+            // When net is not positive, for example because deductions exceed allowances, it still
+            // prints with two decimals. A result of -150 prints as "-150.00" and 0 prints as "0.00".
+            sooutStr.Append(string.Format("{0:0.00}", Conversion.Val((netPaid-dPaid))));
             sooutStr.Append("</td>");
             sooutStr.Append("<td class='text-right'>");
-            sooutStr.Append(string.Format((Conversion.Val(netPayableAmt-dPayable) > 0) ? "{0:0.00}" : "{0:.}", Conversion.Val((netPayableAmt-dPayable))));
+            sooutStr.Append(string.Format("{0:0.00}", Conversion.Val((netPayableAmt-dPayable))));
             sooutStr.Append("</td>");
             sooutStr.Append("<td class='text-right'>");
-            sooutStr.Append(string.Format((Conversion.Val(netDiffrenceAmt - dDiffrence)>0) ? "{0:0.00}" : "{0:.}", Conversion.Val((netDiffrenceAmt-dDiffrence))));
+            sooutStr.Append(string.Format("{0:0.00}", Conversion.Val((netDiffrenceAmt-dDiffrence))));
             sooutStr.Append("</td>");
             sooutStr.Append("</tr>");
 
