@@ -163,10 +163,14 @@ namespace DaldeNix.DAL
                         lstMacro.Add(new SoldaFen.BO.MacroTemplate() { MacroName = "@@do_resign" });
                         lstMacro.Add(new SoldaFen.BO.MacroTemplate() { MacroName = "@@NoticePeriod" });
                     }
-                    // Service months are measured from the joining date, so do_join must be among
-                    // the fetched columns.
+                    // Service months are measured from the joining date to the resignation date or
+                    // today, so do_join and do_resign must be among the fetched columns.
                     if (lstMacro.Any(x => Convert.ToString(x.MacroName ?? "").ToLower() == "@@service_months"))
                     {
+                        if (!lstMacro.Any(x => Convert.ToString(x.MacroName ?? "").ToLower() == "@@do_resign"))
+                        {
+                            lstMacro.Add(new SoldaFen.BO.MacroTemplate() { MacroName = "@@do_resign" });
+                        }
                         if (!lstMacro.Any(x => Convert.ToString(x.MacroName ?? "").ToLower() == "@@do_join"))
                         {
                             lstMacro.Add(new SoldaFen.BO.MacroTemplate() { MacroName = "@@do_join" });
@@ -470,7 +474,7 @@ namespace DaldeNix.DAL
                     }
                     List<int> emp_code = lstPaySlipFilter.Select(x => x.EmpCode).Distinct().ToList();
                     // Returns one entry per employee, grade and month. Grades below are taken from
-                    // it, and each grade's month comes from its first entry.
+                    // it, and each grade is queried once for each of its months.
                     List<DraroTroBO.Salary.SalaryEmployee> lstEmployee = GetDistinctEmp_Grade_Mnth(frmMnth_year, toMnth_year, objFilter.ReportFilters, emp_code, objFilter.Filters);
                     // Only the first current grade is passed to the leave balance and encashment
                     // queries, with 0 when the list is empty.
@@ -573,6 +577,7 @@ namespace DaldeNix.DAL
                         dic = new Dictionary<SoldaFen.BO.PaySlipFilter, List<SoldaFen.BO.MacroTemplate>>();
 
                         foreach (var ColumnMast_Grade in dicColumnMast_Grade)
+                        foreach (int gradeMnth_year in (objFilter != null && objFilter.ReportFilters.GetYearlyPayslip) ? new List<int>() { frmMnth_year } : lstEmployee.Where(x => x.GradeId == Convert.ToInt32(ColumnMast_Grade.Key)).Select(x => x.mnth_year).Distinct().ToList())
                         {
                             List<SoldaFen.BO.PageField> pageFieldList = null;
 
@@ -587,16 +592,15 @@ namespace DaldeNix.DAL
                                 pageFieldList = pgfield.Concat(GetColumnMastFields2(ColumnMast_Grade.Value, false, "", "")).ToList();
 
                             }
-                            // These are the employees of this grade, used for the IN filter and
-                            // the leave queries.
-                            List<int> empList = lstEmployee.Where(x => x.GradeId == Convert.ToInt32(ColumnMast_Grade.Key)).Select(x => x.emp_code).ToList();
+                            // These are the employees of this grade and month, used for the IN
+                            // filter and the leave queries.
+                            List<int> empList = lstEmployee.Where(x => x.GradeId == Convert.ToInt32(ColumnMast_Grade.Key) && ((objFilter != null && objFilter.ReportFilters.GetYearlyPayslip) || x.mnth_year == gradeMnth_year)).Select(x => x.emp_code).ToList();
 
                             if (!(objFilter != null && objFilter.ReportFilters.GetYearlyPayslip))
                             {
-                                // For non-yearly slips the whole grade is queried for a single
-                                // month. That month is the one on the grade's first employee
-                                // entry, so frmMnth_year is overwritten on each pass.
-                                frmMnth_year = lstEmployee.Where(x => x.GradeId == Convert.ToInt32(ColumnMast_Grade.Key)).Select(x => x.mnth_year).FirstOrDefault();
+                                // For non-yearly slips the grade is queried once for each of its
+                                // months, so frmMnth_year is overwritten on each pass.
+                                frmMnth_year = gradeMnth_year;
                                 toMnth_year = frmMnth_year;
                             }
 
@@ -945,7 +949,7 @@ namespace DaldeNix.DAL
 
                                     DraroTroBO.Salary.SalaryHeading objSalaryHeadingAmount = null;
                                     List<DraroTroBO.Salary.SalaryAmount> lstSalaryAmount = new List<DraroTroBO.Salary.SalaryAmount>();
-                                    if (IsEarningsTab)
+                                    if (IsEarningsTab || ShowNetPayInDeduction || ShowNetPayInVariable)
                                     {
                                         objSalaryHeadingAmount = new DraroTroBO.Salary.SalaryHeading()
                                         {
@@ -1001,7 +1005,7 @@ namespace DaldeNix.DAL
                                     }
                                     List<DraroTroBO.Salary.SalaryAmount> lstSalaryAmountDeduction = new List<DraroTroBO.Salary.SalaryAmount>();
                                     DraroTroBO.Salary.SalaryHeading objSalaryHeadingAmountDeduction = null;
-                                    if (IsDeductionTab)
+                                    if (IsDeductionTab || ShowNetPayInEarnings || ShowNetPayInVariable)
                                     {
                                         objSalaryHeadingAmountDeduction = new DraroTroBO.Salary.SalaryHeading()
                                         {
