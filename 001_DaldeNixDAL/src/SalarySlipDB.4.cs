@@ -580,10 +580,11 @@ namespace DaldeNix.DAL
                                                     #region Service Month
                                                     if (Is_ServiceMonth == true)
                                                     {
-                                                        // Both dates are converted directly from the row;
+                                                        // Both dates are read from the row, and a missing
+                                                        // resignation date counts up to today;
                                                         // @@do_join and @@do_resign were added earlier so
                                                         // that the columns exist.
-                                                        lstMacroTemplate.Add(new MacroTemplate() { MacroName = "@@Service_Months", MacroValue = CalculateServiceMonth(Convert.ToDateTime(dr["do_resign"]), Convert.ToDateTime(dr["do_join"])) });
+                                                        lstMacroTemplate.Add(new MacroTemplate() { MacroName = "@@Service_Months", MacroValue = CalculateServiceMonth(dr["do_resign"] == System.DBNull.Value ? DateTime.Today : Convert.ToDateTime(dr["do_resign"]), Convert.ToDateTime(dr["do_join"])) });
                                                     }
                                                     #endregion
 
