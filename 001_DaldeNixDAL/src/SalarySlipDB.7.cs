@@ -238,11 +238,13 @@ namespace DaldeNix.DAL
                         //Merge datatable
                         if (dtLater != null && dtActual != null)
                         {
-                            // The merge pairs rows by position, not by key. It only lines up when
-                            // both tables hold the employees in the same order, one row each,
-                            // after duplicates are removed from dtLater. dtActual is not
-                            // deduplicated here.
+                            // The merge pairs rows by emp_code. Duplicates are removed from
+                            // dtLater, and only the first salary row read for each emp_code is
+                            // used.
                             dtLater = objRW.RemoveDuplicateRows(dtLater, "emp_code");
+                            var actualRows = dtActual.AsEnumerable()
+                                .GroupBy(x => Convert.ToString(x["emp_code"]))
+                                .ToDictionary(g => g.Key, g => g.First());
 
                             // emp_code is dropped from the salary table so the merged table holds
                             // a single emp_code column, the one from dtLater. Cloning and then
@@ -255,8 +257,9 @@ namespace DaldeNix.DAL
                             foreach (DataColumn col in dtActual.Columns)
                                 table.Columns.Add(col.ColumnName, col.DataType);
                             // populate table from the DataTables
-                            var rows = dtLater.AsEnumerable().Zip(dtActual.AsEnumerable(),
-                                (r1, r2) => r1.ItemArray.Concat(r2.ItemArray).ToArray());
+                            var rows = dtLater.AsEnumerable()
+                                .Where(r1 => actualRows.ContainsKey(Convert.ToString(r1["emp_code"])))
+                                .Select(r1 => r1.ItemArray.Concat(actualRows[Convert.ToString(r1["emp_code"])].ItemArray).ToArray());
 
                             foreach (var r in rows)
                                 table.Rows.Add(r);
@@ -481,11 +484,10 @@ namespace DaldeNix.DAL
                     _ReimDetail.Append(string.Format("{0:0.00}", Conversion.Val(objReim.bal_amount)));
                     _ReimDetail.Append("</td>");
                     // The payment is read from the first slip row, using the column named by
-                    // col_code. A missing column or a DBNull value throws, and the whole table is
-                    // then lost as an empty string. When the slip table has no rows the payment
-                    // shows as 0. Convert.ToInt32 rounds the value to an integer, for example
-                    // 1250.50 becomes 1250, before it is formatted with two decimals.
-                    int salaryValue = dtSalarySlip.AsEnumerable().Select(x => Convert.ToInt32(x[objReim.objSalaryColumn.col_code])).FirstOrDefault();
+                    // col_code. A missing column throws, and the whole table is then lost as an
+                    // empty string. An empty value, or a slip table with no rows, shows as 0. The
+                    // value keeps its decimals before it is formatted with two decimals.
+                    double salaryValue = dtSalarySlip.AsEnumerable().Select(x => Conversion.Val(x[objReim.objSalaryColumn.col_code] + "")).FirstOrDefault();
                     _ReimDetail.Append("<td class='col-md-2 text-right'>");
                     _ReimDetail.Append(string.Format("{0:0.00}", Conversion.Val(salaryValue)));
                     _ReimDetail.Append("</td>");
