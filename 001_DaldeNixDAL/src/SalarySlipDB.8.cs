@@ -487,7 +487,7 @@ namespace DaldeNix.DAL
                 mCmd1.Parameters.Add("@ProcessStatus", OleDbType.Integer).Value = processStatus;
                 mCmd1.CommandText = sb.ToString();
 
-                DbDataReader reader = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
+                using (DbDataReader reader = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters))
                 if (reader != null)
                 {
                     if (reader.HasRows)
