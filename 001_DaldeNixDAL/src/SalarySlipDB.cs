@@ -255,8 +255,7 @@ namespace DaldeNix.DAL
                 sb.Append(" order by empinfo.emp_name ");
                 mCmd1.CommandText = sb.ToString();
  
-                DbDataReader dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
-
+                using (DbDataReader dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters))
                 if (dr != null)
                 {
                     if (dr.HasRows)
@@ -358,11 +357,11 @@ namespace DaldeNix.DAL
                 sb = new StringBuilder();
                 sb.Append(" select distinct empinfo.emp_code, empinfo.emp_t_code, empinfo.emp_name, ");
 
-                // Non-yearly rows select both paidin and mnth_year. The loop then picks whichever
-                // one the payslip type needs.
+                // Non-yearly rows select only the period column that the loop reads for the
+                // payslip type.
                 if (!objReportFilters.GetYearlyPayslip)
                 {
-                    sb.Append(" DaysSal.paidin, DaysSal.mnth_year ");
+                    sb.Append(objReportFilters.GetSupplementaryPayslipData && (objReportFilters.PayslipType == 2 || objReportFilters.PayslipType == 3) ? " DaysSal.mnth_year " : " DaysSal.paidin ");
                 }
                 else
                 {
@@ -451,8 +450,7 @@ namespace DaldeNix.DAL
                 sb.Append(" order by empinfo.emp_name ");
                 mCmd1.CommandText = sb.ToString();
 
-                DbDataReader dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
-
+                using (DbDataReader dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters))
                 if (dr != null)
                 {
                     if (dr.HasRows)
