@@ -355,7 +355,7 @@ namespace DaldeNix.DAL
                 mCmd1.Parameters.Add("@CategoryID", OleDbType.Integer).Value = obj.objCategory.CategoryID;
                 mCmd1.Parameters.Add("@GroupID", OleDbType.Integer).Value = obj.objGroup.GroupID;
                 mCmd1.Parameters.Add("@desigid", OleDbType.Integer).Value = obj.objDesignation.DesigId;
-                mCmd1.Parameters.Add("@Batchid", OleDbType.Integer).Value = obj.objBatch.Batchid;
+                mCmd1.Parameters.Add("@Batchid", OleDbType.Integer).Value = obj.objBatch?.Batchid ?? 0;
 
                 mCmd1.Parameters.Add("@ConvRate", OleDbType.Double).Value = obj.ConvRate;
 
