@@ -161,6 +161,7 @@ namespace DaldeNix.DAL
             {
                 Type objType = Type.GetType(MYNAMESPACE);
                 BelvaVik.ExceptionLog("Cannot delete .", ex, objType, BelvaVik.BelvaVikType.SystemException);
+                returnValue = -1;
             }
             return returnValue;
         }
@@ -222,6 +223,13 @@ namespace DaldeNix.DAL
                 sbextrcond.Append(" on empinfo.emp_code = ");
                 sbextrcond.Append(tabName + ".emp_code ");
 
+                if (mnth_year > 0)
+                {
+                    sb.Append(" AND ");
+                    sb.Append(tabName);
+                    sb.Append(".mnth_year = ?");
+                    mCmd1.Parameters.Add("@mnth_year", OleDbType.Integer).Value = mnth_year;
+                }
                 if (tabName.ToLower() == "emppay")
                 {
                     sb.Append(" left outer join ");
@@ -235,13 +243,6 @@ namespace DaldeNix.DAL
                     sbextrcond.Append(" on EmpPay.emp_code = ");
                     sbextrcond.Append(" Emppay_Proposed_Mkr_Ckr");
                     sbextrcond.Append(".emp_code" + " and 1 = 2 ");
-                }
-                if (mnth_year > 0)
-                {
-                    sb.Append(" AND ");
-                    sb.Append(tabName);
-                    sb.Append(".mnth_year = ?");
-                    mCmd1.Parameters.Add("@mnth_year", OleDbType.Integer).Value = mnth_year;
                 }
 
                 if (batchId > 0)
