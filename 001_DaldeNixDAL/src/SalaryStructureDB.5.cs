@@ -136,6 +136,7 @@ namespace DaldeNix.DAL
                     sb.Append(" order by emppay_proposed.slipsrno desc ");
                 mCmd1.CommandText = sb.ToString();
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
+                obj = null;
                 if (dr is object)
                 {
                     if (dr.HasRows)
