@@ -317,7 +317,7 @@ namespace DaldeNix.DAL
                     if (dr.HasRows)
                     {
                         dr.Read();
-                        functionReturnValue = Convert.ToInt32(Conversion.Val(dr["BudgetSum"].ToString()));
+                        functionReturnValue = Conversion.Val(dr["BudgetSum"].ToString());
                     }
                     dr.Close();
                 }
@@ -652,7 +652,7 @@ namespace DaldeNix.DAL
         {
             try
             {
-                int functionReturnValue = 0;
+                double functionReturnValue = 0;
                 DBCommon.GetCommand(ref mCmd1);
 
                 sb = new StringBuilder();
@@ -669,7 +669,7 @@ namespace DaldeNix.DAL
                     if (dr.HasRows)
                     {
                         dr.Read();
-                        functionReturnValue = Convert.ToInt32(Conversion.Val(dr["Amount"].ToString()));
+                        functionReturnValue = Conversion.Val(dr["Amount"].ToString());
                     }
                     dr.Close();
                 }
