@@ -301,9 +301,11 @@ namespace DaldeNix.DAL
                 }
                 return is_exists;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return false;
+                Type t = Type.GetType(MYNAMESPACE);
+                BelvaVik.ExceptionLog("Cannot check IsRecordExist .", ex, t, BelvaVik.BelvaVikType.MethodException);
+                throw;
             }
         } 
         #endregion'-----
