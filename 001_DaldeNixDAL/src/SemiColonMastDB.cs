@@ -229,6 +229,7 @@ namespace DaldeNix.DAL
                 mCmd1.Parameters.Add("@SumCode", OleDbType.VarChar).Value = SumCode;
                 mCmd1.Parameters.Add("@GradeId", OleDbType.Integer).Value = gradeId;
 
+                obj = null;
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
                 if (dr != null)
                 {
@@ -312,6 +313,7 @@ namespace DaldeNix.DAL
 
                 mCmd1.CommandText = sb.ToString();
 
+                lstobj = null;
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
                 if (dr != null)
                 {
