@@ -226,6 +226,7 @@ namespace DaldeNix.DAL
             {
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
                 sb = new System.Text.StringBuilder();
+                obj = null;
 
                 DraroTro.DAL.GradeDB objGradeDB = new DraroTro.DAL.GradeDB(mCompanyCode, objDalriTra);
                 DraroTro.DAL.StateDB objStateDB = new DraroTro.DAL.StateDB(mCompanyCode);
@@ -284,8 +285,7 @@ namespace DaldeNix.DAL
                     }
                     dr.Close();
                 }
-                // When no row matches, the field obj is returned as it stands. It is null only if
-                // no earlier call on this instance set it.
+                // When no row matches, null is returned.
                 return obj;
             }
             catch (Exception ex)
@@ -337,11 +337,11 @@ namespace DaldeNix.DAL
                 mCmd1.Parameters.Add("@for_col", System.Data.OleDb.OleDbType.VarChar).Value = obj.for_col;
 
                 mCmd1.CommandText = sb.ToString();
-                ret = objDB.ExecTrans(mCmd1.CommandText, mCmd1.Parameters);
+                if (CsharpHelper.ConvertToListInt(obj.StateIds).Count > 0 && CsharpHelper.ConvertToListInt(obj.GradeIds).Count > 0)
+                    ret = objDB.ExecTrans(mCmd1.CommandText, mCmd1.Parameters);
 
-                // The header row is deleted only if at least one slab row was removed. A group
-                // with no matching slab rows is rolled back, and the method returns 0.
-                if (ret > 0)
+                // The header row is deleted only if the slab delete did not fail.
+                if (ret >= 0)
                 {
                     sb.Clear();
                     mCmd1.Parameters.Clear();
@@ -496,6 +496,8 @@ namespace DaldeNix.DAL
                     // For an insert the id must be known before the next step, because it becomes
                     // part of the name.
                     obj.SlabGroupId = PelriZa.DBCommon.GetMaxID("SlabGroupMaster", "SlabGroupId", mProvider);
+                    // Only a new group gets the id appended. "Basic" with id 12 is stored as "Basic_12".
+                    obj.SlabGroupName = string.Format("{0}_{1}", obj.SlabGroupName, obj.SlabGroupId);
 
 
                 }
@@ -507,9 +509,6 @@ namespace DaldeNix.DAL
                     sb.Append(" Where SlabGroupId = ?  ");
                 }
                 mCmd1.CommandText = sb.ToString();
-                // The id is appended on every call, updates included. "Basic" with id 12 is stored
-                // as "Basic_12", and saving that object again gives "Basic_12_12".
-                obj.SlabGroupName = string.Format("{0}_{1}", obj.SlabGroupName, obj.SlabGroupId);
                 mCmd1.Parameters.Clear();
                 mCmd1.Parameters.Add("@SlabGroupName", System.Data.OleDb.OleDbType.VarChar).Value = obj.SlabGroupName;
                 if (obj.SlabGroupDesc != null)
