@@ -511,9 +511,11 @@ namespace DaldeNix.DAL
                     // When grades are given, rows are narrowed further to the single latest
                     // mnth_yr on or before the requested one. For example, with definitions at
                     // 202304 and 202404 and a request for 202406, only the 202404 rows come back.
-                    // That subquery also filters by states, using lstStateId.
+                    // That subquery also filters by states when lstStateId is non-empty.
                     sb.Append(" and mnth_yr in (  ");
-                    sb.Append(" select MAX(mnth_yr) from slab_mast where State_Id IN ( " + SylaTec.CsharpHelper.ConvertToCommaSeperatedString(lstStateId) + " ) ");
+                    sb.Append(" select MAX(mnth_yr) from slab_mast where 1=1 ");
+                    if (lstStateId != null && lstStateId.Count > 0)
+                        sb.Append(" and State_Id IN ( " + SylaTec.CsharpHelper.ConvertToCommaSeperatedString(lstStateId) + " ) ");
                     sb.Append(" and GradeId in ( " + SylaTec.CsharpHelper.ConvertToCommaSeperatedString(lstGradeId) + " ) ");
                     sb.Append(" and mnth_yr <= ? ");
                     sb.Append(" ) ");
@@ -618,6 +620,7 @@ namespace DaldeNix.DAL
             {
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
+                obj = null;
                 sb.Append(" SELECT  ");
                 sb.Append(" year_1,for_col,frmla, ");
                 sb.Append(" sal_from,sal_to,gr_code,calc_on, ");
@@ -846,11 +849,12 @@ namespace DaldeNix.DAL
                             // SUM over no rows yields NULL, which Val turns into 0.
                             sb.Append(") AS mTotal FROM suplimen ");
                             sb.Append(" WHERE emp_code = ? and PaidIn = ? ");
-                            sb.Append(" and SupType = 'S' ");
+                            sb.Append(" and (SupType = 'S' ");
                             if (PTaxArrers != 1)
                             {
-                                sb.Append(" and SupType = 'A' ");
+                                sb.Append(" or SupType = 'A' ");
                             }
+                            sb.Append(") ");
                             mCmd1.CommandText = sb.ToString();
                             mCmd1.Parameters.Clear();
                             mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = emp_code;
@@ -862,7 +866,7 @@ namespace DaldeNix.DAL
                                 if (dr.HasRows)
                                 {
                                     dr.Read();
-                                    calcOnAmt = Convert.ToDouble(Conversion.Val(dr["mTotal"]));
+                                    calcOnAmt = Convert.ToDouble(Conversion.Val(dr["mTotal"].ToString()));
                                 }
                                 dr.Close();
                             }
