@@ -341,7 +341,7 @@ namespace DaldeNix.DAL
                         sb.Append(obj.AmtCond.Trim());
                         sb.Append(" ? ");
                        
-                        mCmd1.Parameters.Add("@AmtDue", OleDbType.VarChar).Value = obj.AmtDue;
+                        mCmd1.Parameters.Add("@AmtDue", OleDbType.Double).Value = obj.AmtDue;
                     }
 
                     // A date range applies only when both ends are set; a From date or a To date
