@@ -226,6 +226,11 @@ namespace DaldeNix.DAL
                             // The flag table is created on first use. A flag row is written only
                             // when at least one change column was moved.
                             int flagRes = CreateSuplimen_Flag(objDB);
+                            if (flagRes < 0)
+                            {
+                                objDB.RollbackTrans(true);
+                                return -1;
+                            }
                             if (flagRes >= 0)
                             {
                                 // dicValues is null when no arrear columns were loaded, so
@@ -344,6 +349,7 @@ namespace DaldeNix.DAL
                 }
                 else
                 {
+                    objDB.RollbackTrans(true);
                     result = -1;
                 }
             }
@@ -511,7 +517,7 @@ namespace DaldeNix.DAL
                 objDB.RollbackTrans(true);
                 Type thisType = Type.GetType(MYNAMESPACE);
                 BelvaVik.ExceptionLog("Cannot delete .", ex, thisType, BelvaVik.BelvaVikType.Static);
-                return result;
+                return -1;
             }
         }
         #endregion
@@ -792,6 +798,16 @@ namespace DaldeNix.DAL
                 BelvaVik.ExceptionLog("Cannot fetch records for supplementary edit.", ex, thisType, BelvaVik.BelvaVikType.Static);
                 // Returns null on error, as opposed to an empty list when there are no rows.
                 return null;
+            }
+            finally
+            {
+                if (dr != null)
+                {
+                    if (!dr.IsClosed)
+                    {
+                        dr.Close();
+                    }
+                }
             }
         }
     }
