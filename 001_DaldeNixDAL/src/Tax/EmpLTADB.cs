@@ -77,6 +77,7 @@ namespace DaldeNix.DAL.Tax
             try
             {
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
+                objList = null;
                 sb = new StringBuilder();
 
                 // Each "-" is replaced by one block year, giving one correlated subquery per year
@@ -443,6 +444,7 @@ namespace DaldeNix.DAL.Tax
             {
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
                 obj = null;
+                objList = null;
                 sb = new StringBuilder();
                 sb.Append(" SELECT  ");
                 sb.Append(" Emp_Code,ExmpYear,Exempted,Col_code ");
