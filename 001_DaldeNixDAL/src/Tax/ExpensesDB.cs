@@ -65,11 +65,12 @@ namespace DaldeNix.DAL.Tax
         }
 
         /// <summary>
-        /// Takes a ready provider string and database type. mCompanyCode and mProvider stay empty
-        /// under this constructor, and AddLog and Save read them.
+        /// Takes a ready provider string and database type. mCompanyCode stays empty under this
+        /// constructor, and AddLog reads it.
         /// </summary>
         public ExpensesDB(string mProvider, SpineUserIdentity objSpineUserIdentity, int dbType)
         {
+            this.mProvider = mProvider;
             objDB = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(mProvider, dbType);
             this.objSpineUserIdentity = objSpineUserIdentity;
         }
@@ -1182,6 +1183,13 @@ namespace DaldeNix.DAL.Tax
                 Type rfType = Type.GetType(MYNAMESPACE);
                 BelvaVik.ExceptionLog("Cannot fetch Expenses Summary List.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
                 return null;
+            }
+            finally
+            {
+                if (dr != null)
+                {
+                    if (!dr.IsClosed) dr.Close();
+                }
             }
         }
 
