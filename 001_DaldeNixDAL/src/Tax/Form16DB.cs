@@ -553,6 +553,7 @@ namespace  DaldeNix.DAL.Tax
                 mCmd1.Parameters.Add("@ForYear", OleDbType.Integer).Value = ForYear;
                 // The reader can be null, and the code then skips mapping. The finally block
                 // closes the reader on every path.
+                obj = null;
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
                 if (dr != null)
                 {
@@ -888,6 +889,7 @@ namespace  DaldeNix.DAL.Tax
                     mCmd1.Parameters.Add("@FromDate", OleDbType.DBDate).Value = FromDate;
                     mCmd1.Parameters.Add("@ToDate", OleDbType.DBDate).Value = ToDate;
                 }
+                objList = null;
 
                 mCmd1.CommandText = sb.ToString();
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);

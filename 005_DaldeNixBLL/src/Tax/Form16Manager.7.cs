@@ -75,7 +75,7 @@ namespace DaldeNix.BLL.Tax
 
                 processedMonth = objSalaryMonthDB.GetTotalProcessedMnth(objForm.emp_code, FromPeriod, ToPeriod, false);
                 TaxProjection objTP = objTaxProjectionManager.GetItem(objForm.emp_code, FromPeriod, ToPeriod, string.Empty);
-                Form16 objf16 = objForm16DB.GetItem(objForm.emp_code, FromPeriod);
+                Form16 objf16 = objForm16DB.GetItem(objForm.emp_code, fyear);
                 // The month count is current salary months plus processed months plus previous-job
                 // months, capped at 12. Example: 3 + 7 + 4 = 14 becomes 12.
                 monthLeft = (objTP.SalaryMonth + processedMonth + objTP.objPreviousJobSalary.Noofmths) < 12 ? (objTP.SalaryMonth + processedMonth + objTP.objPreviousJobSalary.Noofmths) : 12;
