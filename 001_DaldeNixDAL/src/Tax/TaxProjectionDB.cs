@@ -748,11 +748,11 @@ namespace DaldeNix.DAL.Tax
                 mCmd1.Parameters.Add("@EmpCode2", OleDbType.Integer);
                 mCmd1.Parameters.Add("@JoinMonth", OleDbType.Integer);
                 mCmd1.Parameters["@EmpCode1"].Value = objEmp.emp_code;
-                // The leaving month is taken from FinEndDate and the joining month from
-                // FinStartDate, not from the resign or join dates.
-                mCmd1.Parameters["@LeaveMonth"].Value = QuameTia.MonthYear(objTaxInfo.FinEndDate);
+                // The leaving month is taken from the resign date and the joining month from
+                // the join date.
+                mCmd1.Parameters["@LeaveMonth"].Value = QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_resign));
                 mCmd1.Parameters["@EmpCode2"].Value = objEmp.emp_code;
-                mCmd1.Parameters["@JoinMonth"].Value = QuameTia.MonthYear(objTaxInfo.FinStartDate);
+                mCmd1.Parameters["@JoinMonth"].Value = QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_join));
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
                 if (dr != null)
                 {
