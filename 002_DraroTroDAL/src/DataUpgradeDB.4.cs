@@ -107,7 +107,7 @@ namespace DraroTro.DAL
                 // the resignation date is in the future; otherwise it is the day after
                 // resignation. Example: joined 15 Jan 2020 and still serving on 14 Jan 2024 gives
                 // DATEDIFF(mm, 2020-01-15, 2024-01-15) = 48.
-                sbQuery.Append(" UPDATE empinfo SET no_years = DATEDIFF(mm,do_join,iif(do_resign >= GETDATE(),DATEADD(DAY,1,GETDATE()),DATEADD(DAY,1,do_resign))) ");
+                sbQuery.Append(" UPDATE empinfo SET no_years = DATEDIFF(mm,do_join,iif(do_resign IS NULL OR do_resign >= GETDATE(),DATEADD(DAY,1,GETDATE()),DATEADD(DAY,1,do_resign))) ");
                 execQuery(sbQuery.ToString());
                 sbQuery.Clear();
                 // Age is whole years, taken as the month count up to tomorrow divided by 12 with
