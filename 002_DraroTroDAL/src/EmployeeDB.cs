@@ -232,14 +232,14 @@ namespace DraroTro.DAL
                 // back to the last processed month's DtTo1, or to yesterday when none exists. On
                 // 15 March, a joining date of 20 March becomes DtTo1 of the newest attendance
                 // month, or 14 March.
-                sb.AppendLine($"    ei.do_join  = CASE WHEN {dateTableColumn} > '{currentDate}' THEN COALESCE(m.DtTo1, '{currentDate.AddDays(-1)}') ELSE ei.do_join END,");
-                sb.AppendLine($"    ei.ProcessStartDt  = CASE WHEN {dateTableColumn} > '{currentDate}' THEN COALESCE(m.DtTo1, '{currentDate.AddDays(-1)}') ELSE ei.ProcessStartDt END,");
-                sb.AppendLine($"    ei.date_cm  = CASE WHEN {dateTableColumn} > '{currentDate}' THEN COALESCE(m.DtTo1, '{currentDate.AddDays(-1)}') ELSE ei.date_cm END,");
+                sb.AppendLine($"    ei.do_join  = CASE WHEN {dateTableColumn} > ? THEN COALESCE(m.DtTo1, ?) ELSE ei.do_join END,");
+                sb.AppendLine($"    ei.ProcessStartDt  = CASE WHEN {dateTableColumn} > ? THEN COALESCE(m.DtTo1, ?) ELSE ei.ProcessStartDt END,");
+                sb.AppendLine($"    ei.date_cm  = CASE WHEN {dateTableColumn} > ? THEN COALESCE(m.DtTo1, ?) ELSE ei.date_cm END,");
                 // Resignation offer, resignation and leaving dates are always overwritten for the
                 // matched employees, whatever the date column check decides.
-                sb.AppendLine($"    ei.do_resignOffer = COALESCE(m.DtTo1, '{currentDate.AddDays(-1)}'),");
-                sb.AppendLine($"    ei.do_resign = COALESCE(m.DtTo1, '{currentDate.AddDays(-1)}'),");
-                sb.AppendLine($"    ei.do_left = COALESCE(m.DtTo1,'{currentDate.AddDays(-1)}'),");
+                sb.AppendLine($"    ei.do_resignOffer = COALESCE(m.DtTo1, ?),");
+                sb.AppendLine($"    ei.do_resign = COALESCE(m.DtTo1, ?),");
+                sb.AppendLine($"    ei.do_left = COALESCE(m.DtTo1,?),");
                 sb.AppendLine("    ei.EmpStatus = 'E' ");
                 sb.AppendLine("FROM empinfo ei");
                 sb.AppendLine("INNER JOIN EmpLastProcMonthDate cte ON ei.emp_code = cte.emp_code AND cte.rn = 1");
@@ -250,14 +250,25 @@ namespace DraroTro.DAL
                 sb.AppendLine("LEFT JOIN month m ON m.year = SUBSTRING(CAST(cte.mnth_year AS VARCHAR(6)), 1, 4)");
                 sb.AppendLine("                 AND m.mnth = SUBSTRING(CAST(cte.mnth_year AS VARCHAR(6)), 5, 2)");
                 sb.AppendLine("WHERE");
-                // This is the second ? placeholder. OLE DB binds parameters by position, so the
-                // Compid parameter must stay first and this date second. Employees whose do_left
+                // This is the last ? placeholder. OLE DB binds parameters by position, so the
+                // Compid parameter must stay first and this date last. Employees whose do_left
                 // is null or before today are left unchanged.
                 sb.AppendLine("    cte.do_left >= ? ");
 
 
                 mCmd1.Parameters.Clear();
                 mCmd1.Parameters.Add("@Compid", OleDbType.Integer).Value = objCompany.CompId;
+                // One today and one yesterday for each of the three CASE lines, then yesterday
+                // for the three resignation dates, in the order of their placeholders.
+                for (int i = 0; i < 3; i++)
+                {
+                    mCmd1.Parameters.Add("@today" + i, OleDbType.Date).Value = currentDate;
+                    mCmd1.Parameters.Add("@yesterday" + i, OleDbType.Date).Value = currentDate.AddDays(-1);
+                }
+                for (int i = 3; i < 6; i++)
+                {
+                    mCmd1.Parameters.Add("@yesterday" + i, OleDbType.Date).Value = currentDate.AddDays(-1);
+                }
                 mCmd1.Parameters.Add("@do_left", OleDbType.Date).Value = currentDate;
                 mCmd1.CommandText = sb.ToString();
                 rowsAffected = objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
