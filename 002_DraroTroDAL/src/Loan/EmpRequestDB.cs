@@ -69,6 +69,7 @@ namespace DraroTro.DAL.Loan
         /// </summary>
         public int SaveTrans(DraroTro.BO.Loan.EmpRequest obj, PelriZa.Interface.IDatabase objDBTrans)
         {
+            int mOrigID = obj.RequestID;
             try
             {
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
@@ -86,8 +87,8 @@ namespace DraroTro.DAL.Loan
                     sb.Append(" ? , ? , ? , ? ");
                     sb.Append(", ? , ? , ? , ? ");
                     sb.Append(", ? , ? , ? , ?  ) ");
-                    // The new ID is taken from the current maximum before the insert, and it is
-                    // written back into obj even if the insert then fails or is skipped. Two
+                    // The new ID is taken from the current maximum before the insert, and obj
+                    // keeps it only if the insert succeeds. Two
                     // concurrent inserts can read the same maximum.
                     obj.RequestID = DBCommon.GetMaxID("EmpRequest", "RequestID", mProvider);
                 }
@@ -122,21 +123,26 @@ namespace DraroTro.DAL.Loan
                 // from GetMaxID is assumed positive.
                 if (obj.RequestID > 0 && obj.loan_no > 0)
                 {
+                    int mResult;
                     if (objDBTrans != null)
                     {
-                        return objDBTrans.ExecTrans(mCmd1.CommandText, mCmd1.Parameters);
+                        mResult = objDBTrans.ExecTrans(mCmd1.CommandText, mCmd1.Parameters);
                     }
                     else
                     {
-                        return objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
+                        mResult = objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters);
                     }
-                    
+                    if (mResult <= 0)
+                        obj.RequestID = mOrigID;
+                    return mResult;
                 }
+                obj.RequestID = mOrigID;
                 return -1;
 
             }
             catch (Exception ex)
             {
+                obj.RequestID = mOrigID;
                 Type type = Type.GetType(MYNAMESPACE);
                 BelvaVik.ExceptionLog("Cannot save Loan Transaction master", ex, type, BelvaVik.BelvaVikType.BOL);
                 return -1;
@@ -195,6 +201,7 @@ namespace DraroTro.DAL.Loan
                         while (dr.Read())
                         {
                             DraroTro.BO.Loan.EmpRequest obj = new DraroTro.BO.Loan.EmpRequest();
+                            obj.RequestID = Convert.ToInt32(Conversion.Val(dr["RequestID"] + ""));
                             // A NULL date becomes DateTime.MinValue through
                             // Convert.ToDateTime(null).
                             obj.RequestDt = Convert.ToDateTime(dr["RequestDt"] == DBNull.Value ? null : dr["RequestDt"]);
@@ -245,7 +252,7 @@ namespace DraroTro.DAL.Loan
 
 
                 sb.Append(" select empinfo.emp_code,empinfo.emp_t_code,empinfo.emp_name,emploan.loan_no,EmpRequest.RequestID, ");
-                sb.Append(" EmpRequest.RequestDt,EmpRequest.Amount,EmpRequest.IntAmt,EmpRequest.Narration,EmpRequest.Processed,loanbasket.locked, ");
+                sb.Append(" EmpRequest.RequestDt,EmpRequest.Amount,EmpRequest.IntAmt,EmpRequest.Narration,EmpRequest.Processed," + (locked ? "loanbasket.locked" : "0 as locked") + ", ");
                 sb.Append(" emploan.bal_loan,emploan.ins_loan,emploan.int_amount,loantype.loandesc ");
                 sb.Append(" from emploan inner join empinfo on emploan.emp_code=empinfo.emp_code ");
 
@@ -256,8 +263,8 @@ namespace DraroTro.DAL.Loan
 
                 mCmd1.Parameters.Add("@EmpReq_mnth_year", OleDbType.Integer).Value = mnth_year;
 
-                // With locked false, loanbasket is not joined, so the select of loanbasket.locked
-                // depends on the database accepting the unjoined column.
+                // With locked false, loanbasket is not joined, so locked is selected as the
+                // constant 0.
                 if (locked)
                 {
                     // Only loans locked for this month with EntryType 'S' match. Others read
@@ -383,6 +390,7 @@ namespace DraroTro.DAL.Loan
                         while (dr.Read())
                         {
                             DraroTro.BO.Loan.EmpRequest obj = new DraroTro.BO.Loan.EmpRequest();
+                            obj.RequestID = Convert.ToInt32(Conversion.Val(dr["RequestID"] + ""));
                             obj.RequestDt = Convert.ToDateTime(dr["RequestDt"] == DBNull.Value ? null : dr["RequestDt"]);
                             obj.emp_code = Convert.ToInt32(Conversion.Val(dr["emp_code"] + ""));
                             obj.loan_no = Convert.ToInt32(Conversion.Val(dr["loan_no"] + ""));
