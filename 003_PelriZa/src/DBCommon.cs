@@ -33,6 +33,8 @@ namespace PelriZa
 			return name != null && Regex.IsMatch(name, @"^[\w\[\]$#.]+$");
 		}
 
+		private static readonly object maxIdLock = new object();
+
 		/// <summary>
 		/// Issues the next running number for a table column using a new database object from the
 		/// provider factory; returns 0 when a name is rejected or all attempts fail.
@@ -57,6 +59,7 @@ namespace PelriZa
 			{
 				return 0;
 			}
+			lock(maxIdLock)
 			while(true)
 			{
 				try
