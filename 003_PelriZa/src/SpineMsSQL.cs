@@ -180,6 +180,10 @@ namespace PelriZa
 
                 Type classType = Type.GetType(MYNAMESPACE);
                 SylaTec.BelvaVik.ExceptionLog("Query fail to execute [Sql Execute-Reader].", exception, classType, BelvaVik.BelvaVikType.Database);
+                if (sqlCmd != null)
+                {
+                    sqlCmd.Connection.Dispose();
+                }
 
                 throw exception;
             }
@@ -253,8 +257,12 @@ namespace PelriZa
 
         public void BeginTrans()
         {
-            // Each call opens a new connection and replaces the previous one. It does not close
-            // the connection that was there before.
+            // Each call opens a new connection and replaces the previous one, disposing the
+            // connection that was there before.
+            if (transConn != null)
+            {
+                transConn.Dispose();
+            }
             transConn = new SqlConnection(mConnectionString);
             if (transConn.State != ConnectionState.Open)
             {
@@ -437,9 +445,8 @@ namespace PelriZa
 
         /// <summary>
         /// Maps OLE DB types to SQL Server types for the converted parameters. Any type not listed
-        /// falls through to TinyInt, for example Boolean or Char. Several mappings are not
-        /// one-to-one: Decimal becomes SmallMoney, Double and Numeric become Money, and VarChar
-        /// becomes NVarChar.
+        /// falls through to TinyInt, for example Boolean. Several mappings are not
+        /// one-to-one: Numeric becomes Money, and VarChar becomes NVarChar.
         /// </summary>
         private SqlDbType GetMsSqlDbType(OleDbType myType)
         {
@@ -451,6 +458,9 @@ namespace PelriZa
                     break;
                 case OleDbType.Binary:
                     myNewType = SqlDbType.Binary;
+                    break;
+                case OleDbType.Char:
+                    myNewType = SqlDbType.Char;
                     break;
                 case OleDbType.Currency:
                     myNewType = SqlDbType.Money;
@@ -468,10 +478,10 @@ namespace PelriZa
                     myNewType = SqlDbType.DateTime2;
                     break;
                 case OleDbType.Decimal:
-                    myNewType = SqlDbType.SmallMoney;
+                    myNewType = SqlDbType.Decimal;
                     break;
                 case OleDbType.Double:
-                    myNewType = SqlDbType.Money;
+                    myNewType = SqlDbType.Float;
                     break;
                 case OleDbType.Filetime:
                     myNewType = SqlDbType.Timestamp;
@@ -735,8 +745,8 @@ namespace PelriZa
         }
 
         /// <summary>
-        /// Unlike the other ExecReader, the connection closes with the reader only if the behavior
-        /// includes CloseConnection. Otherwise the connection stays open after the reader is done.
+        /// As with the other ExecReader, CloseConnection is always added to the behavior, so the
+        /// connection closes with the reader.
         /// CommandType is not set here either, so the text always runs as plain SQL.
         /// </summary>
         public DbDataReader ExecReader(string cmdText, DbParameterCollection paraList, CommandBehavior behavior)
@@ -781,7 +791,7 @@ namespace PelriZa
                 sqlCmd.CommandText = cmdText;
                 sqlCmd.CommandTimeout = queryTimeOut;
                 sqlCmd.Connection.Open();
-                dataReader = sqlCmd.ExecuteReader(behavior);
+                dataReader = sqlCmd.ExecuteReader(behavior | CommandBehavior.CloseConnection);
                 return dataReader;
             }
             catch (Exception exception)
@@ -789,6 +799,10 @@ namespace PelriZa
 
                 Type classType = Type.GetType(MYNAMESPACE);
                 SylaTec.BelvaVik.ExceptionLog("Query fail to execute [Sql Execute-Reader].", exception, classType, BelvaVik.BelvaVikType.Database);
+                if (sqlCmd != null)
+                {
+                    sqlCmd.Connection.Dispose();
+                }
                 throw exception;
             }
         }
