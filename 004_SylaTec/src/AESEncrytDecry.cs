@@ -27,7 +27,7 @@ namespace SylaTec
 
             var encrypted = Convert.FromBase64String(cipherText);
             var decriptedFromJavascript = DecryptStringFromBytes(encrypted, keybytes, iv);
-            return string.Format(decriptedFromJavascript);
+            return decriptedFromJavascript;
         }
         /// <summary>
         /// This Function is for Decrypt.
