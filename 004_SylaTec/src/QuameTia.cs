@@ -1310,7 +1310,7 @@ namespace SylaTec
 
         /// <summary>
         /// Value examples: NearToRupee turns 10.49 into 11, because 10.50 rounds to even;
-        /// NextToRupee turns 10.01 into 10.50, and that rounds to even, so the result is 10.
+        /// NextToRupee turns 10.01 into 10.50, and that rounds away from zero, so the result is 11.
         /// </summary>
         public static double RoundOffNetSalary(double value, RndOffNetSalary rndOffNet)
         {
@@ -1321,7 +1321,7 @@ namespace SylaTec
                     returnValue = Math.Round(value + 0.01, 0);
                     break;
                 case RndOffNetSalary.NextToRupee:
-                    returnValue = Math.Round(value + 0.49, 0);
+                    returnValue = Math.Round(value + 0.49, 0, MidpointRounding.AwayFromZero);
                     break;
                 case RndOffNetSalary.PriorToRupee:
                     returnValue = Math.Round(value - 0.49, 0);
