@@ -552,6 +552,8 @@ namespace DaldeNix.BLL.BankAPI
                 if (isSuccess)
                 {
                     retVal = objBankPayment_ICDB.Save(lstBankAPI_Trans_IC, objBankAPI_Batch_IC);
+                    if (retVal < 1)
+                        return retVal == -3 ? "Payment Batch '" + objBankAPI_Batch_IC.BATCHCODE + "'  already exists" : (ErrorMsg == string.Empty ? SylaTec.Properties.Resources.SaveError : ErrorMsg);
 
                     bool isfirstemployee = false;
                     bool otpfailed = false;
