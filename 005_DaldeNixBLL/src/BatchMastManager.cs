@@ -134,9 +134,9 @@ namespace DaldeNix.BLL
             {
                 int batchId = 0;
                 obj.Userid = objSpineUserIdentity.UserId;
-                // retVal is an instance field, so a failed validation leaves whatever value an
-                // earlier call on this manager set; Save relies on the check below only after a
-                // fresh save.
+                // retVal is an instance field, so it is reset here; a failed validation then
+                // leaves it at 0 rather than whatever value an earlier call on this manager set.
+                retVal = 0;
                 if (ValidateData(obj, lstPageField))
                 {
                     batchId = obj.Batchid;
