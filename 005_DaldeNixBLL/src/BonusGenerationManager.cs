@@ -484,8 +484,8 @@ namespace DaldeNix.BLL
                                     if (Convert.ToString(dtMax.Rows[rowCalc][mnthYear_List[mnth]]) != string.Empty && Convert.ToString(dtMax.Rows[rowIsBonus][mnthYear_List[mnth]]) == string.Empty)
                                     {
                                         double Rows4 = Convert.ToDouble(dtMax.Rows[rowCalc][mnthYear_List[mnth]]);
-                                        double Row3 = Convert.ToDouble(dtMax.Rows[rowPaid][mnthYear_List[mnth]]);
-                                        double Row2 = Convert.ToDouble(dtMax.Rows[rowDays][mnthYear_List[mnth]]);
+                                        double Row3 = objBonusGeneration.WithOutDays ? 0 : Convert.ToDouble(dtMax.Rows[rowPaid][mnthYear_List[mnth]]);
+                                        double Row2 = objBonusGeneration.WithOutDays ? 0 : Convert.ToDouble(dtMax.Rows[rowDays][mnthYear_List[mnth]]);
                                         // The limit check prefers the salary recorded for the
                                         // month in dicPaidin and falls back to the grid's
                                         // calculated amount.
@@ -1115,8 +1115,8 @@ namespace DaldeNix.BLL
                                 if (Convert.ToString(dtMax.Rows[row4][month]) != string.Empty)
                                 {
                                     double Rows4 = Convert.ToDouble(dtMax.Rows[row4][month]);
-                                    double Rows3 = Convert.ToDouble(dtMax.Rows[row3][month]);
-                                    double Rows2 = Convert.ToDouble(dtMax.Rows[row0][month]);
+                                    double Rows3 = objBonusGeneration.WithOutDays ? 0 : Convert.ToDouble(dtMax.Rows[row3][month]);
+                                    double Rows2 = objBonusGeneration.WithOutDays ? 0 : Convert.ToDouble(dtMax.Rows[row0][month]);
 
                                     if (Rows4 <= objBonusGeneration.UpperLimit && Rows4 > objBonusGeneration.LowerLimit)
                                     {
@@ -1188,8 +1188,8 @@ namespace DaldeNix.BLL
                                         if (objBonusGeneration.UptoBonusAmt)
                                         {
                                             // With UptoBonusAmt, the calculated amount shown
-                                            // becomes the month cap for every eligible month.
-                                            dtMax.Rows[row4][month] = maxSalary;
+                                            // is capped at the month cap for every eligible month.
+                                            dtMax.Rows[row4][month] = (Rows4 < maxSalary) ? Rows4 : maxSalary;
                                         }
                                     }
                                 }
