@@ -199,8 +199,9 @@ namespace DaldeNix.BLL
             {
                 Type objErrorType = Type.GetType(MYNAMESPACE);
                 BelvaVik.ExceptionLog("Cannot validate record in fn Validate.", ex, objErrorType, BelvaVik.BelvaVikType.BLL);
-                // A failure inside validation counts as invalid but leaves errMsg unchanged, so
-                // Save then returns whatever errMsg held, which is empty when called from Save.
+                // A failure inside validation counts as invalid and sets errMsg, so Save returns
+                // a non-empty message.
+                errMsg = "Record not saved.";
                 return false;
             }
         }
