@@ -338,7 +338,7 @@ namespace DaldeNix.BLL
 
                         // The detailed rows are ordered so that each unit's events are listed
                         // together.
-                        dtData = dtData.AsEnumerable().OrderBy(x => x["mType"]).OrderBy(a => Convert.ToString(a[field1])).CopyToDataTable();
+                        dtData = dtData.Rows.Count > 0 ? dtData.AsEnumerable().OrderBy(x => x["mType"]).OrderBy(a => Convert.ToString(a[field1])).CopyToDataTable() : dtData;
 
                         #endregion
 
