@@ -171,7 +171,7 @@ namespace DaldeNix.BLL
                         otFilters.EmployeeID = mnthyar.Key.ToString();
                         dtAmt = objSalaryStructureDB.GetList(otFilters, columnList, 0, 0);
                         calAmount = objSalaryStructureDB.GetSalStructValue(mnthyar.Key, formula);
-                        if (dtAmt != null)
+                        if (dtAmt != null && dtAmt.Rows.Count > 0)
                         {
                             dtAmt.Rows[0]["Formula_Cal"] = calAmount;
                             dtGratuity.ImportRow(dtAmt.Rows[0]);
