@@ -244,7 +244,7 @@ namespace DaldeNix.BLL
                         for (int n = 1; n < columns.Count; n++)
                         {
                             double diff = 0.0;
-                            diff = Convert.ToDouble(createDT.Rows[createDT.Rows.Count - 2][columns[n]]);
+                            diff = Convert.ToDouble(createDT.Rows[createDT.Rows.Count - 3][columns[n]]) - Convert.ToDouble(createDT.Rows[createDT.Rows.Count - 3][columns[n - 1]]);
                             if (diff > AvoidDiff)
                             {
                                 for (int i = 2; i < createDT.Rows.Count; i++)
@@ -284,6 +284,8 @@ namespace DaldeNix.BLL
                         if (diff == 0.00 && AvoidDiff >= 0)
                         {
                             createDT.Columns.Remove(columns[n]);
+                            columns.Remove(columns[n]);
+                            n--;
                         }
                     }
                     if (RemoveZeroRowCol)
@@ -613,6 +615,10 @@ namespace DaldeNix.BLL
                 // The internal columns are dropped. The display text column takes over the
                 // mnth_year name, and the first three columns are fixed as Code, Employee Name and
                 // month. The zero-column pass relies on that fixed order.
+                if (modifiedDT.Columns.Count == 0)
+                {
+                    return modifiedDT;
+                }
                 modifiedDT.Columns.Remove("TotalAllow");
                 modifiedDT.Columns.Remove("emp_code");
                 modifiedDT.Columns.Remove("mnth_year");
