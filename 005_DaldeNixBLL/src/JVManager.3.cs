@@ -394,8 +394,8 @@ namespace DaldeNix.BLL
                                             totDrAmt += totCost;
 
                                             // lstCostCenters is only set when BreakUpRequired, so
-                                            // this loop needs the breakup to be on.
-                                            foreach (string costcenter in lstCostCenters)
+                                            // this loop only writes lines when the breakup is on.
+                                            foreach (string costcenter in lstCostCenters ?? new List<string>())
                                             {
                                                 if (dtTallyData.AsEnumerable().Where(a => Convert.ToString(a[objJvFilters.costCenters]) == costcenter).Count() > 0)
                                                 {
@@ -625,7 +625,7 @@ namespace DaldeNix.BLL
                                             // not it is set.
                                             if (objJvFilters.catAllowance && (!string.IsNullOrEmpty(objJvFilters.costCategoryName) || !string.IsNullOrEmpty(objJvFilters.costCategory)))
                                             {
-                                                foreach (string costcenter in lstCostCenters)
+                                                foreach (string costcenter in lstCostCenters ?? new List<string>())
                                                 {
                                                     if (dtTallyData.AsEnumerable().Where(a => Convert.ToString(a[objJvFilters.costCenters]) == costcenter).Count() > 0)
                                                     {
@@ -881,7 +881,7 @@ namespace DaldeNix.BLL
                                             dtJVData.Rows.Add(drow);
                                             if (objJvFilters.catDeductions && (!string.IsNullOrEmpty(objJvFilters.costCategoryName) || !string.IsNullOrEmpty(objJvFilters.costCategory)))
                                             {
-                                                foreach (string costcenter in lstCostCenters)
+                                                foreach (string costcenter in lstCostCenters ?? new List<string>())
                                                 {
                                                     if (dtTallyData.AsEnumerable().Where(a => Convert.ToString(a[objJvFilters.costCenters]) == costcenter).Count() > 0)
                                                     {
@@ -1132,7 +1132,7 @@ namespace DaldeNix.BLL
 
                                     if (objJvFilters.catNetPay && (!string.IsNullOrEmpty(objJvFilters.costCategoryName) || !string.IsNullOrEmpty(objJvFilters.costCategory)))
                                     {
-                                        foreach (string costcenter in lstCostCenters)
+                                        foreach (string costcenter in lstCostCenters ?? new List<string>())
                                         {
                                             if (dtTallyData.AsEnumerable().Where(a => Convert.ToString(a[objJvFilters.costCenters]) == costcenter).Count() > 0)
                                             {
@@ -1237,6 +1237,10 @@ namespace DaldeNix.BLL
                                         }
                                     }
                                 }
+                                if (!glFound && dtJVData.Rows[i][C_DRCR].ToString() != "CC")
+                                {
+                                    handleCCAmt = false;
+                                }
                                 // Once a line has been merged, the CC rows that follow it belong
                                 // to the earlier line for that account. They are placed after that
                                 // line's existing CC block, not appended at the end.
@@ -1260,7 +1264,7 @@ namespace DaldeNix.BLL
                                                     {
                                                         ccFound = true;
                                                     }
-                                                    if (ccFound && finalTable.Rows[k][C_DRCR].ToString() == "CC")
+                                                    if (ccFound && (finalTable.Rows[k][C_DRCR].ToString() == "CC" || finalTable.Rows[k][C_TALLYACNAME].ToString() == previousGL))
                                                     {
                                                         if (finalTable.Rows.Count > k + 1)
                                                         {
