@@ -234,7 +234,7 @@ namespace DaldeNix.BLL
                                     {
                                         foreach (var group in deptGroups)
                                         {
-                                            var allowDt = dtf.AsEnumerable().Where(x => Convert.ToString(x["UnitName"]) == group);
+                                            var allowDt = dtf.AsEnumerable().Where(x => Convert.ToString(x["GroupName"]) == group);
                                             if (allowDt != null)
                                             {
                                                 // Conversion.Val reads leading numeric text and
@@ -267,7 +267,7 @@ namespace DaldeNix.BLL
                                         
                                         foreach (var group in deptGroups)
                                         {
-                                            var decDt = dtf.AsEnumerable().Where(x => Convert.ToString(x["UnitName"]) == group);
+                                            var decDt = dtf.AsEnumerable().Where(x => Convert.ToString(x["GroupName"]) == group);
                                             if (decDt != null)
                                             {
                                                 var unitDeductionTotal = decDt.Select(x => Microsoft.VisualBasic.Conversion.Val(x[deduction].ToString())).Sum();
@@ -332,24 +332,19 @@ namespace DaldeNix.BLL
                         {
                             if (dtArrears.Rows.Count > 0)
                             {
-                                // The outer loop runs once per arrear row and repeats the unit and
-                                // group sums each time. With 3 arrear rows, every unit and group
-                                // line is added 3 times.
-                                foreach (DataRow dtr in dtArrears.Rows)
+                                // One net arrear line is added for each unit and group pair,
+                                // summed over all arrear rows in that bucket.
+                                foreach (var unit in units)
                                 {
-                                    foreach (var unit in units)
+                                    foreach (var group in deptGroups)
                                     {
-                                        foreach (var group in deptGroups)
+                                        var allowDt = dtArrears.AsEnumerable().Where(x => Convert.ToString(x["UnitName"]) == unit && Convert.ToString(x["GroupName"]) == group);
+                                        if (allowDt != null)
                                         {
-                                            var allowDt = dtArrears.AsEnumerable().Where(x => Convert.ToString(x["UnitName"]) == unit && Convert.ToString(x["GroupName"]) == group);
-                                            if (allowDt != null)
-                                            {
-                                                var unitAllowanceTotal = allowDt.Select(x => Microsoft.VisualBasic.Conversion.Val(x[C_TOTAL_SAL].ToString())).Sum();
-                                                Row_JVEntry = BindJVTable(dtJVEntry, selectedDate, unit, objGrade.JVOppAccCode, "50", objGrade.TlyNetSalName, Convert.ToDouble(unitAllowanceTotal), group);
-                                                dtJVEntry.Rows.Add(Row_JVEntry);
-                                            }
+                                            var unitAllowanceTotal = allowDt.Select(x => Microsoft.VisualBasic.Conversion.Val(x[C_TOTAL_SAL].ToString())).Sum();
+                                            Row_JVEntry = BindJVTable(dtJVEntry, selectedDate, unit, objGrade.JVOppAccCode, "50", objGrade.TlyNetSalName, Convert.ToDouble(unitAllowanceTotal), group);
+                                            dtJVEntry.Rows.Add(Row_JVEntry);
                                         }
-
                                     }
 
                                 }
