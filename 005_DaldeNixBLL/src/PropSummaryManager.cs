@@ -123,6 +123,7 @@ namespace DaldeNix.BLL
                     tempGroup = group;
                     empCode = 0;
                     mnthYear = 0;
+                    isGroupTotal = false;
                  
                     foreach (PropSummary property in lstEmployee)
                     {
@@ -148,10 +149,9 @@ namespace DaldeNix.BLL
                         {
                             dt.Rows.Add();
 
-                            // Once a group has been closed by a "Group Total" row, the first key
-                            // change in the next group skips the closing rows, because they were
-                            // already written for the previous employee. The flag is cleared again
-                            // after that check.
+                            // The closing rows are skipped only while the "Group Total" flag is
+                            // set. The flag is cleared at the start of each group and again
+                            // after this check.
                             if (!isGroupTotal)
                             {
                                 // The "- Total" row shows the employee's monthly value taken
