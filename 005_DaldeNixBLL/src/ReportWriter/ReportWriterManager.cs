@@ -232,7 +232,7 @@ namespace DaldeNix.BLL.ReportWriter
                         if (obj.RpTitle.PrintEmployeeCode == true)
                         {
                             // The employee-code caption is read from PageFieldList. rowCount
-                            // becomes 2 only when that caption is found, and every later offset
+                            // becomes 2 whenever the code column is printed, and every later offset
                             // for the code column depends on it.
                             emp_t_codeCaption = ((from p in obj.PageFieldList where p.FieldName == "emp_t_code" select p).FirstOrDefault())?.FieldCaption;
                             if (!string.IsNullOrWhiteSpace(emp_t_codeCaption))
@@ -242,6 +242,8 @@ namespace DaldeNix.BLL.ReportWriter
                             }
                         }
                     }
+                    if (obj.RpTitle.PrintEmployeeCode == true)
+                        rowCount = 2;
                     if (!string.IsNullOrEmpty(obj.subRow))
                     {
                         if (obj.subRow == "mnth_year")
@@ -301,7 +303,7 @@ namespace DaldeNix.BLL.ReportWriter
                             result.Rows[row + 1][serialNoCol] = SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(rowId), "MMM");
                         else
                             result.Rows[row + 1][serialNoCol] = rowId;
-                        if (rowCount == 2)
+                        if (rowCount == 2 && dt.Columns.Contains(emp_t_codeCaption ?? ""))
                         {
                             previousRowId = dt.AsEnumerable().Where(x => Conversion.Val(string.Concat(x[selectedRow])) == Conversion.Val(lstRowId[row])).Select(x => Convert.ToString(x[emp_t_codeCaption])).FirstOrDefault();
                             result.Rows[row + 1][1 + serialNoCol] = previousRowId;
@@ -346,10 +348,9 @@ namespace DaldeNix.BLL.ReportWriter
                             for (int row = 0; row < lstRowId.Count; row++)
                             {
                                 DataRow searchDt = dt.AsEnumerable().Where(x => Conversion.Val(string.Concat(x[selectedRow])) == Conversion.Val(lstRowId[row] ?? "") && Conversion.Val(string.Concat(x[selectedSubRow])) == mnthYr).FirstOrDefault();
-                                // This looks up result rows by the source id column name and by
-                                // the formatted month text. It finds a row only when result has
-                                // columns with those names.
-                                DataRow findRow = result.AsEnumerable().Where(x => Conversion.Val(string.Concat(x[selectedRow])) == Conversion.Val(lstRowId[row] ?? "") && Convert.ToString(string.Concat(x[selectedSubRow])) == SylaTec.QuameTia.GetMonthYearName(mnthYr, "MMM")).FirstOrDefault();
+                                // This takes the line built for this row id in the first pass when
+                                // its month text matches the formatted month.
+                                DataRow findRow = Convert.ToString(string.Concat(result.Rows[row + 1][selectedSubRow])) == SylaTec.QuameTia.GetMonthYearName(mnthYr, "MMM") ? result.Rows[row + 1] : null;
                                 if (findRow != null)
                                 {
                                     // The value position restarts after the label columns: 1, or 2
@@ -438,7 +439,7 @@ namespace DaldeNix.BLL.ReportWriter
 
                                     // Row Value
                                     result.Rows[rowC + 1][serialNoCol] = rowId;
-                                    if (rowCount == 2)
+                                    if (rowCount == 2 && dt.Columns.Contains(emp_t_codeCaption ?? ""))
                                     {
                                         previousRowId = dt.AsEnumerable().Where(x => Conversion.Val(string.Concat(x[selectedRow])) == Conversion.Val(lstRowId[row])).Select(x => Convert.ToString(x[emp_t_codeCaption])).FirstOrDefault();
                                         result.Rows[rowC + 1][1 + serialNoCol] = previousRowId;
@@ -634,7 +635,7 @@ namespace DaldeNix.BLL.ReportWriter
 
                         if (!string.IsNullOrEmpty(obj.subRow))
                         {
-                            columns = columns + serialNoCol;
+                            columns = columns + 1;
                         }
                         if (obj.RpTitle.ShowColumnTotal == true)
                         {
@@ -642,14 +643,14 @@ namespace DaldeNix.BLL.ReportWriter
                         }
                         if (obj.row == "EmployeeName" || obj.subRow == "EmployeeName")
                         {
-                            subCol = 2;
+                            subCol += 1;
                         }
                         if (obj.RpTitle.PrintEmployeeCode == true)
                         {
                             if (obj.RpTitle.PrintSerialNo == true)
                                 columns += 1;
                             else
-                                columns += 2;
+                                columns += 1;
                         }
                         for (int cols = columns; cols < result.Columns.Count - subCol; cols++)
                         {
@@ -740,14 +741,14 @@ namespace DaldeNix.BLL.ReportWriter
                             }
                             if (!string.IsNullOrEmpty(obj.subRow))
                             {
-                                incc += serialNoCol;
+                                incc += 1;
                             }
                             if (obj.RpTitle.PrintEmployeeCode == true)
                             {
                                 if (obj.RpTitle.PrintSerialNo == true)
                                     incc += 1;
                                 else
-                                    incc += 2;
+                                    incc += 1;
                             }
                             if (obj.row == "EmployeeName" || obj.subRow == "EmployeeName")
                             {
