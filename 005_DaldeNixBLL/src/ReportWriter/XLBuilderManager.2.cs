@@ -183,18 +183,20 @@ namespace DaldeNix.BLL.ReportWriter
                                 }
                                 // Each pass of this loop can fill more than one macro in the cell.
                                 // The loop repeats only while a known macro from lstDept is still
-                                // present, so an unknown macro cannot make it loop forever.
+                                // present and the last pass changed the cell, so neither an unknown
+                                // macro nor a failed replacement can make it loop forever.
                                 while (true)
                                 {
+                                    string strBeforePass = aNodes1[i1].InnerXml;
                                     foreach (MacroMaster item in lstDept)
                                     {
                                         if (aNodes1[i1].InnerXml.ToUpper().Contains("@@MonthYear".ToUpper()))
                                         {
-                                            // Lower-casing the whole InnerXml here also
-                                            // lower-cases the rest of the cell, including any
-                                            // markup inside it. The same happens in the other
-                                            // ToLower().Replace branches below.
-                                            aNodes1[i1].InnerXml = Convert.ToString(aNodes1[i1].InnerXml.ToLower().Replace(item.MacroName.ToLower(), SylaTec.QuameTia.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM")));
+                                            // The macro is matched without regard to case, and the
+                                            // rest of the cell, including any markup inside it, is
+                                            // kept as it is. The same holds in the other
+                                            // ReplaceHeaderMacro branches below.
+                                            aNodes1[i1].InnerXml = ReplaceHeaderMacro(aNodes1[i1].InnerXml, "@@MonthYear", SylaTec.QuameTia.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM"));
                                         }
                                         else if (aNodes1[i1].InnerXml.ToUpper().Contains("@@WPS_MNTHYEARYYYYMM".ToUpper()))
                                         {
@@ -202,19 +204,19 @@ namespace DaldeNix.BLL.ReportWriter
                                             // at generation time, not the salary month.
                                             string strTable = "yyyyMM";
                                             string strFormat = DateTime.Now.ToString(strTable);
-                                            aNodes1[i1].InnerXml = Convert.ToString(aNodes1[i1].InnerXml.ToLower().Replace(item.MacroName.ToLower(), strFormat));
+                                            aNodes1[i1].InnerXml = ReplaceHeaderMacro(aNodes1[i1].InnerXml, "@@WPS_MNTHYEARYYYYMM", strFormat);
                                         }
                                         else if (aNodes1[i1].InnerXml.ToUpper().Contains("@@WPS_TIMEHHMM".ToUpper()))
                                         {
                                             string strTable = "HHmm";
                                             string strFormat = DateTime.Now.ToString(strTable);
-                                            aNodes1[i1].InnerXml = Convert.ToString(aNodes1[i1].InnerXml.ToLower().Replace(item.MacroName.ToLower(), strFormat));
+                                            aNodes1[i1].InnerXml = ReplaceHeaderMacro(aNodes1[i1].InnerXml, "@@WPS_TIMEHHMM", strFormat);
                                         }
                                         else if (aNodes1[i1].InnerXml.ToUpper().Contains("@@WPS_DateYYYYMMDD".ToUpper()))
                                         {
                                             string strTable = "yyyyMMdd";
                                             string strFormat = DateTime.Now.ToString(strTable);
-                                            aNodes1[i1].InnerXml = Convert.ToString(aNodes1[i1].InnerXml.ToLower().Replace(item.MacroName.ToLower(), strFormat));
+                                            aNodes1[i1].InnerXml = ReplaceHeaderMacro(aNodes1[i1].InnerXml, "@@WPS_DateYYYYMMDD", strFormat);
                                         }
                                         else if (aNodes1[i1].InnerXml.ToUpper().Contains("@@companyaddress".ToUpper()))
                                         {
@@ -276,11 +278,11 @@ namespace DaldeNix.BLL.ReportWriter
                                                 // type 14.
                                                 if (item.TabName.ToLower() == "sponsormaster" && (SpineDBHelper.SpinePayFilters.CountryCode == "974" || SpineDBHelper.SpinePayFilters.CountryCode == "973"))
                                                 {
-                                                    aNodes1[i1].InnerXml = Convert.ToString(aNodes1[i1].InnerXml.ToLower().Replace(item.MacroName.ToLower(), Convert.ToString(objSalarySlipDB.formatData(sponsor.GetType().GetProperty(item.FieldName).GetValue(sponsor, null), item.FieldTypeId == 0 ? 14 : item.FieldTypeId, item.FieldName, true, 133))));
+                                                    aNodes1[i1].InnerXml = ReplaceHeaderMacro(aNodes1[i1].InnerXml, item.MacroName, Convert.ToString(objSalarySlipDB.formatData(sponsor.GetType().GetProperty(item.FieldName).GetValue(sponsor, null), item.FieldTypeId == 0 ? 14 : item.FieldTypeId, item.FieldName, true, 133)));
                                                 }
                                                 else
                                                 {
-                                                    aNodes1[i1].InnerXml = Convert.ToString(aNodes1[i1].InnerXml.ToLower().Replace(item.MacroName.ToLower(), Convert.ToString(company.GetType().GetProperty(item.FieldName).GetValue(company, null))));
+                                                    aNodes1[i1].InnerXml = ReplaceHeaderMacro(aNodes1[i1].InnerXml, item.MacroName, Convert.ToString(company.GetType().GetProperty(item.FieldName).GetValue(company, null)));
                                                 }
                                             }
                                             catch (Exception ex) { }
@@ -313,8 +315,9 @@ namespace DaldeNix.BLL.ReportWriter
                                         }
                                         // The continue goes back to the while loop for another
                                         // pass. Every other path ends at a break, so the loop runs
-                                        // at most as long as it keeps finding known macros.
-                                        if (isFind == true)
+                                        // at most as long as it keeps finding known macros and
+                                        // the last pass changed the cell.
+                                        if (isFind == true && aNodes1[i1].InnerXml != strBeforePass)
                                             continue;
                                         break;
                                     }
@@ -404,12 +407,12 @@ namespace DaldeNix.BLL.ReportWriter
                                     if (xmlItem.HasChildNodes)
                                     {
                                         string[] allWords = new string[] { "" };
-                                        // genMacro keeps the whole original cell text,
-                                        // upper-cased. Each branch below rebuilds the text from
-                                        // genMacro, so in a cell with several macros, only the
-                                        // last replacement is kept.
-                                        genMacro = xmlItem.ChildNodes[0].InnerText.ToUpper();
-                                        allWords = xmlItem.ChildNodes[0].InnerText.ToUpper().Split(arrSeparator, StringSplitOptions.RemoveEmptyEntries);
+                                        // genMacro holds the cell text as filled so far, in its
+                                        // own case. Each branch below rebuilds the text from
+                                        // genMacro, and genMacro is updated after every word, so
+                                        // in a cell with several macros, every replacement is kept.
+                                        genMacro = xmlItem.ChildNodes[0].InnerText;
+                                        allWords = xmlItem.ChildNodes[0].InnerText.Split(arrSeparator, StringSplitOptions.RemoveEmptyEntries);
 
                                         foreach (string word in allWords)
                                         {
@@ -467,22 +470,22 @@ namespace DaldeNix.BLL.ReportWriter
                                                     int? CurrencyId = empDt?.AsEnumerable().Where(y => Convert.ToString(y["EMP_CODE"]) == Convert.ToString(emp_code)).Select(y => Convert.ToInt32(Conversion.Val(Convert.ToString(y["CurrencyId"])))).FirstOrDefault();
                                                     // When the employee has no currency, currency id 1
                                                     // is assumed. If that id is not in lstCurrency,
-                                                    // currency is null, currency.CurrencyId throws, and
-                                                    // the exception leaves the whole method.
+                                                    // currency is null, and currency id 0 with empty
+                                                    // unit names is used.
                                                     CurrencyId = CurrencyId > 0 ? CurrencyId : 1;  // default 1 for FirstOrDefault to function
                                                     currency = lstCurrency?.Where(x => x.CurrencyId == CurrencyId)?.FirstOrDefault();
                                                     // An amount-in-words macro such as X_AMTINWORDS
                                                     // reads its number from column X. A zero amount gets
                                                     // "Zero " put in front of the words.
                                                     fieldName = lstMacro.Where(x => x.MacroName.ToUpper() == strmacroName).Select(x => x.FieldName).FirstOrDefault().ToString().Replace("_AMTINWORDS", "").ToString();
-                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, Convert.ToDecimal(empData[fieldName]) == 0 ? "Zero " + SylaTec.QuameTia.ConvertNumberToWord(currency.CurrencyId, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName) : SylaTec.QuameTia.ConvertNumberToWord(currency.CurrencyId, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName));
+                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, Convert.ToDecimal(empData[fieldName]) == 0 ? "Zero " + SylaTec.QuameTia.ConvertNumberToWord(currency?.CurrencyId ?? 0, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName) : SylaTec.QuameTia.ConvertNumberToWord(currency?.CurrencyId ?? 0, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName));
                                                     // If the cell still holds the macro, it is filled
                                                     // again from genMacro, and this second write is the
                                                     // one that is kept.
                                                     if (xmlItem.ChildNodes[0].InnerText.ToUpper().Contains("AMTINWORDS"))
                                                     {
                                                         xmlItem.ChildNodes[0].InnerText = genMacro.Replace(string.Format("{0:0}", Convert.ToInt64(empData[fieldName])) + "_AMTINWORDS".ToUpper(), Convert.ToDecimal(empData[fieldName]) == 0 ? "Zero " : strmacroName);
-                                                        xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.QuameTia.ConvertNumberToWord(currency.CurrencyId, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName));
+                                                        xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.QuameTia.ConvertNumberToWord(currency?.CurrencyId ?? 0, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName));
                                                     }
                                                 }
                                                 else
@@ -546,13 +549,13 @@ namespace DaldeNix.BLL.ReportWriter
                                                 }
                                                 if (lstMacro.Where(x => x.MacroName.ToUpper() == strmacroName).Select(x => x.FieldTypeId).FirstOrDefault() == 12)
                                                 {
-                                                    xmlItem.ChildNodes[0].InnerText = xmlItem.ChildNodes[0].InnerText.ToUpper().Replace(word, SylaTec.QuameTia.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<int>("EMP_CODE") == emp_code).Select(x => x.Field<string>(fieldName)).FirstOrDefault()), 133));
+                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.QuameTia.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<int>("EMP_CODE") == emp_code).Select(x => x.Field<string>(fieldName)).FirstOrDefault()), 133));
                                                     // The date 01-Jan-1900 stands for no date and is
-                                                    // blanked. The Replace works on the original cell
+                                                    // blanked. The Replace works on the current cell
                                                     // text.
                                                     if (xmlItem.ChildNodes[0].InnerText.Contains("01-Jan-1900"))
                                                     {
-                                                        xmlItem.ChildNodes[0].InnerText = genMacro.Replace("01-Jan-1900".ToUpper(), "");
+                                                        xmlItem.ChildNodes[0].InnerText = xmlItem.ChildNodes[0].InnerText.Replace("01-Jan-1900", "");
                                                     }
                                                 }
                                                 else if (fieldName.ToLower() == "sex" || fieldName.ToLower() == "marital_status" || fieldName.ToLower() == "empstatus")
@@ -701,6 +704,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 }
                                             }
 
+                                            genMacro = xmlItem.ChildNodes[0].InnerText;
                                         }
                                         // Text with a newline is moved into a CDATA section so the
                                         // line breaks survive serialization.
@@ -855,6 +859,15 @@ namespace DaldeNix.BLL.ReportWriter
                 SylaTec.BelvaVik.ExceptionLog("Cannot generate XL document.", ex, type, SylaTec.BelvaVik.BelvaVikType.Error);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Replaces a macro in cell XML without regard to case, writing the value XML-escaped.
+        /// </summary>
+        private static string ReplaceHeaderMacro(string xml, string macroName, string value)
+        {
+            string escaped = System.Security.SecurityElement.Escape(value ?? string.Empty);
+            return Regex.Replace(xml, Regex.Escape(macroName), m => escaped, RegexOptions.IgnoreCase);
         }
     }
     #endregion    
