@@ -41,7 +41,7 @@ namespace DaldeNix.BLL.ReportWriter
             // Dictionary.Add throws on a repeated key within one row.
             objXLBuilder.bodyMacroList = objXLBuilder.bodyMacroList.Distinct().ToList();
             // The header list may be null here, so the null-conditional keeps this step from
-            // throwing. The header loop further down does not guard against null in the same way.
+            // throwing. The header loop further down is skipped when the list is null.
             objXLBuilder.headerMacroList = objXLBuilder.headerMacroList?.Distinct()?.ToList();
             List<MacroMaster> lstBodyMacro = new List<MacroMaster>();
             List<MacroMaster> lstDBMacro = new List<MacroMaster>();
@@ -396,6 +396,7 @@ namespace DaldeNix.BLL.ReportWriter
                     // The totals row is appended after sorting, so it always stays last.
                     lstDicData.Add(dic);
                 }
+                if (objXLBuilder.headerMacroList != null)
                 foreach (var header in objXLBuilder.headerMacroList)
                 {
                     // Contains rather than equality is used, so any header holding "@@MonthYear"
