@@ -442,7 +442,7 @@ namespace DaldeNix.BLL.ReportWriter
 
                 i = 0;
                 bool isMacroRec = false;
-                for (int count = xmlRows.Count; count > 0; count--)
+                for (int count = xmlRows.Count - 1; count >= 0; count--)
                 {
                     try
                     {
