@@ -71,7 +71,7 @@ namespace DaldeNix.BLL.ReportWriter
                     // the first row above it without "@@" ends the scan. Only the last contiguous
                     // block of placeholder rows becomes the repeating template, and those rows are
                     // removed from the document.
-                    for (var i = records.Count; i > 0; i--)
+                    for (var i = records.Count - 1; i >= 0; i--)
                     {
                         try
                         {
@@ -316,7 +316,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                             fieldName = fieldName + "/" + prevatten?.Where(x => x.WeekNo == 2).Select(x => x.UDAType2).FirstOrDefault();
                                                         }
                                                     }
-                                                    else if (cell.ChildNodes[0].InnerText.ToUpper().Contains("@@olddatype1".ToUpper()) || cell.ChildNodes[0].InnerText.ToUpper().Contains("@@PrevOldatype1".ToUpper()))
+                                                    else if (cell.ChildNodes[0].InnerText.ToUpper().Contains("@@olddatype1".ToUpper()) || cell.ChildNodes[0].InnerText.ToUpper().Contains("@@PrevOldDaType1".ToUpper()))
                                                     {
                                                         if (cell.ChildNodes[0].InnerText.ToUpper().Contains("@@prev".ToUpper()))
                                                         {
