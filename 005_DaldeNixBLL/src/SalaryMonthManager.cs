@@ -70,15 +70,14 @@ namespace DaldeNix.BLL
         /// <param name="dbType">0=Sql Server; 1=oracle; 2=oledb; 3=odbc</param>
         public SalaryMonthManager(string provider, SpineUserIdentity objSpineUserIdentity, int dbType)
         {
-            // This path takes a provider and dbType. mCompanyCode keeps its initial empty string
-            // when passed to SalaryMonthDB.
+            // This path takes a provider and dbType, and passes the provider to SalaryMonthDB.
             this.provider = provider;
             this.dbType = dbType;
             this.objSpineUserIdentity = objSpineUserIdentity;
             // Callers using this constructor get the interim tax report behaviour.
             genrateTaxforHRMS = true;
 
-            objSalaryMonthDB = new DAL.SalaryMonthDB(mCompanyCode, dbType);
+            objSalaryMonthDB = new DAL.SalaryMonthDB(provider, dbType);
         }
         #endregion
 
@@ -97,6 +96,7 @@ namespace DaldeNix.BLL
             try
             {
                 logRemarks = new List<string>();
+                retVal = 0;
                 if (ValidateData(obj, isEdit, lstPageField))
                 {
                     // Whether the month already exists is worked out from the database, not from
@@ -112,8 +112,8 @@ namespace DaldeNix.BLL
                     retVal = objSalaryMonthDB.Save(obj);
                 }
 
-                // retVal is a class field that keeps its value between calls on the same instance.
-                // It is only assigned in this method when validation passes.
+                // retVal is a class field shared with other methods on the same instance.
+                // It is reset at the start of this call and set from the database when validation passes.
                 if (retVal >= 1)
                 {
                     if(obj.status == 1)
