@@ -620,9 +620,9 @@ namespace DaldeNix.BLL
                 // The BatchId is read before saving, so 0 means a new batch. For an existing batch
                 // the total is computed again from the saved rows afterwards.
                 int isAdd = objPaymentMast.BatchId;
-                // When validation fails, the save is skipped and retVal keeps its earlier value
-                // from this instance, so the result depends on earlier calls; ErrorMsg holds the
-                // validation message.
+                // When validation fails, the save is skipped and retVal stays 0; ErrorMsg holds
+                // the validation message.
+                retVal = 0;
                 if (ValidateData(lstPaymentDetail, objPaymentMast, null))
                 {
                     retVal = objSalaryPaymentDB.Save(lstPaymentDetail, objPaymentMast);
