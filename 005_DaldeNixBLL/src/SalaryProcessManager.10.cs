@@ -93,10 +93,11 @@ namespace DaldeNix.BLL
                         {
                             StandardReimbursement objStdreim = mstdreimLst.Where(a => a.objGrade.GradeId == Convert.ToInt32(Conversion.Val(Convert.ToString(drAttenBasket["GradeId"]))) && a.objSalaryColumn.col_code == reimMast.objSalaryColumn.col_code).FirstOrDefault();
                             SalaryColumn objSalCol = objSalColList.Where(a => a.objGrade.GradeId == Convert.ToInt32(Conversion.Val(Convert.ToString(drAttenBasket["GradeId"]))) && a.col_code == reimMast.objSalaryColumn.col_code).FirstOrDefault();
+                            mStatus = string.Empty;
                             if (objStdreim != null)
                             {
-                                // mStatus is not reset per reimbursement, so it keeps the AllowCF
-                                // value of the last standard reimbursement that matched.
+                                // mStatus is reset per reimbursement and takes the AllowCF
+                                // value of the matching standard reimbursement.
                                 mStatus = objStdreim.AllowCF;
                             }
                             // The full computed entitlement is uploaded in two cases: when the
@@ -414,6 +415,7 @@ namespace DaldeNix.BLL
                         // The counters are reset per employee, because GetABSDays adds to ABSDay
                         // instead of setting it.
                         ABSDay = 0;
+                        mdtLeaveSummRpt = null;
                         PrivABS = 0;
                         CasABS = 0;
                         SICKABS = 0;
