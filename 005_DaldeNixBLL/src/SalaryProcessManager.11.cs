@@ -120,6 +120,7 @@ namespace DaldeNix.BLL
                       if (Conversion.Val(drAtten_Basket["day_absent"] + "") > 0)
                       {
                           ABSDay = Conversion.Val(drAtten_Basket["day_absent"] + "");
+                          day_absent = ABSDay;
                           // Leave-master row for this employee. With no row, or no configured
                           // order, the attendance row is left untouched.
                           drLeave_Mast = dtLeave_Mast.AsEnumerable().Where(x => Convert.ToInt32(x["emp_code"]) == Convert.ToInt32(drAtten_Basket["emp_code"])).FirstOrDefault();
