@@ -45,9 +45,9 @@ namespace DaldeNix.BLL
                     oAPIConfig.URL = oAPIConfig.URL.Replace(username_password + "@", "");
                 }
                 Uri uri = new Uri(oAPIConfig.URL);
-                // The client gets only the scheme and host. The path goes on the request along
+                // The client gets only the scheme, host and port. The path goes on the request along
                 // with the query string built below.
-                var client = new RestClient(uri.Scheme + "://" + uri.Host);
+                var client = new RestClient(uri.Scheme + "://" + uri.Authority);
 
                 //Add parameters into Url using "&" sign and remove last "&" from url.
                 string sqry = "";
