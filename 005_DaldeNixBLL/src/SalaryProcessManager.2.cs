@@ -196,11 +196,11 @@ namespace DaldeNix.BLL
                           }
                           if (dtHeadVal != null)
                           {
-                              // If the employee has no row in dtHeadVal, FirstOrDefault returns
-                              // null and this line throws, which aborts the whole fill.
+                              // If the employee has no row in dtHeadVal, earnings are taken as 0.
                               // Conversion.Val turns an empty netpaid into 0, so unpaid employees
                               // are not highlighted.
-                              double ErningToDate = Conversion.Val(dtHeadVal.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == ValreTo.GetCellValue<int>(FpSpread1, row, 1)).FirstOrDefault()["netpaid"].ToString()); ;
+                              DataRow drHeadVal = dtHeadVal.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == ValreTo.GetCellValue<int>(FpSpread1, row, 1)).FirstOrDefault();
+                              double ErningToDate = drHeadVal == null ? 0 : Conversion.Val(drHeadVal["netpaid"].ToString()); ;
                               if (ErningToDate < 0)
                               {
                                   FpSpread1.ActiveSheetView.Cells[row, 5].BackColor = Color.LightSalmon;
