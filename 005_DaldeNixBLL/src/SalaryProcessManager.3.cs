@@ -177,11 +177,10 @@ namespace DaldeNix.BLL
                         FpSpread1.ActiveSheetView.Cells[intRowCtr, 8].Value = GetDays_Paid(FpSpread1, intRowCtr);
                         if (dtNetPaidTable != null)
                         {
-                            // This expects a netpaid row for every employee on the grid, because
-                            // indexing a missing FirstOrDefault result throws. A null or
-                            // non-numeric netpaid becomes an empty or unparsable string, which
+                            // An employee with no netpaid row, or a null or non-numeric netpaid,
+                            // becomes an empty or unparsable string, which
                             // Conversion.Val turns into 0, so that row is not highlighted.
-                            Double NetPaid = Conversion.Val(string.Concat(dtNetPaidTable.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == ValreTo.GetCellValue<int>(FpSpread1, intRowCtr, 1)).FirstOrDefault()["netpaid"]));
+                            Double NetPaid = Conversion.Val(string.Concat(dtNetPaidTable.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == ValreTo.GetCellValue<int>(FpSpread1, intRowCtr, 1)).FirstOrDefault()?["netpaid"]));
                             if (NetPaid < 0)
                             {
                                 // Negative net pay is flagged on both visible identity columns of
@@ -368,9 +367,9 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                // The exception is logged and not rethrown. The return value is whatever recIns
-                // held when the exception occurred.
+                // The exception is logged and not rethrown. The call then reports failure.
                 BelvaVik.ExceptionLog("Cannot Save At Pay Days.", ex, callingClass, BelvaVik.BelvaVikType.Type3);
+                recIns = false;
             }
             return recIns;
         }
