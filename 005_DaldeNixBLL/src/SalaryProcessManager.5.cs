@@ -324,12 +324,16 @@ namespace DaldeNix.BLL
                                                 else
                                                 {
                                                     // For a new record in the salary-structure import,
-                                                    // values are set without the amount range check that
+                                                    // values are set with the same amount range check that
                                                     // the other paths apply.
                                                     if (enumImportType == DraroTro.BO.Salary.Enum.ImportType.SalaryStructure)
                                                     {
                                                         if ((lstSalaryColumnsActiveForCurrentMonth.Exists(a => a.col_code == listColumnCodes[iColumnNo] && a.objGrade.GradeId == objEmployee.GradeId)) || listColumnCodes[iColumnNo] == "month_daily")
                                                         {
+                                                            if (dataType == typeof(double) && ((double)convertedData < ValreTo.MinAmountLimit || (double)convertedData > ValreTo.MaxAmountLimit))
+                                                            {
+                                                                return arrColumn[iColumnNo] + " " + string.Format(SylaTec.Properties.Resources.RangeBetween, ValreTo.MinAmountLimit, ValreTo.MaxAmountLimit) + " for " + emp_t_codeCaption + " : " + objEmployee.emp_t_code;
+                                                            }
                                                             objBO.GetType().GetProperty(listColumnCodes[iColumnNo])?.SetValue(objBO, convertedData);
                                                         }
                                                     }
