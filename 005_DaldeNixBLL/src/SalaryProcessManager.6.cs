@@ -167,10 +167,10 @@ namespace DaldeNix.BLL
                                         int monthYear = 0, prevMonth = 0, prevEmpCode = 0;
 
                                         string dataFieldText1 = string.Empty;
-                                        // ErrorMsg is reset to empty only through the
-                                        // ContinueImport path below. Once any other path leaves it
-                                        // set, no later rows are parsed, although the
-                                        // employee-save block below still runs for each of them.
+                                        // In continue mode, ErrorMsg is cleared before each row, so
+                                        // an error left by the previous row does not stop this row
+                                        // from being parsed and saved.
+                                        if (ContinueImport) ErrorMsg = string.Empty;
                                         if (ErrorMsg == string.Empty)
                                         {
                                             // A line with one field, or with only empty fields,
@@ -487,15 +487,14 @@ namespace DaldeNix.BLL
                                                 objSalaryPay.objGrade.GradeId = objEmployee.GradeId;
                                                 objSalaryPay.objBranch.BranchId = objEmployee.BranchId;
                                                 objSalaryPay.objDepartment.DeptId = objEmployee.DeptId;
-                                                // These .Value reads throw if the employee lacks a
-                                                // designation, division, category, unit or group.
-                                                // The exception goes to the outer catch and stops
-                                                // the whole import.
-                                                objSalaryPay.objDesignation.DesigId = objEmployee.DesigId.Value;
-                                                objSalaryPay.objDivision.DivisionId = objEmployee.DivisionId.Value;
-                                                objSalaryPay.objCategory.CategoryID = objEmployee.CategoryID.Value;
-                                                objSalaryPay.objEmpUnit.UnitID = objEmployee.UnitID.Value;
-                                                objSalaryPay.objGroup.GroupID = objEmployee.GroupId.Value;
+                                                // A designation, division, category, unit or group
+                                                // that the employee lacks is stored as the default
+                                                // value.
+                                                objSalaryPay.objDesignation.DesigId = objEmployee.DesigId.GetValueOrDefault();
+                                                objSalaryPay.objDivision.DivisionId = objEmployee.DivisionId.GetValueOrDefault();
+                                                objSalaryPay.objCategory.CategoryID = objEmployee.CategoryID.GetValueOrDefault();
+                                                objSalaryPay.objEmpUnit.UnitID = objEmployee.UnitID.GetValueOrDefault();
+                                                objSalaryPay.objGroup.GroupID = objEmployee.GroupId.GetValueOrDefault();
 
                                                 objSalaryPay.new_basic = objSalaryPay.basic;
                                                 objSalaryPay.month_daily = "M";
