@@ -216,7 +216,7 @@ namespace DaldeNix.BLL
                                 {
                                     // Dictionary.Add throws on a duplicate key, so two columns
                                     // with the same header tag end in the catch block and the
-                                    // method returns the value of ret at that point.
+                                    // method returns false.
                                     columnWithValues.Add(ValreTo.GetColumnHeaderTag(FpSpread1, j), ValreTo.GetCellValue<double>(FpSpread1, i, j));
                                 }
                             }
@@ -315,11 +315,10 @@ namespace DaldeNix.BLL
             }
             catch (Exception ex)
             {
-                // Exceptions are logged and swallowed; the method then returns ret, which is still
-                // true unless LockSalaryBatch set it false, so a thrown error can be reported as
-                // success.
+                // Exceptions are logged and the method returns false.
                 Type currType = Type.GetType(MYNAMESPACE);
                 SylaTec.BelvaVik.ExceptionLog("Cannot lock record for processing.", ex, currType, BelvaVik.BelvaVikType.Local);
+                ret = false;
             }
             return ret;
         }
@@ -417,10 +416,10 @@ namespace DaldeNix.BLL
             }
             catch (Exception ex)
             {
-                // Exceptions are swallowed and ret, still true unless set false earlier, is
-                // returned.
+                // Exceptions are logged and the method returns false.
                 Type currType = Type.GetType(MYNAMESPACE);
                 SylaTec.BelvaVik.ExceptionLog("Cannot lock month for processing.", ex, currType, BelvaVik.BelvaVikType.Local);
+                ret = false;
             }
             return ret;
         }
@@ -461,7 +460,7 @@ namespace DaldeNix.BLL
                 objUserLogManager = new UserLogManager(objSpineUserIdentity);
                 objBatchMastManager = new BatchMastManager(objSpineUserIdentity);
                 // BatchMast is read without a null check, so a missing batch throws and goes to
-                // the catch block, which returns true.
+                // the catch block, which returns false.
                 BatchMast BatchMast = objBatchMastManager.GetItem(batchId, (byte)0);
                 if (isRevoke)
                 {
@@ -556,6 +555,7 @@ namespace DaldeNix.BLL
             {
                 Type currType = Type.GetType(MYNAMESPACE);
                 SylaTec.BelvaVik.ExceptionLog("Cannot lock month for processing.", ex, currType, BelvaVik.BelvaVikType.Local);
+                ret = false;
             }
             return ret;
         }
