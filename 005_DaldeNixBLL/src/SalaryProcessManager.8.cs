@@ -246,12 +246,14 @@ namespace DaldeNix.BLL
                     }
                     else
                     {
+                        bValidate = false;
                         ErrorMsg = "Sub Process setup is not defined";
                         SylaTec.BelvaVik.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
                     }
                 }
                 else
                 {
+                    bValidate = false;
                     ErrorMsg = "Sub Process setup is not defined";
                     SylaTec.BelvaVik.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
                 }
@@ -482,6 +484,7 @@ namespace DaldeNix.BLL
                                         if (!(rowtxt.ToList().Where(a => string.IsNullOrEmpty(a)).ToList().Count == rowtxt.Length))
                                         {
                                             ErrorMsg = string.Format("No employee code present, at line no.{0}.", iLine);
+                                            return false;
                                         }
                                     }
                                 }
