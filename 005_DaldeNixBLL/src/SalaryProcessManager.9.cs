@@ -477,13 +477,13 @@ namespace DaldeNix.BLL
                             // dayPaid, every leave type and compensatory leave used. For example,
                             // with days 30, absent 2, present 25, dayPaid 0 and leaves 1, the
                             // result is 30 - 28 = 2. The leave terms use the raw attendance values
-                            // even when they were zeroed above, and day_absent already includes
-                            // them in that case. The result can go negative; nothing clamps it.
+                            // even when they were zeroed above, with the recorded absence, so
+                            // folded leave is counted once. The result can go negative; nothing clamps it.
                             if (addLevToLWP == "1")
                             {
                                 // This reads the adjusted day_present set above, not
                                 // objMonthlyAtten.day_present.
-                                dicParams[colcode] = days - (day_absent + (double)dicParams["day_present"] + dayPaid
+                                dicParams[colcode] = days - (objMonthlyAtten.day_absent + (double)dicParams["day_present"] + dayPaid
                                                             + objMonthlyAtten.priv_leave + objMonthlyAtten.cas_leave
                                                             + objMonthlyAtten.sk_leave + objMonthlyAtten.OthLeave
                                                             + objMonthlyAtten.L1 + objMonthlyAtten.L2
