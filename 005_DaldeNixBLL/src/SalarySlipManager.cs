@@ -262,6 +262,11 @@ namespace DaldeNix.BLL
 					lstPageFields.Add(new PageField() { TabName = "allowsal", FieldName = "net_sal - allowsal.netpaid", DefaultCaption = "Instrument Amount", FieldCaption = "Instrument Amount", ColType = "SALARY" });
 				}
 				else {
+					if (!Regex.IsMatch(objGenerateStatement.VariableCode ?? string.Empty, "^[A-Za-z_][A-Za-z0-9_]*$"))
+					{
+						errMsg = "Invalid variable code field.";
+						return null;
+					}
 					lstPageFields.Add(new PageField() { TabName = "varsal", FieldName = objGenerateStatement.VariableCode ?? "", DefaultCaption = "Instrument Amount", FieldCaption = "Instrument Amount", ColType = "SALARY" });
 				}
 
@@ -931,9 +936,10 @@ namespace DaldeNix.BLL
 									while (!(CurrFile.EndOfStream))
 									{
 										isValidData = true;
+										objAtten = new DraroTro.BO.Salary.Atten1_Notes();
 										intHdrRec = intHdrRec + 1;
 										Line = CurrFile.ReadLine();
-										fileHeaderColumns = Line.Split(reportDelimeterType);
+										fileHeaderColumns = Line.Split(new char[] { reportDelimeterType }, lstTables.Count);
 										intRow = 0;
 										if (ErrorMsg != string.Empty)
 											break;
