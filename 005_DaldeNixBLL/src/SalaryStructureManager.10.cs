@@ -44,14 +44,14 @@ namespace DaldeNix.BLL
         /// </summary>
         public DataTable GetAtPaySalaryAndDaysList(StandardFilters objStandardFilters, List<DraroTro.BO.Salary.SalaryColumn> listColCodeAndNames, int mnth_year, int batchId, bool DoNotShowProcessedEmp = false, bool IsMultipleStruct = false, bool RequiredEmpPay = false)
         {
+            string tabNameOriginal = tabName;
             try
             {
                 int iCounterSelect = 2;
                 int iCounterMnthYear = 6;
                 int iCounterCol_code = 3;
                 // The current tabName is kept so the Checker branch can decide which table name to
-                // restore. The RequiredEmpPay switch below is not undone, so later calls on this
-                // instance keep reading "emppay".
+                // restore. The RequiredEmpPay switch below is undone when this method ends.
                 string tabNameTemp = tabName;
 
                 if (RequiredEmpPay)
@@ -220,6 +220,10 @@ namespace DaldeNix.BLL
                 Type objClassType = Type.GetType(MYNAMESPACE);
                 BelvaVik.ExceptionLog("Cannot fill spread structure.", e, objClassType, BelvaVik.BelvaVikType.DataException);
                 return null;
+            }
+            finally
+            {
+                tabName = tabNameOriginal;
             }
         }
 
