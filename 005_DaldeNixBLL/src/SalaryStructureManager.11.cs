@@ -511,12 +511,12 @@ namespace DaldeNix.BLL
 										PageField objPageField = lstEmpPageFields.Where(a => a.FieldName.ToLower() == col.ColumnName.ToLower()).FirstOrDefault();
 
 										{
-											// Date fields print as dd-MMM-yyyy. A blank group join
-											// date prints as an empty value.
+											// Date fields print as dd-MMM-yyyy. A blank date prints
+											// as an empty value.
 											if (col.ColumnName.ToLower() == "do_birth" || col.ColumnName.ToLower() == "do_join" || col.ColumnName.ToLower() == "groupjoindt" || col.ColumnName.ToLower() == "Empstatus" || col.ColumnName.ToLower() == "do_resign" || col.ColumnName.ToLower()== "do_left")
 											{
 												if (objPageField != null)
-													if(col.ColumnName.ToLower() == "groupjoindt" && string.IsNullOrEmpty(Convert.ToString (drw[col] )) )
+													if(string.IsNullOrEmpty(Convert.ToString (drw[col] )) )
 													{
 														// Dictionary.Add throws on a repeated caption. The
 														// outer catch would then end the whole report with
