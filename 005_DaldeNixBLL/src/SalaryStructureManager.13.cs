@@ -98,7 +98,7 @@ namespace DaldeNix.BLL
                             // With no values, the row is padded with zero-formatted cells. The
                             // count comes from the matching counter for each macro, so the row
                             // stays as wide as its header.
-                            if (dicValues.Count > 0)
+                            if (dicValues != null && dicValues.Count > 0)
                             {
                                 foreach (KeyValuePair<string, string> objPageField in dicValues)
                                 {
