@@ -160,9 +160,9 @@ namespace DaldeNix.BLL
                                         Employee objEmployee = null;
                                         List<SalaryColumn> objNewEmpComponent = null; ;
                                         iColumnNo = 0;
-                                        // Once a line has set ErrorMsg, the next lines are not
-                                        // parsed.
-                                        if (ErrorMsg == string.Empty)
+                                        // Once a line has set an error in ErrorMsg, the next
+                                        // lines are not parsed.
+                                        if (ErrorMsg == string.Empty || ErrorMsg == slipNOS)
                                         {
                                             if (saFields.Length > 1 && saFields.Any(a => !a.Equals("")))
                                             {
@@ -319,7 +319,7 @@ namespace DaldeNix.BLL
                                                 // A field error ends the loop over lines, so the
                                                 // rows before it stay saved and the rest of the file
                                                 // is not read.
-                                                if (ErrorMsg != string.Empty)
+                                                if (ErrorMsg != string.Empty && ErrorMsg != slipNOS)
                                                 {
                                                     break;
                                                 }
