@@ -663,16 +663,15 @@ namespace DaldeNix.BLL
                                                 continue;
                                             var mPageField = tmpEmpPageFields.Where(a => a.FieldName.ToLower() == column.ColumnName.ToLower()).FirstOrDefault();
                                             // Date fields are printed as dd-MMM-yyyy, for example
-                                            // 05-Jun-2024. Convert.ToDateTime throws on a DBNull
-                                            // value, and the catch below then turns that into a
-                                            // null result with errMsg set.
+                                            // 05-Jun-2024. A DBNull or empty date is printed as
+                                            // an empty value.
                                             if (column.ColumnName.ToLower() == "do_birth" || column.ColumnName.ToLower() == "do_join" || column.ColumnName.ToLower() == "do_resign" || column.ColumnName.ToLower() == "do_left")
                                             {
                                                 // A column with no caption entry is skipped. Two
                                                 // columns with the same caption would make Add
                                                 // throw.
                                                 if (mPageField != null)
-                                                    mEmpData.Add(mPageField?.FieldCaption, Convert.ToDateTime(tblDataRow[column]).ToString("dd-MMM-yyyy"));
+                                                    mEmpData.Add(mPageField?.FieldCaption, string.IsNullOrWhiteSpace(Convert.ToString(tblDataRow[column])) ? string.Empty : Convert.ToDateTime(tblDataRow[column]).ToString("dd-MMM-yyyy"));
                                             }
                                             else
                                             {
