@@ -508,7 +508,10 @@ namespace DaldeNix.BLL
                 // Column 7 holds the monthly or daily flag as text, so the string value replaces
                 // the numeric read.
                 if (modifiedIndex == 7)
+                {
+                    monthDaily = ValreTo.GetCellValue<String>(FpSpread1, activeRowIndex, 7);
                     cellValue = monthDaily;
+                }
                 int cnt = 0;
                 // This checks for an existing record, passing 0 as the third key.
                 if (objSalaryStructureDB.CheckIfExists(empCode, monthYr, 0) == false)
