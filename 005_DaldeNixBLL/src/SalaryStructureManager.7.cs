@@ -268,9 +268,9 @@ namespace DaldeNix.BLL
 
                                 // The loop starts at ApproveRejectIndex but skips that column
                                 // itself, so only the salary-head columns that follow it are
-                                // checked. It stops at ndsTotalRows, which is the number of salary
-                                // columns.
-                                for (int r = ApproveRejectIndex; r < ndsTotalRows; r++)
+                                // checked. It runs through ndsTotalRows, the last grid column
+                                // mapped to a salary column.
+                                for (int r = ApproveRejectIndex; r <= ndsTotalRows; r++)
                                 {
                                     if (r != ApproveRejectIndex)
                                     {
@@ -320,7 +320,8 @@ namespace DaldeNix.BLL
                 if (objSalaryPayType == DraroTro.BO.Salary.SalaryStructure.SalaryPayType.Salary)
                 {
                     DataTable dtpro = objSalaryStructureDB.GetProposedEmployeeList(objStandardFilters);
-                    DataTable dtSpread = (DataTable)FpSpread1.DataSource;
+                    DefaultSheetDataModel spreadModel = FpSpread1.ActiveSheetView.DataModel as DefaultSheetDataModel;
+                    DataTable dtSpread = spreadModel != null ? spreadModel.DataSource as DataTable : null;
 
                     if (dtpro != null && dtpro.Rows.Count > 0 && dtSpread != null && dtSpread.Rows.Count > 0)
                     {
