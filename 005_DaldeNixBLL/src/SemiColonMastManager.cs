@@ -38,6 +38,7 @@ namespace DaldeNix.BLL
             bool IsNew = false;
             try
             {
+                retVal = 0;
                 if (ValidateData(sp, obj, lstPageField))
                 {
                     // CheckDataExist returns true when the row is already there, so IsNew holds
@@ -45,9 +46,8 @@ namespace DaldeNix.BLL
                     IsNew = objSemiColonMastDB.CheckDataExist(obj);
                     retVal = objSemiColonMastDB.Save(obj);
                 }
-                // retVal is a field, so when validation fails it keeps whatever the previous call
-                // on this instance left in it; only ErrorMsg being set tells the caller why
-                // nothing was saved.
+                // retVal is a field reset at the start of each call, so when validation fails it
+                // stays zero; only ErrorMsg being set tells the caller why nothing was saved.
                 if (retVal >= 1)
                 {
                     Remark = FieldCaption(lstPageField, "grade") + "- " + obj.objGrade.grade + ", " + FieldCaption(lstPageField, "col_code") + "- " + obj.SumCode;
@@ -145,7 +145,7 @@ namespace DaldeNix.BLL
                     for (int i = 0; i < lstGradeID.Count; i++)
                     {
                         //No need to validate if mast is exist we are deleting all and recreating
-                        if (deleteExisting && _lstSemiColonMast != null)
+                        if (deleteExisting && _lstSemiColonMast != null && i == 0)
                         {
                             foreach (var item in _lstSemiColonMast)
                             {
