@@ -54,9 +54,9 @@ namespace DaldeNix.BLL
             try
             {
                 int mode = 0;
+                retVal = 0;
 
-                // When validation fails, Save is not called and retVal keeps whatever value the
-                // field already held.
+                // When validation fails, Save is not called and retVal stays at the 0 set above.
                 if (ValidateData(obj, lstPageField))
                 {
                     // The id is captured before saving so the log records Insert for a new group
@@ -281,7 +281,7 @@ namespace DaldeNix.BLL
                                 // Both sides are separate lists built from the stored
                                 // comma-separated ids, so this comparison is on list references
                                 // rather than on their contents.
-                                if (States != OldStates || Grades != OldGrades)
+                                if (Slabs != null && (States != OldStates || Grades != OldGrades))
                                 {
                                     foreach (var slab in Slabs)
                                     {
@@ -636,6 +636,7 @@ namespace DaldeNix.BLL
             }
             catch (Exception)
             {
+                dicErrMsg.Clear();
                 dicErrMsg.Add(false, "Something Went Wrong.");
                 return dicErrMsg;
             }
