@@ -34,7 +34,8 @@ namespace DaldeNix.BLL
             {
                 // Captured before saving so the log can tell a new record (SrNo 0) from an edit.
                 int _srno = 0;
-                // When validation fails the DB is not called, retVal keeps its last value, and
+                retVal = 0;
+                // When validation fails the DB is not called, retVal stays 0, and
                 // ErrorMsg holds the first failing field's message.
                 if (ValidateData(obj, lstPageField))
                 {
@@ -42,8 +43,8 @@ namespace DaldeNix.BLL
                     retVal = objStatutoryTrackingDB.Save(obj);
                 }
 
-                // retVal is a field, so after an earlier successful save on the same instance a
-                // failed validation could still see a value of one or more here.
+                // retVal is a field, so it is reset above and a failed validation always sees 0
+                // here.
                 if (retVal >= 1)
                 {
                     // The log result is ignored; a failed log write does not undo or fail the
