@@ -383,6 +383,8 @@ namespace DaldeNix.BLL
                         objUserLog.ModuleId = "Supplementary";
                         objUserLog.ActionId = (byte)SpinePayCommon.BO.UserLog.en_Action.Save;
                         objUserLog.Remarks = objUserLog.ModuleId + " : failed to save Supplementary for the Employee Code : " + supplementary.emp_t_code;
+                        SylaTec.BelvaVik.ExceptionLog(objUserLog.Remarks, ex, Type.GetType(MYNAMESPACE));
+                        ErrMsg = "Failed to save Supplementary for the Employee Code : " + supplementary.emp_t_code;
                         return false;
                     }
                 }
