@@ -155,9 +155,12 @@ namespace DaldeNix.BLL.Tax
                         if (emp_code != 0)
                         {
                             // The lookup returns null if this emp_code has no row in the employee
-                            // data, and the indexer reads that follow would then throw into the
-                            // catch, failing the whole report rather than skipping one employee.
+                            // data, and such an employee is skipped.
                             DataRow drTempDt = dtemp.AsEnumerable().Where(x => Convert.ToInt32(x["emp_code"]) == emp_code).FirstOrDefault();
+                            if (drTempDt == null)
+                            {
+                                continue;
+                            }
                             day_paid = Convert.ToDouble(Conversion.Val(dtsalarydata.Rows[i]["day_paid"]));
                             wkly_off = Convert.ToDouble(Conversion.Val(dtsalarydata.Rows[i]["wkly_off"]));
                             // V3 holds total wages. The value is truncated to a whole number
@@ -202,11 +205,9 @@ namespace DaldeNix.BLL.Tax
                                 {
                                     InsurenceNo = Convert.ToString(subcode);
                                 }
-                                // geneva is never null once it has been set from Convert.ToInt32,
-                                // so a non-empty number always gets the Geneva code appended, even
-                                // when that code is 0. The else branch only applies when nothing
-                                // has been built yet, and there a 0 is skipped.
-                                if (Convert.ToString(InsurenceNo).Trim() != string.Empty && geneva!=null )
+                                // A Geneva code of 0 is skipped, whether or not a number has been
+                                // built yet.
+                                if (Convert.ToString(InsurenceNo).Trim() != string.Empty && geneva != null && geneva != 0)
                                 {
                                     InsurenceNo = InsurenceNo + " - " + Convert.ToString(geneva);
                                 }
@@ -428,6 +429,8 @@ namespace DaldeNix.BLL.Tax
                 {
                     foreach (DataRow dr in dt.Rows)
                     {
+                        lstAddress = new List<string>();
+                        lstMacroTemplate = new List<MacroTemplate>();
                         // Esic & Macro Template Field
                         foreach (MacroMaster mstMacro in lstmapNomineeCaste)
                         {
@@ -504,9 +507,8 @@ namespace DaldeNix.BLL.Tax
                                 }
                             }
                         }
-                        // The same lstAddress and lstMacroTemplate instances are used for every
-                        // row. Adding a second row with the same key throws ArgumentException, and
-                        // that ends up in the catch.
+                        // Each row gets its own lstAddress and lstMacroTemplate instances, so
+                        // every row is added under a distinct key.
                         dicCommanDeclaration.Add(lstAddress, lstMacroTemplate);
                     }
                 }
