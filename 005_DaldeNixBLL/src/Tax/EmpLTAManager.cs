@@ -37,6 +37,7 @@ namespace DaldeNix.BLL.Tax
         public EmpLTAManager(string provider, SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity, int dbType)
         {
             this.objSpineUserIdentity = objSpineUserIdentity;
+            mCompanyCode = SylaTec.GlobalFunctions.SpineDecrypt(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), objSpineUserIdentity.CompanyCode);
             objEmpLTADB = new DaldeNix.DAL.Tax.EmpLTADB(provider, dbType);
         }
         /// <summary>
@@ -57,9 +58,8 @@ namespace DaldeNix.BLL.Tax
                         {
                             #region Add Log
                             // The stored row is read before saving, so AddLog can compare old and
-                            // new flags. AddLog reads oldValues without a null check. If no stored
-                            // row matches employee, column and ExmpYear1, existingObj is null and
-                            // the exception is caught as a save error.
+                            // new flags. If no stored row matches employee, column and ExmpYear1,
+                            // existingObj is null and AddLog compares against an empty row.
                             existingObj = GetList(obj)
                                 .Where(x => x.objEmployee.emp_code == obj.objEmployee.emp_code && x.Col_code == obj.Col_code
                                     && x.ExmpYear1 == obj.ExmpYear1).FirstOrDefault();
@@ -176,13 +176,13 @@ namespace DaldeNix.BLL.Tax
                         ErrorMsg = "Column Code " + ErrorMsg;
                         break;
                     }
-                    else if (i.AllowCarryForward == false && count == 3)
+                    else if (i.AllowCarryForward == false && count >= 3)
                     {
                         Retval = false;
                         ErrorMsg = "Maximum two years can be selected at a time.";
                         break;
                     }
-                    else if (i.AllowCarryForward == true && count == 3 && i.ExemptedYear1.ToUpper() == "N")
+                    else if (i.AllowCarryForward == true && (count > 3 || (count == 3 && i.ExemptedYear1.ToUpper() == "N")))
                     {
                         Retval = false;
                         ErrorMsg = string.Format("Maximum three years can be selected with exemption year {0} which is carry forwarded from previous year block.", i.ExmpYear1);
@@ -358,6 +358,7 @@ namespace DaldeNix.BLL.Tax
             {
                 objLog.Remarks = objLog.ModuleId + " new record added : " + "Employee code - " + obj.objEmployee.emp_t_code;
             }
+            if (oldValues == null) { oldValues = new DraroTro.BO.Tax.EmpLTA(); }
             if (obj.ExemptedYear1 != oldValues.ExemptedYear1 || obj.ExemptedYear2 != oldValues.ExemptedYear2 || obj.ExemptedYear3 != oldValues.ExemptedYear3 || obj.ExemptedYear4 != oldValues.ExemptedYear4)
             {
                 if (obj.ExemptedYear1 != oldValues.ExemptedYear1)
