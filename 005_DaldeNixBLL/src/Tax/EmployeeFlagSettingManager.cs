@@ -56,6 +56,7 @@ namespace DaldeNix.BLL.Tax
             try
             {
                 bool res = false;
+                bool anyFailed = false;
                 var virstual = new StandardFilters();
                 // Only rows with IsChecked == 1 get validated, saved and logged; unchecked rows
                 // are dropped here, so the IsChecked test inside the loop always passes. If
@@ -77,9 +78,13 @@ namespace DaldeNix.BLL.Tax
                         if (objEmployeeFlagSetting.IsChecked == 1)
                         {
                             // Each row is saved on its own with no shared transaction. res holds
-                            // only the outcome of the last save, so the return value shows whether
-                            // the final row succeeded, not whether all did.
+                            // the outcome of this save and anyFailed records any failed save, so
+                            // the return value shows whether every row succeeded.
                             res = objEmployeeFlagSettingDB.Save(objEmployeeFlagSetting);
+                            if (!res)
+                            {
+                                anyFailed = true;
+                            }
 
                             if (res)
                             {
@@ -197,7 +202,7 @@ namespace DaldeNix.BLL.Tax
                     }
                 }
                 // An empty string means success. Any other string is a message to show the user.
-                if (res)
+                if (res && !anyFailed)
                 {
                     return (string.Empty);
                 }
