@@ -192,12 +192,11 @@ namespace DaldeNix.BLL.Tax
                         var objTaxInvestments = objExpensesDB.GetTaxInvestmentList(-1, false, Convert.ToInt32(Conversion.Val(finYear[0])));
                         // With no TaxCode, the investment is found by matching type and
                         // type_of_payment in the year's list. objTaxInvestment can stay null here,
-                        // and then building the remark throws. That throw is caught, so a save
-                        // that has already succeeded reports SaveError.
+                        // and then the remark leaves the investment type blank.
                         objTaxInvestment = objTaxInvestments == null ? null : objTaxInvestments.Where(x => x.Type == obj.type && x.Type_Of_Payment == obj.type_of_payment).FirstOrDefault();
                     }
 
-                    remark = "For Year - " + QuameTia.GetFinancialYear(obj.dt) + ", Employee Name - " + objEmployee.emp_name + " (" + objEmployee.emp_t_code + "), Investment Type - " + objTaxInvestment.InvDetails;
+                    remark = "For Year - " + QuameTia.GetFinancialYear(obj.dt) + ", Employee Name - " + objEmployee.emp_name + " (" + objEmployee.emp_t_code + "), Investment Type - " + (objTaxInvestment == null ? string.Empty : objTaxInvestment.InvDetails);
 
                     AddLog(IsImport ? UserLog.UserLogMode.Import : (iSave == 0) ? UserLog.UserLogMode.Add : UserLog.UserLogMode.Update, remark, false);
 
@@ -679,9 +678,9 @@ namespace DaldeNix.BLL.Tax
                     var objSetupCheckOwnerPan = objAppSetUpDB.GetItem("Form16", "DoNotCheckOwnerPAN");
                     if (objSetups != null)
                     {
-                        // objSetupCheckOwnerPan is read without a null check, so this throws when
-                        // that setup row is missing.
-                        if (Conversion.Val(objSetupCheckOwnerPan.SetupValue ?? "") != 1)
+                        // When the DoNotCheckOwnerPAN setup row is missing, the owner PAN rules
+                        // still apply.
+                        if (objSetupCheckOwnerPan == null || Conversion.Val(objSetupCheckOwnerPan.SetupValue ?? "") != 1)
                         {
                             if (Conversion.Val(objSetups.SetupValue ?? "") != 0)
                             {
