@@ -76,9 +76,9 @@ namespace DaldeNix.BLL.Tax
                     {
                         foreach (var fields in pageMacros)
                         {
-                            // This test is case-sensitive, unlike the filter above. Only these
-                            // exact table spellings become query fields.
-                            if (fields.TabName != null && (fields.TabName == "empinfo" || fields.TabName == "DesigMaster" || fields.TabName == "EmpUserLogin"))
+                            // This test matches the filter above, so the designation and login
+                            // tables become query fields in any letter case.
+                            if (fields.TabName != null && (fields.TabName == "empinfo" || fields.TabName.ToLower() == "desigmaster" || fields.TabName.ToLower() == "empuserlogin"))
                             {
                                 objFilter.PageFieldList.Add(new PageField
                                 {
@@ -267,7 +267,7 @@ namespace DaldeNix.BLL.Tax
                             // If no row matches the employee, do_birth keeps its default value. A
                             // null do_birth cell makes Convert.ToDateTime return
                             // DateTime.MinValue.
-                            empDetails.do_birth = dataTable.AsEnumerable().Where(x => Convert.ToInt32(x["emp_code"]) == emp_code).Select(a => Convert.ToDateTime(a["do_birth"])).FirstOrDefault();
+                            empDetails.do_birth = dataTable.AsEnumerable().Where(x => Convert.ToInt32(x["emp_code"]) == emp_code).Select(a => a["do_birth"] == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(a["do_birth"])).FirstOrDefault();
                         }
                         var objDetails = objTaxProjectionManager.IsSeniorCitizen(dobenddate, empDetails.do_birth);
                         if (objDetails == true)
