@@ -159,10 +159,9 @@ namespace DaldeNix.BLL.Tax
                                         // When the leaving date falls before the period end, the
                                         // certificate's end date is the separation date. Setting
                                         // Form16Date to 1 prints the resignation date and any
-                                        // other value prints the leaving date. Convert.ToDateTime
-                                        // throws on a DBNull leaving date, and the catch then
-                                        // turns that into a null result.
-                                        if (Convert.ToDateTime(dr["do_left"]) < Convert.ToDateTime(propertyInfo.GetValue(objForm16)))
+                                        // other value prints the leaving date. An empty leaving
+                                        // date keeps the period end date.
+                                        if (!string.IsNullOrEmpty(Convert.ToString(dr["do_left"])) && Convert.ToDateTime(dr["do_left"]) < Convert.ToDateTime(propertyInfo.GetValue(objForm16)))
                                         {
                                             if (dateFormat == 1)
                                             {
