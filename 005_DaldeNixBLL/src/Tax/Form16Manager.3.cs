@@ -175,7 +175,7 @@ namespace DaldeNix.BLL.Tax
                     // The total covers only the values computed in this method; placeholder rows
                     // are left out. The recovered total counts only the two amounts credited to
                     // the accommodation and car rows, not the loan or "E"/"E" recoveries.
-                    perkList.Add(new Expenses() { nar = "Total value of perquisites", type_of_payment = "A", type = "A", amt = recAccomodationAmt + vehicleAmt + interestFreeLoanAMt + _ep_lta + _ep_taxAmt + _emp_gov_contribution_NPS_amt , RecrAmtFromEmp = recVehicleAmt1 + recVehicleAmt });
+                    perkList.Add(new Expenses() { nar = "Total value of perquisites", type_of_payment = "A", type = "A", amt = recAccomodationAmt + vehicleAmt + interestFreeLoanAMt + _ep_lta + _ep_taxAmt + _emp_gov_contribution_NPS_amt + GetAmount("E", "E", expenseList, "PA") , RecrAmtFromEmp = recVehicleAmt1 + recVehicleAmt });
                     perkList.Add(new Expenses() { nar = invlist.Where(x => x.Type == "E" && x.Type_Of_Payment == "U").FirstOrDefault()?.InvDetails, type_of_payment = "U", type = "E" });
                     retVal = Save12BA(perkList, expenseList, form12BA, FromPeriod, ToPeriod);
                 }
