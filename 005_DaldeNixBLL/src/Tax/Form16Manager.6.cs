@@ -116,13 +116,12 @@ namespace DaldeNix.BLL.Tax
                     double allowance = 0;
                     double not_new_basic = 0;
                     double totalallowances = 0;
-                    // This dereferences form16.AllowList before the null check inside the loop, so
-                    // a null AllowList throws here. The lookup uses col_name, while the exclusion
-                    // sums below use col_code.
-                    HeadList Actual_new_basic = form16.AllowList.Where(x => Convert.ToString(x.col_name ?? "").ToLower().Trim() == "new_basic").FirstOrDefault();
+                    // A null projection or AllowList leaves Actual_new_basic null. The lookup uses
+                    // col_name, while the exclusion sums below use col_code.
+                    HeadList Actual_new_basic = form16?.AllowList?.Where(x => Convert.ToString(x.col_name ?? "").ToLower().Trim() == "new_basic").FirstOrDefault();
                     foreach (DataRow rw in dtbl.Rows)
                     {
-                        if (form16.AllowList != null)
+                        if (form16?.AllowList != null)
                         {
                             // Sums actual and previous amounts of every allowance except
                             // new_basic. For example, actual 120000 and previous 20000 give a
@@ -158,8 +157,8 @@ namespace DaldeNix.BLL.Tax
                                     string yearofempLeft = "";
 
                                     // The join date is clamped to the year start and the leave
-                                    // date to the year end. Convert.ToDateTime throws on DBNull,
-                                    // so an empty do_left fails the whole call. For example, a
+                                    // date to the year end. An empty do_left is treated as the
+                                    // year end. For example, a
                                     // joiner on 15/06/2023 in FY 2023-24 gets "15/06/2023<br> -
                                     // <br>31/03/2024".
                                     if (Convert.ToDateTime(rw["do_join"]) <= dtFromPeriod)
@@ -171,7 +170,7 @@ namespace DaldeNix.BLL.Tax
                                         yearofempJoin = Convert.ToString(QuameTia.FormatDate(Convert.ToDateTime(rw["do_join"]), "dd/MM/yyyy"));
                                     }
 
-                                    if (Convert.ToDateTime(rw["do_left"]) >= dtToPeriod)
+                                    if (rw["do_left"] == DBNull.Value || Convert.ToDateTime(rw["do_left"]) >= dtToPeriod)
                                     {
                                         yearofempLeft = Convert.ToString(QuameTia.FormatDate(dtToPeriod, "dd/MM/yyyy"));
                                     }
