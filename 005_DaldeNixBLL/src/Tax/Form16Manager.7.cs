@@ -159,17 +159,13 @@ namespace DaldeNix.BLL.Tax
                         totalfur = objNew.rent_per_a / 12 * monthLeft;
                         totalcostofaccom = objNew.cost_of_fur / 12 * monthLeft;
 
-                        // A negative perquisite from any accommodation wipes out the running sums
-                        // too, so entries before it no longer count. Later entries start again
-                        // from zero.
+                        // A negative perquisite from an accommodation adds nothing, and the totals
+                        // keep the running sums of the other entries.
                         if (totalAccom < 0)
                         {
-                            totalAccom = 0;
-                            totalfur = 0;
-                            totalcostofaccom = 0;
-                            sumAccom = 0;
-                            sumFur = 0;
-                            sumCostOfAccom = 0;
+                            totalAccom = sumAccom;
+                            totalfur = sumFur;
+                            totalcostofaccom = sumCostOfAccom;
                         }
                         else
                         {
@@ -187,8 +183,8 @@ namespace DaldeNix.BLL.Tax
                                 sumCostOfAccom += totalcostofaccom;
 
                                 // The totals hold the running sums, so after the loop they cover
-                                // every accommodation with a positive InvAmt, up to the last
-                                // reset.
+                                // every accommodation with a positive InvAmt and a non-negative
+                                // perquisite.
                                 totalAccom = sumAccom;
                                 totalfur = sumFur;
                                 totalcostofaccom = sumCostOfAccom;
