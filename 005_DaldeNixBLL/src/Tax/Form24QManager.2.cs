@@ -1082,7 +1082,10 @@ namespace DaldeNix.BLL.Tax
                         // The minor head column is empty for 2012-13 and "200" otherwise.
                         str.Append(fyear7 == 201213 ? "" : "200");
                         str.Append(sep);
-                        str.AppendLine();
+                        if (AdjList.Count > 0)
+                        {
+                            str.AppendLine();
+                        }
 
                         int deducteeRecordNo = 0;
                         if (AdjList.Count > 0)
@@ -1915,8 +1918,8 @@ namespace DaldeNix.BLL.Tax
                         recordCnt = 0;
                         // This count uses >= 0, so a zero amount still counts a slot. It therefore
                         // matches the number of C6A records below only when the same conditions
-                        // hold there. Those records also require oldRegime "N", except for
-                        // 80CCD(2), which is written for every regime.
+                        // hold there. Those records also require oldRegime other than "Y", except
+                        // for 80CCD(2), which is written for every regime.
                         if (form16Obj.DedVI_Addamt1 >= 0)
                         {
                             recordCnt++;
@@ -2062,10 +2065,9 @@ namespace DaldeNix.BLL.Tax
                         str.Append(sep);
                         str.Append(string.Format("{0:0.00}", prevTDS) ?? "");
                         str.Append(sep);
-                        // This reads Pan_no_new with Trim, which expects it to be non-null even
-                        // though line 1641 allows null or empty. "Y" is written for a blank value
-                        // or for the placeholder "PANNOTAVBL".
-                        str.Append((form16Obj.objEmployee.Pan_no_new.Trim() == string.Empty || form16Obj.objEmployee.Pan_no_new.Trim() == "PANNOTAVBL") ? "Y" : "N");
+                        // This reads Pan_no_new, which may be null or empty as line 1641 allows.
+                        // "Y" is written for a blank value or for the placeholder "PANNOTAVBL".
+                        str.Append((string.IsNullOrWhiteSpace(form16Obj.objEmployee.Pan_no_new) || form16Obj.objEmployee.Pan_no_new.Trim() == "PANNOTAVBL") ? "Y" : "N");
                         str.Append(sep);
 
                         // The landlord block is filled only when the kept rent exceeds 100000.
@@ -2339,7 +2341,7 @@ namespace DaldeNix.BLL.Tax
                         recordCnt = 0;
                         // recordCnt restarts here, so C6A records are numbered from 1
                         // independently of the S16 records written above.
-                        if (form16Obj.dedvi_addamt10 >= 0 && oldRegime == "N")
+                        if (form16Obj.dedvi_addamt10 >= 0 && oldRegime != "Y")
                         {
                             str.AppendLine();
                             lineNo++;
@@ -2416,7 +2418,7 @@ namespace DaldeNix.BLL.Tax
                             rc = rc + form16Obj.Dedvi_Agramt8;
                         }
 
-                        if (rc >= 0 && oldRegime == "N")
+                        if (rc >= 0 && oldRegime != "Y")
                         {
                             str.AppendLine();
                             lineNo++;
@@ -2441,7 +2443,7 @@ namespace DaldeNix.BLL.Tax
                             str.Append(sep);
                         }
 
-                        if (form16Obj.DedVI_Addamt1 >= 0 && oldRegime == "N")
+                        if (form16Obj.DedVI_Addamt1 >= 0 && oldRegime != "Y")
                         {
                             str.AppendLine();
                             lineNo++;
@@ -2468,7 +2470,7 @@ namespace DaldeNix.BLL.Tax
                             str.Append(sep);
                         }
 
-                        if (form16Obj.DedVI_Addamt2 >= 0 && oldRegime == "N")
+                        if (form16Obj.DedVI_Addamt2 >= 0 && oldRegime != "Y")
                         {
                             str.AppendLine();
                             lineNo++;
@@ -2492,7 +2494,7 @@ namespace DaldeNix.BLL.Tax
                             str.Append(sep);
                         }
 
-                        if (form16Obj.DedVI_Addamt3 >= 0 && oldRegime == "N")
+                        if (form16Obj.DedVI_Addamt3 >= 0 && oldRegime != "Y")
                         {
                             str.AppendLine();
                             lineNo++;
@@ -2516,7 +2518,7 @@ namespace DaldeNix.BLL.Tax
                             str.Append(sep);
                         }
 
-                        if (form16Obj.DedVI_Addamt4 >= 0 && oldRegime == "N")
+                        if (form16Obj.DedVI_Addamt4 >= 0 && oldRegime != "Y")
                         {
                             str.AppendLine();
                             lineNo++;
@@ -2566,7 +2568,7 @@ namespace DaldeNix.BLL.Tax
                             str.Append(sep);
                         }
 
-                        if (form16Obj.DedVI_Addamt6 >= 0 && oldRegime == "N")
+                        if (form16Obj.DedVI_Addamt6 >= 0 && oldRegime != "Y")
                         {
                             str.AppendLine();
                             lineNo++;
@@ -2590,7 +2592,7 @@ namespace DaldeNix.BLL.Tax
                             str.Append(sep);
                         }
 
-                        if (form16Obj.DedVI_Addamt7 >= 0 && oldRegime == "N")
+                        if (form16Obj.DedVI_Addamt7 >= 0 && oldRegime != "Y")
                         {
                             str.AppendLine();
                             lineNo++;
@@ -2614,7 +2616,7 @@ namespace DaldeNix.BLL.Tax
                             str.Append(sep);
                         }
 
-                        if (form16Obj.Dedvi_AddAmt8 >= 0 && oldRegime == "N")
+                        if (form16Obj.Dedvi_AddAmt8 >= 0 && oldRegime != "Y")
                         {
                             str.AppendLine();
                             lineNo++;
@@ -2639,7 +2641,7 @@ namespace DaldeNix.BLL.Tax
                             str.Append(sep);
                         }
 
-                        if (form16Obj.dedvi_addamt9 >= 0 && oldRegime == "N")
+                        if (form16Obj.dedvi_addamt9 >= 0 && oldRegime != "Y")
                         {
                             str.AppendLine();
                             lineNo++;
