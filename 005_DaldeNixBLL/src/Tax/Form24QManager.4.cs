@@ -1477,7 +1477,7 @@ namespace DaldeNix.BLL.Tax
                             // The PAN is trimmed and cut to at most 10 characters. When it is
                             // missing, "PANNOTAVBL" is written and a line is added to the error
                             // log.
-                            sb.Append((form16_1.objEmployee.Pan_no_new.Trim()).Substring(0, (form16_1.objEmployee.Pan_no_new.Length <= 10) ? form16_1.objEmployee.Pan_no_new.Length : 10));
+                            sb.Append((form16_1.objEmployee.Pan_no_new.Trim()).Substring(0, (form16_1.objEmployee.Pan_no_new.Trim().Length <= 10) ? form16_1.objEmployee.Pan_no_new.Trim().Length : 10));
                             sb.Append(des);
                         }
                         else
