@@ -1076,6 +1076,10 @@ namespace DaldeNix.BLL.Tax
                                 sbHeader.Append(delm);
                             }
                         }
+                        else
+                        {
+                            sbHeader.Append(delm);
+                        }
                         // The section 10(14) special allowances column shows 0.00 from FromYear
                         // 2023 and is blank before that.
                         if (objForm24Q.FromYear >= 2023)
