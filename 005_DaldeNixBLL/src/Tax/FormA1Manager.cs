@@ -212,10 +212,18 @@ namespace DaldeNix.BLL.Tax
                     objFilterAndFields.ReportFilters.fromMnth_year = mnth_year;
                     objFilterAndFields.ReportFilters.toMnth_year = mnth_year;
                     objFilterAndFields.ReportFilters.Supplementary = false;
+                    objFilterAndFields.ReportFilters.BaseOnMasterLatest = true;
                     objFilterAndFields.ExtraFilterCondition.lstFilterCondTables = new List<string>();
                     objFilterAndFields.ExtraFilterCondition.lstFilterCondTables = new List<string>();
                     objFilterAndFields.ExtraFilterCondition.lstFilterCondTables.Add("EMPBRANCH");
-                    objFilterAndFields.ExtraFilterCondition.FilterCondition = " AND IsLwfManager='Y'";
+                    objFilterAndFields.ExtraFilterCondition.lstFilterCondTables.Add("USER_INFO");
+                    objFilterAndFields.ExtraFilterCondition.fieldParameters = new Dictionary<string, object>();
+                    objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("CompId", CompId);
+                    if (state_Id > 0)
+                    {
+                        objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("State_ID", state_Id);
+                    }
+                    objFilterAndFields.ExtraFilterCondition.FilterCondition = " AND IsLwfManager='Y' AND User_Info.CompId =? " + (state_Id > 0 ? " AND empbranch.State_ID =? " : "");
                     DataTable odtExempt = objReportWriter.GetReportWriterData(objFilterAndFields, objSpineUserIdentity, ref lstMacroValue1, false, false);
                     double totLwfManager = Convert.ToDouble(Conversion.Val(odtExempt.Rows[0][0].ToString()));
                     ////Start Supervisor 
@@ -226,7 +234,20 @@ namespace DaldeNix.BLL.Tax
                     lstPageField = objReportWriter.GetPageFieldLstFrmDictionary(dicMapping);
                     objFilterAndFields.PageFieldList = lstPageField;
 
-                    objFilterAndFields.ExtraFilterCondition.FilterCondition = " AND IsSupervisor='Y' ";
+                    objFilterAndFields.ReportFilters.fromMnth_year = mnth_year;
+                    objFilterAndFields.ReportFilters.toMnth_year = mnth_year;
+                    objFilterAndFields.ReportFilters.Supplementary = false;
+                    objFilterAndFields.ReportFilters.BaseOnMasterLatest = true;
+                    objFilterAndFields.ExtraFilterCondition.lstFilterCondTables = new List<string>();
+                    objFilterAndFields.ExtraFilterCondition.lstFilterCondTables.Add("EMPBRANCH");
+                    objFilterAndFields.ExtraFilterCondition.lstFilterCondTables.Add("USER_INFO");
+                    objFilterAndFields.ExtraFilterCondition.fieldParameters = new Dictionary<string, object>();
+                    objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("CompId", CompId);
+                    if (state_Id > 0)
+                    {
+                        objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("State_ID", state_Id);
+                    }
+                    objFilterAndFields.ExtraFilterCondition.FilterCondition = " AND IsSupervisor='Y' AND User_Info.CompId =? " + (state_Id > 0 ? " AND empbranch.State_ID =? " : "");
                     DataTable odtSuperv = objReportWriter.GetReportWriterData(objFilterAndFields, objSpineUserIdentity, ref lstMacroValue1, false, false);
                     double totSupervisor = Convert.ToDouble(Conversion.Val(odtSuperv.Rows[0][0].ToString()));
                     filterString.Clear();
