@@ -480,7 +480,7 @@ namespace DaldeNix.BLL.Tax
                             // prefix "ABC", compcode "123" and pfempcode "45" give
                             // "ABC/123/00045". A code that Val reads as 0 or less, including text
                             // that does not start with a number, leaves that part out.
-                            objPF = lstMacroTemplate.Where(x => x.MacroName.ToLower() == "@@prefix").Select(y => y.MacroValue).FirstOrDefault().ToString();
+                            objPF = Convert.ToString(lstMacroTemplate.Where(x => x.MacroName.ToLower() == "@@prefix").Select(y => y.MacroValue).FirstOrDefault());
                             compval = Convert.ToInt32(Conversion.Val(lstMacroTemplate.Where(x => x.MacroName.ToLower() == "@@compcode").Select(y => y.MacroValue).FirstOrDefault()).ToString());
                             pfEmpCode = Convert.ToInt32(Conversion.Val(lstMacroTemplate.Where(x => x.MacroName.ToLower() == "@@pfempcode").Select(y => y.MacroValue).FirstOrDefault()).ToString());
                             if (compval > 0)
@@ -500,8 +500,9 @@ namespace DaldeNix.BLL.Tax
                             });
                         }
 
-                        // Every employee row is added under the same key list instance.
-                        dictMacro.Add(lstKeyValue, lstMacroTemplate);
+                        // Every employee row is added under its own copy of the key list, with its own values.
+                        dictMacro.Add(new List<string>(lstKeyValue), lstMacroTemplate);
+                        lstMacroTemplate = new List<SpinePayCommon.BO.MacroTemplate>();
                     }
                 }
             }
@@ -1081,17 +1082,20 @@ namespace DaldeNix.BLL.Tax
                                             .ToUpper();
 
                                         // The employee name, upper-cased, is also stored under the
-                                        // template's own spelling of @@certifiedempname. This
-                                        // lookup expects that macro to be present in the template.
+                                        // template's own spelling of @@certifiedempname. When the
+                                        // template has no such macro, no extra entry is added.
                                         MacroBName = lstPreMacroMastWithStaticData.Where
                                             (x => x.MacroName.ToLower() == Convert.ToString("@@certifiedempname"))
-                                            .Select(y => y.MacroName).FirstOrDefault().ToString();
+                                            .Select(y => y.MacroName).FirstOrDefault()?.ToString();
 
-                                        lstMacroTemp.Add(new MacroTemplate
+                                        if (MacroBName != null)
                                         {
-                                            MacroName = MacroBName,
-                                            MacroValue = objMACVal
-                                        });
+                                            lstMacroTemp.Add(new MacroTemplate
+                                            {
+                                                MacroName = MacroBName,
+                                                MacroValue = objMACVal
+                                            });
+                                        }
                                     }
                                     else if (objMacroMast.FieldName.ToLower() == "pf_joindt"
                                         && objMacroMast.MacroName == "@@PF_joindt"
@@ -1134,7 +1138,7 @@ namespace DaldeNix.BLL.Tax
                         // and PF employee code values are looked up case-insensitively among the
                         // values built for this employee, then joined with "/". The PF employee
                         // code is padded to 5 digits, so 7 becomes "00007".
-                        objTcode = lstMacroTemp.Where(x => x.MacroName.ToLower() == "@@prefix").Select(y => y.MacroValue).FirstOrDefault().ToString();
+                        objTcode = Convert.ToString(lstMacroTemp.Where(x => x.MacroName.ToLower() == "@@prefix").Select(y => y.MacroValue).FirstOrDefault());
                         compval = Convert.ToInt32(Conversion.Val(lstMacroTemp.Where(x => x.MacroName.ToLower() == "@@compcode").Select(y => y.MacroValue).FirstOrDefault()).ToString());
                         EmpCompCode = Convert.ToInt32(Conversion.Val(lstMacroTemp.Where(x => x.MacroName.ToLower() == "@@pfempcode").Select(y => y.MacroValue).FirstOrDefault()).ToString());
                         if (compval > 0)
@@ -1173,7 +1177,7 @@ namespace DaldeNix.BLL.Tax
                     {
                         MacroBName = lstPreMacroMastWithStaticData.Where
                                         (x => x.MacroName.ToLower() == Convert.ToString("@@date"))
-                                        .Select(y => y.MacroName).FirstOrDefault().ToString();
+                                        .Select(y => y.MacroName).FirstOrDefault()?.ToString();
 
                         lstMacroTemp.Add(new MacroTemplate
                         {
@@ -1670,7 +1674,7 @@ namespace DaldeNix.BLL.Tax
                     {
                         MacroBName = lstPreMacroMastWithStaticData.Where
                                         (x => x.MacroName.ToLower() == Convert.ToString("@@date"))
-                                        .Select(y => y.MacroName).FirstOrDefault().ToString();
+                                        .Select(y => y.MacroName).FirstOrDefault()?.ToString();
 
                         lstMacroTemp.Add(new MacroTemplate
                         {
