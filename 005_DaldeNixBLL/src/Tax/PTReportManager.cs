@@ -94,6 +94,7 @@ namespace DaldeNix.BLL.Tax
                         objStandardFilters = new DraroTro.BO.StandardFilters();
                         objStandardFilters.EmployeeID = Convert.ToString(dremployee["emp_code"]);
                         dtEmployeeSalary = objReportWriterDB.GetReportWriter(lstPageField, objStandardFilters, objDalriTra, null, null, mnth_year, mnth_year);
+                        AddSlabValueColumns(dtEmployeeSalary);
 
                         // Merge appends each employee's rows into one table, and that table's
                         // columns grow as the employees' tables are merged in.
@@ -132,16 +133,16 @@ namespace DaldeNix.BLL.Tax
                                 double toSal = Convert.ToDouble(dtemployee.Rows[i]["ToSal"]);
                                 int slabGradeId = Convert.ToInt32(dtemployee.Rows[i]["GradeId"]);
                                 int empGradeId = Convert.ToInt32(dtAllSalary.Rows[t]["GradeId"]);
-                                // The salary base is read from the last column and the deducted
-                                // amount from the one before it. This relies on the report writer
+                                // The salary base is read from the last column of each employee's
+                                // own table and the deducted amount from the one before it. This relies on the report writer
                                 // returning columns in the order the page fields were added: the
                                 // VARSAL field last and the DEDSAL field second to last.
-                                double emp = Convert.ToDouble(dtAllSalary.Rows[t][dtAllSalary.Columns.Count - 1]);
+                                double emp = Convert.ToDouble(dtAllSalary.Rows[t]["PTSlabBase"]);
                                 // Only employees with a positive deduction are counted. Both
-                                // salary bounds are exclusive here, so a salary exactly equal to
-                                // FromSal or ToSal falls into no slab of its grade.
-                                double filter = Convert.ToDouble(dtAllSalary.Rows[t][dtAllSalary.Columns.Count - 2]);
-                                if (emp > fromSal && emp < toSal && filter > 0 && slabGradeId == empGradeId)
+                                // salary bounds are inclusive here, so a salary exactly equal to
+                                // FromSal or ToSal falls into that slab of its grade.
+                                double filter = Convert.ToDouble(dtAllSalary.Rows[t]["PTSlabDed"]);
+                                if (emp >= fromSal && emp <= toSal && filter > 0 && slabGradeId == empGradeId)
                                 {
                                     totalAmt += filter;
                                     count++;
@@ -237,6 +238,7 @@ namespace DaldeNix.BLL.Tax
                         bool IncludesArrearInPTReport = objStandardFilters.IncludeArrearInPTReport;
                         objStandardFilters = new DraroTro.BO.StandardFilters { EmployeeID = Convert.ToString(dremployee["emp_code"]), IncludeArrearInPTReport= IncludesArrearInPTReport };
                         dtEmployeeSalary = objReportWriterDB.GetReportWriter(lstPageField, objStandardFilters, objDalriTra, null, null, mnth_year, mnth_year);
+                        AddSlabValueColumns(dtEmployeeSalary);
 
                         dtAllSalary.Merge(dtEmployeeSalary);
                     }
@@ -281,8 +283,8 @@ namespace DaldeNix.BLL.Tax
                             // band. The upper band counts only from month 202304 on. The female
                             // rows are added only when this count is above zero.
                             femaleCount = dtAllSalary.AsEnumerable()
-                            .Where(x => ((Microsoft.VisualBasic.Conversion.Val(x[calc_onField]+string.Empty) >= maxFromSal && Microsoft.VisualBasic.Conversion.Val(x[calc_onField] + string.Empty) <= maxToSal) 
-                                || (mnth_year  >= 202304 && Microsoft.VisualBasic.Conversion.Val(x[calc_onField] + string.Empty) >= maxFromSal2 && Microsoft.VisualBasic.Conversion.Val(x[calc_onField] + string.Empty) <= maxToSal2)) && Convert.ToString(x["sex"]+string.Empty) == "F").Count();
+                            .Where(x => ((Microsoft.VisualBasic.Conversion.Val(x["PTSlabBase"]+string.Empty) >= maxFromSal && Microsoft.VisualBasic.Conversion.Val(x["PTSlabBase"] + string.Empty) <= maxToSal) 
+                                || (mnth_year  >= 202304 && Microsoft.VisualBasic.Conversion.Val(x["PTSlabBase"] + string.Empty) >= maxFromSal2 && Microsoft.VisualBasic.Conversion.Val(x["PTSlabBase"] + string.Empty) <= maxToSal2)) && Convert.ToString(x["sex"]+string.Empty) == "F").Count();
                         }
                         for (int i = 0; i < lstSlabMast.Count; i++)
                         {
@@ -392,9 +394,8 @@ namespace DaldeNix.BLL.Tax
                                     int gn_grade_id = Convert.ToInt32(lstSlabMast.Where(x => x.objGrade.GradeId == emp_grade_id).FirstOrDefault()?.objGrade.GradeId);
                                     
                                     // In the state-wise report the salary bounds are inclusive.
-                                    // This differs from the grade-wise report.
-                                    double emp = Convert.ToDouble(dtAllSalary.Rows[h][dtAllSalary.Columns.Count - 1]);
-                                    double filter = Convert.ToDouble(dtAllSalary.Rows[h][dtAllSalary.Columns.Count - 2]);
+                                    double emp = Convert.ToDouble(dtAllSalary.Rows[h]["PTSlabBase"]);
+                                    double filter = Convert.ToDouble(dtAllSalary.Rows[h]["PTSlabDed"]);
                                     // The female bands are tested first. A qualifying female
                                     // salary is therefore added only to the female totals and
                                     // never to the regular slab that covers the same salary.
@@ -592,6 +593,22 @@ namespace DaldeNix.BLL.Tax
             objFilterAndFields.ExtraFilterCondition.FilterCondition += " and empinfo.LAB_FLAG = 1 ";
             dtemployee = objReportWriterDB.GetReportWriterData(objFilterAndFields, objDalriTra, ref errMsg);
             return dtemployee;
+        }
+        /// <summary>
+        /// Copies the last column (salary base) and the one before it (deducted amount) of one
+        /// employee's salary table into named columns, so they survive merging.
+        /// </summary>
+        private static void AddSlabValueColumns(Data.DataTable dtSalary)
+        {
+            int baseIndex = dtSalary.Columns.Count - 1;
+            int dedIndex = dtSalary.Columns.Count - 2;
+            dtSalary.Columns.Add("PTSlabBase", typeof(object));
+            dtSalary.Columns.Add("PTSlabDed", typeof(object));
+            foreach (Data.DataRow dr in dtSalary.Rows)
+            {
+                dr["PTSlabBase"] = dr[baseIndex];
+                dr["PTSlabDed"] = dr[dedIndex];
+            }
         }
         /// <summary>
         /// Returns the slab list fetched with month 0. Returns null if the fetch fails.
