@@ -352,12 +352,12 @@ namespace DaldeNix.BLL.Tax
                         ErrorMsg = "Tax deduction Date should be within quarter.";
                     }
                 }
-                else if (!Validate.InputDouble(obj.amt, ref ErrorMsg, true, false) && !obj.GenChallanForPenalty)
+                if (isValidData && !Validate.InputDouble(obj.amt, ref ErrorMsg, true, false) && !obj.GenChallanForPenalty)
                 {
                     isValidData = false;
                     ErrorMsg = "TDS Rs." + ErrorMsg;
                 }
-                else if (!Validate.InputString(obj.ChallanDoc, ref ErrorMsg, false, false, true, 100, false, false, false, Validate.SpecialChar.NONE))
+                else if (isValidData && !Validate.InputString(obj.ChallanDoc, ref ErrorMsg, false, false, true, 100, false, false, false, Validate.SpecialChar.NONE))
                 {
                     isValidData = false;
                     ErrorMsg = "Challan Doc" + ErrorMsg;
@@ -764,7 +764,12 @@ namespace DaldeNix.BLL.Tax
                 //adjusted tds section
                 amttopay = ValreTo.GetCellValue<double>(FpSpread1, activeRowIndex, C_ADJUST_AMT);
 
-                if (currFY >= 2007)
+                if (currFY >= 2018)
+                {
+                    //cess calc
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_ADJUST_CESS].Value = QuameTia.RoundOff((amttopay * (cessRate + hcessRate)) / TaxRateHundredPercentSum, 0);
+                }
+                else if (currFY >= 2007)
                 {
                     //cess calc
                     FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_ADJUST_CESS].Value = QuameTia.RoundOff((amttopay * 3) / 103, 0);
@@ -1238,8 +1243,9 @@ namespace DaldeNix.BLL.Tax
                             {
                                 // A row is saved only when its challan taxable income is positive.
                                 // When the balance-tax filter is on, Amt to Pay must also be
-                                // positive. The grand total row also passes through this loop.
-                                if (ValreTo.GetCellValue<double>(FpSpread1, i, C_TAX_INCOME) > 0 && ((ValreTo.GetCellValue<double>(FpSpread1, i, C_AMT_TO_PAY) > 0 & empWithBalTax) || !empWithBalTax))
+                                // positive. The grand total row also passes through this loop but
+                                // is skipped, as it has no employee code.
+                                if (ValreTo.GetCellValue<int>(FpSpread1, i, C_EMP_CODE) > 0 && ValreTo.GetCellValue<double>(FpSpread1, i, C_TAX_INCOME) > 0 && ((ValreTo.GetCellValue<double>(FpSpread1, i, C_AMT_TO_PAY) > 0 & empWithBalTax) || !empWithBalTax))
                                 {
                                     formOBj = new Form16D();
                                     formOBj.form16b_sr_no = objForm16B.sr_no;
