@@ -1086,9 +1086,8 @@ namespace DaldeNix.BLL.Tax
                                 {
 
                                     // The projected amount is already a total for the period, and
-                                    // here it is multiplied by SalaryMonth a second time before
-                                    // being subtracted.
-                                    accomValue = accomValue - (Conversion.Val(dtAllow.Rows[i]["ProjAmt"]) * objTaxInfo.SalaryMonth);
+                                    // it is subtracted as it stands.
+                                    accomValue = accomValue - Conversion.Val(dtAllow.Rows[i]["ProjAmt"]);
 
                                 }
 
@@ -1632,16 +1631,17 @@ namespace DaldeNix.BLL.Tax
 
                         {
 
-                            // Basic builds up over all months, and for each attached head the HRA
-                            // amount and DA are added again. With two attached heads, the month's
-                            // HRA and DA are counted twice.
+                            // Basic is worked out for this month only: the HRA amount and DA are
+                            // added once, and then each attached head is added.
                             string[] attachs = AttachToHRA.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+
+                            Basic = Conversion.Val(dtActual.Rows[i]["MonthlyAmt"]) + Conversion.Val(dvAllow[i][@"s" + DACode]);
 
                             for (int k = 0; k < attachs.Length; k++)
 
                             {
 
-                                Basic = Basic + Conversion.Val(dtActual.Rows[i]["MonthlyAmt"]) + Conversion.Val(dvAllow[i][@"s" + DACode]) + Conversion.Val(dvAllow[i][@"s" + attachs[k]]);
+                                Basic = Basic + Conversion.Val(dvAllow[i][@"s" + attachs[k]]);
 
                             }
 
@@ -1651,7 +1651,7 @@ namespace DaldeNix.BLL.Tax
 
                         {
 
-                            Basic = Basic + Conversion.Val(dtActual.Rows[i]["MonthlyAmt"]) + Conversion.Val(dvAllow[i][@"s" + DACode]);
+                            Basic = Conversion.Val(dtActual.Rows[i]["MonthlyAmt"]) + Conversion.Val(dvAllow[i][@"s" + DACode]);
 
                         }
 
@@ -2609,9 +2609,11 @@ namespace DaldeNix.BLL.Tax
 
                     {
 
-                        // On update, InvAmt is not refreshed, unlike the new-entry path below and
-                        // the mediclaim update.
+                        // On update, InvAmt is refreshed as in the new-entry path below and the
+                        // mediclaim update.
                         objExpGrat.amt = objExpGrat.decamt = Gratuity;
+
+                        objExpGrat.InvAmt = MadeOrDec == "D" ? objExpGrat.decamt : MadeOrDec == "M" ? objExpGrat.amt : objExpGrat.WebDecAmt;
 
                     }
 
@@ -2902,7 +2904,7 @@ namespace DaldeNix.BLL.Tax
                         // Retrenchment compensation is posted as a single "MEDICLAIM PAID **"
                         // expense of type D/D, which is the same bucket that 80D reads. That is
                         // why it is done before Calculate80D.
-                        objExpGrat = LstExpSaved.Where(a => a.type == "D" && a.type_of_payment == "D").FirstOrDefault();
+                        objExpGrat = LstExpSaved.Where(a => a.type == "D" && a.type_of_payment == "D" && a.nar == "MEDICLAIM PAID **").FirstOrDefault();
 
                     }
 
