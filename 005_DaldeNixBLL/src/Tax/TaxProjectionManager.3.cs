@@ -504,9 +504,8 @@ namespace DaldeNix.BLL.Tax
                 }
             }
 
-            // This condition is always true, so the driver charge applies whenever WithDriver is
-            // set, even for "O".
-            if (WithDriver && (VehicleProvidedFor != "O" || VehicleProvidedFor != "B"))
+            // The driver charge applies whenever WithDriver is set, except for "O".
+            if (WithDriver && (VehicleProvidedFor != "O"))
             {
                 VehiclePerk = VehiclePerk + (DriverRate * DecOrMadeAmt / 12);
             }
