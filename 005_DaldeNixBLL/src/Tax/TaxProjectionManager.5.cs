@@ -541,10 +541,10 @@ namespace DaldeNix.BLL.Tax
                                 {
                                     mTDS = 0;
                                 }
-                                // In the average method the zero-tax test uses BalanceTaxAmt, not
-                                // the BalTaxLiability amount just picked. An employee with
-                                // positive BalanceTaxAmt can therefore go on with an mTDS of 0.
-                                if (objtax.BalanceTaxAmt <= 0)
+                                // In the average method the zero-tax test uses both BalanceTaxAmt
+                                // and the BalTaxLiability amount just picked, so an mTDS of 0 or
+                                // less is never saved.
+                                if (objtax.BalanceTaxAmt <= 0 || mTDS <= 0)
                                 {
                                     mSuccessTDScount++;
                                     mZeroTaxCount++;
