@@ -84,15 +84,13 @@ namespace DaldeNix.BLL.ReportWriter
 
                 rowCount = 0;
                 bool filterCloneRow = false;
-                // The scan starts at index rows.Count, one past the last row. That first read
-                // throws, and the empty catch swallows it, so the effective scan runs from the
-                // last row upward.
-                cloneNodeCount = rows.Count;
+                // The scan runs from the last row upward, down to the first row.
+                cloneNodeCount = rows.Count - 1;
 
                 // Rows are scanned bottom-up. Each row that holds a "@@" placeholder is cloned
                 // into lstCloneRow and removed from the document. Because the list is collected
                 // bottom-up, lstCloneRow ends up in reverse template order.
-                while (cloneNodeCount > 0)
+                while (cloneNodeCount >= 0)
                 {
                     try
                     {
@@ -215,41 +213,40 @@ namespace DaldeNix.BLL.ReportWriter
                         {
                             while (true)
                             {
+                                string strBeforePass = amounts[i].InnerXml;
                                 for (int j = 0; j < totalMacros; j++)
                                 {
                                     MacroMaster macro = lstMacro[j];
-                                    // Each of these branches replaces the current macro name, not
-                                    // the token it tested for. The InnerXml is also lower-cased as
-                                    // a side effect, so any other text in the same cell loses its
-                                    // capitals.
+                                    // Each of these branches replaces the token it tested for,
+                                    // without regard to case, and keeps the rest of the cell as it is.
                                     if (amounts[i].InnerXml.ToLower().Contains("@@monthyear") == true)
                                     {
-                                        amounts[i].InnerXml = Convert.ToString(amounts[i].InnerXml.ToLower().Replace(macro.MacroName.ToLower(), QuameTia.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM")));
+                                        amounts[i].InnerXml = ReplaceHeaderMacro(amounts[i].InnerXml, "@@monthyear", QuameTia.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM"));
                                     }
                                     else if (amounts[i].InnerXml.ToLower().Contains("@@wps_mnthyearyyyymm") == true)
                                     {
                                         string DateFormat = "yyyyMM";
                                         var time = DateTime.Now;
                                         var timedate = time.ToString(DateFormat);
-                                        amounts[i].InnerXml = Convert.ToString(amounts[i].InnerXml.ToLower().Replace(macro.MacroName.ToLower(), timedate));
+                                        amounts[i].InnerXml = ReplaceHeaderMacro(amounts[i].InnerXml, "@@wps_mnthyearyyyymm", timedate);
                                     }
                                     else if (amounts[i].InnerXml.ToLower().Contains("@@wps_timehhmm") == true)
                                     {
                                         string DateFormat = "HHmm";
                                         var time = DateTime.Now;
                                         var timedate = time.ToString(DateFormat);
-                                        amounts[i].InnerXml = Convert.ToString(amounts[i].InnerXml.ToLower().Replace(macro.MacroName.ToLower(), timedate));
+                                        amounts[i].InnerXml = ReplaceHeaderMacro(amounts[i].InnerXml, "@@wps_timehhmm", timedate);
                                     }
                                     else if (amounts[i].InnerXml.ToLower().Contains("@@wps_dateyyyymmdd") == true)
                                     {
                                         string DateFormat = "yyyyMMdd";
                                         var time = DateTime.Now;
                                         var timedate = time.ToString(DateFormat);
-                                        amounts[i].InnerXml = Convert.ToString(amounts[i].InnerXml.ToLower().Replace(macro.MacroName.ToLower(), timedate));
+                                        amounts[i].InnerXml = ReplaceHeaderMacro(amounts[i].InnerXml, "@@wps_dateyyyymmdd", timedate);
                                     }
                                     else if (amounts[i].InnerXml.ToLower().Contains("@@companyaddress") == true)
                                     {
-                                        amounts[i].InnerXml = amounts[i].InnerXml.Replace("@@companyaddress", objCompany.add1 + " " + objCompany.add2 + " " + objCompany.add3);
+                                        amounts[i].InnerXml = ReplaceHeaderMacro(amounts[i].InnerXml, "@@companyaddress", objCompany.add1 + " " + objCompany.add2 + " " + objCompany.add3);
                                     }
                                     if (amounts[i].InnerXml.Contains(@"@@") == true)
                                     {
@@ -263,14 +260,14 @@ namespace DaldeNix.BLL.ReportWriter
                                             if (macro.TabName.ToLower() == "sponsormaster" &&
                                                 ((SpineDBHelper.SpinePayFilters.CountryCode == "974") || (SpineDBHelper.SpinePayFilters.CountryCode == "973")))
                                             {
-                                                amounts[i].InnerXml = Convert.ToString(amounts[i].InnerXml.ToLower().Replace(macro.MacroName.ToLower(),
+                                                amounts[i].InnerXml = ReplaceHeaderMacro(amounts[i].InnerXml, macro.MacroName,
                                                     Convert.ToString(objSalSlipDB.formatData(sponsor.GetType().GetProperty(macro.FieldName).GetValue(sponsor, null),
-                                                    macro.FieldTypeId == 0 ? 14 : macro.FieldTypeId, macro.FieldName, true, 133))));
+                                                    macro.FieldTypeId == 0 ? 14 : macro.FieldTypeId, macro.FieldName, true, 133)));
                                             }
                                             else
                                             {
-                                                amounts[i].InnerXml = Convert.ToString(amounts[i].InnerXml.ToLower().Replace(macro.MacroName.ToLower(),
-                                                Convert.ToString(objCompany.GetType().GetProperty(macro.FieldName).GetValue(objCompany, null))));
+                                                amounts[i].InnerXml = ReplaceHeaderMacro(amounts[i].InnerXml, macro.MacroName,
+                                                Convert.ToString(objCompany.GetType().GetProperty(macro.FieldName).GetValue(objCompany, null)));
                                             }
                                         }
                                         catch (Exception)
@@ -279,8 +276,9 @@ namespace DaldeNix.BLL.ReportWriter
                                     }
                                 }
                                 // Loop again only while the remaining text still contains a known
-                                // macro name. Unknown "@@" tokens cannot be replaced, so stopping
-                                // here avoids an endless loop.
+                                // macro name and the last pass changed the cell. Unknown "@@" tokens
+                                // and failed replacements cannot be replaced, so stopping here avoids
+                                // an endless loop.
                                 if (amounts[i].InnerXml.Contains(@"@@") == true)
                                 {
                                     bool iscontinued = false;
@@ -304,7 +302,7 @@ namespace DaldeNix.BLL.ReportWriter
                                         }
                                     }
 
-                                    if (iscontinued == true)
+                                    if (iscontinued == true && amounts[i].InnerXml != strBeforePass)
                                     {
                                         continue;
                                     }
