@@ -313,7 +313,7 @@ namespace DaldeNix.DAL.BankAPI
                             objBankAPI_Trans_IC.ErrMsg = Convert.ToString(dr["ErrMsg"] + "");
                             int remainingChar = objBankAPI_Trans_IC.CREDITACC.Length;
 
-                            if (!string.IsNullOrWhiteSpace(objBankAPI_Trans_IC.CREDITACC) && remainingChar > 0)
+                            if (!string.IsNullOrWhiteSpace(objBankAPI_Trans_IC.CREDITACC) && remainingChar > 4)
                             {
                                 objBankAPI_Trans_IC.CREDITACCMask = Convert.ToString(objBankAPI_Trans_IC.CREDITACC).Replace(Convert.ToString(objBankAPI_Trans_IC.CREDITACC).Substring(0, remainingChar - 4), new string('X', remainingChar - 4));
                             }
