@@ -66,12 +66,10 @@ namespace DaldeNix.BLL.ReportWriter
                 XmlDocument predoc = xdoc;
                 XmlNodeList aNodes = xdoc.DocumentElement.GetElementsByTagName("Row");
                 nSrcNo = 0; bool isDateFound = false;
-                int iCounter = aNodes.Count;
-                // Scans rows from the bottom up so that removing a template row does not shift the
-                // index of rows not yet visited. The first pass reads aNodes[aNodes.Count], which
-                // is out of range; the empty catch below absorbs that, and the loop goes on from
-                // the last real row.
-                while (iCounter > 0)
+                int iCounter = aNodes.Count - 1;
+                // Scans rows from the bottom up, down to the first row, so that removing a
+                // template row does not shift the index of rows not yet visited.
+                while (iCounter >= 0)
                 {
                     try
                     {
