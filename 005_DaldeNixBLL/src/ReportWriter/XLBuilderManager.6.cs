@@ -52,7 +52,7 @@ namespace DaldeNix.BLL.ReportWriter
 
             lstCurrency = objCurrencyManager.GetList();
             macroList = macroList.Distinct().ToList();
-            headerMacroList = headerMacroList.Distinct().ToList();
+            headerMacroList = headerMacroList?.Distinct().ToList();
             if (!includeAttendence)
             {
                 lstMacro = lstMacro.Where(x => x.TabName != "DAYSSAL").ToList();
