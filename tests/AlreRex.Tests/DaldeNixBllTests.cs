@@ -329,6 +329,57 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void TallyJvDebitsTotalEarningsWhenEarningCategoriesAreOnWithoutACostCentreBreakup()
+        {
+            // May 2024 processed pay (atten): E0001 grade 1, basic 30,000, net 25,000. Dr 2 debits the total
+            // earnings to the grade's basic ledger; with earning categories on and no cost-centre breakup,
+            // the voucher still comes out, with no cost-centre lines.
+            Bll.Exec("UPDATE empgrade SET TlyBasicName = 'Staff Salary', TlyNetSalName = 'Staff Salary Payable' WHERE GradeId = 1");
+            Bll.Exec("INSERT INTO atten (emp_code, GradeId, new_basic, a1, a2, d1, d2, d3, net_sal, mnth_year, BatchId, BranchId, DeptId) VALUES (1, 1, 30000, 0, 0, 3000, 200, 1800, 25000, 202405, 0, 1, 1)");
+            try
+            {
+                var filters = new DraroTro.BO.Salary.Helpers.JvFilters { JvType = 1, JvFor = 1, Dr = 2, catAllowance = true, DrAccountName = DraroTro.BO.Salary.Helpers.JvAccNameType.Aggregate, Cr = 1, mnth_year = 202405, objStandardFilters = new StandardFilters { BankName = "HDFC" } };
+                var dt = new JVManager(Bll.Admin()).GetJVTallyData(filters);
+
+                Assert.NotNull(dt);
+                Assert.Equal(new[] { "DR|Total Earning|30000||Staff Salary" },
+                    System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(System.Linq.Enumerable.Cast<System.Data.DataRow>(dt.Rows), r => (string)r["DR/CR"] == "DR"),
+                        r => string.Join("|", r["DR/CR"], r["Particular"], r["DebitAmt"], r["CreditAmt"], r["Tally A/c Name"]))));
+            }
+            finally
+            {
+                Bll.Exec("DELETE FROM atten WHERE mnth_year = 202405");
+                Bll.Exec("UPDATE empgrade SET TlyBasicName = NULL, TlyNetSalName = NULL WHERE GradeId = 1");
+            }
+        }
+
+        [Fact]
+        public void ACrossTabByBranchWithAMonthSubRowFillsTheBranchMonthLine()
+        {
+            // December 2026: E0001 of Head Office, Administration, basic 30,000. Rows by branch, a month sub-row,
+            // columns by department, one value column: the branch's December line carries the basic.
+            var report = new DaldeNix.BO.ReportWriter.CrossTabReport { row = "Branch", subRow = "mnth_year", column = "Department" };
+            report.PageFieldList = new List<PageField>
+            {
+                new PageField { TabName = "ALLOWSAL", FieldName = "new_basic", FieldCaption = "Basic", ColType = "SALARY" },
+                new PageField { TabName = "empbranch", FieldName = "branch", FieldCaption = "Branch" },
+                new PageField { TabName = "empinfo", FieldName = "branchid", FieldCaption = "branchid" },
+                new PageField { TabName = "empdept", FieldName = "dept", FieldCaption = "Department" },
+                new PageField { TabName = "empinfo", FieldName = "deptid", FieldCaption = "deptid" },
+                new PageField { TabName = "DAYSSAL", FieldName = "mnth_year", FieldCaption = "mnth_year" },
+            };
+            report.Filters = new StandardFilters { EmployeeStatus = "Current" };
+            report.ReportFilters = new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612, BaseOnMasterActual = false, BaseOnMasterLatest = true };
+            string msg = "";
+
+            var dt = new DaldeNix.BLL.ReportWriter.ReportWriterManager(Bll.Admin()).GetCrossTabReportWriterData(report, 1, ref msg);
+
+            Assert.NotNull(dt);
+            Assert.Equal(new[] { "<strong>Branch</strong>|<strong>Salary Month Year</strong>|<strong style='float:left'>Basic</strong>", "Head Office|Dec - 2026|30000" },
+                System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Data.DataRow>(dt.Rows), r => string.Join("|", r.ItemArray)));
+        }
+
+        [Fact]
         public void OpeningASalaryMonthIsRefusedWithoutAValidLicence()
         {
             // SalaryMonthManager.Save checks the licence before anything else of the month; the

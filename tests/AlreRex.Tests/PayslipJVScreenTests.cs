@@ -67,6 +67,31 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void TheThirdFormatJournalVoucherPostsTheNetPayOfEachUnitAndGroupOnce()
+        {
+            // December 2026 pay of E0001 (seeded, net 48,000, no unit) and of E0008 (net 20,000, unit Plant), no group:
+            // the regular payslip's format 3 voucher has one net salary line for each unit, not one per unit for every pay row.
+            DalData.Run("INSERT INTO empunit (unitid, unitname) VALUES (71, 'Plant')");
+            DalData.Run("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, deptId, DesigId, do_join, sex, EmpStatus, Checker, UnitId) VALUES (8, 'E0008', 'Eighth Employee', 1, 1, 'Staff', 1, 1, 1, '2024-04-01', 'F', 'E', 'Y', 71)");
+            DalData.Run("INSERT INTO atten (emp_code, mnth_year, mnth, year, PaidIn, BatchId, gradeid, gr_code, BranchId, DeptId, desigid, Mode_Pay, month_daily, Freeze, basic, new_basic, a1, a2, d1, d2, net_sal, NetPaid, tot_day, day_present, day_paid, processed, SupType, SupSubType, UnitId) VALUES (8, 202612, 12, 2026, 202612, 1, 1, 'Staff', 1, 1, 1, 'Bank', 'M', 'N', 20000, 20000, 0, 0, 0, 0, 20000, 20000, 31, 31, 31, 'Y', 'P', 'P', 71)");
+            try
+            {
+                ScreenSession10.SignedIn("/PaySalary/JV/GetJVData");
+                var controller = ScreenSession10.Controller<JVController>("PaySalary", "GetJVData");
+
+                var lines = (List<Dictionary<string, object>>)ScreenRequest.Json(controller.GetJVData(new StandardFilters { EmployeeStatus = "Current" }, new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612, PayslipType = 1 }, "WithEmp", "3", new System.DateTime(2026, 12, 31)), "Yt");
+
+                Assert.Equal(new[] { "48000", "20000" }, lines.Select(x => System.Convert.ToString(x["Amount"])));
+            }
+            finally
+            {
+                DalData.Run("DELETE FROM atten WHERE emp_code = 8 AND mnth_year = 202612");
+                DalData.Run("DELETE FROM empinfo WHERE emp_code = 8");
+                DalData.Run("DELETE FROM empunit WHERE unitid = 71");
+            }
+        }
+
+        [Fact]
         public void TheJsonJournalVoucherNamesEachMasterByItsCaption()
         {
             ScreenSession10.SignedIn("/AppSettings/Config/Reports");
