@@ -458,7 +458,7 @@ namespace DaldeNix.BLL.BankAPI
                                 x.UTRNUMBER = objTransRes.UTRNUMBER;
                             }
 
-                            if (x.STATUS.ToUpper() == "SUCCESS" || x.STATUS.ToUpper() == "PENDING FOR PROCESSING" || x.STATUS.ToUpper() == "PENDING FOR APPROVAL" || x.STATUS.ToUpper() == "PENDING" || x.STATUS.ToUpper() == "DUPLICATE" || x.STATUS.ToUpper() == "PROCESSING")
+                            if (x.STATUS != null && (x.STATUS.ToUpper() == "SUCCESS" || x.STATUS.ToUpper() == "PENDING FOR PROCESSING" || x.STATUS.ToUpper() == "PENDING FOR APPROVAL" || x.STATUS.ToUpper() == "PENDING" || x.STATUS.ToUpper() == "DUPLICATE" || x.STATUS.ToUpper() == "PROCESSING"))
                                 cntSuccess++;
                             else
                                 cntFailed++;
