@@ -380,6 +380,16 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void TheDetailedEmployeeCountOfAMonthWithNoEventsIsAnEmptyReport()
+        {
+            // January 2000 is before every employee's joining, so the month has no rows at all.
+            string errMsg = "";
+            var report = new EmpCountAnalysisManager(Bll.Admin()).EmpCountAnalysisReport(new StandardFilters(), 200001, "Branch", 2, ref errMsg);
+            Assert.NotNull(report);
+            Assert.Empty(report.Rows);
+        }
+
+        [Fact]
         public void OpeningASalaryMonthIsRefusedWithoutAValidLicence()
         {
             // SalaryMonthManager.Save checks the licence before anything else of the month; the

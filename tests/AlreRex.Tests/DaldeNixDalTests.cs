@@ -168,6 +168,18 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void ProportionateDivisionRowsGroupedByDivisionAreListed()
+        {
+            DalData.Run("INSERT INTO DivisionMaster (DivisionId, DivisionName) VALUES (9401, 'Prop Division')");
+            DalData.Run("INSERT INTO PropSummary (emp_code, MasterType, MasterVal, mnth_year, DayFactor, ReportFactor, UploadID, UploadType, SheetMastId, UserId) VALUES (1, 4, 9401, 203801, 31, 100, 9401, 'D', 0, 1)");
+
+            var list = new PropSummaryDB(StandIn.CompanyCode, new SpineUserIdentity()).GetList(4, null, "", "division");
+
+            Assert.NotNull(list);
+            Assert.Equal("Prop Division", Assert.Single(list).MasterText);
+        }
+
+        [Fact]
         public void TdsAdjustmentsListTheYearsRegularAndSupplementaryRowsNewestMonthFirst()
         {
             DalData.Run("INSERT INTO atten (emp_code, mnth, mnth_year, PaidIn, BatchId, GradeId, d5, d6) VALUES (9301, 5, 203505, 203505, 0, 1, 900, 100)");

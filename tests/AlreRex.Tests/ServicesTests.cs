@@ -65,6 +65,26 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void APaymentWithNoStatusYetIsStoredAndPaid()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            string debitAcc = "0002" + tag;
+            var registration = new Registration_IC { AGGRNAME = "PAYROLL", AGGRID = "AGGR0001", CORPID = "CORP" + tag, USERID = "user01", URN = "URN" + tag, STATUS = "Registered", AccountNo = debitAcc };
+            Assert.Equal(1, new Registration_ICDB(StandIn.CompanyCode).Save(registration));
+            var manager = new BankPayment_ICManager(SignedIn(1));
+            var otp = manager.GenerateOTPNumber(registration.ID);
+            var payment = Payment(debitAcc, "700800900", "Only Payee", 1000m);
+            payment.STATUS = null;
+            payment.UNIQUEID = otp.UNIQUEID;
+            payment.OTP = services.IssuedOtp(registration.AGGRID, registration.CORPID, registration.USERID, registration.URN);
+            var batch = new BankAPI_Batch_IC { BATCHCODE = "PAY-" + tag, BATCHREMARK = "December salary", MNTHYEAR = 202612, REGISTEREDACCID = registration.ID, TXNTYPE = "NFT", EMPCOUNT = 1, TOT_PAY_AMT = 1000m };
+
+            Assert.Equal("", manager.Save(new List<BankAPI_Trans_IC> { payment }, ref batch));
+            Assert.Equal("SUCCESS", Assert.Single(manager.GetList(batch.BATCHID)).STATUS);
+            Assert.Equal("9999000.00", manager.GetBalanceInquiry(new BalanceInquiry { ACCOUNTNO = debitAcc }).EFFECTIVEBAL);
+        }
+
+        [Fact]
         public void AnApprovalEmailReachesTheCheckerThroughTheSmtpServer()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
