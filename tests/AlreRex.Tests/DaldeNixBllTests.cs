@@ -390,6 +390,26 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void AnIncrementAboveTheThresholdFromTheLastKeptMonthIsKept()
+        {
+            // 100, 150, 200 with a threshold of 60: February (+50) goes, March is +100 from January and stays.
+            Bll.Exec("INSERT INTO EmpPayHis (emp_code, mnth_year, new_basic) VALUES (1, 203001, 100), (1, 203002, 150), (1, 203003, 200)");
+            try
+            {
+                var columns = new List<SalaryColumn> { new SalaryColumn { col_code = "new_basic", col_name = "Basic" } };
+                var report = new IncrementHistoryReportManager(Bll.Admin()).GetList(new StandardFilters { EmployeeID = "1" }, columns, "203001", "203003", 60, false, false);
+                Assert.NotNull(report);
+                Assert.Equal(4, report.Columns.Count);
+                Assert.Equal(QuameTia.GetMonthYearName(203001, "MMM"), report.Columns[2].ColumnName);
+                Assert.Equal(QuameTia.GetMonthYearName(203003, "MMM"), report.Columns[3].ColumnName);
+            }
+            finally
+            {
+                Bll.Exec("DELETE FROM EmpPayHis WHERE emp_code = 1 AND mnth_year BETWEEN 203001 AND 203003");
+            }
+        }
+
+        [Fact]
         public void OpeningASalaryMonthIsRefusedWithoutAValidLicence()
         {
             // SalaryMonthManager.Save checks the licence before anything else of the month; the
