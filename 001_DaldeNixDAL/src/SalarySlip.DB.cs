@@ -121,8 +121,7 @@ namespace DaldeNix.DAL
                 mCmd1.CommandText = sb.ToString();
 
 
-                var dt = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
-
+                using (var dt = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters))
                 if (dt != null)
                 {
                     if (dt.HasRows)
