@@ -1147,7 +1147,7 @@ namespace DaldeNix.DAL
                                             SalaryHeading objSalaryAllow = null;
 
                                             bool blnAdd = false;
-                                            if (blnNormal || blnMacroNormal || blnMacroGrossIsCumu || blnMacroGrossGrossIsCumu)
+                                            if (blnNormal || blnMacroNormal || blnMacroGrossIsCumu || blnMacroGrossGrossIsCumu || blnNetPayInDed || blnNetPayInVar)
                                             {
                                                 // Earning heads are fields named a followed by
                                                 // digits, plus new_basic. COL_MAST fields are left
@@ -1226,7 +1226,7 @@ namespace DaldeNix.DAL
 
                                             SalaryHeading objSalaryDeduction = null;
 
-                                            if (blnGross || blnMacroGross || blnMacroGrossNormalIsCumu || blnMacroGrossNormalGrossIsCumu)
+                                            if (blnGross || blnMacroGross || blnMacroGrossNormalIsCumu || blnMacroGrossNormalGrossIsCumu || blnNetPayInAllow || blnNetPayInVar)
                                             {
                                                 // Deduction heads are fields named d followed by
                                                 // digits. Variable heads below use v in the same
