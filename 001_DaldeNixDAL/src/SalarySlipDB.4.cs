@@ -439,7 +439,7 @@ namespace DaldeNix.DAL
 
                                                     var tbAll_Gross = new List<DraroTro.BO.Salary.SalaryAmount>();
                                                     DraroTro.BO.Salary.SalaryHeading ObjHeadAllow = null;
-                                                    if (Is_tbAll_Gross == true)
+                                                    if (Is_tbAll_Gross == true || Is_tbDed_Net == true || Is_tbVar_Net == true)
                                                     {
                                                         ObjHeadAllow = new SalaryHeading() { Col_Head = "Earnings", NormalHead = "Amount", SalaryCols = 2 };
                                                         // Earnings columns are "a" or "A" followed only by
@@ -460,7 +460,7 @@ namespace DaldeNix.DAL
                                                     }
                                                     var tbDed_Gross = new List<DraroTro.BO.Salary.SalaryAmount>();
                                                     DraroTro.BO.Salary.SalaryHeading ObjHeadDed = null;
-                                                    if (Is_tbDed_Gross == true)
+                                                    if (Is_tbDed_Gross == true || Is_tbAll_Net == true || Is_tbVar_Net == true)
                                                     {
                                                         ObjHeadDed = new SalaryHeading() { Col_Head = "Deductions & Recoveries", NormalHead = "Amount", SalaryCols = 2 };
                                                         // Deduction columns follow the same pattern with
