@@ -98,6 +98,19 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void PayslipPreviewListGivesAnEmployeeOnceForAMonthThatAlsoPaidArrears()
+        {
+            DalData.Run("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, do_join, Checker) VALUES (9402, 'T9402', 'Preview Test', '2030-01-01', 'Y')");
+            DalData.Run("INSERT INTO atten (emp_code, mnth, year, mnth_year, PaidIn) VALUES (9402, 3, 2034, 203403, 203403)");
+            DalData.Run("INSERT INTO Suplimen (emp_code, mnth, year, mnth_year, PaidIn, SupType, SupSubType) VALUES (9402, 2, 2034, 203402, 203403, 'A', 'A')");
+
+            string err = "";
+            List<PaySlipFilter> preview = new SalarySlipDB(StandIn.CompanyCode).GetSalariedEmployeesListforPreview(new ReportFilters { fromMnth_year = 203403, toMnth_year = 203403 }, new StandardFilters { EmployeeID = "9402" }, null, null, false, ref err);
+
+            Assert.Equal(new[] { 203403 }, preview.Select(p => p.MnthYr));
+        }
+
+        [Fact]
         public void ConstantMasterSaveOnAnExistingKeyChangesItsValue()
         {
             var db = new ConstantMasterDB(StandIn.CompanyCode);

@@ -135,6 +135,23 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void WithoutADeductionTableTheEarningsTableShowsTheNetPayAfterDeductions()
+        {
+            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m");
+            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "Index");
+            var employees = (List<PaySlipFilter>)Member(controller.GetSalariedEmployeeList(new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, new StandardFilters { EmployeeStatus = "Current" }), "lstEmp");
+            var macros = ((List<MacroMaster>)Member((JsonResult)controller.GetMacroList(), "data")).Where(x => x.MacroName != "@@DedTab").Select(x => new MacroTemplate { MacroName = x.MacroName, MacroField = x.FieldName, MacroTabName = x.TabName }).ToList();
+            var filter = new FilterAndFields();
+            filter.ReportFilters.fromMnth_year = 202612;
+            filter.ReportFilters.toMnth_year = 202612;
+
+            var data = (Dictionary<string, List<MacroTemplate>>)Member(controller.GetSalarySlipData(macros, employees, filter), "lstMacrowithEmp");
+
+            // Earnings 50000 less the deductions 1800 and 200.
+            Assert.Contains("48000.00", (string)data["1|202612"].Single(x => x.MacroName == "@@Allowtab").MacroValue);
+        }
+
+        [Fact]
         public void AGratuitySlabIsSavedAndListedWithItsGradeAndTypes()
         {
             ScreenSession10.SignedIn("/PaySalary/GratuitySlab_UAE/Save");

@@ -92,6 +92,21 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void AnImportedPayslipNoteKeepsTheCommaOfItsText()
+        {
+            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/ImportNote?payType=m");
+            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "ImportNote");
+            Directory.CreateDirectory(ScreenSession10.MapPath("~/Uploads/Import/PaySlip/"));
+            File.WriteAllText(ScreenSession10.MapPath("~/Uploads/Import/PaySlip/comma.csv"), "Employee Code,Month Year,Note\nE0001,202612,Paid late, by cheque\n");
+
+            var imported = Assert.IsType<JsonResult>(controller.ImportNote(new FileUploder { savedFileName = "comma.csv" }, "M"));
+
+            Assert.Equal("Success", ScreenRequest.Json(imported, "status"));
+            var employees = (List<PaySlipFilter>)ScreenRequest.Json(controller.GetSalariedEmployeeList(new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, new StandardFilters()), "lstEmp");
+            Assert.Equal("Paid late, by cheque", employees.Single(x => x.EmpTCode == "E0001").objAtten1_Notes.Notes);
+        }
+
+        [Fact]
         public void TheJsonJournalVoucherNamesEachMasterByItsCaption()
         {
             ScreenSession10.SignedIn("/AppSettings/Config/Reports");
