@@ -712,17 +712,15 @@ namespace DaldeNix.DAL
                                                     // occurrence of the same prefix.
                                                     int addharLength = Convert.ToString(dr["AadharNo_new"]).Length;
 
-                                                    // A value shorter than four characters makes
-                                                    // Substring throw, and that exception ends the whole
-                                                    // call in the catch block.
-                                                    if (!string.IsNullOrWhiteSpace(Convert.ToString(dr["AadharNo_new"])) && (addharLength > 0))
+                                                    // A value of four characters or fewer is left as it is.
+                                                    if (!string.IsNullOrWhiteSpace(Convert.ToString(dr["AadharNo_new"])) && (addharLength > 4))
                                                         dr["AadharNo_new"] = Convert.ToString(dr["AadharNo_new"]).Replace(Convert.ToString(dr["AadharNo_new"]).Substring(0, addharLength - 4), new string('X', addharLength - 4));
                                                 }
                                                 if (objDTDetail.Columns.Contains("empinfo_pan_no"))
                                                 {
                                                     int panLength = Convert.ToString(dr["empinfo_pan_no"]).Length;
 
-                                                    if (!string.IsNullOrWhiteSpace(Convert.ToString(dr["empinfo_pan_no"])) && (panLength > 0))
+                                                    if (!string.IsNullOrWhiteSpace(Convert.ToString(dr["empinfo_pan_no"])) && (panLength > 4))
                                                         dr["empinfo_pan_no"] = Convert.ToString(dr["empinfo_pan_no"]).Replace(Convert.ToString(dr["empinfo_pan_no"]).Substring(0, panLength - 4), new string('X', panLength - 4));
                                                 }
                                             }
