@@ -97,6 +97,40 @@ namespace AlreRex.Tests
             Assert.Contains("Professional Tax", deductions);
         }
 
+        /// <summary>The CTC of E0001, who has not left, asked with the left date printed; do_left is given a caption
+        /// for the time of the request (the seed has none, and a field without a caption is not printed).</summary>
+        private static JsonResult CTCWithLeftDate(bool isNewReport)
+        {
+            DalData.Run("INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (9931, 'do_left', 'Left Date', 'Left Date', 'empinfo', 1, 0)");
+            try
+            {
+                ScreenSession10.SignedIn("/EmpCTC/CTC/GetEmpCTC");
+                var controller = ScreenSession10.Controller<CTCController>("EmpCTC", "GetEmpCTC");
+                var ctc = new DraroTro.BO.Salary.EmployeeCTC { CTCReportType = 1, PrintLeftDate = true };
+                return controller.GetEmpCTC(new StandardFilters { EmployeeID = "1", EmployeeStatus = "Current" }, ctc, isNewReport);
+            }
+            finally
+            {
+                DalData.Run("DELETE FROM UA_PageFieldMaster WHERE FieldId = 9931");
+            }
+        }
+
+        [Fact]
+        public void TheCTCStatementPrintsABlankLeftDateForAnEmployeeWhoHasNotLeft()
+        {
+            var result = CTCWithLeftDate(false);
+
+            Assert.Equal(true, ScreenRequest.Json(result, "isSuccess"));
+            var macros = ((Dictionary<string, List<SpinePayCommon.BO.MacroTemplate>>)ScreenRequest.Json(result, "data"))["1"];
+            Assert.Contains("First Employee", macros.Single(x => x.MacroName == "emp_details").MacroValue.ToString());
+        }
+
+        [Fact]
+        public void TheNewCTCReportIsMadeWithABlankLeftDateForAnEmployeeWhoHasNotLeft()
+        {
+            Assert.Equal(true, ScreenRequest.Json(CTCWithLeftDate(true), "isSuccess"));
+        }
+
         private class Upload : System.Web.HttpPostedFileBase
         {
             private readonly byte[] data;
