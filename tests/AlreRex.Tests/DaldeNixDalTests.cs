@@ -205,5 +205,27 @@ namespace AlreRex.Tests
             Assert.Equal(new[] { "S", "P" }, list.Select(x => x.SupType).ToArray());
             Assert.Equal(1000, list[1].OrgTotal);
         }
+
+        [Fact]
+        public void StatutoryPFRestrictionWritesNoPensionForAnEmployeeWithoutOneAfterOneWithIt()
+        {
+            // Salary month 203601 (ceiling 25000), both employees' pension and PF salary 30000 (over the ceiling):
+            // 9701 has a pension (d43) and gets 8.33 % of 25000; 9702 has none and keeps none.
+            DalData.Run("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, DO_BIRTH, do_join, EmpStatus) VALUES (9701, 'E9701', 'PF One', 1, 1, '1990-01-15', '2030-04-01', 'E'), (9702, 'E9702', 'PF Two', 1, 1, '1990-01-15', '2030-04-01', 'E')");
+            DalData.Run("INSERT INTO BatchTrans (BatchId, emp_code, mnth_year) VALUES (9701, 9701, 203601), (9701, 9702, 203601)");
+            DalData.Run("INSERT INTO atten (emp_code, mnth, mnth_year, PaidIn, BatchId, GradeId, d41, d42, d43, d44) VALUES (9701, 1, 203601, 203601, 9701, 1, 3600, 30000, 2500, 30000), (9702, 1, 203601, 203601, 9701, 1, 3600, 30000, 0, 30000)");
+            var columns = new List<ColumnSetup>();
+            string[] names = { "PROV.FUND", "P.F Column", "Pension_Cont.", "Pension Sal.", "VPF", "EDLI Sal.", "EDLI #21", "EDLI #22", "Admin.Charges", "E.S.I.C", "E.S.I.C Column", "P.F Contribution" };
+            for (int i = 0; i < names.Length; i++) columns.Add(new ColumnSetup { SetupName = names[i], col_code = "d" + (41 + i) });
+            var setup = new List<AppSetUp> { new AppSetUp { SetupType = "RestrictPF", SetupValue = "1" }, new AppSetUp { SetupType = "RestrictPFStatBasedOn", SetupValue = "1" } };
+
+            IDatabase db = SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString), (int)GlobalFunctions.GetDatabaseType.SqlServer);
+            db.BeginTrans();
+            Assert.Equal(1, new SalaryProcessDB(StandIn.CompanyCode).RestrictStatutoryPF(columns, setup, 9701, 203601, 203601, 0, db));
+            db.CommitTrans(true);
+
+            Assert.NotEqual(0, Convert.ToDouble(DalData.Value("SELECT d43 FROM atten WHERE emp_code = 9701 AND mnth_year = 203601")));
+            Assert.Equal(0, Convert.ToDouble(DalData.Value("SELECT d43 FROM atten WHERE emp_code = 9702 AND mnth_year = 203601")));
+        }
     }
 }
