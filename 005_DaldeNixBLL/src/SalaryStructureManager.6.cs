@@ -129,17 +129,17 @@ namespace DaldeNix.BLL
                 item.new_basic = ValreTo.GetCellValue<double>(FpSpread1, 0, 6);
                 item.day_present = ValreTo.GetCellValue<double>(FpSpread1, 3, 6);
                 item.objEmployee = objEmpInfo;
-                // The organisational ids come from the employee record, not the grid. The .Value
-                // calls throw if the employee has no designation, division, unit, group or
-                // category, and that ends up in the catch as a failed save.
+                // The organisational ids come from the employee record, not the grid. A
+                // designation, division, unit, group or category that the employee lacks is
+                // stored as the default value.
                 item.objGrade.GradeId = item.objEmployee.GradeId;
                 item.objBranch.BranchId = item.objEmployee.BranchId;
                 item.objDepartment.DeptId = item.objEmployee.DeptId;
-                item.objDesignation.DesigId = item.objEmployee.DesigId.Value;
-                item.objDivision.DivisionId = item.objEmployee.DivisionId.Value;
-                item.objEmpUnit.UnitID = item.objEmployee.UnitID.Value;
-                item.objGroup.GroupID = item.objEmployee.GroupId.Value;
-                item.objCategory.CategoryID = item.objEmployee.CategoryID.Value;
+                item.objDesignation.DesigId = item.objEmployee.DesigId.GetValueOrDefault();
+                item.objDivision.DivisionId = item.objEmployee.DivisionId.GetValueOrDefault();
+                item.objEmpUnit.UnitID = item.objEmployee.UnitID.GetValueOrDefault();
+                item.objGroup.GroupID = item.objEmployee.GroupId.GetValueOrDefault();
+                item.objCategory.CategoryID = item.objEmployee.CategoryID.GetValueOrDefault();
 
                 item.SlipSrNo = slipSrNo;
                 item.CurrencyId = CurrencyId;
