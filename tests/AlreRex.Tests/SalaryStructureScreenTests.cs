@@ -98,6 +98,27 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void AnImportedStructureIsSavedForAnEmployeeWithoutADivisionUnitCategoryOrGroup()
+        {
+            var db = Bll.Db();
+            db.ExecNonQuery("UPDATE empinfo SET DivisionId = NULL, UnitId = NULL, CategoryId = NULL, GroupId = NULL WHERE emp_code = 42", null);
+            try
+            {
+                var import = Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/Import?type=s&makerCheckerType=", "Import");
+                string folder = CommonController.GetServerMapPath(CommonController.SalaryStructurePath);
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "h1nodivision.txt"), "Code\tSYS_Basic\tHRA\tSpecial Allowance\tProvident Fund\tProfessional Tax\tTDS\nE0042\t23000\t9200\t4600\t1380\t200\t0\n");
+
+                Assert.Equal("Success", ScreenRequest.Json((JsonResult)import.Import(new FarPoint.Mvc.Spread.FpSpread(), new FileUploder { savedFileName = "h1nodivision.txt" }), "type"));
+                Assert.Equal(23000.0, Basic("E0042"));
+            }
+            finally
+            {
+                db.ExecNonQuery("UPDATE empinfo SET DivisionId = 0, UnitId = 0, CategoryId = 0, GroupId = 0 WHERE emp_code = 42", null);
+            }
+        }
+
+        [Fact]
         public void ThePaymentReportListsTheBatchesOfTheChosenMonthsWithTheirBank()
         {
             ScreenSession10.SignedIn("/PaySalary/SalaryPayment/Report");
