@@ -130,6 +130,10 @@ namespace DaldeNix.DAL
                             {
                                 str.Append(" wkly_off + paid_holiday ");
                             }
+                            else
+                            {
+                                str.Append(" 0 ");
+                            }
                             str.Append(" )) * ( b.pr");
                             // mnth_year is a six-digit year-month value, so characters 4 and 5 are
                             // the month digits. For example, 202403 gives "03", and the formula
@@ -139,6 +143,10 @@ namespace DaldeNix.DAL
                             if (WeeklyOffFlag == 0)
                             {
                                 str.Append("wkly_off + paid_holiday");
+                            }
+                            else
+                            {
+                                str.Append(" 0 ");
                             }
 
                             str.Append(String.Format(" )),{0})  From Atten_Basket a,leave_mast b ,leave_info c, empinfo d ", LeaveRoundOff));
@@ -150,6 +158,10 @@ namespace DaldeNix.DAL
                             if (WeeklyOffFlag == 0)
                             {
                                 str.Append(" wkly_off + paid_holiday ");
+                            }
+                            else
+                            {
+                                str.Append(" 0 ");
                             }
                             // The divisor must stay positive, so rows whose working days come to
                             // zero or less are skipped rather than divided by zero.
