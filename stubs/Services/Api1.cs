@@ -1,7 +1,7 @@
 // Stand-in for the attendance API at the setting API1:URL, which SalaryProcessManager
 // (UploadAttendanceFromAPI) calls with GET <path>?<API1:Param1..5>&<month name>=M&<year name>=Y and
-// reads as a JSON array of attendance records. The code keeps only the scheme and host of the URL,
-// so this listens on port 80. It answers [] (no records) and appends every request to api1.jsonl
+// reads as a JSON array of attendance records. It listens on the port of that URL (80 as shipped).
+// It answers [] (no records) and appends every request to api1.jsonl
 // in the folder of received things.
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Http;
