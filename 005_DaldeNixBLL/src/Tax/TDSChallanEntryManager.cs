@@ -103,9 +103,10 @@ namespace DaldeNix.BLL.Tax
             try
             {
                 int srNo = 0;
+                retVal = 0;
 
                 // Only a master that passes validation reaches the database. Otherwise retVal
-                // keeps whatever value it held before this call.
+                // stays 0.
                 if (ValidateDataForm16B(obj))
                 {
                     srNo = obj.sr_no;
