@@ -329,6 +329,72 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void TdsChallanOfZeroAmountIsRefusedAlsoWhenTheDepositDateIsCheckedAgainstTheQuarter()
+        {
+            // The seeded setup TDSChallan / DoNotValidateQuarter is 0, so the deposit date is checked against the
+            // quarter: 10 May 2024 lies in quarter 1 of 2024-25 and passes; the amount check follows and refuses 0.
+            var challan = new Form16B { ChallanNo = "91001", DepDate = new DateTime(2024, 5, 10), BSRCode = "0510001", dt = new DateTime(2024, 5, 7), chqno = "504321", ChallanDoc = "", quarter = 1, ForFY = 20242025, amt = 0 };
+            try
+            {
+                Assert.Equal("TDS Rs." + SylaTec.Properties.Resources.CannotBeZero, new TDSChallanEntryManager(Bll.Admin()).SaveForm16B(challan));
+            }
+            finally
+            {
+                Bll.Exec("DELETE FROM Form16b WHERE ChallanNo = '91001'");
+            }
+        }
+
+        [Fact]
+        public void StatutoryTrackerSaveThatFailsValidationAfterASavedEntryReportsTheFault()
+        {
+            // One manager saves a complete entry, then an entry without a responsible person: the second is refused.
+            var manager = new StatutoryTrackingManager(Bll.Admin());
+            Func<string, StatutoryTracking> entry = respPer => new StatutoryTracking
+            {
+                RespPer = respPer, PayType = 1, AppStatus = 1, GovDept = 1, AmtDue = 5000, UserId = 1, Remark = "",
+                DueDt = new DateTime(2024, 5, 15), ExecDt = new DateTime(2024, 5, 14)
+            };
+            try
+            {
+                Assert.Equal("", manager.Save(entry("Tracker Test"), new List<PageField>()));
+                Assert.NotEqual("", manager.Save(entry(""), new List<PageField>()));
+            }
+            finally
+            {
+                Bll.Exec("DELETE FROM StatutoryTracking WHERE RespPer IN ('Tracker Test', '')");
+            }
+        }
+
+        [Fact]
+        public void LtaBlockWithAllFourYearsExemptIsRefused()
+        {
+            // Without a year carried forward from the block before, at most two of the four block years may be exempt.
+            var row = new EmpLTA
+            {
+                objEmployee = new Employee { emp_code = 1, emp_t_code = "E0001" }, objSingleSelection = new SingleSelection { Sngl_GradeID = "1" }, Col_code = "a1",
+                ExmpYear1 = 2018, ExmpYear2 = 2019, ExmpYear3 = 2020, ExmpYear4 = 2021,
+                ExemptedYear1 = "Y", ExemptedYear2 = "Y", ExemptedYear3 = "Y", ExemptedYear4 = "Y"
+            };
+            try
+            {
+                Assert.Equal("Maximum two years can be selected at a time.", new EmpLTAManager(Bll.Admin()).Save(new List<EmpLTA> { row }));
+            }
+            finally
+            {
+                Bll.Exec("DELETE FROM EmpLTA WHERE Emp_Code = 1");
+            }
+        }
+
+        [Fact]
+        public void EsicDeclarationHoldsOneEntryForEachEmployee()
+        {
+            // Seeded employees E0021 and E0022; the template asks for no macro of its own.
+            var data = new ESICManager(Bll.Admin()).GetESICDeclarationData(new StandardFilters { EmployeeID = "21,22" }, new List<MacroTemplate>());
+            Assert.NotNull(data);
+            Assert.Equal(2, data.Count);
+        }
+
+        [Fact]
         public void TallyJvDebitsTotalEarningsWhenEarningCategoriesAreOnWithoutACostCentreBreakup()
         {
             // May 2024 processed pay (atten): E0001 grade 1, basic 30,000, net 25,000. Dr 2 debits the total

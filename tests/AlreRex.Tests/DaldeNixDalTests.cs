@@ -181,6 +181,22 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void ExpensesBuiltOnAProviderStringSaveANewEntryUnderANewSerialNumber()
+        {
+            var db = new DaldeNix.DAL.Tax.ExpensesDB(GlobalFunctions.EncodeData(StandIn.ConnectionString), new SpineUserIdentity(), (int)GlobalFunctions.GetDatabaseType.SqlServer);
+            var entry = new DraroTro.BO.Tax.Expenses { emp_code = 9401, dt = new DateTime(2036, 4, 1), type = "P", type_of_payment = "R", amt = 1000, decamt = 1000 };
+            try
+            {
+                Assert.Equal(1, db.Save(entry));
+                Assert.True(entry.sr_no > 0);
+            }
+            finally
+            {
+                DalData.Run("DELETE FROM expenses WHERE emp_code = 9401");
+            }
+        }
+
+        [Fact]
         public void ProportionateDivisionRowsGroupedByDivisionAreListed()
         {
             DalData.Run("INSERT INTO DivisionMaster (DivisionId, DivisionName) VALUES (9401, 'Prop Division')");
