@@ -354,7 +354,7 @@ namespace DaldeNix.DAL
                 }
                 DateTime fromDate = QuameTia.GetLastDateOfMonth(fromMonthYear);
                 sb.Append(" WITH CTEDays AS (SELECT DISTINCT emp_T_code, ");
-                sb.Append(" CASE WHEN do_resign >= ? THEN DATEDIFF(d, " + groupJoindtOnCategory + ", ?) ");
+                sb.Append(" CASE WHEN do_resign IS NULL OR do_resign >= ? THEN DATEDIFF(d, " + groupJoindtOnCategory + ", ?) ");
                 sb.Append(" ELSE DATEDIFF(d, " + groupJoindtOnCategory + ", do_resign)  END AS [totalDays] ");
                 sb.Append(" from empinfo) ");
                 sb.Append(" SELECT DISTINCT empinfo.emp_T_code,emp_name, ");
@@ -507,9 +507,9 @@ namespace DaldeNix.DAL
                 sb.Append(" WITH CTEDays AS (SELECT DISTINCT emp_T_code, ");
                 sb.Append(" " + groupJoindtOnCategory + " as [joinDays], ");
                 sb.Append(" do_resign as [resignDays], ");
-                sb.Append(" CASE WHEN do_resign >= ? THEN DATEDIFF(d, " + groupJoindtOnCategory + ", ? )+1 ");
+                sb.Append(" CASE WHEN do_resign IS NULL OR do_resign >= ? THEN DATEDIFF(d, " + groupJoindtOnCategory + ", ? )+1 ");
                 sb.Append(" ELSE DATEDIFF(d, " + groupJoindtOnCategory + ", do_resign)+1  END AS [totalDays], ");
-                sb.Append(" CASE WHEN do_resign >= ? THEN CAST((CAST((DATEDIFF(d, (CASE WHEN " + groupJoindtOnCategory + " > " + checkgroupJoindt + " THEN " + groupJoindtOnCategory + " ELSE " + checkgroupJoindt + " END), ? ) +1 ) AS DECIMAL(16,2)) * 21 ) / 365  AS DECIMAL(16)) ");
+                sb.Append(" CASE WHEN do_resign IS NULL OR do_resign >= ? THEN CAST((CAST((DATEDIFF(d, (CASE WHEN " + groupJoindtOnCategory + " > " + checkgroupJoindt + " THEN " + groupJoindtOnCategory + " ELSE " + checkgroupJoindt + " END), ? ) +1 ) AS DECIMAL(16,2)) * 21 ) / 365  AS DECIMAL(16)) ");
                 sb.Append(" ELSE CAST((CAST((DATEDIFF(d, (CASE WHEN " + groupJoindtOnCategory + " > " + checkgroupJoindt + " THEN " + groupJoindtOnCategory + " ELSE " + checkgroupJoindt + " END), do_resign) +1 ) AS DECIMAL(16,2)) * 21 ) / 365 AS DECIMAL(16)) END AS [gratuityDays] ");
                 sb.Append(" from empinfo) ");
                 sb.Append(" SELECT DISTINCT empinfo.emp_T_code,emp_name, ");
