@@ -333,7 +333,7 @@ namespace DraroTro.DAL
                 sb.AppendLine("    ei.do_left,");
                 sb.AppendLine("    cte.mnth_year,");
                 sb.AppendLine("    ROW_NUMBER() OVER (PARTITION BY ei.emp_code ORDER BY cte.mnth_year DESC) AS rn,");
-                sb.AppendLine($"    COALESCE(m.DtTo1,'{currentDate.AddDays(-1)}') as resignDate " );
+                sb.AppendLine("    COALESCE(m.DtTo1, ?) as resignDate " );
                 sb.AppendLine("FROM");
                 sb.AppendLine("    empinfo ei");
                 sb.AppendLine("INNER JOIN");
@@ -347,6 +347,7 @@ namespace DraroTro.DAL
 
                 mCmd1.Parameters.Clear();
                 mCmd1.Parameters.Add("@Compid", OleDbType.Integer).Value = objCompany.CompId;
+                mCmd1.Parameters.Add("@resignDate", OleDbType.Date).Value = currentDate.AddDays(-1);
                 mCmd1.Parameters.Add("@do_left", OleDbType.Date).Value = currentDate;
                 mCmd1.CommandText = sb.ToString();
                 dsEmp = objDB.ExecDataSet(mCmd1.CommandText, mCmd1.Parameters);
