@@ -223,6 +223,16 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void NetSalaryRoundedNextToRupeeTakesTenRupeesOnePaisaToEleven()
+        {
+            DalData.Run("INSERT INTO atten (emp_code, mnth, mnth_year, PaidIn, BatchId, GradeId, new_basic) VALUES (9311, 5, 203605, 203605, 0, 1, 10.01)");
+
+            Assert.Equal(1, new SalaryProcessDB(StandIn.CompanyCode).UpdateNetSalary(203605, 9311, (byte)QuameTia.RndOffNetSalary.NextToRupee, "atten"));
+
+            Assert.Equal(11, Convert.ToDouble(DalData.Value("SELECT net_sal FROM atten WHERE emp_code = 9311 AND mnth_year = 203605")));
+        }
+
+        [Fact]
         public void StatutoryPFRestrictionWritesNoPensionForAnEmployeeWithoutOneAfterOneWithIt()
         {
             // Salary month 203601 (ceiling 25000), both employees' pension and PF salary 30000 (over the ceiling):

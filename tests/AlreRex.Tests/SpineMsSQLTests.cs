@@ -1,8 +1,11 @@
+extern alias app;
 using System;
 using PelriZa;
 using PelriZa.Factory;
 using SylaTec;
 using Xunit;
+using OleDbCommand = app::System.Data.OleDb.OleDbCommand;
+using OleDbType = System.Data.OleDb.OleDbType;
 
 namespace AlreRex.Tests
 {
@@ -20,6 +23,33 @@ namespace AlreRex.Tests
             Assert.Equal(1, DBCommon.GetMaxID(table, "code", Provider));
             Assert.Equal(2, DBCommon.GetMaxID(table, "code", Provider));
             Assert.Equal(3, DBCommon.GetMaxID(table, "code", Provider));
+        }
+
+        [Fact]
+        public void ADecimalAboveTheSmallMoneyRangeAndADoubleWithSixDecimalsKeepTheirValues()
+        {
+            string table = "TestNum" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var db = SpineDatabaseFactory.CreateFactory(Provider);
+            db.ExecNonQuery("CREATE TABLE " + table + " (amt decimal(18,2), rate float)", null);
+            var pc = new OleDbCommand().Parameters;
+            pc.Add("@amt", OleDbType.Decimal).Value = 250000.50m;
+            pc.Add("@rate", OleDbType.Double).Value = 0.123456;
+            Assert.Equal(1, db.ExecNonQuery("INSERT INTO " + table + " (amt, rate) VALUES (?, ?)", pc));
+
+            var row = db.ExecDataSet("SELECT amt, rate FROM " + table, null).Tables[0].Rows[0];
+            Assert.Equal(250000.50m, Convert.ToDecimal(row["amt"]));
+            Assert.Equal(0.123456, Convert.ToDouble(row["rate"]));
+        }
+
+        [Fact]
+        public void GetMaxIDCalledFromManyThreadsAtOnceIssuesEveryNumberOnce()
+        {
+            string table = "TestMax" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            SpineDatabaseFactory.CreateFactory(Provider).ExecNonQuery("CREATE TABLE " + table + " (code int)", null);
+            var numbers = new System.Collections.Concurrent.ConcurrentBag<int>();
+            System.Threading.Tasks.Parallel.For(0, 24, new System.Threading.Tasks.ParallelOptions { MaxDegreeOfParallelism = 8 },
+                i => numbers.Add(DBCommon.GetMaxID(table, "code", Provider)));
+            Assert.Equal(24, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(numbers)));
         }
     }
 }
