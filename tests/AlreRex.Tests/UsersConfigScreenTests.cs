@@ -144,6 +144,27 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void ANewPasswordWithBracesIsKeptAsTypedAndSignsIn()
+        {
+            ScreenRequest.Open<UsersController>("Menu", "Users", "Add")
+                .Add(new UserSpine { UserName = "bracepw", UserPass = "first123", objSingleSelection = new DraroTro.BO.SingleSelection() });
+            HttpContext context = WebRequest.New();
+            var login = new LoginController();
+            login.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), login);
+            login.Index(StandIn.CompanyCode, "bracepw", "first123");
+
+            context.Request.RequestContext.RouteData.Values["action"] = "ChangePassword";
+            var users = new UsersController();
+            users.ControllerContext = new ControllerContext(context.Request.RequestContext, users);
+            string sd = AESEncrytDecry.Random16();
+            var changed = users.ChangePassword(new UserSpine { UserName = Encrypted("bracepw", sd), OldUserPass = Encrypted("first123", sd), UserPass = Encrypted("Pa{ss}123", sd), SD = sd });
+            Assert.Equal("Congratulations", ScreenRequest.Json(changed, "errState"));
+
+            login.ControllerContext = new ControllerContext(new HttpContextWrapper(WebRequest.New()), new RouteData(), login);
+            Assert.Equal("Dashboard", Assert.IsType<RedirectToRouteResult>(login.Index(StandIn.CompanyCode, "bracepw", "Pa{ss}123")).RouteValues["controller"]);
+        }
+
+        [Fact]
         public async Task TheSmtpPageSendsATestMailFromThePostedSenderThroughThePostedServer()
         {
             ScreenSession10.SignedIn("/AppSettings/Config/CheckSMTP");
