@@ -1783,10 +1783,9 @@ namespace DaldeNix.BLL.Tax
 
                         if (!string.IsNullOrEmpty(form16Obj.objEmployee.Pan_no_new))
                         {
-                            // The PAN is trimmed before being cut to 10 characters, but the length
-                            // is measured on the untrimmed value.
+                            // The PAN is trimmed and then cut to at most 10 characters.
                             str.Append(form16Obj.objEmployee.Pan_no_new.Trim().Substring(0,
-                                form16Obj.objEmployee.Pan_no_new.Length <= 10 ? form16Obj.objEmployee.Pan_no_new.Length : 10));
+                                form16Obj.objEmployee.Pan_no_new.Trim().Length <= 10 ? form16Obj.objEmployee.Pan_no_new.Trim().Length : 10));
                             str.Append(sep);
                         }
                         else
