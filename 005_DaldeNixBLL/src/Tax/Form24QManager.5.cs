@@ -509,7 +509,7 @@ namespace DaldeNix.BLL.Tax
                         // FY10D is "Y" when the employee's regime flag for that year is nonzero
                         // and "N" when it is zero. It stays empty before 2020 and after 2026. Many
                         // columns below are blanked or zeroed when it is "Y", and most Chapter
-                        // VI-A columns are filled only when it is exactly "N".
+                        // VI-A columns are filled only when it is not "Y".
                         if (obj.ForYear >= 2020)
                         {
                             if (obj.ForYear == 2020)
@@ -1148,7 +1148,7 @@ namespace DaldeNix.BLL.Tax
                         }
 
                         // The 80CCG column takes dedvi_addamt10.
-                        if (obj.dedvi_addamt10 >= 0 && FY10D == "N")
+                        if (obj.dedvi_addamt10 >= 0 && FY10D != "Y")
                         {
                             sbHeader.Append(string.Format("{0:0.00}", obj.dedvi_addamt10) ?? "");
                             sbHeader.Append(delm);
@@ -1176,7 +1176,7 @@ namespace DaldeNix.BLL.Tax
                         if (obj.Dedvi_Aname8 == "Ded.U/S 80GGC" && obj.Dedvi_Agramt8>0) {
                             GG += obj.Dedvi_Agramt8;
                         }
-                        if (GG >= 0 && FY10D == "N")
+                        if (GG >= 0 && FY10D != "Y")
                         {
                             sbHeader.Append(string.Format("{0:0.00}", GG) ?? "");
                             sbHeader.Append(delm);
@@ -1191,7 +1191,7 @@ namespace DaldeNix.BLL.Tax
                         // aggregate column above.
                         bool bbbb = g89 < obj.DedVI_Addamt1;
 
-                        if (obj.DedVI_Addamt1 >= 0 && FY10D == "N")
+                        if (obj.DedVI_Addamt1 >= 0 && FY10D != "Y")
                         {
                             sbHeader.Append(string.Format("{0:0.00}", bbbb ? (g89) : obj.DedVI_Addamt1) ?? "");
                             sbHeader.Append(delm);
@@ -1202,7 +1202,7 @@ namespace DaldeNix.BLL.Tax
                             sbHeader.Append(delm);
                         }
 
-                        if (obj.DedVI_Addamt2 >= 0 && FY10D == "N")
+                        if (obj.DedVI_Addamt2 >= 0 && FY10D != "Y")
                         {
                             sbHeader.Append(string.Format("{0:0.00}", obj.DedVI_Addamt2) ?? "");
                             sbHeader.Append(delm);
@@ -1213,7 +1213,7 @@ namespace DaldeNix.BLL.Tax
                             sbHeader.Append(delm);
                         }
 
-                        if (obj.DedVI_Addamt3 >= 0 && FY10D == "N")
+                        if (obj.DedVI_Addamt3 >= 0 && FY10D != "Y")
                         {
                             sbHeader.Append(string.Format("{0:0.00}", obj.DedVI_Addamt3) ?? "");
                             sbHeader.Append(delm);
@@ -1224,7 +1224,7 @@ namespace DaldeNix.BLL.Tax
                             sbHeader.Append(delm);
                         }
 
-                        if (obj.DedVI_Addamt4 >= 0 && FY10D == "N")
+                        if (obj.DedVI_Addamt4 >= 0 && FY10D != "Y")
                         {
                             sbHeader.Append(string.Format("{0:0.00}", obj.DedVI_Addamt4) ?? "");
                             sbHeader.Append(delm);
@@ -1248,7 +1248,7 @@ namespace DaldeNix.BLL.Tax
                             sbHeader.Append(delm);
                         }
 
-                        if (obj.DedVI_Addamt6 >= 0 && FY10D == "N")
+                        if (obj.DedVI_Addamt6 >= 0 && FY10D != "Y")
                         {
                             sbHeader.Append(string.Format("{0:0.00}", obj.DedVI_Addamt6) ?? "");
                             sbHeader.Append(delm);
@@ -1258,7 +1258,7 @@ namespace DaldeNix.BLL.Tax
                             sbHeader.Append("");
                             sbHeader.Append(delm);
                         }
-                        if (obj.DedVI_Addamt7 >= 0 && FY10D == "N")
+                        if (obj.DedVI_Addamt7 >= 0 && FY10D != "Y")
                         {
                             sbHeader.Append(string.Format("{0:0.00}", obj.DedVI_Addamt7) ?? "");
                             sbHeader.Append(delm);
@@ -1269,7 +1269,7 @@ namespace DaldeNix.BLL.Tax
                             sbHeader.Append(delm);
                         }
 
-                        if (obj.Dedvi_AddAmt8 >= 0 && FY10D == "N")
+                        if (obj.Dedvi_AddAmt8 >= 0 && FY10D != "Y")
                         {
                             sbHeader.Append(string.Format("{0:0.00}", obj.Dedvi_Aname8 == "Ded.U/S 80G" ? obj.Dedvi_AddAmt8 : 0) ?? "");
                             sbHeader.Append(delm);
@@ -1280,7 +1280,7 @@ namespace DaldeNix.BLL.Tax
                             sbHeader.Append(delm);
                         }
 
-                        if (obj.dedvi_addamt9 >= 0 && FY10D == "N")
+                        if (obj.dedvi_addamt9 >= 0 && FY10D != "Y")
                         {
                             sbHeader.Append(string.Format("{0:0.00}", obj.dedvi_addamt9) ?? "");
                             sbHeader.Append(delm);
