@@ -329,6 +329,31 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void Form12BAOfAYearWithAnAccommodationIsFilledAndItsTotalHoldsTheEEPerk()
+        {
+            // E0001, tax year 2026-27: the form16 row of ForYear 2026 and the projection 202604..202703
+            // (no previous job), a rented accommodation (P/A, 6 months) and an E/E perquisite of 5,000.
+            // The accommodation row reads the form16 row of the year 2026, not of 202604; the total
+            // row adds the E/E 5,000 to the other values, all 0 here.
+            Bll.Exec("INSERT INTO expenses (sr_no, emp_code, dt, type, type_of_payment, nar, amt, decamt, stayingin, rent_value, cost_of_fur, rent_per_a) VALUES (9401, 1, '2026-09-30', 'P', 'A', 'Flat', 6, 6, 'M', 0, 0, 0)");
+            Bll.Exec("INSERT INTO expenses (sr_no, emp_code, dt, type, type_of_payment, nar, amt, decamt) VALUES (9402, 1, '2026-09-30', 'E', 'E', 'Perk', 5000, 5000)");
+            Bll.Exec("UPDATE TaxProjection SET objPreviousJobSalary = '{\"Noofmths\":0}' WHERE emp_code = 1 AND year1 = 202604");
+            try
+            {
+                Assert.Equal(1, new Form16Manager(Bll.Admin()).FillForm12BA(1, 2026, 2027));
+                List<Form12BA> rows = new DaldeNix.DAL.Tax.Form12BADB(StandIn.CompanyCode, Bll.Admin()).GetList(1);
+                Assert.Equal(22, rows.Count);
+                Assert.Equal(5000, rows.Find(x => x.PerkName == "Total value of perquisites").PerkValue);
+            }
+            finally
+            {
+                Bll.Exec("DELETE FROM expenses WHERE sr_no IN (9401, 9402)");
+                Bll.Exec("DELETE FROM Form12BA WHERE emp_code = 1");
+                Bll.Exec("UPDATE TaxProjection SET objPreviousJobSalary = NULL WHERE emp_code = 1 AND year1 = 202604");
+            }
+        }
+
+        [Fact]
         public void TdsChallanOfZeroAmountIsRefusedAlsoWhenTheDepositDateIsCheckedAgainstTheQuarter()
         {
             // The seeded setup TDSChallan / DoNotValidateQuarter is 0, so the deposit date is checked against the

@@ -181,6 +181,18 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void Form16OfAYearWithoutARowIsNoneEvenAfterAnotherYearWasRead()
+        {
+            // E0001 has a form16 row for ForYear 2026 only; the same DB object then asked for 2025
+            // (or for a list of dates no row falls in) has nothing to give.
+            var db = new DaldeNix.DAL.Tax.Form16DB(StandIn.CompanyCode, new SpineUserIdentity());
+            Assert.Equal(2026, db.GetItem(1, 2026).ForYear);
+            Assert.Null(db.GetItem(1, 2025));
+            Assert.NotNull(db.GetList(new StandardFilters(), new DateTime(2026, 4, 1), new DateTime(2027, 3, 31), null));
+            Assert.Null(db.GetList(new StandardFilters(), new DateTime(2025, 4, 1), new DateTime(2026, 3, 31), null));
+        }
+
+        [Fact]
         public void ExpensesBuiltOnAProviderStringSaveANewEntryUnderANewSerialNumber()
         {
             var db = new DaldeNix.DAL.Tax.ExpensesDB(GlobalFunctions.EncodeData(StandIn.ConnectionString), new SpineUserIdentity(), (int)GlobalFunctions.GetDatabaseType.SqlServer);

@@ -50,6 +50,28 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void TransferTDSInLastMonthByTheAverageMethodLeavesTheMonthAloneWhenNoTaxIsLeft()
+        {
+            // Average method on; E0001 has paid 500 more than the year's tax (BalTaxLiability -500)
+            // although BalanceTaxAmt is 18,408: no TDS of -500 goes into December's processed pay.
+            DalData.Run("UPDATE AppSetUp SET SetupValue = '1' WHERE DisplayValue = 'TaxProjection' AND SetupType = 'AverageMthdCalcTDS'");
+            DalData.Run("UPDATE TaxProjection SET objIncomeTaxComp = REPLACE(objIncomeTaxComp, '\"BalTaxLiability\":18408.0', '\"BalTaxLiability\":-500.0') WHERE emp_code = 1");
+            try
+            {
+                TaxProjector("TransferTDSinLastMonth").TransferTDSinLastMonth(Current(), 2026, 4, 3, 2027, false);
+
+                Assert.Equal(DBNull.Value, DalData.Value("SELECT d3 FROM atten WHERE emp_code = 1 AND mnth_year = 202612"));
+                Assert.Equal(48000.0, Convert.ToDouble(DalData.Value("SELECT NetPaid FROM atten WHERE emp_code = 1 AND mnth_year = 202612")));
+            }
+            finally
+            {
+                DalData.Run("UPDATE AppSetUp SET SetupValue = '0' WHERE DisplayValue = 'TaxProjection' AND SetupType = 'AverageMthdCalcTDS'");
+                DalData.Run("UPDATE TaxProjection SET objIncomeTaxComp = REPLACE(objIncomeTaxComp, '\"BalTaxLiability\":-500.0', '\"BalTaxLiability\":18408.0') WHERE emp_code = 1");
+                DalData.Run("UPDATE atten SET d3 = NULL, NetPaid = 48000, net_sal = 48000 WHERE emp_code = 1 AND mnth_year = 202612");
+            }
+        }
+
+        [Fact]
         public void TheTDSRateImportSetsTheRateAndRefusesAFileWithoutItsColumns()
         {
             string folder = ScreenSession10.MapPath(AlreRex.Areas.GeneralUtility.Controllers.CommonController.taxProjectionImportFileUploadPath);
