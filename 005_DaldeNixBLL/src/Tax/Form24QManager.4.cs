@@ -1973,7 +1973,7 @@ namespace DaldeNix.BLL.Tax
                         // 80CCG is written whenever its amount is zero or more under the old
                         // regime. DEI restarts at 1 here, because C6A records are numbered
                         // separately from the S16 records.
-                        if (form16_1.dedvi_addamt10 >= 0 && newTaxSlab=="N")
+                        if (form16_1.dedvi_addamt10 >= 0 && newTaxSlab!="Y")
                         {
                             sb.AppendLine("");
                             sr_no = sr_no + 1;
@@ -2027,8 +2027,8 @@ namespace DaldeNix.BLL.Tax
                         { d80OthersAmt = d80OthersAmt + form16_1.Dedvi_AddAmt8; }
 
                         // The OTHERS record is written even when its total is 0. Like most VI-A
-                        // records, it appears only under the old regime ("N").
-                        if (d80OthersAmt >= 0 && newTaxSlab == "N")
+                        // records, it appears only when the regime is not "Y".
+                        if (d80OthersAmt >= 0 && newTaxSlab != "Y")
                         {
                             sb.AppendLine("");
                             sr_no = sr_no + 1;
@@ -2053,7 +2053,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append(des);
                         }
 
-                        if (form16_1.DedVI_Addamt1 >= 0 && newTaxSlab=="N")
+                        if (form16_1.DedVI_Addamt1 >= 0 && newTaxSlab!="Y")
                         {
                             sb.AppendLine("");
                             sr_no = sr_no + 1;
@@ -2078,7 +2078,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append("");
                             sb.Append(des);
                         }
-                        if (form16_1.DedVI_Addamt2 >= 0 && newTaxSlab == "N")
+                        if (form16_1.DedVI_Addamt2 >= 0 && newTaxSlab != "Y")
                         {
                             sb.AppendLine("");
                             sr_no = sr_no + 1;
@@ -2102,7 +2102,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append("");
                             sb.Append(des);
                         }
-                        if (form16_1.DedVI_Addamt3 >= 0 && newTaxSlab == "N")
+                        if (form16_1.DedVI_Addamt3 >= 0 && newTaxSlab != "Y")
                         {
                             sb.AppendLine("");
                             sr_no = sr_no + 1;
@@ -2126,7 +2126,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append("");
                             sb.Append(des);
                         }
-                        if (form16_1.DedVI_Addamt4 >= 0 && newTaxSlab == "N")
+                        if (form16_1.DedVI_Addamt4 >= 0 && newTaxSlab != "Y")
                         {
                             sb.AppendLine("");
                             sr_no = sr_no + 1;
@@ -2175,7 +2175,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append("");
                             sb.Append(des);
                         }
-                        if (form16_1.DedVI_Addamt6 >= 0 && newTaxSlab == "N")
+                        if (form16_1.DedVI_Addamt6 >= 0 && newTaxSlab != "Y")
                         {
                             sb.AppendLine("");
                             sr_no = sr_no + 1;
@@ -2199,7 +2199,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append("");
                             sb.Append(des);
                         }
-                        if (form16_1.DedVI_Addamt7 >= 0 && newTaxSlab == "N")
+                        if (form16_1.DedVI_Addamt7 >= 0 && newTaxSlab != "Y")
                         {
                             sb.AppendLine("");
                             sr_no = sr_no + 1;
@@ -2223,7 +2223,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append("");
                             sb.Append(des);
                         }
-                        if (form16_1.Dedvi_AddAmt8 >= 0 && newTaxSlab == "N")
+                        if (form16_1.Dedvi_AddAmt8 >= 0 && newTaxSlab != "Y")
                         {
                             sb.AppendLine("");
                             sr_no = sr_no + 1;
@@ -2249,7 +2249,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append(string.Format("{0:0.00}", (form16_1.Dedvi_Aname8 == "Ded.U/S 80G") ? form16_1.Dedvi_AddAmt8 : 0) ?? "");
                             sb.Append(des);
                         }
-                        if (form16_1.dedvi_addamt9 >= 0 && newTaxSlab == "N")
+                        if (form16_1.dedvi_addamt9 >= 0 && newTaxSlab != "Y")
                         {
                             sb.AppendLine("");
                             sr_no = sr_no + 1;
