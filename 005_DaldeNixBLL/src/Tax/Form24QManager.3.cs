@@ -2353,9 +2353,9 @@ namespace DaldeNix.BLL.Tax
                         }
 
                         // Chapter VI-A numbering restarts at 1 per employee. Apart from 80CCD(2),
-                        // these rows are written only under regime "N".
+                        // these rows are written only when the regime is not "Y".
                         Totqr16 = 0;
-                        if (objEmp.dedvi_addamt10 >= 0 && TaxRegime == "N")
+                        if (objEmp.dedvi_addamt10 >= 0 && TaxRegime != "Y")
                         {
                             sb.AppendLine("");
                             lineNo = lineNo + 1;
@@ -2418,7 +2418,7 @@ namespace DaldeNix.BLL.Tax
                             TotalVI = TotalVI + objEmp.Dedvi_Agramt8;
                         }
 
-                        if (TotalVI >= 0 && TaxRegime == "N")
+                        if (TotalVI >= 0 && TaxRegime != "Y")
                         {
                             sb.AppendLine("");
                             lineNo = lineNo + 1;
@@ -2445,7 +2445,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append(delimter);
                         }
 
-                        if (objEmp.DedVI_Addamt1 >= 0 && TaxRegime == "N")
+                        if (objEmp.DedVI_Addamt1 >= 0 && TaxRegime != "Y")
                         {
                             sb.AppendLine("");
                             lineNo = lineNo + 1;
@@ -2472,7 +2472,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append("");
                             sb.Append(delimter);
                         }
-                        if (objEmp.DedVI_Addamt2 >= 0 && TaxRegime == "N")
+                        if (objEmp.DedVI_Addamt2 >= 0 && TaxRegime != "Y")
                         {
                             sb.AppendLine("");
                             lineNo = lineNo + 1;
@@ -2497,7 +2497,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append("");
                             sb.Append(delimter);
                         }
-                        if (objEmp.DedVI_Addamt3 >= 0 && TaxRegime == "N")
+                        if (objEmp.DedVI_Addamt3 >= 0 && TaxRegime != "Y")
                         {
                             sb.AppendLine("");
                             lineNo = lineNo + 1;
@@ -2523,7 +2523,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append(delimter);
                         }
 
-                        if (objEmp.DedVI_Addamt4 >= 0 && TaxRegime == "N")
+                        if (objEmp.DedVI_Addamt4 >= 0 && TaxRegime != "Y")
                         {
                             sb.AppendLine("");
                             lineNo = lineNo + 1;
@@ -2576,7 +2576,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append(delimter);
                         }
 
-                        if (objEmp.DedVI_Addamt6 >= 0 && TaxRegime == "N")
+                        if (objEmp.DedVI_Addamt6 >= 0 && TaxRegime != "Y")
                         {
                             sb.AppendLine("");
                             lineNo = lineNo + 1;
@@ -2601,7 +2601,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append("");
                             sb.Append(delimter);
                         }
-                        if (objEmp.DedVI_Addamt7 >= 0 && TaxRegime == "N")
+                        if (objEmp.DedVI_Addamt7 >= 0 && TaxRegime != "Y")
                         {
                             sb.AppendLine("");
                             lineNo = lineNo + 1;
@@ -2627,7 +2627,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append(delimter);
                         }
 
-                        if (objEmp.Dedvi_AddAmt8 >= 0 && TaxRegime == "N")
+                        if (objEmp.Dedvi_AddAmt8 >= 0 && TaxRegime != "Y")
                         {
                             sb.AppendLine("");
                             lineNo = lineNo + 1;
@@ -2654,7 +2654,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append(string.Format("{0:0.00}", objEmp.Dedvi_Aname8 == "Ded.U/S 80G" ? objEmp.Dedvi_AddAmt8 : 0));
                             sb.Append(delimter);
                         }
-                        if (objEmp.dedvi_addamt9 >= 0 && TaxRegime == "N")
+                        if (objEmp.dedvi_addamt9 >= 0 && TaxRegime != "Y")
                         {
                             sb.AppendLine("");
                             lineNo = lineNo + 1;
