@@ -354,6 +354,37 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void Form24QOfQuarter4BeforeFY2020WritesEveryChapterVIARecordItsSalaryDetailCounts()
+        {
+            // E0001's form16 row of FY 2018-19 (no regime column before 2020), a challan of Q4 with no
+            // deductee rows and a signatory: the SD record counts 11 chapter VI-A amounts (all 0 or
+            // more), so 11 C6A records follow, and no blank line follows the challan's CD record.
+            Bll.Exec("INSERT INTO SignatureMaster (SignId, SignName, SignDesig, AuthoName, AuthoDesig, City, Pincode) VALUES (9501, 'Signer', 'HR', 'Signer', 'HR', 'Pune', '411001')");
+            Bll.Exec("INSERT INTO form16 (sr_no, emp_code, ForYear, FromDate, ToDate, gross_sal, bal1, std_ded, bal4, DedVI_Aname1, DedVI_AGramt1, DedVI_AQuamt1, DedVI_Addamt1, bal5, TotalIncome, IsNew) VALUES (9501, 1, 2018, '2018-04-01', '2019-03-31', 600000, 600000, 40000, 557600, '80C', 21600, 21600, 21600, 536000, 536000, 1)");
+            Bll.Exec("INSERT INTO Form16b (sr_no, amt, dt, ChallanNo, ForFY, SurCharge, Cess, Interest, Others, BookEntry, quarter, DepDate, mnth_year, HCess, Epayment, CompId, latefilefee) VALUES (9501, 1000, '2019-03-07', '00001', 20182019, 0, 40, 0, 0, 'N', 4, '2019-03-07', 201903, 0, 1, 1, 0)");
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "form24q-" + Guid.NewGuid().ToString("N")) + "/";
+            System.IO.Directory.CreateDirectory(folder);
+            try
+            {
+                string err = "", warn = "";
+                var form24Q = new Form24Q { CompId = 1, SignId = 9501, FromYear = 2018, ToYear = 2019, quarter = 4, Extension = "txt", DeductorType = "S", RD_PreviousAck = "N" };
+                Assert.True(new Form24QManager(Bll.Admin()).Generate24Q_2019_Old(form24Q, folder, "24Q.txt", "24Q.err", ref err, ref warn));
+                string[] lines = System.IO.File.ReadAllLines(folder + "24Q.txt");
+                Assert.DoesNotContain("", lines);
+                string[] sd = System.Array.Find(lines, x => x.Split('^')[1] == "SD").Split('^');
+                Assert.Equal("11", sd[20]);
+                Assert.Equal(11, System.Array.FindAll(lines, x => x.Split('^')[1] == "C6A").Length);
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
+                Bll.Exec("DELETE FROM form16 WHERE sr_no = 9501");
+                Bll.Exec("DELETE FROM Form16b WHERE sr_no = 9501");
+                Bll.Exec("DELETE FROM SignatureMaster WHERE SignId = 9501");
+            }
+        }
+
+        [Fact]
         public void TdsChallanOfZeroAmountIsRefusedAlsoWhenTheDepositDateIsCheckedAgainstTheQuarter()
         {
             // The seeded setup TDSChallan / DoNotValidateQuarter is 0, so the deposit date is checked against the
