@@ -385,6 +385,32 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void FormA1CountsTheExemptManagersAndSupervisorsOfTheChosenStateInTheMonth()
+        {
+            // E0001 (Head Office, state 1, paid in December 2026) is an LWF manager and a supervisor:
+            // Form A1 of December 2026 counts 1 of each for state 1 and none for state 2.
+            Bll.Exec("INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('FormA1', '@@com_name', 'user_info', 'com_name', 'Company', 'MASTER', 1, 1)");
+            Bll.Exec("UPDATE empinfo SET IsSupervisor = 'Y', IsLwfManager = 'Y' WHERE emp_code = 1");
+            try
+            {
+                Func<int, string[]> counts = state =>
+                {
+                    var macros = new FormA1Manager(Bll.Admin()).GetFormA1Data(1, state, 202612, 0, "d1", "v1", "a1", 1, new List<MacroTemplate> { new MacroTemplate { MacroName = "@@com_name" } });
+                    string table = System.Linq.Enumerable.Single(macros, x => x.MacroName == "@@A1TableCal").MacroValue.ToString();
+                    return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Text.RegularExpressions.Match>(
+                        System.Text.RegularExpressions.Regex.Matches(table, "pull-right'>([^<]*)</span></td><td>NIL")), m => m.Groups[1].Value));
+                };
+                Assert.Equal(new[] { "1.00", "1.00" }, counts(1));
+                Assert.Equal(new[] { "0.00", "0.00" }, counts(2));
+            }
+            finally
+            {
+                Bll.Exec("UPDATE empinfo SET IsSupervisor = NULL, IsLwfManager = NULL WHERE emp_code = 1");
+                Bll.Exec("DELETE FROM MacroMaster WHERE ModuleName = 'FormA1'");
+            }
+        }
+
+        [Fact]
         public void TdsChallanOfZeroAmountIsRefusedAlsoWhenTheDepositDateIsCheckedAgainstTheQuarter()
         {
             // The seeded setup TDSChallan / DoNotValidateQuarter is 0, so the deposit date is checked against the
