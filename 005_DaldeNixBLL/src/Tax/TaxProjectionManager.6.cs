@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
@@ -13,6 +14,8 @@ using DraroTro.BO.Salary;
 using DraroTro.BO.Tax;
 using DraroTro.DAL;
 using SylaTec;
+using PelriZa.Factory;
+using PelriZa.Interface;
 using DaldeNix.DAL;
 using DaldeNix.DAL.Tax;
 using DaldeNix.DAL.ReportWriter;
@@ -127,41 +130,55 @@ namespace DaldeNix.BLL.Tax
                                 }
 
                                 // The save must come before the net pay recalculation, because net
-                                // paid and net salary are derived from the stored TDS head.
-                                result = objSalaryStructureDB.Save(sColumnValues, latestProcessedMnthYr, obj.objEmployee.emp_code);
-
-                                if (result < 0)
+                                // paid and net salary are derived from the stored TDS head. All three
+                                // run in one transaction of the database object, which is rolled back
+                                // unless the employee is committed.
+                                IDatabase objDBTrans = GetTransDB();
+                                objDBTrans.BeginTrans();
+                                bool committed = false;
+                                try
                                 {
-                                    recFailed++;
-                                    msg = $"Utility - Reset Latest Processed Month TDS to Zero failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                    continue;
+                                    result = objSalaryStructureDB.SaveTrans(sColumnValues, latestProcessedMnthYr, obj.objEmployee.emp_code, objDBTrans);
+
+                                    if (result < 0)
+                                    {
+                                        recFailed++;
+                                        msg = $"Utility - Reset Latest Processed Month TDS to Zero failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
+                                        continue;
+                                    }
+
+                                    // Recalculate Net Paid by Atten
+                                    result = objSalaryProcessDB.UpdateNetPaid(latestProcessedMnthYr, obj.objEmployee.emp_code, obj.GradeId, roundNetSalary, objDBTrans, "ATTEN", "", 0, "");
+
+                                    if (result < 0)
+                                    {
+                                        recFailed++;
+                                        msg = $"Utility - Reset Latest Processed Month TDS to Zero failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
+                                        continue;
+                                    }
+
+                                    // Resave Net Salary by Atten
+                                    result = objSalaryProcessDB.UpdateNetSalary(latestProcessedMnthYr, obj.objEmployee.emp_code, roundNetSalary, objDBTrans, "ATTEN", "", 0);
+
+                                    if (result < 0)
+                                    {
+                                        recFailed++;
+                                        msg = $"Utility - Reset Latest Processed Month TDS to Zero failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
+                                        continue;
+                                    }
+                                    objDBTrans.CommitTrans(true);
+                                    committed = true;
+                                    recCount++;
                                 }
-                                else
+                                finally
                                 {
-                                    sbLog.Append($"TDS Updated As Zero For Salary Month : {QuameTia.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} for Head : {sTdsColCode.ToUpper()} ");
-                                    UtilityAddLog(sbLog.ToString(), obj.emp_code);
+                                    if (!committed)
+                                    {
+                                        objDBTrans.RollbackTrans(true);
+                                    }
                                 }
-
-                                // Recalculate Net Paid by Atten
-                                result = objSalaryProcessDB.UpdateNetPaid(latestProcessedMnthYr, obj.objEmployee.emp_code, obj.GradeId, roundNetSalary, "ATTEN", "", 0, "");
-
-                                if (result < 0)
-                                {
-                                    recFailed++;
-                                    msg = $"Utility - Reset Latest Processed Month TDS to Zero failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                    continue;
-                                }
-
-                                // Resave Net Salary by Atten
-                                result = objSalaryProcessDB.UpdateNetSalary(latestProcessedMnthYr, obj.objEmployee.emp_code, roundNetSalary, "ATTEN", "", 0);
-
-                                if (result < 0)
-                                {
-                                    recFailed++;
-                                    msg = $"Utility - Reset Latest Processed Month TDS to Zero failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                    continue;
-                                }
-                                recCount++;
+                                sbLog.Append($"TDS Updated As Zero For Salary Month : {QuameTia.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} for Head : {sTdsColCode.ToUpper()} ");
+                                UtilityAddLog(sbLog.ToString(), obj.emp_code);
                             }
                             else
                             {
@@ -211,7 +228,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 // Any exception aborts the remaining employees, but changes already saved for
-                // earlier ones stay in place, because no transaction is used here.
+                // earlier ones stay in place, because each employee is committed separately.
                 msg = ex.Message;
                 Type t = Type.GetType(MYNAMESPACE);
                 BelvaVik.ExceptionLog("Error occured while running utility - Reset Latest Processed Month TDS to Zero.", ex, t, BelvaVikType.BLL);
@@ -427,62 +444,73 @@ namespace DaldeNix.BLL.Tax
                                     // The TDS head is written before net pay is recomputed.
                                     // UpdateNetPaid and UpdateNetSalary read the saved structure,
                                     // so reversing the order would recompute from the old TDS. A
-                                    // failure after the save leaves the new TDS stored with net
-                                    // pay not yet recomputed, and the employee is counted as
-                                    // failed.
-                                    result = objSalaryStructureDB.Save(sColumnValues, latestProcessedMnthYr, obj.objEmployee.emp_code);
-
-                                    if (result < 0)
+                                    // failure after the save rolls the new TDS back, and the
+                                    // employee is counted as failed.
+                                    IDatabase objDBTrans = GetTransDB();
+                                    objDBTrans.BeginTrans();
+                                    bool committed = false;
+                                    try
                                     {
-                                        msg = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                        if (failedTransferCount == 0)
+                                        result = objSalaryStructureDB.SaveTrans(sColumnValues, latestProcessedMnthYr, obj.objEmployee.emp_code, objDBTrans);
+
+                                        if (result < 0)
                                         {
-                                            sbPreviousMonthTDSTransferExits.AppendLine(" Employee List which are failed to transfer 20% tds in last month : ");
+                                            msg = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
+                                            if (failedTransferCount == 0)
+                                            {
+                                                sbPreviousMonthTDSTransferExits.AppendLine(" Employee List which are failed to transfer 20% tds in last month : ");
+                                            }
+                                            sbPreviousMonthTDSTransferExits.AppendLine($"{obj.objEmployee.emp_t_code}-{ obj.objEmployee.emp_name}");
+                                            failedTransferCount++;
+                                            recFailed++;
+                                            continue;
                                         }
-                                        sbPreviousMonthTDSTransferExits.AppendLine($"{obj.objEmployee.emp_t_code}-{ obj.objEmployee.emp_name}");
-                                        failedTransferCount++;
-                                        recFailed++;
-                                        continue;
-                                    }
-                                    else
-                                    {
-                                        sbLog.Append($"TDS Transfer @ {tdsRateConsideration}% For Salary Month : {QuameTia.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} with TDS Amount : {dTdsValue} for Head : {sTdsColCode.ToUpper()} ");
-                                        UtilityAddLog(sbLog.ToString(), obj.emp_code);
-                                    }
 
-                                    // Recalculate Net Paid by Atten
-                                    result = objSalaryProcessDB.UpdateNetPaid(latestProcessedMnthYr, obj.objEmployee.emp_code, obj.GradeId, roundNetSalary, "ATTEN", "", 0, "");
+                                        // Recalculate Net Paid by Atten
+                                        result = objSalaryProcessDB.UpdateNetPaid(latestProcessedMnthYr, obj.objEmployee.emp_code, obj.GradeId, roundNetSalary, objDBTrans, "ATTEN", "", 0, "");
 
-                                    if (result < 0)
-                                    {
-                                        msg = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                        if (failedTransferCount == 0)
+                                        if (result < 0)
                                         {
-                                            sbPreviousMonthTDSTransferExits.AppendLine(" Employee List which are failed to transfer 20% tds in last month : ");
+                                            msg = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
+                                            if (failedTransferCount == 0)
+                                            {
+                                                sbPreviousMonthTDSTransferExits.AppendLine(" Employee List which are failed to transfer 20% tds in last month : ");
+                                            }
+                                            sbPreviousMonthTDSTransferExits.AppendLine($"{obj.objEmployee.emp_t_code}-{ obj.objEmployee.emp_name}");
+                                            failedTransferCount++;
+                                            recFailed++;
+                                            continue;
                                         }
-                                        sbPreviousMonthTDSTransferExits.AppendLine($"{obj.objEmployee.emp_t_code}-{ obj.objEmployee.emp_name}");
-                                        failedTransferCount++;
-                                        recFailed++;
-                                        continue;
-                                    }
 
-                                    // Resave Net Salary by Atten
-                                    result = objSalaryProcessDB.UpdateNetSalary(latestProcessedMnthYr, obj.objEmployee.emp_code, roundNetSalary, "ATTEN", "", 0);
+                                        // Resave Net Salary by Atten
+                                        result = objSalaryProcessDB.UpdateNetSalary(latestProcessedMnthYr, obj.objEmployee.emp_code, roundNetSalary, objDBTrans, "ATTEN", "", 0);
 
-                                    if (result < 0)
-                                    {
-                                        msg = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                        if (failedTransferCount == 0)
+                                        if (result < 0)
                                         {
-                                            sbPreviousMonthTDSTransferExits.AppendLine(" Employee List which are failed to transfer 20% tds in last month : ");
+                                            msg = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
+                                            if (failedTransferCount == 0)
+                                            {
+                                                sbPreviousMonthTDSTransferExits.AppendLine(" Employee List which are failed to transfer 20% tds in last month : ");
+                                            }
+                                            sbPreviousMonthTDSTransferExits.AppendLine($"{obj.objEmployee.emp_t_code}-{ obj.objEmployee.emp_name}");
+                                            failedTransferCount++;
+                                            recFailed++;
+                                            continue;
                                         }
-                                        sbPreviousMonthTDSTransferExits.AppendLine($"{obj.objEmployee.emp_t_code}-{ obj.objEmployee.emp_name}");
-                                        failedTransferCount++;
-                                        recFailed++;
-                                        continue;
-                                    }                                    
 
-                                    recCount++;
+                                        objDBTrans.CommitTrans(true);
+                                        committed = true;
+                                        recCount++;
+                                    }
+                                    finally
+                                    {
+                                        if (!committed)
+                                        {
+                                            objDBTrans.RollbackTrans(true);
+                                        }
+                                    }
+                                    sbLog.Append($"TDS Transfer @ {tdsRateConsideration}% For Salary Month : {QuameTia.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} with TDS Amount : {dTdsValue} for Head : {sTdsColCode.ToUpper()} ");
+                                    UtilityAddLog(sbLog.ToString(), obj.emp_code);
                                 }
                                 else
                                 {
@@ -578,6 +606,16 @@ namespace DaldeNix.BLL.Tax
         }
 
         #endregion
+
+        /// <summary>
+        /// A database object on the company's connection, for the code's own transaction
+        /// (BeginTrans, then CommitTrans or RollbackTrans) that the DB methods' objDBTrans take.
+        /// </summary>
+        private IDatabase GetTransDB()
+        {
+            ConnectionStringSettings connection = ConfigurationManager.ConnectionStrings[mCompanyCode];
+            return SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(connection.ConnectionString), GlobalFunctions.SetDatabaseType(connection.ProviderName));
+        }
 
         #region Utility Log.
 
