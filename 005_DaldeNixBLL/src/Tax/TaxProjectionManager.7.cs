@@ -54,9 +54,9 @@ namespace DaldeNix.BLL.Tax
                 objLoanPerkSummBLL = new LoanPerkSummaryManager(this.objSpineUserIdentity);
             }
             
-            // Both setup values come back null when the item is missing. Null is neither "0" nor
-            // "1", so every setup-gated branch below is skipped in that case.
-            setupvalue = objAppSetUp.GetItem("TaxProjection", "CalLoanIntOnMnthly")?.SetupValue;
+            // The first setup value falls back to "0" when the item is missing. The second comes
+            // back null in that case, and null is neither "0" nor "1", so its branches are skipped.
+            setupvalue = objAppSetUp.GetItem("TaxProjection", "CalLoanIntOnMnthly")?.SetupValue ?? "0";
             // With "1", interest is worked per month and not per day: the divisor becomes 12 and
             // the day count is dropped. For example, 120000 at 6% gives 120000*6/100/12 = 600 per
             // period, whatever the number of days.
@@ -378,7 +378,7 @@ namespace DaldeNix.BLL.Tax
                         // Covers the leftover days after the whole 30-day steps, so a partial
                         // final month still earns interest. Unlike the loop, the balance is not
                         // reduced here.
-                        if ((Convert.ToDouble(remdays) / 30) > (Convert.ToInt32(remdays / 30)))
+                        if (remdays > 0)
                         {
                             if (BalAmtForLoanDed >= BalForIntCalc)
                             {
@@ -497,7 +497,7 @@ namespace DaldeNix.BLL.Tax
                                 remdays = remdays - days;
                             }
                         }
-                        if ((Convert.ToDouble(remdays) / 30) > (Convert.ToInt32(remdays / 30)))
+                        if (remdays > 0)
                         {
                             if (BalIntBeforeTaxFiscalYear >= BalForIntCalc)
                             {
