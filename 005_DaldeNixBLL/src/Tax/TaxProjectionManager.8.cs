@@ -112,6 +112,7 @@ namespace DaldeNix.BLL.Tax
                                     while (!sr.EndOfStream)
                                     {
                                         oldTDSRate = 0;
+                                        decimal? rowTDSRate = null;
                                         bool isValid = true;
                                         lineCounter++;
                                         s = sr.ReadLine();
@@ -218,7 +219,7 @@ namespace DaldeNix.BLL.Tax
                                                                 ErrorMsg = string.Format("{0}: {1} {2} at line no. {3}.", tds, data.Trim(), msgerr, lineCounter);
                                                                 break;
                                                             }
-                                                            objEmployee.TDSRate = Convert.ToDecimal(tdsRate);
+                                                            rowTDSRate = tdsRate;
                                                         }
                                                         else
                                                         {
@@ -231,12 +232,12 @@ namespace DaldeNix.BLL.Tax
                                                     errorLine++;
                                                 }
                                                 // The save reuses objEmployee from the code column.
-                                                // If the file puts TDS Rate before Code, the rate is
-                                                // set on the previous row's employee (or on the
-                                                // fresh Employee created before the loop) and then
-                                                // overwritten by the lookup.
+                                                // The row's rate is applied after all fields are
+                                                // read, so the column order does not matter.
                                                 if (objEmployee != null && isValid)
                                                 {
+                                                    if (rowTDSRate.HasValue)
+                                                        objEmployee.TDSRate = rowTDSRate;
                                                     // TDSRate.Value is taken without a check. The code
                                                     // column loads the employee and the rate column sets
                                                     // TDSRate, so if a row has no rate field this may
