@@ -217,6 +217,8 @@ namespace AlreRex.Areas.AppSettings.Controllers
             }
 
         }
+        [HttpPost]
+        [MenuAccessFilter(UserAction.Add, (int)CheckMenuAccessFrom.OnActionExecuting)]
         public ActionResult SaveLoginSettings(string hideCompanyList)
         {
             Areas.GeneralUtility.Controllers.CommonController.AddKeyInAppSettings("HideCompanyListFromLogin", hideCompanyList.ToLower());
