@@ -164,7 +164,7 @@ namespace AlreRex.Areas.AppSettings.Controllers
             lstPageUrl.Add("empinfo");
             List<SpinePayCommon.BO.PageField> pageFields = pageFieldManager.GetList(lstPageUrl, uiTypeList, false, false);
             // A null field list yields an empty SelectList rather than an error.
-            ViewBag.TanFields = new SelectList(pageFields != null ? pageFields.OrderBy(x => x.FieldCaption) : null, "FieldName", "FieldCaption");
+            ViewBag.TanFields = new SelectList((pageFields ?? new List<SpinePayCommon.BO.PageField>()).OrderBy(x => x.FieldCaption), "FieldName", "FieldCaption");
 
             List<SelectListItem> rounRupees = new List<SelectListItem>();
             // The option values 1 and 2 are what gets stored for the rounding setting.
