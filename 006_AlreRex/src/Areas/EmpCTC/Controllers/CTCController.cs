@@ -116,11 +116,9 @@ namespace AlreRex.Areas.EmpCTC.Controllers
                 {
                     dbstddLvReport = objSalaryStructureManager.GetEmployeeCTCData(objStandardFilters, objEmployeeCTC, PrintMasterlst, ref strmessage);
 
-                    if (objEmployeeCTC.CTCReportType == 1)
+                    if (objEmployeeCTC.CTCReportType == 1 && dbstddLvReport != null)
                     {
-                        string value = objStandardFilters.EmployeeID;
-                        var lstStrEmpIDS = new List<string>(value.Split(','));
-                        foreach (var EmpID in lstStrEmpIDS)
+                        foreach (string EmpID in dbstddLvReport.Keys)
                         {
                             List<MacroTemplate> lstMacroTemplate = dbstddLvReport[EmpID];
                             strComapanyLogo = Convert.ToString(lstMacroTemplate.Where(a => a.MacroName.ToLower() == "logo1").FirstOrDefault().MacroValue);
