@@ -25,6 +25,7 @@ namespace AlreRex.Areas.Home.Controllers
     public class UpgradeController : Controller
     {
         private SpineUserIdentity objSpineUserIdentity = null;
+        private static readonly object upgradeLock = new object();
 
         public UpgradeController()
         {
@@ -77,14 +78,27 @@ namespace AlreRex.Areas.Home.Controllers
             }
             else
             {
+                // The flag is set before the upgrade and cleared after it, even if
+                // UpgradeDatabase throws.
+                lock (upgradeLock)
+                {
+                    if (QuameTia.IsUpgradeStarted)
+                    {
+                        return Json(new { Isupgraded = false, Msg = SylaTec.Properties.Resources.AllowUpgradeMsg }, JsonRequestBehavior.AllowGet);
+                    }
+                    QuameTia.IsUpgradeStarted = true;
+                }
                 IsUpgraded = true;
-                // The flag is set before the upgrade and cleared after it. An exception thrown by
-                // UpgradeDatabase would leave it true, and every GET would then show InProgress.
-                QuameTia.IsUpgradeStarted = true;
-                var objSpineEssData = GeneralUtility.Controllers.CommonController.ReturnEssData();
-                DataUpgradeManager dataManager = new DataUpgradeManager(objSpineUserIdentity);
-                isSuccess = dataManager.UpgradeDatabase(User.Identity.Name, objSpineEssData, ref msg);
-                QuameTia.IsUpgradeStarted = false;
+                try
+                {
+                    var objSpineEssData = GeneralUtility.Controllers.CommonController.ReturnEssData();
+                    DataUpgradeManager dataManager = new DataUpgradeManager(objSpineUserIdentity);
+                    isSuccess = dataManager.UpgradeDatabase(User.Identity.Name, objSpineEssData, ref msg);
+                }
+                finally
+                {
+                    QuameTia.IsUpgradeStarted = false;
+                }
             }
             // Isupgraded reports only whether the upgrade was allowed and attempted. isSuccess is
             // not returned, so failure details reach the client only through Msg.
