@@ -290,6 +290,7 @@ namespace AlreRex.Areas.LeaveMaster.Controllers
         public ActionResult CompareValidateOTP(string otp, string usedFor)
         {
             bool isValid = AlreRex.Areas.GeneralUtility.Controllers.CommonController.ValidateOTP(otp, usedFor);
+            System.Web.HttpContext.Current.Session["OTPValid" + usedFor] = isValid;
             if (isValid)
                 return Json(new { success = true, isValid = true }, JsonRequestBehavior.AllowGet);
             else
@@ -299,10 +300,17 @@ namespace AlreRex.Areas.LeaveMaster.Controllers
 
 
 
+        [MenuAccessFilter(UserAction.Edit, 49)]
+        [HttpPost]
         public ActionResult DeleteLeaveRecords(List<LeaveMasterListView> lstLeave)
         {
             try
             {
+                if (!true.Equals(System.Web.HttpContext.Current.Session["OTPValidDeleteLeaveRecords"]))
+                {
+                    return Json(new { status = false, retMesg = "The OTP is not valid." }, JsonRequestBehavior.AllowGet);
+                }
+                System.Web.HttpContext.Current.Session.Remove("OTPValidDeleteLeaveRecords");
                 bool status = false;
                 string retMesg = "";
                 objLeaveMasterManager = new LeaveMasterManager(objSpineUserIdentity);
