@@ -123,7 +123,7 @@ namespace AlreRex.Areas.Menu.Controllers
             AppSetUpManager objAppSetUpManager = new AppSetUpManager(objSpineUserIdentity);
             ViewBag.ReviewerReq = Convert.ToBoolean(Microsoft.VisualBasic.Conversion.Val(objAppSetUpManager.GetItem("Masters", "ReviewerReq")?.SetupValue ?? ""));
 
-            if (UserID == UserId && superUserName == UserName && UserID != objSpineUserIdentity.UserId)
+            if (UserID == UserId && superUserName == GetDetails(UserId)?.UserName && UserID != objSpineUserIdentity.UserId)
             {
                 this.AddToastMessage("Error", "Can not change Super user.", ToastType.Error);
                 return View("List", GetList());
