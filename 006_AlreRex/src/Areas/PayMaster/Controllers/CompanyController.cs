@@ -42,6 +42,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
         string msmeSuffix = "_MSME";
 
         string acceptExtension = ".png,.jpg,.jpeg,.pdf";
+        string logoAcceptExtension = ".png,.jpg,.jpeg,.gif";
         #endregion
         #region Constructor
 
@@ -217,6 +218,10 @@ namespace AlreRex.Areas.PayMaster.Controllers
                         string fileName = "Logo_" + compCode + Path.GetExtension(fileDoc.FileName);
                         string path = Path.Combine(CommonController.GetServerMapPath(fileUploadPath), fileName);
                         string Extension = System.IO.Path.GetExtension(fileDoc.FileName);
+                        if (!logoAcceptExtension.Split(',').Contains(Extension, StringComparer.OrdinalIgnoreCase))
+                        {
+                            return Json(new { success = false, name = "Invalid file type." }, JsonRequestBehavior.AllowGet);
+                        }
                         if (!IsInsideFolder(CommonController.GetServerMapPath(fileUploadPath), path))
                         {
                             return Json(new { success = false, name = "Invalid file name." }, JsonRequestBehavior.AllowGet);
@@ -250,6 +255,10 @@ namespace AlreRex.Areas.PayMaster.Controllers
             try
             {
                 bool isDeleted = false;
+                if (objSpineUserIdentity == null || Path.GetFileName(fileName) != fileName || !fileName.StartsWith("Logo_", StringComparison.OrdinalIgnoreCase))
+                {
+                    return false;
+                }
                 string path = Path.Combine(CommonController.GetServerMapPath(fileUploadPath), fileName);
                 if (!IsInsideFolder(CommonController.GetServerMapPath(fileUploadPath), path))
                 {
