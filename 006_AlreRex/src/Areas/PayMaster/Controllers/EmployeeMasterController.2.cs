@@ -593,7 +593,8 @@ namespace AlreRex.Areas.PayMaster.Controllers
                     if(dataTable != null)
                     {
                         // Only employees that appear in the stage list can be found here.
-                        dt = dataTable.Rows.Cast<DataRow>().Where(x => Convert.ToInt32(x["emp_code"]) == emp_code).CopyToDataTable();
+                        var matchedRows = dataTable.Rows.Cast<DataRow>().Where(x => Convert.ToInt32(x["emp_code"]) == emp_code).ToList();
+                        dt = matchedRows.Count > 0 ? matchedRows.CopyToDataTable() : dataTable.Clone();
                     }
                   
                 } else
