@@ -37,9 +37,9 @@ namespace AlreRex.Areas.PayMaster.Controllers
             ViewBag.pf_flag = CommonController.FillConstMasterDropDown("EMPINFO", "PF_FLAG", objemployee.pf_flag);
             ViewBag.esic_flag = CommonController.FillConstMasterDropDown("EMPINFO", "ESIC_FLAG", objemployee.esic_flag);
             // Sorts remark options by the number before the first '-' in each value, so "10-..."
-            // comes after "2-...". A value with no '-' makes IndexOf return -1, and Substring then
-            // throws.
-            var esicRemarks = CommonController.FillConstMasterDropDown("EMPINFO", "EsicRemarks", objemployee.EsicRemarks)?.OrderBy(x => Conversion.Val(x.Value.Substring(0, x.Value.IndexOf('-'))));
+            // comes after "2-...". A value with no '-' is sorted by the number at the start of
+            // the whole value.
+            var esicRemarks = CommonController.FillConstMasterDropDown("EMPINFO", "EsicRemarks", objemployee.EsicRemarks)?.OrderBy(x => Conversion.Val(x.Value.IndexOf('-') < 0 ? x.Value : x.Value.Substring(0, x.Value.IndexOf('-'))));
             ViewBag.EmpStatus = CommonController.FillConstMasterDropDown("EMPINFO", "EMPSTATUS", objemployee.EmpStatus);
             ViewBag.WebFlag = CommonController.FillConstMasterDropDown("EMPINFO", "WEBFLAG", objemployee.WebFlag);
             ViewBag.ME_COMPLETED = CommonController.FillConstMasterDropDown("MilestoneInfo", "ME_COMPLETED", null);
