@@ -125,10 +125,10 @@ namespace AlreRex.Areas.PayMaster.Controllers
                 TempData["Employee"] = objEmployee;
                 FillDropDown_List(objEmployee);
                 objEmployeeManager = new EmployeeManager(objSpineUserIdentity);
-                // When do_left is empty or null this gives DateTime.MinValue, year 1, so every
-                // such record is disabled; a leaving date in 2023 viewed in 2024 also disables it.
+                // When do_left is empty or null this gives DateTime.MinValue, year 1, which is
+                // skipped so such records stay enabled; a leaving date in 2023 viewed in 2024 disables it.
                 DateTime do_left = Convert.ToDateTime(objEmployee.do_left);
-                if (DateTime.Now.Year > do_left.Year)
+                if (do_left != DateTime.MinValue && DateTime.Now.Year > do_left.Year)
                 {
                     ViewBag.Disable = true;
                 }
