@@ -276,7 +276,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
                 // employee with no leaving date is never disabled.
                 DateTime Left_Date = Convert.ToDateTime(objEmployee.do_left);
                 // A record whose leaving date is already in the past is shown read-only.
-                if (DateTime.Today > Left_Date)
+                if (Left_Date != DateTime.MinValue && DateTime.Today > Left_Date)
                 {
                     ViewBag.Disable = true;
                 }
@@ -375,7 +375,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
                 DateTime Left_Date = Convert.ToDateTime(objEmployee.do_left);
                 // Unlike Edit, this compares only years, so someone who left earlier this year
                 // stays editable until the year ends.
-                if (DateTime.Now.Year > Left_Date.Year)
+                if (Left_Date != DateTime.MinValue && DateTime.Now.Year > Left_Date.Year)
                 {
                     ViewBag.Disable = true;
                 }
