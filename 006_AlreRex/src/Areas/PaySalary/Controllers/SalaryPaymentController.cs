@@ -303,7 +303,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                         }
                         if (payment.VarName.Contains("v"))
                         {
-                            payment.VarName = Convert.ToString(lstSalaryColumn.Where(a => a.col_code.ToLower() == payment.VarName.ToLower()).FirstOrDefault()?.col_name + " - " + payment.VarName);
+                            payment.VarName = Convert.ToString(lstSalaryColumn?.Where(a => a.col_code.ToLower() == payment.VarName.ToLower()).FirstOrDefault()?.col_name + " - " + payment.VarName);
                         }
                     }
                 }
@@ -439,7 +439,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                     if (Convert.ToString(row["VarName"]).Contains("v"))
                     {
                         DataRow objRow = row;
-                        objRow["VarName"] = Convert.ToString(lstSalaryColumn.Where(a => a.col_code.ToLower() == Convert.ToString(row["VarName"]).ToLower()).FirstOrDefault()?.col_name + " - " + Convert.ToString(row["VarName"]));
+                        objRow["VarName"] = Convert.ToString(lstSalaryColumn?.Where(a => a.col_code.ToLower() == Convert.ToString(row["VarName"]).ToLower()).FirstOrDefault()?.col_name + " - " + Convert.ToString(row["VarName"]));
                     }
                 }
             }
@@ -560,7 +560,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                 if(item.Contains("v"))
                     lstPaymentColumnList.Add(new SelectListItem()
                     {
-                        Text = lstSalaryColumn.Where(x => x.col_code == item)?.FirstOrDefault().col_name +" - " + item.ToString(),
+                        Text = lstSalaryColumn?.Where(x => x.col_code == item)?.FirstOrDefault()?.col_name +" - " + item.ToString(),
                         Value = item.ToString()
                     });
                 else
