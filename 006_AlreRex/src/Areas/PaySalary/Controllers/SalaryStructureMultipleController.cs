@@ -391,6 +391,12 @@ namespace AlreRex.Areas.PaySalary.Controllers
                 SalaryStructureManager objCommonManager = new SalaryStructureManager(SalaryPayType, objSpineUserIdentity);
 
                 string sFullFileName = CommonController.GetServerMapPath(sImportFileUploadPath + objFileUploder.savedFileName);
+                string sImportDir = Path.GetFullPath(CommonController.GetServerMapPath(sImportFileUploadPath));
+                if (!sImportDir.EndsWith(Path.DirectorySeparatorChar.ToString())) sImportDir += Path.DirectorySeparatorChar;
+                if (!Path.GetFullPath(sFullFileName).StartsWith(sImportDir, StringComparison.OrdinalIgnoreCase))
+                {
+                    return Json(new { Result = false, Message = "Please upload the file" }, JsonRequestBehavior.AllowGet);
+                }
                 List<string> lstInvalidRecords = new List<string>();
                 string sErrLogPath = CommonController.GetServerMapPath(CommonController.SalaryStructureErrorLogPath);
                 string sSavedFileName = downloadFileName + DateTime.Now.ToString("yyyyMMddhhmmssfff") + ".txt";
