@@ -216,14 +216,14 @@ namespace AlreRex.Areas.TaxManager.Controllers
                                                   "<input id='chkChild" + i + "' type='checkbox' " +
 
 
-                                                  "data-etc='" + item.objEmployee.emp_t_code + "' " +
+                                                  "data-etc='" + HttpUtility.HtmlEncode(item.objEmployee.emp_t_code) + "' " +
                                                   "data-ec='" + item.objEmployee.emp_code + "' " +
                                                   "data-sessId = '" + sessionId + "' " +
-                                                  "data-en='" + item.objEmployee.emp_name + "' " +
+                                                  "data-en='" + HttpUtility.HtmlEncode(item.objEmployee.emp_name) + "' " +
                                                   "data-frmmy='" + frommy + "' " +
                                                   "data-tomy='" + tomy + "' " +
-                                                  "data-eml='" + item.objEmployee.Email + "' " +
-                                                  "data-emlalt='" + item.objEmployee.AltEmailID + "'" +
+                                                  "data-eml='" + HttpUtility.HtmlEncode(item.objEmployee.Email) + "' " +
+                                                  "data-emlalt='" + HttpUtility.HtmlEncode(item.objEmployee.AltEmailID) + "'" +
                                                   ">" +
                                                   "<label for='chkChild" + i + "'></label>" +
                                                   "</div>";
@@ -316,7 +316,7 @@ namespace AlreRex.Areas.TaxManager.Controllers
             fileName = string.Format("{0}-Tax-{1}", mDbName, emp_T_code);
 
             objEmployeeManager = new EmployeeManager(objSpineUserIdentity);
-            templateName = CommonController.GetFullPath(templateName.Replace("../", ""));
+            templateName = CommonController.GetFullPath(StripParentSegments(templateName.Replace("../", "")));
             if (addPass)
             {
                 password = objEmployeeManager.GetEmpPasswordFromPasswordPattern(empcode, string.Empty, false, TemplateModules.Loan, "");
@@ -389,7 +389,7 @@ namespace AlreRex.Areas.TaxManager.Controllers
 
                 objEmployeeManager = new EmployeeManager(objSpineUserIdentity);
 
-                fileName = string.Format("{0}-Tax-{1}", mDbName, emptcode);
+                fileName = string.Format("{0}-Tax-{1}", mDbName, Path.GetFileName(emptcode));
 
                 taxProjectionGenratePath = string.Format("{0}{1}-{2}/", taxProjectionGenratePath, frommy, tomy);
 
@@ -398,7 +398,7 @@ namespace AlreRex.Areas.TaxManager.Controllers
                     taxProjectionGenratePath = string.Format("{0}{1}/", commonZipPath, "TaxProjection");
                 }
 
-                templateName = CommonController.GetFullPath(templateName.Replace("../", ""));
+                templateName = CommonController.GetFullPath(StripParentSegments(templateName.Replace("../", "")));
 
                 password = objEmployeeManager.GetEmpPasswordFromPasswordPattern(empcode, string.Format("{0}{1}", frommy, tomy), true, TemplateModules.Loan,"");
 
@@ -546,6 +546,11 @@ namespace AlreRex.Areas.TaxManager.Controllers
             return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
 
+        private static string StripParentSegments(string name)
+        {
+            return string.Join("/", name.Replace('\\', '/').Split('/').Where(s => s.Trim() != ".."));
+        }
+
         [MenuAccessFilter(new UserAction[] { UserAction.Add, UserAction.Edit }, (int)OtherPages.TaxProjection)]
         public ActionResult ResetLastMonthTDS(DraroTro.BO.StandardFilters objStandardFilters, int FromYear, int FromMonth,
             int ToMonth, int ToYear, bool ShowTaxableEmp)
@@ -575,6 +580,10 @@ namespace AlreRex.Areas.TaxManager.Controllers
                 objTaxProjectionManager = new TaxProjectionManager(objSpineUserIdentity);
 
                 string _filePath = CommonController.GetServerMapPath(ImportFileUploadPath + objFileUploder.savedFileName);
+                if (!IsWithinFolder(CommonController.GetServerMapPath(ImportFileUploadPath), _filePath))
+                {
+                    return Json(new { success = false, msg = "Please upload the file" }, JsonRequestBehavior.AllowGet);
+                }
 
                 result = objTaxProjectionManager.ImportTDSRateData(_filePath);
                 if (result == "")
