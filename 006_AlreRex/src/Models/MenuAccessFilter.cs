@@ -203,13 +203,14 @@ namespace AlreRex.Models
             if (bCanDsiplayMenu)
             {
                 List<GroupMenuRights> lstAppGrpMnuRights = SylaTec.Validate.Decrypt_Deserialize_Object<List<GroupMenuRights>>(HttpContext.Current.Session["App_GrpMnuRights"]);
+                bCanDsiplayMenu = false;
                 if (lstAppGrpMnuRights != null && lstAppGrpMnuRights.Count > 0)
                 {
                     var menu = lstAppGrpMnuRights.Where(x => x.objMenuInfo.MenuId == pMenuId).FirstOrDefault();
 
                     if (menu != null)
                     {
-                        // Once a rights row is found, access is reset and only a flag equal to 1
+                        // Access stays denied unless a rights row is found and a flag equal to 1
                         // for the requested action grants it.
                         bCanDsiplayMenu = false;
                         if (pUserAction == UserAction.Add && menu.AllowAdd == 1)
