@@ -60,6 +60,7 @@ namespace AlreRex.Models
                 {
                     if (HttpContext.Current.Request.QueryString[RequestPara2] != null && RequestPara2Values != null)
                     {
+                        bValidRequest = false;
                         IsRequestValid(RequestPara2, RequestPara2Values, ref bValidRequest);
 
                         if (!bValidRequest)
@@ -72,6 +73,7 @@ namespace AlreRex.Models
                 {
                     if (HttpContext.Current.Request.QueryString[RequestPara3] != null && RequestPara3Values != null)
                     {
+                        bValidRequest = false;
                         IsRequestValid(RequestPara3, RequestPara3Values, ref bValidRequest);
 
                         if (!bValidRequest)
