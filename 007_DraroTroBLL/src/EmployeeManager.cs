@@ -57,7 +57,7 @@ namespace DraroTro.BLL
                             // then returns false even though the approval has already been saved.
                             Emails.Add(item.emp_t_code, item.emp_name);
 
-                            ActuRemarks = "Records submitted for approval successfully by Maker: " + emp.emp_name + " " + emp.emp_t_code + " for employee " + item.emp_name + " " + item.emp_t_code + ".";
+                            ActuRemarks = "Records submitted for approval successfully by Maker: " + emp?.emp_name + " " + emp?.emp_t_code + " for employee " + item.emp_name + " " + item.emp_t_code + ".";
 
                         }
                         else if (type.ToUpper() == "R")
@@ -65,14 +65,14 @@ namespace DraroTro.BLL
                             Remarks = objUserPageManager.GetPageHeader("emp_reviewer");
 
                             Emails.Add(item.emp_t_code, item.emp_name);
-                            ActuRemarks = "Records reviewed sucessfully by Reviewer: " + emp.emp_name + " " + emp.emp_t_code+ " for employee " + item.emp_name + " " + item.emp_t_code + ".";
+                            ActuRemarks = "Records reviewed sucessfully by Reviewer: " + emp?.emp_name + " " + emp?.emp_t_code+ " for employee " + item.emp_name + " " + item.emp_t_code + ".";
                         }
                         else if (type.ToUpper() == "C")
                         {
                             Remarks = objUserPageManager.GetPageHeader("emp_checker");
 
                             Emails.Add(item.emp_t_code, item.emp_name);
-                            ActuRemarks = "Records approved successfully by Checker: " + emp.emp_name + " " + emp.emp_t_code + " for employee " + item.emp_name + " " + item.emp_t_code + ".";
+                            ActuRemarks = "Records approved successfully by Checker: " + emp?.emp_name + " " + emp?.emp_t_code + " for employee " + item.emp_name + " " + item.emp_t_code + ".";
                         }
                         // Action id 7 marks entries made during an import and 2 marks ordinary
                         // edits; one log entry is written per selected employee.
