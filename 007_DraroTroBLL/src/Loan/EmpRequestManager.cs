@@ -141,13 +141,13 @@ namespace DraroTro.BLL.Loan
                         {
                             // Each locked loan number is looked up among the adjustment rows to
                             // build its remark, so a locked loan with no adjustment row gives
-                            // null, and reading its fields throws.
-                            dt = lstLoanAdj.Where(x => x.Loan_No == loanNo).ToList().FirstOrDefault();
+                            // null, and the remark then leaves those fields blank.
+                            dt = lstLoanAdj?.Where(x => x.Loan_No == loanNo).ToList().FirstOrDefault();
                             remark = string.Format(" locked for {0} - {1}, Loan No.- {2}, Month-Year- {3}"
                                             , emp_name
-                                            , dt.objEmployee.emp_name
-                                            , dt.Loan_No
-                                            , dt.loan_mnth_year);
+                                            , dt?.objEmployee?.emp_name
+                                            , loanNo
+                                            , dt?.loan_mnth_year);
                             // pIsLock makes AddLog write the module id and the remark without the
                             // "new record added" text.
                             AddLog(SpinePayCommon.BO.UserLog.UserLogMode.New, remark, "LoanProcess", pIsLock: true);
