@@ -285,7 +285,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             try
             {
                 string fileName = string.Empty;
-                fileName = $"{mDbName}_{emp_T_code}_{mnthYr}";
+                fileName = $"{mDbName}_{Path.GetFileName(emp_T_code)}_{mnthYr}";
                 string moduleName = "Monthly_Payslip";
                 objEmployeeManager = new EmployeeManager(objSpineUserIdentity);
                 string password = string.Empty;
@@ -576,7 +576,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                 {
                     mnthyr = item.MnthYr > 0 ? item.MnthYr.ToString() : $"{item.FrmMnthYr}_{item.ToMnthYr}";
 
-                    string fileName = $"{mDbName}_{item.EmpTCode}_{mnthyr}";
+                    string fileName = $"{mDbName}_{Path.GetFileName(item.EmpTCode)}_{mnthyr}";
 
                     objEmployeeManager = new EmployeeManager(objSpineUserIdentity);
                    string password = objEmployeeManager.GetEmpPasswordFromPasswordPattern(item.EmpCode, mnthyr, true, (TemplateModules)Enum.Parse(typeof(TemplateModules), moduleName), TempName);
