@@ -259,7 +259,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                     string strFolder = string.Empty;
                     string logFileName = string.Empty;
 
-                    savedFilename = string.Format("{0}_{1}_{2}", mDbName, item.EmpTCode, "Statement");
+                    savedFilename = string.Format("{0}_{1}_{2}", mDbName, Path.GetFileName(item.EmpTCode), "Statement");
                     settings.FitPageHeight = true;
                     settings.FitPageWidth = true;
                     bool result = PDFCreator.ConvertHtmlToPdf(this, item.htmlData, templateName, savedFilename, CommonController.GetServerMapPath(FinalSettlementGenratePath), logFileName, "", settings);
