@@ -448,7 +448,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             if (!string.IsNullOrEmpty(objFileUploder.savedFileName))
             {
                 objSalarySlipManager = new SalarySlipManager(objSpineUserIdentity);
-                string path = CommonController.GetServerMapPath(ImportFileUploadPath + objFileUploder.savedFileName);
+                string path = CommonController.GetServerMapPath(ImportFileUploadPath + Path.GetFileName(objFileUploder.savedFileName));
                 message = objSalarySlipManager.ImportNoteData(path, NoteType);
                 if (message == "")
                 {
