@@ -16,5 +16,17 @@ namespace AlreRex.Tests
             Assert.Equal("Dashboard", result.RouteValues["controller"]);
             Assert.Contains("already upgraded", ((System.Collections.Generic.List<AlreRex.Models.ToastMessage>)screen.TempData["Toasts"])[0].Message);
         }
+
+        [Fact]
+        public void AnUpgradePostedAfterTheSessionEndedLeavesTheProcessesFreeToRun()
+        {
+            // The upgrade posted from a page whose session has ended stops with an error.
+            System.Web.HttpContext context = WebRequest.New();
+            var screen = new UpgradeController();
+            screen.ControllerContext = new ControllerContext(new System.Web.HttpContextWrapper(context), new System.Web.Routing.RouteData(), screen);
+            Assert.NotNull(Xunit.Record.Exception(() => screen.Index(1)));
+
+            Assert.True(AlreRex.Areas.GeneralUtility.Controllers.CommonController.AllowToRun());
+        }
     }
 }
