@@ -80,6 +80,45 @@ namespace AlreRex.Tests
             Assert.Contains(nominees, x => x.NomineeName == "Asha Devi" && x.NomineeType == "PF");
         }
 
+        [Fact]
+        public void ALogoOfAFileTypeThePageDoesNotOfferIsNotSaved()
+        {
+            var screen = LogoScreen("UploadLogo");
+            Assert.Equal(false, ScreenRequest.Json(screen.UploadLogo(new LogoFile("notes.txt"), "SPINE"), "success"));
+            Assert.False(System.IO.File.Exists(ScreenSession10.MapPath("~/Uploads/CompanyLogo/Logo_SPINE.txt")));
+
+            Assert.Equal("Logo_SPINE.gif", ScreenRequest.Json(screen.UploadLogo(new LogoFile("logo.gif"), "SPINE"), "name"));
+            Assert.True(screen.DeleteLogo("Logo_SPINE.gif"));
+        }
+
+        [Fact]
+        public void DeletingALogoLeavesTheCompanysStatutoryFiles()
+        {
+            string pan = ScreenSession10.MapPath("~/Uploads/CompanyLogo/SPINE_PAN.pdf");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(pan));
+            System.IO.File.WriteAllText(pan, "pan");
+
+            Assert.False(LogoScreen("DeleteLogo").DeleteLogo("SPINE_PAN.pdf"));
+            Assert.True(System.IO.File.Exists(pan));
+            System.IO.File.Delete(pan);
+        }
+
+        /// <summary>The company page (Edit) of the signed-in admin, as its logo script calls it.</summary>
+        private static CompanyController LogoScreen(string action)
+        {
+            ScreenSession10.SignedIn("/PayMaster/Company/" + action).Request.RequestContext.RouteData.Values["action"] = action;
+            return ScreenSession10.Controller<CompanyController>("PayMaster", action);
+        }
+
+        private class LogoFile : System.Web.HttpPostedFileBase
+        {
+            private readonly string name;
+            public LogoFile(string name) { this.name = name; }
+            public override string FileName { get { return name; } }
+            public override int ContentLength { get { return 4; } }
+            public override void SaveAs(string filename) { System.IO.File.WriteAllText(filename, "logo"); }
+        }
+
         private static SpinePayCommon.BO.SpineUserIdentity Identity()
         {
             return new SpinePayCommon.BO.SpineUserIdentity
