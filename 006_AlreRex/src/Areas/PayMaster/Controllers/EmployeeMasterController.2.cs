@@ -66,8 +66,8 @@ namespace AlreRex.Areas.PayMaster.Controllers
 
                 System.DateTime LeftDate = Convert.ToDateTime(objEmployee.do_left);
                 // Only the year of do_left is compared with the current year. Any leaving date in
-                // an earlier calendar year disables editing, whatever the month.
-                if (DateTime.Now.Year > LeftDate.Year)
+                // an earlier calendar year disables editing, whatever the month; none (MinValue) never does.
+                if (LeftDate != DateTime.MinValue && DateTime.Now.Year > LeftDate.Year)
                 {
                     // When year changes, it effects Earning and Deduction column on new financial year. To handle this, need to disable edit.
                     ViewBag.Disable = true;
