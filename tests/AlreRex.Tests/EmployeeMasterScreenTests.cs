@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Web.Mvc;
 using AlreRex.Areas.PayMaster.Controllers;
 using DraroTro.BLL;
@@ -56,6 +57,77 @@ namespace AlreRex.Tests
 
             // Nothing selected is refused.
             Assert.Equal(false, approve("C", 0));
+        }
+
+        [Fact]
+        public void AUserLinkedToNoEmployeeSubmitsAnEmployeeAndIsToldItIsDone()
+        {
+            var db = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+            db.ExecNonQuery("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, GradeId, BranchId, DeptId, Checker) VALUES (9802, 'TA1', 'Approved Employee', 1, 1, 1, 1, 'Y')", null);
+            try
+            {
+                var unlinked = new EmployeeManager(new SpinePayCommon.BO.SpineUserIdentity
+                {
+                    UserId = 1,
+                    UserName = "admin",
+                    UserMapId = 999,
+                    CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+                });
+                Assert.True(unlinked.ApproveEmployee(new System.Collections.Generic.List<int> { 9802 }, "M"));
+                Assert.Equal(new object[] { "N", "M", 999 }, new object[] { Manager().GetItem(9802).Checker, Manager().GetItem(9802).MakerCheckerType, Manager().GetItem(9802).MakerCode });
+            }
+            finally
+            {
+                db.ExecNonQuery("DELETE FROM empinfo WHERE emp_code = 9802", null);
+            }
+        }
+
+        [Fact]
+        public void AnEmployeeWithNoLeavingDateIsEditableOnEveryStageAndOneWhoLeftInAnEarlierYearIsNot()
+        {
+            var db = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+            db.ExecNonQuery("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, GradeId, BranchId, DeptId, do_join, do_left, Checker) VALUES (9801, 'TL1', 'Left Employee', 1, 1, 1, 1, '2019-04-01', '2020-03-31', 'Y')", null);
+            try
+            {
+                Func<int, object[]> disabled = emp_code => new object[] {
+                    SignedIn("Edit").Edit(emp_code), SignedIn("MakerEdit").MakerEdit(emp_code),
+                    SignedIn("ReviewerEdit").ReviewerEdit(emp_code), SignedIn("CheckerEdit").CheckerEdit(emp_code) }
+                    .Select(x => Assert.IsType<ViewResult>(x).ViewData["Disable"]).ToArray();
+                // Employee 1 has no leaving date: the edit form of each stage is open.
+                Assert.Equal(new object[] { null, null, null, null }, disabled(1));
+                Assert.Equal(new object[] { true, true, true, true }, disabled(9801));
+            }
+            finally
+            {
+                db.ExecNonQuery("DELETE FROM empinfo WHERE emp_code = 9801", null);
+            }
+        }
+
+        [Fact]
+        public void EsicRemarkOptionsWithAndWithoutAHyphenAreOfferedInTheOrderOfTheirNumbers()
+        {
+            var db = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+            db.ExecNonQuery("INSERT INTO ConstMast (TabName, FieldName, ItemVal, ItemText) VALUES ('EMPINFO', 'EsicRemarks', '11', 'Non-implemented area'), ('EMPINFO', 'EsicRemarks', '10-Retired', 'Retired'), ('EMPINFO', 'EsicRemarks', '2-Left service', 'Left service')", null);
+            try
+            {
+                var form = Assert.IsType<ViewResult>(SignedIn("Edit").Edit(1));
+                var remarks = Assert.IsAssignableFrom<System.Collections.Generic.IEnumerable<SelectListItem>>(form.ViewData["EsicRemarks"]);
+                Assert.Equal(new[] { "2-Left service", "10-Retired", "11" }, remarks.Select(x => x.Value).ToArray());
+            }
+            finally
+            {
+                db.ExecNonQuery("DELETE FROM ConstMast WHERE TabName = 'EMPINFO' AND FieldName = 'EsicRemarks'", null);
+            }
+        }
+
+        [Fact]
+        public void DeletingOnTheCheckerTabAnEmployeeNotWaitingForTheCheckerIsReportedAndNothingDeleted()
+        {
+            // Employee 1 is approved (Checker 'Y'), so the checker tab does not list it.
+            var result = SignedIn("DeleteEmp").DeleteEmp(new System.Collections.Generic.List<int> { 1 }, "emp_checker");
+            Assert.Equal(false, ScreenRequest.Json(result, "Success"));
+            Assert.Equal(new[] { "Unauthorized access" }, (System.Collections.Generic.List<string>)ScreenRequest.Json(result, "lstResult"));
+            Assert.Equal("E0001", Manager().GetItem(1).emp_t_code);
         }
 
         [Fact]
