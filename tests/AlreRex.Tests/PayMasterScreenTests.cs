@@ -70,6 +70,24 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void TheMergeMasterPageOffersAMasterWhoseCaptionIsNotConfiguredUnderItsName()
+        {
+            var db = SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+            db.ExecNonQuery("DELETE FROM UA_PageFieldMaster WHERE FieldId = 908", null);
+            try
+            {
+                var page = Assert.IsType<ViewResult>(ScreenRequest.Open<MergeCCMasterController>("PayMaster", "MergeCCMaster", "Index").Index());
+                var masters = Assert.IsAssignableFrom<IEnumerable<SelectListItem>>(page.ViewData["MasterName"]).ToList();
+                Assert.Contains(masters, x => x.Value == "Grade" && x.Text == "Grade");
+                Assert.Contains(masters, x => x.Value == "Group" && x.Text == "Group");
+            }
+            finally
+            {
+                db.ExecNonQuery("INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (908, 'groupname', 'Group', 'Group', 'empgroup', 1, 0)", null);
+            }
+        }
+
+        [Fact]
         public void TheNomineeReportListsTheNomineesOfTheCurrentEmployees()
         {
             var result = ScreenRequest.Open<NomineeReportController>("PayMaster", "NomineeReport", "GetReport")
