@@ -194,7 +194,7 @@ namespace AlreRex.Areas.Menu.Controllers
 
             foreach (UserSpine item in UserList)
             {
-                if (UserID == item.UserId && superUserName == item.UserName)
+                if (UserID == item.UserId && superUserName == GetDetails(item.UserId)?.UserName)
                 {
                     strDeleteResult = "Can not delete Super user.";
                 }
