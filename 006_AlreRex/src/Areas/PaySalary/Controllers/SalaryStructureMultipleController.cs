@@ -250,7 +250,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
 
         [ActionName("Home")]
         [OnActionFilter(ValidateRequestType = true, RequestPara1 = "type", RequestPara1Values = new string[] { "p|149|3", "p|133|3", "p|196|3", "s|64|3" },
-            RequestPara2 = "makerCheckerType", RequestPara2Values = new string[] { "M", "C", "" })]
+            RequestPara2 = "makerCheckerType", RequestPara2Values = new string[] { "M", "C", "R", "" })]
         public ActionResult BackToIndex()
         {
             PaySalaryBO objModel = new PaySalaryBO();
