@@ -53,5 +53,34 @@ namespace AlreRex.Tests
             new MenuAccessFilter(UserAction.Add, 6).OnActionExecuting(refused);
             Assert.Equal("InvalidRequest", Assert.IsType<RedirectToRouteResult>(refused.Result).RouteValues["action"]);
         }
+
+        [Fact]
+        public void MenuAccessFilterRefusesAMenuThatHasNoRightsRow()
+        {
+            var session = WebRequest.New().Session;
+            session["App_Mnu"] = Validate.Serialize_Encrypt_Object(new List<MenuInfo> { new MenuInfo { MenuId = 6 } });
+            session["App_GrpMnuRights"] = Validate.Serialize_Encrypt_Object(new List<GroupMenuRights>());
+
+            var refused = new ActionExecutingContext();
+            new MenuAccessFilter(UserAction.Delete, 6).OnActionExecuting(refused);
+            Assert.Equal("InvalidRequest", Assert.IsType<RedirectToRouteResult>(refused.Result).RouteValues["action"]);
+        }
+
+        [Fact]
+        public void OnActionFilterChecksTheSecondParameterAfterTheFirstHasPassed()
+        {
+            var filter = new OnActionFilter { ValidateRequestType = true, RequestPara1 = "payType", RequestPara1Values = new[] { "m|71|3" },
+                RequestPara2 = "payDel", RequestPara2Values = new[] { "1|73|3" } };
+
+            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m&payDel=1");
+            var granted = new ActionExecutingContext();
+            filter.OnActionExecuting(granted);
+            Assert.Null(granted.Result);
+
+            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m&payDel=0");
+            var refused = new ActionExecutingContext();
+            filter.OnActionExecuting(refused);
+            Assert.Equal("InvalidRequest", Assert.IsType<RedirectToRouteResult>(refused.Result).RouteValues["action"]);
+        }
     }
 }
