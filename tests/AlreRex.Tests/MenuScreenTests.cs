@@ -1,8 +1,11 @@
 using System.Collections.Generic;
+using System.Web;
 using System.Web.Mvc;
 using AlreRex.Areas.Menu.Controllers;
+using SpinePayCommon.BLL;
 using SpinePayCommon.BO;
 using SpinePayCommon.BO.ListView;
+using SylaTec;
 using Xunit;
 
 namespace AlreRex.Tests
@@ -26,6 +29,36 @@ namespace AlreRex.Tests
                 ScreenRequest.Open<UsersController>("Menu", "Users", "List").List()).Model);
             Assert.Contains(list, x => x.UserName == "clerk");
             Assert.DoesNotContain(list, x => x.UserName == "");
+        }
+
+        /// <summary>The Users screen as a signed-in user other than the super user (user id 1) opens it.</summary>
+        private static UsersController AsAnotherUser(string action)
+        {
+            ScreenRequest.Open<UsersController>("Menu", "Users", action);
+            HttpContext context = HttpContext.Current;
+            context.Session["SpineUserIdentity" + context.Session.SessionID] = Validate.Serialize_Encrypt_Object(new SpineUserIdentity
+            {
+                UserId = 2,
+                UserName = "clerk",
+                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+            });
+            var screen = new UsersController();
+            screen.ControllerContext = new ControllerContext(context.Request.RequestContext, screen);
+            return screen;
+        }
+
+        [Fact]
+        public void AnotherUserCannotOpenTheSuperUserForEditUnderAnotherName()
+        {
+            var refused = Assert.IsType<ViewResult>(AsAnotherUser("Edit").Edit(1, "someone"));
+            Assert.Equal("List", refused.ViewName);
+        }
+
+        [Fact]
+        public void AnotherUserCannotDeleteTheSuperUserUnderAnotherName()
+        {
+            AsAnotherUser("Delete").Delete(new List<UserSpine> { new UserSpine { UserId = 1, UserName = "someone" } });
+            Assert.Equal("admin", new UserSpineManager(Bll.Admin()).GetItem(1)?.UserName);
         }
     }
 }
