@@ -67,5 +67,21 @@ namespace AlreRex.Tests
             Assert.Equal(1L, System.Convert.ToInt64(DalData.Value("SELECT COUNT(*) FROM leave_mast WHERE emp_code = 1 AND year1 BETWEEN 203101 AND 203112")));
             Assert.Equal(1L, System.Convert.ToInt64(DalData.Value("SELECT COUNT(*) FROM leave_mast_history WHERE emp_code = 1 AND year1 = 203101 AND IsDeleted = 1")));
         }
+
+        [Fact]
+        public void LeaveRecordsAreKeptWhenTheOtpIsNotConfirmed()
+        {
+            DalData.Run("INSERT INTO leave_mast (emp_code, year1, year2) VALUES (2, 203501, 203512)");
+            DalData.Run("INSERT INTO leave_mast (emp_code, year1, year2) VALUES (2, 203504, 203603)");
+            var utility = ScreenRequest.Open<LeaveUtilityController>("LeaveMaster", "LeaveUtility", "StartProcess");
+            var records = (List<LeaveMasterListView>)ScreenRequest.Json(utility.StartProcess(new StandardFilters { EmployeeStatus = "Current" }, 2035, 9, 0), "lstduplicateindividualleave");
+            Assert.Equal(new[] { 203501, 203504 }, records.Select(x => x.year1));
+            System.Web.HttpContext.Current.Session["OTPDeleteLeaveRecords"] = "482913";   // as CommonController.SendOTP keeps it
+
+            Assert.Equal(false, ScreenRequest.Json(utility.CompareValidateOTP("482914", "DeleteLeaveRecords"), "isValid"));
+            Assert.Equal(false, ScreenRequest.Json(utility.DeleteLeaveRecords(records.Take(1).ToList()), "status"));
+
+            Assert.Equal(2L, System.Convert.ToInt64(DalData.Value("SELECT COUNT(*) FROM leave_mast WHERE emp_code = 2 AND year1 BETWEEN 203501 AND 203512")));
+        }
     }
 }
