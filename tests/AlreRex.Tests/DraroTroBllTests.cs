@@ -1,5 +1,6 @@
 extern alias app;
 using System;
+using System.Collections.Generic;
 using AlreRex.Areas.PayMaster.Controllers;
 using DraroTro.BO;
 using Xunit;
@@ -79,6 +80,54 @@ namespace AlreRex.Tests
                 Bll.Exec("DELETE FROM BudgetBase WHERE FieldId = 4");
                 Bll.Exec("UPDATE empdept SET MaxBud = NULL, BudConsumed = NULL WHERE DeptId = 1");
             }
+        }
+    }
+
+    /// <summary>Loan requests and the loan process lock of 007_DraroTroBLL (EmpRequestManager); each test keeps to its own month and loan.</summary>
+    [Collection("db")]
+    public class EmpRequestManagerTests
+    {
+        /// <summary>An open salary month for year/mnth, as the salary month job saves it.</summary>
+        private static void OpenMonth(int year, byte mnth)
+        {
+            var from = new DateTime(year, mnth, 1);
+            new DaldeNix.DAL.SalaryMonthDB(StandIn.CompanyCode).Save(new DraroTro.BO.Salary.SalaryMonth
+            {
+                year = year, mnth = mnth, tot_day = DateTime.DaysInMonth(year, mnth), lock_st = "N", Checker = "", mnth_pass = "",
+                ProcessDT = from, DTFrom = from, DTto = from.AddMonths(1).AddDays(-1), DtFrom1 = from, DtTo1 = from.AddMonths(1).AddDays(-1)
+            });
+        }
+
+        [Fact]
+        public void LockingALoanWithoutAnAdjustmentThisMonthIsSavedAndLogged()
+        {
+            // Loan 9701 of E0001, balance 5,000, instalment 1,000, no adjustment row in June 2035: the lock is written
+            // and the process answers success (its log remark leaves the adjustment's fields blank).
+            OpenMonth(2035, 6);
+            Bll.Exec("INSERT INTO emploan (loan_no, emp_code, bal_loan, ins_loan, int_amount, date_taken) VALUES (9701, 1, 5000, 1000, 0, '2035-01-10')");
+
+            string result = new DraroTro.BLL.Loan.EmpRequestManager(Bll.Admin()).Save(null, new List<int> { 9701 }, 203506);
+
+            Assert.Equal("", result);
+            Assert.Equal(1, Convert.ToInt32(DalData.Value("SELECT COUNT(*) FROM LoanBasket WHERE loan_no = 9701 AND loan_mnth_year = 203506 AND locked = 1")));
+            Assert.Equal(1, Convert.ToInt32(DalData.Value("SELECT COUNT(*) FROM UserLog WHERE Remarks LIKE '%locked for%Loan No.- 9701,%'")));
+        }
+
+        [Fact]
+        public void ARequestIsSavedForALoanWithNoRequestYetButNotForALoanTakenAfterTheMonth()
+        {
+            // July 2035: loan 9711 (taken in January) has no request yet, so it is listed for the month with request 0
+            // and its request is saved; loan 9712 is taken in August, so it is not a loan of July and is refused.
+            OpenMonth(2035, 7);
+            Bll.Exec("INSERT INTO emploan (loan_no, emp_code, bal_loan, ins_loan, int_amount, date_taken) VALUES (9711, 1, 5000, 1000, 0, '2035-01-10'), (9712, 1, 5000, 1000, 0, '2035-08-10')");
+            var manager = new DraroTro.BLL.Loan.EmpRequestManager(Bll.Admin());
+            Func<int, DraroTro.BO.Loan.EmpRequest> request = loanNo => new DraroTro.BO.Loan.EmpRequest { loan_no = loanNo, RequestDt = new DateTime(2035, 7, 15), Amount = 500, Processed = "N", Narration = "" };
+
+            Assert.Equal("", manager.Save(request(9711)));
+            Assert.NotEqual("", new DraroTro.BLL.Loan.EmpRequestManager(Bll.Admin()).Save(request(9712)));
+
+            Assert.Equal(1, Convert.ToInt32(DalData.Value("SELECT COUNT(*) FROM EmpRequest WHERE loan_no = 9711 AND mnth_year = 203507")));
+            Assert.Equal(0, Convert.ToInt32(DalData.Value("SELECT COUNT(*) FROM EmpRequest WHERE loan_no = 9712")));
         }
     }
 }
