@@ -216,5 +216,35 @@ namespace AlreRex.Tests
             var batches = (List<DraroTro.BO.Salary.PaymentMast>)Assert.IsType<ViewResult>(controller.List(null)).Model;
             Assert.Contains(batches, b => b.BatchName == "Net pay Dec 2026" && b.TotalPayAmt == 48000 && b.VarName == "Net Paid" && b.mnth_year == 202612);
         }
+
+        [Fact]
+        public void PaymentPagesOpenAndReportWhenTheirVariableHeadHasNoSalaryColumn()
+        {
+            // The payment columns set up on the Process page list v1, and the seed has no variable columns: Add offers
+            // "v1" with no caption, and a batch paid on v1 is reported with no caption.
+            DalData.Run("UPDATE AppSetUp SET SetupValue = 'Net Paid,Net Salary,Non Salary,v1' WHERE SetupType = 'PaymentCol'");
+            try
+            {
+                ScreenSession10.SignedIn("/PaySalary/SalaryPayment/Add");
+                var controller = ScreenSession10.Controller<SalaryPaymentController>("PaySalary", "Add");
+                var add = Assert.IsType<ViewResult>(controller.Add());
+                Assert.Contains((IEnumerable<SelectListItem>)add.ViewBag.PaymentCol, x => x.Value == "v1" && x.Text == " - v1");
+                string accBase = ((SelectList)add.ViewBag.AccBaseType).First().Value;
+
+                var statement = new GenerateStatement { objReportFilters = new ReportFilters { fromMnth_year = 202612 }, objStandardFilters = new StandardFilters(),
+                    SalaryType = "Net Paid", PaymentSalaryHead = "Net Paid", OrderBy = "EmpCode", PayMode = "Bank", AccBaseType = accBase };
+                var details = (List<DraroTro.BO.Salary.PaymentDetail>)Member(Assert.IsType<JsonResult>(controller.LoadAddEmployees(statement, new SingleSelection(), true)), "lstPaymentDetail");
+                Assert.True((bool)Member(Assert.IsType<JsonResult>(controller.Save(details, new DraroTro.BO.Salary.PaymentMast { BatchName = "Variable v1 Dec 2026", PayMode = "Bank", VarName = "v1", mnth_year = 202612, AccBaseType = accBase })), "status"));
+
+                ScreenSession10.SignedIn("/PaySalary/SalaryPayment/PaymentReport");
+                var report = Assert.IsType<JsonResult>(ScreenSession10.Controller<SalaryPaymentController>("PaySalary", "PaymentReport")
+                    .PaymentReport(new GenerateStatement { objStandardFilters = new StandardFilters() }, new SingleSelection { Sngl_BatchFromMnthYear = 202612, Sngl_BatchToMnthYear = 202612 }, ""));
+                Assert.Contains((List<Dictionary<string, object>>)Member(report, "data"), r => (string)r["VarName"] == " - v1");
+            }
+            finally
+            {
+                DalData.Run("UPDATE AppSetUp SET SetupValue = 'Net Paid,Net Salary,Non Salary' WHERE SetupType = 'PaymentCol'");
+            }
+        }
     }
 }
