@@ -208,7 +208,7 @@ namespace AlreRex.Areas.EmpCTC.Controllers
                 attachmentPasswordPattern = Path.GetFileName(templateName);
                 attachmentPassword = objEmployeeManager.GetEmpPasswordFromPasswordPattern(emp_code, mnthYr, true, TemplateModules.EmployeeCTC, attachmentPasswordPattern);
                 #endregion
-                pdfName = string.Format("{0}_{1}", mDbName, emp_T_code);
+                pdfName = string.Format("{0}_{1}", mDbName, Path.GetFileName(emp_T_code));
                 empCTCGenratePath = string.Format("{0}{1}/", empCTCGenratePath, mnthYr);
                 templateName = CommonController.GetFullPath(templateName.Replace("../", ""));
                 bool isSuccess = PDFCreator.ConvertHtmlToPdf(this, htmlData, templateName, pdfName, CommonController.GetServerMapPath(empCTCGenratePath), attachmentPassword, "", null);
