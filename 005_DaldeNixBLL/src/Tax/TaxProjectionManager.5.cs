@@ -13,7 +13,6 @@ using System.Data;
 
 //Common Library 
 using SylaTec;
-using PelriZa.Interface;
 using SpineDBHelper;
 
 //Business Object required
@@ -662,82 +661,27 @@ namespace DaldeNix.BLL.Tax
                                 }
                                 else
                                 {
-                                    // Save TDS for employee Salary Structure. The save and the net
-                                    // pay recalculation run in one transaction, rolled back unless
-                                    // all three succeed.
-                                    IDatabase objDBTrans = GetTransDB();
-                                    objDBTrans.BeginTrans();
-                                    bool committed = false;
-                                    try
-                                    {
-                                        Processed = objSalaryStructureDB.SaveTrans(htAmt, mLatestProcessedMnthYr, objtax.objEmployee.emp_code, objDBTrans, string.Empty, 0, 0);
+                                    // Save TDS for employee Salary Structure, and recompute net paid and
+                                    // net salary from it (SaveTDSAndNetPay): if any of them fails, the
+                                    // saved TDS is rolled back and the employee is reported as failed.
+                                    Processed = SaveTDSAndNetPay(objSalaryStructureDB, processDB, htAmt, mLatestProcessedMnthYr, objtax.objEmployee.emp_code, objtax.GradeId, RoundNetSalary);
 
-                                        if (Processed < 0)
-                                        {
-                                            msg = "Utility - Transfer TDS in Last Month failed for Employee : " + objtax.objEmployee.emp_name + " - " + objtax.objEmployee.emp_t_code;
-                                            if (mFailTDScount == 0)
-                                            {
-                                                strYearMonth2.AppendLine(" Employee List which are failed to transfer tds in last month : ");
-                                            }
-                                            strYearMonth2.AppendLine(objtax.objEmployee.emp_t_code + "-" + objtax.objEmployee.emp_name);
-                                            mFailTDScount++;
-                                            mSuccessTDScount++;
-                                        }
-                                        else
-                                        {
-                                            #region calc process table intax and inincome
-                                            // UpdateNetPaid and UpdateNetSalary run only after the TDS
-                                            // head is saved into the process month. They recompute
-                                            // totals from the new head value. If either fails, the
-                                            // saved TDS is rolled back and the employee is reported
-                                            // as failed.
-                                            Processed = processDB.UpdateNetPaid(mLatestProcessedMnthYr, objtax.objEmployee.emp_code, objtax.GradeId, RoundNetSalary, objDBTrans, "ATTEN");
-                                            if (Processed < 0)
-                                            {
-                                                msg = "Utility - Transfer TDS in Last Month failed for Employee : " + objtax.objEmployee.emp_name + " - " + objtax.objEmployee.emp_t_code;
-                                                if (mFailTDScount == 0)
-                                                {
-                                                    strYearMonth2.AppendLine(" Employee List which are failed to transfer tds in last month : ");
-                                                }
-                                                strYearMonth2.AppendLine(objtax.objEmployee.emp_t_code + "-" + objtax.objEmployee.emp_name);
-                                                mFailTDScount++;
-                                                mSuccessTDScount++;
-                                            }
-                                            else
-                                            {
-                                                // UpdateNetSalary runs only after UpdateNetPaid
-                                                // succeeds. mNetPaid counts an employee only when the
-                                                // save and both updates succeed.
-                                                Processed = processDB.UpdateNetSalary(mLatestProcessedMnthYr, objtax.objEmployee.emp_code, RoundNetSalary, objDBTrans, "ATTEN");
-                                                if (Processed < 0)
-                                                {
-                                                    msg = "Utility - Transfer TDS in Last Month failed for Employee : " + objtax.objEmployee.emp_name + " - " + objtax.objEmployee.emp_t_code;
-                                                    if (mFailTDScount == 0)
-                                                    {
-                                                        strYearMonth2.AppendLine(" Employee List which are failed to transfer tds in last month : ");
-                                                    }
-                                                    strYearMonth2.AppendLine(objtax.objEmployee.emp_t_code + "-" + objtax.objEmployee.emp_name);
-                                                    mFailTDScount++;
-                                                    mSuccessTDScount++;
-                                                }
-                                                else
-                                                {
-                                                    objDBTrans.CommitTrans(true);
-                                                    committed = true;
-                                                    mNetPaid++;
-                                                    mstr.Append(String.Format("TDS Transfer For Salary Month : {0} For Employee : {1} - {2} with TDS Amount : {3} for Head : {4} ", QuameTia.GetMonthYearName(mLatestProcessedMnthYr, "MMM"), objtax.objEmployee.emp_name, objtax.objEmployee.emp_t_code, mTDS, mColCode.ToUpper()));
-                                                    this.UtilityAddLog(mstr.ToString(), objtax.emp_code);
-                                                }
-                                            }
-                                            #endregion
-                                        }
-                                    }
-                                    finally
+                                    if (Processed < 0)
                                     {
-                                        if (!committed)
+                                        msg = "Utility - Transfer TDS in Last Month failed for Employee : " + objtax.objEmployee.emp_name + " - " + objtax.objEmployee.emp_t_code;
+                                        if (mFailTDScount == 0)
                                         {
-                                            objDBTrans.RollbackTrans(true);
+                                            strYearMonth2.AppendLine(" Employee List which are failed to transfer tds in last month : ");
                                         }
+                                        strYearMonth2.AppendLine(objtax.objEmployee.emp_t_code + "-" + objtax.objEmployee.emp_name);
+                                        mFailTDScount++;
+                                        mSuccessTDScount++;
+                                    }
+                                    else
+                                    {
+                                        mstr.Append(String.Format("TDS Transfer For Salary Month : {0} For Employee : {1} - {2} with TDS Amount : {3} for Head : {4} ", QuameTia.GetMonthYearName(mLatestProcessedMnthYr, "MMM"), objtax.objEmployee.emp_name, objtax.objEmployee.emp_t_code, mTDS, mColCode.ToUpper()));
+                                        this.UtilityAddLog(mstr.ToString(), objtax.emp_code);
+                                        mNetPaid++;
                                     }
                                 }
                             }

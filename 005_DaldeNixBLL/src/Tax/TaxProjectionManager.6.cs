@@ -130,55 +130,21 @@ namespace DaldeNix.BLL.Tax
                                 }
 
                                 // The save must come before the net pay recalculation, because net
-                                // paid and net salary are derived from the stored TDS head. All three
-                                // run in one transaction of the database object, which is rolled back
-                                // unless the employee is committed.
-                                IDatabase objDBTrans = GetTransDB();
-                                objDBTrans.BeginTrans();
-                                bool committed = false;
-                                try
+                                // paid and net salary are derived from the stored TDS head.
+                                result = SaveTDSAndNetPay(objSalaryStructureDB, objSalaryProcessDB, sColumnValues, latestProcessedMnthYr, obj.objEmployee.emp_code, obj.GradeId, roundNetSalary);
+
+                                if (result < 0)
                                 {
-                                    result = objSalaryStructureDB.SaveTrans(sColumnValues, latestProcessedMnthYr, obj.objEmployee.emp_code, objDBTrans);
-
-                                    if (result < 0)
-                                    {
-                                        recFailed++;
-                                        msg = $"Utility - Reset Latest Processed Month TDS to Zero failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                        continue;
-                                    }
-
-                                    // Recalculate Net Paid by Atten
-                                    result = objSalaryProcessDB.UpdateNetPaid(latestProcessedMnthYr, obj.objEmployee.emp_code, obj.GradeId, roundNetSalary, objDBTrans, "ATTEN", "", 0, "");
-
-                                    if (result < 0)
-                                    {
-                                        recFailed++;
-                                        msg = $"Utility - Reset Latest Processed Month TDS to Zero failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                        continue;
-                                    }
-
-                                    // Resave Net Salary by Atten
-                                    result = objSalaryProcessDB.UpdateNetSalary(latestProcessedMnthYr, obj.objEmployee.emp_code, roundNetSalary, objDBTrans, "ATTEN", "", 0);
-
-                                    if (result < 0)
-                                    {
-                                        recFailed++;
-                                        msg = $"Utility - Reset Latest Processed Month TDS to Zero failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                        continue;
-                                    }
-                                    objDBTrans.CommitTrans(true);
-                                    committed = true;
-                                    recCount++;
+                                    recFailed++;
+                                    msg = $"Utility - Reset Latest Processed Month TDS to Zero failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
+                                    continue;
                                 }
-                                finally
+                                else
                                 {
-                                    if (!committed)
-                                    {
-                                        objDBTrans.RollbackTrans(true);
-                                    }
+                                    sbLog.Append($"TDS Updated As Zero For Salary Month : {QuameTia.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} for Head : {sTdsColCode.ToUpper()} ");
+                                    UtilityAddLog(sbLog.ToString(), obj.emp_code);
                                 }
-                                sbLog.Append($"TDS Updated As Zero For Salary Month : {QuameTia.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} for Head : {sTdsColCode.ToUpper()} ");
-                                UtilityAddLog(sbLog.ToString(), obj.emp_code);
+                                recCount++;
                             }
                             else
                             {
@@ -446,71 +412,27 @@ namespace DaldeNix.BLL.Tax
                                     // so reversing the order would recompute from the old TDS. A
                                     // failure after the save rolls the new TDS back, and the
                                     // employee is counted as failed.
-                                    IDatabase objDBTrans = GetTransDB();
-                                    objDBTrans.BeginTrans();
-                                    bool committed = false;
-                                    try
+                                    result = SaveTDSAndNetPay(objSalaryStructureDB, objSalaryProcessDB, sColumnValues, latestProcessedMnthYr, obj.objEmployee.emp_code, obj.GradeId, roundNetSalary);
+
+                                    if (result < 0)
                                     {
-                                        result = objSalaryStructureDB.SaveTrans(sColumnValues, latestProcessedMnthYr, obj.objEmployee.emp_code, objDBTrans);
-
-                                        if (result < 0)
+                                        msg = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
+                                        if (failedTransferCount == 0)
                                         {
-                                            msg = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                            if (failedTransferCount == 0)
-                                            {
-                                                sbPreviousMonthTDSTransferExits.AppendLine(" Employee List which are failed to transfer 20% tds in last month : ");
-                                            }
-                                            sbPreviousMonthTDSTransferExits.AppendLine($"{obj.objEmployee.emp_t_code}-{ obj.objEmployee.emp_name}");
-                                            failedTransferCount++;
-                                            recFailed++;
-                                            continue;
+                                            sbPreviousMonthTDSTransferExits.AppendLine(" Employee List which are failed to transfer 20% tds in last month : ");
                                         }
-
-                                        // Recalculate Net Paid by Atten
-                                        result = objSalaryProcessDB.UpdateNetPaid(latestProcessedMnthYr, obj.objEmployee.emp_code, obj.GradeId, roundNetSalary, objDBTrans, "ATTEN", "", 0, "");
-
-                                        if (result < 0)
-                                        {
-                                            msg = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                            if (failedTransferCount == 0)
-                                            {
-                                                sbPreviousMonthTDSTransferExits.AppendLine(" Employee List which are failed to transfer 20% tds in last month : ");
-                                            }
-                                            sbPreviousMonthTDSTransferExits.AppendLine($"{obj.objEmployee.emp_t_code}-{ obj.objEmployee.emp_name}");
-                                            failedTransferCount++;
-                                            recFailed++;
-                                            continue;
-                                        }
-
-                                        // Resave Net Salary by Atten
-                                        result = objSalaryProcessDB.UpdateNetSalary(latestProcessedMnthYr, obj.objEmployee.emp_code, roundNetSalary, objDBTrans, "ATTEN", "", 0);
-
-                                        if (result < 0)
-                                        {
-                                            msg = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed for Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code}";
-                                            if (failedTransferCount == 0)
-                                            {
-                                                sbPreviousMonthTDSTransferExits.AppendLine(" Employee List which are failed to transfer 20% tds in last month : ");
-                                            }
-                                            sbPreviousMonthTDSTransferExits.AppendLine($"{obj.objEmployee.emp_t_code}-{ obj.objEmployee.emp_name}");
-                                            failedTransferCount++;
-                                            recFailed++;
-                                            continue;
-                                        }
-
-                                        objDBTrans.CommitTrans(true);
-                                        committed = true;
-                                        recCount++;
+                                        sbPreviousMonthTDSTransferExits.AppendLine($"{obj.objEmployee.emp_t_code}-{ obj.objEmployee.emp_name}");
+                                        failedTransferCount++;
+                                        recFailed++;
+                                        continue;
                                     }
-                                    finally
+                                    else
                                     {
-                                        if (!committed)
-                                        {
-                                            objDBTrans.RollbackTrans(true);
-                                        }
+                                        sbLog.Append($"TDS Transfer @ {tdsRateConsideration}% For Salary Month : {QuameTia.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} with TDS Amount : {dTdsValue} for Head : {sTdsColCode.ToUpper()} ");
+                                        UtilityAddLog(sbLog.ToString(), obj.emp_code);
                                     }
-                                    sbLog.Append($"TDS Transfer @ {tdsRateConsideration}% For Salary Month : {QuameTia.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} with TDS Amount : {dTdsValue} for Head : {sTdsColCode.ToUpper()} ");
-                                    UtilityAddLog(sbLog.ToString(), obj.emp_code);
+
+                                    recCount++;
                                 }
                                 else
                                 {
@@ -608,13 +530,34 @@ namespace DaldeNix.BLL.Tax
         #endregion
 
         /// <summary>
-        /// A database object on the company's connection, for the code's own transaction
-        /// (BeginTrans, then CommitTrans or RollbackTrans) that the DB methods' objDBTrans take.
+        /// Saves the TDS head of one employee into the month and recomputes net paid and net salary
+        /// from it, in one transaction on the company's connection: a step that fails (below 0)
+        /// rolls all of them back.
         /// </summary>
-        private IDatabase GetTransDB()
+        private int SaveTDSAndNetPay(SalaryStructureDB objSalaryStructureDB, SalaryProcessDB objSalaryProcessDB, Dictionary<string, object> sColumnValues, int mnthYear, int empCode, int gradeId, byte roundNetSalary)
         {
             ConnectionStringSettings connection = ConfigurationManager.ConnectionStrings[mCompanyCode];
-            return SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(connection.ConnectionString), GlobalFunctions.SetDatabaseType(connection.ProviderName));
+            IDatabase objDBTrans = SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(connection.ConnectionString), GlobalFunctions.SetDatabaseType(connection.ProviderName));
+            objDBTrans.BeginTrans();
+            int result;
+            try
+            {
+                result = objSalaryStructureDB.SaveTrans(sColumnValues, mnthYear, empCode, objDBTrans);
+                if (result >= 0)
+                    result = objSalaryProcessDB.UpdateNetPaid(mnthYear, empCode, gradeId, roundNetSalary, objDBTrans, "ATTEN");
+                if (result >= 0)
+                    result = objSalaryProcessDB.UpdateNetSalary(mnthYear, empCode, roundNetSalary, objDBTrans, "ATTEN");
+            }
+            catch
+            {
+                objDBTrans.RollbackTrans(true);
+                throw;
+            }
+            if (result < 0)
+                objDBTrans.RollbackTrans(true);
+            else
+                objDBTrans.CommitTrans(true);
+            return result;
         }
 
         #region Utility Log.
