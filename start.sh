@@ -1,16 +1,16 @@
 #!/bin/bash
 # Starts the payroll application on 127.0.0.1 and prints its address; Ctrl-C stops it.
-#   builds 006_AlreRex if a source is newer than its bin/AlreRex.dll,
-#   starts the SQL Server stand-in (stubs/SqlServer, port 14330, database from 006_AlreRex/App_Data),
+#   builds AlreRex if a source is newer than its bin/AlreRex.dll,
+#   starts the SQL Server stand-in (stubs/SqlServer, port 14330, database from AlreRex/App_Data),
 #   the stand-ins of the outside services (stubs/Services: bank, SMS, SMTP, attendance API; what they
 #   receive goes to the logs folder printed below),
-#   fastcgi-mono-server4 (Debian package mono-fastcgi-server4) serving 006_AlreRex,
+#   fastcgi-mono-server4 (Debian package mono-fastcgi-server4) serving AlreRex,
 #   and nginx (nginx-light) in front of it.
 # PORT (default 8080) and FCGI_PORT (default 9000) choose the ports.
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$PWD
-APP=$ROOT/006_AlreRex
+APP=$ROOT/AlreRex
 PORT=${PORT:-8080}
 FCGI_PORT=${FCGI_PORT:-9000}
 SQL_PORT=14330
@@ -35,8 +35,8 @@ wait_port() {  # waits until 127.0.0.1:$1 accepts connections
     exit 1
 }
 
-if [ ! -f "$APP/bin/AlreRex.dll" ] || [ -n "$(find 00*/src stubs/FarPoint stubs/OleDb stubs/SignalR stubs/SpineEssData "$APP/AlreRex.csproj" \
-        -newer "$APP/bin/AlreRex.dll" -print -quit)" ]; then
+if [ ! -f "$APP/bin/AlreRex.dll" ] || [ -n "$(find "$APP/Areas" "$APP/Models" "$APP/Global.asax.cs" "$APP/AlreRex.csproj" DaldeNix DraroTro PelriZa SylaTec \
+        SpinePayCommon SpineDBHelper stubs/FarPoint stubs/OleDb stubs/SignalR stubs/SpineEssData -newer "$APP/bin/AlreRex.dll" -print -quit)" ]; then
     dotnet build "$APP/AlreRex.csproj"
 fi
 
@@ -76,7 +76,7 @@ http {
     server {
         listen 127.0.0.1:$PORT;
         root $APP;
-        location ~ ^/(src|obj|App_Data)/ { deny all; }
+        location ~ ^/(obj|App_Data)/ { deny all; }
         location / {
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO "";

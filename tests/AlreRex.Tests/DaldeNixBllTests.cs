@@ -58,7 +58,7 @@ namespace AlreRex.Tests
         }
     }
 
-    /// <summary>Rules of 005_DaldeNixBLL that the tax and salary jobs rest on, worked out without the database.</summary>
+    /// <summary>Rules of DaldeNix.BLL that the tax and salary jobs rest on, worked out without the database.</summary>
     [Collection("db")]
     public class DaldeNixBllTests
     {
@@ -172,7 +172,7 @@ namespace AlreRex.Tests
         }
     }
 
-    /// <summary>Rules of 005_DaldeNixBLL that need the database, through the real managers and the stand-in.</summary>
+    /// <summary>Rules of DaldeNix.BLL that need the database, through the real managers and the stand-in.</summary>
     [Collection("db")]
     public class DaldeNixBllDbTests
     {

@@ -26,7 +26,7 @@ namespace AlreRex.Tests
         public static object Value(string sql) { return Db.ExecDataSet(sql, null).Tables[0].Rows[0][0]; }
     }
 
-    /// <summary>Rules of 001_DaldeNixDAL that the month, slab, constant and payslip jobs rest on. Each test keeps to its own months and codes.</summary>
+    /// <summary>Rules of DaldeNix.DAL that the month, slab, constant and payslip jobs rest on. Each test keeps to its own months and codes.</summary>
     [Collection("db")]
     public class DaldeNixDalTests
     {

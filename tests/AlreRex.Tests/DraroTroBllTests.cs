@@ -9,7 +9,7 @@ using OleDbType = System.Data.OleDb.OleDbType;
 
 namespace AlreRex.Tests
 {
-    /// <summary>Rules of 007_DraroTroBLL that the employee master's confirmation date and budget check rest on, through the screen's actions.</summary>
+    /// <summary>Rules of DraroTro.BLL that the employee master's confirmation date and budget check rest on, through the screen's actions.</summary>
     [Collection("db")]
     public class DraroTroBllDbTests
     {
@@ -83,7 +83,7 @@ namespace AlreRex.Tests
         }
     }
 
-    /// <summary>Loan requests and the loan process lock of 007_DraroTroBLL (EmpRequestManager); each test keeps to its own month and loan.</summary>
+    /// <summary>Loan requests and the loan process lock of DraroTro.BLL (EmpRequestManager); each test keeps to its own month and loan.</summary>
     [Collection("db")]
     public class EmpRequestManagerTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace AlreRex.Tests
 {
-    /// <summary>Rules of 002_DraroTroDAL that the loan request and payslip delete jobs rest on. Each test keeps to its own employees, loans and months.</summary>
+    /// <summary>Rules of DraroTro.DAL that the loan request and payslip delete jobs rest on. Each test keeps to its own employees, loans and months.</summary>
     [Collection("db")]
     public class DraroTroDalTests
     {

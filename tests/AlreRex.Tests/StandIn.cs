@@ -43,7 +43,7 @@ namespace AlreRex.Tests
         private static string FindRoot()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "006_AlreRex"))) dir = Path.GetDirectoryName(dir);
+            while (!File.Exists(Path.Combine(dir, "AlreRex", "AlreRex.csproj"))) dir = Path.GetDirectoryName(dir);
             return dir;
         }
 
