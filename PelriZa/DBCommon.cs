@@ -144,7 +144,7 @@ namespace PelriZa
 				catch(Exception ex)
 				{
 					Type objErrType = System.Type.GetType("PelriZa.DBCommon");
-					BelvaVik.ExceptionLog("Can not save DataNo_WebNew .",ex,objErrType,BelvaVik.BelvaVikType.SpineUserException);
+					ExceptionHandler.ExceptionLog("Can not save DataNo_WebNew .",ex,objErrType,ExceptionHandler.ExceptionType.SpineUserException);
 					// The whole read-then-insert sequence is repeated, so a retry recomputes the
 					// number from fresh reads; after the tenth retry 0 is returned, the same value
 					// as for a rejected identifier.
@@ -251,7 +251,7 @@ namespace PelriZa
 				catch(Exception ex)
 				{
 					Type objErrType = System.Type.GetType("PelriZa.DBCommon");
-					BelvaVik.ExceptionLog("Can not save DataNo_WebNew .",ex,objErrType,BelvaVik.BelvaVikType.SpineUserException);
+					ExceptionHandler.ExceptionLog("Can not save DataNo_WebNew .",ex,objErrType,ExceptionHandler.ExceptionType.SpineUserException);
 					if(iRetryAttempts<10)
 					{
 						iRetryAttempts+=1;
@@ -325,7 +325,7 @@ namespace PelriZa
 			catch(Exception ex)
 			{
 				Type objErrType = System.Type.GetType("PelriZa.DBCommon");
-				BelvaVik.ExceptionLog("Can not fetch record.",ex,objErrType,BelvaVik.BelvaVikType.SpineUserException);
+				ExceptionHandler.ExceptionLog("Can not fetch record.",ex,objErrType,ExceptionHandler.ExceptionType.SpineUserException);
 				return (T)Convert.ChangeType(res, typeof(T));				
 			}
 
@@ -383,7 +383,7 @@ namespace PelriZa
 			catch(Exception ex)
 			{
 				Type objErrType = System.Type.GetType("PelriZa.DBCommon");
-				BelvaVik.ExceptionLog("Can not fetch record.",ex,objErrType,BelvaVik.BelvaVikType.SpineUserException);
+				ExceptionHandler.ExceptionLog("Can not fetch record.",ex,objErrType,ExceptionHandler.ExceptionType.SpineUserException);
 				return false;
 			} 
 		}

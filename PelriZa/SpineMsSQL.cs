@@ -119,7 +119,7 @@ namespace PelriZa
             catch (Exception exception)
             {
                 Type classType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Query fail to execute [Sql DataAdapter].", exception, classType, BelvaVik.BelvaVikType.Database);
+                SylaTec.ExceptionHandler.ExceptionLog("Query fail to execute [Sql DataAdapter].", exception, classType, ExceptionHandler.ExceptionType.Database);
                 // Rethrowing the caught variable restarts the stack trace at this line.
                 throw exception;
             }
@@ -179,7 +179,7 @@ namespace PelriZa
             {
 
                 Type classType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Query fail to execute [Sql Execute-Reader].", exception, classType, BelvaVik.BelvaVikType.Database);
+                SylaTec.ExceptionHandler.ExceptionLog("Query fail to execute [Sql Execute-Reader].", exception, classType, ExceptionHandler.ExceptionType.Database);
                 if (sqlCmd != null)
                 {
                     sqlCmd.Connection.Dispose();
@@ -240,7 +240,7 @@ namespace PelriZa
             catch (Exception exception)
             {
                 Type classType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Query fail to execute [Sql Execute Non Query].", exception, classType, BelvaVik.BelvaVikType.Database);
+                SylaTec.ExceptionHandler.ExceptionLog("Query fail to execute [Sql Execute Non Query].", exception, classType, ExceptionHandler.ExceptionType.Database);
 
                 throw exception;
             }
@@ -382,7 +382,7 @@ namespace PelriZa
             catch (Exception exception)
             {
                 Type classType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Query fail to execute [Sql Execute Non Query - Transaction].", exception, classType, BelvaVik.BelvaVikType.Database);
+                SylaTec.ExceptionHandler.ExceptionLog("Query fail to execute [Sql Execute Non Query - Transaction].", exception, classType, ExceptionHandler.ExceptionType.Database);
                 throw exception;
             }
         }
@@ -438,7 +438,7 @@ namespace PelriZa
             {
 
                 Type classType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Query fail to execute [Sql Execute-Reader - Transaction].", exception, classType, BelvaVik.BelvaVikType.Database);
+                SylaTec.ExceptionHandler.ExceptionLog("Query fail to execute [Sql Execute-Reader - Transaction].", exception, classType, ExceptionHandler.ExceptionType.Database);
                 throw exception;
             }
         }
@@ -585,7 +585,7 @@ namespace PelriZa
             {
                 Type classType = Type.GetType(MYNAMESPACE);
                 // This log text names MySql, but the command runs on SqlClient.
-                SylaTec.BelvaVik.ExceptionLog("Query fail to execute [MySql DataAdapter].", exception, classType, BelvaVik.BelvaVikType.Database);
+                SylaTec.ExceptionHandler.ExceptionLog("Query fail to execute [MySql DataAdapter].", exception, classType, ExceptionHandler.ExceptionType.Database);
                 throw exception;
             }
         }
@@ -649,7 +649,7 @@ namespace PelriZa
             catch (Exception exception)
             {
                 Type classType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Query fail to execute [Sql DataAdapter].", exception, classType, BelvaVik.BelvaVikType.Database);
+                SylaTec.ExceptionHandler.ExceptionLog("Query fail to execute [Sql DataAdapter].", exception, classType, ExceptionHandler.ExceptionType.Database);
                 throw exception;
             }
         }
@@ -798,7 +798,7 @@ namespace PelriZa
             {
 
                 Type classType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Query fail to execute [Sql Execute-Reader].", exception, classType, BelvaVik.BelvaVikType.Database);
+                SylaTec.ExceptionHandler.ExceptionLog("Query fail to execute [Sql Execute-Reader].", exception, classType, ExceptionHandler.ExceptionType.Database);
                 if (sqlCmd != null)
                 {
                     sqlCmd.Connection.Dispose();

@@ -307,12 +307,12 @@ namespace SylaTec
             UTF8Encoding encode = new UTF8Encoding();
             Byte[] encodedBytes = encode.GetBytes(str);
             string encodeString = Convert.ToBase64String(encodedBytes);
-            string enboon = encodeString;
+            string shiftedString = encodeString;
             if (encodeString.Length > 1)
             {
-                enboon = encodeString.Substring(2) + encodeString.Substring(0, 2);
+                shiftedString = encodeString.Substring(2) + encodeString.Substring(0, 2);
             }
-            return enboon;
+            return shiftedString;
         }
 
         /// <summary>
@@ -326,16 +326,16 @@ namespace SylaTec
             string decrypted = "";
             if (str != "")
             {
-                string enboon = str;
+                string shiftedString = str;
                 if (str.Length > 1)
                 {
-                    enboon = str.Substring(str.Length - 2) + str.Substring(0, str.Length - 2);
+                    shiftedString = str.Substring(str.Length - 2) + str.Substring(0, str.Length - 2);
                 }
                 UTF8Encoding encode;
 
                 try
                 {
-                    encodedBytes = Convert.FromBase64String(enboon);
+                    encodedBytes = Convert.FromBase64String(shiftedString);
                 }
                 catch (FormatException)
                 {
@@ -835,12 +835,12 @@ namespace SylaTec
     /// <summary>
     /// for handling exceptions log in exception file
     /// </summary>
-    public class BelvaVik
+    public class ExceptionHandler
     {
         /// <summary>
         /// all exception classification
         /// </summary>
-        public enum BelvaVikType
+        public enum ExceptionType
         {
             DataAccess = 1,
             DataAccessLayer,
@@ -855,8 +855,8 @@ namespace SylaTec
             BOException,
             BOL,
             BUSINESS_ERROR,
-            BelvaVik,
-            BelvaVikTypeApplication,
+            ExceptionHandler,
+            ExceptionTypeApplication,
             Business,
             BusinessError,
             BussinessLogicException,
@@ -945,7 +945,7 @@ namespace SylaTec
             User,
             Warning,
             WebException,
-            eBelvaVik_general
+            eExceptionHandler_general
         }
 
         /// <summary>
@@ -955,7 +955,7 @@ namespace SylaTec
         /// <param name="ex">root exception</param>
         /// <param name="myType">class driving the exception</param>
         /// <param name="expType">type of the exception</param>
-        public static void ExceptionLog(string userMsg, Exception ex, Type myType, BelvaVikType expType = BelvaVikType.Error)
+        public static void ExceptionLog(string userMsg, Exception ex, Type myType, ExceptionType expType = ExceptionType.Error)
         {
             try
             {
@@ -979,7 +979,7 @@ namespace SylaTec
                     xtw.WriteElementString("UserCode", "");
                     xtw.WriteElementString("IP", Convert.ToString(HttpContext.Current.Request.UserHostAddress ?? ""));
                     xtw.WriteElementString("Type", Convert.ToString(Convert.ToString(myType?.FullName ?? "")));
-                    xtw.WriteElementString("BelvaVikType", Convert.ToString(expType + ""));
+                    xtw.WriteElementString("ExceptionType", Convert.ToString(expType + ""));
                     if (ex != null)
                     {
                         xtw.WriteElementString("exMsg", Convert.ToString(ex.Message ?? ""));
@@ -1012,7 +1012,7 @@ namespace SylaTec
                     ipEle.InnerText = Convert.ToString(HttpContext.Current.Request.UserHostAddress ?? "");
                     XmlElement typeEle = doc.CreateElement("Type");
                     typeEle.InnerText = Convert.ToString(Convert.ToString(myType?.FullName ?? ""));
-                    XmlElement exTypeEle = doc.CreateElement("BelvaVikType");
+                    XmlElement exTypeEle = doc.CreateElement("ExceptionType");
                     exTypeEle.InnerText = Convert.ToString(expType + "");
 
                     newEntry.AppendChild(userMsgEle);

@@ -2,7 +2,7 @@ namespace SylaTec
 {
     /// <summary>
     /// Setup codes of the leave heads, the salary batch stages and statuses kept in
-    /// SalaryProgressMast, and date format numbers for QuameTia.FormatDate.
+    /// SalaryProgressMast, and date format numbers for CommonFunctions.FormatDate.
     /// </summary>
     public class SpineConstants
     {

@@ -26,7 +26,7 @@ namespace AlreRex.Models
 
                 // The error is logged before any redirect is chosen, so it is recorded even when
                 // the user is sent to the session-expired page.
-                SylaTec.BelvaVik.ExceptionLog("", exception, exception.GetType(), SylaTec.BelvaVik.BelvaVikType.WebException);
+                SylaTec.ExceptionHandler.ExceptionLog("", exception, exception.GetType(), SylaTec.ExceptionHandler.ExceptionType.WebException);
 
                 // Marking the exception handled stops the default error page, so the redirect set
                 // below is what the user gets.

@@ -54,7 +54,7 @@ namespace AlreRex.Models
             }
             catch (Exception ex)
             {
-                BelvaVik.ExceptionLog(string.Format("Cannot write {0}.pdf.", pdfName), ex, Type.GetType(MYNAMESPACE), BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog(string.Format("Cannot write {0}.pdf.", pdfName), ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.ApplicationException);
                 return false;
             }
         }

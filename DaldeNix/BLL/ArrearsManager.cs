@@ -56,10 +56,10 @@ namespace DaldeNix.BLL
             try
             {
                 List<Employee> lstEmployee = null;
-                DateTime FromDate = QuameTia.GetStartDateOfMonth(fromMnthYear);
-                DateTime ToDate = QuameTia.GetLastDateOfMonth(toMnthYear);
-                DateTime PaidInMonthStart = QuameTia.GetStartDateOfMonth(AdjustInMnth_Year);
-                DateTime PaidInMonthEnd = QuameTia.GetLastDateOfMonth(AdjustInMnth_Year);
+                DateTime FromDate = CommonFunctions.GetStartDateOfMonth(fromMnthYear);
+                DateTime ToDate = CommonFunctions.GetLastDateOfMonth(toMnthYear);
+                DateTime PaidInMonthStart = CommonFunctions.GetStartDateOfMonth(AdjustInMnth_Year);
+                DateTime PaidInMonthEnd = CommonFunctions.GetLastDateOfMonth(AdjustInMnth_Year);
 
                 lstEmployee = objArrearsDB.GetEmpForArrearProcess(objStandardFilters, fromMnthYear, toMnthYear, FromDate, ToDate, SpinePayFilters.EmpSettleType.Arrears, PaidInMonthStart, PaidInMonthEnd);
 
@@ -68,7 +68,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 System.Type _classNameType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(ErrorMsg, ex, _classNameType, BelvaVik.BelvaVikType.Serious_sql);
+                ExceptionHandler.ExceptionLog(ErrorMsg, ex, _classNameType, ExceptionHandler.ExceptionType.Serious_sql);
                 return null;
             }
         }
@@ -108,18 +108,18 @@ namespace DaldeNix.BLL
                 }
                 // Picks the April that opens the financial year holding fromMnthYear, e.g. 202307
                 // gives 202304 and 202302 gives 202204.
-                if (QuameTia.GetMnthFromMnthYear(fromMnthYear) > 3)
+                if (CommonFunctions.GetMnthFromMnthYear(fromMnthYear) > 3)
                 {
-                    PayRollMnthYear = Convert.ToInt32(QuameTia.GetYearFromMnthYear(fromMnthYear).ToString() + "04");
+                    PayRollMnthYear = Convert.ToInt32(CommonFunctions.GetYearFromMnthYear(fromMnthYear).ToString() + "04");
                 }
                 else
                 {
-                    PayRollMnthYear = Convert.ToInt32(((QuameTia.GetYearFromMnthYear(fromMnthYear)) - 1).ToString() + "04");
+                    PayRollMnthYear = Convert.ToInt32(((CommonFunctions.GetYearFromMnthYear(fromMnthYear)) - 1).ToString() + "04");
                 }
 
                 if (!IsTaxSlabTaxLimitExist(PayRollMnthYear))
                 {
-                    ErrMsg = $"Tax Slab / Tax Limit does not exist for FY {QuameTia.GetFinancialYear(QuameTia.GetStartDateOfMonth(fromMnthYear))}";
+                    ErrMsg = $"Tax Slab / Tax Limit does not exist for FY {CommonFunctions.GetFinancialYear(CommonFunctions.GetStartDateOfMonth(fromMnthYear))}";
                     return false;
                 }
                 // Restores the caller's filter, so the employee master list follows the original
@@ -226,7 +226,7 @@ namespace DaldeNix.BLL
                                 // Days from the arrears date to month end, e.g. 31 days with an
                                 // arrears date of the 11th gives 31 - 10 = 21, assuming
                                 // GetDaysDiff counts whole days between the dates.
-                                double TotalDays = objSalaryMonth.tot_day - QuameTia.GetDaysDiff(objEmployee.DateArrears, objSalaryMonth.DtFrom1);
+                                double TotalDays = objSalaryMonth.tot_day - CommonFunctions.GetDaysDiff(objEmployee.DateArrears, objSalaryMonth.DtFrom1);
 
                                 // Absence and leave without pay after the arrears date replace the
                                 // month's full figures when they are given.
@@ -367,7 +367,7 @@ namespace DaldeNix.BLL
                                         foreach (var mnthYr in lstMnthYear)
                                         {
                                             var lstEmpCodes = lstDataIN.Where(a => a.mnth_year == mnthYr).Select(a => a.objEmployee.emp_code).ToList();
-                                            objReimMasterManager.UpdateReimValues(new StandardFilters() { EmployeeID = CsharpHelper.ConvertToCommaSeperatedString(lstEmpCodes) }, QuameTia.GetYearFromMnthYear(mnthYr), null, mnthYr, true);
+                                            objReimMasterManager.UpdateReimValues(new StandardFilters() { EmployeeID = CsharpHelper.ConvertToCommaSeperatedString(lstEmpCodes) }, CommonFunctions.GetYearFromMnthYear(mnthYr), null, mnthYr, true);
                                         }
 
                                         // Cleared so the next employee's save does not write this
@@ -403,7 +403,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 System.Type _classNameType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(ErrorMsg, ex, _classNameType, BelvaVik.BelvaVikType.Serious_sql);
+                ExceptionHandler.ExceptionLog(ErrorMsg, ex, _classNameType, ExceptionHandler.ExceptionType.Serious_sql);
                 return false;
             }
         }
@@ -510,7 +510,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 System.Type _classNameType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch suplimen list.", ex, _classNameType, BelvaVik.BelvaVikType.Serious);
+                ExceptionHandler.ExceptionLog("Cannot fetch suplimen list.", ex, _classNameType, ExceptionHandler.ExceptionType.Serious);
                 return null;
             }
         }
@@ -531,8 +531,8 @@ namespace DaldeNix.BLL
                 TaxSlabManager objTaxSlabManager = new TaxSlabManager(objSpineUserIdentity);
                 ExpensesDB objExpensesDB = new ExpensesDB(mCompanyCode, objSpineUserIdentity);
 
-                lstTaxSlab = objTaxSlabManager.GetList(QuameTia.GetYearFromMnthYear(period));
-                objTaxLimit = objExpensesDB.GetTaxLimit(QuameTia.GetYearFromMnthYear(period));
+                lstTaxSlab = objTaxSlabManager.GetList(CommonFunctions.GetYearFromMnthYear(period));
+                objTaxLimit = objExpensesDB.GetTaxLimit(CommonFunctions.GetYearFromMnthYear(period));
 
                 if (lstTaxSlab != null && lstTaxSlab.Count > 0 && objTaxLimit != null)
                 {
@@ -540,7 +540,7 @@ namespace DaldeNix.BLL
                 }
                 else
                 {
-                    lstTaxSlab = objTaxSlabManager.GetList(QuameTia.GetYearFromMnthYear(period), 1);
+                    lstTaxSlab = objTaxSlabManager.GetList(CommonFunctions.GetYearFromMnthYear(period), 1);
                     if (lstTaxSlab != null && lstTaxSlab.Count > 0 && objTaxLimit != null)
                     {
                         result = true;

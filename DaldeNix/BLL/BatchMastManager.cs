@@ -53,7 +53,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch BatchMast list.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch BatchMast list.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -71,7 +71,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch BatchMast list.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch BatchMast list.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -90,7 +90,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch BatchMast.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch BatchMast.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -109,7 +109,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch BatchMast.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch BatchMast.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -122,7 +122,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch BatchCode.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch BatchCode.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -181,7 +181,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save BatchMast.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot save BatchMast.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -210,7 +210,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete batchmast.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot delete batchmast.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
 
                 return SylaTec.Properties.Resources.DeleteError;
             }
@@ -371,7 +371,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for BatchMast.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Validation failed for BatchMast.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
 
                 this.ErrorMsg = " failed to validate!";
                 return false;
@@ -442,7 +442,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch BatchTrans list.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch BatchTrans list.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -460,7 +460,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to fetch Employee for new Batch.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Failed to fetch Employee for new Batch.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
                 this.ErrorMsg = " Failed to fetch Employee for new Batch";
                 return null;
             }
@@ -501,7 +501,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to GetFilterNames for ListBatch.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Failed to GetFilterNames for ListBatch.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
             }
         }
 
@@ -532,7 +532,7 @@ namespace DaldeNix.BLL
         public bool AddUndefinedRecords(FpSpread FpSpread1, List<BatchTrans> lstBatchTrans, StandardFilters objStandardFilters, int mnth_year, int ShowEmployee)
         {
             bool returnValue = true;
-            int year_no = QuameTia.GetYearFromMnthYear(mnth_year);
+            int year_no = CommonFunctions.GetYearFromMnthYear(mnth_year);
 
             List<int> grade_ids = lstBatchTrans.Select(a => a.objEmployee.GradeId).Distinct().ToList();
             List<int> emp_codes = lstBatchTrans.Select(a => a.objEmployee.emp_code).Distinct().ToList();
@@ -640,7 +640,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch GetBatchMnthYearForArrear.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch GetBatchMnthYearForArrear.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
                 return 0;
             }
         }
@@ -661,7 +661,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch GetBatchMnthYearForArrear.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch GetBatchMnthYearForArrear.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
                 return 0;
             }
         }
@@ -708,7 +708,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot UpdateJoinDateOfNotJoinedEmployee", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot UpdateJoinDateOfNotJoinedEmployee", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
             }
         }
 
@@ -724,7 +724,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot CheckBatchAccessRight", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot CheckBatchAccessRight", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
 
                 return false;
             }
@@ -740,7 +740,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch BatchMast list.", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch BatchMast list.", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
 
                 return null;
             }
@@ -764,7 +764,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot RunUtility", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot RunUtility", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
 
                 ErrMsg = "Error in execution of this utility : salary batch gets stuck at the Salary Slip Save stage.";
 
@@ -807,7 +807,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot RunEmployeeUtility", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot RunEmployeeUtility", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
 
                 ErrMsg = "Error in execution of this utility : employee is not reflected in the Salary Register or Salary Slip.";
 
@@ -842,13 +842,13 @@ namespace DaldeNix.BLL
                         // GetItem returns the batch record; if none exists the BatchCode access
                         // throws and the method returns false.
                         BatchMast objBatchMast = objBatchMastDB.GetItem(Convert.ToInt32(batchCode));
-                        objUserLog.Remarks = " Utility executed for Month - Year : " + QuameTia.GetMonthYearName(monthYear, "MMM")
+                        objUserLog.Remarks = " Utility executed for Month - Year : " + CommonFunctions.GetMonthYearName(monthYear, "MMM")
                             + " and Batch Code: " + objBatchMast.BatchCode
                             + " due to salary batch being stuck at the Save Salary Slip  stage.";
                     }
                     else
                     {
-                        objUserLog.Remarks = " Utility executed for Month - Year : " + QuameTia.GetMonthYearName(monthYear, "MMM") + "  due to employees are not reflected in the Salary Register or Salary Slip.";
+                        objUserLog.Remarks = " Utility executed for Month - Year : " + CommonFunctions.GetMonthYearName(monthYear, "MMM") + "  due to employees are not reflected in the Salary Register or Salary Slip.";
                     }
 
                 objUserLogDB.Save(objUserLog);
@@ -857,7 +857,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save log for delete loan processing", ex, MethodBase, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot save log for delete loan processing", ex, MethodBase, ExceptionHandler.ExceptionType.BLL);
                 return false;
             }
         }

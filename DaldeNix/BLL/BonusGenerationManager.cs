@@ -174,7 +174,7 @@ namespace DaldeNix.BLL
 
                 pageFieldLst.Add(objPageField);
 
-                System.DateTime endDate = SylaTec.QuameTia.GetLastDateOfMonth(SylaTec.QuameTia.GetMnthFromMnthYear(objBonusGeneration.toMnth_year), SylaTec.QuameTia.GetYearFromMnthYear(objBonusGeneration.toMnth_year));
+                System.DateTime endDate = SylaTec.CommonFunctions.GetLastDateOfMonth(SylaTec.CommonFunctions.GetMnthFromMnthYear(objBonusGeneration.toMnth_year), SylaTec.CommonFunctions.GetYearFromMnthYear(objBonusGeneration.toMnth_year));
 
                 // Each "?" below is a positional placeholder, so the values added to
                 // fieldParameters must be added in the same order as the placeholders are
@@ -213,13 +213,13 @@ namespace DaldeNix.BLL
                     {
                         // This writes the period start and end back onto the caller's filter
                         // object, so the caller sees these dates after the call.
-                        objStandardFilters.EmpFromDate = SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.frmMnth_year);
-                        objStandardFilters.EmpToDate = SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.toMnth_year);
+                        objStandardFilters.EmpFromDate = SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.frmMnth_year);
+                        objStandardFilters.EmpToDate = SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.toMnth_year);
                         extraFilter.Append(" and empinfo.do_left >= ? ");
                         extraFilter.Append(" and empinfo.do_join <= ? ");
                         // With IncludeLeftEmployees, anyone who left on or after the first day of
                         // the opening month still counts as current.
-                        objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_left_Current", SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.frmMnth_year));
+                        objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_left_Current", SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.frmMnth_year));
                         objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_join_Current", endDate);
 
                     }
@@ -241,7 +241,7 @@ namespace DaldeNix.BLL
                         // The key is named do_join_Left, but it fills the second do_left
                         // placeholder, because binding is by position. Employees who left within
                         // the period are selected.
-                        objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_left_Left", SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.frmMnth_year));
+                        objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_left_Left", SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.frmMnth_year));
                         objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_join_Left", endDate);
                     }
                 }
@@ -298,12 +298,12 @@ namespace DaldeNix.BLL
                     dtmul.Columns.Add("Employee Code");
                     dtmul.Columns.Add("Employee Name");
 
-                    DateTime from = SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.frmMnth_year);
-                    DateTime to = SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.toMnth_year);
+                    DateTime from = SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.frmMnth_year);
+                    DateTime to = SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.toMnth_year);
                     for (DateTime date = from; date <= to; date = date.AddMonths(1))
                     {
-                        mnthYear_List.Add(System.Convert.ToString(SylaTec.QuameTia.MonthYear(date.Year, date.Month)));
-                        dtmul.Columns.Add(System.Convert.ToString(SylaTec.QuameTia.MonthYear(date.Year, date.Month)));
+                        mnthYear_List.Add(System.Convert.ToString(SylaTec.CommonFunctions.MonthYear(date.Year, date.Month)));
+                        dtmul.Columns.Add(System.Convert.ToString(SylaTec.CommonFunctions.MonthYear(date.Year, date.Month)));
                     }
 
                     dtmul.Columns.Add("Total");
@@ -455,7 +455,7 @@ namespace DaldeNix.BLL
                                     // round off only when it's manually selected
                                     if (objBonusGeneration.RoundOfIndividual)
                                     {
-                                        dtMax.Rows[rowBonus][Convert.ToString(tempDt.Rows[k]["paidin"])] = SylaTec.QuameTia.RoundOff(objBonusGeneration.MinRs);
+                                        dtMax.Rows[rowBonus][Convert.ToString(tempDt.Rows[k]["paidin"])] = SylaTec.CommonFunctions.RoundOff(objBonusGeneration.MinRs);
                                     }
                                     else
                                     {
@@ -467,7 +467,7 @@ namespace DaldeNix.BLL
                                     // round off only when it's manually selected
                                     if (objBonusGeneration.RoundOfIndividual)
                                     {
-                                        dtMax.Rows[rowBonus][Convert.ToString(tempDt.Rows[k]["paidin"])] = SylaTec.QuameTia.RoundOff(monthsBonus);
+                                        dtMax.Rows[rowBonus][Convert.ToString(tempDt.Rows[k]["paidin"])] = SylaTec.CommonFunctions.RoundOff(monthsBonus);
                                     }
                                     else
                                     {
@@ -493,7 +493,7 @@ namespace DaldeNix.BLL
 
                                         if (salaryForLimit <= objBonusGeneration.UpperLimit && salaryForLimit > objBonusGeneration.LowerLimit)
                                         {
-                                            double maxSalary = GetMonthMaxSalary(SylaTec.QuameTia.GetMnthFromMnthYear(Convert.ToInt32(mnthYear_List[mnth])), objBonusGeneration);
+                                            double maxSalary = GetMonthMaxSalary(SylaTec.CommonFunctions.GetMnthFromMnthYear(Convert.ToInt32(mnthYear_List[mnth])), objBonusGeneration);
                                             if (salaryForLimit < maxSalary)
                                             {
                                                 monthsBonus = Rows4 * objBonusGeneration.Bonus / 100;
@@ -526,7 +526,7 @@ namespace DaldeNix.BLL
                                                 {
                                                     // The bonus is forced to 0 when the current row's
                                                     // paid days are zero or less.
-                                                    dtMax.Rows[rowBonus][mnthYear_List[mnth]] = (day_paid <= 0) ? 0 : SylaTec.QuameTia.RoundOff(amount);
+                                                    dtMax.Rows[rowBonus][mnthYear_List[mnth]] = (day_paid <= 0) ? 0 : SylaTec.CommonFunctions.RoundOff(amount);
                                                 }
                                                 else
                                                 {
@@ -549,7 +549,7 @@ namespace DaldeNix.BLL
                                                 // apply round off only when manually selected
                                                 if (objBonusGeneration.RoundOfIndividual)
                                                 {
-                                                    dtMax.Rows[rowBonus][mnthYear_List[mnth]] = (day_paid <= 0) ? 0 : SylaTec.QuameTia.RoundOff(amount);
+                                                    dtMax.Rows[rowBonus][mnthYear_List[mnth]] = (day_paid <= 0) ? 0 : SylaTec.CommonFunctions.RoundOff(amount);
                                                 }
                                                 else
                                                 {
@@ -627,7 +627,7 @@ namespace DaldeNix.BLL
                             {
                                 // RoundOfFinal rounds only the yearly bonus total, after the month
                                 // values have been summed.
-                                dtMax.Rows[rowBonus]["Total"] = SylaTec.QuameTia.RoundOff(Convert.ToDouble(dtMax.Rows[rowBonus]["Total"]));
+                                dtMax.Rows[rowBonus]["Total"] = SylaTec.CommonFunctions.RoundOff(Convert.ToDouble(dtMax.Rows[rowBonus]["Total"]));
                             }
 
                             // The marker row was added in this call and never accepted, so Delete
@@ -749,7 +749,7 @@ namespace DaldeNix.BLL
                                     // With RoundOfIndividual, each employee's value is rounded
                                     // before summing, so the grand total matches the rounded cells
                                     // shown.
-                                    finaldt.Rows[finaldt.Rows.Count - 1][j] = finaldt.AsEnumerable().Where(t => t.Field<string>("Employee Name") == "Bonus Salary").Sum(x => SylaTec.QuameTia.RoundOff(Microsoft.VisualBasic.Conversion.Val(string.Concat(x[finaldt.Columns[j].ColumnName]))));
+                                    finaldt.Rows[finaldt.Rows.Count - 1][j] = finaldt.AsEnumerable().Where(t => t.Field<string>("Employee Name") == "Bonus Salary").Sum(x => SylaTec.CommonFunctions.RoundOff(Microsoft.VisualBasic.Conversion.Val(string.Concat(x[finaldt.Columns[j].ColumnName]))));
                                 }
                                 else
                                 {
@@ -760,7 +760,7 @@ namespace DaldeNix.BLL
                         // month columns get the month name
                         for (int j = 2; j < finaldt.Columns.Count - 1; j++)
                         {
-                            finaldt.Columns[j].ColumnName = SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(finaldt.Columns[j].ColumnName), "MMMM");
+                            finaldt.Columns[j].ColumnName = SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(finaldt.Columns[j].ColumnName), "MMMM");
                         }
                         dtoriginal = finaldt;
                     }
@@ -777,7 +777,7 @@ namespace DaldeNix.BLL
             {
                 // Every failure is logged, and the caller receives null instead of an exception.
                 System.Type type = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Bonus Generation Data .", ex, type, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Bonus Generation Data .", ex, type, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -896,7 +896,7 @@ namespace DaldeNix.BLL
 
                 pageFieldLst.Add(objPageField);
 
-                System.DateTime endDate = SylaTec.QuameTia.GetLastDateOfMonth(SylaTec.QuameTia.GetMnthFromMnthYear(objBonusGeneration.toMnth_year), SylaTec.QuameTia.GetYearFromMnthYear(objBonusGeneration.toMnth_year));
+                System.DateTime endDate = SylaTec.CommonFunctions.GetLastDateOfMonth(SylaTec.CommonFunctions.GetMnthFromMnthYear(objBonusGeneration.toMnth_year), SylaTec.CommonFunctions.GetYearFromMnthYear(objBonusGeneration.toMnth_year));
 
                 extraFilter.Append(" and empinfo.emp_Code in (select emp_code from dayssal ");
                 extraFilter.Append(" where paidin >= ? ");
@@ -917,11 +917,11 @@ namespace DaldeNix.BLL
                     }
                     else
                     {
-                        objStandardFilters.EmpFromDate = SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.frmMnth_year);
-                        objStandardFilters.EmpToDate = SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.toMnth_year);
+                        objStandardFilters.EmpFromDate = SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.frmMnth_year);
+                        objStandardFilters.EmpToDate = SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.toMnth_year);
                         extraFilter.Append(" and empinfo.do_left >= ? ");
                         extraFilter.Append(" and empinfo.do_join <= ? ");
-                        objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_left_Current", SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.frmMnth_year));
+                        objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_left_Current", SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.frmMnth_year));
                         objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_join_Current", endDate);
 
                     }
@@ -940,7 +940,7 @@ namespace DaldeNix.BLL
                     {
                         extraFilter.Append(" and empinfo.do_left >= ? ");
                         extraFilter.Append(" and empinfo.do_left <= ? ");
-                        objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_left_Left", SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.frmMnth_year));
+                        objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_left_Left", SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.frmMnth_year));
                         objFilterAndFields.ExtraFilterCondition.fieldParameters.Add("do_join_Left", endDate);
                     }
                 }
@@ -967,14 +967,14 @@ namespace DaldeNix.BLL
                     dtmul.Columns.Add("Employee Code");
                     dtmul.Columns.Add("Employee Name");
 
-                    DateTime from = SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.frmMnth_year);
-                    DateTime to = SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.toMnth_year);
+                    DateTime from = SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.frmMnth_year);
+                    DateTime to = SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.toMnth_year);
                     for (DateTime date = from; date <= to; date = date.AddMonths(1))
                     {
-                        mnthYear_List.Add(System.Convert.ToString(SylaTec.QuameTia.MonthYear(date.Year, date.Month)));
+                        mnthYear_List.Add(System.Convert.ToString(SylaTec.CommonFunctions.MonthYear(date.Year, date.Month)));
                         // Month columns are named directly by month name, and every cell below is
                         // addressed by that name.
-                        dtmul.Columns.Add(SylaTec.QuameTia.GetMonthYearName(SylaTec.QuameTia.MonthYear(date.Year, date.Month), "MMMM"));
+                        dtmul.Columns.Add(SylaTec.CommonFunctions.GetMonthYearName(SylaTec.CommonFunctions.MonthYear(date.Year, date.Month), "MMMM"));
                     }
 
                     dtmul.Columns.Add("Total");
@@ -1041,7 +1041,7 @@ namespace DaldeNix.BLL
                             double row4Total = 0, row3Total = 0, row2Total = 0, row5total = 0;
                             for (int k = 0; k < tempDt.Rows.Count; k++)
                             {
-                                string month = SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(tempDt.Rows[k]["paidin"]), "MMMM");
+                                string month = SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(tempDt.Rows[k]["paidin"]), "MMMM");
                                 double total_day = 0, day_paid = 0, monthsBonus = 0, calculatedAmt = 0;
                                 if (!objBonusGeneration.PrintDaysPresent)
                                 {
@@ -1090,7 +1090,7 @@ namespace DaldeNix.BLL
                                     // round off only when it's manually selected
                                     if (objBonusGeneration.RoundOfIndividual)
                                     {
-                                        dtMax.Rows[row5][month] = SylaTec.QuameTia.RoundOff(objBonusGeneration.MinRs);
+                                        dtMax.Rows[row5][month] = SylaTec.CommonFunctions.RoundOff(objBonusGeneration.MinRs);
                                     }
                                     else
                                     {
@@ -1102,7 +1102,7 @@ namespace DaldeNix.BLL
                                     // round off only when it's manually selected
                                     if (objBonusGeneration.RoundOfIndividual)
                                     {
-                                        dtMax.Rows[row5][month] = SylaTec.QuameTia.RoundOff(monthsBonus);
+                                        dtMax.Rows[row5][month] = SylaTec.CommonFunctions.RoundOff(monthsBonus);
                                     }
                                     else
                                     {
@@ -1122,7 +1122,7 @@ namespace DaldeNix.BLL
                                     {
                                         // The month number is taken from the row's paidin value
                                         // and picks the matching mnth01–mnth12 cap.
-                                        double maxSalary = GetMonthMaxSalary(SylaTec.QuameTia.GetMnthFromMnthYear(Convert.ToInt32(tempDt.Rows[k]["paidin"])), objBonusGeneration);
+                                        double maxSalary = GetMonthMaxSalary(SylaTec.CommonFunctions.GetMnthFromMnthYear(Convert.ToInt32(tempDt.Rows[k]["paidin"])), objBonusGeneration);
                                         if (Rows4 < maxSalary)
                                         {
                                             monthsBonus = Rows4 * objBonusGeneration.Bonus / 100;
@@ -1152,7 +1152,7 @@ namespace DaldeNix.BLL
                                             // apply round off only when manually selected
                                             if (objBonusGeneration.RoundOfIndividual)
                                             {
-                                                dtMax.Rows[row5][month] = SylaTec.QuameTia.RoundOff(amount);
+                                                dtMax.Rows[row5][month] = SylaTec.CommonFunctions.RoundOff(amount);
                                             }
                                             else
                                             {
@@ -1177,7 +1177,7 @@ namespace DaldeNix.BLL
                                             // apply round off only when manually selected
                                             if (objBonusGeneration.RoundOfIndividual)
                                             {
-                                                dtMax.Rows[row5][month] = SylaTec.QuameTia.RoundOff(amount);
+                                                dtMax.Rows[row5][month] = SylaTec.CommonFunctions.RoundOff(amount);
                                             }
                                             else
                                             {
@@ -1229,7 +1229,7 @@ namespace DaldeNix.BLL
                             {
                                 // Only the bonus total is rounded. The month values stay as
                                 // computed.
-                                dtMax.Rows[row5]["Total"] = SylaTec.QuameTia.RoundOff(Convert.ToDouble(dtMax.Rows[row5]["Total"]));
+                                dtMax.Rows[row5]["Total"] = SylaTec.CommonFunctions.RoundOff(Convert.ToDouble(dtMax.Rows[row5]["Total"]));
                             }
                             // blank values are converted into 0
                             for (int m = 2; m < dtMax.Columns.Count; m++)
@@ -1331,7 +1331,7 @@ namespace DaldeNix.BLL
 
                                 if (objBonusGeneration.RoundOfIndividual)
                                 {
-                                    finaldt.Rows[finaldt.Rows.Count - 1][j] = finaldt.AsEnumerable().Where(t => t.Field<string>("Employee Name") == "Bonus Salary").Sum(x => SylaTec.QuameTia.RoundOff(Microsoft.VisualBasic.Conversion.Val(string.Concat(x[finaldt.Columns[j].ColumnName]))));
+                                    finaldt.Rows[finaldt.Rows.Count - 1][j] = finaldt.AsEnumerable().Where(t => t.Field<string>("Employee Name") == "Bonus Salary").Sum(x => SylaTec.CommonFunctions.RoundOff(Microsoft.VisualBasic.Conversion.Val(string.Concat(x[finaldt.Columns[j].ColumnName]))));
                                 }
                                 else
                                 {
@@ -1351,7 +1351,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 System.Type type = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Bonus Generation Data .", ex, type, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Bonus Generation Data .", ex, type, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -1367,12 +1367,12 @@ namespace DaldeNix.BLL
             colList.Add("emp_t_code", "Employee Code");
             colList.Add("emp_name", "Employee Name");
 
-            DateTime from = SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.frmMnth_year);
-            DateTime to = SylaTec.QuameTia.GetStartDateOfMonth(objBonusGeneration.toMnth_year);
+            DateTime from = SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.frmMnth_year);
+            DateTime to = SylaTec.CommonFunctions.GetStartDateOfMonth(objBonusGeneration.toMnth_year);
             for (DateTime date = from; date <= to; date = date.AddMonths(1))
             {
                 // Month names are used as both key and caption, matching the renamed grid columns.
-                colList.Add(SylaTec.QuameTia.GetMonthYearName(date.Month, date.Year, "MMMM"), SylaTec.QuameTia.GetMonthYearName(date.Month, date.Year, "MMMM"));
+                colList.Add(SylaTec.CommonFunctions.GetMonthYearName(date.Month, date.Year, "MMMM"), SylaTec.CommonFunctions.GetMonthYearName(date.Month, date.Year, "MMMM"));
             }
 
             colList.Add("Total", "Total");
@@ -1439,7 +1439,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 System.Type type = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("can not fetch Bonus Register of employee Detail.", ex, type, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("can not fetch Bonus Register of employee Detail.", ex, type, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -1480,7 +1480,7 @@ namespace DaldeNix.BLL
                 sb.Append("<tbody>");
                 sb.Append("<tr class='text-center'><td colspan='17'><b>Bonus Register</b></td></tr>");
                 sb.Append("<tr class='text-center'><td colspan='17'><b>FORM 'C' ( See Rule 4[d] )</b></td></tr>");
-                sb.Append("<tr class='text-center'><td colspan='17'>Bonus paid to employee for the accounting year ending on the <span>" + SylaTec.QuameTia.GetMonthYearName(objBonusGeneration.toMnth_year, "MMMM") + "</span></td></tr>");
+                sb.Append("<tr class='text-center'><td colspan='17'>Bonus paid to employee for the accounting year ending on the <span>" + SylaTec.CommonFunctions.GetMonthYearName(objBonusGeneration.toMnth_year, "MMMM") + "</span></td></tr>");
                 sb.Append("<tr>");
                 sb.Append("<td colspan='2'>Name of Establishment : </td>");
                 sb.Append("<td colspan='2'>" + System.Net.WebUtility.HtmlEncode(Compname) + "</td>");
@@ -1536,7 +1536,7 @@ namespace DaldeNix.BLL
                     sb.Append("<tbody>");
                     sb.Append("<tr class='text-center'><td colspan='16'><b>The Payment of Bonus Rules - 1975</b></td></tr>");
                     sb.Append("<tr class='text-center'><td colspan='16'><b>FORM 'C' ( See Rule 4(c) )</b></td></tr>");
-                    sb.Append("<tr class='text-center'><td colspan='16'>Bonus/Ex-Gratia paid to employee for the accounting year ending on the <span>" + SylaTec.QuameTia.GetMonthYearName(objBonusGeneration.toMnth_year, "MMMM") + "</span></td></tr>");
+                    sb.Append("<tr class='text-center'><td colspan='16'>Bonus/Ex-Gratia paid to employee for the accounting year ending on the <span>" + SylaTec.CommonFunctions.GetMonthYearName(objBonusGeneration.toMnth_year, "MMMM") + "</span></td></tr>");
                     sb.Append("<tr>");
                     sb.Append("<td colspan='2'>Name of Establishment : </td>");
                     sb.Append("<td colspan='2'>" + System.Net.WebUtility.HtmlEncode(lstBonusRegister[i].company_name) + "</td>");
@@ -1791,7 +1791,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 System.Type type = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not Save Bonus Amount", ex, type, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not Save Bonus Amount", ex, type, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -1811,7 +1811,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 System.Type type = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Month Year list.", ex, type, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Month Year list.", ex, type, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -1831,7 +1831,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 System.Type type = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch employee code list.", ex, type, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch employee code list.", ex, type, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -1965,7 +1965,7 @@ namespace DaldeNix.BLL
                     {
                         // A plain number is accepted within the spread's amount limits. Text that
                         // does not parse as a number falls through to the formula check.
-                        if (!SylaTec.Validate.InputDouble(Convert.ToDouble(calcOn), ref ErrorMsg, false, true, SylaTec.ValreTo.MinAmountLimit, SylaTec.ValreTo.MaxAmountLimit))
+                        if (!SylaTec.Validate.InputDouble(Convert.ToDouble(calcOn), ref ErrorMsg, false, true, SylaTec.SpreadFunctions.MinAmountLimit, SylaTec.SpreadFunctions.MaxAmountLimit))
                         {
                             blnRetVal = false;
                             ErrorMsg = "Calculate.On " + ErrorMsg;
@@ -1999,7 +1999,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 System.Type type = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Validation failed for bonus generation.", ex, type, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Validation failed for bonus generation.", ex, type, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 // Any unexpected error fails validation with a generic message.
                 ErrorMsg = " failed to validate!";
                 return false;

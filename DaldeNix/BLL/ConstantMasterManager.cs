@@ -51,7 +51,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Constant Master.", ex, objErrorType, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot delete Constant Master.", ex, objErrorType, ExceptionHandler.ExceptionType.BLL);
                 return "Record not deleted.";
             }
         }
@@ -69,7 +69,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Constant Master record.", ex, objErrorType, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch Constant Master record.", ex, objErrorType, ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -86,7 +86,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objErrorType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Constant Master list from fn GetList(string pTabName, string pFieldName).", ex, objErrorType, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch Constant Master list from fn GetList(string pTabName, string pFieldName).", ex, objErrorType, ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -114,7 +114,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Constant Master list.", ex, objErrorType, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch Constant Master list.", ex, objErrorType, ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -140,7 +140,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objErrorType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Constant Master.", ex, objErrorType, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot save Constant Master.", ex, objErrorType, ExceptionHandler.ExceptionType.BLL);
                 return "Record not saved.";
             }
         }
@@ -198,7 +198,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objErrorType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot validate record in fn Validate.", ex, objErrorType, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot validate record in fn Validate.", ex, objErrorType, ExceptionHandler.ExceptionType.BLL);
                 // A failure inside validation counts as invalid and sets errMsg, so Save returns
                 // a non-empty message.
                 errMsg = "Record not saved.";

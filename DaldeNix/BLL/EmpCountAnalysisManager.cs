@@ -142,8 +142,8 @@ namespace DaldeNix.BLL
                     dtMasterData = objEmpCountAnalysisDB.GetDetailedMasterData(objStandardFilters);
                 }
 
-                DateTime mCurmonthStDt = QuameTia.GetStartDateOfMonth(mnth_yr);
-                DateTime mCurmonthEndDt = QuameTia.GetLastDateOfMonth(mnth_yr);
+                DateTime mCurmonthStDt = CommonFunctions.GetStartDateOfMonth(mnth_yr);
+                DateTime mCurmonthEndDt = CommonFunctions.GetLastDateOfMonth(mnth_yr);
 
                 // The company id is read from empinfo. Every other key is read from the attendance
                 // table under the same field name, so "empinfo.deptid" becomes "atten.deptid".
@@ -389,12 +389,12 @@ namespace DaldeNix.BLL
                                 if (Convert.ToString(dtData.Rows[j]["mType"]) == "NJ1" || Convert.ToString(dtData.Rows[j]["mType"]) == "NJ2")
                                 {
                                     dtFinalData.Rows[Colcounter]["Type"] = "New Joined";
-                                    dtFinalData.Rows[Colcounter]["do_join"] = QuameTia.FormatDate(do_join, 133);
+                                    dtFinalData.Rows[Colcounter]["do_join"] = CommonFunctions.FormatDate(do_join, 133);
                                 }
                                 else if (Convert.ToString(dtData.Rows[j]["mType"]) == "L1" || Convert.ToString(dtData.Rows[j]["mType"]) == "L2")
                                 {
                                     dtFinalData.Rows[Colcounter]["Type"] = "Left";
-                                    dtFinalData.Rows[Colcounter]["do_resign"] = QuameTia.FormatDate(do_resign, 133);
+                                    dtFinalData.Rows[Colcounter]["do_resign"] = CommonFunctions.FormatDate(do_resign, 133);
 
                                 }
                                 else if (Convert.ToString(dtData.Rows[j]["mType"]) == "PR1" || Convert.ToString(dtData.Rows[j]["mType"]) == "PR2")
@@ -484,7 +484,7 @@ namespace DaldeNix.BLL
             catch (Exception e)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Employee Count Analysis Report Data .", e, t, BelvaVik.BelvaVikType.ExecutingModule);
+                ExceptionHandler.ExceptionLog("Cannot fetch Employee Count Analysis Report Data .", e, t, ExceptionHandler.ExceptionType.ExecutingModule);
                 return null;
             }
         }
@@ -568,8 +568,8 @@ namespace DaldeNix.BLL
                     dtMasterData = objEmpCountAnalysisDB.GetMasterData(objStandardFilters, column, column1, field1, firstColumn);
                 }
 
-                DateTime mCurmonthStDt = QuameTia.GetStartDateOfMonth(mnth_yr);
-                DateTime mCurmonthEndDt = QuameTia.GetLastDateOfMonth(mnth_yr);
+                DateTime mCurmonthStDt = CommonFunctions.GetStartDateOfMonth(mnth_yr);
+                DateTime mCurmonthEndDt = CommonFunctions.GetLastDateOfMonth(mnth_yr);
 
                 string attenColumn = Convert.ToString((column == "empinfo.compid" ? column : column.Replace("empinfo", "atten")));
                 field1 = column.Remove(0, column.IndexOf(".")).Replace(".", "");
@@ -774,7 +774,7 @@ namespace DaldeNix.BLL
                                 if (mType == "NJ1" || mType == "NJ2")
                                 {
                                     dtFinalData.Rows[Colcounter]["Type"] = "New Joined";
-                                    dtFinalData.Rows[Colcounter]["do_join"] = QuameTia.FormatDate(do_join, 133);
+                                    dtFinalData.Rows[Colcounter]["do_join"] = CommonFunctions.FormatDate(do_join, 133);
                                 }
                                 else if (mType == "L1" || mType == "L2")
                                 {
@@ -870,7 +870,7 @@ namespace DaldeNix.BLL
             catch (Exception e)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Employee Count Analysis Report Data .", e, t, BelvaVik.BelvaVikType.ExecutingModule);
+                ExceptionHandler.ExceptionLog("Cannot fetch Employee Count Analysis Report Data .", e, t, ExceptionHandler.ExceptionType.ExecutingModule);
                 return null;
             }
         }
@@ -889,7 +889,7 @@ namespace DaldeNix.BLL
                 DataTable dtFinalData = null;
 
                 List<Int32> mRangeMnthList = new List<int>();
-                mRangeMnthList = QuameTia.MonthYearList(fromMnthYear, toMnthYear);
+                mRangeMnthList = CommonFunctions.MonthYearList(fromMnthYear, toMnthYear);
 
                 objEmpCountAnalysisDB = new EmpCountAnalysisDB(mCompanyCode, objSpineUserIdentity);
 
@@ -902,12 +902,12 @@ namespace DaldeNix.BLL
                     for (int i = 0; i < mRangeMnthList.Count; i++)
                     {
                         dtFinalData.Rows.Add("");
-                        dtFinalData.Rows[i]["Month"] = QuameTia.GetMonthYearName(mRangeMnthList[i], "MMM");
+                        dtFinalData.Rows[i]["Month"] = CommonFunctions.GetMonthYearName(mRangeMnthList[i], "MMM");
 
                         int mnthyear = mRangeMnthList[i];
 
-                        DateTime mCurmonthStDt = QuameTia.GetStartDateOfMonth(mRangeMnthList[i]);
-                        DateTime mCurmonthEndDt = QuameTia.GetLastDateOfMonth(mRangeMnthList[i]);
+                        DateTime mCurmonthStDt = CommonFunctions.GetStartDateOfMonth(mRangeMnthList[i]);
+                        DateTime mCurmonthEndDt = CommonFunctions.GetLastDateOfMonth(mRangeMnthList[i]);
 
                         // Each month's figures come from a separate query, using that month's
                         // first and last dates.
@@ -1012,7 +1012,7 @@ namespace DaldeNix.BLL
             catch (Exception e)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Employee Count Analysis Month Report Data .", e, t, BelvaVik.BelvaVikType.ExecutingModule);
+                ExceptionHandler.ExceptionLog("Cannot fetch Employee Count Analysis Month Report Data .", e, t, ExceptionHandler.ExceptionType.ExecutingModule);
                 return null;
             }
         }

@@ -86,7 +86,7 @@ namespace DaldeNix.BLL
                         objpaySlipFilter.AltEmailID = Convert.ToString(dr.ItemArray[5]);
                         DoResign = dr.IsNull(3) ? (DateTime?)null : Convert.ToDateTime(dr.ItemArray[3]);
                         isPaid = false;
-                        int mnthYr = QuameTia.MonthYear(Convert.ToDateTime(DoResign));
+                        int mnthYr = CommonFunctions.MonthYear(Convert.ToDateTime(DoResign));
                         int latestMnthYr = objSalaryMonthDB.GetLatestProcessedMnthYr(objpaySlipFilter.EmpCode, mnthYr, mnthYr);
                         if (latestMnthYr == 0)
                         {
@@ -94,7 +94,7 @@ namespace DaldeNix.BLL
                             {
                                 strTmp1.AppendLine("Following is the list of employee's whose payslip is not generated for the specified month -");
                             }
-                            strTmp1.AppendLine(objpaySlipFilter.EmpName + "-" + objpaySlipFilter.EmpTCode + "  " + QuameTia.GetMonthYearName(mnthYr, "MMMM") + ".");
+                            strTmp1.AppendLine(objpaySlipFilter.EmpName + "-" + objpaySlipFilter.EmpTCode + "  " + CommonFunctions.GetMonthYearName(mnthYr, "MMMM") + ".");
                         }
                         else
                         {
@@ -116,7 +116,7 @@ namespace DaldeNix.BLL
             catch (Exception err)
             {
                 System.Type t = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not get Employee list of Final Settlement.", err, t);
+                ExceptionHandler.ExceptionLog("Can not get Employee list of Final Settlement.", err, t);
                 return null;
             }
         }
@@ -139,11 +139,11 @@ namespace DaldeNix.BLL
                     return null;
                 }
                 SalaryMonth monthObj = objSalaryMonthDB.GetMonthByDate(objEmployee.do_left.Value.Date);
-                int mnth = monthObj != null ? QuameTia.MonthYear(monthObj.year, (int)monthObj.mnth) : QuameTia.MonthYear(Convert.ToDateTime(objEmployee.do_left));
+                int mnth = monthObj != null ? CommonFunctions.MonthYear(monthObj.year, (int)monthObj.mnth) : CommonFunctions.MonthYear(Convert.ToDateTime(objEmployee.do_left));
                 lstPaySlipFilter.First().MnthYr = objSalaryMonthDB.GetLatestProcessedMnthYr(empCode, mnth, mnth);
                 if (lstPaySlipFilter.First().MnthYr == 0)
                 {
-                    errMsg = "You have not generated payslip of this employee for " + QuameTia.GetMonthYearName(mnth, "MMMM") + ". Please generate it first.";
+                    errMsg = "You have not generated payslip of this employee for " + CommonFunctions.GetMonthYearName(mnth, "MMMM") + ". Please generate it first.";
                     return null;
                 }
                 return objSalarySlipDB.GetfnfSettlementData(objpaySlipFilter, objSpineUserIdentity, lstMacro, lstPaySlipFilter, UnpaidAmount, PaymentSalaryHead, ref TotalMnthAndDayPaid, ref errMsg);
@@ -152,7 +152,7 @@ namespace DaldeNix.BLL
             {
 
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("can not fetch Final Settlement Detail.", err, t);
+                ExceptionHandler.ExceptionLog("can not fetch Final Settlement Detail.", err, t);
                 return null;
             }
         }

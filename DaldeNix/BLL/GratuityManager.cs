@@ -119,7 +119,7 @@ namespace DaldeNix.BLL
                         int mnthyar = cc.Value;
                         dOResign = Convert.ToDateTime(mEmpTable.AsEnumerable().Where(x => Convert.ToInt32(x["emp_code"]) == empCode).Select(x => Convert.ToDateTime(x["do_resign"])).FirstOrDefault());
                         SalaryMonth objmnthYr = objSalaryMonthDB.GetMonthByDate(dOResign);
-                        mnthYr = objmnthYr != null ? QuameTia.MonthYear(objmnthYr.year, (int)objmnthYr.mnth) : QuameTia.MonthYear(dOResign);
+                        mnthYr = objmnthYr != null ? CommonFunctions.MonthYear(objmnthYr.year, (int)objmnthYr.mnth) : CommonFunctions.MonthYear(dOResign);
                         int newMnthYr;
                         if (mnthyar > mnthYr)
                         {
@@ -166,7 +166,7 @@ namespace DaldeNix.BLL
                         DateTime dOResign;
                         dOResign = Convert.ToDateTime(mEmpTable.AsEnumerable().Where(x => Convert.ToInt32(x["emp_code"]) == empCode).Select(x => Convert.ToDateTime(x["do_resign"])).FirstOrDefault());
                         SalaryMonth Objmnthyr = objSalaryMonthDB.GetMonthByDate(dOResign);
-                        mnthYr = Objmnthyr != null ? QuameTia.MonthYear(Objmnthyr.year, (int)Objmnthyr.mnth) : QuameTia.MonthYear(dOResign);
+                        mnthYr = Objmnthyr != null ? CommonFunctions.MonthYear(Objmnthyr.year, (int)Objmnthyr.mnth) : CommonFunctions.MonthYear(dOResign);
                         mnthYrDic.Add(mnthyar.Key, fromMnthYear > mnthYr ? mnthYr : fromMnthYear);
                         otFilters.EmployeeID = mnthyar.Key.ToString();
                         dtAmt = objSalaryStructureDB.GetList(otFilters, columnList, 0, 0);
@@ -185,7 +185,7 @@ namespace DaldeNix.BLL
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error occured while genrating Leave Balance Detail Report.", err, t);
+                ExceptionHandler.ExceptionLog("Error occured while genrating Leave Balance Detail Report.", err, t);
                 lstTableValue = null;
             }
             return lstTableValue;
@@ -209,7 +209,7 @@ namespace DaldeNix.BLL
                         ret_Code = objSalaryStruturedb.Save(GratuityDict, mnth_year, Convert.ToInt32(item["emp_code"]), "");
                         if(ret_Code < 0)
                             break;
-                        string remarks = String.Format("Push Gratuity In PayTime Basket for Employee Code:{0} , Month Year: {1}, Column Name: {2} and Gratuity Amount:{3}", item["emp_t_code"], QuameTia.GetMonthYearName(mnth_year, "MMM"), item["col_name"], item["gratuityAmt"]);
+                        string remarks = String.Format("Push Gratuity In PayTime Basket for Employee Code:{0} , Month Year: {1}, Column Name: {2} and Gratuity Amount:{3}", item["emp_t_code"], CommonFunctions.GetMonthYearName(mnth_year, "MMM"), item["col_name"], item["gratuityAmt"]);
                         AddLog(UserLog.UserLogMode.PushGratuity, remarks);                  
                     }
                 }
@@ -229,7 +229,7 @@ namespace DaldeNix.BLL
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Save Bonus Amount", err, t);
+                ExceptionHandler.ExceptionLog("Can not Save Bonus Amount", err, t);
                 return SylaTec.Properties.Resources.SaveError;
 
             }
@@ -295,17 +295,17 @@ namespace DaldeNix.BLL
                 mnthYr = dicEmpWithLastDate.Where(x => x.Key == Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(dt.Rows[i]["emp_code"] + ""))).FirstOrDefault().Value;
                 if (calculateOn == "J" && dt.Rows[i].ItemArray[doJoin] != DBNull.Value)
                 {
-                    if (QuameTia.CalculateServiceMonth(QuameTia.GetStartDateOfMonth(mnthYr), Convert.ToDateTime(dt.Rows[i].ItemArray[doJoin])) >= employedMonth)
+                    if (CommonFunctions.CalculateServiceMonth(CommonFunctions.GetStartDateOfMonth(mnthYr), Convert.ToDateTime(dt.Rows[i].ItemArray[doJoin])) >= employedMonth)
                         dtFiltered.ImportRow(dt.Rows[i]);
                 }
                 else if (calculateOn == "C" && dt.Rows[i].ItemArray[doConfirm] != DBNull.Value)
                 {
-                    if (QuameTia.CalculateServiceMonth(QuameTia.GetStartDateOfMonth(mnthYr), Convert.ToDateTime(dt.Rows[i].ItemArray[doConfirm])) >= employedMonth)
+                    if (CommonFunctions.CalculateServiceMonth(CommonFunctions.GetStartDateOfMonth(mnthYr), Convert.ToDateTime(dt.Rows[i].ItemArray[doConfirm])) >= employedMonth)
                         dtFiltered.ImportRow(dt.Rows[i]);
                 }
                 else if (calculateOn == "G" && (dt.Rows[i].ItemArray[5] != DBNull.Value && dt.Rows[i].ItemArray[noOfYears] != DBNull.Value))
                 {
-                    if (QuameTia.CalculateServiceMonth(QuameTia.GetStartDateOfMonth(mnthYr), Convert.ToDateTime(dt.Rows[i].ItemArray[noOfYears])) >= employedMonth)
+                    if (CommonFunctions.CalculateServiceMonth(CommonFunctions.GetStartDateOfMonth(mnthYr), Convert.ToDateTime(dt.Rows[i].ItemArray[noOfYears])) >= employedMonth)
                         dtFiltered.ImportRow(dt.Rows[i]);
                 }
             }
@@ -341,7 +341,7 @@ namespace DaldeNix.BLL
                         }
                         if (sDate != null)
                         {
-                            d = Convert.ToDouble(QuameTia.CalculateServiceMonth(QuameTia.GetStartDateOfMonth(mnthYr), sDate.Value)) / (double)12;
+                            d = Convert.ToDouble(CommonFunctions.CalculateServiceMonth(CommonFunctions.GetStartDateOfMonth(mnthYr), sDate.Value)) / (double)12;
                             if (d < (employedMonth / (double)12))
                                 d = 0;
                         }
@@ -364,13 +364,13 @@ namespace DaldeNix.BLL
                     else if (columnHead == "CalculatedSalary")
                     {
                         calSalary = (Convert.ToDouble(dicRow0["Formula_Cal"].ToString()) / 26) * 15;
-                        dicRow0.Add(columnHead, QuameTia.RoundOff(calSalary, 2));
+                        dicRow0.Add(columnHead, CommonFunctions.RoundOff(calSalary, 2));
                     }
                     else if (columnHead == "CalculatedGratuity")
                     {
                         noYear = Convert.ToInt32(dicRow0["no_years"]);
                         calSalary = Convert.ToDouble(dicRow0["CalculatedSalary"]);
-                        dicRow0.Add(columnHead, QuameTia.RoundOff(noYear * calSalary, 2));
+                        dicRow0.Add(columnHead, CommonFunctions.RoundOff(noYear * calSalary, 2));
                     }
                     else if (columnHead == "MaximumGratuity")
                     {
@@ -387,7 +387,7 @@ namespace DaldeNix.BLL
                             appGratuity = Convert.ToDouble(dicRow0["CalculatedGratuity"]);
                         }
 
-                        dicRow0.Add(columnHead, QuameTia.RoundOff(appGratuity, 0));
+                        dicRow0.Add(columnHead, CommonFunctions.RoundOff(appGratuity, 0));
                     }
                     else if (columnHead == "Formula_Cal")
                     {

@@ -56,7 +56,7 @@ namespace DaldeNix.BLL
                 // Exceptions are logged and turned into false or null, so callers must check the
                 // return value.
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Save Gratuity UAE Data.", exp, t);
+                ExceptionHandler.ExceptionLog("Can not Save Gratuity UAE Data.", exp, t);
                 return false;
             }
         }
@@ -69,7 +69,7 @@ namespace DaldeNix.BLL
             catch (Exception exp)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Get Gratuity UAE Data.", exp, t);
+                ExceptionHandler.ExceptionLog("Can not Get Gratuity UAE Data.", exp, t);
                 return null;
             }
         }
@@ -101,7 +101,7 @@ namespace DaldeNix.BLL
             catch (Exception exp)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Get Gratuity UAE Data list.", exp, t);
+                ExceptionHandler.ExceptionLog("Can not Get Gratuity UAE Data list.", exp, t);
                 return null;
             }
 
@@ -130,7 +130,7 @@ namespace DaldeNix.BLL
             catch (Exception exp)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not delete Gratuity.", exp, t);
+                ExceptionHandler.ExceptionLog("Can not delete Gratuity.", exp, t);
                 return false;
             }
         }
@@ -239,7 +239,7 @@ namespace DaldeNix.BLL
             catch (Exception exp)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Get Gratuity UAE Data list.", exp, t);
+                ExceptionHandler.ExceptionLog("Can not Get Gratuity UAE Data list.", exp, t);
                 return null;
             }
         }
@@ -327,7 +327,7 @@ namespace DaldeNix.BLL
                             }
                             // Only the amount columns are rounded to two places. Every other
                             // column is copied unchanged.
-                            dict.Add(col, QuameTia.RoundOff(Convert.ToDouble(dtAmt), 2));
+                            dict.Add(col, CommonFunctions.RoundOff(Convert.ToDouble(dtAmt), 2));
                         }
                         else
                         {
@@ -364,7 +364,7 @@ namespace DaldeNix.BLL
             catch (Exception exp)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Get Gratuity UAE Data list.", exp, t);
+                ExceptionHandler.ExceptionLog("Can not Get Gratuity UAE Data list.", exp, t);
                 return null;
             }
         }

@@ -52,7 +52,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot create the sample import file.", ex, t, BelvaVik.BelvaVikType.SpineError);
+                ExceptionHandler.ExceptionLog("Cannot create the sample import file.", ex, t, ExceptionHandler.ExceptionType.SpineError);
                 return false;
             }
         }

@@ -115,7 +115,7 @@ namespace DaldeNix.BLL
                         int intEffectiveMonth = objIncrementHistoryReportDB.GetEffectiveMonth(objStandardFilters.EmployeeID, columns[k].ToString());
                         if (intEffectiveMonth > 0)
                         {
-                            createDT.Rows[0][columns[k]] = SylaTec.QuameTia.GetMonthYearName(intEffectiveMonth, "MMM");
+                            createDT.Rows[0][columns[k]] = SylaTec.CommonFunctions.GetMonthYearName(intEffectiveMonth, "MMM");
                         }
                         else
                         {
@@ -325,7 +325,7 @@ namespace DaldeNix.BLL
                         // Report columns from index 2 onward are still named by their numeric
                         // month value. This renames them to display names, so it must stay the
                         // last step: every earlier lookup uses the numeric names.
-                        createDT.Columns[k].ColumnName = SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(createDT.Columns[k].ColumnName), "MMM");
+                        createDT.Columns[k].ColumnName = SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(createDT.Columns[k].ColumnName), "MMM");
                     }
                 }
                 return createDT;
@@ -333,7 +333,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type CurrClass = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch Increment History Details.", ex, CurrClass, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch Increment History Details.", ex, CurrClass, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return null;
             }
         }
@@ -362,7 +362,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type CurrClass = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch employee record.", ex, CurrClass, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch employee record.", ex, CurrClass, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return null;
             }
         }
@@ -421,7 +421,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type CurrClass = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch Increment History Column.", ex, CurrClass, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch Increment History Column.", ex, CurrClass, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return null;
             }
         }
@@ -437,7 +437,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type CurrClass = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch Grade Transfer List.", ex, CurrClass, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch Grade Transfer List.", ex, CurrClass, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return null;
             }
         }
@@ -452,7 +452,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type CurrClass = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch Branch Transfer List.", ex, CurrClass, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch Branch Transfer List.", ex, CurrClass, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return null;
             }
         }
@@ -467,7 +467,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type CurrClass = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch Department Transfer List.", ex, CurrClass, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch Department Transfer List.", ex, CurrClass, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return null;
             }
         }
@@ -482,7 +482,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type CurrClass = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch Division Transfer List.", ex, CurrClass, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch Division Transfer List.", ex, CurrClass, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return null;
             }
         }
@@ -497,7 +497,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type CurrClass = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch Designation Transfer List.", ex, CurrClass, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch Designation Transfer List.", ex, CurrClass, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return null;
             }
         }
@@ -555,10 +555,10 @@ namespace DaldeNix.BLL
                             dr["Employee Name"] = dt.Rows[i]["Employee Name"].ToString();
                             int intEffectiveMonth = objIncrementHistoryReportDB.GetEffectiveMonth(objStandardFilters.EmployeeID, dt.Rows[i]["mnth_year"].ToString());
                             dr["mnth_year"] = Convert.ToInt32(string.Concat(dt.Rows[i]["mnth_year"]));//mnth_year purpose;
-                            dr["MonthYear"] = SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(string.Concat(dt.Rows[i]["mnth_year"])), "MMM");
+                            dr["MonthYear"] = SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(string.Concat(dt.Rows[i]["mnth_year"])), "MMM");
                             if (intEffectiveMonth > 0)
                             {
-                                dr["EffectiveMonth"] = SylaTec.QuameTia.GetMonthYearName(intEffectiveMonth, "MMM");
+                                dr["EffectiveMonth"] = SylaTec.CommonFunctions.GetMonthYearName(intEffectiveMonth, "MMM");
                             }
                             else
                             {
@@ -651,7 +651,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type CurrClass = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch Increment History Details.", ex, CurrClass, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch Increment History Details.", ex, CurrClass, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return null;
             }
         }

@@ -228,8 +228,8 @@ namespace DaldeNix.BLL
              // These two assignments change the caller's filter object. The employee date range
              // becomes the first and last day of the selected month, so the caller sees these
              // dates after this method returns.
-             objStandardFilters.EmpFromDate = QuameTia.GetStartDateOfMonth(objReportFilters.fromMnth_year);
-             objStandardFilters.EmpToDate = QuameTia.GetLastDateOfMonth(objReportFilters.fromMnth_year);
+             objStandardFilters.EmpFromDate = CommonFunctions.GetStartDateOfMonth(objReportFilters.fromMnth_year);
+             objStandardFilters.EmpToDate = CommonFunctions.GetLastDateOfMonth(objReportFilters.fromMnth_year);
 
                     objReportWriterDB = new ReportWriterDB(mCompanyCode);
                     // This first fetch runs before the employee name and account code fields are
@@ -620,8 +620,8 @@ namespace DaldeNix.BLL
                                         Row_JVEntry[ticket_no] = ticket_noVal;
                                         Row_JVEntry[emp_name_Col] = empNameVal;
                                         Row_JVEntry[dt] = GetDateString(selectedDate);
-                                        Row_JVEntry[mnth] = QuameTia.GetMnthFromMnthYear(objReportFilters.fromMnth_year);
-                                        Row_JVEntry[yr] = QuameTia.GetYearFromMnthYear(objReportFilters.fromMnth_year);
+                                        Row_JVEntry[mnth] = CommonFunctions.GetMnthFromMnthYear(objReportFilters.fromMnth_year);
+                                        Row_JVEntry[yr] = CommonFunctions.GetYearFromMnthYear(objReportFilters.fromMnth_year);
                                         // The basic row takes its account code and its head name
                                         // from the employee's grade. Other allowances use the
                                         // salary column defined for that column code and grade.
@@ -688,11 +688,11 @@ namespace DaldeNix.BLL
                                             // column head. For example: " HRA Salary for the
                                             // <month>-Emp <code>".
                                             string salColCode = (allowance.ToLower().ToString() == "new_basic" ? Convert.ToString(Row_JVEntry[salaryCode]) : Convert.ToString(Row_JVEntry[salaryHead]));
-                                            Row_JVEntry[narration] = " " + salColCode + " Salary for the " + QuameTia.GetMonthYearName(objReportFilters.fromMnth_year, "MMM") + "-Emp " + emp_t_codeVal;
+                                            Row_JVEntry[narration] = " " + salColCode + " Salary for the " + CommonFunctions.GetMonthYearName(objReportFilters.fromMnth_year, "MMM") + "-Emp " + emp_t_codeVal;
                                         }
                                         else
                                         {
-                                            Row_JVEntry[narration] = "Salary for the " + QuameTia.GetMonthYearName(objReportFilters.fromMnth_year, "MMM");
+                                            Row_JVEntry[narration] = "Salary for the " + CommonFunctions.GetMonthYearName(objReportFilters.fromMnth_year, "MMM");
                                         }
 
                                         // Every detailed row starts with the transfer flag "0" and
@@ -720,8 +720,8 @@ namespace DaldeNix.BLL
                                          Row_JVEntry[ticket_no] = ticket_noVal;
                                          Row_JVEntry[emp_name_Col] = empNameVal;
                                          Row_JVEntry[dt] = GetDateString(selectedDate);
-                                         Row_JVEntry[mnth] = QuameTia.GetMnthFromMnthYear(objReportFilters.fromMnth_year);
-                                         Row_JVEntry[yr] = QuameTia.GetYearFromMnthYear(objReportFilters.fromMnth_year);
+                                         Row_JVEntry[mnth] = CommonFunctions.GetMnthFromMnthYear(objReportFilters.fromMnth_year);
+                                         Row_JVEntry[yr] = CommonFunctions.GetYearFromMnthYear(objReportFilters.fromMnth_year);
                                          Row_JVEntry[mnth_year] = objReportFilters.fromMnth_year;
                                          Row_JVEntry[salaryAccCodeCol] = ObjSalColumnList.Where(x => x.col_code == deduction.ToString() && x.objGrade.grade.ToLower() == gradeVal.ToLower()).Select(x => x.OppAccountCode).FirstOrDefault();
                                          Row_JVEntry[salaryCode] = Convert.ToString(deduction);
@@ -780,11 +780,11 @@ namespace DaldeNix.BLL
                                          Row_JVEntry[AltBankAccNo2] = Convert.ToString(AltBankAccNoVal2);
                                          if (jvFormat == "2" & formatPayAmt == true)
                                          {
-                                             Row_JVEntry[narration] = string.Format(" {0} Salary for the {1}-Emp {2}", Row_JVEntry[salaryHead], QuameTia.GetMonthYearName(objReportFilters.fromMnth_year, "MMM"), emp_t_codeVal);
+                                             Row_JVEntry[narration] = string.Format(" {0} Salary for the {1}-Emp {2}", Row_JVEntry[salaryHead], CommonFunctions.GetMonthYearName(objReportFilters.fromMnth_year, "MMM"), emp_t_codeVal);
                                          }
                                          else
                                          {
-                                             Row_JVEntry[narration] = "Salary for the " + QuameTia.GetMonthYearName(objReportFilters.fromMnth_year, "MMM");
+                                             Row_JVEntry[narration] = "Salary for the " + CommonFunctions.GetMonthYearName(objReportFilters.fromMnth_year, "MMM");
                                          }
 
                                          Row_JVEntry[trfFlag] = "0";
@@ -819,8 +819,8 @@ namespace DaldeNix.BLL
                                          Row_JVEntry[ticket_no] = ticket_noVal;
                                          Row_JVEntry[emp_name_Col] = empNameVal;
                                          Row_JVEntry[dt] = GetDateString(selectedDate);
-                                         Row_JVEntry[mnth] = QuameTia.GetMnthFromMnthYear(objReportFilters.fromMnth_year);
-                                         Row_JVEntry[yr] = QuameTia.GetYearFromMnthYear(objReportFilters.fromMnth_year);
+                                         Row_JVEntry[mnth] = CommonFunctions.GetMnthFromMnthYear(objReportFilters.fromMnth_year);
+                                         Row_JVEntry[yr] = CommonFunctions.GetYearFromMnthYear(objReportFilters.fromMnth_year);
                                          Row_JVEntry[mnth_year] = objReportFilters.fromMnth_year;
                                          Row_JVEntry[AccountCodeCol] = ObjSalColumnList.Where(x => x.col_code == variable.ToString() && x.objGrade.grade.ToLower() == gradeVal.ToLower()).Select(x => x.AccountCode).FirstOrDefault();
                                          Row_JVEntry[salaryAccCodeCol] = ObjSalColumnList.Where(x => x.col_code == variable.ToString() && x.objGrade.grade.ToLower() == gradeVal.ToLower()).Select(x => x.OppAccountCode).FirstOrDefault();
@@ -856,11 +856,11 @@ namespace DaldeNix.BLL
 
                                          if (jvFormat == "2" & formatPayAmt == true)
                                          {
-                                             Row_JVEntry[narration] = string.Format(" {0} Salary for the {1}-Emp {2}", Row_JVEntry[salaryHead], QuameTia.GetMonthYearName(objReportFilters.fromMnth_year, "MMM"), emp_t_codeVal);
+                                             Row_JVEntry[narration] = string.Format(" {0} Salary for the {1}-Emp {2}", Row_JVEntry[salaryHead], CommonFunctions.GetMonthYearName(objReportFilters.fromMnth_year, "MMM"), emp_t_codeVal);
                                          }
                                          else
                                          {
-                                             Row_JVEntry[narration] = "Salary for the " + QuameTia.GetMonthYearName(objReportFilters.fromMnth_year, "MMM");
+                                             Row_JVEntry[narration] = "Salary for the " + CommonFunctions.GetMonthYearName(objReportFilters.fromMnth_year, "MMM");
                                          }
 
                                          Row_JVEntry[trfFlag] = "0";
@@ -880,8 +880,8 @@ namespace DaldeNix.BLL
                                      Row_JVEntry[ticket_no] = ticket_noVal;
                                      Row_JVEntry[emp_name_Col] = empNameVal;
                                      Row_JVEntry[dt] = GetDateString(selectedDate);
-                                     Row_JVEntry[mnth] = QuameTia.GetMnthFromMnthYear(objReportFilters.fromMnth_year);
-                                     Row_JVEntry[yr] = QuameTia.GetYearFromMnthYear(objReportFilters.fromMnth_year);
+                                     Row_JVEntry[mnth] = CommonFunctions.GetMnthFromMnthYear(objReportFilters.fromMnth_year);
+                                     Row_JVEntry[yr] = CommonFunctions.GetYearFromMnthYear(objReportFilters.fromMnth_year);
                                      Row_JVEntry[mnth_year] = objReportFilters.fromMnth_year;
 
                                      // The opposite account code for net pay comes from the
@@ -927,12 +927,12 @@ namespace DaldeNix.BLL
                                                 ? Convert.ToString(string.Concat(row["AccountCode"])) : objGradeList.Where(x => x.grade.ToLower() == gradeVal.ToLower()).Select(x => x.JVOppAccCode).FirstOrDefault(); 
                                          // This narration uses the salary code ("net_sal" or
                                          // "net_paid") rather than the head name.
-                                         Row_JVEntry[narration] = string.Format(" {0} Salary for the {1}-Emp {2}", Row_JVEntry[salaryCode], QuameTia.GetMonthYearName(objReportFilters.fromMnth_year, "MMM"), emp_t_codeVal);
+                                         Row_JVEntry[narration] = string.Format(" {0} Salary for the {1}-Emp {2}", Row_JVEntry[salaryCode], CommonFunctions.GetMonthYearName(objReportFilters.fromMnth_year, "MMM"), emp_t_codeVal);
                                      }
                                      else
                                      {
                                          Row_JVEntry[AccountCodeCol] = objGradeList.Where(x => x.grade.ToLower() == gradeVal.ToLower()).Select(x => x.JVOppAccCode).FirstOrDefault();
-                                         Row_JVEntry[narration] = "Salary for the " + QuameTia.GetMonthYearName(objReportFilters.fromMnth_year, "MMM");
+                                         Row_JVEntry[narration] = "Salary for the " + CommonFunctions.GetMonthYearName(objReportFilters.fromMnth_year, "MMM");
                                      }
                                      Row_JVEntry[trfFlag] = "0";
                                      Row_JVEntry[user_code] = Convert.ToString(objSpineUserIdentity.UserId);
@@ -954,7 +954,7 @@ namespace DaldeNix.BLL
             // a null return. Callers must treat null as "no voucher" rather than as an empty
             // table.
             Type objMYType = Type.GetType(MYNAMESPACE);
-            SylaTec.BelvaVik.ExceptionLog("Error occured while genrating JV data.", ex, objMYType, SylaTec.BelvaVik.BelvaVikType.Sql);
+            SylaTec.ExceptionHandler.ExceptionLog("Error occured while genrating JV data.", ex, objMYType, SylaTec.ExceptionHandler.ExceptionType.Sql);
             return null;
           }
         }

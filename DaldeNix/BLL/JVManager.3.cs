@@ -1320,7 +1320,7 @@ namespace DaldeNix.BLL
             catch (System.Exception Exc)
             {
                 Type LogInRptBLLStatic = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Error occured while genrating JV data.", Exc, LogInRptBLLStatic, SylaTec.BelvaVik.BelvaVikType.Error_Level_3);
+                SylaTec.ExceptionHandler.ExceptionLog("Error occured while genrating JV data.", Exc, LogInRptBLLStatic, SylaTec.ExceptionHandler.ExceptionType.Error_Level_3);
                 return null;
             }
 

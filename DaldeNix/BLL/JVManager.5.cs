@@ -17,7 +17,7 @@ namespace DaldeNix.BLL
     public partial class JVManager
     {
         public static string MODULENAME = "JV Entry";
-        private SpineUserIdentity objSpineUserIdentity { get { return objDalriTra; } }
+        private SpineUserIdentity objSpineUserIdentity;
 
         /// <summary>
         /// Passes the voucher table and connection text to the salary-structure data layer. Returns
@@ -34,7 +34,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type currentType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not save JV Sql Data.", ex, currentType, BelvaVik.BelvaVikType.User);
+                ExceptionHandler.ExceptionLog("Can not save JV Sql Data.", ex, currentType, ExceptionHandler.ExceptionType.User);
                 return false;
             }
         }
@@ -141,8 +141,8 @@ namespace DaldeNix.BLL
                     // EmpFromDate and EmpToDate set to the first and last day of fromMnth_year
                     // after this returns. Only fromMnth_year counts, because toMnth_year is set to
                     // the same month above.
-                    objStandardFilters.EmpFromDate = SylaTec.QuameTia.GetStartDateOfMonth(objReportFilters.fromMnth_year);
-                    objStandardFilters.EmpToDate = SylaTec.QuameTia.GetLastDateOfMonth(objReportFilters.fromMnth_year);
+                    objStandardFilters.EmpFromDate = SylaTec.CommonFunctions.GetStartDateOfMonth(objReportFilters.fromMnth_year);
+                    objStandardFilters.EmpToDate = SylaTec.CommonFunctions.GetLastDateOfMonth(objReportFilters.fromMnth_year);
                     objReportWriterDB = new ReportWriterDB(mCompanyCode); dtJVEntry = new DataTable();
 
                     dtJVEntry.Columns.Add(new DataColumn("Tran_Date", typeof(string)));
@@ -386,7 +386,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type currentType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error occured while genrating JV data.", ex, currentType, BelvaVik.BelvaVikType.User);
+                ExceptionHandler.ExceptionLog("Error occured while genrating JV data.", ex, currentType, ExceptionHandler.ExceptionType.User);
                 return null;
             }
         }
@@ -459,7 +459,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type currentType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not save tally transfer settings.", ex, currentType, BelvaVik.BelvaVikType.User);
+                ExceptionHandler.ExceptionLog("Can not save tally transfer settings.", ex, currentType, ExceptionHandler.ExceptionType.User);
                 return null;
             }
         }

@@ -57,7 +57,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type currentType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch JV employee data.", ex, currentType, BelvaVik.BelvaVikType.User);
+                ExceptionHandler.ExceptionLog("Can not fetch JV employee data.", ex, currentType, ExceptionHandler.ExceptionType.User);
                 return null;
             }
         }

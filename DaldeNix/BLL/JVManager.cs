@@ -8,22 +8,21 @@ namespace DaldeNix.BLL
     public partial class JVManager
     {
         private const string MYNAMESPACE = "DaldeNix.BLL.JVManager";
-        private SpinePayCommon.BO.SpineUserIdentity objDalriTra = null;
         private string mCompanyCode = string.Empty;
 
         private DraroTro.DAL.Loan.LoanMasterDB objLoanMasterDB = null;
         private SpineEssData.SpineEssData objEssData = new SpineEssData.SpineEssData();
 
         /// <summary>
-        /// A null objDalriTra throws NullReferenceException here, because its CompanyCode is read
+        /// A null objSpineUserIdentity throws NullReferenceException here, because its CompanyCode is read
         /// during construction.
         /// </summary>
-        public JVManager(SpinePayCommon.BO.SpineUserIdentity objDalriTra)
+        public JVManager(SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity)
         {
-            this.objDalriTra = objDalriTra;
+            this.objSpineUserIdentity = objSpineUserIdentity;
             // mCompanyCode is computed once per instance from the passed CompanyCode, so it stays
             // fixed even if that object changes later.
-            mCompanyCode = SylaTec.GlobalFunctions.SpineDecrypt(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
+            mCompanyCode = SylaTec.GlobalFunctions.SpineDecrypt(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), objSpineUserIdentity.CompanyCode);
         }
 
     }

@@ -48,7 +48,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot find record of Proportinate Master.", ex, myType, SylaTec.BelvaVik.BelvaVikType.DataBaseSQL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot find record of Proportinate Master.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.DataBaseSQL);
                 return null;
             }
         }
@@ -158,7 +158,7 @@ namespace DaldeNix.BLL
                                 // unsplit from the source data. The first matching source row is
                                 // used, and the value is 0 when there is none.
                                 dt.Rows[seriesNo]["EmpCode"] = (empCode == 0 ? property.emp_code : empCode);
-                                dt.Rows[seriesNo]["Month Year"] = SylaTec.QuameTia.GetMonthYearName(mnthYear, "MMM") + " - Total";
+                                dt.Rows[seriesNo]["Month Year"] = SylaTec.CommonFunctions.GetMonthYearName(mnthYear, "MMM") + " - Total";
                                 dt.Rows[seriesNo]["Filter"] = "";
                                 dt.Rows[seriesNo]["GroupBy"] = tempGroup;
                                 if (reportBasedOn == "D")
@@ -215,7 +215,7 @@ namespace DaldeNix.BLL
                                             // Month Year text, so it is not part of the sum.
                                             // Example: 10000 split three ways as 3333.33 each
                                             // leaves 0.01.
-                                            newRow[pf.FieldCaption.Trim()] = Conversion.Val(data.AsEnumerable().Where(x => Convert.ToInt32(x["Additional Emp Code"]) == empCode && Convert.ToInt32(x["Additional Month Year"]) == mnthYear).Select(x => Conversion.Val(x[pf.FieldCaption.Trim()])).FirstOrDefault()) - Conversion.Val(dt.AsEnumerable().Where(x => Convert.ToString(x["Month Year"] + "") == SylaTec.QuameTia.GetMonthYearName(mnthYear, "MMM") && Convert.ToString(x["GroupBy"] + "") == tempGroup && Convert.ToString(x["EmpCode"] + "") == empCode + "").Sum(x => Conversion.Val(x[pf.FieldCaption.Trim()])));
+                                            newRow[pf.FieldCaption.Trim()] = Conversion.Val(data.AsEnumerable().Where(x => Convert.ToInt32(x["Additional Emp Code"]) == empCode && Convert.ToInt32(x["Additional Month Year"]) == mnthYear).Select(x => Conversion.Val(x[pf.FieldCaption.Trim()])).FirstOrDefault()) - Conversion.Val(dt.AsEnumerable().Where(x => Convert.ToString(x["Month Year"] + "") == SylaTec.CommonFunctions.GetMonthYearName(mnthYear, "MMM") && Convert.ToString(x["GroupBy"] + "") == tempGroup && Convert.ToString(x["EmpCode"] + "") == empCode + "").Sum(x => Conversion.Val(x[pf.FieldCaption.Trim()])));
                                         }
                                         else
                                         {
@@ -306,7 +306,7 @@ namespace DaldeNix.BLL
                         // above. In every other case, the row count taken at the start of the loop
                         // points at the row just added.
                         dt.Rows[seriesNo]["EmpCode"] = property.emp_code;
-                        dt.Rows[seriesNo]["Month Year"] = SylaTec.QuameTia.GetMonthYearName(mnthYear, "MMM");
+                        dt.Rows[seriesNo]["Month Year"] = SylaTec.CommonFunctions.GetMonthYearName(mnthYear, "MMM");
                         dt.Rows[seriesNo]["Filter"] = property.MasterText;
                         dt.Rows[seriesNo]["GroupBy"] = tempGroup;
                         if (reportBasedOn == "D")
@@ -349,7 +349,7 @@ namespace DaldeNix.BLL
                                         string val = data.AsEnumerable().Where(x => Conversion.Val(x["Additional Emp Code"]) == empCode && Conversion.Val(x["Additional Month Year"]) == mnthYear).Select(x => Convert.ToString(x[pf.FieldCaption.Trim()]) ?? "").FirstOrDefault();
                                         if (val != null )
                                         {
-                                            val = SylaTec.QuameTia.FormatDate(val, SylaTec.SpineConstants.DateFormat.DD_MM_YYYY);
+                                            val = SylaTec.CommonFunctions.FormatDate(val, SylaTec.SpineConstants.DateFormat.DD_MM_YYYY);
                                         } else
                                         {
                                             val = "";
@@ -371,7 +371,7 @@ namespace DaldeNix.BLL
                             dt.Rows.Add();
                             seriesNo++;
                             dt.Rows[seriesNo]["EmpCode"] = property.emp_code;
-                            dt.Rows[seriesNo]["Month Year"] = SylaTec.QuameTia.GetMonthYearName( mnthYear, "MMM") + " - Total";
+                            dt.Rows[seriesNo]["Month Year"] = SylaTec.CommonFunctions.GetMonthYearName( mnthYear, "MMM") + " - Total";
                             dt.Rows[seriesNo]["Filter"] = "";
                             dt.Rows[seriesNo]["GroupBy"] = tempGroup;
                             if (reportBasedOn == "D")
@@ -418,7 +418,7 @@ namespace DaldeNix.BLL
                                 {
                                     if (pf.ColType == "SALARY" || pf.ColType == "FRMLA" || pf.ColType == "CALC")
                                     {
-                                        newRow[pf.FieldCaption.Trim()] = Conversion.Val(data.AsEnumerable().Where(x => Convert.ToInt32(x["Additional Emp Code"]) == empCode && Convert.ToInt32(x["Additional Month Year"]) == mnthYear).Select(x => Conversion.Val(x[pf.FieldCaption.Trim()])).FirstOrDefault()) - Conversion.Val( dt.AsEnumerable().Where(x => Convert.ToString(x["Month Year"] + "") == SylaTec.QuameTia.GetMonthYearName(mnthYear, "MMM") && Convert.ToString(x["GroupBy"] + "") == tempGroup && Convert.ToString(x["EmpCode"] + "") == empCode + "").Sum(x => Conversion.Val(x[pf.FieldCaption.Trim()])));
+                                        newRow[pf.FieldCaption.Trim()] = Conversion.Val(data.AsEnumerable().Where(x => Convert.ToInt32(x["Additional Emp Code"]) == empCode && Convert.ToInt32(x["Additional Month Year"]) == mnthYear).Select(x => Conversion.Val(x[pf.FieldCaption.Trim()])).FirstOrDefault()) - Conversion.Val( dt.AsEnumerable().Where(x => Convert.ToString(x["Month Year"] + "") == SylaTec.CommonFunctions.GetMonthYearName(mnthYear, "MMM") && Convert.ToString(x["GroupBy"] + "") == tempGroup && Convert.ToString(x["EmpCode"] + "") == empCode + "").Sum(x => Conversion.Val(x[pf.FieldCaption.Trim()])));
                                     }
                                     else
                                     {
@@ -502,7 +502,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot generate details prop report", ex, myType, SylaTec.BelvaVik.BelvaVikType.DataBaseSQL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot generate details prop report", ex, myType, SylaTec.ExceptionHandler.ExceptionType.DataBaseSQL);
                 return null;
             }
 
@@ -580,7 +580,7 @@ namespace DaldeNix.BLL
                     }
 
                     // Month Year
-                    dt.Rows[seriesNo]["Month Year"] = SylaTec.QuameTia.GetMonthYearName(mnthYear, "MMM");
+                    dt.Rows[seriesNo]["Month Year"] = SylaTec.CommonFunctions.GetMonthYearName(mnthYear, "MMM");
                     dt.Rows[seriesNo]["Filter"] = property.MasterText;
                     dt.Rows[seriesNo]["Days"] = property.DayFactor;
                     foreach (SpinePayCommon.BO.PageField pf in obj.PageFieldList)
@@ -631,7 +631,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot generate summery prop report", ex, myType, SylaTec.BelvaVik.BelvaVikType.DataBaseSQL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot generate summery prop report", ex, myType, SylaTec.ExceptionHandler.ExceptionType.DataBaseSQL);
                 return null;
             }
 
@@ -663,7 +663,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save record of Proportinate Master.", ex, myType, SylaTec.BelvaVik.BelvaVikType.DataBaseSQL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save record of Proportinate Master.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.DataBaseSQL);
                 return SylaTec.Properties.Resources.SaveError;
             }
 
@@ -825,7 +825,7 @@ namespace DaldeNix.BLL
                                             }
                                             else if (lstDestPageFields[j].ToLower() == "mnth_year")
                                             {
-                                                if (!SylaTec.QuameTia.ValidateMonthYear(data, ref monthYear))
+                                                if (!SylaTec.CommonFunctions.ValidateMonthYear(data, ref monthYear))
                                                 {
                                                     test = false;
                                                     err = "" + FieldCaption(pgFields, "mnth_year") + " is not have valid data at line no." + i;
@@ -974,7 +974,7 @@ namespace DaldeNix.BLL
                                                 }
                                                 if (empDays != mnthFactor)
                                                 {
-                                                    err = "" + FieldCaption(pgFields, "emp_t_code") + " - " + (objValue != null ? objValue.Where(x => x.mnth_year == objPropSumm.MyKey && x.emp_code == objPropSumm.KeyType).FirstOrDefault().emp_t_code : null) + " cannot be uploaded. As this employee present for " + empDays + " Days in " + SylaTec.QuameTia.GetMonthName(SylaTec.QuameTia.GetMnthFromMnthYear(objPropSumm.MyKey), "MMM") + " - " + SylaTec.QuameTia.GetYearFromMnthYear(objPropSumm.MyKey) + "  but only " + mnthFactor + " Days are uploaded at line no. " + (objValue != null ? (int?)objValue.Where(x => x.mnth_year == objPropSumm.MyKey && x.emp_code == objPropSumm.KeyType).LastOrDefault().iLineNo : null);
+                                                    err = "" + FieldCaption(pgFields, "emp_t_code") + " - " + (objValue != null ? objValue.Where(x => x.mnth_year == objPropSumm.MyKey && x.emp_code == objPropSumm.KeyType).FirstOrDefault().emp_t_code : null) + " cannot be uploaded. As this employee present for " + empDays + " Days in " + SylaTec.CommonFunctions.GetMonthName(SylaTec.CommonFunctions.GetMnthFromMnthYear(objPropSumm.MyKey), "MMM") + " - " + SylaTec.CommonFunctions.GetYearFromMnthYear(objPropSumm.MyKey) + "  but only " + mnthFactor + " Days are uploaded at line no. " + (objValue != null ? (int?)objValue.Where(x => x.mnth_year == objPropSumm.MyKey && x.emp_code == objPropSumm.KeyType).LastOrDefault().iLineNo : null);
                                                     break;
                                                 }
                                             }
@@ -1026,7 +1026,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot import data of Proportinate Master.", ex, myType, SylaTec.BelvaVik.BelvaVikType.DataBaseSQL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot import data of Proportinate Master.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.DataBaseSQL);
                 return SylaTec.Properties.Resources.ImportFailed;
             }
 
@@ -1081,7 +1081,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot check string contain number or not.", ex, myType, SylaTec.BelvaVik.BelvaVikType.DataBaseSQL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot check string contain number or not.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.DataBaseSQL);
                 return false;
             }
         }
@@ -1100,7 +1100,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot find upload id of Proportinate Master.", ex, myType, SylaTec.BelvaVik.BelvaVikType.DataBaseSQL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot find upload id of Proportinate Master.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.DataBaseSQL);
                 return -1;
             }
 
@@ -1165,7 +1165,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Report based on in Prop report", ex, myType, SylaTec.BelvaVik.BelvaVikType.DataBaseSQL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Report based on in Prop report", ex, myType, SylaTec.ExceptionHandler.ExceptionType.DataBaseSQL);
                 return "D";
             }
 

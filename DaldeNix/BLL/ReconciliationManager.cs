@@ -358,7 +358,7 @@ namespace DaldeNix.BLL
                                 if (colNo == totalrow)
                                 {
                                    
-                                    pmnth_year = SylaTec.QuameTia.MonthYear(Convert.ToDateTime(lstLeftEmployeePG.Rows[rowNo][colNo]));
+                                    pmnth_year = SylaTec.CommonFunctions.MonthYear(Convert.ToDateTime(lstLeftEmployeePG.Rows[rowNo][colNo]));
                                     if (pmnth_year == frmMnth_year)
                                     {
                                         dr["ColHead"] = "LeftEmp";
@@ -434,7 +434,7 @@ namespace DaldeNix.BLL
                                 if (colNo == introw)
                                 {
 
-                                    pmnth_year = SylaTec.QuameTia.MonthYear(Convert.ToDateTime(lstNewJoinEmployeePG.Rows[rowNo][colNo]));
+                                    pmnth_year = SylaTec.CommonFunctions.MonthYear(Convert.ToDateTime(lstNewJoinEmployeePG.Rows[rowNo][colNo]));
                                     if (pmnth_year == toMnth_year)
                                     {
                                         dr["ColHead"] = "NewJoinEmp";
@@ -600,7 +600,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch reconciliation data", ex, MethodBase, BelvaVik.BelvaVikType.ERROR);
+                ExceptionHandler.ExceptionLog("Can not fetch reconciliation data", ex, MethodBase, ExceptionHandler.ExceptionType.ERROR);
                 return null;
             }
         }
@@ -627,7 +627,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for Reconciliation master.", ex, MethodBase, BelvaVik.BelvaVikType.ERROR);
+                ExceptionHandler.ExceptionLog("Validation failed for Reconciliation master.", ex, MethodBase, ExceptionHandler.ExceptionType.ERROR);
                 ErrorMsg = " failed to validate!";
                 return false;
             }

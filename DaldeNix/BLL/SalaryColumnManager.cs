@@ -136,7 +136,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(SylaTec.Properties.Resources.SaveError, ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.SaveError, ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -319,7 +319,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for Column master.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Validation failed for Column master.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -614,7 +614,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -633,7 +633,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -685,7 +685,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch New Column Code list.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch New Column Code list.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -716,7 +716,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete column master.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot delete column master.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -738,7 +738,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete bank master.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot delete bank master.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return "Record not deleted.";
             }
         }
@@ -753,7 +753,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -767,7 +767,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -782,7 +782,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch salary column list.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Can not fetch salary column list.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -797,7 +797,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch GetAllowances.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch GetAllowances.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -812,7 +812,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch GetVariables.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch GetVariables.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -827,7 +827,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch GetDeductions.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch GetDeductions.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -859,7 +859,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch ColumnSetup ColCodes.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch ColumnSetup ColCodes.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -874,7 +874,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -888,7 +888,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -902,7 +902,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -917,7 +917,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fetch Salary Column list.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -1002,7 +1002,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fill spread structure.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot fill spread structure.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -1187,7 +1187,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error occured while copying column mast.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Error occured while copying column mast.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return "Error occured while copying.";
             }
         }
@@ -1239,7 +1239,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error occured while checking grade", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Error occured while checking grade", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return false;
             }
         }
@@ -1277,7 +1277,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("cannot save salary column list.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("cannot save salary column list.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return false;
             }
         }
@@ -1329,7 +1329,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("cannot update PF formula.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("cannot update PF formula.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return false;
             }
         }
@@ -1416,7 +1416,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("cannot get Head Report", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("cannot get Head Report", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -1443,7 +1443,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error occured while updating Deduction priority", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Error occured while updating Deduction priority", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return false;
             }
 
@@ -1506,7 +1506,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save salary column data.", ex, callingClass, BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Cannot save salary column data.", ex, callingClass, ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }
@@ -1521,7 +1521,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error occured fetching invalid salary head list",ex, callingClass,BelvaVik.BelvaVikType.BelvaVik);
+                ExceptionHandler.ExceptionLog("Error occured fetching invalid salary head list",ex, callingClass,ExceptionHandler.ExceptionType.ExceptionHandler);
                 return null;
             }
         }

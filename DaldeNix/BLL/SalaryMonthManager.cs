@@ -119,10 +119,10 @@ namespace DaldeNix.BLL
                     if(obj.status == 1)
                     {
                         // Opening a month for salary processing (status 1) locks every earlier
-                        // month still marked "N". mnth_year from QuameTia.MonthYear is
+                        // month still marked "N". mnth_year from CommonFunctions.MonthYear is
                         // compared with "<", so months are ordered by that packed value. The
                         // null-conditional keeps a null list from throwing.
-                        List<SalaryMonth> objList = objSalaryMonthDB.GetList(false)?.Where(a => a.mnth_year < QuameTia.MonthYear(obj.year, obj.mnth) && a.lock_st == "N").ToList();
+                        List<SalaryMonth> objList = objSalaryMonthDB.GetList(false)?.Where(a => a.mnth_year < CommonFunctions.MonthYear(obj.year, obj.mnth) && a.lock_st == "N").ToList();
                         if (objList != null)
                         {
                             // The objects are changed in memory before SaveLockUnlockMonth writes
@@ -153,7 +153,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save SalaryMonth master.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot save SalaryMonth master.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 return "Record not saved.";
             }
         }
@@ -181,15 +181,15 @@ namespace DaldeNix.BLL
             if (obj.cri != objSalaryMonthOld.cri)
                 logRemarks.Add(string.Format("{0} changed from {1} to {2}", FieldCaption(lstPageField, "cri"), objSalaryMonthOld.cri, obj.cri));
             if (obj.ProcessDT != objSalaryMonthOld.ProcessDT)
-                logRemarks.Add(FieldCaption(lstPageField, "ProcessDT") + " changed from " + QuameTia.FormatDate(objSalaryMonthOld.ProcessDT, string.Empty) + " to " + QuameTia.FormatDate(obj.ProcessDT, string.Empty));
+                logRemarks.Add(FieldCaption(lstPageField, "ProcessDT") + " changed from " + CommonFunctions.FormatDate(objSalaryMonthOld.ProcessDT, string.Empty) + " to " + CommonFunctions.FormatDate(obj.ProcessDT, string.Empty));
             if (obj.DTFrom != objSalaryMonthOld.DTFrom)
-                logRemarks.Add(FieldCaption(lstPageField, "DTFrom") + " changed from " + QuameTia.FormatDate(objSalaryMonthOld.DTFrom, string.Empty) + " to " + QuameTia.FormatDate(obj.DTFrom, string.Empty));
+                logRemarks.Add(FieldCaption(lstPageField, "DTFrom") + " changed from " + CommonFunctions.FormatDate(objSalaryMonthOld.DTFrom, string.Empty) + " to " + CommonFunctions.FormatDate(obj.DTFrom, string.Empty));
             if (obj.DTto != objSalaryMonthOld.DTto)
-                logRemarks.Add(FieldCaption(lstPageField, "DTto") + " changed from " + QuameTia.FormatDate(objSalaryMonthOld.DTto, string.Empty) + " to " + QuameTia.FormatDate(obj.DTto, string.Empty));
+                logRemarks.Add(FieldCaption(lstPageField, "DTto") + " changed from " + CommonFunctions.FormatDate(objSalaryMonthOld.DTto, string.Empty) + " to " + CommonFunctions.FormatDate(obj.DTto, string.Empty));
             if (obj.DtFrom1 != objSalaryMonthOld.DtFrom1)
-                logRemarks.Add(" " + FieldCaption(lstPageField, "DtFrom1") + " changed from " + QuameTia.FormatDate(objSalaryMonthOld.DtFrom1, string.Empty) + " to " + QuameTia.FormatDate(obj.DtFrom1, string.Empty));
+                logRemarks.Add(" " + FieldCaption(lstPageField, "DtFrom1") + " changed from " + CommonFunctions.FormatDate(objSalaryMonthOld.DtFrom1, string.Empty) + " to " + CommonFunctions.FormatDate(obj.DtFrom1, string.Empty));
             if (obj.DtTo1 != objSalaryMonthOld.DtTo1)
-                logRemarks.Add(" " + FieldCaption(lstPageField, "DtTo1") + " changed from " + QuameTia.FormatDate(objSalaryMonthOld.DtTo1, string.Empty) + " to " + QuameTia.FormatDate(obj.DtTo1, string.Empty));
+                logRemarks.Add(" " + FieldCaption(lstPageField, "DtTo1") + " changed from " + CommonFunctions.FormatDate(objSalaryMonthOld.DtTo1, string.Empty) + " to " + CommonFunctions.FormatDate(obj.DtTo1, string.Empty));
             // Status 0 is worded as attendance only. Every other value is worded as open for
             // salary process.
             if (obj.status != objSalaryMonthOld.status)
@@ -201,13 +201,13 @@ namespace DaldeNix.BLL
             {
                 if (obj.OTFromDate != objSalaryMonthOld.OTFromDate)
                     logRemarks.Add(" " + FieldCaption(lstPageField, "OTFromDate")
-                        + " changed from " + (objSalaryMonthOld.OTFromDate.HasValue ? QuameTia.FormatDate(objSalaryMonthOld.OTFromDate.Value, string.Empty) : "blank")
-                        + " to " + (obj.OTFromDate.HasValue ? QuameTia.FormatDate(obj.OTFromDate.Value, string.Empty) : "blank"));
+                        + " changed from " + (objSalaryMonthOld.OTFromDate.HasValue ? CommonFunctions.FormatDate(objSalaryMonthOld.OTFromDate.Value, string.Empty) : "blank")
+                        + " to " + (obj.OTFromDate.HasValue ? CommonFunctions.FormatDate(obj.OTFromDate.Value, string.Empty) : "blank"));
 
                 if (obj.OTToDate != objSalaryMonthOld.OTToDate)
                     logRemarks.Add(" " + FieldCaption(lstPageField, "OTToDate")
-                        + " changed from " + (objSalaryMonthOld.OTToDate.HasValue ? QuameTia.FormatDate(objSalaryMonthOld.OTToDate.Value, string.Empty) : "blank")
-                        + " to " + (obj.OTToDate.HasValue ? QuameTia.FormatDate(obj.OTToDate.Value, string.Empty) : "blank"));
+                        + " changed from " + (objSalaryMonthOld.OTToDate.HasValue ? CommonFunctions.FormatDate(objSalaryMonthOld.OTToDate.Value, string.Empty) : "blank")
+                        + " to " + (obj.OTToDate.HasValue ? CommonFunctions.FormatDate(obj.OTToDate.Value, string.Empty) : "blank"));
             }
         }
         /// <summary>
@@ -241,7 +241,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete SalaryMonth.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot delete SalaryMonth.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 return "Record not deleted.";
             }
         }
@@ -262,7 +262,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth record.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth record.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 // Errors are logged and turn into null, so callers must check for null rather than
                 // catch.
                 return null;
@@ -284,7 +284,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth record.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth record.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 return null;
             }
         }
@@ -301,7 +301,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth list.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth list.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 return null;
             }
         }
@@ -320,7 +320,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth list.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth list.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 return null;
             }
         }
@@ -339,7 +339,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth list.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth list.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 return null;
             }
         }
@@ -356,7 +356,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Processed SalaryMonth list.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Processed SalaryMonth list.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 return null;
             }
         }
@@ -378,7 +378,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Processed SalaryMonth list.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Processed SalaryMonth list.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 return null;
             }
         }
@@ -403,9 +403,9 @@ namespace DaldeNix.BLL
                 // DTFrom..DTto and "2" uses DtFrom1..DtTo1. Any other value, or a missing setup
                 // row, leaves dayDiff at 0.
                 if (objSetUp?.SetupValue == "1")
-                    dayDiff = QuameTia.GetDaysDiff(obj.DTto, obj.DTFrom, true);
+                    dayDiff = CommonFunctions.GetDaysDiff(obj.DTto, obj.DTFrom, true);
                 else if (objSetUp?.SetupValue == "2")
-                    dayDiff = QuameTia.GetDaysDiff(obj.DtTo1, obj.DtFrom1, true);
+                    dayDiff = CommonFunctions.GetDaysDiff(obj.DtTo1, obj.DtFrom1, true);
 
                 SpineEssData.SpineEssData objAPIData = new SpineEssData.SpineEssData();
                 // The licence check runs before any field validation. A view-only licence or an
@@ -534,7 +534,7 @@ namespace DaldeNix.BLL
                 // The object named in this log text is what the log records, whatever the method
                 // validates.
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for BatchMast.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Validation failed for BatchMast.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -562,7 +562,7 @@ namespace DaldeNix.BLL
         {
             UserPageDB objUserPageDB = new UserPageDB(mCompanyCode);
             String ModuleId = objUserPageDB.GetPageHeader("month");
-            String MonthYear = QuameTia.GetMonthYearName(objSalaryMonth.mnth, objSalaryMonth.year, "MMM");
+            String MonthYear = CommonFunctions.GetMonthYearName(objSalaryMonth.mnth, objSalaryMonth.year, "MMM");
             UserLog objUserActivity = new UserLog();
             // Convert.ToByte throws OverflowException for a user id above 255. The caller's
             // try/catch then reports the failure.
@@ -608,7 +608,7 @@ namespace DaldeNix.BLL
             UserPageDB objUserPageDB = new UserPageDB(mCompanyCode);
             UserLogManager objUserActivityMan = new UserLogManager(objSpineUserIdentity);
             String ModuleId = objUserPageDB.GetPageHeader("month");
-            String MonthYear = QuameTia.GetMonthYearName(objSalaryMonth.mnth, objSalaryMonth.year, "MMM");
+            String MonthYear = CommonFunctions.GetMonthYearName(objSalaryMonth.mnth, objSalaryMonth.year, "MMM");
             Boolean blnAdded = false;
             // Only edits with at least one remark write entries, one log row per remark.
             if ((lstRemark != null) && (lstRemark.Count > 0) && pAction == UserLog.UserLogMode.Edited)
@@ -776,7 +776,7 @@ namespace DaldeNix.BLL
                         {
                             // The display name is filled in so that AddLockUnlockLog can word the
                             // remark.
-                            obj.mnth_year_name = QuameTia.GetMonthYearName(obj.mnth, obj.year, "MMM");
+                            obj.mnth_year_name = CommonFunctions.GetMonthYearName(obj.mnth, obj.year, "MMM");
                             AddLockUnlockLog(UserLog.UserLogMode.Edited, obj, moduleName);
                         }
                     }
@@ -798,7 +798,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save SalaryMonth master.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot save SalaryMonth master.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
 
                 return SylaTec.Properties.Resources.SaveError;
             }
@@ -849,7 +849,7 @@ namespace DaldeNix.BLL
                 retVal = objSalaryMonthDB.LockUnlockMonth(obj);
                 if (retVal >= 1)
                 {
-                    obj.mnth_year_name = QuameTia.GetMonthYearName(obj.mnth, obj.year, "MMM");
+                    obj.mnth_year_name = CommonFunctions.GetMonthYearName(obj.mnth, obj.year, "MMM");
                     // This always logs under the default "month" module.
                     AddLockUnlockLog(UserLog.UserLogMode.Edited, obj);
 
@@ -860,7 +860,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update lock status SalaryMonth record.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot update lock status SalaryMonth record.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 return false;
             }
         }
@@ -882,7 +882,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot GetMaxMonthYear.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot GetMaxMonthYear.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 // On error, 0 is returned, so callers cannot tell an error apart from an empty
                 // table.
                 return 0;
@@ -900,7 +900,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth record.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth record.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 return null;
             }
         }
@@ -916,7 +916,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth record.", ex, thisType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth record.", ex, thisType, ExceptionHandler.ExceptionType.ApplicationException);
                 return null;
             }
         }

@@ -58,7 +58,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Payment Mast list.", ex, t, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Cannot fetch Payment Mast list.", ex, t, ExceptionHandler.ExceptionType.DAL);
                 return null;
             }
         }
@@ -78,7 +78,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Payment Mast master.", ex, t, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Cannot delete Payment Mast master.", ex, t, ExceptionHandler.ExceptionType.DAL);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -103,7 +103,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot lock Payment Mast master.", ex, t, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Cannot lock Payment Mast master.", ex, t, ExceptionHandler.ExceptionType.DAL);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -122,7 +122,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("fetch lock Payment Mast master.", ex, t, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("fetch lock Payment Mast master.", ex, t, ExceptionHandler.ExceptionType.DAL);
                 return false;
             }
         }
@@ -229,8 +229,8 @@ namespace DaldeNix.BLL
                 }
                 else
                 {
-                    objFilterAndFields.Filters.EmpFromDate = QuameTia.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year);
-                    objFilterAndFields.Filters.EmpToDate = QuameTia.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year).AddMonths(1).AddDays(-1);
+                    objFilterAndFields.Filters.EmpFromDate = CommonFunctions.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year);
+                    objFilterAndFields.Filters.EmpToDate = CommonFunctions.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year).AddMonths(1).AddDays(-1);
                 }
 
                 ExtraFilterCondition objExtraFilterCondition = new ExtraFilterCondition();
@@ -305,19 +305,19 @@ namespace DaldeNix.BLL
                                     objPaymentMast = objSalaryPaymentDB.GetItem(Convert.ToInt32(detail.BatchId));
                                     if (objPaymentMast != null && objPaymentMast.VarName == SalaryType)
                                     {
-                                        objPaymentDetail.AlreadyPaidAmount = (objPaymentDetail.AlreadyPaidAmount) + (QuameTia.RoundOff(detail.PayAmt, 2));
+                                        objPaymentDetail.AlreadyPaidAmount = (objPaymentDetail.AlreadyPaidAmount) + (CommonFunctions.RoundOff(detail.PayAmt, 2));
                                     }
                                 }
 
-                                objPaymentDetail.PayAmt = QuameTia.RoundOff(objPaymentDetail.PayableAmount - objPaymentDetail.AlreadyPaidAmount, 2);
+                                objPaymentDetail.PayAmt = CommonFunctions.RoundOff(objPaymentDetail.PayableAmount - objPaymentDetail.AlreadyPaidAmount, 2);
                             }
                             else
                             {
                                 // With the setting off, every existing payment row for the
                                 // employee counts as already paid whatever its head, and the
                                 // proposed pay is the full payable amount rounded to two decimals.
-                                objPaymentDetail.AlreadyPaidAmount = QuameTia.RoundOff(Convert.ToDouble(objPaymentDetailBAL?.Where(x => x.emp_code == Convert.ToInt32(dr["emp_code"])).Sum(a => a.PayAmt)), 2);
-                                objPaymentDetail.PayAmt = QuameTia.RoundOff(objPaymentDetail.PayableAmount, 2);
+                                objPaymentDetail.AlreadyPaidAmount = CommonFunctions.RoundOff(Convert.ToDouble(objPaymentDetailBAL?.Where(x => x.emp_code == Convert.ToInt32(dr["emp_code"])).Sum(a => a.PayAmt)), 2);
+                                objPaymentDetail.PayAmt = CommonFunctions.RoundOff(objPaymentDetail.PayableAmount, 2);
                             }
 
                             // Rows with zero or negative pay are kept only when negative records
@@ -468,7 +468,7 @@ namespace DaldeNix.BLL
                     // FirstOrDefault followed by a member read throws if the batch is not in the
                     // user's master list; the catch then returns null.
                     Salarymonthyear = lstPaymentMast.Where(x => x.BatchId == BatchId).FirstOrDefault().mnth_year;
-                    MonthYear = QuameTia.GetMonthYearName(Salarymonthyear, "MMM");
+                    MonthYear = CommonFunctions.GetMonthYearName(Salarymonthyear, "MMM");
                     SalaryType = Convert.ToString(lstPaymentMast.Where(x => x.BatchId == BatchId).FirstOrDefault().VarName);
                     List<int> lstBatch = new List<int>();
                     List<int> lstAuthorizedBatch = new List<int>();
@@ -510,8 +510,8 @@ namespace DaldeNix.BLL
                     }
                     else
                     {
-                        objFilterAndFields.CurrentEmpFilter.StartDate = QuameTia.GetStartDateOfMonth(Salarymonthyear);
-                        objFilterAndFields.CurrentEmpFilter.EndDate = QuameTia.GetStartDateOfMonth(Salarymonthyear).AddMonths(1).AddDays(-1);
+                        objFilterAndFields.CurrentEmpFilter.StartDate = CommonFunctions.GetStartDateOfMonth(Salarymonthyear);
+                        objFilterAndFields.CurrentEmpFilter.EndDate = CommonFunctions.GetStartDateOfMonth(Salarymonthyear).AddMonths(1).AddDays(-1);
                     }
 
                     dt = objReportWriterDB.GetReportWriterData(objFilterAndFields, objSpineUserIdentity, ref errMsg);
@@ -538,7 +538,7 @@ namespace DaldeNix.BLL
                         // compared case-insensitively, so this batch's own rows never count as
                         // already paid. Example: batches 5 and 7 paid 1000 and 500; viewing batch
                         // 7 gives 1000.
-                        objPayment.AlreadyPaidAmount = QuameTia.RoundOff(EmployeeList.Where(x => x.emp_code == objPayment.emp_code && x.BatchId < BatchId && x.VarName.ToLower() == SalaryType.ToLower()).Sum(a => a.PayAmt), 2);
+                        objPayment.AlreadyPaidAmount = CommonFunctions.RoundOff(EmployeeList.Where(x => x.emp_code == objPayment.emp_code && x.BatchId < BatchId && x.VarName.ToLower() == SalaryType.ToLower()).Sum(a => a.PayAmt), 2);
                         // Later batches (higher BatchId) of the same head are collected here, but
                         // they are added to the paid amount only when locked or authorized, so a
                         // later draft batch does not reduce what this batch can still pay.
@@ -549,11 +549,11 @@ namespace DaldeNix.BLL
                             if (lstAuthorizedBatch != null && lstAuthorizedBatch.Count > 0)
                             {
                                 // to remove payment amount of that month who's batch has been result authorized. we find new pay amount
-                                objPayment.AlreadyPaidAmount += QuameTia.RoundOff(EmployeeList.Where(x => x.emp_code == objPayment.emp_code && lstAuthorizedBatch.Contains(x.BatchId) && x.VarName.ToLower() == SalaryType.ToLower()).Sum(a => a.PayAmt), 2);
+                                objPayment.AlreadyPaidAmount += CommonFunctions.RoundOff(EmployeeList.Where(x => x.emp_code == objPayment.emp_code && lstAuthorizedBatch.Contains(x.BatchId) && x.VarName.ToLower() == SalaryType.ToLower()).Sum(a => a.PayAmt), 2);
                             }
                         }
 
-                        objPayment.PayAmt = QuameTia.RoundOff(item.PayAmt, 2);
+                        objPayment.PayAmt = CommonFunctions.RoundOff(item.PayAmt, 2);
                         objPayment.ChequeNo = item.ChequeNo ?? "";
                         objPayment.ChequeDate = item.ChequeDate;
                         objPayment.Remarks = item.Remarks ?? "";
@@ -581,7 +581,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Payment Details list.", ex, t, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Cannot fetch Payment Details list.", ex, t, ExceptionHandler.ExceptionType.DAL);
                 return null;
             }
         }
@@ -607,7 +607,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update batch status", ex, t, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Cannot update batch status", ex, t, ExceptionHandler.ExceptionType.DAL);
                 return false;
             }
         }
@@ -651,7 +651,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Payment Detail.", ex, t, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Cannot save Payment Detail.", ex, t, ExceptionHandler.ExceptionType.DAL);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -780,7 +780,7 @@ namespace DaldeNix.BLL
                         stringBuilder.Append("");
                         // Instruction Reference Number
                         stringBuilder.Append(seperator);
-                        stringBuilder.Append("SAL FOR " + QuameTia.GetMonthYearName(payment.mnth_year, "MMM"));
+                        stringBuilder.Append("SAL FOR " + CommonFunctions.GetMonthYearName(payment.mnth_year, "MMM"));
                         // Customer Reference Number
                         stringBuilder.Append(seperator);
                         stringBuilder.Append("");
@@ -852,7 +852,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot get data to generate file", ex, t, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Cannot get data to generate file", ex, t, ExceptionHandler.ExceptionType.DAL);
                 return false;
             }
         }
@@ -939,7 +939,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error occured while genrating Leave Balance Detail Report.", ex, t, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Error occured while genrating Leave Balance Detail Report.", ex, t, ExceptionHandler.ExceptionType.DAL);
                 return null;
             }
         }
@@ -1013,7 +1013,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for PaymentMast.", ex, t, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Validation failed for PaymentMast.", ex, t, ExceptionHandler.ExceptionType.DAL);
                 ErrorMsg = " failed to validate!";
                 return false;
             }

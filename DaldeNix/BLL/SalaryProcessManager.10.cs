@@ -81,7 +81,7 @@ namespace DaldeNix.BLL
                         // setting.
                         if (mLeftDate != DateTime.MinValue)
                         {
-                            if (mLeftDate >= QuameTia.GetStartDateOfMonth(mnth_year) && mLeftDate <= QuameTia.GetLastDateOfMonth(mnth_year))
+                            if (mLeftDate >= CommonFunctions.GetStartDateOfMonth(mnth_year) && mLeftDate <= CommonFunctions.GetLastDateOfMonth(mnth_year))
                             {
                                 IsUploadReimbuse = true;
                                 IscheckLeftDate = true;
@@ -161,19 +161,19 @@ namespace DaldeNix.BLL
                             // then 1235, then 123.5. Every other setting keeps two decimals.
                             if (objSalCol.round_to == SalaryColumn.RoundOff.Floor)
                             {
-                                mMnthyInc = QuameTia.RoundOff(mMnthyInc, 0);
+                                mMnthyInc = CommonFunctions.RoundOff(mMnthyInc, 0);
                             }
                             else if (objSalCol.round_to == SalaryColumn.RoundOff.Ceiling)
                             {
-                                mMnthyInc = QuameTia.Ceiling(mMnthyInc, 0.05);
+                                mMnthyInc = CommonFunctions.Ceiling(mMnthyInc, 0.05);
                             }
                             else if (objSalCol.round_to == SalaryColumn.RoundOff.Nearest)
                             {
-                                mMnthyInc = QuameTia.RoundOff(mMnthyInc * 10, 0) / 10;
+                                mMnthyInc = CommonFunctions.RoundOff(mMnthyInc * 10, 0) / 10;
                             }
                             else
                             {
-                                mMnthyInc = QuameTia.RoundOff(mMnthyInc, 2);
+                                mMnthyInc = CommonFunctions.RoundOff(mMnthyInc, 2);
                             }
                             Dictionary<string, object> colcontainer = new Dictionary<string, object>();
                             int mResult = 0;
@@ -249,7 +249,7 @@ namespace DaldeNix.BLL
                 // Any exception stops the whole batch. Saves already made for earlier employees
                 // and reimbursements remain.
                 Type mType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to execute UploadReimbursements.", ex, mType, BelvaVik.BelvaVikType.BLLError);
+                ExceptionHandler.ExceptionLog("Failed to execute UploadReimbursements.", ex, mType, ExceptionHandler.ExceptionType.BLLError);
 
                 this.ErrorMsg = "failed to execute.";
                 return false;
@@ -435,11 +435,11 @@ namespace DaldeNix.BLL
                         if(obj != null)
                         {
                             int mnthno = 0;
-                            int mnthyear = QuameTia.GetYearAsPerYearPatternFromMnthYear(pForMnthYr, (int)obj.cal);
+                            int mnthyear = CommonFunctions.GetYearAsPerYearPatternFromMnthYear(pForMnthYr, (int)obj.cal);
                             // The leave balance period is derived from the grade's year pattern
                             // (cal), so the same month can fall into different leave years for
                             // different grades.
-                            int year = QuameTia.ReturnPeriod((QuameTia.YearPatternType)((int)obj.cal), mnthyear, ref mnthno);
+                            int year = CommonFunctions.ReturnPeriod((CommonFunctions.YearPatternType)((int)obj.cal), mnthyear, ref mnthno);
 
                             // The report is requested for all ten leave codes at once. GetLeaveBal
                             // below picks each balance from it by code.
@@ -492,7 +492,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type mType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error occured while updating Leaves through Leave Rule.", ex, mType, BelvaVik.BelvaVikType.BLLError);
+                ExceptionHandler.ExceptionLog("Error occured while updating Leaves through Leave Rule.", ex, mType, ExceptionHandler.ExceptionType.BLLError);
                 return false;
             }
         }

@@ -52,9 +52,9 @@ namespace DaldeNix.BLL
                 L2_ABSDay = 0; L3_ABSDay = 0; L4_ABSDay = 0; L5_ABSDay = 0;
                 int usedfromperiod = 0;
                 objAppSetUpDB = new AppSetUpDB(mCompanyCode);
-                objSalaryStructureDB = new SalaryStructureDB(SalaryPayType.Until_Next_Increment_Days, objDalriTra);
-                objLeaveMasterManager = new LeaveMasterManager(objDalriTra);
-                LeaveUsedManager objLeaveUsedManager = new LeaveUsedManager(objDalriTra);
+                objSalaryStructureDB = new SalaryStructureDB(SalaryPayType.Until_Next_Increment_Days, objSpineUserIdentity);
+                objLeaveMasterManager = new LeaveMasterManager(objSpineUserIdentity);
+                LeaveUsedManager objLeaveUsedManager = new LeaveUsedManager(objSpineUserIdentity);
                 objAppSetUp = objAppSetUpDB.GetItem("Leave", "AbsLeaveType");
                 List<string> salaryCols = new List<string>() { "atten_basket.emp_code", "atten_basket.mnth_year", "atten_basket.GradeId" ,"day_absent", "sk_leave", "priv_leave", "cas_leave", "othleave", "compen_leave_enjoy", "compen_leave_accrued",
                     "L1","L2","L3","L4","L5",
@@ -65,7 +65,7 @@ namespace DaldeNix.BLL
                 List<string> cols = new List<string> { "leave_mast.emp_code", "bal_sk_leave", "bal_cas_leave", "bal_priv_leave", "bal_compen_leave",
                     "bal_Oth_leave","bal_L1_leave","bal_L2_leave","bal_L3_leave","bal_L4_leave","bal_L5_leave" };
                 dtAtten_Basket = objSalaryStructureDB.GetList(null, salaryCols, pForMnthYr, objBatchMast.Batchid);
-                dtLeave_Mast = objLeaveMasterManager.GetList(null, objDalriTra, null, cols, pForMnthYr, 0, 0, objBatchMast.Batchid);
+                dtLeave_Mast = objLeaveMasterManager.GetList(null, objSpineUserIdentity, null, cols, pForMnthYr, 0, 0, objBatchMast.Batchid);
               
                 lstLeaveUsed = objLeaveUsedManager.GetList();
 
@@ -77,9 +77,9 @@ namespace DaldeNix.BLL
                     string[] AbsLeaveOrder = Convert.ToString(objAppSetUp.SetupValue??"").Split(new char[] { ',' },StringSplitOptions.RemoveEmptyEntries);
                     Dictionary<string, object> objDictionary = null;
 
-                    EmployeeManager empmanager = new EmployeeManager(objDalriTra);
+                    EmployeeManager empmanager = new EmployeeManager(objSpineUserIdentity);
                     LeaveMasterDB objLeaveBalDB = new LeaveMasterDB(mCompanyCode);
-                    LeaveInfoDB objLeaveInfoDB = new LeaveInfoDB(mCompanyCode,objDalriTra);
+                    LeaveInfoDB objLeaveInfoDB = new LeaveInfoDB(mCompanyCode,objSpineUserIdentity);
 
                   foreach (DataRow drAtten_Basket in dtAtten_Basket.Rows)
                   {
@@ -110,9 +110,9 @@ namespace DaldeNix.BLL
                           int period_Rpt = 0;
                           // The leave year, and therefore the balance period, follows the year
                           // pattern configured on the grade, not the calendar year of pForMnthYr.
-                          int Year = QuameTia.GetYearAsPerYearPatternFromMnthYear(pForMnthYr, (int)grid.cal);
-                          int period_value = QuameTia.ReturnPeriod((QuameTia.YearPatternType)((int)grid.cal), Year, ref period_Rpt);
-                          dt = objLeaveBalDB.GetLeaveBalanceSummaryReport(objFilters, objDalriTra, period_value, period_Rpt, "SL,PL,CL,CO,OL,L1,L2,L3,L4,L5");
+                          int Year = CommonFunctions.GetYearAsPerYearPatternFromMnthYear(pForMnthYr, (int)grid.cal);
+                          int period_value = CommonFunctions.ReturnPeriod((CommonFunctions.YearPatternType)((int)grid.cal), Year, ref period_Rpt);
+                          dt = objLeaveBalDB.GetLeaveBalanceSummaryReport(objFilters, objSpineUserIdentity, period_value, period_Rpt, "SL,PL,CL,CO,OL,L1,L2,L3,L4,L5");
                       }
 
                       // Conversion.Val returns 0 for an empty or non-numeric value, so employees
@@ -402,7 +402,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Failed to CalculateLoanAmountAndInterest.", ex, objType, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Failed to CalculateLoanAmountAndInterest.", ex, objType, SylaTec.ExceptionHandler.ExceptionType.BLL);
 
                 return -1;
             }
@@ -441,10 +441,10 @@ namespace DaldeNix.BLL
                         if (obj.Value.ToString() != colDataValue[obj.Key].ToString() )
                         {
                             objLog = new UserLog();
-                            objLog.UserId = Convert.ToByte(objDalriTra.UserId);
+                            objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
                             objLog.EntryTime = DateTime.Now;
                             objLog.ModuleId = "Batch Process";
-                            objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
+                            objLog.ActionId = Convert.ToByte(DataAction.DataSaved);
                             objLog.Remarks = string.Format("Salary days updated column {0} from {1} to {2} for Employee: {3}-{4} and Month Year: {5} for Batch: {6} ", obj.Key, (colDataValue[obj.Key]),obj.Value, emp_t_code,emp_name, mnth_year,batchId);
                             objUserLogManager.Save(objLog);
                         }
@@ -458,40 +458,40 @@ namespace DaldeNix.BLL
                 if (isLocked)
                 {
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objDalriTra.UserId);
+                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
+                    objLog.ActionId = Convert.ToByte(DataAction.DataSaved);
                     objLog.Remarks = string.Format("Salary days locked for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
                 else if (isUnlocked)
                 {
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objDalriTra.UserId);
+                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
+                    objLog.ActionId = Convert.ToByte(DataAction.DataSaved);
                     objLog.Remarks = string.Format("Salary days unlocked for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
                 else if (isRevoke)
                 {
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objDalriTra.UserId);
+                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataDeleted);
+                    objLog.ActionId = Convert.ToByte(DataAction.DataDeleted);
                     objLog.Remarks = string.Format("Payslip revoke for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
                 else if (isSaveNLock)
                 {
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objDalriTra.UserId);
+                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
+                    objLog.ActionId = Convert.ToByte(DataAction.DataSaved);
                     objLog.Remarks = string.Format("Salary days save and lock for Month Year: {0} and Batch: {1}", mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }
@@ -499,12 +499,12 @@ namespace DaldeNix.BLL
                 {
                     // A new log manager is created for payslip saves only. It replaces the shared
                     // field for later calls too.
-                    objUserLogManager = new UserLogManager(objDalriTra);
+                    objUserLogManager = new UserLogManager(objSpineUserIdentity);
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objDalriTra.UserId);
+                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataAdded);
+                    objLog.ActionId = Convert.ToByte(DataAction.DataAdded);
                     // Without reprocessing, the remark starts with an empty prefix followed by a
                     // space.
                     objLog.Remarks = string.Format("{0} Payslip saved for Month Year: {1} and Batch: {2}", isReprocess ? "Reprocessed":"", mnth_year, batchId);
@@ -514,10 +514,10 @@ namespace DaldeNix.BLL
                 else
                 {
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objDalriTra.UserId);
+                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
-                    objLog.ActionId = Convert.ToByte(LorlaBex.DataSaved);
+                    objLog.ActionId = Convert.ToByte(DataAction.DataSaved);
                     objLog.Remarks = string.Format("Salary days save for Month Year: {0} and Batch: {1}",  mnth_year, batchId);
                     objUserLogManager.Save(objLog);
                 }

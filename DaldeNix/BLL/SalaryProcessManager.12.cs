@@ -42,7 +42,7 @@ namespace DaldeNix.BLL
                 double? L1Var = 0, L2Var = 0, L3Var = 0, L4Var = 0, L5Var = 0;
                 double var_val = 0;
 
-                SalaryMonth objSalMon = objSalaryMonthDB.GetItem(Convert.ToByte(QuameTia.GetMnthFromMnthYear(mnth_year)), QuameTia.GetYearFromMnthYear(mnth_year));
+                SalaryMonth objSalMon = objSalaryMonthDB.GetItem(Convert.ToByte(CommonFunctions.GetMnthFromMnthYear(mnth_year)), CommonFunctions.GetYearFromMnthYear(mnth_year));
                 List<string> LstNonSearchProperties = new List<string>() { "empinfo.emp_t_code", "atten_basket.emp_code","atten_basket.sk_increm",
                     "atten_basket.priv_increm","atten_basket.othincrement","atten_basket.cas_increm","atten_basket.compen_increm",
                     "atten_basket.L1_increm","atten_basket.L2_increm","atten_basket.L3_increm","atten_basket.L4_increm","atten_basket.L5_increm"};
@@ -333,7 +333,7 @@ namespace DaldeNix.BLL
             {
                 // The exception is logged and the caller sees only a generic message.
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to UploadLeaveAdjustment.", ex, objType, BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Failed to UploadLeaveAdjustment.", ex, objType, ExceptionHandler.ExceptionType.Error);
                 ErrorMsg = "failed to execute.";
                 return false;
             }

@@ -34,7 +34,7 @@ namespace DaldeNix.BLL
                 SalaryMonthDB objSalaryMonthDB = new SalaryMonthDB(mCompanyCode);
                 SalaryProcessDB objSalaryProcessDB = new SalaryProcessDB(mCompanyCode);
                 SalaryMonth objSalaryMonth = objSalaryMonthDB.GetItem(
-                               Convert.ToByte(QuameTia.GetMnthFromMnthYear(mnth_year)), QuameTia.GetYearFromMnthYear(mnth_year));
+                               Convert.ToByte(CommonFunctions.GetMnthFromMnthYear(mnth_year)), CommonFunctions.GetYearFromMnthYear(mnth_year));
                 SalaryStructureDB objSalaryStructureDB = new SalaryStructureDB(
                  SalaryStructure.SalaryPayType.DAILY_SALARY, objSpineUserIdentity);
                 SalaryStructureDB objSalaryStructureupdateDB = new SalaryStructureDB(
@@ -192,19 +192,19 @@ namespace DaldeNix.BLL
 
         public double GetDays_Paid(FarPoint.Mvc.Spread.FpSpread FpSpread1, int RowIndex)
         {
-            double DTotalPaidDays = Convert.ToDouble(ValreTo.GetCellTag(FpSpread1, RowIndex, 8));
-            double DLeaveWOPay = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_LEAVE_WO_PAY);
-            double DDayAbsent = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_DAY_ABSENT);
-            double DProcHol = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_HR_RATE);
+            double DTotalPaidDays = Convert.ToDouble(SpreadFunctions.GetCellTag(FpSpread1, RowIndex, 8));
+            double DLeaveWOPay = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_LEAVE_WO_PAY);
+            double DDayAbsent = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_DAY_ABSENT);
+            double DProcHol = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_HR_RATE);
 
-            double DWklyOff = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_WKLY_OFF);
-            double DPaidHoliday = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_PAID_HOLIDAY);
+            double DWklyOff = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_WKLY_OFF);
+            double DPaidHoliday = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_PAID_HOLIDAY);
 
             GradeManager objGrade = new GradeManager(objSpineUserIdentity);
 
             // Column 2 must hold a valid grade id. If GetItem returns null, reading WklyOff on the
             // next line throws, and this method has no catch.
-            Grade objGradeEnt= objGrade.GetItem(ValreTo.GetCellValue<int>(FpSpread1, RowIndex, 2));
+            Grade objGradeEnt= objGrade.GetItem(SpreadFunctions.GetCellValue<int>(FpSpread1, RowIndex, 2));
 
             string weeklyOffType = objGradeEnt.WklyOff;
             // Paid days are the total from the cell tag in column 8, minus unpaid leave, absence
@@ -219,24 +219,24 @@ namespace DaldeNix.BLL
 
         public double GetDay_Present(FarPoint.Mvc.Spread.FpSpread FpSpread1, int RowIndex)
         {
-            double DTotalPaidDays = Convert.ToDouble(ValreTo.GetCellTag(FpSpread1, RowIndex, 9));
-            double DSkLeave = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_SK_LEAVE);
-            double DPrivLeave = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_PRIV_LEAVE);
-            double DCasLeave = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_CAS_LEAVE);
-            double DCompLeave = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_COMP_LEAVE_ENJOY);
-            double DOthLeave = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_OTHLEAVE);
+            double DTotalPaidDays = Convert.ToDouble(SpreadFunctions.GetCellTag(FpSpread1, RowIndex, 9));
+            double DSkLeave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_SK_LEAVE);
+            double DPrivLeave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_PRIV_LEAVE);
+            double DCasLeave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_CAS_LEAVE);
+            double DCompLeave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_COMP_LEAVE_ENJOY);
+            double DOthLeave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_OTHLEAVE);
 
-            double DLeaveWOPay = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_LEAVE_WO_PAY);
-            double DDayAbsent = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_DAY_ABSENT);
-            double DProcHol = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_HR_RATE);
+            double DLeaveWOPay = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_LEAVE_WO_PAY);
+            double DDayAbsent = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_DAY_ABSENT);
+            double DProcHol = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_HR_RATE);
 
-            double DL1Leave = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, D_L1);
+            double DL1Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_L1);
             // The L2 to L5 cells are fixed column indexes 3 apart, unlike the named D_L1 constant.
             // Moving grid columns means changing these numbers too.
-            double DL2Leave = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, 39);
-            double DL3Leave = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, 42);
-            double DL4Leave = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, 45);
-            double DL5Leave = ValreTo.GetCellValue<double>(FpSpread1, RowIndex, 48);
+            double DL2Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, 39);
+            double DL3Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, 42);
+            double DL4Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, 45);
+            double DL5Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, 48);
 
             // Present days are the total from the tag in column 9 minus every leave kind, unpaid
             // leave, absence, the D_HR_RATE cell and L1 to L5. Example: total 30 with 2 sick days
@@ -287,8 +287,8 @@ namespace DaldeNix.BLL
                             // The balance period and year follow the grade's own year pattern
                             // (cal), so grades on different patterns can read balances for
                             // different periods in the same run.
-                            int tempYear = QuameTia.GetYearAsPerYearPatternFromMnthYear(monthYear, (int)objLeaveInfoEnt.cal);
-                            int period = QuameTia.ReturnPeriod((QuameTia.YearPatternType)(int)objLeaveInfoEnt.cal, tempYear, ref year1);
+                            int tempYear = CommonFunctions.GetYearAsPerYearPatternFromMnthYear(monthYear, (int)objLeaveInfoEnt.cal);
+                            int period = CommonFunctions.ReturnPeriod((CommonFunctions.YearPatternType)(int)objLeaveInfoEnt.cal, tempYear, ref year1);
 
                             // objFilter is shared across grades and EmployeeID is reassigned on
                             // every pass. It was also passed to the employee query above before
@@ -340,7 +340,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Update monthly leave increm values in atten", ex, objType, BelvaVik.BelvaVikType.BUSINESS_ERROR);
+                ExceptionHandler.ExceptionLog("Can not Update monthly leave increm values in atten", ex, objType, ExceptionHandler.ExceptionType.BUSINESS_ERROR);
                 return false;
             }
         }
@@ -387,7 +387,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not calculate Leave Increment", ex, objType, BelvaVik.BelvaVikType.BUSINESS_ERROR);
+                ExceptionHandler.ExceptionLog("Can not calculate Leave Increment", ex, objType, ExceptionHandler.ExceptionType.BUSINESS_ERROR);
                 return false;
             }
         }

@@ -56,8 +56,8 @@ namespace DaldeNix.BLL
                 if (!string.IsNullOrEmpty(oAPIConfig.ParameterName3)) sqry += oAPIConfig.ParameterName3 + "=" + oAPIConfig.ParameterValue3 + "&";
                 if (!string.IsNullOrEmpty(oAPIConfig.ParameterName4)) sqry += oAPIConfig.ParameterName4 + "=" + oAPIConfig.ParameterValue4 + "&";
                 if (!string.IsNullOrEmpty(oAPIConfig.ParameterName5)) sqry += oAPIConfig.ParameterName5 + "=" + oAPIConfig.ParameterValue5 + "&";
-                if (!string.IsNullOrEmpty(oAPIConfig.Month)) sqry += oAPIConfig.Month + "=" + SylaTec.QuameTia.GetMnthFromMnthYear(mnth_year) + "&";
-                if (!string.IsNullOrEmpty(oAPIConfig.Year)) sqry += oAPIConfig.Year + "=" + SylaTec.QuameTia.GetYearFromMnthYear(mnth_year) + "&";
+                if (!string.IsNullOrEmpty(oAPIConfig.Month)) sqry += oAPIConfig.Month + "=" + SylaTec.CommonFunctions.GetMnthFromMnthYear(mnth_year) + "&";
+                if (!string.IsNullOrEmpty(oAPIConfig.Year)) sqry += oAPIConfig.Year + "=" + SylaTec.CommonFunctions.GetYearFromMnthYear(mnth_year) + "&";
                 sqry = sqry.Substring(0, sqry.Length - 1);
 
                 // The month and year values come from mnth_year, so one call covers a single
@@ -100,7 +100,7 @@ namespace DaldeNix.BLL
                         List<string> liststrings = new List<string>() { "empinfo.emp_code", "empinfo.emp_t_code", "RedProc", "hr_rate" };
                         // tot_day of this month's record is the calendar-day limit used in the
                         // hr_rate checks below.
-                        DraroTro.BO.Salary.SalaryMonth sm = oSalaryMonthDB.GetItem(Convert.ToByte(SylaTec.QuameTia.GetMnthFromMnthYear(mnth_year)), SylaTec.QuameTia.GetYearFromMnthYear(mnth_year));
+                        DraroTro.BO.Salary.SalaryMonth sm = oSalaryMonthDB.GetItem(Convert.ToByte(SylaTec.CommonFunctions.GetMnthFromMnthYear(mnth_year)), SylaTec.CommonFunctions.GetYearFromMnthYear(mnth_year));
                         DataTable dt = oSalaryStructureDB.GetList(null, liststrings, mnth_year, objBatchMast.Batchid);
                         List<string> lstEmpCode = dt.AsEnumerable().Select(x => Convert.ToString(x["emp_t_code"])).ToList();
 
@@ -205,7 +205,7 @@ namespace DaldeNix.BLL
                                 // Employees saved earlier in the loop keep their values.
                                 if (retval < 0)
                                 {
-                                    ErrorMsg = "failed to execute for employee code: " + emp_t_code + " for Month-Year: " + SylaTec.QuameTia.GetMonthYearName(mnth_year, "MMM" ) + ".";
+                                    ErrorMsg = "failed to execute for employee code: " + emp_t_code + " for Month-Year: " + SylaTec.CommonFunctions.GetMonthYearName(mnth_year, "MMM" ) + ".";
                                     return false;
                                 }
                             }
@@ -224,7 +224,7 @@ namespace DaldeNix.BLL
                 // Any exception, including a parse or index error from a badly shaped record, is
                 // logged as a job exception. It then ends the run with a generic message.
                 Type currenttype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("failed to execute UploadAttendanceFromAPI.", ex, currenttype, BelvaVik.BelvaVikType.Job);                
+                ExceptionHandler.ExceptionLog("failed to execute UploadAttendanceFromAPI.", ex, currenttype, ExceptionHandler.ExceptionType.Job);                
                 ErrorMsg = "failed to execute Attendance from API subprocess.";
                 return false;
             }

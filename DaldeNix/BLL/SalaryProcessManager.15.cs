@@ -122,7 +122,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryProcessEmployee.", ex, t, BelvaVik.BelvaVikType.Logical_Exception);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryProcessEmployee.", ex, t, ExceptionHandler.ExceptionType.Logical_Exception);
                 // Failures are logged and give null, the same as when no employee is found.
                 return null;
             }
@@ -171,7 +171,7 @@ namespace DaldeNix.BLL
                             }
                             else
                             {
-                                ErrorMsg = "Failed to save monthly attendance data for Employee Code " + item.emp_t_code + " and Month Year " + QuameTia.GetMonthYearName(item.mnth_year, "MMM");
+                                ErrorMsg = "Failed to save monthly attendance data for Employee Code " + item.emp_t_code + " and Month Year " + CommonFunctions.GetMonthYearName(item.mnth_year, "MMM");
                                 iResult = objMonthlyAttenManager.UpdateErrMsgMonthlyAttenSummary(mnth_year, item.emp_t_code, ErrorMsg, AttenDBName);
                                 // The first failed save stops the whole import and returns false;
                                 // later rows are neither saved nor flagged.
@@ -181,7 +181,7 @@ namespace DaldeNix.BLL
                         }
                         else
                         {
-                            ErrorMsg = "No Record Found for Employee Code " + item.emp_t_code + " and Month Year " + QuameTia.GetMonthYearName(item.mnth_year, "MMM");
+                            ErrorMsg = "No Record Found for Employee Code " + item.emp_t_code + " and Month Year " + CommonFunctions.GetMonthYearName(item.mnth_year, "MMM");
                             // An unmatched employee is only logged against the summary row and the
                             // loop goes on, so it does not fail the import.
                             iResult = objMonthlyAttenManager.UpdateErrMsgMonthlyAttenSummary(mnth_year, item.emp_t_code, ErrorMsg, AttenDBName);
@@ -200,7 +200,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("failed to execute UploadAttendanceFromSQL.", ex, t, BelvaVik.BelvaVikType.Technical_Exception);
+                ExceptionHandler.ExceptionLog("failed to execute UploadAttendanceFromSQL.", ex, t, ExceptionHandler.ExceptionType.Technical_Exception);
                 // Exceptions are logged and turned into false with a generic ErrorMsg, so callers
                 // read the result and ErrorMsg rather than catching.
                 ErrorMsg = "failed to execute Attendance from SQL subprocess.";

@@ -119,7 +119,7 @@ namespace DaldeNix.BLL
 
                           if (lstColmn != null)
                           {
-                              if (lstColmn.Exists(a => a.Equals(ValreTo.GetColumnHeaderTag(FpSpread1, scount))))
+                              if (lstColmn.Exists(a => a.Equals(SpreadFunctions.GetColumnHeaderTag(FpSpread1, scount))))
                               {
                                   FpSpread1.ActiveSheetView.ColumnHeader.Cells[0, scount].BackColor = Color.LightGray;
                               }
@@ -134,19 +134,19 @@ namespace DaldeNix.BLL
                           // identity and descriptive fields.
                           if (scount > 7)
                           {
-                              FpSpread1.ActiveSheetView.Columns[scount].CellType = ValreTo.DoubleCellType();
+                              FpSpread1.ActiveSheetView.Columns[scount].CellType = SpreadFunctions.DoubleCellType();
                           }
                           if (lstLoanColumns != null)
                           { 
-                              if (lstLoanColumns.Exists(a => a.col_code == ValreTo.GetColumnHeaderTag(FpSpread1, scount)))
+                              if (lstLoanColumns.Exists(a => a.col_code == SpreadFunctions.GetColumnHeaderTag(FpSpread1, scount)))
                               {
-                                  ValreTo.LockColumn(FpSpread1, scount);
+                                  SpreadFunctions.LockColumn(FpSpread1, scount);
                               }
                           }
                           if (lstFixedCol != null && objsetup !=null && objsetup.SetupValue=="1") {
-                              if (lstFixedCol.Exists(a => a.col_code == ValreTo.GetColumnHeaderTag(FpSpread1, scount)))
+                              if (lstFixedCol.Exists(a => a.col_code == SpreadFunctions.GetColumnHeaderTag(FpSpread1, scount)))
                               {
-                                  ValreTo.LockColumn(FpSpread1, scount);
+                                  SpreadFunctions.LockColumn(FpSpread1, scount);
                               }
                           }
                       }
@@ -167,7 +167,7 @@ namespace DaldeNix.BLL
                       // and 6, so they stay in view while scrolling horizontally.
                       FpSpread1.ActiveSheetView.FrozenColumnCount = 7;
 
-                      FpSpread1.ActiveSheetView.Columns[7].CellType = ValreTo.Month_DailyComboBoxCellType();
+                      FpSpread1.ActiveSheetView.Columns[7].CellType = SpreadFunctions.Month_DailyComboBoxCellType();
                       List<SalaryColumn> lstattendancecol = objSalaryColumnManager.GetList(lstDistinctGradeid, lstProcessBo);
 
                       for (int row = 0; row < FpSpread1.ActiveSheetView.Rows.Count; row++)
@@ -179,18 +179,18 @@ namespace DaldeNix.BLL
 
                               // A cell stays editable only when its column is an at-pay column for
                               // that row's grade; every other grade/column pair is locked.
-                              if (!lstattendancecol.Exists(a => a.col_code == ValreTo.GetColumnHeaderTag(FpSpread1, scolumn) && a.objGrade.GradeId == ValreTo.GetCellValue<int>(FpSpread1, row, 2)))
+                              if (!lstattendancecol.Exists(a => a.col_code == SpreadFunctions.GetColumnHeaderTag(FpSpread1, scolumn) && a.objGrade.GradeId == SpreadFunctions.GetCellValue<int>(FpSpread1, row, 2)))
                               {
-                                  ValreTo.LockCell(FpSpread1, row, scolumn);
+                                  SpreadFunctions.LockCell(FpSpread1, row, scolumn);
                               }
                               
                               if (lstPolicies != null)
                               {
                                   // The premium is written after the lock check, so a locked cell
                                   // can still receive a pre-filled insurance amount.
-                                  if (lstPolicies.Exists(a => a.Col_code == ValreTo.GetColumnHeaderTag(FpSpread1, scolumn) && a.emp_code == ValreTo.GetCellValue<int>(FpSpread1, row, 1)))
+                                  if (lstPolicies.Exists(a => a.Col_code == SpreadFunctions.GetColumnHeaderTag(FpSpread1, scolumn) && a.emp_code == SpreadFunctions.GetCellValue<int>(FpSpread1, row, 1)))
                                   {
-                                      FpSpread1.ActiveSheetView.Cells[row, scolumn].Value = lstPolicies.Where(a => a.Col_code == ValreTo.GetColumnHeaderTag(FpSpread1, scolumn) && a.emp_code == ValreTo.GetCellValue<int>(FpSpread1, row, 1)).Select(a => a.PremiumAmt).FirstOrDefault();
+                                      FpSpread1.ActiveSheetView.Cells[row, scolumn].Value = lstPolicies.Where(a => a.Col_code == SpreadFunctions.GetColumnHeaderTag(FpSpread1, scolumn) && a.emp_code == SpreadFunctions.GetCellValue<int>(FpSpread1, row, 1)).Select(a => a.PremiumAmt).FirstOrDefault();
                                   }
                               }
                           }
@@ -199,7 +199,7 @@ namespace DaldeNix.BLL
                               // If the employee has no row in dtHeadVal, earnings are taken as 0.
                               // Conversion.Val turns an empty netpaid into 0, so unpaid employees
                               // are not highlighted.
-                              DataRow drHeadVal = dtHeadVal.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == ValreTo.GetCellValue<int>(FpSpread1, row, 1)).FirstOrDefault();
+                              DataRow drHeadVal = dtHeadVal.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == SpreadFunctions.GetCellValue<int>(FpSpread1, row, 1)).FirstOrDefault();
                               double ErningToDate = drHeadVal == null ? 0 : Conversion.Val(drHeadVal["netpaid"].ToString()); ;
                               if (ErningToDate < 0)
                               {
@@ -208,9 +208,9 @@ namespace DaldeNix.BLL
                               }
                               // LockRows is empty whenever adjustment/rounding is enabled, so no
                               // rows are locked in that case.
-                              if (LockRows.Contains(ValreTo.GetCellValue<int>(FpSpread1, row, 1)))
+                              if (LockRows.Contains(SpreadFunctions.GetCellValue<int>(FpSpread1, row, 1)))
                               {
-                                  ValreTo.LockRow(FpSpread1, row);
+                                  SpreadFunctions.LockRow(FpSpread1, row);
                               }
                           }
                       }
@@ -254,7 +254,7 @@ namespace DaldeNix.BLL
               // Errors are logged and turned into ErrorMsg rather than rethrown; noOfResult may
               // already be set if the failure came after the row count.
               Type t = Type.GetType(MYNAMESPACE);
-              BelvaVik.ExceptionLog(SylaTec.Properties.Resources.PayBasketFillError, Ex, t, BelvaVik.BelvaVikType.InnerException);
+              ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.PayBasketFillError, Ex, t, ExceptionHandler.ExceptionType.InnerException);
               ErrorMsg = SylaTec.Properties.Resources.PayBasketFillError;
           }
 

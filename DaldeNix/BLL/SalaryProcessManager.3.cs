@@ -84,7 +84,7 @@ namespace DaldeNix.BLL
                         FpSpread1.ActiveSheetView.Columns[intColCtr + 1].Margin = new Inset(3, 0, 3, 0);
                         if (intColCtr > 7)
                         {
-                            FpSpread1.ActiveSheetView.Columns[intColCtr].CellType = ValreTo.DoubleCellType(2);
+                            FpSpread1.ActiveSheetView.Columns[intColCtr].CellType = SpreadFunctions.DoubleCellType(2);
                         }
                     }
 
@@ -102,20 +102,20 @@ namespace DaldeNix.BLL
                     // The first seven columns stay fixed while scrolling. Columns 0 to 4 and 7 are
                     // hidden, leaving only 5 and 6 visible, and they are locked.
                     FpSpread1.ActiveSheetView.FrozenColumnCount = 7;
-                    FpSpread1.ActiveSheetView.Columns[7].CellType = ValreTo.Month_DailyComboBoxCellType();
+                    FpSpread1.ActiveSheetView.Columns[7].CellType = SpreadFunctions.Month_DailyComboBoxCellType();
 
                     List<LeaveUsed> lstUsers = objLeaveUsedManager.GetList(objStandardFilters, batchId);
 
                     for (Int32 intRowCtr = 0; intRowCtr < FpSpread1.ActiveSheetView.RowCount; intRowCtr++)
                     {
                         // Column 4 holds a flag that locks the whole row against editing.
-                        if (ValreTo.GetCellValue<bool>(FpSpread1, intRowCtr, 4))
+                        if (SpreadFunctions.GetCellValue<bool>(FpSpread1, intRowCtr, 4))
                     {
-                        ValreTo.LockRow(FpSpread1, intRowCtr);
+                        SpreadFunctions.LockRow(FpSpread1, intRowCtr);
                     }
                         if (lstUsers != null)
                     {
-                            var x = lstUsers.Where(a => a.emp_code == ValreTo.GetCellValue<int>(FpSpread1, intRowCtr, 1))?.ToList();
+                            var x = lstUsers.Where(a => a.emp_code == SpreadFunctions.GetCellValue<int>(FpSpread1, intRowCtr, 1))?.ToList();
                             if (x != null)
                             {
                                 // A leave type is locked only when the employee's first record of
@@ -123,51 +123,51 @@ namespace DaldeNix.BLL
                                 // comparison against null is false, so the cell stays editable.
                                 if (x.Where(a => a.LeaveType == "SL")?.FirstOrDefault()?.start_mnth_year > mnth_year)
                             {
-                                    ValreTo.LockCell(FpSpread1, intRowCtr, D_SK_LEAVE);
+                                    SpreadFunctions.LockCell(FpSpread1, intRowCtr, D_SK_LEAVE);
                             }
                                 if (x.Where(a => a.LeaveType == "PL")?.FirstOrDefault()?.start_mnth_year > mnth_year)
                                 {
-                                    ValreTo.LockCell(FpSpread1, intRowCtr, D_PRIV_LEAVE);
+                                    SpreadFunctions.LockCell(FpSpread1, intRowCtr, D_PRIV_LEAVE);
                             }
                                 if (x.Where(a => a.LeaveType == "CL")?.FirstOrDefault()?.start_mnth_year > mnth_year)
                                 {
-                                    ValreTo.LockCell(FpSpread1, intRowCtr, D_CAS_LEAVE);
+                                    SpreadFunctions.LockCell(FpSpread1, intRowCtr, D_CAS_LEAVE);
                             }
                                 if (x.Where(a => a.LeaveType == "CO")?.FirstOrDefault()?.start_mnth_year > mnth_year)
                                 {
-                                    ValreTo.LockCell(FpSpread1, intRowCtr, D_COMP_LEAVE_ENJOY);
+                                    SpreadFunctions.LockCell(FpSpread1, intRowCtr, D_COMP_LEAVE_ENJOY);
                             }
                                 if (x.Where(a => a.LeaveType == "OL")?.FirstOrDefault()?.start_mnth_year > mnth_year)
                                 {
-                                    ValreTo.LockCell(FpSpread1, intRowCtr, D_OTHLEAVE);
+                                    SpreadFunctions.LockCell(FpSpread1, intRowCtr, D_OTHLEAVE);
                             }
                                 if (x.Where(a => a.LeaveType == "L1")?.FirstOrDefault()?.start_mnth_year > mnth_year)
                                 {
-                                    ValreTo.LockCell(FpSpread1, intRowCtr, D_L1);
+                                    SpreadFunctions.LockCell(FpSpread1, intRowCtr, D_L1);
                                 }
                                 if (x.Where(a => a.LeaveType == "L2")?.FirstOrDefault()?.start_mnth_year > mnth_year)
                                 {
-                                    ValreTo.LockCell(FpSpread1, intRowCtr, D_L2);
+                                    SpreadFunctions.LockCell(FpSpread1, intRowCtr, D_L2);
                                 }
                                 if (x.Where(a => a.LeaveType == "L3")?.FirstOrDefault()?.start_mnth_year > mnth_year)
                                 {
-                                    ValreTo.LockCell(FpSpread1, intRowCtr, D_L3);
+                                    SpreadFunctions.LockCell(FpSpread1, intRowCtr, D_L3);
                                 }
                                 if (x.Where(a => a.LeaveType == "L4")?.FirstOrDefault()?.start_mnth_year > mnth_year)
                                 {
-                                    ValreTo.LockCell(FpSpread1, intRowCtr, D_L4);
+                                    SpreadFunctions.LockCell(FpSpread1, intRowCtr, D_L4);
                                 }
                                 if (x.Where(a => a.LeaveType == "L5")?.FirstOrDefault()?.start_mnth_year > mnth_year)
                                 {
-                                    ValreTo.LockCell(FpSpread1, intRowCtr, D_L5);
+                                    SpreadFunctions.LockCell(FpSpread1, intRowCtr, D_L5);
                                 }
                             }
                     }
                         // defaultDays is reassigned on every row. A row whose emp_code has no
                         // entry in dctDays therefore inherits the previous row's total, not the
                         // month's tot_day. Only rows before the first match get the month value.
-                        defaultDays = dctDays != null && dctDays.ContainsKey(ValreTo.GetCellValue<Int32>(FpSpread1, intRowCtr, 1))
-                                         ? dctDays[ValreTo.GetCellValue<Int32>(FpSpread1, intRowCtr, 1)]
+                        defaultDays = dctDays != null && dctDays.ContainsKey(SpreadFunctions.GetCellValue<Int32>(FpSpread1, intRowCtr, 1))
+                                         ? dctDays[SpreadFunctions.GetCellValue<Int32>(FpSpread1, intRowCtr, 1)]
                                          : defaultDays;
                         // Both the paid and present cells carry the employee's total days in their
                         // Tag, set before their values are computed for the row.
@@ -180,7 +180,7 @@ namespace DaldeNix.BLL
                             // An employee with no netpaid row, or a null or non-numeric netpaid,
                             // becomes an empty or unparsable string, which
                             // Conversion.Val turns into 0, so that row is not highlighted.
-                            Double NetPaid = Conversion.Val(string.Concat(dtNetPaidTable.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == ValreTo.GetCellValue<int>(FpSpread1, intRowCtr, 1)).FirstOrDefault()?["netpaid"]));
+                            Double NetPaid = Conversion.Val(string.Concat(dtNetPaidTable.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == SpreadFunctions.GetCellValue<int>(FpSpread1, intRowCtr, 1)).FirstOrDefault()?["netpaid"]));
                             if (NetPaid < 0)
                             {
                                 // Negative net pay is flagged on both visible identity columns of
@@ -213,7 +213,7 @@ namespace DaldeNix.BLL
             {
                 // MYNAMESPACE names the class type attached to the exception log entry.
                 Type callingClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(SylaTec.Properties.Resources.DaysBasketFillError, ex, callingClass, BelvaVik.BelvaVikType.Type3);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.DaysBasketFillError, ex, callingClass, ExceptionHandler.ExceptionType.Type3);
                 ErrorMsg = SylaTec.Properties.Resources.DaysBasketFillError;
             }
             return recCount;
@@ -259,27 +259,27 @@ namespace DaldeNix.BLL
             if (objLeaveInfo.prop_pl == 1)
             {
                 colField = "pl_increm";
-                colDictionary[colField] = QuameTia.RoundOff((day_present + sk_leave + othleave + cas_leave + priv_leave + compen_leave_enjoy - weeklyoff) * objLeaveMaster.y_priv_leave / (tot_day - weeklyoff), 2);
+                colDictionary[colField] = CommonFunctions.RoundOff((day_present + sk_leave + othleave + cas_leave + priv_leave + compen_leave_enjoy - weeklyoff) * objLeaveMaster.y_priv_leave / (tot_day - weeklyoff), 2);
             }
             if (objLeaveInfo.prop_cl == 1)
             {
                 colField = "cas_increm";
-                colDictionary[colField] = QuameTia.RoundOff((day_present + sk_leave + othleave + cas_leave + priv_leave + compen_leave_enjoy - weeklyoff) * objLeaveMaster.y_cas_leave / (tot_day - weeklyoff), 2);
+                colDictionary[colField] = CommonFunctions.RoundOff((day_present + sk_leave + othleave + cas_leave + priv_leave + compen_leave_enjoy - weeklyoff) * objLeaveMaster.y_cas_leave / (tot_day - weeklyoff), 2);
             }
             if (objLeaveInfo.prop_sl == 1)
             {
                 colField = "sk_increm";
-                colDictionary[colField] = QuameTia.RoundOff((day_present + sk_leave + othleave + cas_leave + priv_leave + compen_leave_enjoy - weeklyoff) * objLeaveMaster.y_sk_leave / (tot_day - weeklyoff), 2);
+                colDictionary[colField] = CommonFunctions.RoundOff((day_present + sk_leave + othleave + cas_leave + priv_leave + compen_leave_enjoy - weeklyoff) * objLeaveMaster.y_sk_leave / (tot_day - weeklyoff), 2);
             }
             if (objLeaveInfo.prop_Oth == 1)
             {
                 colField = "OthIncrement";
-                colDictionary[colField] = QuameTia.RoundOff((day_present + sk_leave + othleave + cas_leave + priv_leave + compen_leave_enjoy - weeklyoff) * objLeaveMaster.y_Oth_leave / (tot_day - weeklyoff), 2);
+                colDictionary[colField] = CommonFunctions.RoundOff((day_present + sk_leave + othleave + cas_leave + priv_leave + compen_leave_enjoy - weeklyoff) * objLeaveMaster.y_Oth_leave / (tot_day - weeklyoff), 2);
             }
             if (objLeaveInfo.prop_co == 1)
             {
                 colField = "compen_increm";
-                colDictionary[colField] = QuameTia.RoundOff((day_present - weeklyoff) * objLeaveMaster.y_compen_leave / (tot_day - weeklyoff), 2);
+                colDictionary[colField] = CommonFunctions.RoundOff((day_present - weeklyoff) * objLeaveMaster.y_compen_leave / (tot_day - weeklyoff), 2);
             }
         }
 
@@ -307,7 +307,7 @@ namespace DaldeNix.BLL
                 // the edited ones.
                 for (int colCoutner = 8; colCoutner < FpSpread1.ActiveSheetView.ColumnCount; colCoutner++)
                 {
-                    objStandardFilters.PageFieldList.Add(new PageField { FieldName = ValreTo.GetColumnHeaderTag(FpSpread1, colCoutner) });
+                    objStandardFilters.PageFieldList.Add(new PageField { FieldName = SpreadFunctions.GetColumnHeaderTag(FpSpread1, colCoutner) });
                 }
                 objStandardFilters.PageFieldList.Add(new PageField { FieldName = "emp_code" });
                 objStandardFilters.PageFieldList.Add(new PageField { FieldName = "batchid" });
@@ -329,7 +329,7 @@ namespace DaldeNix.BLL
 
                                 // Header tag text becomes the field key. Two columns with the same
                                 // tag would make Add throw and abort the rest of the save.
-                                colDictionary.Add(ValreTo.GetColumnHeaderTag(FpSpread1, colCounter), ValreTo.GetCellValue<double>(FpSpread1, rowCounter, colCounter));
+                                colDictionary.Add(SpreadFunctions.GetColumnHeaderTag(FpSpread1, colCounter), SpreadFunctions.GetCellValue<double>(FpSpread1, rowCounter, colCounter));
                             }
                         }
                         if (colCounter == 7)
@@ -337,7 +337,7 @@ namespace DaldeNix.BLL
                             if (FpSpread1.ActiveSheetView.ColumnHeader.Cells[0, colCounter].Tag != null)
                             {
 
-                                colDictionary.Add(ValreTo.GetColumnHeaderTag(FpSpread1, colCounter), ValreTo.GetCellValue<string>(FpSpread1, rowCounter, colCounter));
+                                colDictionary.Add(SpreadFunctions.GetColumnHeaderTag(FpSpread1, colCounter), SpreadFunctions.GetCellValue<string>(FpSpread1, rowCounter, colCounter));
                             }
                         }
                     }
@@ -347,10 +347,10 @@ namespace DaldeNix.BLL
                         // A return value above 0 counts as saved. Only then is the per-employee
                         // audit entry written, using the name from column 6 and the code from
                         // column 5.
-                        int Ret = objSalaryAtPayDB.Save(colDictionary, mnth_year, ValreTo.GetCellValue<int>(FpSpread1, rowCounter, 1), 0);
+                        int Ret = objSalaryAtPayDB.Save(colDictionary, mnth_year, SpreadFunctions.GetCellValue<int>(FpSpread1, rowCounter, 1), 0);
                         if (Ret > 0)
                         {
-                            SaveUserLog(colDictionary, dsLog, ValreTo.GetCellValue<int>(FpSpread1, rowCounter, 1), objStandardFilters, mnth_year, ValreTo.GetCellValue<string>(FpSpread1, rowCounter, 6), false, false, false, true, false, objBatchMast.BatchCode, false, ValreTo.GetCellValue<string>(FpSpread1, rowCounter, 5));
+                            SaveUserLog(colDictionary, dsLog, SpreadFunctions.GetCellValue<int>(FpSpread1, rowCounter, 1), objStandardFilters, mnth_year, SpreadFunctions.GetCellValue<string>(FpSpread1, rowCounter, 6), false, false, false, true, false, objBatchMast.BatchCode, false, SpreadFunctions.GetCellValue<string>(FpSpread1, rowCounter, 5));
                         }
                         else
                         {
@@ -368,7 +368,7 @@ namespace DaldeNix.BLL
             {
                 Type callingClass = Type.GetType(MYNAMESPACE);
                 // The exception is logged and not rethrown. The call then reports failure.
-                BelvaVik.ExceptionLog("Cannot Save At Pay Days.", ex, callingClass, BelvaVik.BelvaVikType.Type3);
+                ExceptionHandler.ExceptionLog("Cannot Save At Pay Days.", ex, callingClass, ExceptionHandler.ExceptionType.Type3);
                 recIns = false;
             }
             return recIns;

@@ -254,8 +254,8 @@ namespace DaldeNix.BLL
                                                             {
                                                                 if (dataType == typeof(double))
                                                                 {
-                                                                    if ((double)convertedData >= ValreTo.MinAmountLimit
-                                                                            && (double)convertedData <= ValreTo.MaxAmountLimit)
+                                                                    if ((double)convertedData >= SpreadFunctions.MinAmountLimit
+                                                                            && (double)convertedData <= SpreadFunctions.MaxAmountLimit)
                                                                     {
                                                                         // With DoNotUpdateZero, a zero amount is left out of
                                                                         // the update, so the stored value is kept rather
@@ -277,7 +277,7 @@ namespace DaldeNix.BLL
                                                                         // The message names the column by its header caption
                                                                         // and gives the employee code whose amount is out of
                                                                         // range.
-                                                                        return arrColumn[iColumnNo] + " " + string.Format(SylaTec.Properties.Resources.RangeBetween, ValreTo.MinAmountLimit, ValreTo.MaxAmountLimit) + " for " + emp_t_codeCaption + " : " + objEmployee.emp_t_code;
+                                                                        return arrColumn[iColumnNo] + " " + string.Format(SylaTec.Properties.Resources.RangeBetween, SpreadFunctions.MinAmountLimit, SpreadFunctions.MaxAmountLimit) + " for " + emp_t_codeCaption + " : " + objEmployee.emp_t_code;
                                                                     }
                                                                 }
                                                                 else
@@ -294,8 +294,8 @@ namespace DaldeNix.BLL
                                                         {
                                                             if (dataType == typeof(double))
                                                             {
-                                                                if ((double)convertedData >= ValreTo.MinAmountLimit
-                                                                        && (double)convertedData <= ValreTo.MaxAmountLimit)
+                                                                if ((double)convertedData >= SpreadFunctions.MinAmountLimit
+                                                                        && (double)convertedData <= SpreadFunctions.MaxAmountLimit)
                                                                 {
                                                                     if (DoNotUpdateZero)
                                                                     {
@@ -311,7 +311,7 @@ namespace DaldeNix.BLL
                                                                 }
                                                                 else
                                                                 {
-                                                                    return arrColumn[iColumnNo] + " " + string.Format(SylaTec.Properties.Resources.RangeBetween, ValreTo.MinAmountLimit, ValreTo.MaxAmountLimit) + " for " + emp_t_codeCaption + " : " + objEmployee.emp_t_code;
+                                                                    return arrColumn[iColumnNo] + " " + string.Format(SylaTec.Properties.Resources.RangeBetween, SpreadFunctions.MinAmountLimit, SpreadFunctions.MaxAmountLimit) + " for " + emp_t_codeCaption + " : " + objEmployee.emp_t_code;
                                                                 }
                                                             }
                                                             else
@@ -330,9 +330,9 @@ namespace DaldeNix.BLL
                                                     {
                                                         if ((lstSalaryColumnsActiveForCurrentMonth.Exists(a => a.col_code == listColumnCodes[iColumnNo] && a.objGrade.GradeId == objEmployee.GradeId)) || listColumnCodes[iColumnNo] == "month_daily")
                                                         {
-                                                            if (dataType == typeof(double) && ((double)convertedData < ValreTo.MinAmountLimit || (double)convertedData > ValreTo.MaxAmountLimit))
+                                                            if (dataType == typeof(double) && ((double)convertedData < SpreadFunctions.MinAmountLimit || (double)convertedData > SpreadFunctions.MaxAmountLimit))
                                                             {
-                                                                return arrColumn[iColumnNo] + " " + string.Format(SylaTec.Properties.Resources.RangeBetween, ValreTo.MinAmountLimit, ValreTo.MaxAmountLimit) + " for " + emp_t_codeCaption + " : " + objEmployee.emp_t_code;
+                                                                return arrColumn[iColumnNo] + " " + string.Format(SylaTec.Properties.Resources.RangeBetween, SpreadFunctions.MinAmountLimit, SpreadFunctions.MaxAmountLimit) + " for " + emp_t_codeCaption + " : " + objEmployee.emp_t_code;
                                                             }
                                                             objBO.GetType().GetProperty(listColumnCodes[iColumnNo])?.SetValue(objBO, convertedData);
                                                         }
@@ -341,14 +341,14 @@ namespace DaldeNix.BLL
                                                     {
                                                         if (dataType == typeof(double))
                                                         {
-                                                            if ((double)convertedData >= ValreTo.MinAmountLimit
-                                                                    && (double)convertedData <= ValreTo.MaxAmountLimit)
+                                                            if ((double)convertedData >= SpreadFunctions.MinAmountLimit
+                                                                    && (double)convertedData <= SpreadFunctions.MaxAmountLimit)
                                                             {
                                                                 objBO.GetType().GetProperty(listColumnCodes[iColumnNo])?.SetValue(objBO, convertedData);
                                                             }
                                                             else
                                                             {
-                                                                return arrColumn[iColumnNo] + " " + string.Format(SylaTec.Properties.Resources.RangeBetween, ValreTo.MinAmountLimit, ValreTo.MaxAmountLimit) + " for " + emp_t_codeCaption + " : " + objEmployee.emp_t_code;
+                                                                return arrColumn[iColumnNo] + " " + string.Format(SylaTec.Properties.Resources.RangeBetween, SpreadFunctions.MinAmountLimit, SpreadFunctions.MaxAmountLimit) + " for " + emp_t_codeCaption + " : " + objEmployee.emp_t_code;
                                                             }
                                                         }
                                                         else
@@ -485,7 +485,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(SylaTec.Properties.Resources.ImportFailed, ex, objType, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.ImportFailed, ex, objType, ExceptionHandler.ExceptionType.DAL);
 
                 // The column number reported here is iColumnNo + 2, so it differs from the
                 // invalid-data message above, which uses iColumnNo + 1.

@@ -210,7 +210,7 @@ namespace DaldeNix.BLL
                                                                     ErrorMsg = string.Format("Error: Error in importing {0}, {1} is incorrect/not found at line no. {2}.", importFrom, emp_t_codeCaption, rowNo);
                                                                     err = ErrorMsg;
                                                                     if (err != "") { isError = true; }
-                                                                    BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                                    ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                                     // break only leaves the field loop. The ErrorMsg
                                                                     // check after the loop then logs the error and skips
                                                                     // the row with continue.
@@ -231,7 +231,7 @@ namespace DaldeNix.BLL
                                                                 ErrorMsg = string.Format("Error: Error in importing {0}, {1} is missing at line no. {2}.", importFrom, emp_t_codeCaption, rowNo);
                                                                 err = ErrorMsg;
                                                                 if (err != "") { isError = true; }
-                                                                BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                                ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                                 break;
                                                             }
                                                         }
@@ -242,7 +242,7 @@ namespace DaldeNix.BLL
                                                         {
                                                             dataFieldText1 = data1;
                                                             SalaryMonth objMth = new SalaryMonth();
-                                                            if (QuameTia.ValidateMonthYear(data1, ref monthYear))
+                                                            if (CommonFunctions.ValidateMonthYear(data1, ref monthYear))
                                                             {
                                                                 objMth = objMthMgr.GetItem(monthYear);
                                                                 if (objMth == null)
@@ -261,7 +261,7 @@ namespace DaldeNix.BLL
                                                                         ErrorMsg = string.Format("Error: Error in importing {0}, No such Month - Year: {1} exists, at line no. {2}.", importFrom, dataFieldText1, rowNo);
                                                                         err = ErrorMsg;
                                                                         if (err != "") { isError = true; }
-                                                                        BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                                        ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                                         break;
                                                                     }
                                                                 }
@@ -281,7 +281,7 @@ namespace DaldeNix.BLL
                                                                         ErrorMsg = string.Format("Error: Error in importing {0}, Month - Year: {1} is locked at line no. {2}.", importFrom, dataFieldText1, rowNo);
                                                                         err = ErrorMsg;
                                                                         if (err != "") { isError = true; }
-                                                                        BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                                        ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                                         break;
                                                                     }
                                                                 }
@@ -305,7 +305,7 @@ namespace DaldeNix.BLL
                                                                     ErrorMsg = string.Format("Error: Error in importing {0}, Month - Year is not valid for {1} at line no. {2}.", importFrom, emp_t_codeCaption, rowNo);
                                                                     err = ErrorMsg;
                                                                     if (err != "") { isError = true; }
-                                                                    BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                                    ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                                     break;
                                                                 }
                                                             }
@@ -319,7 +319,7 @@ namespace DaldeNix.BLL
                                                                 if (ContinueImport == false)
                                                                 {
                                                                     ErrorMsg = string.Format("Error: Error in importing {0}, Cannot import salary data for {1} {2} at line no. {3}," +
-                                                                        " due to import data for {4}" + "(" + QuameTia.GetMonthYearName(monthYear) + ") process cycle is less than joining date " + QuameTia.FormatDate(objEmployee.do_join.Value) + " of employee.", importFrom, emp_t_codeCaption, objEmployee.emp_t_code, rowNo, dataFieldValue);
+                                                                        " due to import data for {4}" + "(" + CommonFunctions.GetMonthYearName(monthYear) + ") process cycle is less than joining date " + CommonFunctions.FormatDate(objEmployee.do_join.Value) + " of employee.", importFrom, emp_t_codeCaption, objEmployee.emp_t_code, rowNo, dataFieldValue);
                                                                     err = ErrorMsg;
                                                                     return err;
                                                                 }
@@ -327,10 +327,10 @@ namespace DaldeNix.BLL
                                                                 {
                                                                     isSuccessful = false;
                                                                     ErrorMsg = string.Format("Error: Error in importing {0}, Cannot import salary data for {1} {2} at line no. {3}," +
-                                                                        " due to import data for {4}" + "(" + QuameTia.GetMonthYearName(monthYear) + ") process cycle is less than joining date " + QuameTia.FormatDate(objEmployee.do_join.Value) + " of employee.", importFrom, emp_t_codeCaption, objEmployee.emp_t_code, rowNo, dataFieldValue);
+                                                                        " due to import data for {4}" + "(" + CommonFunctions.GetMonthYearName(monthYear) + ") process cycle is less than joining date " + CommonFunctions.FormatDate(objEmployee.do_join.Value) + " of employee.", importFrom, emp_t_codeCaption, objEmployee.emp_t_code, rowNo, dataFieldValue);
                                                                     err = ErrorMsg;
                                                                     if (err != "") { isError = true; }
-                                                                    BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                                    ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                                     break;
                                                                 }
                                                             }
@@ -339,7 +339,7 @@ namespace DaldeNix.BLL
                                                                 if (ContinueImport == false)
                                                                 {
                                                                     ErrorMsg = string.Format("Error: Error in importing {0}, Cannot import salary data for {1} {2} at line no. {3}," +
-                                                                        " due to import data for {4}" + "(" + QuameTia.GetMonthYearName(monthYear) + ") process cycle is greater than left date " + QuameTia.FormatDate(objEmployee.do_left.Value) + " of employee.", importFrom, emp_t_codeCaption, objEmployee.emp_t_code, rowNo, dataFieldValue);
+                                                                        " due to import data for {4}" + "(" + CommonFunctions.GetMonthYearName(monthYear) + ") process cycle is greater than left date " + CommonFunctions.FormatDate(objEmployee.do_left.Value) + " of employee.", importFrom, emp_t_codeCaption, objEmployee.emp_t_code, rowNo, dataFieldValue);
                                                                     err = ErrorMsg;
                                                                     return err;
                                                                 }
@@ -347,10 +347,10 @@ namespace DaldeNix.BLL
                                                                 {
                                                                     isSuccessful = false;
                                                                     ErrorMsg = string.Format("Error: Error in importing {0}, Cannot import salary data for {1} {2} at line no. {3}," +
-                                                                        " due to import data for {4}" + "(" + QuameTia.GetMonthYearName(monthYear) + ") process cycle is greater than left date " + QuameTia.FormatDate(objEmployee.do_left.Value) + " of employee.", importFrom, emp_t_codeCaption, objEmployee.emp_t_code, rowNo, dataFieldValue);
+                                                                        " due to import data for {4}" + "(" + CommonFunctions.GetMonthYearName(monthYear) + ") process cycle is greater than left date " + CommonFunctions.FormatDate(objEmployee.do_left.Value) + " of employee.", importFrom, emp_t_codeCaption, objEmployee.emp_t_code, rowNo, dataFieldValue);
                                                                     err = ErrorMsg;
                                                                     if (err != "") { isError = true; }
-                                                                    BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                                    ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                                     break;
                                                                 }
                                                             }
@@ -368,7 +368,7 @@ namespace DaldeNix.BLL
                                                                 ErrorMsg = string.Format("Error: Error in importing {0}, Month - Year is missing for {1} at line no. {2}.", importFrom, emp_t_codeCaption, rowNo);
                                                                 err = ErrorMsg;
                                                                 if (err != "") { isError = true; }
-                                                                BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                                ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                                 break;
                                                             }
                                                         }
@@ -430,7 +430,7 @@ namespace DaldeNix.BLL
                                                                     ErrorMsg = string.Format("Error: Error in importing {0}, Record already exist for {1}: {2} for Month - Year: {3} at line no. {4}.", importFrom, emp_t_codeCaption, objEmployee.emp_t_code, dataFieldText1, rowNo);
                                                                     err = ErrorMsg;
                                                                     if (err != "") { isError = true; }
-                                                                    BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                                    ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                                     break;
                                                                 }
 
@@ -480,8 +480,8 @@ namespace DaldeNix.BLL
                                                 objSalaryPay.tot_day = tot;
                                                 objSalaryPay.mnth_year = monthYear;
                                                 objSalaryPay.PaidIn = monthYear;
-                                                objSalaryPay.mnth = QuameTia.GetMnthFromMnthYear(monthYear);
-                                                objSalaryPay.year = QuameTia.GetYearFromMnthYear(monthYear);
+                                                objSalaryPay.mnth = CommonFunctions.GetMnthFromMnthYear(monthYear);
+                                                objSalaryPay.year = CommonFunctions.GetYearFromMnthYear(monthYear);
 
                                                 objSalaryPay.objEmployee = objEmployee;
                                                 objSalaryPay.objGrade.GradeId = objEmployee.GradeId;
@@ -524,7 +524,7 @@ namespace DaldeNix.BLL
                                                         ErrorMsg = string.Format("Error: Error in importing {0}, Failed to import salary data for {1}:{2} for Month - Year: {3} at line no.{4}", importFrom, emp_t_codeCaption, objEmployee.emp_code, monthYear, rowNo);
                                                         err = ErrorMsg;
                                                         if (err != "") { isError = true; }
-                                                        BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                        ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                     }
                                                 }
                                                 else
@@ -568,7 +568,7 @@ namespace DaldeNix.BLL
                                                             ErrorMsg = string.Format("Error: Error in importing {0}, Failed to save netpaid for {1}:{2} for Month - Year: {3} at line no.{4}", importFrom, emp_t_codeCaption, objEmployee.emp_code, monthYear, rowNo);
                                                             err = ErrorMsg;
                                                             if (err != "") { isError = true; }
-                                                            BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                            ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                         }
                                                     }
 
@@ -585,7 +585,7 @@ namespace DaldeNix.BLL
                                                             ErrorMsg = string.Format("Error: Error in importing {0}, Failed to save netpaid for {1}:{2} for Month - Year: {3} at line no.{4}", importFrom, emp_t_codeCaption, objEmployee.emp_code, monthYear, rowNo);
                                                             err = ErrorMsg;
                                                             if (err != "") { isError = true; }
-                                                            BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                            ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                         }
                                                     }
 
@@ -604,7 +604,7 @@ namespace DaldeNix.BLL
                                                             ErrorMsg = string.Format("Error: Error in importing {0}, Failed to updating Reimbursement values for {1}:{2} for Month - Year: {3} at line no.{4}", importFrom, emp_t_codeCaption, objEmployee.emp_code, monthYear, rowNo);
                                                             err = ErrorMsg;
                                                             if (err != "") { isError = true; }
-                                                            BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                            ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                         }
                                                     }
                                                 }
@@ -622,7 +622,7 @@ namespace DaldeNix.BLL
                                                     ErrorMsg = string.Format("Error: Error in importing {0}, Leave data doesn't exist for {1}: {2} for Month - Year {3} at line no.{4}", importFrom, emp_t_codeCaption, objEmployee.emp_t_code, monthYear, rowNo);
                                                     err = ErrorMsg;
                                                     if (err != "") { isError = true; }
-                                                    BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                                                    ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
                                                 }
                                             }
                                         }
@@ -665,10 +665,10 @@ namespace DaldeNix.BLL
                 // generic message is logged to the file.
                 isSuccessful = false;
                 ErrorMsg = "Error: Error in importing " + importFrom + ".";
-                BelvaVik.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
+                ExceptionHandler.LogErrorInFile(ErrorLogFilePath, confFileName, ErrorMsg);
 
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(SylaTec.Properties.Resources.ImportFailed, er, type, BelvaVik.BelvaVikType.BLLException);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.ImportFailed, er, type, ExceptionHandler.ExceptionType.BLLException);
             }
 
             // When at least one row failed in continue mode, the per-row message is replaced by

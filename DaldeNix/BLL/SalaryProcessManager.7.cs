@@ -28,8 +28,8 @@ namespace DaldeNix.BLL
         {
             try
             {
-                byte mnth = Convert.ToByte(QuameTia.GetMnthFromMnthYear(mnth_year));
-                int yr = QuameTia.GetYearFromMnthYear(mnth_year);
+                byte mnth = Convert.ToByte(CommonFunctions.GetMnthFromMnthYear(mnth_year));
+                int yr = CommonFunctions.GetYearFromMnthYear(mnth_year);
 
                 List<BatchTrans> lstBatchTrans = null;
                 if (batchId > 0)
@@ -54,7 +54,7 @@ namespace DaldeNix.BLL
                     }
                     else
                     {
-                        BelvaVik.LogErrorInFile(sErrorLogFilePath, sErrorLogFileName, ErrorMsg);
+                        ExceptionHandler.LogErrorInFile(sErrorLogFilePath, sErrorLogFileName, ErrorMsg);
                         return false;
                     }
                 }
@@ -67,7 +67,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type currType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot generate salary data.", ex, currType, BelvaVik.BelvaVikType.Local);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot generate salary data.", ex, currType, ExceptionHandler.ExceptionType.Local);
                 return false;
             }
         }
@@ -161,7 +161,7 @@ namespace DaldeNix.BLL
                 // the user log.
                 for (int i = 8; i < FpSpread1.ActiveSheetView.ColumnCount; i++)
                 {
-                    objFilterAndFields.PageFieldList.Add(new PageField() { FieldName = ValreTo.GetColumnHeaderTag(FpSpread1, i) });
+                    objFilterAndFields.PageFieldList.Add(new PageField() { FieldName = SpreadFunctions.GetColumnHeaderTag(FpSpread1, i) });
                 }
                 objFilterAndFields.PageFieldList.Add(new PageField() { FieldName = "emp_code" });
                 DataTable dtSalStructInfo = objSalaryPayDB.GetList(objFilterAndFields);
@@ -194,12 +194,12 @@ namespace DaldeNix.BLL
                     saveResult = 0;
                     // Only rows whose month-year cell (column 3) matches the requested month are
                     // saved or have loans calculated; rows for other months are skipped entirely.
-                    if (ValreTo.GetCellValue<int>(FpSpread1, i, 3) == mnth_year)
+                    if (SpreadFunctions.GetCellValue<int>(FpSpread1, i, 3) == mnth_year)
                     {
-                        int emp_id = ValreTo.GetCellValue<int>(FpSpread1, i, 1);
-                        var emp_name = ValreTo.GetCellValue<string>(FpSpread1, i, 6);
+                        int emp_id = SpreadFunctions.GetCellValue<int>(FpSpread1, i, 1);
+                        var emp_name = SpreadFunctions.GetCellValue<string>(FpSpread1, i, 6);
 
-                        var emp_Raw_code = ValreTo.GetCellValue<string>(FpSpread1, i, 5);
+                        var emp_Raw_code = SpreadFunctions.GetCellValue<string>(FpSpread1, i, 5);
                         Dictionary<string, object> columnWithValues = new Dictionary<string, object>();
                         // Entry columns start at index 8, the same start used when building the
                         // structure field list, so the first eight columns (ids, month, codes,
@@ -217,14 +217,14 @@ namespace DaldeNix.BLL
                                     // Dictionary.Add throws on a duplicate key, so two columns
                                     // with the same header tag end in the catch block and the
                                     // method returns false.
-                                    columnWithValues.Add(ValreTo.GetColumnHeaderTag(FpSpread1, j), ValreTo.GetCellValue<double>(FpSpread1, i, j));
+                                    columnWithValues.Add(SpreadFunctions.GetColumnHeaderTag(FpSpread1, j), SpreadFunctions.GetCellValue<double>(FpSpread1, i, j));
                                 }
                             }
                             if (j == 7)
                             {
                                 if (FpSpread1.ActiveSheetView.ColumnHeader.Cells[0, j].Tag != null)
                                 {
-                                    columnWithValues.Add(ValreTo.GetColumnHeaderTag(FpSpread1, j), ValreTo.GetCellValue<string>(FpSpread1, i, j));
+                                    columnWithValues.Add(SpreadFunctions.GetColumnHeaderTag(FpSpread1, j), SpreadFunctions.GetCellValue<string>(FpSpread1, i, j));
                                 }
                             }
                         }
@@ -317,7 +317,7 @@ namespace DaldeNix.BLL
             {
                 // Exceptions are logged and the method returns false.
                 Type currType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot lock record for processing.", ex, currType, BelvaVik.BelvaVikType.Local);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot lock record for processing.", ex, currType, ExceptionHandler.ExceptionType.Local);
                 ret = false;
             }
             return ret;
@@ -361,10 +361,10 @@ namespace DaldeNix.BLL
                 {
                     // Cells are read for every row, but only rows of the requested month are
                     // processed.
-                    int emp_id = ValreTo.GetCellValue<int>(FpSpread1, i, 1);
-                    var emp_Raw_code = ValreTo.GetCellValue<string>(FpSpread1, i, 5);
-                    var emp_name = ValreTo.GetCellValue<string>(FpSpread1, i, 6);
-                    if (ValreTo.GetCellValue<int>(FpSpread1, i, 3) == mnth_year)
+                    int emp_id = SpreadFunctions.GetCellValue<int>(FpSpread1, i, 1);
+                    var emp_Raw_code = SpreadFunctions.GetCellValue<string>(FpSpread1, i, 5);
+                    var emp_name = SpreadFunctions.GetCellValue<string>(FpSpread1, i, 6);
+                    if (SpreadFunctions.GetCellValue<int>(FpSpread1, i, 3) == mnth_year)
                     {
                         if (CalculateLoanAmountAndInterest(lstLoanTransaction, lstEmpRequest, emp_id, mnth_year) < 0)
                         {
@@ -418,7 +418,7 @@ namespace DaldeNix.BLL
             {
                 // Exceptions are logged and the method returns false.
                 Type currType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot lock month for processing.", ex, currType, BelvaVik.BelvaVikType.Local);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot lock month for processing.", ex, currType, ExceptionHandler.ExceptionType.Local);
                 ret = false;
             }
             return ret;
@@ -442,7 +442,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type currType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Failed to locked Salary data.", ex, currType, BelvaVik.BelvaVikType.Local);
+                SylaTec.ExceptionHandler.ExceptionLog("Failed to locked Salary data.", ex, currType, ExceptionHandler.ExceptionType.Local);
                 return false;
             }
         }
@@ -554,7 +554,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type currType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot lock month for processing.", ex, currType, BelvaVik.BelvaVikType.Local);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot lock month for processing.", ex, currType, ExceptionHandler.ExceptionType.Local);
                 ret = false;
             }
             return ret;
@@ -573,7 +573,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type currType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Locked Months list.", ex, currType, BelvaVik.BelvaVikType.Local);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Locked Months list.", ex, currType, ExceptionHandler.ExceptionType.Local);
                 return null;
             }
         }
@@ -592,7 +592,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type currType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot Fetch IsNegativeSalaryInPaySlip", ex, currType, BelvaVik.BelvaVikType.Local);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot Fetch IsNegativeSalaryInPaySlip", ex, currType, ExceptionHandler.ExceptionType.Local);
                 return true;
             }
         }

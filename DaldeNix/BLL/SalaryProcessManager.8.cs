@@ -51,12 +51,12 @@ namespace DaldeNix.BLL
                     // Column 1 holds the employee id. Employees listed in lstInProcess are left as
                     // they are, so their rows keep their current figures.
                     if (lstInProcess != null && lstInProcess.Count > 0 &&
-                        lstInProcess.Exists(a => a == ValreTo.GetCellValue<int>(FpSpread1, row, 1)))
+                        lstInProcess.Exists(a => a == SpreadFunctions.GetCellValue<int>(FpSpread1, row, 1)))
                         continue;
 
                     // Only the first matching structure is used. A row with no structure is left
                     // unchanged.
-                    SalaryStructure objSalaryStructure = objSalaryStructureManager.GetList(objStandardFilters, ValreTo.GetCellValue<int>(FpSpread1, row, 1), 0, 0, 0, false, "", 0)?.FirstOrDefault();
+                    SalaryStructure objSalaryStructure = objSalaryStructureManager.GetList(objStandardFilters, SpreadFunctions.GetCellValue<int>(FpSpread1, row, 1), 0, 0, 0, false, "", 0)?.FirstOrDefault();
                     if (objSalaryStructure != null)
                     {
                         // Columns marked Force must keep the value already in the grid and are
@@ -69,7 +69,7 @@ namespace DaldeNix.BLL
                         for (int col = 8; col < FpSpread1.ActiveSheetView.ColumnCount; col++)
                         {
                             //set salary header columns
-                            var col_code = ValreTo.GetColumnHeaderTag(FpSpread1, col);
+                            var col_code = SpreadFunctions.GetColumnHeaderTag(FpSpread1, col);
                             if (objSalaryColumns.Exists(a => a.column_code == col_code))
                             {
                                 //if no dontoverride scenario present, override the value
@@ -97,7 +97,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objClotherType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(SylaTec.Properties.Resources.FillSalaryStructureValuesError, ex, objClotherType, BelvaVik.BelvaVikType.DBException);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.FillSalaryStructureValuesError, ex, objClotherType, ExceptionHandler.ExceptionType.DBException);
                 ErrorMsg = SylaTec.Properties.Resources.FillSalaryStructureValuesError;
             }
             return FpSpread1;
@@ -142,7 +142,7 @@ namespace DaldeNix.BLL
                             if (!System.IO.File.Exists(objFileUploder.RootUploadPath + objFileUploder.savedFileName))
                             {
                                 ErrorMsg = "Please upload the attendance file.";
-                                SylaTec.BelvaVik.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
+                                SylaTec.ExceptionHandler.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
                                 return false;
                             }
                         }
@@ -154,7 +154,7 @@ namespace DaldeNix.BLL
                             if (string.IsNullOrEmpty(obAttAPI.URL))
                             {
                                 ErrorMsg = "Please add API url for the attendance";
-                                SylaTec.BelvaVik.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
+                                SylaTec.ExceptionHandler.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
                                 return false;
                             }
                         }
@@ -238,7 +238,7 @@ namespace DaldeNix.BLL
                             if (!bValidate)
                             {
                                 ErrorMsg = "'" + process.ProcessName + "' "+ ErrorMsg;
-                                SylaTec.BelvaVik.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
+                                SylaTec.ExceptionHandler.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
                                 break;
                             }
                             iCtr++;
@@ -248,14 +248,14 @@ namespace DaldeNix.BLL
                     {
                         bValidate = false;
                         ErrorMsg = "Sub Process setup is not defined";
-                        SylaTec.BelvaVik.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
+                        SylaTec.ExceptionHandler.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
                     }
                 }
                 else
                 {
                     bValidate = false;
                     ErrorMsg = "Sub Process setup is not defined";
-                    SylaTec.BelvaVik.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
+                    SylaTec.ExceptionHandler.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
                 }
                 // Any message left in ErrorMsg counts as an error here and is written to the user
                 // log. Otherwise the batch is marked as validated with "Y".
@@ -283,9 +283,9 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objClotherType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Failed to fetch and validate.", ex, objClotherType, BelvaVik.BelvaVikType.DBException);
+                SylaTec.ExceptionHandler.ExceptionLog("Failed to fetch and validate.", ex, objClotherType, ExceptionHandler.ExceptionType.DBException);
                 ErrorMsg = "Some error occurred while fetching and validating.";
-                SylaTec.BelvaVik.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
+                SylaTec.ExceptionHandler.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
                 return false;
             }
         }
@@ -306,7 +306,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objClotherType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Failed to check is employee having loan or not", ex, objClotherType, BelvaVik.BelvaVikType.DBException);
+                SylaTec.ExceptionHandler.ExceptionLog("Failed to check is employee having loan or not", ex, objClotherType, ExceptionHandler.ExceptionType.DBException);
                 return false;
             }
         }
@@ -324,7 +324,7 @@ namespace DaldeNix.BLL
             {
                 // mnth_year packs the month and the year together. Both parts are needed to find
                 // the salary month.
-                int mnth = SylaTec.QuameTia.GetMnthFromMnthYear(mnth_year), year = SylaTec.QuameTia.GetYearFromMnthYear(mnth_year);
+                int mnth = SylaTec.CommonFunctions.GetMnthFromMnthYear(mnth_year), year = SylaTec.CommonFunctions.GetYearFromMnthYear(mnth_year);
                 var spMandatoryDB = new DaldeNix.DAL.SalaryMonthDB(mCompanyCode);
                 DraroTro.BO.Salary.SalaryMonth spMandatory = spMandatoryDB.GetItem(Convert.ToByte(mnth), year);
 
@@ -354,7 +354,7 @@ namespace DaldeNix.BLL
                     else
                         delimiter = ',';
                     var headerColumns = srtxt.ReadLine();
-                    var headerColumnsArray = SylaTec.QuameTia.SplitData(headerColumns, delimiter);
+                    var headerColumnsArray = SylaTec.CommonFunctions.SplitData(headerColumns, delimiter);
                     // The header must have exactly 16 fields. Data fields are read by position, so
                     // the column order is fixed.
                     if (headerColumnsArray.Length != 16)
@@ -371,7 +371,7 @@ namespace DaldeNix.BLL
                         while (!srtxt.EndOfStream)
                         {
                             string sr = srtxt.ReadLine();
-                            string[] rowtxt = SylaTec.QuameTia.SplitData(sr, delimiter);
+                            string[] rowtxt = SylaTec.CommonFunctions.SplitData(sr, delimiter);
                             // A row with a different field count is skipped silently when its
                             // first field is empty. Otherwise the whole upload fails.
                             if ((rowtxt.Length) == 16)
@@ -462,7 +462,7 @@ namespace DaldeNix.BLL
                                                 var fnResult = objSalaryStructureDB.Save(jsonData, mnth_year, objEmployee.emp_code, "");
                                                 if (fnResult < 0)
                                                 {
-                                                    ErrorMsg = "failed to execute for employee code: " + rowtxt[0] + " for Month-Year: " + SylaTec.QuameTia.GetMonthYearName(mnth_year, "MMM") + ".";
+                                                    ErrorMsg = "failed to execute for employee code: " + rowtxt[0] + " for Month-Year: " + SylaTec.CommonFunctions.GetMonthYearName(mnth_year, "MMM") + ".";
                                                     return false;
                                                 }
                                             }
@@ -491,7 +491,7 @@ namespace DaldeNix.BLL
                                 catch (Exception ex)
                                 {
                                     Type objClotherType = System.Type.GetType(MYNAMESPACE);
-                                    SylaTec.BelvaVik.ExceptionLog("failed to execute UploadAttendanceFromTextFile.", ex, objClotherType, BelvaVik.BelvaVikType.DBException);
+                                    SylaTec.ExceptionHandler.ExceptionLog("failed to execute UploadAttendanceFromTextFile.", ex, objClotherType, ExceptionHandler.ExceptionType.DBException);
                                     // Any error in a single row, including a number that cannot be
                                     // parsed or a save exception, ends the upload with this
                                     // message.
@@ -518,7 +518,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objClotherType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("failed to execute UploadAttendanceFromTextFile.", ex, objClotherType, BelvaVik.BelvaVikType.DBException);
+                SylaTec.ExceptionHandler.ExceptionLog("failed to execute UploadAttendanceFromTextFile.", ex, objClotherType, ExceptionHandler.ExceptionType.DBException);
                 ErrorMsg = "failed to execute.";
                 return false;
             }

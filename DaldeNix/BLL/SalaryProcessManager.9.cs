@@ -62,8 +62,8 @@ namespace DaldeNix.BLL
                 //get list of all leave used of active employees
                 List<LeaveUsed> leaveUsedList = objLeaveUsedManager.GetList(mnth_year);
 
-                SalaryMonth objSalaryMonth = objSalaryMonthDB.GetItem(Convert.ToByte(QuameTia.GetMnthFromMnthYear(mnth_year)),
-                                                                      QuameTia.GetYearFromMnthYear(mnth_year));
+                SalaryMonth objSalaryMonth = objSalaryMonthDB.GetItem(Convert.ToByte(CommonFunctions.GetMnthFromMnthYear(mnth_year)),
+                                                                      CommonFunctions.GetYearFromMnthYear(mnth_year));
 
                 // The column setup list may be null, and then only the fixed attendance fields are
                 // written.
@@ -85,7 +85,7 @@ namespace DaldeNix.BLL
                 }
                 else
                 {
-                    days = QuameTia.GetDaysDiff(objSalaryMonth.DtTo1, objSalaryMonth.DtFrom1, true);
+                    days = CommonFunctions.GetDaysDiff(objSalaryMonth.DtTo1, objSalaryMonth.DtFrom1, true);
                 }
 
                 GradeManager objGradeManager = new GradeManager(objSpineUserIdentity);
@@ -524,7 +524,7 @@ namespace DaldeNix.BLL
                 // Any exception, including one from a lookup or from Dictionary.Add, is logged as
                 // a warning and reported as a failed upload instead of being rethrown.
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(SylaTec.Properties.Resources.UplaodMonthlySummaryFail, ex, type, BelvaVik.BelvaVikType.Warning);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.UplaodMonthlySummaryFail, ex, type, ExceptionHandler.ExceptionType.Warning);
                 ErrorMsg = SylaTec.Properties.Resources.UplaodMonthlySummaryFail;
                 return false;
             }

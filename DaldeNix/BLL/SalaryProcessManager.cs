@@ -286,7 +286,7 @@ namespace DaldeNix.BLL
                                 failedCount++;
                                 ErrorMsg = string.Format("Failed generate salary slip for {0} employee(s).", failedCount);
                                 Type type = Type.GetType(MYNAMESPACE);
-                                BelvaVik.ExceptionLog(string.Format("Failed Generate Pay slip for emp-code {0}.", objAttenBasketEmp.objEmployee.emp_code), ex, type, BelvaVik.BelvaVikType.Error);
+                                ExceptionHandler.ExceptionLog(string.Format("Failed Generate Pay slip for emp-code {0}.", objAttenBasketEmp.objEmployee.emp_code), ex, type, ExceptionHandler.ExceptionType.Error);
                             }
                         }
                     }
@@ -335,7 +335,7 @@ namespace DaldeNix.BLL
             {
                 ErrorMsg = "Failed Generate Pay slip for all employees.";
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(ErrorMsg, ex, type, BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog(ErrorMsg, ex, type, ExceptionHandler.ExceptionType.Error);
                 result = false;
             }
             return result;
@@ -353,8 +353,8 @@ namespace DaldeNix.BLL
                 bool result = false;
                 // mnth_year is split into a month byte and a year, which are the forms the DAL
                 // save and the update calls take.
-                byte month = Convert.ToByte(QuameTia.GetMnthFromMnthYear(mnth_year));
-                int year = QuameTia.GetYearFromMnthYear(mnth_year);
+                byte month = Convert.ToByte(CommonFunctions.GetMnthFromMnthYear(mnth_year));
+                int year = CommonFunctions.GetYearFromMnthYear(mnth_year);
                 BatchMastManager objBatchManager = new BatchMastManager(objSpineUserIdentity);
                 ReimMasterManager objReimMasterManager = new ReimMasterManager(objSpineUserIdentity);
                 objSalaryProcessDB = new DaldeNix.DAL.SalaryProcessDB(mCompanyCode, objSpineUserIdentity, (StandardFilters)null);
@@ -402,7 +402,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Save Final Salary.", ex, type, BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Cannot Save Final Salary.", ex, type, ExceptionHandler.ExceptionType.Error);
                 return false;
             }
         }

@@ -59,7 +59,7 @@ namespace DaldeNix.BLL
 			catch (Exception ex)
 			{
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("Cannot fetch Salaried Employees List.", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Salaried Employees List.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				return null;
 			}
 		}
@@ -73,7 +73,7 @@ namespace DaldeNix.BLL
 			catch (Exception ex)
 			{
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("Cannot fetch Salaried Employees List for Payslip Preview.", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Salaried Employees List for Payslip Preview.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				return null;
 			}
 		}
@@ -87,7 +87,7 @@ namespace DaldeNix.BLL
 			catch (Exception ex)
 			{
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("can not save employee master.", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("can not save employee master.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				return null;
 			}
 		}
@@ -107,7 +107,7 @@ namespace DaldeNix.BLL
 						List<int> emp_codes = lstPaySlipFilter.Where(a => a.MnthYr == mnth_year).Select(a => a.EmpCode).ToList();
 						objReimMasterManager.UpdateReimValues(new StandardFilters {
 							EmployeeID = SylaTec.CsharpHelper.ConvertToCommaSeperatedString( emp_codes)
-						}, SylaTec.QuameTia.GetYearFromMnthYear(mnth_year), null, mnth_year, true, true);
+						}, SylaTec.CommonFunctions.GetYearFromMnthYear(mnth_year), null, mnth_year, true, true);
 					}
 					return true;
 				}
@@ -117,7 +117,7 @@ namespace DaldeNix.BLL
 			{
 				errMsg = ex.Message;
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("Failed to delete pay slip data", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("Failed to delete pay slip data", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				return false;
 			}
 		}
@@ -199,8 +199,8 @@ namespace DaldeNix.BLL
 				}
 				else
 				{
-					objFilterAndFields.CurrentEmpFilter.StartDate = SylaTec.QuameTia.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year);
-					objFilterAndFields.CurrentEmpFilter.EndDate = SylaTec.QuameTia.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year).AddMonths(1).AddDays(-1);
+					objFilterAndFields.CurrentEmpFilter.StartDate = SylaTec.CommonFunctions.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year);
+					objFilterAndFields.CurrentEmpFilter.EndDate = SylaTec.CommonFunctions.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year).AddMonths(1).AddDays(-1);
 
 				}
 				ExtraFilterCondition objExtraFilterCondition = new ExtraFilterCondition();
@@ -300,8 +300,8 @@ namespace DaldeNix.BLL
 				}
 				else
 				{
-					objFilterAndFields.CurrentEmpFilter.StartDate = SylaTec.QuameTia.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year);
-					objFilterAndFields.CurrentEmpFilter.EndDate = SylaTec.QuameTia.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year).AddMonths(1).AddDays(-1);
+					objFilterAndFields.CurrentEmpFilter.StartDate = SylaTec.CommonFunctions.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year);
+					objFilterAndFields.CurrentEmpFilter.EndDate = SylaTec.CommonFunctions.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year).AddMonths(1).AddDays(-1);
 
 				}
 				ExtraFilterCondition objExtraFilterCondition = new ExtraFilterCondition();
@@ -384,7 +384,7 @@ namespace DaldeNix.BLL
                             }
                             else if (col == "Customer Reference Number")
                             {
-                                temp.Add(col, "SAL FOR " + QuameTia.GetMonthYearName(objGenerateStatement.objReportFilters.fromMnth_year, "MMM"));
+                                temp.Add(col, "SAL FOR " + CommonFunctions.GetMonthYearName(objGenerateStatement.objReportFilters.fromMnth_year, "MMM"));
                             }
                             else if (col == "Chq/Trn Date")
                             {
@@ -421,7 +421,7 @@ namespace DaldeNix.BLL
 			catch (Exception ex)
 			{
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("Failed to genrate report writer data for Bank file Genrate", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("Failed to genrate report writer data for Bank file Genrate", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				return null;
 
 			}
@@ -453,7 +453,7 @@ namespace DaldeNix.BLL
 			catch (Exception ex)
 			{
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("Validation failed for PF Challan.", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("Validation failed for PF Challan.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				ErrorMsg = " failed to validate!";
 				return false;
 			}
@@ -672,7 +672,7 @@ namespace DaldeNix.BLL
 								drOutput["PFCodeamt"] = Conversion.Val(Convert.ToString(drTemp[pfEmployeerAllowDed])) + Conversion.Val(Convert.ToString(drTemp[pfEmpShareAllowDed]));
 								drOutput["PFPCCodeamt"] = Conversion.Val(Convert.ToString(drTemp[pensionContAllowDed]));
 								drOutput["PFPFCodeamt"] = Conversion.Val(Convert.ToString(drTemp[pfEmployeePerAllowDed]));
-								drOutput["LWP_day_absent"] = SylaTec.QuameTia.RoundOff(Conversion.Val(Convert.ToString(drTemp["leave_wo_pay"])) + Conversion.Val(Convert.ToString(drTemp["day_absent"])), 0);
+								drOutput["LWP_day_absent"] = SylaTec.CommonFunctions.RoundOff(Conversion.Val(Convert.ToString(drTemp["leave_wo_pay"])) + Conversion.Val(Convert.ToString(drTemp["day_absent"])), 0);
 								outputDataTable.Rows.Add(drOutput);
 							}
 						}
@@ -694,7 +694,7 @@ namespace DaldeNix.BLL
 			{
 				errMsg = ex.Message;
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("Failed to Genrate PF Challan ", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("Failed to Genrate PF Challan ", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				return null;
 
 			}
@@ -769,7 +769,7 @@ namespace DaldeNix.BLL
 			catch (Exception ex)
 			{
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("Can not save atten note master ", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("Can not save atten note master ", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				return SylaTec.Properties.Resources.SaveError;
 			}
 		}
@@ -835,7 +835,7 @@ namespace DaldeNix.BLL
 			catch (Exception ex)
 				{
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("Can not Validate atten note master ", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("Can not Validate atten note master ", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				ErrorMsg = SylaTec.Properties.Resources.ValidateError;
 				return false;
 			}
@@ -1030,7 +1030,7 @@ namespace DaldeNix.BLL
 			catch (Exception ex)
 			{
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("Can not import atten note master", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("Can not import atten note master", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				return ErrorMsg = SylaTec.Properties.Resources.SaveError;
 			}
 
@@ -1112,7 +1112,7 @@ namespace DaldeNix.BLL
 			catch (Exception ex)
 			{
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("Can not delete atten note master", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("Can not delete atten note master", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				return "Something Went wrong.";
 			}
 
@@ -1134,7 +1134,7 @@ namespace DaldeNix.BLL
 			catch (Exception ex)
 			{
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("can not save employee master.", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("can not save employee master.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				return null;
 			}
 		}
@@ -1148,7 +1148,7 @@ namespace DaldeNix.BLL
 			catch (Exception ex)
 			{
 				Type t = Type.GetType(MYNAMESPACE);
-				SylaTec.BelvaVik.ExceptionLog("Cannot fetch Salaried Employees List By Process Status.", ex, t, SylaTec.BelvaVik.BelvaVikType.Unhandled);
+				SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Salaried Employees List By Process Status.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Unhandled);
 				return null;
 			}
 		}

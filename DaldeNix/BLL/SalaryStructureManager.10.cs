@@ -218,7 +218,7 @@ namespace DaldeNix.BLL
                 // On any failure the error is logged and null is returned, so callers must handle
                 // a null table.
                 Type objClassType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fill spread structure.", e, objClassType, BelvaVik.BelvaVikType.DataException);
+                ExceptionHandler.ExceptionLog("Cannot fill spread structure.", e, objClassType, ExceptionHandler.ExceptionType.DataException);
                 return null;
             }
             finally
@@ -248,7 +248,7 @@ namespace DaldeNix.BLL
             catch (Exception e)
             {
                 Type objClassType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch list.", e, objClassType, BelvaVik.BelvaVikType.DataException);
+                ExceptionHandler.ExceptionLog("Cannot fetch list.", e, objClassType, ExceptionHandler.ExceptionType.DataException);
                 return null;
             }
         }
@@ -292,9 +292,9 @@ namespace DaldeNix.BLL
                     SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
                     objUserLog.ModuleId = "Paytime Basket";
                     int rowNo = 0;
-                    int emp_code = ValreTo.GetCellValue<int>(FpSpread1, i, 1);
-                    int gradeId = ValreTo.GetCellValue<int>(FpSpread1, i, 2);
-                    string emp_t_Code = ValreTo.GetCellValue<string>(FpSpread1, i, 5);
+                    int emp_code = SpreadFunctions.GetCellValue<int>(FpSpread1, i, 1);
+                    int gradeId = SpreadFunctions.GetCellValue<int>(FpSpread1, i, 2);
+                    string emp_t_Code = SpreadFunctions.GetCellValue<string>(FpSpread1, i, 5);
                     string col_code = "";
                     double val = 0;
 
@@ -318,15 +318,15 @@ namespace DaldeNix.BLL
                         // null property, which throws and aborts the whole save.
                         for (int j = 8; j < FpSpread1.Columns.Count; j++)
                         {
-                            col_code = ValreTo.GetColumnHeaderTag(FpSpread1, j);
-                            val = ValreTo.GetCellValue<double>(FpSpread1, i, j);
+                            col_code = SpreadFunctions.GetColumnHeaderTag(FpSpread1, j);
+                            val = SpreadFunctions.GetCellValue<double>(FpSpread1, i, j);
                             objSalaryStructure.GetType().GetProperty(col_code).SetValue(objSalaryStructure, val);
                         }
 
                         objSalaryStructure.objEmployee = bllEmpMgr.GetItem(emp_code);
                         objSalaryStructure.mnth_year = mnth_year;
-                        objSalaryStructure.mnth = QuameTia.GetMnthFromMnthYear(mnth_year);
-                        objSalaryStructure.year = QuameTia.GetYearFromMnthYear(mnth_year);
+                        objSalaryStructure.mnth = CommonFunctions.GetMnthFromMnthYear(mnth_year);
+                        objSalaryStructure.year = CommonFunctions.GetYearFromMnthYear(mnth_year);
                         objSalaryStructure.objGrade.GradeId = gradeId;
                         objSalaryStructure.month_daily = "M";
                         
@@ -353,8 +353,8 @@ namespace DaldeNix.BLL
                         Dictionary<string, object> dictColumnValues = new Dictionary<string, object>();
                         for (int j = 8; j < FpSpread1.Columns.Count; j++)
                         {
-                            col_code = ValreTo.GetColumnHeaderTag(FpSpread1, j);
-                            val = ValreTo.GetCellValue<double>(FpSpread1, i, j);
+                            col_code = SpreadFunctions.GetColumnHeaderTag(FpSpread1, j);
+                            val = SpreadFunctions.GetCellValue<double>(FpSpread1, i, j);
                             // A duplicate header tag throws on Add, which ends the save in the
                             // catch block.
                             dictColumnValues.Add(col_code, val);
@@ -393,7 +393,7 @@ namespace DaldeNix.BLL
             catch (Exception e)
             {
                 Type objClassType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Save At Pay Salary.", e, objClassType, BelvaVik.BelvaVikType.DataException);
+                ExceptionHandler.ExceptionLog("Cannot Save At Pay Salary.", e, objClassType, ExceptionHandler.ExceptionType.DataException);
                 ErrorMsg = SylaTec.Properties.Resources.FileSaveError;
                 return false; 
             }
@@ -440,7 +440,7 @@ namespace DaldeNix.BLL
             catch (Exception e)
             {
                 Type objClassType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error while fetching Employee list for CTC", e, objClassType, BelvaVik.BelvaVikType.DataException);
+                ExceptionHandler.ExceptionLog("Error while fetching Employee list for CTC", e, objClassType, ExceptionHandler.ExceptionType.DataException);
                 ErrorMsg = SylaTec.Properties.Resources.FileSaveError;
                 return null;
             }

@@ -742,15 +742,15 @@ namespace DaldeNix.BLL
 
 											if (objEmployeeCTC.IncludeAnnually)
 											{
-												int mnth = QuameTia.GetMnthFromMnthYear(tempForMnthYr);
-												int yr = QuameTia.GetYearFromMnthYear(tempForMnthYr);
+												int mnth = CommonFunctions.GetMnthFromMnthYear(tempForMnthYr);
+												int yr = CommonFunctions.GetYearFromMnthYear(tempForMnthYr);
 												double tempPT = 0;
 												// A yearly PT is eleven ordinary months plus
 												// February, whose slab may differ. In February, it
 												// is January's slab × 11 plus this month.
 												if (mnth == 2)
 												{
-													tempPT = objSlabMastDB.CalculateSlabValue(mPT_Code, GradeId, StateId, QuameTia.MonthYear(yr, mnth - 1), empcode, mGender, false);
+													tempPT = objSlabMastDB.CalculateSlabValue(mPT_Code, GradeId, StateId, CommonFunctions.MonthYear(yr, mnth - 1), empcode, mGender, false);
 													yP_Tax = (tempPT * 11) + p_tax;
 												}
 												else
@@ -760,7 +760,7 @@ namespace DaldeNix.BLL
 													// Y+1, while January and March use February of the
 													// same year.
 													if (mnth >= 4 && mnth <= 12) { yr = yr + 1; }
-													tempPT = objSlabMastDB.CalculateSlabValue(mPT_Code, GradeId, StateId, QuameTia.MonthYear(yr, 2), empcode, mGender, false);
+													tempPT = objSlabMastDB.CalculateSlabValue(mPT_Code, GradeId, StateId, CommonFunctions.MonthYear(yr, 2), empcode, mGender, false);
 													yP_Tax = (p_tax * 11) + tempPT;
 												}
 											}
@@ -1102,7 +1102,7 @@ namespace DaldeNix.BLL
 			// Every failure is logged and reported through errMsg. Partial output is never
 			// returned.
 			errMsg = ex.Message;
-			BelvaVik.ExceptionLog("Error occured while processing Employee CTC.", ex, System.Type.GetType(MYNAMESPACE), BelvaVik.BelvaVikType.Error);
+			ExceptionHandler.ExceptionLog("Error occured while processing Employee CTC.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Error);
 			return null;
 		}
 		}

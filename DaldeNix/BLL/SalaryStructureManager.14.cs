@@ -503,7 +503,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type objectType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(SylaTec.Properties.Resources.ImportFailed, ex, objectType, BelvaVik.BelvaVikType.CUSTOM_ERROR);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.ImportFailed, ex, objectType, ExceptionHandler.ExceptionType.CUSTOM_ERROR);
                 // The message gives the line and column being read when the exception occurred,
                 // which helps find the bad field in the file.
                 return String.Format("Error: Line no. {0} column no. {1}, {2}", noOfLines, iColumnNo, ex.Message);

@@ -10,7 +10,7 @@ using System.Data;
 using DraroTro.BO;
 using FarPoint.Web.Spread;
 using FarPoint.Mvc.Spread;
-using static SylaTec.QuameTia;
+using static SylaTec.CommonFunctions;
 using static Microsoft.VisualBasic.Conversion;
 using DaldeNix.DAL.ReportWriter;
 using DaldeNix.BO;
@@ -36,8 +36,8 @@ namespace DaldeNix.BLL
             {
 
                 bool calTDSArrearFlag = (AppSetUpManager.GetSetupValue(lstAppSetUp, "CalTDSArrears") == "1" ? true : false);
-                ColumnSetupManager columnSetupMgr = new ColumnSetupManager(objDalriTra);
-                SuplimenManager suplimenManager= new SuplimenManager(objDalriTra);
+                ColumnSetupManager columnSetupMgr = new ColumnSetupManager(objSpineUserIdentity);
+                SuplimenManager suplimenManager= new SuplimenManager(objSpineUserIdentity);
                 var columnSetupData = columnSetupMgr.GetColumnSetupList();
 
                 var pTaxCode = columnSetupData["UserDefinedSetup"]?.Where(x => x.SetupName == "P.Tax")?.FirstOrDefault()?.col_code;
@@ -129,7 +129,7 @@ namespace DaldeNix.BLL
                         // cell, so the slab is looked up on the full-month base. Example: cell
                         // 30000, atten 20000, full days 25000 gives 35000. The formula is cleared
                         // first so the spread does not overwrite the value.
-                        spArrearBasket.Sheets[0].Cells[rClCodeIndex3, 5].Value = ValreTo.GetCellValue<double>(spArrearBasket, rClCodeIndex3, 5) - Convert.ToDouble(objAtten.GetType().GetProperty(slabCalOnVariableName)?.GetValue(objAtten)) + Convert.ToDouble(objAttenFullDays.GetType().GetProperty(slabCalOnVariableName)?.GetValue(objAttenFullDays));
+                        spArrearBasket.Sheets[0].Cells[rClCodeIndex3, 5].Value = SpreadFunctions.GetCellValue<double>(spArrearBasket, rClCodeIndex3, 5) - Convert.ToDouble(objAtten.GetType().GetProperty(slabCalOnVariableName)?.GetValue(objAtten)) + Convert.ToDouble(objAttenFullDays.GetType().GetProperty(slabCalOnVariableName)?.GetValue(objAttenFullDays));
                         if (!string.IsNullOrEmpty(pTaxCode))
                         {
                             rClCodeIndex3 = Convert.ToInt32(Val(pTaxCode.Substring(1)) - 1);
@@ -137,13 +137,13 @@ namespace DaldeNix.BLL
                             // P.Tax already taken on full days, and it is read back from the cell
                             // so the spread and objArrears agree.
                             spArrearBasket.Sheets[0].Cells[rClCodeIndex3, 3].Value = calculateSlabValue(spArrearBasket, objEmpView, pTaxCode) - Convert.ToDouble(objAttenFullDays.GetType().GetProperty(pTaxCode)?.GetValue(objAttenFullDays));
-                            objArrears.GetType().GetProperty(pTaxCode)?.SetValue(objArrears, ValreTo.GetCellValue<double>(spArrearBasket, rClCodeIndex3, 3));
+                            objArrears.GetType().GetProperty(pTaxCode)?.SetValue(objArrears, SpreadFunctions.GetCellValue<double>(spArrearBasket, rClCodeIndex3, 3));
                         }
                     }
                 }
                 //End Populate Basket Values on  the spread
-                objArrears.new_basic = ValreTo.GetCellValue<double>(spArrearBasket, 0, 6) - (objAtten.new_basic + Val(lstArrearsEmpWise?.Sum(a => a.new_basic)));
-                objArrears.basic = ValreTo.GetCellValue<double>(spArrearBasket, 1, 6) - (objAtten.basic + Val(lstArrearsEmpWise?.Sum(a=>a.basic)));
+                objArrears.new_basic = SpreadFunctions.GetCellValue<double>(spArrearBasket, 0, 6) - (objAtten.new_basic + Val(lstArrearsEmpWise?.Sum(a => a.new_basic)));
+                objArrears.basic = SpreadFunctions.GetCellValue<double>(spArrearBasket, 1, 6) - (objAtten.basic + Val(lstArrearsEmpWise?.Sum(a=>a.basic)));
                 objArrears.SupType = "A";
                 objArrears.processed = "Y";
                 if (calTDSArrearFlag && !string.IsNullOrEmpty(TDSCode))
@@ -156,11 +156,11 @@ namespace DaldeNix.BLL
                     if (doNotReCalculateTDSRate){
                         int rowRC = 2;
                         int colRC = 14;
-                        tdsRate=ValreTo.GetCellValue<double>(spArrearBasket, rowRC, colRC);
+                        tdsRate=SpreadFunctions.GetCellValue<double>(spArrearBasket, rowRC, colRC);
                     }
                     // TDS is the rate applied to allowances plus basic arrear, rounded to whole
                     // units. Example: (800 + 500) * 10 / 100 = 130.
-                    objArrears.GetType().GetProperty(TDSCode)?.SetValue(objArrears, QuameTia.RoundOff((dTotalAllow + objArrears.new_basic) * tdsRate / 100, 0));
+                    objArrears.GetType().GetProperty(TDSCode)?.SetValue(objArrears, CommonFunctions.RoundOff((dTotalAllow + objArrears.new_basic) * tdsRate / 100, 0));
 
                 }
                 return objArrears;
@@ -168,7 +168,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(ErrorMsg, ex, t, BelvaVik.BelvaVikType.DataAccess);
+                ExceptionHandler.ExceptionLog(ErrorMsg, ex, t, ExceptionHandler.ExceptionType.DataAccess);
                 return null;
             }
         }
@@ -182,7 +182,7 @@ namespace DaldeNix.BLL
         private double Cal_ColCodeVal(FpSpread spArrearBasket, List<SalaryColumn> lstCalculateColCodes, List<SalaryStructure> lstArrearsEmpWise, SalaryStructure objArrears, SalaryStructure objAtten, string col_code, int iRow, int iCol)
         {
             double val;
-            double cLine = ValreTo.GetCellValue<double>(spArrearBasket, iRow, iCol);
+            double cLine = SpreadFunctions.GetCellValue<double>(spArrearBasket, iRow, iCol);
             if (!lstCalculateColCodes.Exists(a => a.col_code == col_code))
             {
                 cLine = 0;
@@ -219,31 +219,31 @@ namespace DaldeNix.BLL
                 for (int i = 0; i < 60; i++)
                 {
                     sRec = "a" + (i + 1);
-                    var t = ValreTo.GetCellValue<double>(spAtten, i, 1);
+                    var t = SpreadFunctions.GetCellValue<double>(spAtten, i, 1);
                     objAtten.GetType().GetProperty(sRec)?.SetValue(objAtten, t);
 
                     sRec = "d" + (i + 1);
-                    var x = ValreTo.GetCellValue<double>(spAtten, i, 3);
+                    var x = SpreadFunctions.GetCellValue<double>(spAtten, i, 3);
                     objAtten.GetType().GetProperty(sRec)?.SetValue(objAtten, x);
                 }
                 for (int i = 0; i < cTotRows; i++)
                 {
                     sRec = "v" + (i + 1);
-                    var t = ValreTo.GetCellValue<double>(spAtten, i, 5);
+                    var t = SpreadFunctions.GetCellValue<double>(spAtten, i, 5);
                     objAtten.GetType().GetProperty(sRec)?.SetValue(objAtten, t);
                 }
 
                 // Row 1 of column 6 holds basic and row 0 holds new_basic, the same cells the
                 // arrear calculation reads.
-                objAtten.basic = ValreTo.GetCellValue<double>(spAtten, 1, 6);
-                objAtten.new_basic = ValreTo.GetCellValue<double>(spAtten, 0, 6);
+                objAtten.basic = SpreadFunctions.GetCellValue<double>(spAtten, 1, 6);
+                objAtten.new_basic = SpreadFunctions.GetCellValue<double>(spAtten, 0, 6);
 
                 return objAtten;
             }
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(ErrorMsg, ex, t, BelvaVik.BelvaVikType.DataAccess);
+                ExceptionHandler.ExceptionLog(ErrorMsg, ex, t, ExceptionHandler.ExceptionType.DataAccess);
                 return null;
             }
         }
@@ -332,7 +332,7 @@ namespace DaldeNix.BLL
                         objSelectedfields.Add(col_code, "VARSAL.S");
                     }
 
-                    var dt = objReportWriterDB.GetReportWriter(objSelectedfields, objStandardFilters, objDalriTra, null, null, fromMnthYear, toMnthYear, SpinePayCommon.BO.EmpSettleType.None, null);
+                    var dt = objReportWriterDB.GetReportWriter(objSelectedfields, objStandardFilters, objSpineUserIdentity, null, null, fromMnthYear, toMnthYear, SpinePayCommon.BO.EmpSettleType.None, null);
                     if (dt != null)
                     {
                         // Only the first row is read, and Val turns a null or missing value into
@@ -413,8 +413,8 @@ namespace DaldeNix.BLL
             try
             {
                 DataTable objDT = null;
-                objSalaryStructureDB = new SalaryStructureDB(SalaryStructure.SalaryPayType.Employee, objDalriTra);
-                objSalaryColumnManager = new SalaryColumnManager(objDalriTra);
+                objSalaryStructureDB = new SalaryStructureDB(SalaryStructure.SalaryPayType.Employee, objSpineUserIdentity);
+                objSalaryColumnManager = new SalaryColumnManager(objSpineUserIdentity);
 
                 // Only deductions with a priority order between 1 and 999 go into the report.
                 var lstSalColAttenPriority = objSalaryColumnManager.GetDeductions().Where(x => x.dedPriOrder > 0 && x.dedPriOrder < 1000).ToList();
@@ -452,7 +452,7 @@ namespace DaldeNix.BLL
 
                         for (int i = 0; i < dtTemp.Rows.Count; i++)
                         {
-                            dtTemp.Rows[i]["mnth_year"] = SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(dtTemp.Rows[i]["mnth_year"]), "MMM");
+                            dtTemp.Rows[i]["mnth_year"] = SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(dtTemp.Rows[i]["mnth_year"]), "MMM");
                         }
                         // The totals row puts its label in column 1 and sums each column from
                         // index 3 on, dropping thousands separators and formatting with no
@@ -476,7 +476,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Atten Priority Data.", ex, t, BelvaVik.BelvaVikType.DataAccess);
+                ExceptionHandler.ExceptionLog("Cannot fetch Atten Priority Data.", ex, t, ExceptionHandler.ExceptionType.DataAccess);
                 return null;
             }
         }

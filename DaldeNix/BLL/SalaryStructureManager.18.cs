@@ -909,8 +909,8 @@ namespace DaldeNix.BLL
                                                         // The yearly PT is 11 ordinary months plus one
                                                         // February amount, since the February slab can
                                                         // differ from the other months.
-                                                        Int32 mnth = QuameTia.GetMnthFromMnthYear(tempForMnthYr);
-                                                        Int32 _year = QuameTia.GetYearFromMnthYear(tempForMnthYr);
+                                                        Int32 mnth = CommonFunctions.GetMnthFromMnthYear(tempForMnthYr);
+                                                        Int32 _year = CommonFunctions.GetYearFromMnthYear(tempForMnthYr);
                                                         double ptAmt = 0;
 
                                                         // In February, the ordinary rate is taken from the
@@ -919,7 +919,7 @@ namespace DaldeNix.BLL
                                                         // February, the total is 200 × 11 + 300 = 2500.
                                                         if (mnth == 2)
                                                         {
-                                                            ptAmt = objSlabMastDB.CalculateSlabValue(mPT_Code, GradeId, mState_Id, QuameTia.MonthYear(_year, mnth - 1), empcode, mGender, false);
+                                                            ptAmt = objSlabMastDB.CalculateSlabValue(mPT_Code, GradeId, mState_Id, CommonFunctions.MonthYear(_year, mnth - 1), empcode, mGender, false);
 
                                                             mT_Amount = (ptAmt) * 11 + mAmount;
                                                         }
@@ -934,7 +934,7 @@ namespace DaldeNix.BLL
                                                             {
                                                                 _year++;
                                                             }
-                                                            ptAmt = objSlabMastDB.CalculateSlabValue(mPT_Code, GradeId, mState_Id, QuameTia.MonthYear(_year, 2), empcode, mGender, false);
+                                                            ptAmt = objSlabMastDB.CalculateSlabValue(mPT_Code, GradeId, mState_Id, CommonFunctions.MonthYear(_year, 2), empcode, mGender, false);
 
                                                             mT_Amount = (mAmount) * 11 + ptAmt;
                                                         }
@@ -1457,7 +1457,7 @@ namespace DaldeNix.BLL
                 // Any failure is logged to file and reported through errMsg. The caller gets null
                 // whatever the report type.
                 errMsg = ex.Message;
-                BelvaVik.ExceptionLog("Error occured while processing Employee CTC.", ex, System.Type.GetType(MYNAMESPACE), BelvaVik.BelvaVikType.FileLog);
+                ExceptionHandler.ExceptionLog("Error occured while processing Employee CTC.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.FileLog);
                 return null;
             }
 

@@ -112,7 +112,7 @@ namespace DaldeNix.BLL
                         int colCount = FpSpread1.Columns.Count;
                         for (int i = 0; i < colCount; i++)
                         {
-                            ValreTo.LockColumn(FpSpread1, i);
+                            SpreadFunctions.LockColumn(FpSpread1, i);
                         }
                     }
                 }
@@ -124,7 +124,7 @@ namespace DaldeNix.BLL
                 // as false with ErrorMsg set. The caller then receives the ref values as they
                 // stood when the exception occurred.
                 Type MethodBase = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(SylaTec.Properties.Resources.SalaryStructureLoadFail, ex, MethodBase, BelvaVik.BelvaVikType.Custom);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.SalaryStructureLoadFail, ex, MethodBase, ExceptionHandler.ExceptionType.Custom);
                 UserLog objUserLog = new UserLog();
                 objUserLog.ModuleId = "Salary Structure";
                 objUserLog.ActionId = (byte)Enums.UserLogActions.Error;
@@ -202,9 +202,9 @@ namespace DaldeNix.BLL
                         // column and the columns two and four to its right. Rows with no matching
                         // property are skipped by the null-conditional, so a grid with more rows
                         // than properties does not throw.
-                        objSalaryStructure.GetType().GetProperty("a"+(j+1).ToString())?.SetValue(objSalaryStructure, ValreTo.GetCellValue<double>(objFpSpread, j, (int)GetSheetPaySplitArrangeIndex.PayHead));
-                        objSalaryStructure.GetType().GetProperty("d"+(j+1).ToString())?.SetValue(objSalaryStructure, ValreTo.GetCellValue<double>(objFpSpread, j, (int)GetSheetPaySplitArrangeIndex.PayHead+2));
-                        objSalaryStructure.GetType().GetProperty("v"+(j+1).ToString())?.SetValue(objSalaryStructure, ValreTo.GetCellValue<double>(objFpSpread, j, (int)GetSheetPaySplitArrangeIndex.PayHead+4));
+                        objSalaryStructure.GetType().GetProperty("a"+(j+1).ToString())?.SetValue(objSalaryStructure, SpreadFunctions.GetCellValue<double>(objFpSpread, j, (int)GetSheetPaySplitArrangeIndex.PayHead));
+                        objSalaryStructure.GetType().GetProperty("d"+(j+1).ToString())?.SetValue(objSalaryStructure, SpreadFunctions.GetCellValue<double>(objFpSpread, j, (int)GetSheetPaySplitArrangeIndex.PayHead+2));
+                        objSalaryStructure.GetType().GetProperty("v"+(j+1).ToString())?.SetValue(objSalaryStructure, SpreadFunctions.GetCellValue<double>(objFpSpread, j, (int)GetSheetPaySplitArrangeIndex.PayHead+4));
                     }
                 }
                 return objSalaryStructure;
@@ -212,7 +212,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(SylaTec.Properties.Resources.SalaryStructureLoadFail, ex, MethodBase, BelvaVik.BelvaVikType.Custom);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.SalaryStructureLoadFail, ex, MethodBase, ExceptionHandler.ExceptionType.Custom);
                 // Unlike salaryStructureSpreadFill, this returns null and exposes the raw
                 // exception message, so callers must check for null.
                 ErrorMsg = ex.Message;

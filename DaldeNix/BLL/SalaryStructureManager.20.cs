@@ -208,7 +208,7 @@ namespace DaldeNix.BLL
                 // dictionary key.
                 if (objEmployeeCTC.MacroTemplates.Any(c => c.MacroName.ToLower() == "@@reimbursement"))
                 {
-                    ReimMasterManager objReimMaster = new ReimMasterManager(objDalriTra);
+                    ReimMasterManager objReimMaster = new ReimMasterManager(objSpineUserIdentity);
 
                     if (dtReimAmt != null)
                     {

@@ -82,7 +82,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type typ = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Set Group Flag Value.", ex, typ);
+                ExceptionHandler.ExceptionLog("Cannot Set Group Flag Value.", ex, typ);
             }
         }
         /// <summary>
@@ -176,7 +176,7 @@ namespace DaldeNix.BLL
             catch (Exception err)
             {
                 Type typ = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to fill Supplimentary Edit Spreadsheet : ", err, typ);
+                ExceptionHandler.ExceptionLog("Failed to fill Supplimentary Edit Spreadsheet : ", err, typ);
                 // Any failure is logged and reported as false, so callers cannot tell an error
                 // from an empty fill.
                 return false;

@@ -55,9 +55,9 @@ namespace DaldeNix.BLL
                     // name as the cell tag, and columns 1, 3 and 5 hold its value. A tag matching
                     // no property of SalaryStructure is skipped silently because of the
                     // null-conditional call.
-                    objSalStruct.GetType().GetProperty(ValreTo.GetCellTag(FpSpread1, rCnt, 0))?.SetValue(objSalStruct, ValreTo.GetCellValue<double>(FpSpread1, rCnt, 1));
-                    objSalStruct.GetType().GetProperty(ValreTo.GetCellTag(FpSpread1, rCnt, 2))?.SetValue(objSalStruct, ValreTo.GetCellValue<double>(FpSpread1, rCnt, 3));
-                    objSalStruct.GetType().GetProperty(ValreTo.GetCellTag(FpSpread1, rCnt, 4))?.SetValue(objSalStruct, ValreTo.GetCellValue<double>(FpSpread1, rCnt, 5));
+                    objSalStruct.GetType().GetProperty(SpreadFunctions.GetCellTag(FpSpread1, rCnt, 0))?.SetValue(objSalStruct, SpreadFunctions.GetCellValue<double>(FpSpread1, rCnt, 1));
+                    objSalStruct.GetType().GetProperty(SpreadFunctions.GetCellTag(FpSpread1, rCnt, 2))?.SetValue(objSalStruct, SpreadFunctions.GetCellValue<double>(FpSpread1, rCnt, 3));
+                    objSalStruct.GetType().GetProperty(SpreadFunctions.GetCellTag(FpSpread1, rCnt, 4))?.SetValue(objSalStruct, SpreadFunctions.GetCellValue<double>(FpSpread1, rCnt, 5));
                 }
                 objSalaryStructureDB = new SalaryStructureDB(SalaryStructure.SalaryPayType.PAY_SUPPLIMEN, objSpineUserIdentity);
                 objSalStruct.DDDate = DateTime.Now;
@@ -68,7 +68,7 @@ namespace DaldeNix.BLL
                 {
                     objLog.ModuleId = "Supplementary Edit";
                     objLog.ActionId = 2;
-                    objLog.Remarks = objLog.ModuleId + " : successfully edited record for Employee Code : " + objemp.emp_t_code + " , Batch Code : " + objBatch.BatchCode + " , For Month Year : " + QuameTia.GetMonthYearName(objSalStruct.mnth_year, "MMM") + " & Adjust In Month Year : " + QuameTia.GetMonthYearName(Convert.ToInt32((objSalStruct.PaidIn)), "MMM");
+                    objLog.Remarks = objLog.ModuleId + " : successfully edited record for Employee Code : " + objemp.emp_t_code + " , Batch Code : " + objBatch.BatchCode + " , For Month Year : " + CommonFunctions.GetMonthYearName(objSalStruct.mnth_year, "MMM") + " & Adjust In Month Year : " + CommonFunctions.GetMonthYearName(Convert.ToInt32((objSalStruct.PaidIn)), "MMM");
                     this.AddLog(objLog);
                 }
                 return functionReturnValue;
@@ -109,7 +109,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch list.", ex, objType, BelvaVik.BelvaVikType.ExceptionWithExit);
+                ExceptionHandler.ExceptionLog("Cannot fetch list.", ex, objType, ExceptionHandler.ExceptionType.ExceptionWithExit);
                 // A null return follows the exception log, and callers must handle null.
                 return null;
             }

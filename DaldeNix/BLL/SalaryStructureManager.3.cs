@@ -27,7 +27,7 @@ namespace DaldeNix.BLL
                 // callers can tell a failed save from a result of the data layer.
                 Type oType = Type.GetType(MYNAMESPACE);
 
-                BelvaVik.ExceptionLog("Failed to save " + tabName + ".", oExp, oType, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Failed to save " + tabName + ".", oExp, oType, ExceptionHandler.ExceptionType.ApplicationException);
                 return -1;
             }
         }

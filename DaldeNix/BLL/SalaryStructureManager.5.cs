@@ -72,7 +72,7 @@ namespace DaldeNix.BLL
                     // rounded to 2 decimals.
                     dblPayBasic = salDays.new_basic;
                 }
-                salDays.new_basic = SylaTec.QuameTia.RoundOff(dblPayBasic, 2);
+                salDays.new_basic = SylaTec.CommonFunctions.RoundOff(dblPayBasic, 2);
                 return dblPayBasic;
             }
             if (bIsProcessing == false){ 
@@ -312,47 +312,47 @@ namespace DaldeNix.BLL
                 DaldeNix.DAL.SalaryStructureDB objSalaryStructureDB = null;
                 // Cells are read as (row, column). Column 6 holds basic, new basic and the
                 // attendance figures, one row per field.
-                objAttenBasketEmp.basic = ValreTo.GetCellValue<double>(sp, 1, 6);
-                objAttenBasketEmp.new_basic = ValreTo.GetCellValue<double>(sp, 0, 6);
+                objAttenBasketEmp.basic = SpreadFunctions.GetCellValue<double>(sp, 1, 6);
+                objAttenBasketEmp.new_basic = SpreadFunctions.GetCellValue<double>(sp, 0, 6);
                 // Attendance posting keeps the attendance already on the record, so only basic and
                 // new_basic are taken from the grid.
                 if (objSalaryPayType != SalaryStructure.SalaryPayType.AttendencePosting)
                 {
-                    objAttenBasketEmp.wkly_off = ValreTo.GetCellValue<double>(sp, 12, 6);
-                    objAttenBasketEmp.tot_day = ValreTo.GetCellValue<double>(sp, 2, 6);
-                    objAttenBasketEmp.day_present = ValreTo.GetCellValue<double>(sp, 3, 6);
-                    objAttenBasketEmp.sk_leave = ValreTo.GetCellValue<double>(sp, 4, 6);
-                    objAttenBasketEmp.priv_leave = ValreTo.GetCellValue<double>(sp, 5, 6);
-                    objAttenBasketEmp.cas_leave = ValreTo.GetCellValue<double>(sp, 6, 6);
-                    objAttenBasketEmp.compen_leave_enjoy = ValreTo.GetCellValue<double>(sp, 7, 6);
-                    objAttenBasketEmp.ot_hours = ValreTo.GetCellValue<double>(sp, 14, 6);
-                    objAttenBasketEmp.compen_leave_accrued = ValreTo.GetCellValue<double>(sp, 23, 6);
-                    objAttenBasketEmp.leave_wo_pay = ValreTo.GetCellValue<double>(sp, 9, 6);
-                    objAttenBasketEmp.paid_holiday = ValreTo.GetCellValue<double>(sp, 13, 6);
-                    objAttenBasketEmp.day_absent = ValreTo.GetCellValue<double>(sp, 10, 6);
-                    objAttenBasketEmp.shift_1 = ValreTo.GetCellValue<double>(sp, 15, 6);
-                    objAttenBasketEmp.shift_2 = ValreTo.GetCellValue<double>(sp, 16, 6);
-                    objAttenBasketEmp.shift_3 = ValreTo.GetCellValue<double>(sp, 17, 6);
-                    objAttenBasketEmp.PLEnch = ValreTo.GetCellValue<double>(sp, cVarRows, 6);
-                    objAttenBasketEmp.CLEnch = ValreTo.GetCellValue<double>(sp, 19, 6);
-                    objAttenBasketEmp.skench = ValreTo.GetCellValue<double>(sp, 20, 6);
-                    objAttenBasketEmp.OTEnch = ValreTo.GetCellValue<double>(sp, 21, 6);
-                    objAttenBasketEmp.COEnch = ValreTo.GetCellValue<double>(sp, 22, 6);
-                    objAttenBasketEmp.OthLeave = ValreTo.GetCellValue<double>(sp, 8, 6);
-                    objAttenBasketEmp.not_hours = ValreTo.GetCellValue<double>(sp, 24, 6);
-                    objAttenBasketEmp.L1 = ValreTo.GetCellValue<double>(sp, 29, 6);
-                    objAttenBasketEmp.L1_ench = ValreTo.GetCellValue<double>(sp, 30, 6);
-                    objAttenBasketEmp.L2 = ValreTo.GetCellValue<double>(sp, 32, 6);
-                    objAttenBasketEmp.L2_ench = ValreTo.GetCellValue<double>(sp, 33, 6);
-                    objAttenBasketEmp.L3 = ValreTo.GetCellValue<double>(sp, 35, 6);
-                    objAttenBasketEmp.L3_ench = ValreTo.GetCellValue<double>(sp, 36, 6);
-                    objAttenBasketEmp.L4 = ValreTo.GetCellValue<double>(sp, 38, 6);
-                    objAttenBasketEmp.L4_ench = ValreTo.GetCellValue<double>(sp, 39, 6);
-                    objAttenBasketEmp.L5 = ValreTo.GetCellValue<double>(sp, 41, 6);
-                    objAttenBasketEmp.L5_ench = ValreTo.GetCellValue<double>(sp, 42, 6);
+                    objAttenBasketEmp.wkly_off = SpreadFunctions.GetCellValue<double>(sp, 12, 6);
+                    objAttenBasketEmp.tot_day = SpreadFunctions.GetCellValue<double>(sp, 2, 6);
+                    objAttenBasketEmp.day_present = SpreadFunctions.GetCellValue<double>(sp, 3, 6);
+                    objAttenBasketEmp.sk_leave = SpreadFunctions.GetCellValue<double>(sp, 4, 6);
+                    objAttenBasketEmp.priv_leave = SpreadFunctions.GetCellValue<double>(sp, 5, 6);
+                    objAttenBasketEmp.cas_leave = SpreadFunctions.GetCellValue<double>(sp, 6, 6);
+                    objAttenBasketEmp.compen_leave_enjoy = SpreadFunctions.GetCellValue<double>(sp, 7, 6);
+                    objAttenBasketEmp.ot_hours = SpreadFunctions.GetCellValue<double>(sp, 14, 6);
+                    objAttenBasketEmp.compen_leave_accrued = SpreadFunctions.GetCellValue<double>(sp, 23, 6);
+                    objAttenBasketEmp.leave_wo_pay = SpreadFunctions.GetCellValue<double>(sp, 9, 6);
+                    objAttenBasketEmp.paid_holiday = SpreadFunctions.GetCellValue<double>(sp, 13, 6);
+                    objAttenBasketEmp.day_absent = SpreadFunctions.GetCellValue<double>(sp, 10, 6);
+                    objAttenBasketEmp.shift_1 = SpreadFunctions.GetCellValue<double>(sp, 15, 6);
+                    objAttenBasketEmp.shift_2 = SpreadFunctions.GetCellValue<double>(sp, 16, 6);
+                    objAttenBasketEmp.shift_3 = SpreadFunctions.GetCellValue<double>(sp, 17, 6);
+                    objAttenBasketEmp.PLEnch = SpreadFunctions.GetCellValue<double>(sp, cVarRows, 6);
+                    objAttenBasketEmp.CLEnch = SpreadFunctions.GetCellValue<double>(sp, 19, 6);
+                    objAttenBasketEmp.skench = SpreadFunctions.GetCellValue<double>(sp, 20, 6);
+                    objAttenBasketEmp.OTEnch = SpreadFunctions.GetCellValue<double>(sp, 21, 6);
+                    objAttenBasketEmp.COEnch = SpreadFunctions.GetCellValue<double>(sp, 22, 6);
+                    objAttenBasketEmp.OthLeave = SpreadFunctions.GetCellValue<double>(sp, 8, 6);
+                    objAttenBasketEmp.not_hours = SpreadFunctions.GetCellValue<double>(sp, 24, 6);
+                    objAttenBasketEmp.L1 = SpreadFunctions.GetCellValue<double>(sp, 29, 6);
+                    objAttenBasketEmp.L1_ench = SpreadFunctions.GetCellValue<double>(sp, 30, 6);
+                    objAttenBasketEmp.L2 = SpreadFunctions.GetCellValue<double>(sp, 32, 6);
+                    objAttenBasketEmp.L2_ench = SpreadFunctions.GetCellValue<double>(sp, 33, 6);
+                    objAttenBasketEmp.L3 = SpreadFunctions.GetCellValue<double>(sp, 35, 6);
+                    objAttenBasketEmp.L3_ench = SpreadFunctions.GetCellValue<double>(sp, 36, 6);
+                    objAttenBasketEmp.L4 = SpreadFunctions.GetCellValue<double>(sp, 38, 6);
+                    objAttenBasketEmp.L4_ench = SpreadFunctions.GetCellValue<double>(sp, 39, 6);
+                    objAttenBasketEmp.L5 = SpreadFunctions.GetCellValue<double>(sp, 41, 6);
+                    objAttenBasketEmp.L5_ench = SpreadFunctions.GetCellValue<double>(sp, 42, 6);
                     // Net salary and net paid come from column 14, rows 1 and 0.
-                    objAttenBasketEmp.net_sal = ValreTo.GetCellValue<double>(sp, 1, 14);
-                    objAttenBasketEmp.NetPaid = ValreTo.GetCellValue<double>(sp, 0, 14);
+                    objAttenBasketEmp.net_sal = SpreadFunctions.GetCellValue<double>(sp, 1, 14);
+                    objAttenBasketEmp.NetPaid = SpreadFunctions.GetCellValue<double>(sp, 0, 14);
                 }
 
                 // This normalises the ids to int before the save.
@@ -365,14 +365,14 @@ namespace DaldeNix.BLL
                 // save.
                 for (int colCtr = 1; colCtr <= 60; colCtr++)
                 {
-                    objAttenBasketEmp.GetType().GetProperty("a" + colCtr.ToString()).SetValue(objAttenBasketEmp, ValreTo.GetCellValue<double>(sp, colCtr - 1, 1));
-                    objAttenBasketEmp.GetType().GetProperty("d" + colCtr.ToString()).SetValue(objAttenBasketEmp, ValreTo.GetCellValue<double>(sp, colCtr - 1, 3));
+                    objAttenBasketEmp.GetType().GetProperty("a" + colCtr.ToString()).SetValue(objAttenBasketEmp, SpreadFunctions.GetCellValue<double>(sp, colCtr - 1, 1));
+                    objAttenBasketEmp.GetType().GetProperty("d" + colCtr.ToString()).SetValue(objAttenBasketEmp, SpreadFunctions.GetCellValue<double>(sp, colCtr - 1, 3));
                 }
                 
                 // Values v1..vN come from column 5, one row per column, up to cTotRows.
                 for (int colCtr = 1; colCtr <= cTotRows; colCtr++)
                 {
-                    objAttenBasketEmp.GetType().GetProperty("v" + colCtr.ToString()).SetValue(objAttenBasketEmp, ValreTo.GetCellValue<double>(sp, colCtr - 1, 5));
+                    objAttenBasketEmp.GetType().GetProperty("v" + colCtr.ToString()).SetValue(objAttenBasketEmp, SpreadFunctions.GetCellValue<double>(sp, colCtr - 1, 5));
                 }
                 GetIncrEnchValues(lstInce_EnchColumns, objAttenBasketEmp);
                 objSalaryStructureDB = new DaldeNix.DAL.SalaryStructureDB(objSalaryPayType, objSpineUserIdentity);
@@ -401,7 +401,7 @@ namespace DaldeNix.BLL
                 // rethrowing.
                 logRemarks = string.Format("Failed to generate salary slip for {0} and for month year - {1}", objAttenBasketEmp.objEmployee.emp_name, objAttenBasketEmp.mnth_year);
                 System.Type objTypeOf = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Save Calculated Salary.", ex, objTypeOf, BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Cannot Save Calculated Salary.", ex, objTypeOf, ExceptionHandler.ExceptionType.Error);
                 #region "user log"
                 SpinePayCommon.BO.UserLog objLog = new SpinePayCommon.BO.UserLog();
                 objLog.ModuleId = "Batch Process";
@@ -467,10 +467,10 @@ namespace DaldeNix.BLL
             String monthDaily;
             // Row key values come from fixed columns: 1 is emp code, 2 is grade, 3 is month-year,
             // and 7 is the monthly or daily flag.
-            empCode = ValreTo.GetCellValue<int>(FpSpread1, activeRowIndex, 1);
-            monthYr = ValreTo.GetCellValue<int>(FpSpread1, activeRowIndex, 3);
-            gradeId = ValreTo.GetCellValue<int>(FpSpread1, activeRowIndex, 2);
-            monthDaily = ValreTo.GetCellValue<String>(FpSpread1, activeRowIndex, 7);
+            empCode = SpreadFunctions.GetCellValue<int>(FpSpread1, activeRowIndex, 1);
+            monthYr = SpreadFunctions.GetCellValue<int>(FpSpread1, activeRowIndex, 3);
+            gradeId = SpreadFunctions.GetCellValue<int>(FpSpread1, activeRowIndex, 2);
+            monthDaily = SpreadFunctions.GetCellValue<String>(FpSpread1, activeRowIndex, 7);
             String columnCode = "";
             object cellValue = "";
             
@@ -499,8 +499,8 @@ namespace DaldeNix.BLL
                 }
                 // The column header tag is used directly as the property or database column name,
                 // so it must match a SalaryStructure member.
-                columnCode = ValreTo.GetColumnHeaderTag(FpSpread1, modifiedIndex);
-                cellValue = ValreTo.GetCellValue<double>(FpSpread1, activeRowIndex, modifiedIndex);
+                columnCode = SpreadFunctions.GetColumnHeaderTag(FpSpread1, modifiedIndex);
+                cellValue = SpreadFunctions.GetCellValue<double>(FpSpread1, activeRowIndex, modifiedIndex);
                 #region "Status Set"
                 // Column 0 marks the row as saved.
                 FpSpread1.ActiveSheetView.Cells[activeRowIndex, 0].Value = 1;
@@ -509,7 +509,7 @@ namespace DaldeNix.BLL
                 // the numeric read.
                 if (modifiedIndex == 7)
                 {
-                    monthDaily = ValreTo.GetCellValue<String>(FpSpread1, activeRowIndex, 7);
+                    monthDaily = SpreadFunctions.GetCellValue<String>(FpSpread1, activeRowIndex, 7);
                     cellValue = monthDaily;
                 }
                 int cnt = 0;

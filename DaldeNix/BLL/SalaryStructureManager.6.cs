@@ -113,21 +113,21 @@ namespace DaldeNix.BLL
                 // the last value.
                 for (int i = 0; i < FpSpread1.Rows.Count; i++)
                 {
-                    item.GetType().GetProperty(ValreTo.GetCellTag(FpSpread1, i, 0))?.SetValue(item, ValreTo.GetCellValue<double>(FpSpread1, i, 1));
-                    item.GetType().GetProperty(ValreTo.GetCellTag(FpSpread1, i, 2))?.SetValue(item, ValreTo.GetCellValue<double>(FpSpread1, i, 3));
-                    item.GetType().GetProperty(ValreTo.GetCellTag(FpSpread1, i, 4))?.SetValue(item, ValreTo.GetCellValue<double>(FpSpread1, i, 5));
+                    item.GetType().GetProperty(SpreadFunctions.GetCellTag(FpSpread1, i, 0))?.SetValue(item, SpreadFunctions.GetCellValue<double>(FpSpread1, i, 1));
+                    item.GetType().GetProperty(SpreadFunctions.GetCellTag(FpSpread1, i, 2))?.SetValue(item, SpreadFunctions.GetCellValue<double>(FpSpread1, i, 3));
+                    item.GetType().GetProperty(SpreadFunctions.GetCellTag(FpSpread1, i, 4))?.SetValue(item, SpreadFunctions.GetCellValue<double>(FpSpread1, i, 5));
                 }
                 item.month_daily = month_daily;
                 // Column 6 holds single values at fixed row positions, so inserting or moving rows
                 // in the grid layout shifts these fields silently.
-                item.mda_point = ValreTo.GetCellValue<int>(FpSpread1, cTotColumns, 6);
-                item.cri_point = ValreTo.GetCellValue<int>(FpSpread1, 27, 6);
-                item.plb_point = ValreTo.GetCellValue<int>(FpSpread1, 26, 6);
-                item.tot_day = ValreTo.GetCellValue<double>(FpSpread1, 2, 6);
-                item.wkly_off = ValreTo.GetCellValue<double>(FpSpread1, 12, 6);
-                item.basic = ValreTo.GetCellValue<double>(FpSpread1, 1, 6);
-                item.new_basic = ValreTo.GetCellValue<double>(FpSpread1, 0, 6);
-                item.day_present = ValreTo.GetCellValue<double>(FpSpread1, 3, 6);
+                item.mda_point = SpreadFunctions.GetCellValue<int>(FpSpread1, cTotColumns, 6);
+                item.cri_point = SpreadFunctions.GetCellValue<int>(FpSpread1, 27, 6);
+                item.plb_point = SpreadFunctions.GetCellValue<int>(FpSpread1, 26, 6);
+                item.tot_day = SpreadFunctions.GetCellValue<double>(FpSpread1, 2, 6);
+                item.wkly_off = SpreadFunctions.GetCellValue<double>(FpSpread1, 12, 6);
+                item.basic = SpreadFunctions.GetCellValue<double>(FpSpread1, 1, 6);
+                item.new_basic = SpreadFunctions.GetCellValue<double>(FpSpread1, 0, 6);
+                item.day_present = SpreadFunctions.GetCellValue<double>(FpSpread1, 3, 6);
                 item.objEmployee = objEmpInfo;
                 // The organisational ids come from the employee record, not the grid. A
                 // designation, division, unit, group or category that the employee lacks is

@@ -166,7 +166,7 @@ namespace DaldeNix.BLL
                             // type without decimals. This check uses colIndex = j rather than j+1.
                             if (colIndex > Month_DailyIndex)
                             {
-                                FpSpread1.ActiveSheetView.Columns[colIndex].CellType = ValreTo.DoubleCellTypeWithOutDecimal();
+                                FpSpread1.ActiveSheetView.Columns[colIndex].CellType = SpreadFunctions.DoubleCellTypeWithOutDecimal();
                             }
 
                         }
@@ -186,8 +186,8 @@ namespace DaldeNix.BLL
                             FpSpread1.ActiveSheetView.FrozenColumnCount = 7;
                         }
 
-                        FpSpread1.ActiveSheetView.Columns[7].CellType = ValreTo.Month_DailyComboBoxCellType();
-                        FpSpread1.ActiveSheetView.Columns[8].CellType = ValreTo.ApproveRejectComboBoxCellType(makerCheckerType);
+                        FpSpread1.ActiveSheetView.Columns[7].CellType = SpreadFunctions.Month_DailyComboBoxCellType();
+                        FpSpread1.ActiveSheetView.Columns[8].CellType = SpreadFunctions.ApproveRejectComboBoxCellType(makerCheckerType);
                         FpSpread1.ActiveSheetView.Columns[0].Visible = false;
                         FpSpread1.ActiveSheetView.Columns[1].Visible = false;
                         FpSpread1.ActiveSheetView.Columns[2].Visible = false;
@@ -274,14 +274,14 @@ namespace DaldeNix.BLL
                                 {
                                     if (r != ApproveRejectIndex)
                                     {
-                                        string s = ValreTo.GetColumnHeaderTag(FpSpread1, r);
+                                        string s = SpreadFunctions.GetColumnHeaderTag(FpSpread1, r);
                                         // Locks a head the employee's grade (column 2, a boxed
                                         // int) does not define. Day and point columns stay
                                         // editable even when the grade lacks them.
                                         if (!lstSalColHead.Exists(a1 => (a1.col_code == s && a1.objGrade.GradeId == (int)FpSpread1.ActiveSheetView.Cells[j, 2].Value)))
                                         {
                                             if (s!="tot_day"&&s!="day_present"&&s!="mda_point"&&s!="plb_point"&&s!="cri_point")
-                                            { ValreTo.LockCell(FpSpread1, j, r); }
+                                            { SpreadFunctions.LockCell(FpSpread1, j, r); }
                                             
                                         }
                                     }
@@ -338,7 +338,7 @@ namespace DaldeNix.BLL
                             if (IsRow != null)
                             {
                                 rowIndex = dtSpread.Rows.IndexOf(IsRow);
-                                ValreTo.LockRow(FpSpread1, rowIndex);
+                                SpreadFunctions.LockRow(FpSpread1, rowIndex);
                                 IsApprovalPending = true;
                             }
                         }
@@ -358,7 +358,7 @@ namespace DaldeNix.BLL
                 // Errors are logged and reported through ErrorMsg rather than rethrown. The method
                 // then returns whatever row count was reached before the failure.
                 Type currType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Fill Spread For Multiple Salary Structure.", ex, currType, BelvaVik.BelvaVikType.Technical);
+                ExceptionHandler.ExceptionLog("Cannot Fill Spread For Multiple Salary Structure.", ex, currType, ExceptionHandler.ExceptionType.Technical);
                 ErrorMsg = SylaTec.Properties.Resources.FailedToFillList;
             }
             return i;

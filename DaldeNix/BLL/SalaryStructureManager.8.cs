@@ -86,14 +86,14 @@ namespace DaldeNix.BLL{
                 for (int rowIndex = 0; rowIndex < FpSpreadAllEmployees.Rows.Count; rowIndex++)
                 {
 
-                    string temp_plantAccess = SylaTec.ValreTo.GetCellValue<string>(FpSpreadAllEmployees, rowIndex, 5);                       //plantcode
-                    int temp_emp_code = SylaTec.ValreTo.GetCellValue<int>(FpSpreadAllEmployees, rowIndex, 1);                         //emp_code
-                    string temp_useremail = SylaTec.ValreTo.GetCellValue<string>(FpSpreadAllEmployees, rowIndex, 6);                         //email
-                    double temp_netAmount = SylaTec.ValreTo.GetCellValue<double>(FpSpreadAllEmployees, rowIndex, catColIndex);
-                    string temp_emp_t_code = SylaTec.ValreTo.GetCellValue<string>(FpSpreadAllEmployees, rowIndex, 7);                       //emp_t_code
+                    string temp_plantAccess = SylaTec.SpreadFunctions.GetCellValue<string>(FpSpreadAllEmployees, rowIndex, 5);                       //plantcode
+                    int temp_emp_code = SylaTec.SpreadFunctions.GetCellValue<int>(FpSpreadAllEmployees, rowIndex, 1);                         //emp_code
+                    string temp_useremail = SylaTec.SpreadFunctions.GetCellValue<string>(FpSpreadAllEmployees, rowIndex, 6);                         //email
+                    double temp_netAmount = SylaTec.SpreadFunctions.GetCellValue<double>(FpSpreadAllEmployees, rowIndex, catColIndex);
+                    string temp_emp_t_code = SylaTec.SpreadFunctions.GetCellValue<string>(FpSpreadAllEmployees, rowIndex, 7);                       //emp_t_code
                     // In checker and reviewer modes, column 8 holds the approval flag: Y, N or
                     // empty.
-                    string temp_emmployeename = SylaTec.ValreTo.GetCellValue<string>(FpSpreadAllEmployees, rowIndex, 8);                    //employeename
+                    string temp_emmployeename = SylaTec.SpreadFunctions.GetCellValue<string>(FpSpreadAllEmployees, rowIndex, 8);                    //employeename
 
 
                     // The maker's own plant is queued for the mail only when it is a final submit
@@ -129,9 +129,9 @@ namespace DaldeNix.BLL{
                     try
                     {
                         //Get Respective grade for each employee and load the grade related columns
-                        if (grade != SylaTec.ValreTo.GetCellValue<int>(FpSpreadAllEmployees, rowIndex, 2))
+                        if (grade != SylaTec.SpreadFunctions.GetCellValue<int>(FpSpreadAllEmployees, rowIndex, 2))
                         {
-                            grade = SylaTec.ValreTo.GetCellValue<int>(FpSpreadAllEmployees, rowIndex, 2);
+                            grade = SylaTec.SpreadFunctions.GetCellValue<int>(FpSpreadAllEmployees, rowIndex, 2);
                             objColumns = objColumnManager.GetList(grade);
                         }
                         //Clear and Reload the columns before filling salary structure values
@@ -158,7 +158,7 @@ namespace DaldeNix.BLL{
                         if (SpinePayFilters.currencyRequired)
                         {
                             int? prevCurrencyId = objSalaryStructure.CurrencyId;
-                            objSalaryStructure.CurrencyId = Convert.ToInt32(SylaTec.ValreTo.GetCellValue<int>(FpSpreadAllEmployees, rowIndex, editIndex));
+                            objSalaryStructure.CurrencyId = Convert.ToInt32(SylaTec.SpreadFunctions.GetCellValue<int>(FpSpreadAllEmployees, rowIndex, editIndex));
                             // A currency id of 0 in the grid means "no currency" and is stored as
                             // null.
                             objSalaryStructure.CurrencyId = (objSalaryStructure.CurrencyId == 0) ? null : objSalaryStructure.CurrencyId;
@@ -178,13 +178,13 @@ namespace DaldeNix.BLL{
                         }
                         for (int index = catColIndex; index < FpSpreadAllEmployees.Columns.Count; index++)
                         {
-                            string printTag = SylaTec.ValreTo.GetColumnHeaderTag(FpSpreadAllEmployees, index);
+                            string printTag = SylaTec.SpreadFunctions.GetColumnHeaderTag(FpSpreadAllEmployees, index);
 
                             // Every header tag from catColIndex onward must match a property name
                             // on SalaryStructure. An unknown tag makes GetProperty return null,
                             // and the exception goes to the row's catch.
                             if (printTag == "mda_point" || printTag == "plb_point" || printTag == "cri_point" || printTag == "tot_day" || printTag == "day_present")//Added for daywise basic
-                                objSalaryStructure.GetType().GetProperty(printTag).SetValue(objSalaryStructure, SylaTec.ValreTo.GetCellValue<double>(FpSpreadAllEmployees, rowIndex, index));
+                                objSalaryStructure.GetType().GetProperty(printTag).SetValue(objSalaryStructure, SylaTec.SpreadFunctions.GetCellValue<double>(FpSpreadAllEmployees, rowIndex, index));
                             else if (printTag == "SlipSrNo")
                             {
                                 // SlipSrNo is not a salary field. Only its column position is kept
@@ -196,13 +196,13 @@ namespace DaldeNix.BLL{
                             }
                             else
                             {
-                                objSalaryStructure.GetType().GetProperty(printTag).SetValue(objSalaryStructure, SylaTec.ValreTo.GetCellValue<double>(FpSpreadAllEmployees, rowIndex, index));
+                                objSalaryStructure.GetType().GetProperty(printTag).SetValue(objSalaryStructure, SylaTec.SpreadFunctions.GetCellValue<double>(FpSpreadAllEmployees, rowIndex, index));
                             }
                         }
 
                         //In case of MakerChecker SlipSrNo is the one which contains head_id of respective salary structure, in that 
                         // we are sending same head_id into the objSalaryStructure.headid so that update query will work 
-                        int headid = SylaTec.ValreTo.GetCellValue<int>(FpSpreadAllEmployees, rowIndex, slipSrNoColIndex);
+                        int headid = SylaTec.SpreadFunctions.GetCellValue<int>(FpSpreadAllEmployees, rowIndex, slipSrNoColIndex);
 
                         SalaryProcessEmployeeListView objEmplyeesalarysite = objSalaryProcessDB.SalaryProcessEmployeeList(null, 0, temp_emp_code, "emppay", false).FirstOrDefault();
 
@@ -315,7 +315,7 @@ namespace DaldeNix.BLL{
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Save Multiple Salary Structure.", ex, type, BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Cannot Save Multiple Salary Structure.", ex, type, ExceptionHandler.ExceptionType.Error);
                 return -1;
             }
         }

@@ -2,12 +2,6 @@ namespace DaldeNix.BLL
 {
     public partial class SalaryStructureManager
     {
-        /// <summary>
-        /// The pieces of this class that name the signed-in identity objDalriTra read the one
-        /// that the constructor keeps.
-        /// </summary>
-        private SpinePayCommon.BO.SpineUserIdentity objDalriTra { get { return objSpineUserIdentity; } }
-
         /// <summary>A salary column's code and name (GetMultipleStructImportCol).</summary>
         private class q<TCode, TName>
         {

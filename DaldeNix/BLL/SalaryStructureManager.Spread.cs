@@ -163,14 +163,14 @@ namespace DaldeNix.BLL
                 bool bProrate = bIsProcessing || (objSuplimenSetup != null && objSuplimenSetup.DaysBased);
 
                 // calculateNewBasic also settles tot_day, day_present and wkly_off on salDays.
-                double newBasic = QuameTia.RoundOff(calculateNewBasic(objEmp, salDays, mBasicCalcMode, bIsProcessing, objSuplimenSetup, bIsArrears), 2);
+                double newBasic = CommonFunctions.RoundOff(calculateNewBasic(objEmp, salDays, mBasicCalcMode, bIsProcessing, objSuplimenSetup, bIsArrears), 2);
 
                 #region Basic and days
                 double notPresent = 0;
                 if (bIsProcessing && mnthYear > 0)
                 {
-                    DateTime firstDate = QuameTia.GetStartDateOfMonth(mnthYear);
-                    DateTime lastDate = QuameTia.GetLastDateOfMonth(mnthYear);
+                    DateTime firstDate = CommonFunctions.GetStartDateOfMonth(mnthYear);
+                    DateTime lastDate = CommonFunctions.GetLastDateOfMonth(mnthYear);
                     // Days of the month before joining and after leaving are not on the rolls.
                     if (objEmp.do_join > firstDate && objEmp.do_join <= lastDate)
                         notPresent += (objEmp.do_join.Date - firstDate.Date).Days;
@@ -205,15 +205,15 @@ namespace DaldeNix.BLL
                 #region Month values
                 if (mnthYear > 0)
                 {
-                    DateTime firstDate = QuameTia.GetStartDateOfMonth(mnthYear);
-                    DateTime lastDate = QuameTia.GetLastDateOfMonth(mnthYear);
+                    DateTime firstDate = CommonFunctions.GetStartDateOfMonth(mnthYear);
+                    DateTime lastDate = CommonFunctions.GetLastDateOfMonth(mnthYear);
                     sheet.Cells[MNTH_YEAR_N, cCol].Value = mnthYear;
-                    sheet.Cells[MNTH_N, cCol].Value = QuameTia.GetMnthFromMnthYear(mnthYear);
+                    sheet.Cells[MNTH_N, cCol].Value = CommonFunctions.GetMnthFromMnthYear(mnthYear);
                     sheet.Cells[NEW_JOIN_N, cCol].Value = (objEmp.do_join >= firstDate && objEmp.do_join <= lastDate) ? 1 : 0;
                     sheet.Cells[EMP_LEFT_N, cCol].Value = (objEmp.do_left >= firstDate && objEmp.do_left <= lastDate) ? 1 : 0;
                     sheet.Cells[EMP_RESIGN_N, cCol].Value = (objEmp.do_resign >= firstDate && objEmp.do_resign <= lastDate) ? 1 : 0;
                     sheet.Cells[EMP_CONFIRM_N, cCol].Value = (objEmp.date_cm != DateTime.MinValue && objEmp.date_cm <= lastDate) ? 1 : 0;
-                    sheet.Cells[EMP_AGE_N, cCol].Value = objEmp.do_birth == DateTime.MinValue ? 0 : QuameTia.CalculateAge(objEmp.do_birth);
+                    sheet.Cells[EMP_AGE_N, cCol].Value = objEmp.do_birth == DateTime.MinValue ? 0 : CommonFunctions.CalculateAge(objEmp.do_birth);
                 }
                 sheet.Cells[MONTH_JOIN_N, cCol].Value = MonthYearOf(objEmp.do_join);
                 sheet.Cells[MONTH_CONFIRM_N, cCol].Value = MonthYearOf(objEmp.date_cm);
@@ -330,7 +330,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(SylaTec.Properties.Resources.SalaryStructureLoadFail, ex, t, BelvaVik.BelvaVikType.Custom);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.SalaryStructureLoadFail, ex, t, ExceptionHandler.ExceptionType.Custom);
                 ErrorMsg = SylaTec.Properties.Resources.SalaryStructureLoadFail;
                 return false;
             }
@@ -386,7 +386,7 @@ namespace DaldeNix.BLL
 
         private static int MonthYearOf(DateTime date)
         {
-            return date == DateTime.MinValue ? 0 : QuameTia.MonthYear(date);
+            return date == DateTime.MinValue ? 0 : CommonFunctions.MonthYear(date);
         }
 
         /// <summary>
@@ -410,16 +410,16 @@ namespace DaldeNix.BLL
             }
         }
 
-        /// <summary>The net pay rounded as the RoundNetSalary setting (QuameTia.RndOffNetSalary) says.</summary>
+        /// <summary>The net pay rounded as the RoundNetSalary setting (CommonFunctions.RndOffNetSalary) says.</summary>
         private static string NetRoundFormula(string net, int roundNetSalary)
         {
-            switch ((QuameTia.RndOffNetSalary)roundNetSalary)
+            switch ((CommonFunctions.RndOffNetSalary)roundNetSalary)
             {
-                case QuameTia.RndOffNetSalary.NearToRupee: return "ROUND(" + net + "+0.01,0)";
-                case QuameTia.RndOffNetSalary.NextToRupee: return "ROUND(" + net + "+0.49,0)";
-                case QuameTia.RndOffNetSalary.PriorToRupee: return "ROUND(" + net + "-0.49,0)";
-                case QuameTia.RndOffNetSalary.NearTo10Rupee: return "ROUND(ROUND(" + net + "-0.5,0)/10,0)*10";
-                case QuameTia.RndOffNetSalary.NextTo10Rupee: return "CEILING(" + net + ",10)";
+                case CommonFunctions.RndOffNetSalary.NearToRupee: return "ROUND(" + net + "+0.01,0)";
+                case CommonFunctions.RndOffNetSalary.NextToRupee: return "ROUND(" + net + "+0.49,0)";
+                case CommonFunctions.RndOffNetSalary.PriorToRupee: return "ROUND(" + net + "-0.49,0)";
+                case CommonFunctions.RndOffNetSalary.NearTo10Rupee: return "ROUND(ROUND(" + net + "-0.5,0)/10,0)*10";
+                case CommonFunctions.RndOffNetSalary.NextTo10Rupee: return "CEILING(" + net + ",10)";
                 default: return net;
             }
         }

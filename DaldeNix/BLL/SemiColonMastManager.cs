@@ -67,7 +67,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type ErrType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save SemiColon master.", ex, ErrType, BelvaVik.BelvaVikType.CUSTOM);
+                ExceptionHandler.ExceptionLog("Cannot save SemiColon master.", ex, ErrType, ExceptionHandler.ExceptionType.CUSTOM);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -90,7 +90,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type ErrType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete SemiColonMast.", ex, ErrType, BelvaVik.BelvaVikType.CUSTOM);
+                ExceptionHandler.ExceptionLog("Cannot delete SemiColonMast.", ex, ErrType, ExceptionHandler.ExceptionType.CUSTOM);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -105,7 +105,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type ErrType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SemiColonMast record.", ex, ErrType, BelvaVik.BelvaVikType.CUSTOM);
+                ExceptionHandler.ExceptionLog("Cannot fetch SemiColonMast record.", ex, ErrType, ExceptionHandler.ExceptionType.CUSTOM);
                 return null;
             }
         }
@@ -191,7 +191,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type ErrType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error occured while copying semicolon mast.", ex, ErrType, BelvaVik.BelvaVikType.CUSTOM);
+                ExceptionHandler.ExceptionLog("Error occured while copying semicolon mast.", ex, ErrType, ExceptionHandler.ExceptionType.CUSTOM);
                 return "Error occured while copying.";
             }
         }
@@ -205,7 +205,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type ErrType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SemiColonMast list.", ex, ErrType, BelvaVik.BelvaVikType.CUSTOM);
+                ExceptionHandler.ExceptionLog("Cannot fetch SemiColonMast list.", ex, ErrType, ExceptionHandler.ExceptionType.CUSTOM);
                 return null;
             }
         }
@@ -220,7 +220,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type ErrType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SemiColonMast list.", ex, ErrType, BelvaVik.BelvaVikType.CUSTOM);
+                ExceptionHandler.ExceptionLog("Cannot fetch SemiColonMast list.", ex, ErrType, ExceptionHandler.ExceptionType.CUSTOM);
                 return null;
             }
         }
@@ -233,7 +233,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type ErrType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SemiColonMast list.", ex, ErrType, BelvaVik.BelvaVikType.CUSTOM);
+                ExceptionHandler.ExceptionLog("Cannot fetch SemiColonMast list.", ex, ErrType, ExceptionHandler.ExceptionType.CUSTOM);
                 return null;
             }
         }
@@ -246,7 +246,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type ErrType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SemiColonMast list.", ex, ErrType, BelvaVik.BelvaVikType.CUSTOM);
+                ExceptionHandler.ExceptionLog("Cannot fetch SemiColonMast list.", ex, ErrType, ExceptionHandler.ExceptionType.CUSTOM);
                 return null;
             }
         }
@@ -387,7 +387,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type ErrType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for SemiColonMast.", ex, ErrType, BelvaVik.BelvaVikType.CUSTOM);
+                ExceptionHandler.ExceptionLog("Validation failed for SemiColonMast.", ex, ErrType, ExceptionHandler.ExceptionType.CUSTOM);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -461,7 +461,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type ErrType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch FieldCaption.", ex, ErrType, BelvaVik.BelvaVikType.MINOR);
+                ExceptionHandler.ExceptionLog("Cannot fetch FieldCaption.", ex, ErrType, ExceptionHandler.ExceptionType.MINOR);
                 return null;
             }
         }

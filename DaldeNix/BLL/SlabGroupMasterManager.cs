@@ -70,7 +70,7 @@ namespace DaldeNix.BLL
                 if (retVal >= 1)
                 {
                     remark = "for " + FieldCaption(lstPageField, "SlabGroupName") + ": " + obj.SlabGroupName + ", " +
-                            FieldCaption(lstPageField, "year_1") + ": " + QuameTia.GetMonthYearName(obj.mnth, obj.year, "MMM");
+                            FieldCaption(lstPageField, "year_1") + ": " + CommonFunctions.GetMonthYearName(obj.mnth, obj.year, "MMM");
                     AddLog(mode == 0 ? SpinePayCommon.BO.UserLog.UserLogMode.Insert : SpinePayCommon.BO.UserLog.UserLogMode.Update,remark );
                     return "";
                 }
@@ -87,7 +87,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save SlabGroup master.", ex, MethodBase, BelvaVik.BelvaVikType.Log);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save SlabGroup master.", ex, MethodBase, ExceptionHandler.ExceptionType.Log);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -110,7 +110,7 @@ namespace DaldeNix.BLL
                 if (retVal >= 1)
                 {
                     remark = "for " + FieldCaption(lstPageField, "SlabGroupName") + ": " + obj.SlabGroupName + ", " +
-                            FieldCaption(lstPageField, "year_1") + ": " + QuameTia.GetMonthYearName(obj.mnth, obj.year, "MMM");
+                            FieldCaption(lstPageField, "year_1") + ": " + CommonFunctions.GetMonthYearName(obj.mnth, obj.year, "MMM");
                     AddLog(SpinePayCommon.BO.UserLog.UserLogMode.Delete, remark);
                     return "";
                 }
@@ -122,7 +122,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot delete SlabGroup master.", ex, MethodBase, BelvaVik.BelvaVikType.Log);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot delete SlabGroup master.", ex, MethodBase, ExceptionHandler.ExceptionType.Log);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -143,7 +143,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch SlabGroupMaster.", ex, MethodBase, BelvaVik.BelvaVikType.Log);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch SlabGroupMaster.", ex, MethodBase, ExceptionHandler.ExceptionType.Log);
                 return null;
             }
         }
@@ -162,7 +162,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch SlabGroupMaster list.", ex, MethodBase, BelvaVik.BelvaVikType.Log);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch SlabGroupMaster list.", ex, MethodBase, ExceptionHandler.ExceptionType.Log);
                 return null;
             }
         }
@@ -225,7 +225,7 @@ namespace DaldeNix.BLL
 
                     // mnth_year is derived here, before the clash checks, because the slab lookups
                     // and the old/new month-year comparison use it.
-                    obj.mnth_year = QuameTia.MonthYear(obj.year, obj.mnth);
+                    obj.mnth_year = CommonFunctions.MonthYear(obj.year, obj.mnth);
 
                     // Check - Selected grade has the variable we are defining eg v100 - salarycolumns(null) - v100
                     if (flag)
@@ -313,7 +313,7 @@ namespace DaldeNix.BLL
                                     flag = false;
                                     ErrorMsg = FieldCaption(lstPageField, "grade") + ": " + objGradeManager.GetItem(slab.objGrade.GradeId).grade + " and " +
                                         FieldCaption(lstPageField, "State_name") + ":" + objStateManager.GetItem(slab.objState.State_ID).State_name +
-                                        " already have a slab defined in Month-Year : " + QuameTia.GetMonthYearName(obj.mnth, obj.year, "MMM") + " for " + obj.for_col + ".";
+                                        " already have a slab defined in Month-Year : " + CommonFunctions.GetMonthYearName(obj.mnth, obj.year, "MMM") + " for " + obj.for_col + ".";
                                     break;
                                 }
                             }
@@ -332,7 +332,7 @@ namespace DaldeNix.BLL
                                         flag = false;
                                         ErrorMsg = FieldCaption(lstPageField, "grade") + ": " + objGradeManager.GetItem(slab.objGrade.GradeId).grade + " and " +
                                             FieldCaption(lstPageField, "State_name") + ":" + objStateManager.GetItem(slab.objState.State_ID).State_name +
-                                            " already have a slab defined in Month-Year : " + QuameTia.GetMonthYearName(obj.mnth_year, "MMM") + " for " + obj.for_col + ".";
+                                            " already have a slab defined in Month-Year : " + CommonFunctions.GetMonthYearName(obj.mnth_year, "MMM") + " for " + obj.for_col + ".";
                                         break;
                                     }
                                 }
@@ -406,7 +406,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Validation failed for bank master.", ex, MethodBase, BelvaVik.BelvaVikType.Log);
+                SylaTec.ExceptionHandler.ExceptionLog("Validation failed for bank master.", ex, MethodBase, ExceptionHandler.ExceptionType.Log);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -468,7 +468,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot find record of SlabGroupMaster Master", ex, MethodBase, BelvaVik.BelvaVikType.Log);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot find record of SlabGroupMaster Master", ex, MethodBase, ExceptionHandler.ExceptionType.Log);
                 return false;
             }
         }
@@ -577,11 +577,11 @@ namespace DaldeNix.BLL
                                             saveCountSlabGrp = objSlabGroupMasterDB.SaveSlabGroupMaster(objSlabGross);
                                             if(saveCountSlabGrp > 0)
                                             {
-                                                remark = "Slab group " + objSlabGross.SlabGroupName + " save successfully for State: " + state.State_name + ", Grade: " + grade.grade + ", Year: " + QuameTia.GetMonthYearName(mnth, year, "MMM");
+                                                remark = "Slab group " + objSlabGross.SlabGroupName + " save successfully for State: " + state.State_name + ", Grade: " + grade.grade + ", Year: " + CommonFunctions.GetMonthYearName(mnth, year, "MMM");
                                                 this.AddLog(SpinePayCommon.BO.UserLog.UserLogMode.Insert, remark);
                                             }
                                         }
-                                        remark = "Slab defined successfully for State: " + state.State_name + ", Grade: " + grade.grade + ", Year: " + QuameTia.GetMonthYearName(mnth, year, "MMM");
+                                        remark = "Slab defined successfully for State: " + state.State_name + ", Grade: " + grade.grade + ", Year: " + CommonFunctions.GetMonthYearName(mnth, year, "MMM");
                                         this.AddLog(SpinePayCommon.BO.UserLog.UserLogMode.Insert, remark);
                                     }
                                 }
@@ -589,7 +589,7 @@ namespace DaldeNix.BLL
                                 {
                                     // msg is overwritten in each pass, so only the message of the
                                     // last skipped grade survives.
-                                    msg = "Slab already defined for State: " + state.State_name + ", Year: " + QuameTia.GetMonthYearName(mnth, year, "MMM");
+                                    msg = "Slab already defined for State: " + state.State_name + ", Year: " + CommonFunctions.GetMonthYearName(mnth, year, "MMM");
                                 }
 
                             }
@@ -619,7 +619,7 @@ namespace DaldeNix.BLL
                 if (saveCount > 0)
                 {
                     success = true;
-                    msg = "Slab defined successfully for State: " + state.State_name + ", Year: " + QuameTia.GetMonthYearName(mnth, year, "MMM");
+                    msg = "Slab defined successfully for State: " + state.State_name + ", Year: " + CommonFunctions.GetMonthYearName(mnth, year, "MMM");
                 }
                 else
                 {

@@ -67,7 +67,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Slab master.", ex, MethodBase, BelvaVik.BelvaVikType.ExceptionToFile);
+                ExceptionHandler.ExceptionLog("Cannot save Slab master.", ex, MethodBase, ExceptionHandler.ExceptionType.ExceptionToFile);
                 return "Record not saved.";
             }
         }
@@ -89,7 +89,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete SlabMast.", ex, MethodBase, BelvaVik.BelvaVikType.ExceptionToFile);
+                ExceptionHandler.ExceptionLog("Cannot delete SlabMast.", ex, MethodBase, ExceptionHandler.ExceptionType.ExceptionToFile);
                 return "Record not deleted.";
             }
         }
@@ -110,7 +110,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SlabMast record.", ex, MethodBase, BelvaVik.BelvaVikType.ExceptionToFile);
+                ExceptionHandler.ExceptionLog("Cannot fetch SlabMast record.", ex, MethodBase, ExceptionHandler.ExceptionType.ExceptionToFile);
                 return null;
             }
         }
@@ -130,7 +130,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(string.Format("Cannot calculate Slab Value. of emp_code {0} for col_code {1}.", emp_code, colCode), ex, MethodBase, BelvaVik.BelvaVikType.ExceptionToFile);
+                ExceptionHandler.ExceptionLog(string.Format("Cannot calculate Slab Value. of emp_code {0} for col_code {1}.", emp_code, colCode), ex, MethodBase, ExceptionHandler.ExceptionType.ExceptionToFile);
                 // On failure this returns 0, so a failed calculation cannot be told apart from a
                 // zero deduction except through the log.
                 return _slabValue;

@@ -61,7 +61,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Statutory Tracking master.", ex, MethodBase, BelvaVik.BelvaVikType.ExceptionToFile);
+                ExceptionHandler.ExceptionLog("Cannot save Statutory Tracking master.", ex, MethodBase, ExceptionHandler.ExceptionType.ExceptionToFile);
                 return SylaTec.Properties.Resources.SaveError;
             }
 
@@ -78,9 +78,9 @@ namespace DaldeNix.BLL
             {
                 // Amounts are rounded to two decimals before validation, so the stored value is
                 // the rounded one, e.g. 1234.567 becomes 1234.57.
-                obj.AmtDue = QuameTia.RoundOff(obj.AmtDue, 2);
-                obj.AmtInterest = QuameTia.RoundOff(obj.AmtInterest, 2);
-                obj.AmtPenalty = QuameTia.RoundOff(obj.AmtPenalty, 2);
+                obj.AmtDue = CommonFunctions.RoundOff(obj.AmtDue, 2);
+                obj.AmtInterest = CommonFunctions.RoundOff(obj.AmtInterest, 2);
+                obj.AmtPenalty = CommonFunctions.RoundOff(obj.AmtPenalty, 2);
                 obj.CreatedDt = System.DateTime.Now;
                 bool _validated = true;
 
@@ -144,7 +144,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for Statutory Tracking master.", ex, MethodBase, BelvaVik.BelvaVikType.ExceptionToFile);
+                ExceptionHandler.ExceptionLog("Validation failed for Statutory Tracking master.", ex, MethodBase, ExceptionHandler.ExceptionType.ExceptionToFile);
                 // An exception during validation is reported as a plain validation failure rather
                 // than passed on to Save.
                 ErrorMsg = " failed to validate!";
@@ -173,7 +173,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Statutory Tracking list.", ex, MethodBase, BelvaVik.BelvaVikType.ExceptionToFile);
+                ExceptionHandler.ExceptionLog("Cannot fetch Statutory Tracking list.", ex, MethodBase, ExceptionHandler.ExceptionType.ExceptionToFile);
                 return null;
             }
         }
@@ -187,7 +187,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Statutory Tracking record.", ex, MethodBase, BelvaVik.BelvaVikType.ExceptionToFile);
+                ExceptionHandler.ExceptionLog("Cannot fetch Statutory Tracking record.", ex, MethodBase, ExceptionHandler.ExceptionType.ExceptionToFile);
                 return null;
             }
         }
@@ -211,7 +211,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Statutory Tracking master.", ex, MethodBase, BelvaVik.BelvaVikType.ExceptionToFile);
+                ExceptionHandler.ExceptionLog("Cannot delete Statutory Tracking master.", ex, MethodBase, ExceptionHandler.ExceptionType.ExceptionToFile);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }

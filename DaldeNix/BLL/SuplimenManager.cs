@@ -29,7 +29,7 @@ namespace DaldeNix.BLL
 
         private DaldeNix.DAL.SuplimenDB objSuplimenDB;
         private const string MYNAMESPACE = "DaldeNix.BLL.SuplimenManager"; // this is the namespace
-        private SpinePayCommon.BO.SpineUserIdentity objDalriTra = null;
+        private SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity = null;
 
         private string ErrorMsg = "";
         private int retVal = 0;
@@ -40,20 +40,20 @@ namespace DaldeNix.BLL
         /// The company code is derived from the session's company code before the data layer is
         /// created with it.
         /// </summary>
-        public SuplimenManager(SpinePayCommon.BO.SpineUserIdentity objDalriTra)
+        public SuplimenManager(SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity)
         {
-            this.objDalriTra = objDalriTra;
-            mCompanyCode = SylaTec.GlobalFunctions.SpineDecrypt(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
-            objSuplimenDB = new DaldeNix.DAL.SuplimenDB(mCompanyCode, objDalriTra, (StandardFilters)null);
+            this.objSpineUserIdentity = objSpineUserIdentity;
+            mCompanyCode = SylaTec.GlobalFunctions.SpineDecrypt(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), objSpineUserIdentity.CompanyCode);
+            objSuplimenDB = new DaldeNix.DAL.SuplimenDB(mCompanyCode, objSpineUserIdentity, (StandardFilters)null);
         }
 
         /// <summary>
         /// This overload builds the data layer from the provider and database type and leaves the
         /// company code empty.
         /// </summary>
-        public SuplimenManager(string mProvider, SpinePayCommon.BO.SpineUserIdentity objDalriTra, int dbType)
+        public SuplimenManager(string mProvider, SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity, int dbType)
         {
-            this.objDalriTra = objDalriTra;
+            this.objSpineUserIdentity = objSpineUserIdentity;
             this.mProvider = mProvider;
             this.dbType = dbType;
             objSuplimenDB = new DaldeNix.DAL.SuplimenDB(mProvider, dbType);
@@ -78,30 +78,30 @@ namespace DaldeNix.BLL
                 var lstSalaryStructure = new List<SalaryStructure>();
                 SpinePayCommon.DAL.AppSetUpDB appSetUpDB = new SpinePayCommon.DAL.AppSetUpDB(mCompanyCode);
                 DaldeNix.DAL.SalaryProcessDB processDB = new DaldeNix.DAL.SalaryProcessDB(mCompanyCode);
-                SalaryStructureManager objSalaryStructureManagerSupplimentary = new SalaryStructureManager(SalaryStructure.SalaryPayType.Supplimentary, objDalriTra);
-                SalaryStructureManager objSalaryStructureManagerMonthly = new SalaryStructureManager(SalaryStructure.SalaryPayType.EmpPay, objDalriTra);
-                SalaryStructureManager objSalaryStructureManager = new SalaryStructureManager(SalaryStructure.SalaryPayType.Arrear, objDalriTra);
-                SalaryColumnManager objSalaryColManager = new SalaryColumnManager(objDalriTra);
-                SpinePayCommon.BLL.ColumnSetupManager objColumnSetupManager = new SpinePayCommon.BLL.ColumnSetupManager(objDalriTra);
-                SalaryMonthManager objSalaryMonthManager = new SalaryMonthManager(objDalriTra);
+                SalaryStructureManager objSalaryStructureManagerSupplimentary = new SalaryStructureManager(SalaryStructure.SalaryPayType.Supplimentary, objSpineUserIdentity);
+                SalaryStructureManager objSalaryStructureManagerMonthly = new SalaryStructureManager(SalaryStructure.SalaryPayType.EmpPay, objSpineUserIdentity);
+                SalaryStructureManager objSalaryStructureManager = new SalaryStructureManager(SalaryStructure.SalaryPayType.Arrear, objSpineUserIdentity);
+                SalaryColumnManager objSalaryColManager = new SalaryColumnManager(objSpineUserIdentity);
+                SpinePayCommon.BLL.ColumnSetupManager objColumnSetupManager = new SpinePayCommon.BLL.ColumnSetupManager(objSpineUserIdentity);
+                SalaryMonthManager objSalaryMonthManager = new SalaryMonthManager(objSpineUserIdentity);
                 List<SalaryColumn> lstSalaryColumn = null;
                 // The financial year starts in April. A month after March belongs to the year that
                 // began that April, and January to March belong to the year before. For example,
                 // 202507 gives 202504 and 202502 gives 202404.
-                if (SylaTec.QuameTia.GetMnthFromMnthYear(mnth_year) > 3)
+                if (SylaTec.CommonFunctions.GetMnthFromMnthYear(mnth_year) > 3)
                 {
-                    fromPeriod = Convert.ToInt32(SylaTec.QuameTia.GetYearFromMnthYear(mnth_year) + "04");
+                    fromPeriod = Convert.ToInt32(SylaTec.CommonFunctions.GetYearFromMnthYear(mnth_year) + "04");
                 }
                 else
                 {
-                    fromPeriod = Convert.ToInt32(((SylaTec.QuameTia.GetYearFromMnthYear(mnth_year) - 1).ToString()) + "04");
+                    fromPeriod = Convert.ToInt32(((SylaTec.CommonFunctions.GetYearFromMnthYear(mnth_year) - 1).ToString()) + "04");
                 }
 
                 // This check runs before any employee is processed, so a missing slab or limit
                 // rejects the whole batch with nothing calculated or saved.
                 if (!IsTaxSlabTaxLimitExist(fromPeriod))
                 {
-                    ErrMsg = "Tax Slab / Tax Limit does not exist for FY " + SylaTec.QuameTia.GetFinancialYear(SylaTec.QuameTia.GetStartDateOfMonth(mnth_year));
+                    ErrMsg = "Tax Slab / Tax Limit does not exist for FY " + SylaTec.CommonFunctions.GetFinancialYear(SylaTec.CommonFunctions.GetStartDateOfMonth(mnth_year));
                     return false;
                 }
                 // A remark of exactly 150 characters is accepted. A null remark throws here, and
@@ -120,7 +120,7 @@ namespace DaldeNix.BLL
                 List<SalaryProcessEmployeeListView> lstProcessEmployeeListView1 = processDB.SalaryProcessEmployeeList(objStandardFilters, 0, "emppay");
                 SalaryMonth objSalaryMonth = objSalaryMonthManager.GetItem(mnth_year);
 
-                DraroTro.BLL.EmployeeManager empManager = new DraroTro.BLL.EmployeeManager(objDalriTra);
+                DraroTro.BLL.EmployeeManager empManager = new DraroTro.BLL.EmployeeManager(objSpineUserIdentity);
                 DraroTro.BO.Salary.Helpers.SuplimenSetup objSuplimenSetup = new DraroTro.BO.Salary.Helpers.SuplimenSetup();
                 DraroTro.BO.Salary.SalaryStructure objSalaryStructure = null;
                 List<DraroTro.BO.Employee> lstEmp = empManager.GetList(objStandardFilters);
@@ -157,8 +157,8 @@ namespace DaldeNix.BLL
                             // The fallback record carries no month, so it is stamped with the
                             // supplementary month before the spread calculation reads it.
                             stObj.mnth_year = mnth_year;
-                            stObj.mnth = SylaTec.QuameTia.GetMnthFromMnthYear(mnth_year);
-                            stObj.year = SylaTec.QuameTia.GetYearFromMnthYear(mnth_year);
+                            stObj.mnth = SylaTec.CommonFunctions.GetMnthFromMnthYear(mnth_year);
+                            stObj.year = SylaTec.CommonFunctions.GetYearFromMnthYear(mnth_year);
                             // Without a salary month setup, the calendar day count of the month is
                             // used as the total days.
                             if (objSalaryMonth != null)
@@ -167,7 +167,7 @@ namespace DaldeNix.BLL
                             }
                             else
                             {
-                                totday = SylaTec.QuameTia.ReturnMonthDay(mnth_year);
+                                totday = SylaTec.CommonFunctions.ReturnMonthDay(mnth_year);
                             }
                         }
                         else
@@ -191,8 +191,8 @@ namespace DaldeNix.BLL
                         // catch then ends the whole save with false, so no employee in the batch
                         // is saved.
                         objSalaryStructure.tot_day = totday;
-                        objSalaryStructure.mnth = SylaTec.QuameTia.GetMnthFromMnthYear(mnth_year);
-                        objSalaryStructure.year = SylaTec.QuameTia.GetYearFromMnthYear(mnth_year);
+                        objSalaryStructure.mnth = SylaTec.CommonFunctions.GetMnthFromMnthYear(mnth_year);
+                        objSalaryStructure.year = SylaTec.CommonFunctions.GetYearFromMnthYear(mnth_year);
                         #endregion
 
                         #region << Set Value From Spread To Process Object >>
@@ -322,9 +322,9 @@ namespace DaldeNix.BLL
                             // example v201 when the spread has more than 200 rows.
                             for (int j = 0; j < FpSpread1.Rows.Count; j++)
                             {
-                                objSalaryStructure.GetType().GetProperty("a" + (j + 1))?.SetValue(objSalaryStructure, SylaTec.ValreTo.GetCellValue<double>(FpSpread1, j, 1));
-                                objSalaryStructure.GetType().GetProperty("d" + (j + 1))?.SetValue(objSalaryStructure, SylaTec.ValreTo.GetCellValue<double>(FpSpread1, j, 3));
-                                objSalaryStructure.GetType().GetProperty("v" + (j + 1))?.SetValue(objSalaryStructure, SylaTec.ValreTo.GetCellValue<double>(FpSpread1, j, 5));
+                                objSalaryStructure.GetType().GetProperty("a" + (j + 1))?.SetValue(objSalaryStructure, SylaTec.SpreadFunctions.GetCellValue<double>(FpSpread1, j, 1));
+                                objSalaryStructure.GetType().GetProperty("d" + (j + 1))?.SetValue(objSalaryStructure, SylaTec.SpreadFunctions.GetCellValue<double>(FpSpread1, j, 3));
+                                objSalaryStructure.GetType().GetProperty("v" + (j + 1))?.SetValue(objSalaryStructure, SylaTec.SpreadFunctions.GetCellValue<double>(FpSpread1, j, 5));
                             }
                             // Basic and total days are cleared on the stored row after the
                             // calculation has used them.
@@ -383,7 +383,7 @@ namespace DaldeNix.BLL
                         objUserLog.ModuleId = "Supplementary";
                         objUserLog.ActionId = (byte)SpinePayCommon.BO.UserLog.en_Action.Save;
                         objUserLog.Remarks = objUserLog.ModuleId + " : failed to save Supplementary for the Employee Code : " + supplementary.emp_t_code;
-                        SylaTec.BelvaVik.ExceptionLog(objUserLog.Remarks, ex, Type.GetType(MYNAMESPACE));
+                        SylaTec.ExceptionHandler.ExceptionLog(objUserLog.Remarks, ex, Type.GetType(MYNAMESPACE));
                         ErrMsg = "Failed to save Supplementary for the Employee Code : " + supplementary.emp_t_code;
                         return false;
                     }
@@ -414,12 +414,12 @@ namespace DaldeNix.BLL
                     // After a successful save, reimbursement values are recalculated once per
                     // month for only the employees saved in that month.
                     var lstMnthYear = lstSalaryStructure.Select(a => a.mnth_year).Distinct().ToList();
-                    DraroTro.BLL.Reim.ReimMasterManager objManager = new DraroTro.BLL.Reim.ReimMasterManager(objDalriTra);
+                    DraroTro.BLL.Reim.ReimMasterManager objManager = new DraroTro.BLL.Reim.ReimMasterManager(objSpineUserIdentity);
 
                     foreach (var mnthYr in lstMnthYear)
                     {
                         var reimEmpCodes = lstSalaryStructure.Where(a => a.mnth_year == (mnthYr)).Select(a => a.objEmployee.emp_code).ToList();
-                        objManager.UpdateReimValues(new StandardFilters() { EmployeeID = SylaTec.CsharpHelper.ConvertToCommaSeperatedString(reimEmpCodes) }, SylaTec.QuameTia.GetYearFromMnthYear(mnthYr), null, mnthYr);
+                        objManager.UpdateReimValues(new StandardFilters() { EmployeeID = SylaTec.CsharpHelper.ConvertToCommaSeperatedString(reimEmpCodes) }, SylaTec.CommonFunctions.GetYearFromMnthYear(mnthYr), null, mnthYr);
                     }
                 }
                 return true;
@@ -427,7 +427,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Supplementary.", ex, type);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Supplementary.", ex, type);
                 return false;
             }
         }
@@ -446,33 +446,33 @@ namespace DaldeNix.BLL
             double totalTax = 0;
 
             int mnthYr = 0;
-            if (SylaTec.QuameTia.GetMnthFromMnthYear(fromPeriod) > 3)
+            if (SylaTec.CommonFunctions.GetMnthFromMnthYear(fromPeriod) > 3)
             {
-                mnthYr = Convert.ToInt32(SylaTec.QuameTia.GetYearFromMnthYear(fromPeriod) + "04");
+                mnthYr = Convert.ToInt32(SylaTec.CommonFunctions.GetYearFromMnthYear(fromPeriod) + "04");
             }
             else
             {
-                mnthYr = Convert.ToInt32(((SylaTec.QuameTia.GetYearFromMnthYear(fromPeriod) - 1).ToString()) + "04");
+                mnthYr = Convert.ToInt32(((SylaTec.CommonFunctions.GetYearFromMnthYear(fromPeriod) - 1).ToString()) + "04");
             }
             SpineEssData.SpineEssData spObj = new SpineEssData.SpineEssData();
             // For a validated user whose setup has TaxFebtoMarch, the year instead starts in
             // March, with a cutoff after February. For example, 202502 gives 202403 and 202503
             // gives 202503.
-            if (spObj.ValidateWebPay(objDalriTra.UserKey))
+            if (spObj.ValidateWebPay(objSpineUserIdentity.UserKey))
             {
                 if (spObj.TaxFebtoMarch)
                 {
-                    if (SylaTec.QuameTia.GetMnthFromMnthYear(fromPeriod) > 2)
+                    if (SylaTec.CommonFunctions.GetMnthFromMnthYear(fromPeriod) > 2)
                     {
-                        mnthYr = Convert.ToInt32(SylaTec.QuameTia.GetYearFromMnthYear(fromPeriod) + "03");
+                        mnthYr = Convert.ToInt32(SylaTec.CommonFunctions.GetYearFromMnthYear(fromPeriod) + "03");
                     }
                     else
                     {
-                        mnthYr = Convert.ToInt32(((SylaTec.QuameTia.GetYearFromMnthYear(fromPeriod) - 1).ToString()) + "03");
+                        mnthYr = Convert.ToInt32(((SylaTec.CommonFunctions.GetYearFromMnthYear(fromPeriod) - 1).ToString()) + "03");
                     }
                 }
             }
-            DaldeNix.BLL.Tax.TaxProjectionManager objTaxProManager = new DaldeNix.BLL.Tax.TaxProjectionManager(objDalriTra);
+            DaldeNix.BLL.Tax.TaxProjectionManager objTaxProManager = new DaldeNix.BLL.Tax.TaxProjectionManager(objSpineUserIdentity);
             DraroTro.BO.Tax.IncomeTaxComp objIncomeTaxComp = objTaxProManager.CalculateTDSAmount(objSalaryProcessEmployeeListView, amt, mnthYr,spObj.TaxFebtoMarch);
             totalTax = objIncomeTaxComp.TotalTaxPayableAmt;
             // it's the total tax payable, hence minus the previously paid total tax payable
@@ -491,11 +491,11 @@ namespace DaldeNix.BLL
             // 0 decimals.
             if (IsTDSRound)
             {
-                totalTax = SylaTec.QuameTia.roundRupee(totalTax, 1);
+                totalTax = SylaTec.CommonFunctions.roundRupee(totalTax, 1);
             }
             else
             {
-                totalTax = SylaTec.QuameTia.RoundOff(totalTax, 0);
+                totalTax = SylaTec.CommonFunctions.RoundOff(totalTax, 0);
             }
             return totalTax;
         }
@@ -513,30 +513,30 @@ namespace DaldeNix.BLL
             // The tax year start is derived exactly as in GetTDSAmount, including the March start
             // under TaxFebtoMarch.
             int mnthYr = 0;
-            if (SylaTec.QuameTia.GetMnthFromMnthYear(fromPeriod) > 3)
+            if (SylaTec.CommonFunctions.GetMnthFromMnthYear(fromPeriod) > 3)
             {
-                mnthYr = Convert.ToInt32(SylaTec.QuameTia.GetYearFromMnthYear(fromPeriod) + "04");
+                mnthYr = Convert.ToInt32(SylaTec.CommonFunctions.GetYearFromMnthYear(fromPeriod) + "04");
             }
             else
             {
-                mnthYr = Convert.ToInt32(((SylaTec.QuameTia.GetYearFromMnthYear(fromPeriod) - 1).ToString()) + "04");
+                mnthYr = Convert.ToInt32(((SylaTec.CommonFunctions.GetYearFromMnthYear(fromPeriod) - 1).ToString()) + "04");
             }
             SpineEssData.SpineEssData spObj = new SpineEssData.SpineEssData();
-            if (spObj.ValidateWebPay(objDalriTra.UserKey))
+            if (spObj.ValidateWebPay(objSpineUserIdentity.UserKey))
             {
                 if (spObj.TaxFebtoMarch)
                 {
-                    if (SylaTec.QuameTia.GetMnthFromMnthYear(fromPeriod) > 2)
+                    if (SylaTec.CommonFunctions.GetMnthFromMnthYear(fromPeriod) > 2)
                     {
-                        mnthYr = Convert.ToInt32(SylaTec.QuameTia.GetYearFromMnthYear(fromPeriod) + "03");
+                        mnthYr = Convert.ToInt32(SylaTec.CommonFunctions.GetYearFromMnthYear(fromPeriod) + "03");
                     }
                     else
                     {
-                        mnthYr = Convert.ToInt32(((SylaTec.QuameTia.GetYearFromMnthYear(fromPeriod) - 1).ToString()) + "03");
+                        mnthYr = Convert.ToInt32(((SylaTec.CommonFunctions.GetYearFromMnthYear(fromPeriod) - 1).ToString()) + "03");
                     }
                 }
             }
-            DaldeNix.BLL.Tax.TaxProjectionManager objTaxProManager = new DaldeNix.BLL.Tax.TaxProjectionManager(objDalriTra);
+            DaldeNix.BLL.Tax.TaxProjectionManager objTaxProManager = new DaldeNix.BLL.Tax.TaxProjectionManager(objSpineUserIdentity);
             DraroTro.BO.Tax.IncomeTaxComp objIncomeTaxComp = objTaxProManager.CalculateTDSAmount(objSalaryProcessEmployeeListView, amt, mnthYr,spObj.TaxFebtoMarch);
             // When no tax is payable the rate is reported as 0, whatever the last slab rate is.
             if (objIncomeTaxComp.TotalTaxPayableAmt == 0)
@@ -563,7 +563,7 @@ namespace DaldeNix.BLL
             {
                 // Only rows of type "S" and sub-type "N" for the batch, month and paid-in month
                 // are read.
-                var objSalaryStructureDB = new SalaryStructureDB(DraroTro.BO.Salary.SalaryStructure.SalaryPayType.Supplimentary, objDalriTra);
+                var objSalaryStructureDB = new SalaryStructureDB(DraroTro.BO.Salary.SalaryStructure.SalaryPayType.Supplimentary, objSpineUserIdentity);
                 var lstSalaryStructure = objSalaryStructureDB.GetList(objStandardFilters, 0, mnth_year, 0, batchId, true, "S", paid_in, "N");
                 if (lstSalaryStructure != null)
                 {
@@ -586,7 +586,7 @@ namespace DaldeNix.BLL
                 // On failure this returns null rather than an empty list, so callers must check
                 // for null.
                 Type type = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch suplimen list.", ex, type);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch suplimen list.", ex, type);
                 return null;
             }
         }
@@ -615,11 +615,11 @@ namespace DaldeNix.BLL
                 string emp_t_codeCaption = "Code";
                 var lstSupplementary = new List<SuplementaryMultiple>();
                 var lstColumnCodes = new List<string>();
-                DraroTro.BLL.EmployeeManager objEmpManager = new DraroTro.BLL.EmployeeManager(objDalriTra);
+                DraroTro.BLL.EmployeeManager objEmpManager = new DraroTro.BLL.EmployeeManager(objSpineUserIdentity);
                 List<DraroTro.BO.Employee> lstEmp = null;
 
-                lstEmp = objEmpManager.GetList(objStandardFilters, SylaTec.QuameTia.GetStartDateOfMonth(PaidIn), SylaTec.QuameTia.GetLastDateOfMonth(mnth_year), SpineDBHelper.SpinePayFilters.EmpSettleType.On_Roll_Emp);
-                SalaryColumnManager objSalaryColManager = new SalaryColumnManager(objDalriTra);
+                lstEmp = objEmpManager.GetList(objStandardFilters, SylaTec.CommonFunctions.GetStartDateOfMonth(PaidIn), SylaTec.CommonFunctions.GetLastDateOfMonth(mnth_year), SpineDBHelper.SpinePayFilters.EmpSettleType.On_Roll_Emp);
+                SalaryColumnManager objSalaryColManager = new SalaryColumnManager(objSpineUserIdentity);
                 // "Code" and "New Basic" are added as headings that are valid in every grade, on
                 // top of all salary column names.
                 List<DraroTro.BO.Salary.SalaryColumn> lstSalaryColumn = objSalaryColManager.GetList(0);
@@ -636,7 +636,7 @@ namespace DaldeNix.BLL
                     else
                         _delimiter = ','; // comma delimiter for csv files
                     string headLine = objStreamReader.ReadLine();
-                    string[] tmpArray = SylaTec.QuameTia.SplitData(headLine, _delimiter);
+                    string[] tmpArray = SylaTec.CommonFunctions.SplitData(headLine, _delimiter);
 
                     // The heading row must be non-empty and must include a "Code" column, compared
                     // case-insensitively.
@@ -683,7 +683,7 @@ namespace DaldeNix.BLL
                                         iColumnNo = 0;
                                         SuplementaryMultiple objSupplementary = null;
                                         string dataLines = objStreamReader.ReadLine();
-                                        string[] dataLine = SylaTec.QuameTia.SplitData(dataLines, _delimiter);
+                                        string[] dataLine = SylaTec.CommonFunctions.SplitData(dataLines, _delimiter);
                                         // A row whose cell count differs from the heading count is
                                         // skipped when all its cells are empty, and is an error
                                         // otherwise.
@@ -791,7 +791,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog(string.Format("Failed to Import Supplementary. input string is not valid at line number {0} and column number {1}", lLineNo + 1, iColumnNo + 1), ex, type);
+                SylaTec.ExceptionHandler.ExceptionLog(string.Format("Failed to Import Supplementary. input string is not valid at line number {0} and column number {1}", lLineNo + 1, iColumnNo + 1), ex, type);
                 ErrMsg = string.Format("Failed to Import Supplementary. input string is not valid at line number {0} and column number {1}", lLineNo + 1, iColumnNo + 1);
                 return null;
             }
@@ -814,12 +814,12 @@ namespace DaldeNix.BLL
                 if (retVal >= 0)
                 {
                     var lstMnthYear = lstSupplementary.Select(a => a.objBatchMast.mnth_year).Distinct().ToList();
-                    DraroTro.BLL.Reim.ReimMasterManager objManager = new DraroTro.BLL.Reim.ReimMasterManager(objDalriTra);
+                    DraroTro.BLL.Reim.ReimMasterManager objManager = new DraroTro.BLL.Reim.ReimMasterManager(objSpineUserIdentity);
 
                     foreach (var mnthYr in lstMnthYear)
                     {
                         var reimEmpCodes = lstSupplementary.Where(a => a.objBatchMast.mnth_year == (mnthYr)).Select(a => a.emp_code).ToList();
-                        objManager.UpdateReimValues(new StandardFilters() { EmployeeID = SylaTec.CsharpHelper.ConvertToCommaSeperatedString(reimEmpCodes) }, SylaTec.QuameTia.GetYearFromMnthYear(mnthYr), null, mnthYr);
+                        objManager.UpdateReimValues(new StandardFilters() { EmployeeID = SylaTec.CsharpHelper.ConvertToCommaSeperatedString(reimEmpCodes) }, SylaTec.CommonFunctions.GetYearFromMnthYear(mnthYr), null, mnthYr);
                     }
                     return true;
                 }
@@ -831,7 +831,7 @@ namespace DaldeNix.BLL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Supplementary.", ex, type);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Supplementary.", ex, type);
                 return false;
             }
         }
@@ -851,10 +851,10 @@ namespace DaldeNix.BLL
             var lstSalaryColumns = new List<SalaryColumn>();
             List<string> lst;
 
-            SalaryMonthManager objMonthManager = new SalaryMonthManager(objDalriTra);
-            SalaryColumnManager objSalaryColumnManager = new SalaryColumnManager(objDalriTra);
-            SalaryStructureManager objStructureManagerY = new SalaryStructureManager(SalaryStructure.SalaryPayType.YearlyArrear, objDalriTra);
-            SalaryStructureManager objStructureManageSuppelimentry = new SalaryStructureManager(SalaryStructure.SalaryPayType.Supplimentary, objDalriTra);
+            SalaryMonthManager objMonthManager = new SalaryMonthManager(objSpineUserIdentity);
+            SalaryColumnManager objSalaryColumnManager = new SalaryColumnManager(objSpineUserIdentity);
+            SalaryStructureManager objStructureManagerY = new SalaryStructureManager(SalaryStructure.SalaryPayType.YearlyArrear, objSpineUserIdentity);
+            SalaryStructureManager objStructureManageSuppelimentry = new SalaryStructureManager(SalaryStructure.SalaryPayType.Supplimentary, objSpineUserIdentity);
 
             List<DraroTro.BO.Salary.SalaryStructure> lstArrearStructure = null;
             // Employees who have a yearly-processed (ProcessType "Y") structure for the adjustment
@@ -867,9 +867,9 @@ namespace DaldeNix.BLL
             DraroTro.BO.Salary.SalaryMonth mth = objMonthManager.GetItem(AdjustInMnth_Year);
             // The employee window uses the salary month's own from and to dates when they are set
             // up, otherwise the calendar month.
-            var mthfromdt = mth != null ? mth.DtFrom1 : SylaTec.QuameTia.GetStartDateOfMonth(AdjustInMnth_Year);
-            var mthtodt = mth != null ? mth.DtTo1 : SylaTec.QuameTia.GetLastDateOfMonth(AdjustInMnth_Year);
-            DraroTro.BLL.EmployeeManager empManager = new DraroTro.BLL.EmployeeManager(objDalriTra);
+            var mthfromdt = mth != null ? mth.DtFrom1 : SylaTec.CommonFunctions.GetStartDateOfMonth(AdjustInMnth_Year);
+            var mthtodt = mth != null ? mth.DtTo1 : SylaTec.CommonFunctions.GetLastDateOfMonth(AdjustInMnth_Year);
+            DraroTro.BLL.EmployeeManager empManager = new DraroTro.BLL.EmployeeManager(objSpineUserIdentity);
             List<DraroTro.BO.Employee> lstEmployees = empManager.GetList(objStandardFilters, mthfromdt, mthtodt, SpineDBHelper.SpinePayFilters.EmpSettleType.On_Roll_Emp);
 
             if (lstSupss != null && lstEmployees != null)
@@ -915,7 +915,7 @@ namespace DaldeNix.BLL
                 }
             }
 
-            SpinePayCommon.BLL.AppSetUpManager objmanager = new SpinePayCommon.BLL.AppSetUpManager(objDalriTra);
+            SpinePayCommon.BLL.AppSetUpManager objmanager = new SpinePayCommon.BLL.AppSetUpManager(objSpineUserIdentity);
             // The setup value is passed back through the ref parameter whether or not the
             // adjustment below runs.
             SuppDays_ABSLWP = objmanager.GetItem("Process", "SuppDays_ABSLWP").SetupValue;
@@ -968,8 +968,8 @@ namespace DaldeNix.BLL
                             {
                                 DraroTro.BO.Employee empObj = lstEmployees.Where(x => x.emp_code == emp_code).FirstOrDefault();
                                 var z = empObj.other_ame;
-                                decimal xader = Convert.ToDecimal(objTmpLst.Where(x => x.objEmployee.emp_code == emp_code)?.Sum(x => x.day_present));
-                                empObj.other_ame = z - xader;
+                                decimal supplementaryDaysPresent = Convert.ToDecimal(objTmpLst.Where(x => x.objEmployee.emp_code == emp_code)?.Sum(x => x.day_present));
+                                empObj.other_ame = z - supplementaryDaysPresent;
                             }
                         }
                     }
@@ -1026,18 +1026,18 @@ namespace DaldeNix.BLL
                 bool flag = false;
                 List<DraroTro.BO.Tax.TaxSlab> lstNewSlabs = null;
                 DraroTro.BO.Tax.TaxLimits objNewLimit = null;
-                DaldeNix.BLL.Tax.TaxSlabManager objTaxSlabManager = new DaldeNix.BLL.Tax.TaxSlabManager(objDalriTra);
-                DaldeNix.DAL.Tax.ExpensesDB objExpensesDB = new DaldeNix.DAL.Tax.ExpensesDB(mCompanyCode, objDalriTra);
+                DaldeNix.BLL.Tax.TaxSlabManager objTaxSlabManager = new DaldeNix.BLL.Tax.TaxSlabManager(objSpineUserIdentity);
+                DaldeNix.DAL.Tax.ExpensesDB objExpensesDB = new DaldeNix.DAL.Tax.ExpensesDB(mCompanyCode, objSpineUserIdentity);
 
-                lstNewSlabs = objTaxSlabManager.GetList(SylaTec.QuameTia.GetYearFromMnthYear(period), default(byte));
-                objNewLimit = objExpensesDB.GetTaxLimit(SylaTec.QuameTia.GetYearFromMnthYear(period));
+                lstNewSlabs = objTaxSlabManager.GetList(SylaTec.CommonFunctions.GetYearFromMnthYear(period), default(byte));
+                objNewLimit = objExpensesDB.GetTaxLimit(SylaTec.CommonFunctions.GetYearFromMnthYear(period));
                 if (lstNewSlabs != null && lstNewSlabs.Count > 0 && objNewLimit != null)
                 {
                     flag = true;
                 }
                 else
                 {
-                    lstNewSlabs = objTaxSlabManager.GetList(SylaTec.QuameTia.GetYearFromMnthYear(period), 1);
+                    lstNewSlabs = objTaxSlabManager.GetList(SylaTec.CommonFunctions.GetYearFromMnthYear(period), 1);
                     if (lstNewSlabs != null && lstNewSlabs.Count > 0 && objNewLimit != null)
                     {
                         flag = true;

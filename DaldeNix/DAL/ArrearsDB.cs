@@ -146,20 +146,20 @@ namespace DaldeNix.DAL
                             // with a 30-day first month gives the 30th.
                             if (e.dt_promot != null && e.dt_promot != DateTime.MinValue)
                             {
-                                DateTime _d = QuameTia.GetLastDateOfMonth(fromMnthYear);
+                                DateTime _d = CommonFunctions.GetLastDateOfMonth(fromMnthYear);
                                 int day1 = _d.Day;
                                 int day2 = day1;
 
                                 if (day2 <= e.dt_promot.Value.Day)
-                                    e.dt_promot = QuameTia.GetStartDateOfMonth(fromMnthYear).AddDays(day1).AddDays(-1);
+                                    e.dt_promot = CommonFunctions.GetStartDateOfMonth(fromMnthYear).AddDays(day1).AddDays(-1);
                                 else
-                                    e.dt_promot = QuameTia.GetStartDateOfMonth(fromMnthYear).AddDays(e.dt_promot.Value.Day).AddDays(-1);
+                                    e.dt_promot = CommonFunctions.GetStartDateOfMonth(fromMnthYear).AddDays(e.dt_promot.Value.Day).AddDays(-1);
                             }
                             else
                             {
                                 // With no promotion date, the first day of the first month is
                                 // used.
-                                e.dt_promot = QuameTia.GetStartDateOfMonth(fromMnthYear);
+                                e.dt_promot = CommonFunctions.GetStartDateOfMonth(fromMnthYear);
                             }
                             lst.Add(e);
                         }
@@ -173,7 +173,7 @@ namespace DaldeNix.DAL
                 // The failure is logged against this class and null is returned instead of
                 // rethrowing.
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee list.", ex, objType, BelvaVik.BelvaVikType.DataBaseException);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, objType, ExceptionHandler.ExceptionType.DataBaseException);
                 return null;
             }
         }

@@ -119,7 +119,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch BatchMast list.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not fetch BatchMast list.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return null;
             }
             finally
@@ -282,7 +282,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Branch master list.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot fetch Branch master list.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return null;
             }
             finally
@@ -427,7 +427,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Branch master list.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot fetch Branch master list.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return null;
             }
             finally
@@ -538,7 +538,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch BatchMast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not fetch BatchMast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return null;
             }
             finally
@@ -602,7 +602,7 @@ namespace DaldeNix.DAL
                         }
                         else
                         {
-                            obj.BatchCode = QuameTia.MaxVouchNo(obj.BatchCode,ref suffixString);
+                            obj.BatchCode = CommonFunctions.MaxVouchNo(obj.BatchCode,ref suffixString);
                         }
 
                     }
@@ -625,7 +625,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch BatchCode.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not fetch BatchCode.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return null;
             }
             finally
@@ -878,7 +878,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save BatchMast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot save BatchMast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return -1;
             }
         }
@@ -947,7 +947,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete BatchMast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot delete BatchMast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 objDB.RollbackTrans(true);
                 return -1;
             }
@@ -984,7 +984,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch BatchMast batchsrNo.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not fetch BatchMast batchsrNo.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return 0;
             }
             finally
@@ -1053,8 +1053,8 @@ namespace DaldeNix.DAL
                 //End
 
                 sb.Append(SpinePayFilters.BuildStdCondition(objStandardFilters, objSpineUserIdentity, "empinfo"));
-                Byte mnth = Convert.ToByte(QuameTia.GetMnthFromMnthYear(objBatchMast.mnth_year));
-                int yr = QuameTia.GetYearFromMnthYear(objBatchMast.mnth_year);
+                Byte mnth = Convert.ToByte(CommonFunctions.GetMnthFromMnthYear(objBatchMast.mnth_year));
+                int yr = CommonFunctions.GetYearFromMnthYear(objBatchMast.mnth_year);
                 SalaryMonthDB objSalaryMonthDB = new SalaryMonthDB(this.mCompanyCode);
                 SalaryMonth objSalaryMonth;
                 objSalaryMonth = objSalaryMonthDB.GetItem(mnth, yr);
@@ -1121,7 +1121,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Employees for new BatchMast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not fetch Employees for new BatchMast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return null;
             }
             finally
@@ -1179,7 +1179,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch BatchTrans list.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not fetch BatchTrans list.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return null;
             }
             finally
@@ -1203,7 +1203,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch BatchTrans list.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not fetch BatchTrans list.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return null;
             }
         }
@@ -1231,7 +1231,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save BatchTrans.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot save BatchTrans.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return -1;
             }
         }
@@ -1251,7 +1251,7 @@ namespace DaldeNix.DAL
                     
                     objDBTrans.ExecTrans(mCmd1.CommandText, mCmd1.Parameters);
 
-                    BelvaVik.ExceptionLog("Found records whose batchid are zero so those record deleted from BatchTrans.", null, null, BelvaVik.BelvaVikType.ErrorLog);
+                    ExceptionHandler.ExceptionLog("Found records whose batchid are zero so those record deleted from BatchTrans.", null, null, ExceptionHandler.ExceptionType.ErrorLog);
                 }
 
                 sb = new StringBuilder();
@@ -1271,7 +1271,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete BatchTrans.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot delete BatchTrans.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return -1;
             }
         }
@@ -1313,7 +1313,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot find record of batchtrans.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot find record of batchtrans.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return false;
             }
         }
@@ -1371,7 +1371,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch SalaryProgressMast list.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not fetch SalaryProgressMast list.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return null;
             }
             finally
@@ -1430,7 +1430,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save SalaryProgressMast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot save SalaryProgressMast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return -1;
             }
         }
@@ -1457,7 +1457,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return -1;
             }
         }
@@ -1510,7 +1510,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return -1;
             }
         }
@@ -1524,7 +1524,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return -1;
             }
         }
@@ -1559,7 +1559,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return -1;
             }
         }
@@ -1604,7 +1604,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return -1;
             }
         }
@@ -1618,7 +1618,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot delete SalaryProgressMast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return -1;
             }
         }
@@ -1661,7 +1661,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot find record of batchmast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot find record of batchmast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return false;
             }
         }
@@ -1685,7 +1685,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update Emp_code in batchmast.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot update Emp_code in batchmast.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return -1;
             }
         }
@@ -1744,7 +1744,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch GetBatchMnthYearForArrear.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not fetch GetBatchMnthYearForArrear.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return 0;
             }
             finally
@@ -1796,7 +1796,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch GetMultiBatchMnthYear.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not fetch GetMultiBatchMnthYear.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return 0;
             }
             finally
@@ -1839,7 +1839,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not update JoinDateOfNotJoinedEmployee.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not update JoinDateOfNotJoinedEmployee.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                
             }
             
@@ -1938,7 +1938,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot find record while executing IsBatchCodeExist Method.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot find record while executing IsBatchCodeExist Method.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return false;
             }
         }
@@ -1952,7 +1952,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot find record while executing IsGU_BatchIdExist Method.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot find record while executing IsGU_BatchIdExist Method.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return false;
             }
         }
@@ -2001,7 +2001,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch BatchMast list.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Can not fetch BatchMast list.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 return null;
             }
             finally
@@ -2065,7 +2065,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot execute RunUtility method", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot execute RunUtility method", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 ErrMsg = "Error in execution of this utility : salary batch gets stuck at the Salary Slip Save stage.";
                 return false;
             }
@@ -2198,7 +2198,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot execute RunEmployeeSalarySlipNotReflectedUtility method.", ex, myType, BelvaVik.BelvaVikType.ErrorLog);
+                ExceptionHandler.ExceptionLog("Cannot execute RunEmployeeSalarySlipNotReflectedUtility method.", ex, myType, ExceptionHandler.ExceptionType.ErrorLog);
                 ErrMsg = "Error in execution of this utility : employee is not reflected in the Salary Register or Salary Slip.";
                 return false;
             }

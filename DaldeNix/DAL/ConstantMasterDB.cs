@@ -94,7 +94,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type mType = Type.GetType(ConstantMasterDB.MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Constant master.", ex, mType, BelvaVik.BelvaVikType.E0002);
+                ExceptionHandler.ExceptionLog("Cannot save Constant master.", ex, mType, ExceptionHandler.ExceptionType.E0002);
                 // A return of -1 means the save failed and was logged. Any other value is the row
                 // count from the statement.
                 return -1;
@@ -123,7 +123,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type mType = Type.GetType(ConstantMasterDB.MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not delete Constant Master.", ex, mType, BelvaVik.BelvaVikType.E0002);
+                ExceptionHandler.ExceptionLog("Can not delete Constant Master.", ex, mType, ExceptionHandler.ExceptionType.E0002);
                 // A return of -1 means a logged failure. A return of 0 means no row matched the
                 // key.
                 return -1;
@@ -192,7 +192,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type mType = Type.GetType(ConstantMasterDB.MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Constant details.", ex, mType, BelvaVik.BelvaVikType.E0002);
+                ExceptionHandler.ExceptionLog("Cannot fetch Constant details.", ex, mType, ExceptionHandler.ExceptionType.E0002);
                 // A null return means a logged failure, as distinct from the unchanged input
                 // returned on a miss.
                 return null;
@@ -250,7 +250,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type mType = Type.GetType(ConstantMasterDB.MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch constant details.", ex, mType, BelvaVik.BelvaVikType.E0002);
+                ExceptionHandler.ExceptionLog("Cannot fetch constant details.", ex, mType, ExceptionHandler.ExceptionType.E0002);
                 return null;
             }
             finally
@@ -323,7 +323,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type mType = Type.GetType("DaldeNix.DAL.ConstantMasterDB");
-                BelvaVik.ExceptionLog("Can not fetch Constant Master list from fn GetList(string pTabName, string pFieldName).", ex, mType, BelvaVik.BelvaVikType.E0002);
+                ExceptionHandler.ExceptionLog("Can not fetch Constant Master list from fn GetList(string pTabName, string pFieldName).", ex, mType, ExceptionHandler.ExceptionType.E0002);
                 return null;
             }
             finally
@@ -377,7 +377,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type mType = Type.GetType("DaldeNix.DAL.ConstantMasterDB");
-                BelvaVik.ExceptionLog("Can not fetch record in fn IsRecordUnique.", ex, mType, BelvaVik.BelvaVikType.E0002);
+                ExceptionHandler.ExceptionLog("Can not fetch record in fn IsRecordUnique.", ex, mType, ExceptionHandler.ExceptionType.E0002);
                 return mRecordUnique;
             }
             finally

@@ -124,7 +124,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Master Data.", ex, myType, SylaTec.BelvaVik.BelvaVikType.ExceptionLog);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Master Data.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.ExceptionLog);
                 return null;
             }
         }
@@ -368,12 +368,12 @@ namespace DaldeNix.DAL
 
                 if (ReportType == 1)
                 {
-                    mCmd1.Parameters.Add("@month_year_OP1", OleDbType.Integer).Value = SylaTec.QuameTia.CheckForDecember(month_year, "S");
+                    mCmd1.Parameters.Add("@month_year_OP1", OleDbType.Integer).Value = SylaTec.CommonFunctions.CheckForDecember(month_year, "S");
                     mCmd1.Parameters.Add("@from_date_OP1", OleDbType.Date).Value = start_date;
                     mCmd1.Parameters.Add("@from_date2_OP1", OleDbType.Date).Value = start_date;
                     mCmd1.Parameters.Add("@from_date_OP2", OleDbType.Date).Value = start_date;
                     mCmd1.Parameters.Add("@from_date2_OP2", OleDbType.Date).Value = start_date;
-                    mCmd1.Parameters.Add("@month_year_OP2", OleDbType.Integer).Value = SylaTec.QuameTia.CheckForDecember(month_year, "S");
+                    mCmd1.Parameters.Add("@month_year_OP2", OleDbType.Integer).Value = SylaTec.CommonFunctions.CheckForDecember(month_year, "S");
                 }
 
                 mCmd1.Parameters.Add("@month_year_PR1", OleDbType.Integer).Value = month_year;
@@ -399,7 +399,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot Execute Emp Count Analysis Report Data.", ex, myType, SylaTec.BelvaVik.BelvaVikType.ExceptionLog);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot Execute Emp Count Analysis Report Data.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.ExceptionLog);
                 return null;
             }
         }
@@ -675,12 +675,12 @@ namespace DaldeNix.DAL
 
                 if (ReportType == 1)
                 {
-                    mCmd1.Parameters.Add("@month_year_OP1", OleDbType.Integer).Value = SylaTec.QuameTia.CheckForDecember(month_year, "S");
+                    mCmd1.Parameters.Add("@month_year_OP1", OleDbType.Integer).Value = SylaTec.CommonFunctions.CheckForDecember(month_year, "S");
                     mCmd1.Parameters.Add("@from_date_OP1", OleDbType.Date).Value = start_date;
                     mCmd1.Parameters.Add("@from_date2_OP1", OleDbType.Date).Value = start_date;
                     mCmd1.Parameters.Add("@from_date_OP2", OleDbType.Date).Value = start_date;
                     mCmd1.Parameters.Add("@from_date2_OP2", OleDbType.Date).Value = start_date;
-                    mCmd1.Parameters.Add("@month_year_OP2", OleDbType.Integer).Value = SylaTec.QuameTia.CheckForDecember(month_year, "S");
+                    mCmd1.Parameters.Add("@month_year_OP2", OleDbType.Integer).Value = SylaTec.CommonFunctions.CheckForDecember(month_year, "S");
                 }
 
                 mCmd1.Parameters.Add("@month_year_PR1", OleDbType.Integer).Value = month_year;
@@ -706,7 +706,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot Execute Emp Count Analysis Report Data.", ex, myType, SylaTec.BelvaVik.BelvaVikType.ExceptionLog);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot Execute Emp Count Analysis Report Data.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.ExceptionLog);
                 return null;
             }
         }
@@ -807,7 +807,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot Execute Emp Count Analysis Month Report Data.", ex, myType, SylaTec.BelvaVik.BelvaVikType.ExceptionLog);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot Execute Emp Count Analysis Month Report Data.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.ExceptionLog);
                 return null;
             }
         }
@@ -857,7 +857,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Detailed Master Data.", ex, myType, SylaTec.BelvaVik.BelvaVikType.ExceptionLog);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Detailed Master Data.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.ExceptionLog);
                 return null;
             }
         }

@@ -86,7 +86,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type m_rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Get slab ID.", ex, m_rfType, BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Can not Get slab ID.", ex, m_rfType, ExceptionHandler.ExceptionType.SystemException);
                 return -1;
             }
         }
@@ -156,7 +156,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type m_rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Slab UAE.", ex, m_rfType, BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Cannot save Slab UAE.", ex, m_rfType, ExceptionHandler.ExceptionType.SystemException);
                 ErrMsg = "Something went wrong";
                 return false;
             }
@@ -178,7 +178,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type m_rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not delete slab details.", ex, m_rfType, BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Can not delete slab details.", ex, m_rfType, ExceptionHandler.ExceptionType.SystemException);
                 return -1;
             }
         }
@@ -226,7 +226,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type m_rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not get slab list.", ex, m_rfType, BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Can not get slab list.", ex, m_rfType, ExceptionHandler.ExceptionType.SystemException);
                 return null;
             }
             finally
@@ -302,7 +302,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type m_rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not get slab data.", ex, m_rfType, BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Can not get slab data.", ex, m_rfType, ExceptionHandler.ExceptionType.SystemException);
                 return null;
             }
         }
@@ -325,7 +325,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type m_rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not delete.", ex, m_rfType, BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Can not delete.", ex, m_rfType, ExceptionHandler.ExceptionType.SystemException);
                 return false;
             }
         }
@@ -352,7 +352,7 @@ namespace DaldeNix.DAL
                 {
                     groupJoindtOnCategory = "groupjoindt";
                 }
-                DateTime fromDate = QuameTia.GetLastDateOfMonth(fromMonthYear);
+                DateTime fromDate = CommonFunctions.GetLastDateOfMonth(fromMonthYear);
                 sb.Append(" WITH CTEDays AS (SELECT DISTINCT emp_T_code, ");
                 sb.Append(" CASE WHEN do_resign IS NULL OR do_resign >= ? THEN DATEDIFF(d, " + groupJoindtOnCategory + ", ?) ");
                 sb.Append(" ELSE DATEDIFF(d, " + groupJoindtOnCategory + ", do_resign)  END AS [totalDays] ");
@@ -442,7 +442,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type m_rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch GetGratuityData_UAE", ex, m_rfType, BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Cannot fetch GetGratuityData_UAE", ex, m_rfType, ExceptionHandler.ExceptionType.SystemException);
                 return null;
             }
         }
@@ -474,7 +474,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type m_rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot ValidateSlab", ex, m_rfType, BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Cannot ValidateSlab", ex, m_rfType, ExceptionHandler.ExceptionType.SystemException);
                 ErrMsg = "Someting Went Wrong.";
                 return false;
             }
@@ -503,7 +503,7 @@ namespace DaldeNix.DAL
                 {
                     groupJoindtOnCategory = "groupjoindt";
                 }
-                DateTime fromDate = QuameTia.GetLastDateOfMonth(fromMonthYear);
+                DateTime fromDate = CommonFunctions.GetLastDateOfMonth(fromMonthYear);
                 sb.Append(" WITH CTEDays AS (SELECT DISTINCT emp_T_code, ");
                 sb.Append(" " + groupJoindtOnCategory + " as [joinDays], ");
                 sb.Append(" do_resign as [resignDays], ");
@@ -581,7 +581,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type m_rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch GetGratuityData_UAE", ex, m_rfType, BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Cannot fetch GetGratuityData_UAE", ex, m_rfType, ExceptionHandler.ExceptionType.SystemException);
                 return null;
             }
         }                        

@@ -164,7 +164,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Increment History Details.", ex, objType, BelvaVik.BelvaVikType.Business);
+                ExceptionHandler.ExceptionLog("Can not fetch Increment History Details.", ex, objType, ExceptionHandler.ExceptionType.Business);
                 return null;
             }
         }
@@ -216,7 +216,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Effective Month.", ex, objType, BelvaVik.BelvaVikType.Business);
+                ExceptionHandler.ExceptionLog("Can not fetch Effective Month.", ex, objType, ExceptionHandler.ExceptionType.Business);
                 return -1;
             }
         }

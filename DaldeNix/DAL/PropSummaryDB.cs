@@ -263,8 +263,8 @@ namespace DaldeNix.DAL
                             obj.UserId = Convert.ToInt32(Conversion.Val(dr["UserId"] + ""));
                             // For salaryMonth, the numeric GroupBy value is shown as a short month
                             // name, the same way mnth_year_name is built.
-                            obj.GroupBy = (groupBy == "salaryMonth") ? QuameTia.GetMonthYearName(Convert.ToInt32(Convert.ToString(dr["GroupBy"] + "")), "MMM") : Convert.ToString(dr["GroupBy"] + "");
-                            obj.mnth_year_name = Convert.ToString(QuameTia.GetMonthYearName(Convert.ToInt32(Conversion.Val(dr["mnth_year"] + "")),"MMM"));
+                            obj.GroupBy = (groupBy == "salaryMonth") ? CommonFunctions.GetMonthYearName(Convert.ToInt32(Convert.ToString(dr["GroupBy"] + "")), "MMM") : Convert.ToString(dr["GroupBy"] + "");
+                            obj.mnth_year_name = Convert.ToString(CommonFunctions.GetMonthYearName(Convert.ToInt32(Conversion.Val(dr["mnth_year"] + "")),"MMM"));
                             obj.UserName = Convert.ToString(dr["UserName"] + "");
                             objList.Add(obj);
                         }
@@ -275,7 +275,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch record of Proportinate Master.", ex, objType, BelvaVik.BelvaVikType.Business);
+                ExceptionHandler.ExceptionLog("Cannot fetch record of Proportinate Master.", ex, objType, ExceptionHandler.ExceptionType.Business);
                 return null;
             }
             finally
@@ -326,7 +326,7 @@ namespace DaldeNix.DAL
                        if ((Convert.ToString(objItem.UploadType??"")).Trim() != (Convert.ToString(obj.UploadType ?? "")).Trim())
                         {
                             iRet = 0;
-                            ErrorMsg = string.Format("Record is already exists for {0} for {1} at line no. {2}", QuameTia.GetMonthYearName(obj.mnth_year, "MMM"), obj.MasterText, obj.iLineNo);
+                            ErrorMsg = string.Format("Record is already exists for {0} for {1} at line no. {2}", CommonFunctions.GetMonthYearName(obj.mnth_year, "MMM"), obj.MasterText, obj.iLineNo);
                             break;
                         }
                     }                    
@@ -394,7 +394,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save record of Proportinate Master.", ex, objType, BelvaVik.BelvaVikType.Business);
+                ExceptionHandler.ExceptionLog("Cannot save record of Proportinate Master.", ex, objType, ExceptionHandler.ExceptionType.Business);
                 ErrorMsg = Resources.SaveError;
                 return -1;
             }
@@ -453,7 +453,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch record of Proportinate Master.", ex, objType, BelvaVik.BelvaVikType.Business);
+                ExceptionHandler.ExceptionLog("Cannot fetch record of Proportinate Master.", ex, objType, ExceptionHandler.ExceptionType.Business);
                 return null;
             }
             finally
@@ -488,7 +488,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete record of Proportinate Master.", ex, objType, BelvaVik.BelvaVikType.Business);
+                ExceptionHandler.ExceptionLog("Cannot delete record of Proportinate Master.", ex, objType, ExceptionHandler.ExceptionType.Business);
                 return -1;
             }
         }
@@ -509,7 +509,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete record of Proportinate Master.", ex, objType, BelvaVik.BelvaVikType.Business);
+                ExceptionHandler.ExceptionLog("Cannot delete record of Proportinate Master.", ex, objType, ExceptionHandler.ExceptionType.Business);
                 return -1;
             }
         }
@@ -553,7 +553,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch record of Proportinate Master.", ex, objType, BelvaVik.BelvaVikType.Business);
+                ExceptionHandler.ExceptionLog("Cannot fetch record of Proportinate Master.", ex, objType, ExceptionHandler.ExceptionType.Business);
                 throw;
             }
             finally

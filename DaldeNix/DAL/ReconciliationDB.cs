@@ -207,7 +207,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch record of reconciliation master", ex, objType, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Can not fetch record of reconciliation master", ex, objType, ExceptionHandler.ExceptionType.DAL);
                 // Any failure is logged and returns null, while empty input returns an empty
                 // table. Callers have to tell the two apart.
                 return null;
@@ -317,7 +317,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch record for left employees of reconciliation master", ex, objType, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Can not fetch record for left employees of reconciliation master", ex, objType, ExceptionHandler.ExceptionType.DAL);
                 return null;
             }
             finally
@@ -421,7 +421,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch record for left employees of reconciliation master", ex, objType, BelvaVik.BelvaVikType.DAL);
+                ExceptionHandler.ExceptionLog("Can not fetch record for left employees of reconciliation master", ex, objType, ExceptionHandler.ExceptionType.DAL);
                 return null;
             }
             finally

@@ -107,7 +107,7 @@ namespace DaldeNix.DAL
             {
                 Type callingClassType = Type.GetType(MYNAMESPACE);
                 //catch exception
-                BelvaVik.ExceptionLog("Cannot fetch list.", ex, callingClassType, BelvaVik.BelvaVikType.LogToFileAndStop);
+                ExceptionHandler.ExceptionLog("Cannot fetch list.", ex, callingClassType, ExceptionHandler.ExceptionType.LogToFileAndStop);
                 return -1;
             }
 
@@ -156,7 +156,7 @@ namespace DaldeNix.DAL
                 mCmd1.Parameters.Add("@year3", OleDbType.Integer).Value = year;
                 // LoanBasket is matched on the combined value from MonthYear(year, mnth), not on
                 // separate month and year columns.
-                mCmd1.Parameters.Add("@mnthyear", OleDbType.Integer).Value = QuameTia.MonthYear(year,mnth);
+                mCmd1.Parameters.Add("@mnthyear", OleDbType.Integer).Value = CommonFunctions.MonthYear(year,mnth);
                 mCmd1.Parameters.Add("@batchId", OleDbType.Integer).Value = batchId;
 
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
@@ -168,7 +168,7 @@ namespace DaldeNix.DAL
                     if (dr.HasRows)
                     {
                         blnRslt = true;
-                        sb.Append("Loan for following employee/s is not processed in " + QuameTia.GetMonthYearName(QuameTia.MonthYear(year, mnth), "MMM"));
+                        sb.Append("Loan for following employee/s is not processed in " + CommonFunctions.GetMonthYearName(CommonFunctions.MonthYear(year, mnth), "MMM"));
                         sb.AppendLine("");
                         sb.Append("Employee Code");
                         sb.Append("\t");
@@ -189,7 +189,7 @@ namespace DaldeNix.DAL
                     dr.Close();
                 }
                 // The file is written only when at least one row was found.
-                if (blnRslt) BelvaVik.LogErrorInFile(filePath, fileName, sb.ToString());
+                if (blnRslt) ExceptionHandler.LogErrorInFile(filePath, fileName, sb.ToString());
 
                 return blnRslt;
             }
@@ -197,7 +197,7 @@ namespace DaldeNix.DAL
             {
                 Type callingClassType = Type.GetType(MYNAMESPACE);
                 //catch exception
-                BelvaVik.ExceptionLog("Cannot fetch list.", ex, callingClassType, BelvaVik.BelvaVikType.LogToFileAndStop);
+                ExceptionHandler.ExceptionLog("Cannot fetch list.", ex, callingClassType, ExceptionHandler.ExceptionType.LogToFileAndStop);
                 return false;
             }
         }

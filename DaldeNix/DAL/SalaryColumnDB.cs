@@ -193,7 +193,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not save column master.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not save column master.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return -1;
             }
         }
@@ -272,7 +272,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Save record in col_mast.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Cannot Save record in col_mast.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                  result = -1;
             }
              return result;
@@ -458,7 +458,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not delete column master.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not delete column master.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return -1;
             }
             finally
@@ -498,7 +498,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not delete column master.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not delete column master.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return -1;
             }
         }
@@ -553,7 +553,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch salary column list.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not fatch salary column list.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return false;
             }
             finally
@@ -670,7 +670,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch salary column.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not fatch salary column.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return obj;
             }
             finally
@@ -775,7 +775,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch salary column list.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not fatch salary column list.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return null;
             }
             finally
@@ -1044,7 +1044,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch salary column list.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not fatch salary column list.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return objList;
             }
             finally
@@ -1070,7 +1070,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch salary column list.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not fatch salary column list.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return null;
             }
         }
@@ -1083,7 +1083,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch salary column list.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not fatch salary column list.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return null;
             }
         }
@@ -1096,7 +1096,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch salary column list.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not fatch salary column list.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return null;
             }
         }
@@ -1109,7 +1109,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch salary column list.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not fatch salary column list.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return null;
             }
         }
@@ -1122,7 +1122,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch salary column list.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not fatch salary column list.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return null;
             }
         }
@@ -1135,7 +1135,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch salary column list.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not fatch salary column list.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return null;
             }
         }
@@ -1149,7 +1149,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not GetVariables.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not GetVariables.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return null;
             }
         }
@@ -1163,7 +1163,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not GetAllowances.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not GetAllowances.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return null;
             }
         }
@@ -1175,7 +1175,7 @@ namespace DaldeNix.DAL
             }
             catch (Exception excp){
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not GetDeduction.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not GetDeduction.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return null;
             }
         }
@@ -1223,7 +1223,7 @@ namespace DaldeNix.DAL
             catch (Exception excp)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch salary column list.", excp, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Can not fatch salary column list.", excp, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 return null;
             }
             finally
@@ -1296,7 +1296,7 @@ namespace DaldeNix.DAL
             {
 
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update Deduction Priority", ex, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Cannot update Deduction Priority", ex, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 objDB.RollbackTrans(true);
                 return false;
             }
@@ -1347,7 +1347,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch invalid salary head list", ex, objtype, BelvaVik.BelvaVikType.DependencyException);
+                ExceptionHandler.ExceptionLog("Cannot fetch invalid salary head list", ex, objtype, ExceptionHandler.ExceptionType.DependencyException);
                 objDB.RollbackTrans(true);
                 return null;
             }

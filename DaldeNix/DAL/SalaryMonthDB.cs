@@ -113,7 +113,7 @@ namespace DaldeNix.DAL
             {
 
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check month existence.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot check month existence.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return false;
             }
             finally
@@ -240,7 +240,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save month.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot save month.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return -1;
             }
         }
@@ -253,7 +253,7 @@ namespace DaldeNix.DAL
                 DBCommon.GetCommand(ref mCmd1);
                 // lnMnthyr is the combined month-year key used by the dependent tables, for
                 // example the key for month 3 of 2024 as built by MonthYear.
-                Int32 lnMnthyr = QuameTia.MonthYear(obj.year, obj.mnth);
+                Int32 lnMnthyr = CommonFunctions.MonthYear(obj.year, obj.mnth);
 
                 BatchMastDB objBatchMastDB = new BatchMastDB(mCompanyCode, objSpineUserIdentity);
                 // A batch for this month blocks deletion before any other table is checked.
@@ -328,7 +328,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete SalaryMonth.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot delete SalaryMonth.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 // A constraint violation whose message contains "FK_" is reported as -2, the same
                 // code as the explicit dependency checks above, so callers show one "in use"
                 // result for both.
@@ -384,7 +384,7 @@ namespace DaldeNix.DAL
                         obj.tot_day = Convert.ToDouble(Conversion.Val(dr["tot_day"] + ""));
                         obj.year = Convert.ToInt32(Conversion.Val(dr["year"] + ""));
                         obj.mnth = Convert.ToByte(Conversion.Val(dr["mnth"] + ""));
-                        obj.mnth_year_name = QuameTia.GetMonthYearName(Convert.ToInt32(Conversion.Val(dr["mnth"] + "")), Convert.ToInt32(Conversion.Val(dr["year"] + "")), "MMM");
+                        obj.mnth_year_name = CommonFunctions.GetMonthYearName(Convert.ToInt32(Conversion.Val(dr["mnth"] + "")), Convert.ToInt32(Conversion.Val(dr["year"] + "")), "MMM");
                         obj.lock_st = Convert.ToString(dr["lock_st"]);
                         obj.da = Convert.ToDouble(Conversion.Val(dr["da"] + ""));
                         obj.plb = Convert.ToDouble(Conversion.Val(dr["plb"] + ""));
@@ -404,7 +404,7 @@ namespace DaldeNix.DAL
                         obj.status = Convert.ToByte(Conversion.Val(dr["status"] + ""));
                         obj.OTFromDate = Convert.ToDateTime(dr["OTFromDate"] == DBNull.Value ? null : dr["OTFromDate"]);
                         obj.OTToDate = Convert.ToDateTime(dr["OTToDate"] == DBNull.Value ? null : dr["OTToDate"]);
-                        obj.mnth_year = QuameTia.MonthYear(obj.year, obj.mnth);
+                        obj.mnth_year = CommonFunctions.MonthYear(obj.year, obj.mnth);
 
                     }
                     dr.Close();
@@ -415,7 +415,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return null;
             }
             finally
@@ -434,8 +434,8 @@ namespace DaldeNix.DAL
         /// </summary>
         public SalaryMonth GetItem(int mnth_year)
         {
-            Byte mnth = Convert.ToByte(QuameTia.GetMnthFromMnthYear(mnth_year));
-            int year = QuameTia.GetYearFromMnthYear(mnth_year);
+            Byte mnth = Convert.ToByte(CommonFunctions.GetMnthFromMnthYear(mnth_year));
+            int year = CommonFunctions.GetYearFromMnthYear(mnth_year);
             return GetItem(mnth, year);
         }
 
@@ -534,8 +534,8 @@ namespace DaldeNix.DAL
                             obj.status = Convert.ToByte(Conversion.Val(dr["status"] + ""));
                             obj.OTFromDate = Convert.ToDateTime(dr["OTFromDate"] == DBNull.Value ? null : dr["OTFromDate"]);
                             obj.OTToDate = Convert.ToDateTime(dr["OTToDate"] == DBNull.Value ? null : dr["OTToDate"]);
-                            obj.mnth_year = QuameTia.MonthYear(obj.year, obj.mnth);
-                            obj.mnth_year_name = QuameTia.GetMonthYearName(obj.mnth, obj.year, "MMM");
+                            obj.mnth_year = CommonFunctions.MonthYear(obj.year, obj.mnth);
+                            obj.mnth_year_name = CommonFunctions.GetMonthYearName(obj.mnth, obj.year, "MMM");
 
                             // Each month row triggers two extra count queries, so showEmpCount
                             // multiplies the database calls by the number of months listed.
@@ -558,7 +558,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth list.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth list.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return null;
             }
             finally
@@ -646,8 +646,8 @@ namespace DaldeNix.DAL
                                 obj.status = Convert.ToByte(Conversion.Val(dr["status"] + ""));
                                 obj.OTFromDate = Convert.ToDateTime(dr["OTFromDate"] == DBNull.Value ? null : dr["OTFromDate"]);
                                 obj.OTToDate = Convert.ToDateTime(dr["OTToDate"] == DBNull.Value ? null : dr["OTToDate"]);
-                                obj.mnth_year = QuameTia.MonthYear(obj.year, obj.mnth);
-                                obj.mnth_year_name = QuameTia.GetMonthYearName(obj.mnth, obj.year, "MMM");
+                                obj.mnth_year = CommonFunctions.MonthYear(obj.year, obj.mnth);
+                                obj.mnth_year_name = CommonFunctions.GetMonthYearName(obj.mnth, obj.year, "MMM");
 
                                 lstobj.Add(obj);
 
@@ -707,19 +707,19 @@ namespace DaldeNix.DAL
                                 // them at 0, while the query itself still reads mnth_year.
                                 if (supplementaryPayslipType == 1)
                                 {
-                                    obj.year = QuameTia.GetYearFromMnthYear(Convert.ToInt32(Conversion.Val(dr["paidin"] + "")));
-                                    obj.mnth = Convert.ToByte(QuameTia.GetMnthFromMnthYear(Convert.ToInt32(Conversion.Val(dr["paidin"] + ""))));
+                                    obj.year = CommonFunctions.GetYearFromMnthYear(Convert.ToInt32(Conversion.Val(dr["paidin"] + "")));
+                                    obj.mnth = Convert.ToByte(CommonFunctions.GetMnthFromMnthYear(Convert.ToInt32(Conversion.Val(dr["paidin"] + ""))));
                                 }
                                 else if (supplementaryPayslipType == 2 || supplementaryPayslipType == 3)
                                 {
-                                    obj.year = QuameTia.GetYearFromMnthYear(Convert.ToInt32(Conversion.Val(dr["mnth_year"] + "")));
-                                    obj.mnth = Convert.ToByte(QuameTia.GetMnthFromMnthYear(Convert.ToInt32(Conversion.Val(dr["mnth_year"] + ""))));
+                                    obj.year = CommonFunctions.GetYearFromMnthYear(Convert.ToInt32(Conversion.Val(dr["mnth_year"] + "")));
+                                    obj.mnth = Convert.ToByte(CommonFunctions.GetMnthFromMnthYear(Convert.ToInt32(Conversion.Val(dr["mnth_year"] + ""))));
                                 }
 
                                 // Only the month identity is filled for supplementary and arrears
                                 // months. The other SalaryMonth fields keep their defaults.
-                                obj.mnth_year = QuameTia.MonthYear(obj.year, obj.mnth);
-                                obj.mnth_year_name = QuameTia.GetMonthYearName(obj.mnth, obj.year, "MMM");
+                                obj.mnth_year = CommonFunctions.MonthYear(obj.year, obj.mnth);
+                                obj.mnth_year_name = CommonFunctions.GetMonthYearName(obj.mnth, obj.year, "MMM");
 
                                 lstobj.Add(obj);
 
@@ -736,7 +736,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Processed Salary Month list.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot fetch Processed Salary Month list.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return null;
             }
             finally
@@ -775,8 +775,8 @@ namespace DaldeNix.DAL
                 }
                 sb.Append(" where 1=1 ");
 
-                Byte lnMnth = Convert.ToByte(QuameTia.GetMnthFromMnthYear(mnth_year));
-                Int32 lnYear = QuameTia.GetYearFromMnthYear(mnth_year);
+                Byte lnMnth = Convert.ToByte(CommonFunctions.GetMnthFromMnthYear(mnth_year));
+                Int32 lnYear = CommonFunctions.GetYearFromMnthYear(mnth_year);
 
                 SalaryMonthDB objSalaryMonthDB = new SalaryMonthDB(mCompanyCode);
                 SalaryMonth objSalaryMonth = objSalaryMonthDB.GetItem(lnMnth, lnYear);
@@ -794,7 +794,7 @@ namespace DaldeNix.DAL
                 }
                 else
                 {
-                    sb.Append(SpinePayFilters.BuildCurrentEmpCond(ref mCmd1, QuameTia.GetStartDateOfMonth(mnth_year), QuameTia.GetLastDateOfMonth(mnth_year), Settletype, checkWithProcessStartDate: checkWithProcessStartDate));
+                    sb.Append(SpinePayFilters.BuildCurrentEmpCond(ref mCmd1, CommonFunctions.GetStartDateOfMonth(mnth_year), CommonFunctions.GetLastDateOfMonth(mnth_year), Settletype, checkWithProcessStartDate: checkWithProcessStartDate));
                 }
 
                 if (forMonthLock)
@@ -818,7 +818,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Total Employees for BatchMast.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Can not fetch Total Employees for BatchMast.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return 0;
             }
             finally
@@ -852,8 +852,8 @@ namespace DaldeNix.DAL
 
                 if (mnth_year != 0)
                 {
-                    Byte lnMnth = Convert.ToByte(QuameTia.GetMnthFromMnthYear(mnth_year));
-                    Int32 lnYear = QuameTia.GetYearFromMnthYear(mnth_year);
+                    Byte lnMnth = Convert.ToByte(CommonFunctions.GetMnthFromMnthYear(mnth_year));
+                    Int32 lnYear = CommonFunctions.GetYearFromMnthYear(mnth_year);
 
                     SalaryMonthDB objSalaryMonthDB = new SalaryMonthDB(mCompanyCode);
                     SalaryMonth objSalaryMonth = objSalaryMonthDB.GetItem(lnMnth, lnYear);
@@ -865,7 +865,7 @@ namespace DaldeNix.DAL
                     }
                     else
                     {
-                        sb.Append(SpinePayFilters.BuildCurrentEmpCond(ref mCmd1, QuameTia.GetStartDateOfMonth(mnth_year), QuameTia.GetLastDateOfMonth(mnth_year), SpinePayFilters.EmpSettleType.CurrentEmployees));
+                        sb.Append(SpinePayFilters.BuildCurrentEmpCond(ref mCmd1, CommonFunctions.GetStartDateOfMonth(mnth_year), CommonFunctions.GetLastDateOfMonth(mnth_year), SpinePayFilters.EmpSettleType.CurrentEmployees));
                     }
                 }
                 else
@@ -888,7 +888,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Total Employees for License.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Can not fetch Total Employees for License.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return 0;
             }
             finally
@@ -994,8 +994,8 @@ namespace DaldeNix.DAL
                         obj.status = Convert.ToByte(Conversion.Val(dr["status"] + ""));
                         obj.OTFromDate = Convert.ToDateTime(dr["OTFromDate"] == DBNull.Value ? null : dr["OTFromDate"]);
                         obj.OTToDate = Convert.ToDateTime(dr["OTToDate"] == DBNull.Value ? null : dr["OTToDate"]);
-                        obj.mnth_year = QuameTia.MonthYear(obj.year, obj.mnth);
-                        obj.mnth_year_name = QuameTia.GetMonthYearName(obj.mnth, obj.year, "MMM");
+                        obj.mnth_year = CommonFunctions.MonthYear(obj.year, obj.mnth);
+                        obj.mnth_year_name = CommonFunctions.GetMonthYearName(obj.mnth, obj.year, "MMM");
                     }
                     dr.Close();
                 }
@@ -1004,7 +1004,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch " + (latestMonth ? "Latest" : "First") + " Processed Month.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Can not fetch " + (latestMonth ? "Latest" : "First") + " Processed Month.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return null;
             }
             finally
@@ -1082,7 +1082,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch " + (latestMonth ? "Latest" : "First") + " Processed Month.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Can not fetch " + (latestMonth ? "Latest" : "First") + " Processed Month.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return 0;
             }
             finally
@@ -1144,7 +1144,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch second Latest Processed Month.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Can not fetch second Latest Processed Month.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return 0;
             }
             finally
@@ -1205,7 +1205,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Total Processed Month.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Can not fetch Total Processed Month.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return -1;
             }
             finally
@@ -1232,7 +1232,7 @@ namespace DaldeNix.DAL
             try
             {
                 errMsg = string.Empty;
-                lnMnth_year = QuameTia.MonthYear(pForDate);
+                lnMnth_year = CommonFunctions.MonthYear(pForDate);
                 // GetList loads every month, and the first period containing the date wins.
                 // Because the list is sorted newest first, overlapping periods resolve to the
                 // newest month.
@@ -1240,7 +1240,7 @@ namespace DaldeNix.DAL
                 if (objMonths != null)
                 {
                     SalaryMonth objRec = objMonths.Where(x => x.DtFrom1 <= pForDate && x.DtTo1 >= pForDate).FirstOrDefault();
-                    lnMnth_year = objRec == null ? lnMnth_year : QuameTia.MonthYear(objRec.year, objRec.mnth);
+                    lnMnth_year = objRec == null ? lnMnth_year : CommonFunctions.MonthYear(objRec.year, objRec.mnth);
                 }
 
                 DBCommon.GetCommand(ref mCmd1);
@@ -1278,7 +1278,7 @@ namespace DaldeNix.DAL
             {
                 errMsg = ex.Message;
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to check Employee Salary Is Processed.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Failed to check Employee Salary Is Processed.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
 
                 return false;
             }
@@ -1308,7 +1308,7 @@ namespace DaldeNix.DAL
                 List<SalaryMonth> objMonths = GetList();
                 // A null list from a failed GetList falls back to the calendar month of pForDate.
                 SalaryMonth objRec = objMonths?.Where(x => x.DtFrom1 <= pForDate && x.DtTo1 >= pForDate).FirstOrDefault();
-                lnMnth_year = objRec != null ? QuameTia.MonthYear(objRec.year, objRec.mnth) : QuameTia.MonthYear(pForDate);
+                lnMnth_year = objRec != null ? CommonFunctions.MonthYear(objRec.year, objRec.mnth) : CommonFunctions.MonthYear(pForDate);
 
                 DBCommon.GetCommand(ref mCmd1);
                 mCmd1.Parameters.Clear();
@@ -1346,7 +1346,7 @@ namespace DaldeNix.DAL
             {
                 errMsg = ex.Message;
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to check Employee Salary Is Processed.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Failed to check Employee Salary Is Processed.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
 
                 return false;
             }
@@ -1373,7 +1373,7 @@ namespace DaldeNix.DAL
             {
                 errMsg = ex.Message;
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to check Employee Salary Structure Added.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Failed to check Employee Salary Structure Added.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
 
                 return false;
             }
@@ -1406,7 +1406,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update lock status SalaryMonth record.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot update lock status SalaryMonth record.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return -1;
             }
         }
@@ -1432,7 +1432,7 @@ namespace DaldeNix.DAL
                     if (dr.HasRows)
                     {
                         dr.Read();
-                        mnthyr = QuameTia.MonthYear(Convert.ToInt32(Conversion.Val(dr["year"] + "")), Convert.ToInt32(Conversion.Val(dr["mnth"] + "")));
+                        mnthyr = CommonFunctions.MonthYear(Convert.ToInt32(Conversion.Val(dr["year"] + "")), Convert.ToInt32(Conversion.Val(dr["mnth"] + "")));
 
                     }
                     dr.Close();
@@ -1442,7 +1442,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch second Latest Processed Month.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Can not fetch second Latest Processed Month.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return 0;
             }
             finally
@@ -1505,7 +1505,7 @@ namespace DaldeNix.DAL
                         obj.tot_day = Convert.ToDouble(Conversion.Val(dr["tot_day"] + ""));
                         obj.year = Convert.ToInt32(Conversion.Val(dr["year"] + ""));
                         obj.mnth = Convert.ToByte(Conversion.Val(dr["mnth"] + ""));
-                        obj.mnth_year_name = QuameTia.GetMonthYearName(Convert.ToInt32(Conversion.Val(dr["mnth"] + "")), Convert.ToInt32(Conversion.Val(dr["year"] + "")), "MMM");
+                        obj.mnth_year_name = CommonFunctions.GetMonthYearName(Convert.ToInt32(Conversion.Val(dr["mnth"] + "")), Convert.ToInt32(Conversion.Val(dr["year"] + "")), "MMM");
                         obj.lock_st = Convert.ToString(dr["lock_st"]);
                         obj.da = Convert.ToDouble(Conversion.Val(dr["da"] + ""));
                         obj.plb = Convert.ToDouble(Conversion.Val(dr["plb"] + ""));
@@ -1523,7 +1523,7 @@ namespace DaldeNix.DAL
                         obj.status = Convert.ToByte(Conversion.Val(dr["status"] + ""));
                         obj.OTFromDate = Convert.ToDateTime(dr["OTFromDate"] == DBNull.Value ? null : dr["OTFromDate"]);
                         obj.OTToDate = Convert.ToDateTime(dr["OTToDate"] == DBNull.Value ? null : dr["OTToDate"]);
-                        obj.mnth_year = QuameTia.MonthYear(obj.year, obj.mnth);
+                        obj.mnth_year = CommonFunctions.MonthYear(obj.year, obj.mnth);
                     }
                     dr.Close();
                 }
@@ -1533,7 +1533,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return null;
             }
             finally
@@ -1562,7 +1562,7 @@ namespace DaldeNix.DAL
             try
             {
                 SalaryProcessDB objSalaryProcessDB = new SalaryProcessDB(mCompanyCode);
-                Int32 LnMnthYear = QuameTia.MonthYear(objSalaryMonth.year, objSalaryMonth.mnth);
+                Int32 LnMnthYear = CommonFunctions.MonthYear(objSalaryMonth.year, objSalaryMonth.mnth);
 
 
                 sb.Append(" Select Count(1) ");
@@ -1596,11 +1596,11 @@ namespace DaldeNix.DAL
                 else
                 {
 
-                    mCmd1.Parameters.Add("@do_left1", OleDbType.DBDate).Value = QuameTia.GetStartDateOfMonth(LnMnthYear);
-                    mCmd1.Parameters.Add("@processStartDt1", OleDbType.DBDate).Value = QuameTia.GetLastDateOfMonth(LnMnthYear);
+                    mCmd1.Parameters.Add("@do_left1", OleDbType.DBDate).Value = CommonFunctions.GetStartDateOfMonth(LnMnthYear);
+                    mCmd1.Parameters.Add("@processStartDt1", OleDbType.DBDate).Value = CommonFunctions.GetLastDateOfMonth(LnMnthYear);
                     sb.Append(" (empinfo.do_left >= ? and empinfo.processStartDt <= ?) ");
-                    mCmd1.Parameters.Add("@do_left", OleDbType.DBDate).Value = QuameTia.GetStartDateOfMonth(LnMnthYear);
-                    mCmd1.Parameters.Add("@processStartDt", OleDbType.DBDate).Value = QuameTia.GetLastDateOfMonth(LnMnthYear);
+                    mCmd1.Parameters.Add("@do_left", OleDbType.DBDate).Value = CommonFunctions.GetStartDateOfMonth(LnMnthYear);
+                    mCmd1.Parameters.Add("@processStartDt", OleDbType.DBDate).Value = CommonFunctions.GetLastDateOfMonth(LnMnthYear);
                 }
 
                 mCmd1.CommandText = sb.ToString();
@@ -1616,7 +1616,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Total Employees for GetEmpCountByProcessStartDate.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Can not fetch Total Employees for GetEmpCountByProcessStartDate.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return 0;
             }
             finally
@@ -1646,7 +1646,7 @@ namespace DaldeNix.DAL
             {
 
                 SalaryProcessDB objSalaryProcessDB = new SalaryProcessDB(mCompanyCode);
-                Int32 lnMnthYear = QuameTia.MonthYear(objSalaryMonth.year, objSalaryMonth.mnth);
+                Int32 lnMnthYear = CommonFunctions.MonthYear(objSalaryMonth.year, objSalaryMonth.mnth);
                 sb.Append(" Select Count(1) TotalProcessed from atten  ");
                 sb.Append(" inner join empinfo on empinfo.emp_code= atten.emp_code ");
                 sb.Append(" where 1=1 And mnth_year = ? AND empinfo.Checker = 'Y'  ");
@@ -1663,8 +1663,8 @@ namespace DaldeNix.DAL
                 else
                 {
                     sb.Append(" (empinfo.do_left >= ? and empinfo.processStartDt <= ?) ");
-                    mCmd1.Parameters.Add("@do_left", OleDbType.DBDate).Value = QuameTia.GetStartDateOfMonth(lnMnthYear);
-                    mCmd1.Parameters.Add("@processStartDt", OleDbType.DBDate).Value = QuameTia.GetLastDateOfMonth(lnMnthYear);
+                    mCmd1.Parameters.Add("@do_left", OleDbType.DBDate).Value = CommonFunctions.GetStartDateOfMonth(lnMnthYear);
+                    mCmd1.Parameters.Add("@processStartDt", OleDbType.DBDate).Value = CommonFunctions.GetLastDateOfMonth(lnMnthYear);
                 }
                 mCmd1.CommandText = sb.ToString();
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
@@ -1679,7 +1679,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Total Processed Employees for GetProcessedEmpCountForMonth.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Can not fetch Total Processed Employees for GetProcessedEmpCountForMonth.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return 0;
             }
             finally
@@ -1737,7 +1737,7 @@ namespace DaldeNix.DAL
                         obj.tot_day = Convert.ToDouble(Conversion.Val(dr["tot_day"] + ""));
                         obj.year = Convert.ToInt32(Conversion.Val(dr["year"] + ""));
                         obj.mnth = Convert.ToByte(Conversion.Val(dr["mnth"] + ""));
-                        obj.mnth_year_name = QuameTia.GetMonthYearName(Convert.ToInt32(Conversion.Val(dr["mnth"] + "")), Convert.ToInt32(Conversion.Val(dr["year"] + "")), "MMM");
+                        obj.mnth_year_name = CommonFunctions.GetMonthYearName(Convert.ToInt32(Conversion.Val(dr["mnth"] + "")), Convert.ToInt32(Conversion.Val(dr["year"] + "")), "MMM");
                         obj.lock_st = Convert.ToString(dr["lock_st"]);
                         obj.da = Convert.ToDouble(Conversion.Val(dr["da"] + ""));
                         obj.plb = Convert.ToDouble(Conversion.Val(dr["plb"] + ""));
@@ -1755,7 +1755,7 @@ namespace DaldeNix.DAL
                         obj.status = Convert.ToByte(Conversion.Val(dr["status"] + ""));
                         obj.OTFromDate = Convert.ToDateTime(dr["OTFromDate"] == DBNull.Value ? null : dr["OTFromDate"]);
                         obj.OTToDate = Convert.ToDateTime(dr["OTToDate"] == DBNull.Value ? null : dr["OTToDate"]);
-                        obj.mnth_year = QuameTia.MonthYear(obj.year, obj.mnth);
+                        obj.mnth_year = CommonFunctions.MonthYear(obj.year, obj.mnth);
 
                     }
                     dr.Close();
@@ -1766,7 +1766,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return null;
             }
             finally
@@ -1850,7 +1850,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryMonth.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryMonth.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
                 return null;
             }
         }
@@ -1871,7 +1871,7 @@ namespace DaldeNix.DAL
                 SalaryMonth objRec = objMonths?.Where(x => x.DtFrom1 <= pForDate && x.DtTo1 >= pForDate).FirstOrDefault();
                 // The month is the processing period containing the date, or the calendar month of
                 // the date when no period matches.
-                lnMnth_year = objRec != null ? QuameTia.MonthYear(objRec.year, objRec.mnth) : QuameTia.MonthYear(pForDate);
+                lnMnth_year = objRec != null ? CommonFunctions.MonthYear(objRec.year, objRec.mnth) : CommonFunctions.MonthYear(pForDate);
 
                 DBCommon.GetCommand(ref mCmd1);
                 mCmd1.Parameters.Clear();
@@ -1900,7 +1900,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type gType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to Check Employee Exist In Salary Process Batch.", ex, gType, BelvaVik.BelvaVikType.DB_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Failed to Check Employee Exist In Salary Process Batch.", ex, gType, ExceptionHandler.ExceptionType.DB_EXCEPTION);
 
                 return 0;
             }

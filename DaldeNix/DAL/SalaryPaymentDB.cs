@@ -149,7 +149,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Payment Mast list.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch Payment Mast list.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return null;
             }
             finally
@@ -208,7 +208,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Payment Master.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot delete Payment Master.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 objDB.RollbackTrans(true);
                 return -1;
             }
@@ -239,7 +239,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot lock Payment Mast.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot lock Payment Mast.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return -1;
             }
         }
@@ -279,7 +279,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("fetch lock Payment Mast.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("fetch lock Payment Mast.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return 0;
             }
         }
@@ -360,7 +360,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Payment details list.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch Payment details list.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return null;
             }
             finally
@@ -471,7 +471,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Payment details list.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch Payment details list.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return null;
             }
             finally
@@ -564,7 +564,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Payment details list.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch Payment details list.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return null;
             }
             finally
@@ -628,7 +628,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update batch status", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot update batch status", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return false;
             }
         }
@@ -790,7 +790,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Payment Detail master.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot save Payment Detail master.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 objDB.RollbackTrans(true);
                 if (ex.Message.Contains("Violation of UNIQUE KEY constraint 'uk_PaymentMast_BatchName'"))
                 {
@@ -828,7 +828,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Payment Mast.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot save Payment Mast.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return -1;
             }
         }
@@ -936,7 +936,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check batch approve or not", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot check batch approve or not", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return true;
             }            
         }
@@ -1024,7 +1024,7 @@ namespace DaldeNix.DAL
                     {
                         while (dr.Read())
                         {
-                            lstObject.Add(new { Code=string.Empty, ID=Convert.ToInt32(dr["BatchId"]), Name = Convert.ToString(dr["Name"]), mnth_year = QuameTia.GetMonthYearName(Convert.ToInt32(dr["mnth_year"]), "MMM"),TotalRows=dr["TotalRows"] });
+                            lstObject.Add(new { Code=string.Empty, ID=Convert.ToInt32(dr["BatchId"]), Name = Convert.ToString(dr["Name"]), mnth_year = CommonFunctions.GetMonthYearName(Convert.ToInt32(dr["mnth_year"]), "MMM"),TotalRows=dr["TotalRows"] });
                         }
                     }
                     dr.Close();
@@ -1038,7 +1038,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Branch master list.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch Branch master list.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return null;
             }
             finally
@@ -1109,7 +1109,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Payment Mast list.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch Payment Mast list.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return null;
             }
             finally
@@ -1194,7 +1194,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Payment details list.", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch Payment details list.", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 return null;
             }
             finally
@@ -1278,7 +1278,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Check Max Payment Batch Record Exist By Batch", ex, t, BelvaVik.BelvaVikType.LogType__Error);
+                ExceptionHandler.ExceptionLog("Cannot Check Max Payment Batch Record Exist By Batch", ex, t, ExceptionHandler.ExceptionType.LogType__Error);
                 // An error reports true, the same result as when such a record is found.
                 return true;
             }

@@ -940,7 +940,7 @@ namespace DaldeNix.DAL
                 string key = keeptracks.FirstOrDefault(c1 => c1.Value == false).Key;
                 ErrorMsg = "Failed " + key + " for all employees.";
                 Type myType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(ErrorMsg, ex, myType, BelvaVik.BelvaVikType.ApplicationError);
+                ExceptionHandler.ExceptionLog(ErrorMsg, ex, myType, ExceptionHandler.ExceptionType.ApplicationError);
                 objDB.RollbackTrans(true);
             }
             return result;

@@ -232,7 +232,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 System.Type objSystemType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryProcessEmployeeList.", ex, objSystemType, BelvaVik.BelvaVikType.ApplicationError);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryProcessEmployeeList.", ex, objSystemType, ExceptionHandler.ExceptionType.ApplicationError);
                 // Any failure yields null, not an empty list. Callers must tell null (error) apart
                 // from an empty list (no matching rows).
                 return null;
@@ -264,7 +264,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 System.Type objSystemType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryProcessEmployee.", ex, objSystemType, BelvaVik.BelvaVikType.ApplicationError);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryProcessEmployee.", ex, objSystemType, ExceptionHandler.ExceptionType.ApplicationError);
                 return null;
             }
             finally
@@ -288,7 +288,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 System.Type objSystemType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryProcessEmployee.", ex, objSystemType, BelvaVik.BelvaVikType.ApplicationError);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryProcessEmployee.", ex, objSystemType, ExceptionHandler.ExceptionType.ApplicationError);
                 return null;
             }
             finally
@@ -312,7 +312,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 System.Type objSystemType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SalaryProcessEmployee.", ex, objSystemType, BelvaVik.BelvaVikType.ApplicationError);
+                ExceptionHandler.ExceptionLog("Cannot fetch SalaryProcessEmployee.", ex, objSystemType, ExceptionHandler.ExceptionType.ApplicationError);
                 return null;
             }
             finally

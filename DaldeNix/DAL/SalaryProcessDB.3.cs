@@ -87,7 +87,7 @@ namespace DaldeNix.DAL
                             // DefaultDaysZero is on, the default-day and join/resign adjustments
                             // below leave them out.
                             List<string> alreadyReleasedEmp = SalaryProcessedEmployeeList(batchId);
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, "GenerateSalaryData method execution started.");
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, "GenerateSalaryData method execution started.");
 
 
                             // Pay records are pushed to history before the worksheet is built. A
@@ -96,7 +96,7 @@ namespace DaldeNix.DAL
 
                             if (intCount < 0) { ErrorMsg = "Failed to push data in EmppayHis for all employees."; return false; }
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P1 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P1 executed successfully, {0} records affected.", intCount));
 
                             sb.Clear();
                             mCmd1.Parameters.Clear();
@@ -160,7 +160,7 @@ namespace DaldeNix.DAL
 
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P2 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P2 executed successfully, {0} records affected.", intCount));
 
                             /// remove invalid employee records, who are not belong to any filter.
                             mCmd1.Parameters.Clear();
@@ -185,7 +185,7 @@ namespace DaldeNix.DAL
                             mCmd1.Parameters.Add("@mnth_year2", OleDbType.Integer).Value = objSalaryMonth.mnth_year;
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P3 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P3 executed successfully, {0} records affected.", intCount));
 
 
                             /// Restore salary components of employee if he exists already in the same month.***/
@@ -385,7 +385,7 @@ namespace DaldeNix.DAL
                                         // Otherwise the finally block closes it.
                                         dr.Close();
 
-                                        BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P4 executed successfully, {0} records affected.", Rec_Count));
+                                        ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P4 executed successfully, {0} records affected.", Rec_Count));
                                     }
                                 }
                             }
@@ -443,7 +443,7 @@ namespace DaldeNix.DAL
                             sb.Append(SpineDBHelper.SpinePayFilters.BuildCurrentEmpCond(ref mCmd1, Convert.ToDateTime(objSalaryMonth.DtFrom1), Convert.ToDateTime(objSalaryMonth.DtTo1), SettledEmp, "", false).ToLower().Replace("empinfo", "b"));
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P5 executed successfully, {0} records affected. BatchId was {1}", intCount, batchId));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P5 executed successfully, {0} records affected. BatchId was {1}", intCount, batchId));
 
 
                             // This is the shared FROM/WHERE used by the leave-credit updates P6 to
@@ -482,7 +482,7 @@ namespace DaldeNix.DAL
                             sb.Append("  and LeaveType='SL' ) and a.PFRemarks = ? ");
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P6 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P6 executed successfully, {0} records affected.", intCount));
 
                             sb.Clear();
                             sb.Append(" UPDATE Atten_Basket SET Atten_Basket.OthIncrement = b.y_oth_leave ");
@@ -490,7 +490,7 @@ namespace DaldeNix.DAL
                             sb.Append("  and LeaveType='OL' ) and a.PFRemarks = ? ");
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P7 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P7 executed successfully, {0} records affected.", intCount));
 
                             sb.Clear();
                             sb.Append(" UPDATE Atten_Basket SET Atten_Basket.priv_increm = b.y_priv_leave + b.pr");
@@ -502,7 +502,7 @@ namespace DaldeNix.DAL
                             sb.Append("  and LeaveType='PL' ) and a.PFRemarks = ? ");
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P8 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P8 executed successfully, {0} records affected.", intCount));
 
                             sb.Clear();
                             sb.Append(" UPDATE Atten_Basket SET Atten_Basket.cas_increm = b.y_cas_leave ");
@@ -510,7 +510,7 @@ namespace DaldeNix.DAL
                             sb.Append("  and LeaveType='CL' ) and a.PFRemarks = ? ");
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P9 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P9 executed successfully, {0} records affected.", intCount));
 
                             sb.Clear();
                             sb.Append(" UPDATE Atten_Basket SET Atten_Basket.compen_increm = b.y_compen_leave ");
@@ -518,7 +518,7 @@ namespace DaldeNix.DAL
                             sb.Append("  and LeaveType='CO' ) and a.PFRemarks = ? ");
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P10 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P10 executed successfully, {0} records affected.", intCount));
 
                             sb.Clear();
                             sb.Append(" UPDATE Atten_Basket SET Atten_Basket.l1_increm = b.y_l1_leave ");
@@ -526,7 +526,7 @@ namespace DaldeNix.DAL
                             sb.Append("  and LeaveType='L1' ) and a.PFRemarks = ? ");
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P11 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P11 executed successfully, {0} records affected.", intCount));
 
                             sb.Clear();
                             sb.Append(" UPDATE Atten_Basket SET Atten_Basket.l2_increm = b.y_l2_leave ");
@@ -534,7 +534,7 @@ namespace DaldeNix.DAL
                             sb.Append("  and LeaveType='L2' ) and a.PFRemarks = ? ");
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P12 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P12 executed successfully, {0} records affected.", intCount));
 
                             sb.Clear();
                             sb.Append(" UPDATE Atten_Basket SET Atten_Basket.l3_increm = b.y_l3_leave ");
@@ -542,7 +542,7 @@ namespace DaldeNix.DAL
                             sb.Append("  and LeaveType='L3' ) and a.PFRemarks = ? ");
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P13 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P13 executed successfully, {0} records affected.", intCount));
 
                             sb.Clear();
                             sb.Append(" UPDATE Atten_Basket SET Atten_Basket.l4_increm = b.y_l4_leave ");
@@ -550,7 +550,7 @@ namespace DaldeNix.DAL
                             sb.Append("  and LeaveType='L4' ) and a.PFRemarks = ? ");
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P14 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P14 executed successfully, {0} records affected.", intCount));
 
                             sb.Clear();
                             sb.Append(" UPDATE Atten_Basket SET Atten_Basket.l5_increm = b.y_l5_leave ");
@@ -558,7 +558,7 @@ namespace DaldeNix.DAL
                             sb.Append("  and LeaveType='L5' ) and a.PFRemarks = ? ");
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P15 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P15 executed successfully, {0} records affected.", intCount));
 
                             /*Fill default days*/
                             sb.Clear();
@@ -599,7 +599,7 @@ namespace DaldeNix.DAL
                             mCmd1.Parameters.Add("@PFRemarks", OleDbType.VarChar).Value = GU_BatchId;
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P16 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P16 executed successfully, {0} records affected.", intCount));
 
 
                             sb.Clear();
@@ -616,7 +616,7 @@ namespace DaldeNix.DAL
                             mCmd1.Parameters.Add("@PFRemarks", OleDbType.VarChar).Value = GU_BatchId;
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P17 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P17 executed successfully, {0} records affected.", intCount));
 
 
                             if (bytTotDays != 1)
@@ -637,7 +637,7 @@ namespace DaldeNix.DAL
                                 if (DefaultDaysZero && alreadyReleasedEmp != null && alreadyReleasedEmp.Any())
                                 { sb.Append(" and a.emp_code not in (" + SylaTec.CsharpHelper.ConvertToCommaSeperatedString(alreadyReleasedEmp) + ") "); }
                                 mCmd1.Parameters.Clear();
-                                mCmd1.Parameters.Add("@tot_day", OleDbType.Integer).Value = SylaTec.QuameTia.GetDaysDiff(objSalaryMonth.DtTo1, objSalaryMonth.DtFrom1, true);
+                                mCmd1.Parameters.Add("@tot_day", OleDbType.Integer).Value = SylaTec.CommonFunctions.GetDaysDiff(objSalaryMonth.DtTo1, objSalaryMonth.DtFrom1, true);
                                 mCmd1.Parameters.Add("@do_join1", OleDbType.DBDate).Value = objSalaryMonth.DtFrom1;
                                 mCmd1.Parameters.Add("@do_join2", OleDbType.DBDate).Value = objSalaryMonth.DtTo1;
                                 mCmd1.Parameters.Add("@do_resign1", OleDbType.DBDate).Value = objSalaryMonth.DtFrom1;
@@ -646,7 +646,7 @@ namespace DaldeNix.DAL
                                 mCmd1.Parameters.Add("@PFRemarks", OleDbType.VarChar).Value = GU_BatchId;
                                 intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                                BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P18 executed successfully, {0} records affected.", intCount));
+                                ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P18 executed successfully, {0} records affected.", intCount));
 
                             }
 
@@ -685,7 +685,7 @@ namespace DaldeNix.DAL
                             mCmd1.Parameters.Add("@PFRemarks", OleDbType.VarChar).Value = GU_BatchId;
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P19 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P19 executed successfully, {0} records affected.", intCount));
 
 
                             sb.Clear();
@@ -714,7 +714,7 @@ namespace DaldeNix.DAL
                             mCmd1.Parameters.Add("@PFRemarks", OleDbType.VarChar).Value = GU_BatchId;
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P20 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P20 executed successfully, {0} records affected.", intCount));
 
 
                             sb.Clear();
@@ -743,7 +743,7 @@ namespace DaldeNix.DAL
                             mCmd1.Parameters.Add("@PFRemarks", OleDbType.VarChar).Value = GU_BatchId;
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P21 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P21 executed successfully, {0} records affected.", intCount));
 
 
                             // This is the sum of every non-present day: leave kinds, unpaid leave,
@@ -769,7 +769,7 @@ namespace DaldeNix.DAL
                             mCmd1.Parameters.Add("@PFRemarks", OleDbType.VarChar).Value = GU_BatchId;
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P22 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P22 executed successfully, {0} records affected.", intCount));
 
 
                             sb.Clear();
@@ -790,7 +790,7 @@ namespace DaldeNix.DAL
                             mCmd1.Parameters.Add("@PFRemarks", OleDbType.VarChar).Value = GU_BatchId;
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P23 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P23 executed successfully, {0} records affected.", intCount));
 
 
                             string strWklyOff = string.Empty;
@@ -841,7 +841,7 @@ namespace DaldeNix.DAL
                                     dr.Close();
                                     intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                                    BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P24 executed successfully, {0} records affected.", intCount));
+                                    ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P24 executed successfully, {0} records affected.", intCount));
 
                                 }
                             }
@@ -860,7 +860,7 @@ namespace DaldeNix.DAL
                             mCmd1.Parameters.Add("@mnth_year2", OleDbType.Integer).Value = objSalaryMonth.mnth_year;
                             intCount = objDB.ExecNonQuery(sb.ToString(), mCmd1.Parameters);
 
-                            BelvaVik.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P25 executed successfully, {0} records affected.", intCount));
+                            ExceptionHandler.ProcessLogInFile(logFilePath, GU_BatchId, String.Format("P25 executed successfully, {0} records affected.", intCount));
                         }
                         else { ErrorMsg = "Save salary structure of employees belong to this batch before processing."; return false; }
 
@@ -874,7 +874,7 @@ namespace DaldeNix.DAL
                 // Any failure outside the history-restore step ends up here. The error is logged
                 // to the exception log and the user log, and the batch's rows are removed.
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Update Atten_basket failed in GenerateSalaryData.", excVal, objType, BelvaVik.BelvaVikType.DatabaseException);
+                ExceptionHandler.ExceptionLog("Update Atten_basket failed in GenerateSalaryData.", excVal, objType, ExceptionHandler.ExceptionType.DatabaseException);
 
                 objUserLog = new SpinePayCommon.BO.UserLog();
                 objUserLog.ActionId = (Byte)SpinePayCommon.BO.UserLog.OTypeNo_Action.Process;

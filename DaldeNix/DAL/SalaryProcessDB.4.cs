@@ -56,7 +56,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Already Processed Employee List.", ex, thisType, BelvaVik.BelvaVikType.SystemException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Already Processed Employee List.", ex, thisType, ExceptionHandler.ExceptionType.SystemException);
                 return new List<string>();
             }
         }

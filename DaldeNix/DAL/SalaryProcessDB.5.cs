@@ -220,17 +220,17 @@ namespace DaldeNix.DAL
 
                     // DO_BIRTH must be a valid date, otherwise Convert throws and the method
                     // returns -1.
-                    int Years1 = QuameTia.CalculateAge(Convert.ToDateTime(dr["DO_BIRTH"]));
+                    int Years1 = CommonFunctions.CalculateAge(Convert.ToDateTime(dr["DO_BIRTH"]));
 
                     // "s" sums cover every batch in the period, and "Cur" sums cover only this
                     // batch. Their difference is what earlier batches already used against the
                     // ceiling. amtPF holds the pension wage total here and is reused for the PF
                     // wage further down.
-                    amtPF = QuameTia.RoundOff(Conversion.Val(dr["s" + PensionSalCode] + ""), 0);
-                    curPensionSal = QuameTia.RoundOff(Conversion.Val(dr["Cur" + PensionSalCode] + ""), 0);
+                    amtPF = CommonFunctions.RoundOff(Conversion.Val(dr["s" + PensionSalCode] + ""), 0);
+                    curPensionSal = CommonFunctions.RoundOff(Conversion.Val(dr["Cur" + PensionSalCode] + ""), 0);
 
-                    _amt = QuameTia.RoundOff(Conversion.Val(dr["s" + PFSalCode] + ""), 0);
-                    _pfSal = QuameTia.RoundOff(Conversion.Val(dr["Cur" + PFSalCode] + ""), 0);
+                    _amt = CommonFunctions.RoundOff(Conversion.Val(dr["s" + PFSalCode] + ""), 0);
+                    _pfSal = CommonFunctions.RoundOff(Conversion.Val(dr["Cur" + PFSalCode] + ""), 0);
 
                     if (RestrictPFBasedOn == 1)
                     {
@@ -249,7 +249,7 @@ namespace DaldeNix.DAL
                         }
                         // The ceiling is rounded to whole units, matching the rounded wage sums it
                         // is compared against.
-                        maxPensionSalAmt = QuameTia.RoundOff(maxPensionSalAmt, 0);
+                        maxPensionSalAmt = CommonFunctions.RoundOff(maxPensionSalAmt, 0);
                     }
 
                     bool pf = false;
@@ -286,12 +286,12 @@ namespace DaldeNix.DAL
                             // Admin 0.5% = 15. EDLI #21 0.5% = 15. EDLI #22 0.1% = 3. Each amount
                             // is recomputed only when the period total of that column is already
                             // positive.
-                            AmtPension = QuameTia.RoundOff(((_p * 8.33) / 100), 0);    //ignore_warning
+                            AmtPension = CommonFunctions.RoundOff(((_p * 8.33) / 100), 0);    //ignore_warning
                         }
 
                         if (Conversion.Val(dr["s" + AdminCrgCode] + "") > 0)
                         {
-                            acAdminChg = QuameTia.RoundOff(((_p * 0.5) / 100), 0);    //ignore_warning
+                            acAdminChg = CommonFunctions.RoundOff(((_p * 0.5) / 100), 0);    //ignore_warning
                         }
 
                         // EDLI uses the capped pension wage before the age check can zero _p.
@@ -299,11 +299,11 @@ namespace DaldeNix.DAL
 
                         if (Conversion.Val(dr["s" + Edli21Code] + "") > 0)
                         {
-                            acEdli21 = QuameTia.RoundOff(((_eligibleAmt * 0.5) / 100), 0);    //ignore_warning
+                            acEdli21 = CommonFunctions.RoundOff(((_eligibleAmt * 0.5) / 100), 0);    //ignore_warning
                         }
                         if (Conversion.Val(dr["s" + Edli22Code] + "") > 0)
                         {
-                            cEdli22 = QuameTia.RoundOff(((_eligibleAmt * 0.1) / 100), 0);
+                            cEdli22 = CommonFunctions.RoundOff(((_eligibleAmt * 0.1) / 100), 0);
                         }
 
                         // Above 58 the pension and pension wage are written as zero. EDLI wage and
@@ -344,7 +344,7 @@ namespace DaldeNix.DAL
                                 maxPfSalAmt = Conversion.Val(odtMaxPf.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == Convert.ToInt32(dr["emp_code"] + "")).FirstOrDefault()[PFSalCode] + "");
                             }
 
-                            maxPfSalAmt = QuameTia.RoundOff(maxPfSalAmt, 0);
+                            maxPfSalAmt = CommonFunctions.RoundOff(maxPfSalAmt, 0);
                         }
 
                         // The PF wage is capped the same way as the pension wage. Ceiling 15000,
@@ -357,8 +357,8 @@ namespace DaldeNix.DAL
                             // PF is recomputed only when PF was already deducted in the period.
                             if (Conversion.Val(dr["s" + PFCode] + "") > 0)
                             {
-                                amtPfCont = QuameTia.RoundOff(((amtPF * Rate) / 100), 0);    //ignore_warning
-                                double amtPFC = QuameTia.RoundOff(((maxPfSalAmt * Rate) / 100), 0);    //ignore_warning
+                                amtPfCont = CommonFunctions.RoundOff(((amtPF * Rate) / 100), 0);    //ignore_warning
+                                double amtPFC = CommonFunctions.RoundOff(((maxPfSalAmt * Rate) / 100), 0);    //ignore_warning
 
                                 // The period's PF must also not exceed Rate% of the ceiling. With
                                 // amtPFC 1800, earlier PF 1000 and current 840, the total is 1840,
@@ -366,7 +366,7 @@ namespace DaldeNix.DAL
                                 if ((amtPfCont + (Conversion.Val(dr["s" + PFCode] + "") - Conversion.Val(dr["cur" + PFCode] + ""))) > amtPFC)
                                 {
                                     double amtExc = amtPfCont + (Conversion.Val(dr["s" + PFCode] + "") - Conversion.Val(dr["cur" + PFCode] + ""));
-                                    double d1 = QuameTia.RoundOff(amtExc - amtPFC, 0);
+                                    double d1 = CommonFunctions.RoundOff(amtExc - amtPFC, 0);
                                     amtPfCont = amtPfCont - d1;
                                 }
                             }

@@ -206,12 +206,12 @@ namespace DaldeNix.DAL
                     // Age in years, taken from months between the start of the salary month and
                     // the birth date, divided by 12. It is compared against 58 below to stop
                     // pension.
-                    double dblDaysbetween = (Convert.ToDouble(QuameTia.GetMonthDiff(QuameTia.GetStartDateOfMonth(mnth_year), Convert.ToDateTime(dr["DO_BIRTH"]), true)) / Convert.ToDouble(12.0));
+                    double dblDaysbetween = (Convert.ToDouble(CommonFunctions.GetMonthDiff(CommonFunctions.GetStartDateOfMonth(mnth_year), Convert.ToDateTime(dr["DO_BIRTH"]), true)) / Convert.ToDouble(12.0));
 
-                    double dblPensionSalary1 = QuameTia.RoundOff(Val(dr["s" + PensionSalCode] + ""), strIntlValue);
-                    double dblCurPensionSalary1 = QuameTia.RoundOff(Val(dr["Cur" + PensionSalCode] + ""), strIntlValue);
-                    double dblRestrictedPFSalary1 = QuameTia.RoundOff(Val(dr["s" + PFSalCode] + ""), strIntlValue);
-                    double dblCurRestrictedPFSalary1 = QuameTia.RoundOff(Val(dr["Cur" + PFSalCode] + ""), strIntlValue);
+                    double dblPensionSalary1 = CommonFunctions.RoundOff(Val(dr["s" + PensionSalCode] + ""), strIntlValue);
+                    double dblCurPensionSalary1 = CommonFunctions.RoundOff(Val(dr["Cur" + PensionSalCode] + ""), strIntlValue);
+                    double dblRestrictedPFSalary1 = CommonFunctions.RoundOff(Val(dr["s" + PFSalCode] + ""), strIntlValue);
+                    double dblCurRestrictedPFSalary1 = CommonFunctions.RoundOff(Val(dr["Cur" + PFSalCode] + ""), strIntlValue);
                     bool IsPensionChange = false;
 
                     // The history structure is skipped for a ForBatch 2 arrear in its own month
@@ -225,7 +225,7 @@ namespace DaldeNix.DAL
                         maxPensionSalAmt = Val(dtEmpPay.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == Convert.ToInt32(dr["emp_code"] + "")).FirstOrDefault()[PensionSalCode] + "");
                     }
 
-                    maxPensionSalAmt = QuameTia.RoundOff(maxPensionSalAmt, strIntlValue);
+                    maxPensionSalAmt = CommonFunctions.RoundOff(maxPensionSalAmt, strIntlValue);
 
                     // Only the headroom left this period goes to the current batch. For example,
                     // with a ceiling of 15000 and 18000 booked in total, of which 8000 is in this
@@ -247,14 +247,14 @@ namespace DaldeNix.DAL
                         if (Val(dr["s" + PensionCode] + "") > 0) {
                             // 8.33 percent of the capped pension salary, for example 15000 gives
                             // 1249.5 before rounding.
-                            dblPensionCont = QuameTia.RoundOff(dblPensionSalary * 8.33 / 100, strIntlValue);
+                            dblPensionCont = CommonFunctions.RoundOff(dblPensionSalary * 8.33 / 100, strIntlValue);
                         }
                         else {
                             dblPensionCont = 0;
                         }
 
                         //Calculation of Pension Salary
-                        dblPensionSalary = QuameTia.RoundOff(dblPensionSalary, strIntlValue);
+                        dblPensionSalary = CommonFunctions.RoundOff(dblPensionSalary, strIntlValue);
 
                         dblPensionSalAmt = dblPensionSalary;
 
@@ -264,17 +264,17 @@ namespace DaldeNix.DAL
                             // 15000 ceiling gives 57 × 0.5 = 28.5. A ceiling of zero from the
                             // employee's structure gives zero here.
                             dblEdli21AppAmt = maxPensionSalAmt != 0 ? dblPensionSalary * maxEdli21Amt / maxPensionSalAmt : 0;
-                            dblEdli21AppAmt = QuameTia.RoundOff(dblEdli21AppAmt, strIntlValue);
+                            dblEdli21AppAmt = CommonFunctions.RoundOff(dblEdli21AppAmt, strIntlValue);
                         }
 
                         //Calculation of EDLI Admin Charges
                         if (Val(dr["s" + Edli22Code] + "") > 0) {
                             dblEdli22AppAmt = maxPensionSalAmt != 0 ? dblPensionSalary * maxEdli22Amt / maxPensionSalAmt : 0;
-                            dblEdli22AppAmt = QuameTia.RoundOff(dblEdli22AppAmt, strIntlValue);
+                            dblEdli22AppAmt = CommonFunctions.RoundOff(dblEdli22AppAmt, strIntlValue);
                         }
 
-                        dblEdli21AppAmt = QuameTia.RoundOff(dblEdli21AppAmt, strIntlValue);
-                        dblEdli22AppAmt = QuameTia.RoundOff(dblEdli22AppAmt, strIntlValue);
+                        dblEdli21AppAmt = CommonFunctions.RoundOff(dblEdli21AppAmt, strIntlValue);
+                        dblEdli22AppAmt = CommonFunctions.RoundOff(dblEdli22AppAmt, strIntlValue);
 
                         // Above age 58, pension contribution and pension salary are zeroed. EDLI
                         // salary keeps the capped amount, because dblPensionSalAmt was taken
@@ -307,7 +307,7 @@ namespace DaldeNix.DAL
                                 maxPfSalAmt = Val(dtEmpPay.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == Convert.ToInt32(dr["emp_code"] + "")).FirstOrDefault()[PFSalCode] + "");
                             }
 
-                            maxPfSalAmt = QuameTia.RoundOff(maxPfSalAmt, strIntlValue);
+                            maxPfSalAmt = CommonFunctions.RoundOff(maxPfSalAmt, strIntlValue);
                         }
 
                         //Calculation of Restricted Salary
@@ -320,12 +320,12 @@ namespace DaldeNix.DAL
                                 // PF is the rate times the restricted salary. dblPFAppAmt_My is
                                 // the full-period maximum, for example 15000 × 12 / 100 = 1800.
                                 dblPFAppAmt = dblRestrictedPFSalary * maxAdminPer / 100;
-                                dblPFAppAmt_My = QuameTia.RoundOff(maxPfSalAmt * maxAdminPer / 100, strIntlValue);
+                                dblPFAppAmt_My = CommonFunctions.RoundOff(maxPfSalAmt * maxAdminPer / 100, strIntlValue);
 
                                 // If earlier batches' PF plus this batch's PF goes over the period
                                 // maximum, the excess is taken off this batch.
                                 if ((dblPFAppAmt + (Val(dr["s" + PFCode] + "") - Val(dr["cur" + PFCode] + "")) > dblPFAppAmt_My)) {
-                                    dblPFAppAmt = dblPFAppAmt - QuameTia.RoundOff((dblPFAppAmt + (Val(dr["s" + PFCode] + "") - Val(dr["cur" + PFCode] + ""))) - dblPFAppAmt_My, strIntlValue);
+                                    dblPFAppAmt = dblPFAppAmt - CommonFunctions.RoundOff((dblPFAppAmt + (Val(dr["s" + PFCode] + "") - Val(dr["cur" + PFCode] + ""))) - dblPFAppAmt_My, strIntlValue);
                                 }
                             }
                             else {
@@ -347,16 +347,16 @@ namespace DaldeNix.DAL
                             if (Val(dr["s" + AdminCrgCode] + "") > 0) {
                                 // Admin charge is 0.5 percent of the restricted salary, for
                                 // example 15000 gives 75.
-                                dblAdminChg = QuameTia.RoundOff(dblRestrictedPFSalary * 0.5 / 100, strIntlValue);
+                                dblAdminChg = CommonFunctions.RoundOff(dblRestrictedPFSalary * 0.5 / 100, strIntlValue);
                             }
                             else {
                                 dblAdminChg = 0;
                             }
 
                             dblPFSalAmt = dblRestrictedPFSalary;
-                            dblPFSalAmt = QuameTia.RoundOff(dblPFSalAmt, strIntlValue);
-                            dblPFAppAmt = QuameTia.RoundOff(dblPFAppAmt, strIntlValue);
-                            dblPFContriAmt = QuameTia.RoundOff(dblPFContriAmt, strIntlValue);
+                            dblPFSalAmt = CommonFunctions.RoundOff(dblPFSalAmt, strIntlValue);
+                            dblPFAppAmt = CommonFunctions.RoundOff(dblPFAppAmt, strIntlValue);
+                            dblPFContriAmt = CommonFunctions.RoundOff(dblPFContriAmt, strIntlValue);
 
                             sbSQL.Append(" " + PFCode + " = " + dblPFAppAmt + ", ");
                             sbSQL.Append(" " + PFSalCode + " = " + dblPFSalAmt + ", ");
@@ -370,12 +370,12 @@ namespace DaldeNix.DAL
                         // The employer PF cap is the full rate on the pension ceiling minus the
                         // pension part. For example, with 15000: 1800 - 1250 = 550. Above 58, no
                         // pension is carved out, so the cap is the full 1800.
-                        dbladCurAdminChg = (QuameTia.RoundOff(maxPensionSalAmt * maxAdminPer / 100, strIntlValue) - QuameTia.RoundOff(maxPensionSalAmt * 8.33 / 100, strIntlValue));
-                        dbladCurAdminChg = dblDaysbetween > 58 ? QuameTia.RoundOff(maxPensionSalAmt * maxAdminPer / 100, strIntlValue) : dbladCurAdminChg;
+                        dbladCurAdminChg = (CommonFunctions.RoundOff(maxPensionSalAmt * maxAdminPer / 100, strIntlValue) - CommonFunctions.RoundOff(maxPensionSalAmt * 8.33 / 100, strIntlValue));
+                        dbladCurAdminChg = dblDaysbetween > 58 ? CommonFunctions.RoundOff(maxPensionSalAmt * maxAdminPer / 100, strIntlValue) : dbladCurAdminChg;
                         // If over the cap, this batch receives the cap minus what earlier batches
                         // already booked. Otherwise this batch's own amount stands.
                         if (dblCurTotalPFContri > dbladCurAdminChg) {
-                            dblCurTotalPFContri = QuameTia.RoundOff(dbladCurAdminChg - (Val(dr["s" + PfContCode] + "") - Val(dr["cur" + PfContCode] + "")), strIntlValue);
+                            dblCurTotalPFContri = CommonFunctions.RoundOff(dbladCurAdminChg - (Val(dr["s" + PfContCode] + "") - Val(dr["cur" + PfContCode] + "")), strIntlValue);
                         }
                         else {
                             dblCurTotalPFContri = Val(dr["cur" + PfContCode] + "");

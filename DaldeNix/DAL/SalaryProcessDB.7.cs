@@ -134,7 +134,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch locked month list.", ex, MethodBase, BelvaVik.BelvaVikType.CriticalStop);
+                ExceptionHandler.ExceptionLog("Cannot fetch locked month list.", ex, MethodBase, ExceptionHandler.ExceptionType.CriticalStop);
                 return null;
             }
             finally
@@ -205,8 +205,8 @@ namespace DaldeNix.DAL
                 // being processed.
                 int offset = 1; // if employee join entered holidays can be taken from join date
 
-                int intMnth = QuameTia.GetMnthFromMnthYear(mnth_year);
-                int intYr = QuameTia.GetYearFromMnthYear(mnth_year);
+                int intMnth = CommonFunctions.GetMnthFromMnthYear(mnth_year);
+                int intYr = CommonFunctions.GetYearFromMnthYear(mnth_year);
 
                 DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
@@ -224,11 +224,11 @@ namespace DaldeNix.DAL
                         string strWklyOffDay = Convert.ToString(dr["WklyOff"]);
                         string pEmpCalendar = Convert.ToString(dr["empCalendar"]);
                         DateTime dtJoinDt = Convert.ToDateTime(dr["do_join"]);
-                        if (QuameTia.MonthYear(dtJoinDt) == mnth_year)
+                        if (CommonFunctions.MonthYear(dtJoinDt) == mnth_year)
                         {
                             offset = dtJoinDt.Day;
                         }
-                        WklyCount = QuameTia.ReturnWklyOff(strWklyOffDay, offset, intMnth, intYr);
+                        WklyCount = CommonFunctions.ReturnWklyOff(strWklyOffDay, offset, intMnth, intYr);
                         dr.Close();
                         dr = null;
 
@@ -268,7 +268,7 @@ namespace DaldeNix.DAL
                                         // holiday whose key appears in the employee's weekly-off
                                         // string is already counted as a weekly off, so it is
                                         // skipped here to avoid counting it twice.
-                                        if (!(strWklyOffDay.Contains(Convert.ToString((((int)holydate.DayOfWeek) + 1)) + QuameTia.ReturnSaturdayNo(holydate))))
+                                        if (!(strWklyOffDay.Contains(Convert.ToString((((int)holydate.DayOfWeek) + 1)) + CommonFunctions.ReturnSaturdayNo(holydate))))
                                         {
                                             // Holidays on or before the join date are not counted,
                                             // so a holiday on the joining day itself adds nothing.
@@ -584,7 +584,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Leave Adj Trans", ex, MethodBase, BelvaVik.BelvaVikType.CriticalStop);
+                ExceptionHandler.ExceptionLog("Cannot fetch Leave Adj Trans", ex, MethodBase, ExceptionHandler.ExceptionType.CriticalStop);
                 return null;
             }
         }
@@ -602,8 +602,8 @@ namespace DaldeNix.DAL
             try
             {
                 SalaryMonthDB objSalMonth = new SalaryMonthDB(mCompanyCode);
-                int mnth = QuameTia.GetMnthFromMnthYear(mnth_year);
-                int Year = QuameTia.GetYearFromMnthYear(mnth_year);
+                int mnth = CommonFunctions.GetMnthFromMnthYear(mnth_year);
+                int Year = CommonFunctions.GetYearFromMnthYear(mnth_year);
                 var tmpobj = objSalMonth.GetPreviousMonthFromCurrentMonthYear(Convert.ToByte(mnth), Year);
                 if (tmpobj != null)
                 {
@@ -641,7 +641,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Leave Adj Trans", ex, MethodBase, BelvaVik.BelvaVikType.CriticalStop);
+                ExceptionHandler.ExceptionLog("Cannot fetch Leave Adj Trans", ex, MethodBase, ExceptionHandler.ExceptionType.CriticalStop);
                 return null;
             }
         }
@@ -680,7 +680,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch month year list.", ex, MethodBase, BelvaVik.BelvaVikType.CriticalStop);
+                ExceptionHandler.ExceptionLog("Cannot fetch month year list.", ex, MethodBase, ExceptionHandler.ExceptionType.CriticalStop);
                 return null;
             }
             finally
@@ -728,7 +728,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee code list.", ex, MethodBase, BelvaVik.BelvaVikType.CriticalStop);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee code list.", ex, MethodBase, ExceptionHandler.ExceptionType.CriticalStop);
                 return null;
             }
             finally
@@ -775,7 +775,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Update leave increment value", ex, MethodBase, BelvaVik.BelvaVikType.CriticalStop);
+                ExceptionHandler.ExceptionLog("Cannot Update leave increment value", ex, MethodBase, ExceptionHandler.ExceptionType.CriticalStop);
                 return false;
             }
         }
@@ -831,7 +831,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Update Loan Trans AsPer Priority Deduction", ex, MethodBase, BelvaVik.BelvaVikType.CriticalStop);
+                ExceptionHandler.ExceptionLog("Cannot Update Loan Trans AsPer Priority Deduction", ex, MethodBase, ExceptionHandler.ExceptionType.CriticalStop);
                 return false;
             }
         }

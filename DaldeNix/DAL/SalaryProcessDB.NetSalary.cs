@@ -18,7 +18,7 @@ namespace DaldeNix.DAL
         /// <summary>
         /// Works out net_sal of the salary rows of one month in the table named by module ("atten"
         /// or "suplimen"): new_basic plus the allowance columns a1..a60 less the deduction columns
-        /// d1..d60, rounded as the RoundNetSalary setting (QuameTia.RndOffNetSalary) says. emp_code,
+        /// d1..d60, rounded as the RoundNetSalary setting (CommonFunctions.RndOffNetSalary) says. emp_code,
         /// supType and batchId narrow the rows when given (0 or empty means all). Runs inside the
         /// caller's transaction objDBTrans. Returns the number of rows updated, or -1 on failure.
         /// </summary>
@@ -31,7 +31,7 @@ namespace DaldeNix.DAL
                 foreach (DataRow row in dt.Rows)
                 {
                     double net = Conversion.Val(row["new_basic"] + "") + SumColumns(row, "a", null) - SumColumns(row, "d", null);
-                    net = QuameTia.RoundOffNetSalary(Math.Round(net, 2), (QuameTia.RndOffNetSalary)roundNetSalary);
+                    net = CommonFunctions.RoundOffNetSalary(Math.Round(net, 2), (CommonFunctions.RndOffNetSalary)roundNetSalary);
 
                     if (UpdateNetSalaryRow(row, mnth_year, objDBTrans, module, "net_sal", net, "", 0) < 0)
                     {
@@ -43,7 +43,7 @@ namespace DaldeNix.DAL
             }
             catch (Exception ex)
             {
-                BelvaVik.ExceptionLog("Cannot update net salary.", ex, Type.GetType(MYNAMESPACE), BelvaVik.BelvaVikType.DatabaseException);
+                ExceptionHandler.ExceptionLog("Cannot update net salary.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.DatabaseException);
                 return -1;
             }
         }
@@ -97,7 +97,7 @@ namespace DaldeNix.DAL
                     double baseAmt = Conversion.Val(row["new_basic"] + "") + SumColumns(row, "a", roundOffCol) - SumColumns(row, "d", roundOffCol);
                     baseAmt -= lstPerk.Where(p => p != roundOffCol && row.Table.Columns.Contains(p)).Sum(p => Conversion.Val(row[p] + ""));
                     baseAmt = Math.Round(baseAmt, 2);
-                    double netPaid = QuameTia.RoundOffNetSalary(baseAmt, (QuameTia.RndOffNetSalary)roundNetSalary);
+                    double netPaid = CommonFunctions.RoundOffNetSalary(baseAmt, (CommonFunctions.RndOffNetSalary)roundNetSalary);
                     double roundOffAmt = Math.Round(netPaid - baseAmt, 2);
 
                     if (UpdateNetSalaryRow(row, mnth_year, objDBTrans, module, "NetPaid", netPaid, roundOffCol, roundOffCol.StartsWith("d") ? -roundOffAmt : roundOffAmt) < 0)
@@ -110,7 +110,7 @@ namespace DaldeNix.DAL
             }
             catch (Exception ex)
             {
-                BelvaVik.ExceptionLog("Cannot update net paid.", ex, Type.GetType(MYNAMESPACE), BelvaVik.BelvaVikType.DatabaseException);
+                ExceptionHandler.ExceptionLog("Cannot update net paid.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.DatabaseException);
                 return -1;
             }
         }
@@ -151,7 +151,7 @@ namespace DaldeNix.DAL
             }
             catch (Exception ex)
             {
-                BelvaVik.ExceptionLog("Cannot check negative salary in payslip.", ex, Type.GetType(MYNAMESPACE), BelvaVik.BelvaVikType.DatabaseException);
+                ExceptionHandler.ExceptionLog("Cannot check negative salary in payslip.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.DatabaseException);
                 return true;
             }
         }

@@ -127,9 +127,9 @@ namespace DaldeNix.DAL
         /// This does the same setup as the single-argument constructor and also keeps the filter
         /// objects passed in.
         /// </summary>
-        public SalaryProcessDB(string mCompanyCode, SpineUserIdentity objDalriTra, StandardFilters objStandardFilters)
+        public SalaryProcessDB(string mCompanyCode, SpineUserIdentity objSpineUserIdentity, StandardFilters objStandardFilters)
         {
-            this.objSpineUserIdentity = objDalriTra;
+            this.objSpineUserIdentity = objSpineUserIdentity;
             this.objStandardFilters = objStandardFilters;
             this.mCompanyCode = mCompanyCode;
             mProvider = ConfigurationManager.ConnectionStrings[mCompanyCode].ConnectionString;
@@ -281,7 +281,7 @@ namespace DaldeNix.DAL
                 // A failure is logged under this class's name and reported to the caller as null,
                 // not rethrown.
                 Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch list.", ex, objType, BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch list.", ex, objType, ExceptionHandler.ExceptionType.Error);
                 return null;
             }
             finally
@@ -425,7 +425,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch list.", ex, objType, BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch list.", ex, objType, ExceptionHandler.ExceptionType.Error);
                 return null;
             }
             finally
@@ -550,7 +550,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch list.", ex, objType, BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch list.", ex, objType, ExceptionHandler.ExceptionType.Error);
                 return null;
             }
             finally

@@ -565,7 +565,7 @@ namespace DaldeNix.DAL
                                             // The lowest year pattern among the grade's standard
                                             // reimbursements decides the period.
                                             byte bytYearPattern = lstStandardReim.Select(a => a.cal).Distinct().OrderBy(a => a).Select(a => a).FirstOrDefault();
-                                            int intCurrentYear = QuameTia.GetYearFromMnthYear(frmMnth_year);
+                                            int intCurrentYear = CommonFunctions.GetYearFromMnthYear(frmMnth_year);
                                             int intPeriod = frmMnth_year;
                                             int intCurrentPeriod = intCurrentYear;
                                             // In pattern 0, January to March belongs to the year
@@ -573,17 +573,17 @@ namespace DaldeNix.DAL
                                             // gives a period year of 2024.
                                             if (bytYearPattern == 0)
                                             {
-                                                if (intPeriod != 0 && ((QuameTia.GetMnthFromMnthYear(intPeriod) >= 1) && (QuameTia.GetMnthFromMnthYear(intPeriod) <= 3)))
+                                                if (intPeriod != 0 && ((CommonFunctions.GetMnthFromMnthYear(intPeriod) >= 1) && (CommonFunctions.GetMnthFromMnthYear(intPeriod) <= 3)))
                                                 {
                                                     intCurrentPeriod = intCurrentYear - 1;
                                                 }
                                             }
 
                                             int intStart = 0;
-                                            intCurrentPeriod = QuameTia.ReturnPeriod((QuameTia.YearPatternType)bytYearPattern, intCurrentPeriod, ref intStart);
+                                            intCurrentPeriod = CommonFunctions.ReturnPeriod((CommonFunctions.YearPatternType)bytYearPattern, intCurrentPeriod, ref intStart);
 
                                             //Get Reim detail for current period
-                                            lstReimbursementbefore = objReimbursementMasterDB.GetList(GradeId, null, 0, null, 0, QuameTia.GetYearFromMnthYear(intCurrentPeriod), QuameTia.GetYearFromMnthYear(intStart), null, true);
+                                            lstReimbursementbefore = objReimbursementMasterDB.GetList(GradeId, null, 0, null, 0, CommonFunctions.GetYearFromMnthYear(intCurrentPeriod), CommonFunctions.GetYearFromMnthYear(intStart), null, true);
                                             if (lstReimbursementbefore != null && lstReimbursementbefore.Count > 0)
                                             {
                                                 lstReimGrades.Add(Convert.ToString(GradeId));
@@ -732,8 +732,8 @@ namespace DaldeNix.DAL
                                         bool OldSupplementary = objGetSalarySlip.ReportFilters.Supplementary;
                                         bool OldArrearsPaidIn = objGetSalarySlip.ReportFilters.ArrearsPaidIn;
 
-                                        int _startYear = QuameTia.GetYearAsPerYearPatternFromMnthYear(frmMnth_year, 0);
-                                        objGetSalarySlip.ReportFilters.fromMnth_year = QuameTia.MonthYear(_startYear, (byte)4);
+                                        int _startYear = CommonFunctions.GetYearAsPerYearPatternFromMnthYear(frmMnth_year, 0);
+                                        objGetSalarySlip.ReportFilters.fromMnth_year = CommonFunctions.MonthYear(_startYear, (byte)4);
                                         if (objFilter.ReportFilters.PrintSupplementarySeparate)
                                         {
                                             objGetSalarySlip.ReportFilters.Supplementary = true;
@@ -1016,7 +1016,7 @@ namespace DaldeNix.DAL
                                                             // cannot be fixed for them.
                                                             if (!objFilter.ReportFilters.GetYearlyPayslip && !objFilter.ReportFilters.GetSupplementaryPayslipData && !objFilter.ReportFilters.GetArrearsPayslipData)
                                                             {
-                                                                var finYear = QuameTia.GetFinancialYear(QuameTia.GetStartDateOfMonth(Convert.ToInt32(dr["mnth_year"])));
+                                                                var finYear = CommonFunctions.GetFinancialYear(CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(dr["mnth_year"])));
                                                                 // The regime column is made from the two-digit
                                                                 // endings of both years. For example, "2024-2025"
                                                                 // becomes TaxRegime_2425. A value that converts to
@@ -1115,7 +1115,7 @@ namespace DaldeNix.DAL
                                                         lstTemplateValue.Add(new MacroTemplate
                                                         {
                                                             MacroName = "@@ForMonth",
-                                                            MacroValue = QuameTia.GetMonthYearName(frmMnth_year, "MMM") + " to " + QuameTia.GetMonthYearName(toMnth_year, "MMM")
+                                                            MacroValue = CommonFunctions.GetMonthYearName(frmMnth_year, "MMM") + " to " + CommonFunctions.GetMonthYearName(toMnth_year, "MMM")
                                                         });
                                                     }
                                                     else
@@ -1123,7 +1123,7 @@ namespace DaldeNix.DAL
                                                         lstTemplateValue.Add(new MacroTemplate
                                                         {
                                                             MacroName = "@@ForMonth",
-                                                            MacroValue = (QuameTia.GetMonthYearName(frmMnth_year, "MMM") ?? "")
+                                                            MacroValue = (CommonFunctions.GetMonthYearName(frmMnth_year, "MMM") ?? "")
                                                         });
                                                     }
                                                 }
@@ -1337,7 +1337,7 @@ namespace DaldeNix.DAL
                                                             // days of notice with 60 days served gives 30.
                                                             // Without both dates the full notice period is
                                                             // shown.
-                                                            Double _dblNp = Val(Convert.ToString(dr["NoticePeriod"])) - QuameTia.GetDaysDiff(Convert.ToDateTime(dr["do_resign"]), Convert.ToDateTime(dr["do_resignOffer"]), true);
+                                                            Double _dblNp = Val(Convert.ToString(dr["NoticePeriod"])) - CommonFunctions.GetDaysDiff(Convert.ToDateTime(dr["do_resign"]), Convert.ToDateTime(dr["do_resignOffer"]), true);
                                                             lstTemplateValue.Add(new MacroTemplate
                                                             {
                                                                 MacroName = objMacroMaster.MacroName,
@@ -1376,14 +1376,14 @@ namespace DaldeNix.DAL
                                                         string estatus = string.Empty;
                                                         if (Convert.ToString(dr["do_left"]).Trim() != string.Empty)
                                                         {
-                                                            if (QuameTia.MonthYear(Convert.ToDateTime(dr["do_left"])) == frmMnth_year)
+                                                            if (CommonFunctions.MonthYear(Convert.ToDateTime(dr["do_left"])) == frmMnth_year)
                                                             {
                                                                 estatus = "Left";
                                                             }
                                                         }
                                                         if (Convert.ToString(dr["do_resign"]).Trim() != string.Empty && estatus == string.Empty)
                                                         {
-                                                            if (QuameTia.MonthYear(Convert.ToDateTime(dr["do_resign"])) == frmMnth_year)
+                                                            if (CommonFunctions.MonthYear(Convert.ToDateTime(dr["do_resign"])) == frmMnth_year)
                                                             {
                                                                 estatus = "Resign";
                                                             }
@@ -1480,7 +1480,7 @@ namespace DaldeNix.DAL
                                                             lstTemplateValue.Add(new MacroTemplate
                                                             {
                                                                 MacroName = objMacroMaster.MacroName,
-                                                                MacroValue = QuameTia.FormatDate(DateTime.Now, datefrmt)
+                                                                MacroValue = CommonFunctions.FormatDate(DateTime.Now, datefrmt)
                                                             });
                                                         }
 
@@ -1567,7 +1567,7 @@ namespace DaldeNix.DAL
                                                 lstTemplateValue.Add(new MacroTemplate
                                                 {
                                                     MacroName = "@@service_months",
-                                                    MacroValue = QuameTia.CalculateServiceMonth(dtFrom, Convert.ToDateTime(dr["do_join"]))
+                                                    MacroValue = CommonFunctions.CalculateServiceMonth(dtFrom, Convert.ToDateTime(dr["do_join"]))
                                                 });
                                             }
                                             // Only one combined table is built, chosen in this
@@ -1835,7 +1835,7 @@ namespace DaldeNix.DAL
                 // in errMsg. The caller never gets a partial set.
                 errMsg = ex.Message;
                 Type objCurrType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to genrate Salary slip data", ex, objCurrType, BelvaVik.BelvaVikType.FatalError);
+                ExceptionHandler.ExceptionLog("Failed to genrate Salary slip data", ex, objCurrType, ExceptionHandler.ExceptionType.FatalError);
                 objdicTemplateValue = null;
             }
 

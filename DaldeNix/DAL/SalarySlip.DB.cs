@@ -401,10 +401,10 @@ namespace DaldeNix.DAL
                     }
                     else
                     {
-                        returnValue = SylaTec.QuameTia.FormatDate(fDt, dateFormatNo);
+                        returnValue = SylaTec.CommonFunctions.FormatDate(fDt, dateFormatNo);
                         if (dateFormatNo > 0)
                         {
-                            returnValue = SylaTec.QuameTia.FormatDate(fDt, dateFormatNo);
+                            returnValue = SylaTec.CommonFunctions.FormatDate(fDt, dateFormatNo);
                         }
                     }
 
@@ -424,7 +424,7 @@ namespace DaldeNix.DAL
             if (Convert.ToString(fieldName ?? "").ToLower().Trim() == "mnth_year" || Convert.ToString(fieldName ?? "").ToLower().Trim() == "paidin")
             {
 
-                returnValue = SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(value + "")), "MMM");
+                returnValue = SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(value + "")), "MMM");
 
             }
             return returnValue;

@@ -342,7 +342,7 @@ namespace DaldeNix.DAL
             sooutStr.Append("<td colspan='6'>");
             // The unit names come from the employee's currency, so the words follow that
             // currency's main and fractional units.
-            sooutStr.Append(SylaTec.QuameTia.ConvertNumberToWord(currency.CurrencyId, x, currency.RupeeUnitName, currency.PaisaUnitName));
+            sooutStr.Append(SylaTec.CommonFunctions.ConvertNumberToWord(currency.CurrencyId, x, currency.RupeeUnitName, currency.PaisaUnitName));
             sooutStr.Append("</td>");
             sooutStr.Append("</tbody>");
             sooutStr.Append("</table>");

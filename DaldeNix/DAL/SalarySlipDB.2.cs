@@ -123,14 +123,14 @@ namespace DaldeNix.DAL
 					objLeaveInfo = objLeaveInfoDB.GetItem(pGradeId);
                     int currentPeriod = pforYrMnth;
 					if ((objLeaveInfo != null)) {
-						prd = QuameTia.ReturnPeriod((QuameTia.YearPatternType)(objLeaveInfo.cal), yr, ref cyr);
+						prd = CommonFunctions.ReturnPeriod((CommonFunctions.YearPatternType)(objLeaveInfo.cal), yr, ref cyr);
 						// A month before the start period of this calendar year's leave year
 						// belongs to the leave year that began the year before. So the period is
 						// worked out again from the previous year. Example: if prd comes back as
 						// 202404 and pforYrMnth is 202402, yr becomes 2023 and prd is recomputed.
 						if (pforYrMnth != 0 && pforYrMnth < prd) {
 							yr -= 1;
-							prd = QuameTia.ReturnPeriod((QuameTia.YearPatternType)(objLeaveInfo.cal), yr, ref cyr);
+							prd = CommonFunctions.ReturnPeriod((CommonFunctions.YearPatternType)(objLeaveInfo.cal), yr, ref cyr);
                         }
                         if(genratePaySlipforHRMS)
                         {
@@ -353,19 +353,19 @@ namespace DaldeNix.DAL
                                     // Balance = opening + added − used − encashed, rounded to
                                     // leaveRoundOff places and stored as text. Example: 10 + 2 − 3
                                     // − 1 = 8, shown as "8.00" when leaveRoundOff is 2.
-                                    dr["bal_sk_leave"] = SylaTec.QuameTia.RoundOffFormat((int_leave + int_leave_add - int_leave_used - int_leave_ench),leaveRoundOff); 
-									dr["bal_cas_leave"] = SylaTec.QuameTia.RoundOffFormat((cl_leave + cl_leave_add - cl_leave_used - cl_leave_ench), leaveRoundOff); ;
-									dr["bal_priv_leave"] = SylaTec.QuameTia.RoundOffFormat((pv_leave + pv_leave_add - pv_leave_used - pv_leave_ench), leaveRoundOff); ;
+                                    dr["bal_sk_leave"] = SylaTec.CommonFunctions.RoundOffFormat((int_leave + int_leave_add - int_leave_used - int_leave_ench),leaveRoundOff); 
+									dr["bal_cas_leave"] = SylaTec.CommonFunctions.RoundOffFormat((cl_leave + cl_leave_add - cl_leave_used - cl_leave_ench), leaveRoundOff); ;
+									dr["bal_priv_leave"] = SylaTec.CommonFunctions.RoundOffFormat((pv_leave + pv_leave_add - pv_leave_used - pv_leave_ench), leaveRoundOff); ;
 									// Compensatory leave also adds the accrued amount from the
 									// report. Example: 4 opening + 2 accrued + 1 added − 3 taken −
 									// 0 encashed = 4.
-									dr["bal_compen_leave"] = SylaTec.QuameTia.RoundOffFormat((cp_leave + cp_acc_used + cp_leave_add - cp_leave_used - cp_leave_ench), leaveRoundOff); ;
-                                    dr["bal_Oth_leave"] = SylaTec.QuameTia.RoundOffFormat((o_leave + o_leave_add - o_leave_used - o_leave_ench), leaveRoundOff); ;
-                                    dr["bal_L1_leave"] = SylaTec.QuameTia.RoundOffFormat((l1_leave + l1_leave_add - l1_leave_used - l1_leave_ench), leaveRoundOff); ;
-                                    dr["bal_L2_leave"] = SylaTec.QuameTia.RoundOffFormat((l2_leave + l2_leave_add - l2_leave_used - l2_leave_ench), leaveRoundOff); ;
-                                    dr["bal_L3_leave"] = SylaTec.QuameTia.RoundOffFormat((l3_leave + l3_leave_add - l3_leave_used - l3_leave_ench), leaveRoundOff); ;
-                                    dr["bal_L4_leave"] = SylaTec.QuameTia.RoundOffFormat((l4_leave + l4_leave_add - l4_leave_used - l4_leave_ench), leaveRoundOff); ;
-                                    dr["bal_L5_leave"] = SylaTec.QuameTia.RoundOffFormat((l5_leave + l5_leave_add - l5_leave_used - l5_leave_ench), leaveRoundOff); ;
+									dr["bal_compen_leave"] = SylaTec.CommonFunctions.RoundOffFormat((cp_leave + cp_acc_used + cp_leave_add - cp_leave_used - cp_leave_ench), leaveRoundOff); ;
+                                    dr["bal_Oth_leave"] = SylaTec.CommonFunctions.RoundOffFormat((o_leave + o_leave_add - o_leave_used - o_leave_ench), leaveRoundOff); ;
+                                    dr["bal_L1_leave"] = SylaTec.CommonFunctions.RoundOffFormat((l1_leave + l1_leave_add - l1_leave_used - l1_leave_ench), leaveRoundOff); ;
+                                    dr["bal_L2_leave"] = SylaTec.CommonFunctions.RoundOffFormat((l2_leave + l2_leave_add - l2_leave_used - l2_leave_ench), leaveRoundOff); ;
+                                    dr["bal_L3_leave"] = SylaTec.CommonFunctions.RoundOffFormat((l3_leave + l3_leave_add - l3_leave_used - l3_leave_ench), leaveRoundOff); ;
+                                    dr["bal_L4_leave"] = SylaTec.CommonFunctions.RoundOffFormat((l4_leave + l4_leave_add - l4_leave_used - l4_leave_ench), leaveRoundOff); ;
+                                    dr["bal_L5_leave"] = SylaTec.CommonFunctions.RoundOffFormat((l5_leave + l5_leave_add - l5_leave_used - l5_leave_ench), leaveRoundOff); ;
                                     objTable.Rows.Add(dr);
                                 }
                             }
@@ -378,7 +378,7 @@ namespace DaldeNix.DAL
                 // Errors are logged and null is returned, so callers must tell null (failure or
                 // bad input) apart from an empty table (no data).
                 Type objErrorType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Some Error occured while processing Leave Balance.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.TechnicalException);
+                ExceptionHandler.ExceptionLog("Some Error occured while processing Leave Balance.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.TechnicalException);
                 return null;
             }
 		}
@@ -432,7 +432,7 @@ namespace DaldeNix.DAL
 					if ((objLeaveInfo != null)) {
 						// Unlike GetLeaveBalance, the period is not moved back a year when the
 						// month falls before the leave-year start.
-						prd = QuameTia.ReturnPeriod((QuameTia.YearPatternType)(objLeaveInfo.cal), yr, ref cyr);
+						prd = CommonFunctions.ReturnPeriod((CommonFunctions.YearPatternType)(objLeaveInfo.cal), yr, ref cyr);
 
                         if (genratePaySlipforHRMS)
                         {
@@ -548,7 +548,7 @@ namespace DaldeNix.DAL
             } catch (Exception ex) {
                 // Errors are logged and null is returned instead of a partly filled table.
                 Type objErrorType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Some Error occured while fecthing Leave Encashment.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.TechnicalException);
+                ExceptionHandler.ExceptionLog("Some Error occured while fecthing Leave Encashment.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.TechnicalException);
                 return null;
             }
 		}

@@ -26,7 +26,7 @@ namespace DaldeNix.DAL
         /// errMsg is set and null is returned as well. The returned dictionary is keyed by a new
         /// PaySlipFilter per result row, holding EmpCode and MnthYr.
         /// </summary>
-        public Dictionary<SoldaFen.BO.PaySlipFilter, List<SoldaFen.BO.MacroTemplate>> GetSalarySlipData(SoldaFen.BO.FilterAndFields objFilter, SoldaFen.BO.SpineUserIdentity objDalriTra, List<SoldaFen.BO.MacroTemplate> lstMacro, List<SoldaFen.BO.PaySlipFilter> lstPaySlipFilter, ref string errMsg, bool isNewReport = false)
+        public Dictionary<SoldaFen.BO.PaySlipFilter, List<SoldaFen.BO.MacroTemplate>> GetSalarySlipData(SoldaFen.BO.FilterAndFields objFilter, SoldaFen.BO.SpineUserIdentity objSpineUserIdentity, List<SoldaFen.BO.MacroTemplate> lstMacro, List<SoldaFen.BO.PaySlipFilter> lstPaySlipFilter, ref string errMsg, bool isNewReport = false)
         {
             bool IsEarningsTab = false;
             bool IsEarningsTabWithGross = false;
@@ -486,11 +486,11 @@ namespace DaldeNix.DAL
 
                         if (genratePaySlipforHRMS)
                         {
-                            objSalaryColumnDB = new SalaryColumnDB(mProvider, objDalriTra, dbType);
+                            objSalaryColumnDB = new SalaryColumnDB(mProvider, objSpineUserIdentity, dbType);
                         }
                         else
                         {
-                            objSalaryColumnDB = new SalaryColumnDB(mCompanyCode, objDalriTra);
+                            objSalaryColumnDB = new SalaryColumnDB(mCompanyCode, objSpineUserIdentity);
                         }
                         List<DraroTroBO.Salary.SalaryColumn.PrintInPayslip> lstPaySlip = new List<DraroTroBO.Salary.SalaryColumn.PrintInPayslip>();
                         // Payslip columns are fetched with PrintInPayslip.Yes for normal slips.
@@ -512,7 +512,7 @@ namespace DaldeNix.DAL
                         {
                             DraroTroBO.StandardFilters objSF = new DraroTroBO.StandardFilters();
                             objSF.EmployeeID = CsharpHelper.ConvertToCommaSeperatedString(emp_code);
-                            lstAtten1_Notes = GetAtten1_NotesList(objSF, objDalriTra, objFilter.ReportFilters);
+                            lstAtten1_Notes = GetAtten1_NotesList(objSF, objSpineUserIdentity, objFilter.ReportFilters);
                         }
 
                         Dictionary<string, List<DraroTroBO.Salary.SalaryColumn>> dicColumnMast_Grade = new Dictionary<string, List<DraroTroBO.Salary.SalaryColumn>>();
@@ -658,8 +658,8 @@ namespace DaldeNix.DAL
                                 addDays = ColumnMast_Grade.Value.Where(x => x.loan_part == DraroTroBO.Salary.SalaryColumn.AttachAs.AddDays || x.col_code == "new_basic").Select(x => x.col_code).ToList();
                             }
 
-                            DataTable dtEmployee = isNewReport ? GetSalarySlipData_ReportWriterNew(objFilterNew, objDalriTra, IsActual, ref errMsg)
-                                                                     : GetSalarySlipData_ReportWriter(objFilterNew, objDalriTra, IsActual, ref errMsg);
+                            DataTable dtEmployee = isNewReport ? GetSalarySlipData_ReportWriterNew(objFilterNew, objSpineUserIdentity, IsActual, ref errMsg)
+                                                                     : GetSalarySlipData_ReportWriter(objFilterNew, objSpineUserIdentity, IsActual, ref errMsg);
 
                             DataTable dtSupListNew = null;
                             // The cumulative query uses the same conditions as the gross columns.
@@ -672,9 +672,9 @@ namespace DaldeNix.DAL
                                 bool arrears_flag = objFilterNew.ReportFilters.ArrearsPaidIn;
                                 // The year is derived from the month under the year pattern. Month
                                 // 4 of that year is the start of the cumulative span.
-                                int yr = QuameTia.GetYearAsPerYearPatternFromMnthYear(frmMnth_year, 0);
+                                int yr = CommonFunctions.GetYearAsPerYearPatternFromMnthYear(frmMnth_year, 0);
 
-                                objFilterNew.ReportFilters.fromMnth_year = QuameTia.MonthYear(yr, 4);
+                                objFilterNew.ReportFilters.fromMnth_year = CommonFunctions.MonthYear(yr, 4);
                                 if (objFilter.ReportFilters.PrintSupplementarySeparate)
                                 {
                                     objFilterNew.ReportFilters.Supplementary = true;
@@ -683,8 +683,8 @@ namespace DaldeNix.DAL
                                 {
                                     objFilterNew.ReportFilters.ArrearsPaidIn = true;
                                 }
-                                dtSupListNew = isNewReport ? GetSalarySlipData_ReportWriterNew(objFilterNew, objDalriTra, IsActual, ref errMsg)
-                                                                                        : GetSalarySlipData_ReportWriter(objFilterNew, objDalriTra, IsActual, ref errMsg);
+                                dtSupListNew = isNewReport ? GetSalarySlipData_ReportWriterNew(objFilterNew, objSpineUserIdentity, IsActual, ref errMsg)
+                                                                                        : GetSalarySlipData_ReportWriter(objFilterNew, objSpineUserIdentity, IsActual, ref errMsg);
 
                                 // The range and flags are restored because the supplementary,
                                 // arrears and leave calls below reuse objFilterNew.
@@ -702,8 +702,8 @@ namespace DaldeNix.DAL
                             {
                                 objFilterNew.ReportFilters.GetSupplementaryPayslipData = true;
                                 objFilterNew.ReportFilters.PayslipType = Convert.ToByte(1);
-                                dtSup1 = isNewReport ? GetSalarySlipData_ReportWriterNew(objFilterNew, objDalriTra, IsActual, ref errMsg)
-                                                                                        : GetSalarySlipData_ReportWriter(objFilterNew, objDalriTra, IsActual, ref errMsg);
+                                dtSup1 = isNewReport ? GetSalarySlipData_ReportWriterNew(objFilterNew, objSpineUserIdentity, IsActual, ref errMsg)
+                                                                                        : GetSalarySlipData_ReportWriter(objFilterNew, objSpineUserIdentity, IsActual, ref errMsg);
                                 objFilterNew.ReportFilters.GetSupplementaryPayslipData = false;
                                 objFilterNew.ReportFilters.PayslipType = Convert.ToByte(0);
                             }
@@ -713,18 +713,18 @@ namespace DaldeNix.DAL
                             {
                                 objFilterNew.ReportFilters.GetArrearsPayslipData = true;
                                 objFilterNew.ReportFilters.PayslipType = Convert.ToByte(1);
-                                dtSup2 = isNewReport ? GetSalarySlipData_ReportWriterNew(objFilterNew, objDalriTra, IsActual, ref errMsg)
-                                                                                        : GetSalarySlipData_ReportWriter(objFilterNew, objDalriTra, IsActual, ref errMsg);
+                                dtSup2 = isNewReport ? GetSalarySlipData_ReportWriterNew(objFilterNew, objSpineUserIdentity, IsActual, ref errMsg)
+                                                                                        : GetSalarySlipData_ReportWriter(objFilterNew, objSpineUserIdentity, IsActual, ref errMsg);
                                 objFilterNew.ReportFilters.GetArrearsPayslipData = false;
                                 objFilterNew.ReportFilters.PayslipType = Convert.ToByte(0);
                             }
                             // Leave balance is read once per grade for the grade's month and
                             // employees, then matched to rows by emp_code.
-                            DataTable dtLeaveBal = GetLeaveBalance(Convert.ToInt32(currGradeList.FirstOrDefault()), empList, frmMnth_year, objFilterNew, objDalriTra);
+                            DataTable dtLeaveBal = GetLeaveBalance(Convert.ToInt32(currGradeList.FirstOrDefault()), empList, frmMnth_year, objFilterNew, objSpineUserIdentity);
                             DataTable dtLeaveEnchas = null;
                             if (IsLeaveEnchas)
                             {
-                                dtLeaveEnchas = GetLeaveEncashment(Convert.ToInt32(currGradeList.FirstOrDefault()), empList, frmMnth_year, objDalriTra);
+                                dtLeaveEnchas = GetLeaveEncashment(Convert.ToInt32(currGradeList.FirstOrDefault()), empList, frmMnth_year, objSpineUserIdentity);
                             }
 
                             // The salary month record gives the date range for the loan balance
@@ -912,12 +912,12 @@ namespace DaldeNix.DAL
                                             if (frmMnth_year != toMnth_year)
                                             {
                                                 lstMacroTemplateValue.Add(new SoldaFen.BO.MacroTemplate()
-                                                { MacroName = "@@ForMonth", MacroValue = QuameTia.GetMonthYearName(frmMnth_year, "MMM") + " to " + QuameTia.GetMonthYearName(toMnth_year, "MMM") });
+                                                { MacroName = "@@ForMonth", MacroValue = CommonFunctions.GetMonthYearName(frmMnth_year, "MMM") + " to " + CommonFunctions.GetMonthYearName(toMnth_year, "MMM") });
                                             }
                                             else
                                             {
                                                 lstMacroTemplateValue.Add(new SoldaFen.BO.MacroTemplate()
-                                                { MacroName = "@@ForMonth", MacroValue = QuameTia.GetMonthYearName(frmMnth_year, "MMM") ?? "" });
+                                                { MacroName = "@@ForMonth", MacroValue = CommonFunctions.GetMonthYearName(frmMnth_year, "MMM") ?? "" });
 
                                             }
                                         }
@@ -1384,7 +1384,7 @@ namespace DaldeNix.DAL
                                                     // between offer and resignation, clamped at 0. For
                                                     // example, 90 days notice with 60 days served gives
                                                     // 30.
-                                                    double shortnotice = Conversion.Val(dr["NoticePeriod"] + "") - QuameTia.GetDaysDiff(Convert.ToDateTime(dr["do_resign"]), Convert.ToDateTime(dr["do_resignOffer"]), true);
+                                                    double shortnotice = Conversion.Val(dr["NoticePeriod"] + "") - CommonFunctions.GetDaysDiff(Convert.ToDateTime(dr["do_resign"]), Convert.ToDateTime(dr["do_resignOffer"]), true);
                                                     lstMacroTemplateValue.Add(new SoldaFen.BO.MacroTemplate()
                                                     {
                                                         MacroName = variable.MacroName,
@@ -1429,14 +1429,14 @@ namespace DaldeNix.DAL
                                                 string estatus = string.Empty;
                                                 if (Convert.ToString(dr["do_left"] + "").Trim() != string.Empty)
                                                 {
-                                                    if (QuameTia.MonthYear(Convert.ToDateTime(dr["do_left"])) == frmMnth_year)
+                                                    if (CommonFunctions.MonthYear(Convert.ToDateTime(dr["do_left"])) == frmMnth_year)
                                                     {
                                                         estatus = "Left";
                                                     }
                                                 }
                                                 if (Convert.ToString(dr["do_resign"] + "").Trim() != string.Empty && estatus == string.Empty)
                                                 {
-                                                    if (QuameTia.MonthYear(Convert.ToDateTime(dr["do_resign"])) == frmMnth_year)
+                                                    if (CommonFunctions.MonthYear(Convert.ToDateTime(dr["do_resign"])) == frmMnth_year)
                                                     {
                                                         estatus = "Resign";
                                                     }
@@ -1529,7 +1529,7 @@ namespace DaldeNix.DAL
                                                 // @@todaydate is the run date, not a payroll date.
                                                 if (variable.MacroName.ToLower() == "@@todaydate")
                                                 {
-                                                    lstMacroTemplateValue.Add(new SoldaFen.BO.MacroTemplate() { MacroName = variable.MacroName, MacroValue = QuameTia.FormatDate(DateTime.Now, "") });
+                                                    lstMacroTemplateValue.Add(new SoldaFen.BO.MacroTemplate() { MacroName = variable.MacroName, MacroValue = CommonFunctions.FormatDate(DateTime.Now, "") });
                                                 }
                                                 // Currency names come from this row's currency
                                                 // record, falling back to id 1 when the row has
@@ -1588,7 +1588,7 @@ namespace DaldeNix.DAL
 
                                             servicemonth = Convert.ToDateTime(dr["do_resign"]);
 
-                                        lstMacroTemplateValue.Add(new SoldaFen.BO.MacroTemplate() { MacroName = "@@service_months", MacroValue = QuameTia.CalculateServiceMonth(servicemonth, Convert.ToDateTime(dr["do_join"])) });
+                                        lstMacroTemplateValue.Add(new SoldaFen.BO.MacroTemplate() { MacroName = "@@service_months", MacroValue = CommonFunctions.CalculateServiceMonth(servicemonth, Convert.ToDateTime(dr["do_join"])) });
                                     }
                                     // Only one combined table is produced, and the plain one wins.
                                     // Individual tab tables are built only when no combined table
@@ -1737,11 +1737,11 @@ namespace DaldeNix.DAL
                                         DraroTro.DAL.Loan.LoanTransactionDB objLoanTransactionDB = null;
                                         if (genratePaySlipforHRMS)
                                         {
-                                            objLoanTransactionDB = new DraroTro.DAL.Loan.LoanTransactionDB(mProvider, objDalriTra, dbType);
+                                            objLoanTransactionDB = new DraroTro.DAL.Loan.LoanTransactionDB(mProvider, objSpineUserIdentity, dbType);
                                         }
                                         else
                                         {
-                                            objLoanTransactionDB = new DraroTro.DAL.Loan.LoanTransactionDB(mCompanyCode, objDalriTra);
+                                            objLoanTransactionDB = new DraroTro.DAL.Loan.LoanTransactionDB(mCompanyCode, objSpineUserIdentity);
                                         }
                                         // Loan balances are read per employee over the grade
                                         // month's date range.
@@ -1795,7 +1795,7 @@ namespace DaldeNix.DAL
                 // errMsg.
                 errMsg = ex.Message;
                 Type type = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Failed to genrate Salary slip data", ex, type, SylaTec.BelvaVik.BelvaVikType.Warning);
+                SylaTec.ExceptionHandler.ExceptionLog("Failed to genrate Salary slip data", ex, type, SylaTec.ExceptionHandler.ExceptionType.Warning);
                 dic = null;
             }
             return dic;

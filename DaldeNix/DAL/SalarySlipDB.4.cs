@@ -9,7 +9,7 @@ using System.Data;
 using System.Data.SqlClient;
 using SylaTec;
 using System.Text.RegularExpressions;
-using static SylaTec.QuameTia;
+using static SylaTec.CommonFunctions;
 using static Microsoft.VisualBasic.Conversion;
 using PelriZa;
 using SpinePayCommon.BO;
@@ -413,11 +413,11 @@ namespace DaldeNix.DAL
                                                             //add month year in payslip.
                                                             if (fromMnth_year != toMnth_year)
                                                             {
-                                                                lstMacroTemplate.Add(new MacroTemplate() { MacroName = "@@ForMonth", MacroValue = (SylaTec.QuameTia.GetMonthYearName(fromMnth_year, "MMM") + " to " + SylaTec.QuameTia.GetMonthYearName(toMnth_year, "MMM")) });
+                                                                lstMacroTemplate.Add(new MacroTemplate() { MacroName = "@@ForMonth", MacroValue = (SylaTec.CommonFunctions.GetMonthYearName(fromMnth_year, "MMM") + " to " + SylaTec.CommonFunctions.GetMonthYearName(toMnth_year, "MMM")) });
                                                             }
                                                             else
                                                             {
-                                                                lstMacroTemplate.Add(new MacroTemplate() { MacroName = "@@ForMonth", MacroValue = (SylaTec.QuameTia.GetMonthYearName(fromMnth_year, "MMM") + "") });
+                                                                lstMacroTemplate.Add(new MacroTemplate() { MacroName = "@@ForMonth", MacroValue = (SylaTec.CommonFunctions.GetMonthYearName(fromMnth_year, "MMM") + "") });
                                                             }
                                                         }
                                                     }
@@ -727,7 +727,7 @@ namespace DaldeNix.DAL
                 // result is null.
                 errMsg = ex.Message;
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to genrate Salary slip data", ex, type, BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Failed to genrate Salary slip data", ex, type, ExceptionHandler.ExceptionType.Error);
                 return null;
             }
         }

@@ -18,7 +18,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
 using System.Web;
-using static SylaTec.QuameTia;
+using static SylaTec.CommonFunctions;
 
 namespace DaldeNix.DAL
 {
@@ -253,7 +253,7 @@ namespace DaldeNix.DAL
             double NetAmt = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(sumAllowanceAmount) - Conversion.Val(sumDeductionAmount)));
             // RoundNetSalary is cast straight to the RndOffNetSalary enum, so it has to be one of
             // that enum's values.
-            NetAmt = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(QuameTia.RoundOffNetSalary(NetAmt, (QuameTia.RndOffNetSalary)RoundNetSalary))));
+            NetAmt = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(CommonFunctions.RoundOffNetSalary(NetAmt, (CommonFunctions.RndOffNetSalary)RoundNetSalary))));
             StringBuilder sbTable = new StringBuilder();
             sbTable.Append("<tr class='font-bold'>");
             sbTable.Append("<td class='text-right'>Net Pay : </td>");
@@ -266,7 +266,7 @@ namespace DaldeNix.DAL
             sbTable.Append("Net Pay : ");
             // The amount in words uses the same rounded NetAmt as the figure above, so the two
             // always agree.
-            sbTable.Append(SylaTec.QuameTia.ConvertNumberToWord(currency.CurrencyId, NetAmt, currency.RupeeUnitName, currency.PaisaUnitName));
+            sbTable.Append(SylaTec.CommonFunctions.ConvertNumberToWord(currency.CurrencyId, NetAmt, currency.RupeeUnitName, currency.PaisaUnitName));
             sbTable.Append("</td>");
             sbTable.Append("</tr>");
 
@@ -688,7 +688,7 @@ namespace DaldeNix.DAL
             // deduction only, with the same two-decimal and rounding steps as
             // TableBuilderSingleNetPay.
             double NetAmt = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(sumAllowanceAmount) - Conversion.Val(sumDeductionAmount)));
-            NetAmt = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(QuameTia.RoundOffNetSalary(NetAmt, (QuameTia.RndOffNetSalary)RoundNetSalary))));
+            NetAmt = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(CommonFunctions.RoundOffNetSalary(NetAmt, (CommonFunctions.RndOffNetSalary)RoundNetSalary))));
             sbTable.Append("<td class='text-right'>");
             sbTable.Append(string.Format("{0:0.00}", Conversion.Val(NetAmt)));
             sbTable.Append("</td>");
@@ -714,7 +714,7 @@ namespace DaldeNix.DAL
             // Cumulative columns, so it reaches across the table.
             sbTable.Append(string.Format("<td colspan='{0}'>", colSpanNumNetPayWord));
             sbTable.Append("Net Pay : ");
-            sbTable.Append(SylaTec.QuameTia.ConvertNumberToWord(currency.CurrencyId, NetAmt, currency.RupeeUnitName, currency.PaisaUnitName));
+            sbTable.Append(SylaTec.CommonFunctions.ConvertNumberToWord(currency.CurrencyId, NetAmt, currency.RupeeUnitName, currency.PaisaUnitName));
             sbTable.Append("</td>");
             sbTable.Append("</tr>");
             sbTable.Append("</tbody>");

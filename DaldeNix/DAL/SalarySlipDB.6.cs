@@ -317,12 +317,12 @@ namespace DaldeNix.DAL
                         if (result < 0)
                         {
                             objDB.RollbackTrans(true);
-                            errMsg = "Payslip not deleted for Employee " + item.EmpName + " - " + item.EmpTCode + " for Month " + SylaTec.QuameTia.GetMonthYearName(item.MnthYr, "MMM");
+                            errMsg = "Payslip not deleted for Employee " + item.EmpName + " - " + item.EmpTCode + " for Month " + SylaTec.CommonFunctions.GetMonthYearName(item.MnthYr, "MMM");
                             break;
                         }
 
                         objDB.CommitTrans(true);
-                        string msg = "Payslip deleted for Employee " + item.EmpName + " - " + item.EmpTCode + " for Month " + SylaTec.QuameTia.GetMonthYearName(item.MnthYr, "MMM");
+                        string msg = "Payslip deleted for Employee " + item.EmpName + " - " + item.EmpTCode + " for Month " + SylaTec.CommonFunctions.GetMonthYearName(item.MnthYr, "MMM");
                         // The log text records which optional deletions ran. For example,
                         // delSalHis true with delSalPay_Atten false adds " with Delete Salary
                         // Structure History."
@@ -359,7 +359,7 @@ namespace DaldeNix.DAL
                 // when the exception was thrown.
                 objDB.RollbackTrans(true);
                 Type ExType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to delete pay slip data", ex, ExType, BelvaVik.BelvaVikType.DataLayerException);
+                ExceptionHandler.ExceptionLog("Failed to delete pay slip data", ex, ExType, ExceptionHandler.ExceptionType.DataLayerException);
                 return -1;
             }
         }
@@ -513,7 +513,7 @@ namespace DaldeNix.DAL
             {
 
                 System.Type ExType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to Check Duplicate Bank Account", ex, ExType, BelvaVik.BelvaVikType.DataLayerException);
+                ExceptionHandler.ExceptionLog("Failed to Check Duplicate Bank Account", ex, ExType, ExceptionHandler.ExceptionType.DataLayerException);
                 return null;
             }
         }
@@ -565,7 +565,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type ExType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save atten note master.", ex, ExType, BelvaVik.BelvaVikType.DataLayerException);
+                ExceptionHandler.ExceptionLog("Cannot save atten note master.", ex, ExType, ExceptionHandler.ExceptionType.DataLayerException);
                 return -1;
             }
         }
@@ -610,7 +610,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type ExType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch record of atten note master.", ex, ExType, BelvaVik.BelvaVikType.DataLayerException);
+                ExceptionHandler.ExceptionLog("Cannot fetch record of atten note master.", ex, ExType, ExceptionHandler.ExceptionType.DataLayerException);
                 // On error this returns false, the same as "no note", so callers can't tell the
                 // two apart.
                 return false;
@@ -654,7 +654,7 @@ namespace DaldeNix.DAL
 
                 sb.Append(SpinePayFilters.BuildStdCondition(objStandardFilters, objSpineUserIdentity, "empinfo"));
 
-                sb.Append(SpinePayFilters.BuildCurrentEmpCond(ref mCmd1, QuameTia.GetStartDateOfMonth(objReportFilters.fromMnth_year), QuameTia.GetLastDateOfMonth(objReportFilters.toMnth_year), SpinePayFilters.GetEmpSettleType(objStandardFilters.EmployeeStatus), "", false, false));
+                sb.Append(SpinePayFilters.BuildCurrentEmpCond(ref mCmd1, CommonFunctions.GetStartDateOfMonth(objReportFilters.fromMnth_year), CommonFunctions.GetLastDateOfMonth(objReportFilters.toMnth_year), SpinePayFilters.GetEmpSettleType(objStandardFilters.EmployeeStatus), "", false, false));
 
                 // Note types are picked in this order: supplementary "S", arrears "A", yearly "Y",
                 // otherwise monthly "M". Final settlement data leaves notetype empty.
@@ -710,7 +710,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type ExType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch record of atten note master.", ex, ExType, BelvaVik.BelvaVikType.DataLayerException);
+                ExceptionHandler.ExceptionLog("Cannot fetch record of atten note master.", ex, ExType, ExceptionHandler.ExceptionType.DataLayerException);
                 return null;
             }
             finally
@@ -827,7 +827,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type ExType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch record of atten note master.", ex, ExType, BelvaVik.BelvaVikType.DataLayerException);
+                ExceptionHandler.ExceptionLog("Cannot fetch record of atten note master.", ex, ExType, ExceptionHandler.ExceptionType.DataLayerException);
                 return null;
             }
             finally

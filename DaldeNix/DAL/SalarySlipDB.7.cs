@@ -14,7 +14,7 @@ using System.Data.OleDb;
 using System.Linq;
 using System.Net;
 using System.Text;
-using static SylaTec.BelvaVik;
+using static SylaTec.ExceptionHandler;
 using DraroTro.BO.Salary;
 namespace DaldeNix.DAL
 {
@@ -73,7 +73,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objcaller = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch record of atten note master.", ex, objcaller, BelvaVikType.FrameworkException);
+                ExceptionHandler.ExceptionLog("Cannot fetch record of atten note master.", ex, objcaller, ExceptionType.FrameworkException);
                 return null;
             }
             finally
@@ -116,7 +116,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objcaller = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete record of atten note master.", ex, objcaller, BelvaVikType.FrameworkException);
+                ExceptionHandler.ExceptionLog("Cannot delete record of atten note master.", ex, objcaller, ExceptionType.FrameworkException);
                 return -1;
             }
         }
@@ -171,7 +171,7 @@ namespace DaldeNix.DAL
                 _LoanDetailTab.Append("<tr class='font-bold'>");
                 _LoanDetailTab.Append("<td colspan='4'>");
                 // The date shown is the time the table is rendered, not the payslip period.
-                _LoanDetailTab.Append("Note: Loan balance amount as on " + SylaTec.QuameTia.FormatDate(DateTime.Now, 0));
+                _LoanDetailTab.Append("Note: Loan balance amount as on " + SylaTec.CommonFunctions.FormatDate(DateTime.Now, 0));
                 _LoanDetailTab.Append("</td>");
                 _LoanDetailTab.Append("</tr>");
 
@@ -370,7 +370,7 @@ namespace DaldeNix.DAL
                     _LoanDetailTab.Append(ToHtmlCellText(lstLoanDetails[loanIndex].LoanName));
                     _LoanDetailTab.Append("</td>");
                     _LoanDetailTab.Append("<td >");
-                    _LoanDetailTab.Append(QuameTia.FormatDate(lstLoanDetails[loanIndex].date_taken, 133));
+                    _LoanDetailTab.Append(CommonFunctions.FormatDate(lstLoanDetails[loanIndex].date_taken, 133));
                     _LoanDetailTab.Append("</td>");
                     _LoanDetailTab.Append("<td class='col-md-2 text-right'>");
                     _LoanDetailTab.Append(string.Format("{0:0.00}", Conversion.Val(lstLoanDetails[loanIndex].BalAmount + "")));
@@ -379,7 +379,7 @@ namespace DaldeNix.DAL
                 }
                 _LoanDetailTab.Append("<tr class='font-bold'>");
                 _LoanDetailTab.Append("<td colspan='4'>");
-                _LoanDetailTab.Append("Note: Loan balance amount as on " + SylaTec.QuameTia.FormatDate(DateTime.Now, 0));
+                _LoanDetailTab.Append("Note: Loan balance amount as on " + SylaTec.CommonFunctions.FormatDate(DateTime.Now, 0));
                 _LoanDetailTab.Append("</td>");
                 _LoanDetailTab.Append("</tr>");
                 _LoanDetailTab.Append("</tbody>");
@@ -544,8 +544,8 @@ namespace DaldeNix.DAL
                     _ArticleDetailTab.Append("<td>" + ToHtmlCellText(item["AssetCode"].ToString()) + "</td>");
                     _ArticleDetailTab.Append("<td>" + ToHtmlCellText(item["ArticleName"].ToString()) + "</td>");
                     _ArticleDetailTab.Append("<td>" + ToHtmlCellText(item["AssetDesc"].ToString()) + "</td>");
-                    _ArticleDetailTab.Append("<td>" + ToHtmlCellText(QuameTia.FormatDate(item["IssueDate"].ToString(), 133)) + "</td>");
-                    _ArticleDetailTab.Append("<td>" + ToHtmlCellText(QuameTia.FormatDate(item["DueDate"].ToString(), 133)) + "</td>");
+                    _ArticleDetailTab.Append("<td>" + ToHtmlCellText(CommonFunctions.FormatDate(item["IssueDate"].ToString(), 133)) + "</td>");
+                    _ArticleDetailTab.Append("<td>" + ToHtmlCellText(CommonFunctions.FormatDate(item["DueDate"].ToString(), 133)) + "</td>");
 
 
                     _ArticleDetailTab.Append("<td class='col-md-2 text-right'>");
@@ -697,7 +697,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objcaller = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot get distinct current list of grade", ex, objcaller, BelvaVikType.FrameworkException);
+                ExceptionHandler.ExceptionLog("Cannot get distinct current list of grade", ex, objcaller, ExceptionType.FrameworkException);
                 return null;
             }
         }

@@ -86,7 +86,7 @@ namespace DaldeNix.DAL
             catch (Exception e)
             {
                 Type ObjType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot get distinct current list of grade", e, ObjType, BelvaVik.BelvaVikType.System);
+                ExceptionHandler.ExceptionLog("Cannot get distinct current list of grade", e, ObjType, ExceptionHandler.ExceptionType.System);
                 // Any failure is logged and reported as if no record exists, so callers cannot
                 // tell an error apart from an absence.
                 return false;
@@ -170,7 +170,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type ObjType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to Un-Paid Amount.", ex, ObjType, BelvaVik.BelvaVikType.System);
+                ExceptionHandler.ExceptionLog("Failed to Un-Paid Amount.", ex, ObjType, ExceptionHandler.ExceptionType.System);
                 return null;
             }
         }
@@ -295,7 +295,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type ObjType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to Un-Paid Amount.", ex, ObjType, BelvaVik.BelvaVikType.System);
+                ExceptionHandler.ExceptionLog("Failed to Un-Paid Amount.", ex, ObjType, ExceptionHandler.ExceptionType.System);
                 return null;
             }
         }
@@ -392,16 +392,16 @@ namespace DaldeNix.DAL
             // the configured net-salary rule. Example: 10500.456 minus 500 gives 10000.46 before
             // the rule is applied.
             double lulValTotalPay = Convert.ToDouble(string.Format("{0:0.00}", (Conversion.Val(lulValAllow) - Conversion.Val(lulValDeduc))));
-            lulValTotalPay = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(QuameTia.RoundOffNetSalary(lulValTotalPay, (QuameTia.RndOffNetSalary)RoundNetSalary))));
+            lulValTotalPay = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(CommonFunctions.RoundOffNetSalary(lulValTotalPay, (CommonFunctions.RndOffNetSalary)RoundNetSalary))));
 
             UnPaidAmount = Convert.ToDouble(string.Format("{0:0.00}", UnPaidAmount));
-            UnPaidAmount = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(QuameTia.RoundOffNetSalary(UnPaidAmount, (QuameTia.RndOffNetSalary)RoundNetSalary))));
+            UnPaidAmount = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(CommonFunctions.RoundOffNetSalary(UnPaidAmount, (CommonFunctions.RndOffNetSalary)RoundNetSalary))));
 
             // Despite the name, this is the already-paid part: net pay minus the amount still
             // unpaid. It is rounded with the same rule so both rows stay consistent.
             var UnPainAmount = lulValTotalPay - UnPaidAmount;
 
-            UnPainAmount = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(QuameTia.RoundOffNetSalary(UnPainAmount, (QuameTia.RndOffNetSalary)RoundNetSalary))));
+            UnPainAmount = Convert.ToDouble(string.Format("{0:0.00}", Conversion.Val(CommonFunctions.RoundOffNetSalary(UnPainAmount, (CommonFunctions.RndOffNetSalary)RoundNetSalary))));
             // When nothing counts as already paid, the payable amount shows the full net pay, not
             // the supplied unpaid figure. This covers the caller's default of 0 meaning the slip
             // is fully payable.
@@ -435,7 +435,7 @@ namespace DaldeNix.DAL
             lsbTotal.Append("Payable Amount : ");
             // The amount in words uses the currency's major and minor unit names and always
             // matches the Payable Amount row above.
-            lsbTotal.Append(QuameTia.ConvertNumberToWord(currency.CurrencyId, UnPaidAmount, currency.RupeeUnitName, currency.PaisaUnitName));
+            lsbTotal.Append(CommonFunctions.ConvertNumberToWord(currency.CurrencyId, UnPaidAmount, currency.RupeeUnitName, currency.PaisaUnitName));
             lsbTotal.Append("</td>");
             lsbTotal.Append("</tr>");
 
@@ -511,7 +511,7 @@ namespace DaldeNix.DAL
             {
                 errMsg = ex.Message;
                 Type ObjType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error while fetching Employee list by process status.", ex, ObjType, BelvaVik.BelvaVikType.System);
+                ExceptionHandler.ExceptionLog("Error while fetching Employee list by process status.", ex, ObjType, ExceptionHandler.ExceptionType.System);
                 return null;
             }
         }

@@ -455,7 +455,7 @@ namespace DaldeNix.DAL
                         List<int> lstCurGradeEmp = GetDistinctListOfCurrrentGrade(distinctEmp) ?? new List<int>();
                         if (lstEmployee == null || lstEmployee.Count == 0)
                         {
-                            errMsg = "There is no salary data available for the selected filters. Kindly schedule the salary for the following required months and then try generating paid slip again. Required Month(s):" + string.Join(",", lstPaySlipFilter.Select(x => SylaTec.QuameTia.GetMonthYearName(x.MnthYr)).Distinct()) + ", Employees:" + string.Join(",", distinctEmp) + ",  Current Grade(s):" + string.Join(",", lstCurGradeEmp);
+                            errMsg = "There is no salary data available for the selected filters. Kindly schedule the salary for the following required months and then try generating paid slip again. Required Month(s):" + string.Join(",", lstPaySlipFilter.Select(x => SylaTec.CommonFunctions.GetMonthYearName(x.MnthYr)).Distinct()) + ", Employees:" + string.Join(",", distinctEmp) + ",  Current Grade(s):" + string.Join(",", lstCurGradeEmp);
                         }
                         else
                         {
@@ -528,14 +528,14 @@ namespace DaldeNix.DAL
                                             // previous year's period.
                                             byte calculateType = objListStandardReimbursement.Select(a => a.cal).Distinct().FirstOrDefault();
 
-                                            int objReimbursementFromYear = SylaTec.QuameTia.GetYearFromMnthYear(fromPaidIn);
+                                            int objReimbursementFromYear = SylaTec.CommonFunctions.GetYearFromMnthYear(fromPaidIn);
                                             int FromMonth = fromPaidIn;
                                             int _objReimbursementFromYear = objReimbursementFromYear;
                                             if (calculateType == 0)
                                             {
                                                 if (FromMonth != 0)
                                                 {
-                                                    if (SylaTec.QuameTia.GetMnthFromMnthYear(FromMonth) >= 1 && SylaTec.QuameTia.GetMnthFromMnthYear(FromMonth) <= 3)
+                                                    if (SylaTec.CommonFunctions.GetMnthFromMnthYear(FromMonth) >= 1 && SylaTec.CommonFunctions.GetMnthFromMnthYear(FromMonth) <= 3)
                                                     {
                                                         _objReimbursementFromYear = objReimbursementFromYear - 1;
                                                     }
@@ -543,7 +543,7 @@ namespace DaldeNix.DAL
                                             }
                                             int FromPeriod = 0;
 
-                                            _objReimbursementFromYear = SylaTec.QuameTia.ReturnPeriod((SylaTec.QuameTia.YearPatternType)calculateType, _objReimbursementFromYear, ref FromPeriod);
+                                            _objReimbursementFromYear = SylaTec.CommonFunctions.ReturnPeriod((SylaTec.CommonFunctions.YearPatternType)calculateType, _objReimbursementFromYear, ref FromPeriod);
                                             List<ReimbursementMaster> lstReimbursement = objReimbursementMasterDB.GetList(grd, null, 0, null, 0, _objReimbursementFromYear, FromPeriod, null);
                                             if (lstReimbursement != null && lstReimbursement.Count > 0)
                                             {
@@ -850,7 +850,7 @@ namespace DaldeNix.DAL
                                                                         !objFilter.ReportFilters.GetArrearsPayslipData)
                                                                     {
 
-                                                                        var fy = SylaTec.QuameTia.GetFinancialYear(SylaTec.QuameTia.GetStartDateOfMonth(Convert.ToInt32(dr["mnth_year"])));
+                                                                        var fy = SylaTec.CommonFunctions.GetFinancialYear(SylaTec.CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(dr["mnth_year"])));
 
                                                                         // The column name is built from the financial year
                                                                         // string. A year such as 2024-2025 gives
@@ -964,8 +964,8 @@ namespace DaldeNix.DAL
                                                                         _paidAmount = (objProcessDataTable.AsEnumerable().Where(x => Convert.ToInt32(x["paidin"]) == Convert.ToInt32(drArrear["mnth_year"])).Select(x => Convert.ToDouble(x[allowance]))).FirstOrDefault();
                                                                         lstItems.Add(new MonthwiseSalaryAmount()
                                                                         {
-                                                                            mnth = SylaTec.QuameTia.GetMonthName(SylaTec.QuameTia.GetMnthFromMnthYear(Convert.ToInt32(drArrear["mnth_year"])), "MMM"),
-                                                                            year = Convert.ToString(Microsoft.VisualBasic.Conversion.Val(Convert.ToString(SylaTec.QuameTia.GetYearFromMnthYear(Convert.ToInt32(drArrear["mnth_year"]))))),
+                                                                            mnth = SylaTec.CommonFunctions.GetMonthName(SylaTec.CommonFunctions.GetMnthFromMnthYear(Convert.ToInt32(drArrear["mnth_year"])), "MMM"),
+                                                                            year = Convert.ToString(Microsoft.VisualBasic.Conversion.Val(Convert.ToString(SylaTec.CommonFunctions.GetYearFromMnthYear(Convert.ToInt32(drArrear["mnth_year"]))))),
                                                                             Col_Code = allowance,
                                                                             Col_name = dictFilterData[Convert.ToString(ColumnMast_Grade.Key)].Where(x => x.col_code == allowance).FirstOrDefault().col_name,
                                                                             PaidAmount = Convert.ToDouble(_paidAmount),
@@ -988,8 +988,8 @@ namespace DaldeNix.DAL
                                                                         _paidDeduction = (objProcessDataTable.AsEnumerable().Where(x => Convert.ToInt32(x["paidin"]) == Convert.ToInt32(drArrear["mnth_year"])).Select(x => Convert.ToDouble(x[deduction]))).FirstOrDefault();
                                                                         lstDedItems.Add(new MonthwiseSalaryAmount()
                                                                         {
-                                                                            mnth = SylaTec.QuameTia.GetMonthName(SylaTec.QuameTia.GetMnthFromMnthYear(Convert.ToInt32(drArrear["mnth_year"])), "MMM"),
-                                                                            year = Convert.ToString(Microsoft.VisualBasic.Conversion.Val(Convert.ToString(SylaTec.QuameTia.GetYearFromMnthYear(Convert.ToInt32(drArrear["mnth_year"]))))),
+                                                                            mnth = SylaTec.CommonFunctions.GetMonthName(SylaTec.CommonFunctions.GetMnthFromMnthYear(Convert.ToInt32(drArrear["mnth_year"])), "MMM"),
+                                                                            year = Convert.ToString(Microsoft.VisualBasic.Conversion.Val(Convert.ToString(SylaTec.CommonFunctions.GetYearFromMnthYear(Convert.ToInt32(drArrear["mnth_year"]))))),
                                                                             Col_Code = deduction,
                                                                             Col_name = dictFilterData[Convert.ToString(ColumnMast_Grade.Key)].Where(x => x.col_code == deduction).FirstOrDefault().col_name,
                                                                             PaidAmount = _paidDeduction,
@@ -1012,8 +1012,8 @@ namespace DaldeNix.DAL
 
                                                                         lstVarItems.Add(new MonthwiseSalaryAmount()
                                                                         {
-                                                                            mnth = SylaTec.QuameTia.GetMonthName(SylaTec.QuameTia.GetMnthFromMnthYear(Convert.ToInt32(drArrear["mnth_year"])), "MMM"),
-                                                                            year = Convert.ToString(Microsoft.VisualBasic.Conversion.Val(Convert.ToString(SylaTec.QuameTia.GetYearFromMnthYear(Convert.ToInt32(drArrear["mnth_year"]))))),
+                                                                            mnth = SylaTec.CommonFunctions.GetMonthName(SylaTec.CommonFunctions.GetMnthFromMnthYear(Convert.ToInt32(drArrear["mnth_year"])), "MMM"),
+                                                                            year = Convert.ToString(Microsoft.VisualBasic.Conversion.Val(Convert.ToString(SylaTec.CommonFunctions.GetYearFromMnthYear(Convert.ToInt32(drArrear["mnth_year"]))))),
                                                                             Col_Code = variable,
                                                                             Col_name = dictFilterData[Convert.ToString(ColumnMast_Grade.Key)].Where(x => x.col_code == variable).FirstOrDefault().col_name,
                                                                             PaidAmount = Convert.ToDouble(_paidVariable),
@@ -1048,7 +1048,7 @@ namespace DaldeNix.DAL
                                                                     // between the resignation offer and the resignation
                                                                     // date, floored at zero. For example, a 60-day
                                                                     // notice period with 45 days served gives 15.
-                                                                    var diff = Microsoft.VisualBasic.Conversion.Val(Convert.ToString(dr["NoticePeriod"])) - SylaTec.QuameTia.GetDaysDiff(Convert.ToDateTime(dr["do_resign"]), Convert.ToDateTime(dr["do_resignOffer"]), true);
+                                                                    var diff = Microsoft.VisualBasic.Conversion.Val(Convert.ToString(dr["NoticePeriod"])) - SylaTec.CommonFunctions.GetDaysDiff(Convert.ToDateTime(dr["do_resign"]), Convert.ToDateTime(dr["do_resignOffer"]), true);
                                                                     lstMacroTemplate.Add(new MacroTemplate()
                                                                     {
                                                                         MacroName = objNormalMacroMaster.MacroName,
@@ -1089,7 +1089,7 @@ namespace DaldeNix.DAL
                                                                 {
                                                                     // Left and Resign are shown only when the date falls
                                                                     // within the payslip month itself.
-                                                                    if (SylaTec.QuameTia.MonthYear(Convert.ToDateTime(dr["do_left"])) == frmMnth_year)
+                                                                    if (SylaTec.CommonFunctions.MonthYear(Convert.ToDateTime(dr["do_left"])) == frmMnth_year)
                                                                     {
                                                                         Status = "Left";
                                                                     }
@@ -1098,7 +1098,7 @@ namespace DaldeNix.DAL
                                                                 {
                                                                     if (Status == string.Empty)
                                                                     {
-                                                                        if (SylaTec.QuameTia.MonthYear(Convert.ToDateTime(dr["do_resign"])) == frmMnth_year)
+                                                                        if (SylaTec.CommonFunctions.MonthYear(Convert.ToDateTime(dr["do_resign"])) == frmMnth_year)
                                                                         {
                                                                             Status = "Resign";
                                                                         }
@@ -1184,7 +1184,7 @@ namespace DaldeNix.DAL
 
                                                                 if (objNormalMacroMaster.MacroName.ToLower() == "@@todaydate")
                                                                 {
-                                                                    lstMacroTemplate.Add(new MacroTemplate() { MacroName = objNormalMacroMaster.MacroName, MacroValue = SylaTec.QuameTia.FormatDate(DateTime.Now, "") });
+                                                                    lstMacroTemplate.Add(new MacroTemplate() { MacroName = objNormalMacroMaster.MacroName, MacroValue = SylaTec.CommonFunctions.FormatDate(DateTime.Now, "") });
                                                                 }
 
                                                                 #endregion //Today's Date
@@ -1251,7 +1251,7 @@ namespace DaldeNix.DAL
                                                         lstMacroTemplate.Add(new MacroTemplate()
                                                         {
                                                             MacroName = "@@service_months",
-                                                            MacroValue = SylaTec.QuameTia.CalculateServiceMonth(dtpLastDate, Convert.ToDateTime(dr["do_join"]))
+                                                            MacroValue = SylaTec.CommonFunctions.CalculateServiceMonth(dtpLastDate, Convert.ToDateTime(dr["do_join"]))
                                                         });
                                                     }
 
@@ -1305,7 +1305,7 @@ namespace DaldeNix.DAL
                 // null is returned.
                 errMsg = ex.Message;
                 Type type = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Failed to genrate Salary slip data", ex, type, SylaTec.BelvaVik.BelvaVikType.Error);
+                SylaTec.ExceptionHandler.ExceptionLog("Failed to genrate Salary slip data", ex, type, SylaTec.ExceptionHandler.ExceptionType.Error);
                 return null;
             }
         }

@@ -3,7 +3,7 @@ namespace DaldeNix.DAL
     public partial class SalarySlipDB
     {
         /// <summary>
-        /// Date format of the @@todaydate macro; empty takes QuameTia's default date format.
+        /// Date format of the @@todaydate macro; empty takes CommonFunctions's default date format.
         /// </summary>
         private string datefrmt = "";
     }

@@ -330,7 +330,7 @@ namespace DaldeNix.DAL
             {
                 errMsg = ex.Message;
                 System.Type t = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Error while fetching Employee list for Payslip", ex, t, SylaTec.BelvaVik.BelvaVikType.Critical);
+                SylaTec.ExceptionHandler.ExceptionLog("Error while fetching Employee list for Payslip", ex, t, SylaTec.ExceptionHandler.ExceptionType.Critical);
                 return null;
             }
             #endregion 
@@ -398,7 +398,7 @@ namespace DaldeNix.DAL
                 // condition. Any parameters it adds must stay ahead of the period bounds in
                 // positional order. Its date range runs from the first day of the from-period to
                 // the last day of the to-period.
-                sb.Append(SpinePayFilters.BuildCurrentEmpCond(ref mCmd1, QuameTia.GetStartDateOfMonth(objReportFilters.fromMnth_year), QuameTia.GetLastDateOfMonth(objReportFilters.toMnth_year), SpinePayFilters.GetEmpSettleType(objStandardFilters.EmployeeStatus), "", false, false));
+                sb.Append(SpinePayFilters.BuildCurrentEmpCond(ref mCmd1, CommonFunctions.GetStartDateOfMonth(objReportFilters.fromMnth_year), CommonFunctions.GetLastDateOfMonth(objReportFilters.toMnth_year), SpinePayFilters.GetEmpSettleType(objStandardFilters.EmployeeStatus), "", false, false));
 
                 #region Payslip Type Condition
                 // Preview handles only supplementary ('S') data specially. Arrears requests fall
@@ -502,7 +502,7 @@ namespace DaldeNix.DAL
             {
                 errMsg = ex.Message;
                 System.Type t = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Error while fetching Employee list for Preview Payslip", ex, t, SylaTec.BelvaVik.BelvaVikType.Critical);
+                SylaTec.ExceptionHandler.ExceptionLog("Error while fetching Employee list for Preview Payslip", ex, t, SylaTec.ExceptionHandler.ExceptionType.Critical);
                 return null;
             }
             #endregion

@@ -272,15 +272,15 @@ namespace DaldeNix.DAL
                 mCmd1.Parameters.Add("@day_present", OleDbType.Double).Value = obj.day_present;
                 mCmd1.Parameters.Add("@gr_code", OleDbType.VarChar).Value = obj.objGrade.grade;
 
-                mCmd1.Parameters.Add("@sk_leave", OleDbType.Double).Value = QuameTia.RoundOff(obj.sk_leave, intRoundOff);
-                mCmd1.Parameters.Add("@priv_leave", OleDbType.Double).Value = QuameTia.RoundOff(obj.priv_leave, intRoundOff);
-                mCmd1.Parameters.Add("@cas_leave", OleDbType.Double).Value = QuameTia.RoundOff(obj.cas_leave, intRoundOff);
-                mCmd1.Parameters.Add("@compen_leave_enjoy", OleDbType.Double).Value = QuameTia.RoundOff(obj.compen_leave_enjoy, intRoundOff);
+                mCmd1.Parameters.Add("@sk_leave", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.sk_leave, intRoundOff);
+                mCmd1.Parameters.Add("@priv_leave", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.priv_leave, intRoundOff);
+                mCmd1.Parameters.Add("@cas_leave", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.cas_leave, intRoundOff);
+                mCmd1.Parameters.Add("@compen_leave_enjoy", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.compen_leave_enjoy, intRoundOff);
 
 
                 mCmd1.Parameters.Add("@ot_hours", OleDbType.Double).Value = obj.ot_hours;
                 mCmd1.Parameters.Add("@ot_amount", OleDbType.Double).Value = obj.ot_amount;
-                mCmd1.Parameters.Add("@compen_leave_accrued", OleDbType.Double).Value = QuameTia.RoundOff(obj.compen_leave_accrued, intRoundOff);
+                mCmd1.Parameters.Add("@compen_leave_accrued", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.compen_leave_accrued, intRoundOff);
                 mCmd1.Parameters.Add("@new_basic", OleDbType.Double).Value = obj.new_basic;
 
                 mCmd1.Parameters.Add("@leave_wo_pay", OleDbType.Double).Value = obj.leave_wo_pay;
@@ -296,17 +296,17 @@ namespace DaldeNix.DAL
                 mCmd1.Parameters.Add("@shift_3", OleDbType.Double).Value = obj.shift_3;
 
 
-                mCmd1.Parameters.Add("@plench", OleDbType.Double).Value = QuameTia.RoundOff(obj.PLEnch, intRoundOff);
-                mCmd1.Parameters.Add("@sk_increm", OleDbType.Double).Value = QuameTia.RoundOff(obj.sk_increm, intRoundOff);
+                mCmd1.Parameters.Add("@plench", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.PLEnch, intRoundOff);
+                mCmd1.Parameters.Add("@sk_increm", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.sk_increm, intRoundOff);
 
 
-                mCmd1.Parameters.Add("@cas_increm", OleDbType.Double).Value = QuameTia.RoundOff(obj.cas_increm, intRoundOff);
-                mCmd1.Parameters.Add("@priv_increm", OleDbType.Double).Value = QuameTia.RoundOff(obj.priv_increm, intRoundOff);
-                mCmd1.Parameters.Add("@compen_increm", OleDbType.Double).Value = QuameTia.RoundOff(obj.compen_increm, intRoundOff);
-                mCmd1.Parameters.Add("@OthLeave", OleDbType.Double).Value = QuameTia.RoundOff(obj.OthLeave, intRoundOff);
+                mCmd1.Parameters.Add("@cas_increm", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.cas_increm, intRoundOff);
+                mCmd1.Parameters.Add("@priv_increm", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.priv_increm, intRoundOff);
+                mCmd1.Parameters.Add("@compen_increm", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.compen_increm, intRoundOff);
+                mCmd1.Parameters.Add("@OthLeave", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.OthLeave, intRoundOff);
 
 
-                mCmd1.Parameters.Add("@OthIncrement", OleDbType.Double).Value = QuameTia.RoundOff(obj.OthIncrement, intRoundOff);
+                mCmd1.Parameters.Add("@OthIncrement", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.OthIncrement, intRoundOff);
                 mCmd1.Parameters.Add("@NetPaid", OleDbType.Double).Value = obj.NetPaid;
                 mCmd1.Parameters.Add("@dd_no", OleDbType.VarChar).Value = obj.dd_no;
 
@@ -338,11 +338,11 @@ namespace DaldeNix.DAL
 
                 mCmd1.Parameters.Add("@PFRemarks", OleDbType.VarChar).Value = obj.PFRemarks;
 
-                mCmd1.Parameters.Add("@clench", OleDbType.Double).Value = QuameTia.RoundOff(obj.CLEnch, intRoundOff);
-                mCmd1.Parameters.Add("@skench", OleDbType.Double).Value = QuameTia.RoundOff(obj.skench, intRoundOff);
+                mCmd1.Parameters.Add("@clench", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.CLEnch, intRoundOff);
+                mCmd1.Parameters.Add("@skench", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.skench, intRoundOff);
 
-                mCmd1.Parameters.Add("@otench", OleDbType.Double).Value = QuameTia.RoundOff(obj.OTEnch, intRoundOff);
-                mCmd1.Parameters.Add("@coench", OleDbType.Double).Value = QuameTia.RoundOff(obj.COEnch, intRoundOff);
+                mCmd1.Parameters.Add("@otench", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.OTEnch, intRoundOff);
+                mCmd1.Parameters.Add("@coench", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.COEnch, intRoundOff);
                 mCmd1.Parameters.Add("@BkStatId", OleDbType.Integer).Value = obj.BkStatId;
 
                 mCmd1.Parameters.Add("@dd_com", OleDbType.Double).Value = obj.dd_com;
@@ -372,21 +372,21 @@ namespace DaldeNix.DAL
                 if (!obj.PFChallanId.HasValue) { mCmd1.Parameters.Add("@PFChallanId", OleDbType.Integer).Value = DBNull.Value; }
                 else { mCmd1.Parameters.Add("@PFChallanId", OleDbType.Integer).Value = obj.PFChallanId; }
 
-                mCmd1.Parameters.Add("@L1", OleDbType.Double).Value = QuameTia.RoundOff(obj.L1, intRoundOff);
-                mCmd1.Parameters.Add("@L1_increm", OleDbType.Double).Value = QuameTia.RoundOff(obj.L1_increm, intRoundOff);
-                mCmd1.Parameters.Add("@L1_ench", OleDbType.Double).Value = QuameTia.RoundOff(obj.L1_ench, intRoundOff);
-                mCmd1.Parameters.Add("@L2", OleDbType.Double).Value = QuameTia.RoundOff(obj.L2, intRoundOff);
-                mCmd1.Parameters.Add("@L2_increm", OleDbType.Double).Value = QuameTia.RoundOff(obj.L2_increm, intRoundOff);
-                mCmd1.Parameters.Add("@L2_ench", OleDbType.Double).Value = QuameTia.RoundOff(obj.L2_ench, intRoundOff);
-                mCmd1.Parameters.Add("@L3", OleDbType.Double).Value = QuameTia.RoundOff(obj.L3, intRoundOff);
-                mCmd1.Parameters.Add("@L3_increm", OleDbType.Double).Value = QuameTia.RoundOff(obj.L3_increm, intRoundOff);
-                mCmd1.Parameters.Add("@L3_ench", OleDbType.Double).Value = QuameTia.RoundOff(obj.L3_ench, intRoundOff);
-                mCmd1.Parameters.Add("@L4", OleDbType.Double).Value = QuameTia.RoundOff(obj.L4, intRoundOff);
-                mCmd1.Parameters.Add("@L4_increm", OleDbType.Double).Value = QuameTia.RoundOff(obj.L4_increm, intRoundOff);
-                mCmd1.Parameters.Add("@L4_ench", OleDbType.Double).Value = QuameTia.RoundOff(obj.L4_ench, intRoundOff);
-                mCmd1.Parameters.Add("@L5", OleDbType.Double).Value = QuameTia.RoundOff(obj.L5, intRoundOff);
-                mCmd1.Parameters.Add("@L5_increm", OleDbType.Double).Value = QuameTia.RoundOff(obj.L5_increm, intRoundOff);
-                mCmd1.Parameters.Add("@L5_ench", OleDbType.Double).Value = QuameTia.RoundOff(obj.L5_ench, intRoundOff);
+                mCmd1.Parameters.Add("@L1", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L1, intRoundOff);
+                mCmd1.Parameters.Add("@L1_increm", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L1_increm, intRoundOff);
+                mCmd1.Parameters.Add("@L1_ench", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L1_ench, intRoundOff);
+                mCmd1.Parameters.Add("@L2", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L2, intRoundOff);
+                mCmd1.Parameters.Add("@L2_increm", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L2_increm, intRoundOff);
+                mCmd1.Parameters.Add("@L2_ench", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L2_ench, intRoundOff);
+                mCmd1.Parameters.Add("@L3", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L3, intRoundOff);
+                mCmd1.Parameters.Add("@L3_increm", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L3_increm, intRoundOff);
+                mCmd1.Parameters.Add("@L3_ench", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L3_ench, intRoundOff);
+                mCmd1.Parameters.Add("@L4", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L4, intRoundOff);
+                mCmd1.Parameters.Add("@L4_increm", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L4_increm, intRoundOff);
+                mCmd1.Parameters.Add("@L4_ench", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L4_ench, intRoundOff);
+                mCmd1.Parameters.Add("@L5", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L5, intRoundOff);
+                mCmd1.Parameters.Add("@L5_increm", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L5_increm, intRoundOff);
+                mCmd1.Parameters.Add("@L5_ench", OleDbType.Double).Value = CommonFunctions.RoundOff(obj.L5_ench, intRoundOff);
 
 
                 if (!obj.CurrencyId.HasValue) { mCmd1.Parameters.Add("@CurrencyId", OleDbType.Integer).Value = DBNull.Value; }
@@ -494,7 +494,7 @@ namespace DaldeNix.DAL
                 // The error is recorded with the type named by MYNAMESPACE, and -1 tells the
                 // caller the save failed. No exception reaches the caller.
                 Type currentType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Save .", ex, currentType, BelvaVik.BelvaVikType.DatabaseException);
+                ExceptionHandler.ExceptionLog("Cannot Save .", ex, currentType, ExceptionHandler.ExceptionType.DatabaseException);
                 return -1;
             }
         }

@@ -114,7 +114,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Save record in " + tabName + ".", ex, objType, BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Cannot Save record in " + tabName + ".", ex, objType, ExceptionHandler.ExceptionType.SystemException);
                 return -1;
             }
         }
@@ -160,7 +160,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete .", ex, objType, BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Cannot delete .", ex, objType, ExceptionHandler.ExceptionType.SystemException);
                 returnValue = -1;
             }
             return returnValue;
@@ -299,8 +299,8 @@ namespace DaldeNix.DAL
 
                 if (mnth_year != 0)
                 {
-                    byte month = Convert.ToByte(SylaTec.QuameTia.GetMnthFromMnthYear(mnth_year));
-                    int year = SylaTec.QuameTia.GetYearFromMnthYear(mnth_year);
+                    byte month = Convert.ToByte(SylaTec.CommonFunctions.GetMnthFromMnthYear(mnth_year));
+                    int year = SylaTec.CommonFunctions.GetYearFromMnthYear(mnth_year);
                     SalaryMonthDB objSMonthDB = new SalaryMonthDB(mCompanyCode);
 
                     DraroTro.BO.Salary.SalaryMonth objSalaryMonth = objSMonthDB.GetItem(month, year);
@@ -417,7 +417,7 @@ namespace DaldeNix.DAL
             }
             catch (Exception ex)
             {
-                BelvaVik.ExceptionLog("Can not fatch SalaryColumn list.", ex, Type.GetType(MYNAMESPACE), BelvaVik.BelvaVikType.SystemException);
+                ExceptionHandler.ExceptionLog("Can not fatch SalaryColumn list.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.SystemException);
                 return null;
             }
         }

@@ -463,7 +463,7 @@ namespace DaldeNix.DAL
                 // Errors are logged as non-fatal and turned into a null result. A failure and an
                 // empty result look the same to the caller.
                 Type ttt = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch list.", ex, ttt, BelvaVik.BelvaVikType.NonFatalException);
+                ExceptionHandler.ExceptionLog("Cannot fetch list.", ex, ttt, ExceptionHandler.ExceptionType.NonFatalException);
                 return null;
             }
             finally
@@ -538,7 +538,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type ttt = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Employee CTC list.", ex, ttt, BelvaVik.BelvaVikType.NonFatalException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Employee CTC list.", ex, ttt, ExceptionHandler.ExceptionType.NonFatalException);
                 return null;
             }
         }

@@ -287,7 +287,7 @@ namespace DaldeNix.DAL
                 var callingType = Type.GetType(MYNAMESPACE);
                 // Any failure is logged and reported as null, the same result a caller gets when
                 // no record loads.
-                BelvaVik.ExceptionLog("Cannot fetch item.", ex, callingType, BelvaVik.BelvaVikType.HRPayMaster);
+                ExceptionHandler.ExceptionLog("Cannot fetch item.", ex, callingType, ExceptionHandler.ExceptionType.HRPayMaster);
                 return null;
             }
             finally
@@ -376,7 +376,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 var callingType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete .", ex, callingType, BelvaVik.BelvaVikType.HRPayMaster);
+                ExceptionHandler.ExceptionLog("Cannot delete .", ex, callingType, ExceptionHandler.ExceptionType.HRPayMaster);
                 return false;
             }
             finally

@@ -61,10 +61,10 @@ namespace DaldeNix.DAL
                     sb.Append(" and mnth_year <= ? ");
 
                     mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = objSalaryEmp.emp_code;
-                    mCmd1.Parameters.Add("@mnth_year1", OleDbType.Integer).Value = QuameTia.ReturnMonthforEsic
-                        (QuameTia.CheckForDecember(adjustInMnthYear, "S"));
+                    mCmd1.Parameters.Add("@mnth_year1", OleDbType.Integer).Value = CommonFunctions.ReturnMonthforEsic
+                        (CommonFunctions.CheckForDecember(adjustInMnthYear, "S"));
 
-                    mCmd1.Parameters.Add("@mnth_year2", OleDbType.Integer).Value = QuameTia.CheckForDecember(adjustInMnthYear, "S");
+                    mCmd1.Parameters.Add("@mnth_year2", OleDbType.Integer).Value = CommonFunctions.CheckForDecember(adjustInMnthYear, "S");
 
                     mCmd1.CommandText = sb.ToString();
 
@@ -105,9 +105,9 @@ namespace DaldeNix.DAL
                                 {
                                     dr.Read();
                                     if (objSalaryEmp.esic_flag == 1 && (Conversion.Val(dr[esic_wages_code].ToString()) <= ESIC_Limit)
-                                        && (QuameTia.GetMnthFromMnthYear
-                                        (QuameTia.CheckForDecember(adjustInMnthYear, "S")) == 4 || QuameTia.GetMnthFromMnthYear
-                                        (QuameTia.CheckForDecember(adjustInMnthYear, "S")) == 10))
+                                        && (CommonFunctions.GetMnthFromMnthYear
+                                        (CommonFunctions.CheckForDecember(adjustInMnthYear, "S")) == 4 || CommonFunctions.GetMnthFromMnthYear
+                                        (CommonFunctions.CheckForDecember(adjustInMnthYear, "S")) == 10))
                                     {
                                         objSalaryEmp.esic_flag = 1;
                                     }
@@ -179,7 +179,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 var type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to Restrict Esic.", ex, type);
+                ExceptionHandler.ExceptionLog("Failed to Restrict Esic.", ex, type);
             }
 
             return objSalaryEmp.esic_flag;
@@ -224,7 +224,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 var mType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot GetEmpStructureChanged .", ex, mType);
+                ExceptionHandler.ExceptionLog("Cannot GetEmpStructureChanged .", ex, mType);
                 return 0;
             }
             finally
@@ -327,7 +327,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 var mType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot GetBudgetSalaryAmount .", ex, mType);
+                ExceptionHandler.ExceptionLog("Cannot GetBudgetSalaryAmount .", ex, mType);
                 return 0;
             }
             finally
@@ -678,7 +678,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 var mType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot GetSalStructValue .", ex, mType);
+                ExceptionHandler.ExceptionLog("Cannot GetSalStructValue .", ex, mType);
                 return 0;
             }
             finally
@@ -744,7 +744,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 var mType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Atten Priority Data", ex, mType);
+                ExceptionHandler.ExceptionLog("Cannot fetch Atten Priority Data", ex, mType);
                 return null;
             }
 

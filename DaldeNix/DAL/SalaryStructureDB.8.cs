@@ -374,8 +374,8 @@ namespace DaldeNix.DAL
             {
                 var currentType = Type.GetType(MYNAMESPACE);
 
-                BelvaVik.ExceptionLog("Cannot Save Salary Structure Log.", ex, currentType,
-                    BelvaVik.BelvaVikType.LogException);
+                ExceptionHandler.ExceptionLog("Cannot Save Salary Structure Log.", ex, currentType,
+                    ExceptionHandler.ExceptionType.LogException);
             }
         }
 

@@ -124,7 +124,7 @@ namespace DaldeNix.DAL
                 // callers see only -1.
                 objDB.RollbackTrans(true);
                 Type myType = Type.GetType(SalaryStructureDB.MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Suplimen.", ex, myType, BelvaVik.BelvaVikType.DataLayer);
+                ExceptionHandler.ExceptionLog("Cannot save Suplimen.", ex, myType, ExceptionHandler.ExceptionType.DataLayer);
                 functionReturnValue = -1;
             }
             return functionReturnValue;
@@ -139,11 +139,11 @@ namespace DaldeNix.DAL
         {
             try
             {
-                bool isigatree = false;
+                bool isReviewerReq = false;
                 AppSetUpDB DAL = new AppSetUpDB(this.mCompanyCode);
                 // Conversion.Val turns a missing or non-numeric setting into 0, which is false.
                 // For example, "1" gives 1, which is true.
-                isigatree = Convert.ToBoolean(Conversion.Val(DAL.GetItem("Masters", "ReviewerReq")?.SetupValue ?? ""));
+                isReviewerReq = Convert.ToBoolean(Conversion.Val(DAL.GetItem("Masters", "ReviewerReq")?.SetupValue ?? ""));
 
                 DBCommon.GetCommand(ref mCmd1);
 
@@ -161,11 +161,11 @@ namespace DaldeNix.DAL
                 // Both "M" and "R" add the same Reviewer filter. It excludes only rows whose
                 // Reviewer holds some value other than 'N', 'Y' or null. Any other Type, or the
                 // setting being off, skips the filter.
-                if (isigatree && Type == "M")
+                if (isReviewerReq && Type == "M")
                 {
                     sb.Append(" AND ( Reviewer = 'N' OR Reviewer = 'Y' OR Reviewer IS NULL ) ");
                 }
-                else   if (isigatree && Type == "R")
+                else   if (isReviewerReq && Type == "R")
                 {
                     sb.Append(" AND ( Reviewer = 'N' OR Reviewer = 'Y' OR Reviewer IS NULL  ) ");
                 }
@@ -310,7 +310,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type myType = Type.GetType(SalaryStructureDB.MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Get Candidate Salary Structure.", ex, myType, BelvaVik.BelvaVikType.DataLayer);
+                ExceptionHandler.ExceptionLog("Cannot fetch Get Candidate Salary Structure.", ex, myType, ExceptionHandler.ExceptionType.DataLayer);
                 // Errors are logged and reported as null, which is the same result as "candidate
                 // not found".
                 return null;

@@ -238,7 +238,7 @@ namespace DaldeNix.DAL
                         {
                             tran.Rollback();
                             Type t = Type.GetType(MYNAMESPACE);
-                            BelvaVik.ExceptionLog("Cannot SaveJVSql .", ex, t, BelvaVik.BelvaVikType.MethodException);
+                            ExceptionHandler.ExceptionLog("Cannot SaveJVSql .", ex, t, ExceptionHandler.ExceptionType.MethodException);
                             return false;
                         }
                     }
@@ -257,7 +257,7 @@ namespace DaldeNix.DAL
                 {
                     errMsg = "Database not present";
                 }
-                BelvaVik.ExceptionLog("Cannot SaveJVSql .", ex, t, BelvaVik.BelvaVikType.MethodException);
+                ExceptionHandler.ExceptionLog("Cannot SaveJVSql .", ex, t, ExceptionHandler.ExceptionType.MethodException);
                 return false;
             }
         }
@@ -304,7 +304,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check IsRecordExist .", ex, t, BelvaVik.BelvaVikType.MethodException);
+                ExceptionHandler.ExceptionLog("Cannot check IsRecordExist .", ex, t, ExceptionHandler.ExceptionType.MethodException);
                 throw;
             }
         } 
@@ -345,7 +345,7 @@ namespace DaldeNix.DAL
             }
             catch (Exception ex) {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Propposed employee list", ex, t, BelvaVik.BelvaVikType.MethodException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Propposed employee list", ex, t, ExceptionHandler.ExceptionType.MethodException);
                 return null;
             }
         }

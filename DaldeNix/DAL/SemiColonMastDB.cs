@@ -155,7 +155,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save SemiColonMast.", ex, t, BelvaVik.BelvaVikType.Log);
+                ExceptionHandler.ExceptionLog("Cannot save SemiColonMast.", ex, t, ExceptionHandler.ExceptionType.Log);
                 return -1;
             }
         }
@@ -194,7 +194,7 @@ namespace DaldeNix.DAL
             {
 
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete SemiColonMast.", ex, t, BelvaVik.BelvaVikType.Log);
+                ExceptionHandler.ExceptionLog("Cannot delete SemiColonMast.", ex, t, ExceptionHandler.ExceptionType.Log);
                 return -1;
             }
         }
@@ -257,7 +257,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SemiColonMast.", ex, t, BelvaVik.BelvaVikType.Log);
+                ExceptionHandler.ExceptionLog("Cannot fetch SemiColonMast.", ex, t, ExceptionHandler.ExceptionType.Log);
                 return null;
             }
             finally
@@ -345,7 +345,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SemiColonMast list.", ex, t, BelvaVik.BelvaVikType.Log);
+                ExceptionHandler.ExceptionLog("Cannot fetch SemiColonMast list.", ex, t, ExceptionHandler.ExceptionType.Log);
                 return null;
             }
             finally
@@ -412,7 +412,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch SemiColonMast list.", ex, t, BelvaVik.BelvaVikType.Log);
+                ExceptionHandler.ExceptionLog("Cannot fetch SemiColonMast list.", ex, t, ExceptionHandler.ExceptionType.Log);
                 return null;
             }
             finally
@@ -470,7 +470,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot CheckDataExist in SemiColonMast.", ex, t, BelvaVik.BelvaVikType.Log);
+                ExceptionHandler.ExceptionLog("Cannot CheckDataExist in SemiColonMast.", ex, t, ExceptionHandler.ExceptionType.Log);
                 return false;
             }
             finally
@@ -634,7 +634,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot CheckDataExist in SemiColonMast.", ex, t, BelvaVik.BelvaVikType.Log);
+                ExceptionHandler.ExceptionLog("Cannot CheckDataExist in SemiColonMast.", ex, t, ExceptionHandler.ExceptionType.Log);
                 return null;
             }
             finally
@@ -661,7 +661,7 @@ namespace DaldeNix.DAL
                 dt = new DateTime(yr, mnth, 1).AddMonths(-1);// set the month for the employee
             }
 
-            cy = QuameTia.MonthYear(dt);
+            cy = CommonFunctions.MonthYear(dt);
             return cy;
         }
         #endregion

@@ -26,16 +26,16 @@ namespace DaldeNix.DAL
         private System.Data.OleDb.OleDbCommand mCmd1 = null;
         private System.Data.Common.DbDataReader dr = null;
         DraroTro.BO.Salary.SlabGroupMaster obj = null;
-        SpineUserIdentity objDalriTra = null;
+        SpineUserIdentity objSpineUserIdentity = null;
 
         string mCompanyCode = "";
 
         string mProvider = "";
         int mGDatabaseType = 0;
-        public SlabGroupMasterDB(string mCompanyCode, SpineUserIdentity objDalriTra)
+        public SlabGroupMasterDB(string mCompanyCode, SpineUserIdentity objSpineUserIdentity)
         {
             this.mCompanyCode = mCompanyCode;
-            this.objDalriTra = objDalriTra;
+            this.objSpineUserIdentity = objSpineUserIdentity;
 
             // The raw connection string for the company code is read and then encoded. The encoded
             // form is what the factory and the DBCommon helpers receive.
@@ -59,7 +59,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 System.Type t = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot find record of Slab Group master.", ex, t, BelvaVik.BelvaVikType.DataLayer);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot find record of Slab Group master.", ex, t, ExceptionHandler.ExceptionType.DataLayer);
                 // A lookup error also returns false, so callers cannot tell a failure from a
                 // missing name.
                 return false;
@@ -79,7 +79,7 @@ namespace DaldeNix.DAL
                 int res = 0;
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
                 sb = new System.Text.StringBuilder();
-                obj.mnth_year = SylaTec.QuameTia.MonthYear(obj.year, obj.mnth);
+                obj.mnth_year = SylaTec.CommonFunctions.MonthYear(obj.year, obj.mnth);
 
                 //================delete slabmast data===================
 
@@ -215,7 +215,7 @@ namespace DaldeNix.DAL
                 // as the saves.
                 objDB.RollbackTrans(true);
                 System.Type t = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Slab Group master.", ex, t, BelvaVik.BelvaVikType.DataLayer);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Slab Group master.", ex, t, ExceptionHandler.ExceptionType.DataLayer);
                 return -1;
             }
         }
@@ -228,7 +228,7 @@ namespace DaldeNix.DAL
                 sb = new System.Text.StringBuilder();
                 obj = null;
 
-                DraroTro.DAL.GradeDB objGradeDB = new DraroTro.DAL.GradeDB(mCompanyCode, objDalriTra);
+                DraroTro.DAL.GradeDB objGradeDB = new DraroTro.DAL.GradeDB(mCompanyCode, objSpineUserIdentity);
                 DraroTro.DAL.StateDB objStateDB = new DraroTro.DAL.StateDB(mCompanyCode);
                 SlabMastDB objdb = new SlabMastDB(mCompanyCode);
 
@@ -260,8 +260,8 @@ namespace DaldeNix.DAL
 
                         obj.for_col = Convert.ToString(dr["for_col"].ToString());
                         obj.mnth_year = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(dr["mnth_year"].ToString()));
-                        obj.mnth = SylaTec.QuameTia.GetMnthFromMnthYear(obj.mnth_year);
-                        obj.year = SylaTec.QuameTia.GetYearFromMnthYear(obj.mnth_year);
+                        obj.mnth = SylaTec.CommonFunctions.GetMnthFromMnthYear(obj.mnth_year);
+                        obj.year = SylaTec.CommonFunctions.GetYearFromMnthYear(obj.mnth_year);
                         
                         // These snapshots let a later Save find and delete the rows stored under
                         // the group's current keys, even after the caller edits StateIds, GradeIds
@@ -291,7 +291,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 System.Type t = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch grade list.", ex, t, BelvaVik.BelvaVikType.DataLayer);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch grade list.", ex, t, ExceptionHandler.ExceptionType.DataLayer);
                 return null;
             }
             finally
@@ -371,7 +371,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 System.Type t = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot delete slabgroup master.", ex, t, BelvaVik.BelvaVikType.DataLayer);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot delete slabgroup master.", ex, t, ExceptionHandler.ExceptionType.DataLayer);
                 return -1;
             }
         }
@@ -386,7 +386,7 @@ namespace DaldeNix.DAL
                 // Stays null when the table has no rows, and null is also returned on error.
                 // Callers get no empty list from either case.
                 List<DraroTro.BO.Salary.SlabGroupMaster> list = null;
-                GradeDB objGradeDB = new GradeDB(mCompanyCode, objDalriTra);
+                GradeDB objGradeDB = new GradeDB(mCompanyCode, objSpineUserIdentity);
                 DraroTro.DAL.StateDB objStateDB = new DraroTro.DAL.StateDB(mCompanyCode);
                 bool canload = true;
 
@@ -422,12 +422,12 @@ namespace DaldeNix.DAL
                             obj.mnth_year = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(dr["mnth_year"].ToString()));
 
                             //  If a grade is restricted then the user cannot view
-                            if (!string.IsNullOrEmpty(obj.GradeIds) && objDalriTra.GradeAllowList != null)
+                            if (!string.IsNullOrEmpty(obj.GradeIds) && objSpineUserIdentity.GradeAllowList != null)
                             {
                                 string[] arr1 = obj.GradeIds.Split(',');
                                 foreach (string i in arr1)
                                 {
-                                    if (Array.IndexOf(objDalriTra.GradeAllowList.Split(','), i) < 0)
+                                    if (Array.IndexOf(objSpineUserIdentity.GradeAllowList.Split(','), i) < 0)
                                     {
                                         canload = false;
                                         break;
@@ -459,7 +459,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 System.Type t = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch SlabGroupMaster.", ex, t, BelvaVik.BelvaVikType.DataLayer);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch SlabGroupMaster.", ex, t, ExceptionHandler.ExceptionType.DataLayer);
                 return null;
             }
             finally
@@ -483,7 +483,7 @@ namespace DaldeNix.DAL
                 PelriZa.DBCommon.GetCommand(ref mCmd1);
                 sb = new System.Text.StringBuilder();
                 int ret = 0;
-                obj.mnth_year = SylaTec.QuameTia.MonthYear(obj.year, obj.mnth);
+                obj.mnth_year = SylaTec.CommonFunctions.MonthYear(obj.year, obj.mnth);
 
                 if (obj.SlabGroupId == 0)
                 {
@@ -529,7 +529,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 System.Type t = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Slab Group master.", ex, t, BelvaVik.BelvaVikType.DataLayer);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Slab Group master.", ex, t, ExceptionHandler.ExceptionType.DataLayer);
                 return -1;
             }
         }
@@ -579,7 +579,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 System.Type t = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("check slab group master exist or not.", ex, t, BelvaVik.BelvaVikType.DataLayer);
+                SylaTec.ExceptionHandler.ExceptionLog("check slab group master exist or not.", ex, t, ExceptionHandler.ExceptionType.DataLayer);
                 // An error returns false, the same as "not found".
                 return false;
             }

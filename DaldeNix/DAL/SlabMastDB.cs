@@ -170,7 +170,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save SlabMast.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save SlabMast.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return -1;
             }
         }
@@ -262,7 +262,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save SlabMast.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save SlabMast.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return -1;
             }
         }
@@ -289,7 +289,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot delete SemiColonMast.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot delete SemiColonMast.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return -1;
             }
         }
@@ -314,7 +314,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot delete SemiColonMast.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot delete SemiColonMast.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return -1;
             }
         }
@@ -441,7 +441,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch SlabMast List.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch SlabMast List.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return null;
             }
             finally
@@ -590,7 +590,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch SlabMast List.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch SlabMast List.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return null;
             }
             finally
@@ -695,7 +695,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch SlabMast.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch SlabMast.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return null;
             }
             finally
@@ -752,7 +752,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot CheckDataExist in SlabMast.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot CheckDataExist in SlabMast.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return false;
             }
             finally
@@ -886,7 +886,7 @@ namespace DaldeNix.DAL
                                 VarCalTablename = 5;
                             // The grid value for the current entry is added to the supplementary
                             // total before the band lookup, so both count toward the band.
-                            calcOnAmt = calcOnAmt + SylaTec.ValreTo.GetCellValue<double>(sp, CalcOnLastNumber, VarCalTablename);
+                            calcOnAmt = calcOnAmt + SylaTec.SpreadFunctions.GetCellValue<double>(sp, CalcOnLastNumber, VarCalTablename);
                             sb.Clear();
                             sb.Append(" SELECT calc_on, Frmla, StateMast.State_name, ");
                             sb.Append(" MnthList,frmla_W,frmla_01,frmla_02, ");
@@ -947,7 +947,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot CheckDataExist in SlabMast.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot CheckDataExist in SlabMast.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return amt;
             }
             finally
@@ -1097,7 +1097,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot CheckDataExist in SlabMast.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot CheckDataExist in SlabMast.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return amt;
             }
             finally
@@ -1315,7 +1315,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot CheckDataExist in SlabMast.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot CheckDataExist in SlabMast.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return amt;
             }
             finally
@@ -1406,7 +1406,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("CalculateFebAmount method failed.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("CalculateFebAmount method failed.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return FebAmt;
             }
             finally
@@ -1588,7 +1588,7 @@ namespace DaldeNix.DAL
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot GetSlabCalOnVariableName in SlabMast.", ex, t, SylaTec.BelvaVik.BelvaVikType.Exception);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot GetSlabCalOnVariableName in SlabMast.", ex, t, SylaTec.ExceptionHandler.ExceptionType.Exception);
                 return "";
             }
             finally

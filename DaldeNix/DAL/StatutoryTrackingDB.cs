@@ -146,7 +146,7 @@ namespace DaldeNix.DAL
             catch (Exception e)
             {
                 Type classname = Type.GetType(StatutoryTrackingDB.MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Statutory Tracking master.", e, classname, BelvaVik.BelvaVikType.Critical);
+                ExceptionHandler.ExceptionLog("Cannot save Statutory Tracking master.", e, classname, ExceptionHandler.ExceptionType.Critical);
                 return -1;
             }
         }
@@ -223,7 +223,7 @@ namespace DaldeNix.DAL
             catch (Exception e)
             {
                 Type classname = Type.GetType(StatutoryTrackingDB.MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Statutory Tracking details.", e, classname, BelvaVik.BelvaVikType.Critical);
+                ExceptionHandler.ExceptionLog("Cannot fetch Statutory Tracking details.", e, classname, ExceptionHandler.ExceptionType.Critical);
                 return null;
             }
             finally
@@ -265,7 +265,7 @@ namespace DaldeNix.DAL
             catch (Exception e)
             {
                 Type classname = Type.GetType(StatutoryTrackingDB.MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Statutory Tracking master.", e, classname, BelvaVik.BelvaVikType.Critical);
+                ExceptionHandler.ExceptionLog("Cannot delete Statutory Tracking master.", e, classname, ExceptionHandler.ExceptionType.Critical);
                 return -1;
             }
         }
@@ -440,7 +440,7 @@ namespace DaldeNix.DAL
             catch (Exception e)
             {
                 Type classname = Type.GetType(StatutoryTrackingDB.MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Statutory Tracking list.", e, classname, BelvaVik.BelvaVikType.Critical);
+                ExceptionHandler.ExceptionLog("Cannot fetch Statutory Tracking list.", e, classname, ExceptionHandler.ExceptionType.Critical);
                 return null;
             }
             finally

@@ -322,7 +322,7 @@ namespace DaldeNix.DAL
                     {
                         // The variable amt holds the month name used in the log text, not an
                         // amount.
-                        string amt = QuameTia.GetMonthYearName(suplimen.mnth_year, "MMM");
+                        string amt = CommonFunctions.GetMonthYearName(suplimen.mnth_year, "MMM");
                         objUserLog = new UserLog();
                         if (suplimen.SupType == "A")
                         {
@@ -330,7 +330,7 @@ namespace DaldeNix.DAL
                             objUserLog.ActionId = Convert.ToByte((int)SpinePayCommon.BO.UserLog.UserLogMode.Add);
                             objUserLog.Remarks = "Arrear with Batch Remark : " + objBatchMast.Remark 
                                 + " is given to " + empFieldCaption + " - " + suplimen.objEmployee.emp_t_code + " for " + amt
-                                + " and paid in " + QuameTia.GetMonthYearName(suplimen.AdjustIn.Value, "MMM");
+                                + " and paid in " + CommonFunctions.GetMonthYearName(suplimen.AdjustIn.Value, "MMM");
                             objUserLog.IPAddress = Convert.ToString(objSpineUserIdentity.IPAddress);
                         }
                         else if (suplimen.SupType == "S")
@@ -339,7 +339,7 @@ namespace DaldeNix.DAL
                             objUserLog.ActionId = Convert.ToByte((int)SpinePayCommon.BO.UserLog.UserLogMode.Add);
                             objUserLog.Remarks = "Supplimentary with Batch Remark : " + objBatchMast.Remark
                                 + " is given to " + empFieldCaption + " - " + suplimen.objEmployee.emp_t_code + " for " + amt
-                                + " and adjust in " + QuameTia.GetMonthYearName(suplimen.AdjustIn.Value, "MMM");
+                                + " and adjust in " + CommonFunctions.GetMonthYearName(suplimen.AdjustIn.Value, "MMM");
                             objUserLog.IPAddress = Convert.ToString(objSpineUserIdentity.IPAddress);
                         }
 
@@ -357,7 +357,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Suplimen.", ex, thisType, BelvaVik.BelvaVikType.Static);
+                ExceptionHandler.ExceptionLog("Cannot save Suplimen.", ex, thisType, ExceptionHandler.ExceptionType.Static);
                 result = -1;
             }
             return result;
@@ -484,14 +484,14 @@ namespace DaldeNix.DAL
 
                 foreach(var suplimen in lstSupplimen)
                 {
-                    string amt = QuameTia.GetMonthYearName(suplimen.objBatchMast.mnth_year, "MMM");
+                    string amt = CommonFunctions.GetMonthYearName(suplimen.objBatchMast.mnth_year, "MMM");
                     objUserLog = new UserLog();
                     if (SupType == "A")
                     {
                         objUserLog.ModuleId = objUserPageDB.GetPageHeader("DeleteArrears");
                         objUserLog.ActionId = Convert.ToByte((int)SpinePayCommon.BO.UserLog.UserLogMode.Delete);
                         objUserLog.Remarks = "Record is deleted for " + empFieldCaption + " - " + suplimen.emp_t_code + " for " + amt +
-                          " and paid in " + QuameTia.GetMonthYearName(suplimen.objBatchMast.objStandardFilters.BatchToMnthYear, "MMM") +
+                          " and paid in " + CommonFunctions.GetMonthYearName(suplimen.objBatchMast.objStandardFilters.BatchToMnthYear, "MMM") +
                           " having Batch Remark : " + suplimen.objBatchMast.Remark;
                         objUserLog.IPAddress = Convert.ToString(objSpineUserIdentity.IPAddress);
                     }
@@ -500,7 +500,7 @@ namespace DaldeNix.DAL
                         objUserLog.ModuleId = objUserPageDB.GetPageHeader("DelSupp");
                         objUserLog.ActionId = Convert.ToByte((int)SpinePayCommon.BO.UserLog.UserLogMode.Delete);
                         objUserLog.Remarks = SuppBasedOn + " record is deleted for " + empFieldCaption + " - " + suplimen.emp_t_code + " for " + amt +
-                           " and adjust in " + QuameTia.GetMonthYearName(suplimen.objBatchMast.objStandardFilters.BatchToMnthYear, "MMM") +
+                           " and adjust in " + CommonFunctions.GetMonthYearName(suplimen.objBatchMast.objStandardFilters.BatchToMnthYear, "MMM") +
                            " having Batch Remark : " + suplimen.objBatchMast.Remark;
                         objUserLog.IPAddress = Convert.ToString(objSpineUserIdentity.IPAddress);
                     }
@@ -516,7 +516,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete .", ex, thisType, BelvaVik.BelvaVikType.Static);
+                ExceptionHandler.ExceptionLog("Cannot delete .", ex, thisType, ExceptionHandler.ExceptionType.Static);
                 return -1;
             }
         }
@@ -555,7 +555,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check particular batch deleted from suplimen .", ex, thisType, BelvaVik.BelvaVikType.Static);
+                ExceptionHandler.ExceptionLog("Cannot check particular batch deleted from suplimen .", ex, thisType, ExceptionHandler.ExceptionType.Static);
                 return false;
             }
             finally
@@ -628,7 +628,7 @@ namespace DaldeNix.DAL
             {
                 objDB.RollbackTrans(true);
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to create Suplimen_Flag table.", ex, thisType, BelvaVik.BelvaVikType.Static);
+                ExceptionHandler.ExceptionLog("Failed to create Suplimen_Flag table.", ex, thisType, ExceptionHandler.ExceptionType.Static);
                 return -1;
             }
             finally
@@ -795,7 +795,7 @@ namespace DaldeNix.DAL
             catch(Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch records for supplementary edit.", ex, thisType, BelvaVik.BelvaVikType.Static);
+                ExceptionHandler.ExceptionLog("Cannot fetch records for supplementary edit.", ex, thisType, ExceptionHandler.ExceptionType.Static);
                 // Returns null on error, as opposed to an empty list when there are no rows.
                 return null;
             }

@@ -39,7 +39,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check budget master.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot check budget master.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return false;
             }
         }
@@ -56,7 +56,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check salary process data.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot check salary process data.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return false;
             }
         }
@@ -74,7 +74,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check non salary data.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot check non salary data.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return false;
             }
         }
@@ -92,7 +92,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check budget field.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot check budget field.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return false;
             }
         }

@@ -47,7 +47,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch company list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch company list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -65,7 +65,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch company list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch company list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -82,7 +82,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch company details.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch company details.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -101,7 +101,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch upgrade version.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch upgrade version.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return string.Empty;
             }
         }
@@ -121,7 +121,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch max company code.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch max company code.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return string.Empty;
             }
         }
@@ -140,7 +140,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch live employee count of company.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch live employee count of company.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return 0;
             }
         }
@@ -170,7 +170,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save company master.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot save company master.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -199,7 +199,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete company.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot delete company.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -223,7 +223,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot deactivate company.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot deactivate company.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return false;
             }
         }
@@ -272,7 +272,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to validate company.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Failed to validate company.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 ErrorMsg = " failed to validate!";
                 return false;
             }

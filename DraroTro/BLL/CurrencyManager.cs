@@ -49,7 +49,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch currency list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch currency list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }

@@ -44,7 +44,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot validate upgrade number.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot validate upgrade number.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return false;
             }
         }
@@ -97,7 +97,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot upgrade database.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot upgrade database.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 msg = string.Format("Failed to upgrade application to version {0}", SpinePayFilters.UpgradedNo);
                 return false;
             }

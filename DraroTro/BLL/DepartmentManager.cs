@@ -39,7 +39,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch department list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch department list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }

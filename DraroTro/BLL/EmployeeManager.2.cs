@@ -36,7 +36,7 @@ namespace DraroTro.BLL
             catch (Exception e)
             {
                 Type mType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch workflow module wise pending applications", e, mType, BelvaVik.BelvaVikType.EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot fetch workflow module wise pending applications", e, mType, ExceptionHandler.ExceptionType.EXCEPTION);
                 return null;
             }
         }
@@ -243,7 +243,7 @@ namespace DraroTro.BLL
             catch (Exception e)
             {
                 Type mType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Employee detail for validate.", e, mType, BelvaVik.BelvaVikType.EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot fetch Employee detail for validate.", e, mType, ExceptionHandler.ExceptionType.EXCEPTION);
                 return null;
             }
         }
@@ -271,7 +271,7 @@ namespace DraroTro.BLL
             catch (Exception e)
             {
                 Type mType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Get Active Employees Count", e, mType, BelvaVik.BelvaVikType.EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot Get Active Employees Count", e, mType, ExceptionHandler.ExceptionType.EXCEPTION);
                 // Failures return 0, which callers cannot tell apart from a genuine zero count.
                 return 0;
             }
@@ -331,7 +331,7 @@ namespace DraroTro.BLL
                             string empTcode = Convert.ToString(item["emp_t_code"]);
                             // One resign date is used for the offer, resign and left dates in the
                             // log; a null date leaves those fields blank.
-                            string resignDate = item["resignDate"] != DBNull.Value ? QuameTia.FormatDate(Convert.ToDateTime(item["resignDate"]), QuameTia.dateFormatNo) : null;
+                            string resignDate = item["resignDate"] != DBNull.Value ? CommonFunctions.FormatDate(Convert.ToDateTime(item["resignDate"]), CommonFunctions.dateFormatNo) : null;
 
                             logText = "Company Deactivated : Employee Name  - " + empName +
                                                 " , Code - " + empCode +
@@ -351,7 +351,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 Type mType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Issue while deactivating company.", ex, mType, BelvaVik.BelvaVikType.EXCEPTION);
+                ExceptionHandler.ExceptionLog("Issue while deactivating company.", ex, mType, ExceptionHandler.ExceptionType.EXCEPTION);
                 return false;
             }
         }

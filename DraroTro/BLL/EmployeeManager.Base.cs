@@ -82,7 +82,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save employee.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot save employee.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -108,7 +108,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete employee.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot delete employee.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -125,7 +125,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -142,7 +142,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee details.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee details.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -180,7 +180,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save employee details.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot save employee details.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -197,7 +197,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee details.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee details.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -214,7 +214,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee master details.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee master details.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -231,7 +231,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -248,7 +248,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -266,7 +266,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -284,7 +284,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee data.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee data.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -302,7 +302,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee data.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee data.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -321,7 +321,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee grid list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee grid list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -338,7 +338,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot get active employee count.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot get active employee count.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return 0;
             }
         }
@@ -356,7 +356,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch salary card.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch salary card.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -375,7 +375,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee rank.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee rank.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -392,7 +392,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch HRMS roles.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch HRMS roles.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -423,7 +423,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot calculate confirmation date.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot calculate confirmation date.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return do_join;
             }
         }
@@ -455,7 +455,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot validate live employee count.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot validate live employee count.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -518,7 +518,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot validate budget limit.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot validate budget limit.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 strMessage = SylaTec.Properties.Resources.SaveError;
                 return false;
             }
@@ -549,7 +549,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update employee name as per format.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot update employee name as per format.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return false;
             }
         }
@@ -602,7 +602,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot make attachment password.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot make attachment password.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return string.Empty;
             }
         }
@@ -637,7 +637,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch menu rights.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch menu rights.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return objRights;
             }
         }

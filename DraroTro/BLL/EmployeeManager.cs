@@ -165,7 +165,7 @@ namespace DraroTro.BLL
                 // Any failure is logged and reported as false with the save-error message, so
                 // callers never see the exception.
                 System.Type MYTYPE = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Approve Employee.", ex, MYTYPE, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot Approve Employee.", ex, MYTYPE, ExceptionHandler.ExceptionType.General);
                 ErrorMsg = SylaTec.Properties.Resources.SaveError;
                 return false;
             }
@@ -186,7 +186,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type MYTYPE = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Save Maker Checker.", ex, MYTYPE, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot Save Maker Checker.", ex, MYTYPE, ExceptionHandler.ExceptionType.General);
                 return false;
             }
         }
@@ -218,7 +218,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type MYTYPE = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Check User Auth", ex, MYTYPE, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot Check User Auth", ex, MYTYPE, ExceptionHandler.ExceptionType.General);
                 return false;
             }
         }

@@ -50,7 +50,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch grade list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch grade list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -67,7 +67,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch grade list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch grade list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -84,7 +84,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch grade details.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch grade details.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -109,7 +109,7 @@ namespace DraroTro.BLL
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save grade tally transfer names.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot save grade tally transfer names.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return null;
             }
         }

@@ -67,7 +67,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch articles not received.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch articles not received.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }

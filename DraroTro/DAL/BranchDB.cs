@@ -92,7 +92,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch branch transfer list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch branch transfer list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -143,7 +143,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch branch list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch branch list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

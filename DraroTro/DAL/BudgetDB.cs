@@ -77,7 +77,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch field captions.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch field captions.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -142,7 +142,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch budget areas.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch budget areas.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -234,7 +234,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch budget amount.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch budget amount.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return 0;
             }
             finally
@@ -269,7 +269,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check budget data.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot check budget data.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
             finally

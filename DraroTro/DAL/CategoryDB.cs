@@ -75,7 +75,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch category list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch category list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

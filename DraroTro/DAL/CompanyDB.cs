@@ -102,7 +102,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch company details.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch company details.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -256,7 +256,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save company.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save company.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -284,7 +284,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete company.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot delete company.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -307,7 +307,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot deactivate company.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot deactivate company.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }

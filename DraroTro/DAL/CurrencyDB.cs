@@ -86,7 +86,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch currency details.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch currency details.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -140,7 +140,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch currency list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch currency list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

@@ -67,7 +67,7 @@ namespace DraroTro.DAL
 
                         // BatchFor 0 gives prefix P, 1 gives S, and any other value gives A. Any "
                         // - " in the month name becomes "_", giving codes of the form P_<month>_2.
-                        sBatchCode = string.Format("{0}_{1}_{2}", iBatchFor == 0 ? "P" : iBatchFor == 1 ? "S" : "A", QuameTia.GetMonthYearName(iMnthYear, "MMM").Replace(" - ", "_"), iSrNo);
+                        sBatchCode = string.Format("{0}_{1}_{2}", iBatchFor == 0 ? "P" : iBatchFor == 1 ? "S" : "A", CommonFunctions.GetMonthYearName(iMnthYear, "MMM").Replace(" - ", "_"), iSrNo);
 
                         mCmd1.CommandText = sb.ToString();
                         mCmd1.Parameters.Clear();

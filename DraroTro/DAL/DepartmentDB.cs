@@ -92,7 +92,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch department transfer list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch department transfer list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -143,7 +143,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch department list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch department list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

@@ -86,7 +86,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch designation transfer list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch designation transfer list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

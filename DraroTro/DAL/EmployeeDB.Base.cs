@@ -197,7 +197,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee details.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee details.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -219,7 +219,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee by name and birth date.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee by name and birth date.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -239,7 +239,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee by employee code.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee by employee code.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -259,7 +259,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -281,7 +281,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch current employee list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch current employee list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -300,7 +300,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -406,7 +406,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save employee.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save employee.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -434,7 +434,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete employee.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot delete employee.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -474,7 +474,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save employee values.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save employee values.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -524,7 +524,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee data.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee data.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -562,7 +562,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch budget limit.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch budget limit.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return 0;
             }
             finally
@@ -608,7 +608,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch live employee count.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch live employee count.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return 0;
             }
             finally
@@ -658,7 +658,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch pending applications.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch pending applications.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -685,7 +685,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type mType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save maker checker.", ex, mType, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save maker checker.", ex, mType, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -735,7 +735,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type mType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot approve employees.", ex, mType, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot approve employees.", ex, mType, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -774,7 +774,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch table record.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch table record.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return string.Empty;
             }
             finally
@@ -821,7 +821,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch company employee count.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch company employee count.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return 0;
             }
             finally
@@ -863,7 +863,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee master details.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee master details.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -940,7 +940,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save employee details.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save employee details.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -1009,7 +1009,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee grid list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee grid list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -1057,7 +1057,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch salary card.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch salary card.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -1145,7 +1145,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee rank.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee rank.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -1197,7 +1197,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch HRMS user groups.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch HRMS user groups.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -1238,7 +1238,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update employee names.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot update employee names.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }

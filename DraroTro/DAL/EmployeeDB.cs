@@ -81,7 +81,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type Nspace = Type.GetType(EmployeeDB.MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Fail to generate Duplicate log.", ex, Nspace, BelvaVik.BelvaVikType.GeneralException);
+                SylaTec.ExceptionHandler.ExceptionLog("Fail to generate Duplicate log.", ex, Nspace, ExceptionHandler.ExceptionType.GeneralException);
                 return null;
             }
             finally
@@ -121,7 +121,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type Nspace = Type.GetType(EmployeeDB.MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch Checker Employee Count", ex, Nspace, BelvaVik.BelvaVikType.GeneralException);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch Checker Employee Count", ex, Nspace, ExceptionHandler.ExceptionType.GeneralException);
                 return 0;
             }
             finally
@@ -164,7 +164,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type Nspace = Type.GetType(EmployeeDB.MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch Checker Employee Count", ex, Nspace, BelvaVik.BelvaVikType.GeneralException);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch Checker Employee Count", ex, Nspace, ExceptionHandler.ExceptionType.GeneralException);
                 return 0;
             }
             finally
@@ -282,7 +282,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type Nspace = Type.GetType(EmployeeDB.MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Issue while deactivating company.", ex, Nspace, BelvaVik.BelvaVikType.SQLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Issue while deactivating company.", ex, Nspace, ExceptionHandler.ExceptionType.SQLException);
                 return false;
             }
         }
@@ -397,7 +397,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type Nspace = Type.GetType(EmployeeDB.MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Issue while deactivating company.", ex, Nspace, BelvaVik.BelvaVikType.SQLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Issue while deactivating company.", ex, Nspace, ExceptionHandler.ExceptionType.SQLException);
                 return false;
             }
         }

@@ -202,7 +202,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee data for report.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee data for report.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }

@@ -75,7 +75,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch " + tabName + ".", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch " + tabName + ".", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

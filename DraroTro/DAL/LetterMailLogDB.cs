@@ -77,7 +77,7 @@ namespace DraroTro.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch letter mail log.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch letter mail log.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

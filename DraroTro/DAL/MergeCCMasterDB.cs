@@ -116,7 +116,7 @@ namespace DraroTro.DAL
                     objDB.RollbackTrans(true);
                 }
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot merge masters.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot merge masters.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }

@@ -99,7 +99,7 @@ namespace SpinePayCommon.BLL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save application setup.", ex, type, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot save application setup.", ex, type, ExceptionHandler.ExceptionType.BLL);
                 return string.Format(SylaTec.Properties.Resources.SaveError, moduleText);
             }
         }

@@ -142,7 +142,7 @@ namespace SpinePayCommon.BLL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save user.", ex, type, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot save user.", ex, type, ExceptionHandler.ExceptionType.BLL);
                 return string.Format(SylaTec.Properties.Resources.SaveError, obj.UserName);
             }
         }

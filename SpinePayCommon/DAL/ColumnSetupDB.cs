@@ -131,7 +131,7 @@ namespace SpinePayCommon.DAL
             {
                 errMsg = ex.Message;
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch column setup list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch column setup list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

@@ -70,7 +70,7 @@ namespace SpinePayCommon.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch entity constant list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch entity constant list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

@@ -92,7 +92,7 @@ namespace SpinePayCommon.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch macro master list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch macro master list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

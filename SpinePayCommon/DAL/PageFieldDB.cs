@@ -85,7 +85,7 @@ namespace SpinePayCommon.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch page field list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch page field list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -120,7 +120,7 @@ namespace SpinePayCommon.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch page field list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch page field list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -197,7 +197,7 @@ namespace SpinePayCommon.DAL
                     objDB.RollbackTrans(true);
                 }
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save mandatory fields.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save mandatory fields.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }

@@ -60,7 +60,7 @@ namespace SpinePayCommon.DAL
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save user log.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save user log.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }

@@ -16,8 +16,8 @@ namespace AlreRex.Tests
         [Fact]
         public void ChangedReportSettingsAreSavedAndShownAgain()
         {
-            ScreenSession10.SignedIn("/AppSettings/Config/Reports");
-            var controller = ScreenSession10.Controller<ConfigController>("AppSettings", "Reports");
+            ScreenSession.SignedIn("/AppSettings/Config/Reports");
+            var controller = ScreenSession.Controller<ConfigController>("AppSettings", "Reports");
             var shown = (Dictionary<string, AppSetUp>)Assert.IsType<ViewResult>(controller.Reports()).Model;
             List<AppSetUp> posted = shown.Values.Select(x => new AppSetUp { SetupType = x.SetupType, DisplayValue = x.DisplayValue, OldSetupValue = x.SetupValue, SetupValue = x.SetupValue, SetupRemark = x.SetupRemark, ValueType = x.ValueType }).ToList();
             posted.Single(x => x.SetupType == "ServerUrl").SetupValue = "http://127.0.0.1/jv";

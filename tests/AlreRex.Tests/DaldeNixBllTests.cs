@@ -548,8 +548,8 @@ namespace AlreRex.Tests
                 var report = new IncrementHistoryReportManager(Bll.Admin()).GetList(new StandardFilters { EmployeeID = "1" }, columns, "203001", "203003", 60, false, false);
                 Assert.NotNull(report);
                 Assert.Equal(4, report.Columns.Count);
-                Assert.Equal(QuameTia.GetMonthYearName(203001, "MMM"), report.Columns[2].ColumnName);
-                Assert.Equal(QuameTia.GetMonthYearName(203003, "MMM"), report.Columns[3].ColumnName);
+                Assert.Equal(CommonFunctions.GetMonthYearName(203001, "MMM"), report.Columns[2].ColumnName);
+                Assert.Equal(CommonFunctions.GetMonthYearName(203003, "MMM"), report.Columns[3].ColumnName);
             }
             finally
             {

@@ -239,7 +239,7 @@ namespace AlreRex.Tests
         {
             DalData.Run("INSERT INTO atten (emp_code, mnth, mnth_year, PaidIn, BatchId, GradeId, new_basic) VALUES (9311, 5, 203605, 203605, 0, 1, 10.01)");
 
-            Assert.Equal(1, new SalaryProcessDB(StandIn.CompanyCode).UpdateNetSalary(203605, 9311, (byte)QuameTia.RndOffNetSalary.NextToRupee, "atten"));
+            Assert.Equal(1, new SalaryProcessDB(StandIn.CompanyCode).UpdateNetSalary(203605, 9311, (byte)CommonFunctions.RndOffNetSalary.NextToRupee, "atten"));
 
             Assert.Equal(11, Convert.ToDouble(DalData.Value("SELECT net_sal FROM atten WHERE emp_code = 9311 AND mnth_year = 203605")));
         }

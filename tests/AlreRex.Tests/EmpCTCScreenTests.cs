@@ -25,8 +25,8 @@ namespace AlreRex.Tests
         {
             // E0002 is in the list but left on 20 November 2026, so no salary process row is found for her and the
             // CTC data comes back null with the reason: the statement (type 1) answers that reason.
-            ScreenSession10.SignedIn("/EmpCTC/CTC/GetEmpCTC");
-            var result = ScreenSession10.Controller<CTCController>("EmpCTC", "GetEmpCTC")
+            ScreenSession.SignedIn("/EmpCTC/CTC/GetEmpCTC");
+            var result = ScreenSession.Controller<CTCController>("EmpCTC", "GetEmpCTC")
                 .GetEmpCTC(new StandardFilters { EmployeeID = "2", EmployeeStatus = "Current" }, new DraroTro.BO.Salary.EmployeeCTC { CTCReportType = 1 });
 
             Assert.Equal(false, ScreenRequest.Json(result, "isSuccess"));

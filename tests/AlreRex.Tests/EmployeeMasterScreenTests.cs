@@ -166,7 +166,7 @@ namespace AlreRex.Tests
             SignedIn("Edit").Edit(posted, null, new Photo("me.jpg"), null);
             string photo = Manager().GetItem(1).photo;
             Assert.EndsWith(".jpg", photo);
-            Assert.True(System.IO.File.Exists(ScreenSession10.MapPath("~/Uploads/EmpPhotoes/" + photo)));
+            Assert.True(System.IO.File.Exists(ScreenSession.MapPath("~/Uploads/EmpPhotoes/" + photo)));
         }
 
         [Fact]
@@ -218,8 +218,8 @@ namespace AlreRex.Tests
         /// <summary>The screen as the admin, whom the seed links to the first employee, opens it after signing in.</summary>
         private static EmployeeMasterController SignedIn(string action)
         {
-            ScreenSession10.SignedIn("/PayMaster/EmployeeMaster/" + action).Request.RequestContext.RouteData.Values["action"] = action;
-            return ScreenSession10.Controller<EmployeeMasterController>("PayMaster", action);
+            ScreenSession.SignedIn("/PayMaster/EmployeeMaster/" + action).Request.RequestContext.RouteData.Values["action"] = action;
+            return ScreenSession.Controller<EmployeeMasterController>("PayMaster", action);
         }
 
         private static EmployeeManager Manager()

@@ -12,15 +12,15 @@ using Xunit;
 
 namespace AlreRex.Tests
 {
-    /// <summary>Jobs that rested on the host and the SQL Server stand-in (issue 14) and the leave delete with OTP.</summary>
+    /// <summary>Jobs that rested on the host and the SQL Server stand-in, and the leave delete with OTP.</summary>
     [Collection("db")]
     public class HostScreenTests
     {
         [Fact]
         public void AGratuitySlabSavedAgainReplacesItsDays()
         {
-            ScreenSession10.SignedIn("/PaySalary/GratuitySlab_UAE/Save");
-            var controller = ScreenSession10.Controller<GratuitySlab_UAEController>("PaySalary", "Save");
+            ScreenSession.SignedIn("/PaySalary/GratuitySlab_UAE/Save");
+            var controller = ScreenSession.Controller<GratuitySlab_UAEController>("PaySalary", "Save");
             GratuitySlab_UAE Slab(int id, int days)
             {
                 var slab = new GratuitySlab_UAE { SlabID = id, CountryId = 2, ContractType = 1, ExitType = 1, col_code = "v1",

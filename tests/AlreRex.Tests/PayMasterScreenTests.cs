@@ -103,7 +103,7 @@ namespace AlreRex.Tests
         {
             var screen = LogoScreen("UploadLogo");
             Assert.Equal(false, ScreenRequest.Json(screen.UploadLogo(new LogoFile("notes.txt"), "SPINE"), "success"));
-            Assert.False(System.IO.File.Exists(ScreenSession10.MapPath("~/Uploads/CompanyLogo/Logo_SPINE.txt")));
+            Assert.False(System.IO.File.Exists(ScreenSession.MapPath("~/Uploads/CompanyLogo/Logo_SPINE.txt")));
 
             Assert.Equal("Logo_SPINE.gif", ScreenRequest.Json(screen.UploadLogo(new LogoFile("logo.gif"), "SPINE"), "name"));
             Assert.True(screen.DeleteLogo("Logo_SPINE.gif"));
@@ -112,7 +112,7 @@ namespace AlreRex.Tests
         [Fact]
         public void DeletingALogoLeavesTheCompanysStatutoryFiles()
         {
-            string pan = ScreenSession10.MapPath("~/Uploads/CompanyLogo/SPINE_PAN.pdf");
+            string pan = ScreenSession.MapPath("~/Uploads/CompanyLogo/SPINE_PAN.pdf");
             System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(pan));
             System.IO.File.WriteAllText(pan, "pan");
 
@@ -124,8 +124,8 @@ namespace AlreRex.Tests
         /// <summary>The company page (Edit) of the signed-in admin, as its logo script calls it.</summary>
         private static CompanyController LogoScreen(string action)
         {
-            ScreenSession10.SignedIn("/PayMaster/Company/" + action).Request.RequestContext.RouteData.Values["action"] = action;
-            return ScreenSession10.Controller<CompanyController>("PayMaster", action);
+            ScreenSession.SignedIn("/PayMaster/Company/" + action).Request.RequestContext.RouteData.Values["action"] = action;
+            return ScreenSession.Controller<CompanyController>("PayMaster", action);
         }
 
         private class LogoFile : System.Web.HttpPostedFileBase

@@ -40,11 +40,11 @@ namespace AlreRex.Tests
         /// query, e.g. type=s, in their constructor only when the request has its route).</summary>
         private static T Routed<T>(string url, string action) where T : Controller, new()
         {
-            var route = ScreenSession10.SignedIn(url).Request.RequestContext.RouteData;
+            var route = ScreenSession.SignedIn(url).Request.RequestContext.RouteData;
             route.Route = new System.Web.Routing.Route("PaySalary/{controller}/{action}", new MvcRouteHandler());
             route.Values["controller"] = typeof(T).Name.Replace("Controller", "");
             route.Values["action"] = action;
-            return ScreenSession10.Controller<T>("PaySalary", action);
+            return ScreenSession.Controller<T>("PaySalary", action);
         }
 
         private static List<AlreRex.Models.ToastMessage> Toasts(Controller controller)
@@ -115,8 +115,8 @@ namespace AlreRex.Tests
         [Fact]
         public void TheMonthlyPayslipOfAProcessedMonthIsFilledFromTheTemplateAndWrittenAsAPdf()
         {
-            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m");
-            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "Index");
+            ScreenSession.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m");
+            var controller = ScreenSession.Controller<PrintPayslip1Controller>("PaySalary", "Index");
             var employees = (List<PaySlipFilter>)Member(controller.GetSalariedEmployeeList(new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, new StandardFilters { EmployeeStatus = "Current" }), "lstEmp");
             var macros = ((List<MacroMaster>)Member((JsonResult)controller.GetMacroList(), "data")).Select(x => new MacroTemplate { MacroName = x.MacroName, MacroField = x.FieldName, MacroTabName = x.TabName }).ToList();
             var filter = new FilterAndFields();
@@ -128,7 +128,7 @@ namespace AlreRex.Tests
             var generated = controller.GenratePDFFile(html, "../Templates/PaySlip/Format1.html", "E0001", "202612", 1, false);
 
             Assert.True((bool)Member(generated, "isSuccess"), generated.Data.ToString());
-            string pdf = Text(Directory.GetFiles(ScreenSession10.MapPath("~/Generated/PaySlip/202612/"), "*_E0001_202612.pdf").Single());
+            string pdf = Text(Directory.GetFiles(ScreenSession.MapPath("~/Generated/PaySlip/202612/"), "*_E0001_202612.pdf").Single());
             Assert.Contains("(Payslip for Dec - 2026) Tj", pdf);
             Assert.Contains("(HRA  12000.00) Tj", pdf);
             Assert.Contains("(Net Pay : Forty Eight Thousand) Tj", pdf);
@@ -137,8 +137,8 @@ namespace AlreRex.Tests
         [Fact]
         public void WithoutADeductionTableTheEarningsTableShowsTheNetPayAfterDeductions()
         {
-            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m");
-            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "Index");
+            ScreenSession.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m");
+            var controller = ScreenSession.Controller<PrintPayslip1Controller>("PaySalary", "Index");
             var employees = (List<PaySlipFilter>)Member(controller.GetSalariedEmployeeList(new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, new StandardFilters { EmployeeStatus = "Current" }), "lstEmp");
             var macros = ((List<MacroMaster>)Member((JsonResult)controller.GetMacroList(), "data")).Where(x => x.MacroName != "@@DedTab").Select(x => new MacroTemplate { MacroName = x.MacroName, MacroField = x.FieldName, MacroTabName = x.TabName }).ToList();
             var filter = new FilterAndFields();
@@ -154,8 +154,8 @@ namespace AlreRex.Tests
         [Fact]
         public void AGratuitySlabIsSavedAndListedWithItsGradeAndTypes()
         {
-            ScreenSession10.SignedIn("/PaySalary/GratuitySlab_UAE/Save");
-            var controller = ScreenSession10.Controller<GratuitySlab_UAEController>("PaySalary", "Save");
+            ScreenSession.SignedIn("/PaySalary/GratuitySlab_UAE/Save");
+            var controller = ScreenSession.Controller<GratuitySlab_UAEController>("PaySalary", "Save");
             var slab = new DraroTro.BO.Salary.GratuitySlab_UAE { CountryId = 2, ContractType = 2, ExitType = 2, col_code = "v1",
                 lstSlabMast = new List<DraroTro.BO.Salary.SlabMast_UAE> { new DraroTro.BO.Salary.SlabMast_UAE { FromDays = 1, ToDays = 1825, Graduity = 21 } } };
             slab.objSingleSelection.Sngl_GradeID = "1";
@@ -170,8 +170,8 @@ namespace AlreRex.Tests
         [Fact]
         public void TheJournalVoucherOfAProcessedMonthBalancesItsDebitsAndCredits()
         {
-            ScreenSession10.SignedIn("/PaySalary/JV/GetJVData");
-            var controller = ScreenSession10.Controller<JVController>("PaySalary", "GetJVData");
+            ScreenSession.SignedIn("/PaySalary/JV/GetJVData");
+            var controller = ScreenSession.Controller<JVController>("PaySalary", "GetJVData");
 
             var result = Assert.IsType<JsonResult>(controller.GetJVData(new StandardFilters { EmployeeStatus = "Current" }, new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, "WithEmp", "1", new System.DateTime(2026, 12, 31)));
 
@@ -185,8 +185,8 @@ namespace AlreRex.Tests
         [Fact]
         public void TheJsonJournalVoucherGivesOneRowPerEmployeeHeadWithItsSide()
         {
-            ScreenSession10.SignedIn("/PaySalary/JV/GetJVData");
-            var controller = ScreenSession10.Controller<JVController>("PaySalary", "GetJVData");
+            ScreenSession.SignedIn("/PaySalary/JV/GetJVData");
+            var controller = ScreenSession.Controller<JVController>("PaySalary", "GetJVData");
 
             var result = Assert.IsType<JsonResult>(controller.GetJVData(new StandardFilters { EmployeeStatus = "Current" }, new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, "WithEmp", "4", new System.DateTime(2026, 12, 31)));
 
@@ -199,8 +199,8 @@ namespace AlreRex.Tests
         [Fact]
         public void APaymentBatchOfTheProcessedMonthIsLoadedSavedAndListed()
         {
-            ScreenSession10.SignedIn("/PaySalary/SalaryPayment/Add");
-            var controller = ScreenSession10.Controller<SalaryPaymentController>("PaySalary", "Add");
+            ScreenSession.SignedIn("/PaySalary/SalaryPayment/Add");
+            var controller = ScreenSession.Controller<SalaryPaymentController>("PaySalary", "Add");
             var add = Assert.IsType<ViewResult>(controller.Add());
             string head = ((IEnumerable<SelectListItem>)add.ViewBag.PaymentCol).First().Value;
             string accBase = ((SelectList)add.ViewBag.AccBaseType).First().Value;
@@ -225,8 +225,8 @@ namespace AlreRex.Tests
             DalData.Run("UPDATE AppSetUp SET SetupValue = 'Net Paid,Net Salary,Non Salary,v1' WHERE SetupType = 'PaymentCol'");
             try
             {
-                ScreenSession10.SignedIn("/PaySalary/SalaryPayment/Add");
-                var controller = ScreenSession10.Controller<SalaryPaymentController>("PaySalary", "Add");
+                ScreenSession.SignedIn("/PaySalary/SalaryPayment/Add");
+                var controller = ScreenSession.Controller<SalaryPaymentController>("PaySalary", "Add");
                 var add = Assert.IsType<ViewResult>(controller.Add());
                 Assert.Contains((IEnumerable<SelectListItem>)add.ViewBag.PaymentCol, x => x.Value == "v1" && x.Text == " - v1");
                 string accBase = ((SelectList)add.ViewBag.AccBaseType).First().Value;
@@ -236,8 +236,8 @@ namespace AlreRex.Tests
                 var details = (List<DraroTro.BO.Salary.PaymentDetail>)Member(Assert.IsType<JsonResult>(controller.LoadAddEmployees(statement, new SingleSelection(), true)), "lstPaymentDetail");
                 Assert.True((bool)Member(Assert.IsType<JsonResult>(controller.Save(details, new DraroTro.BO.Salary.PaymentMast { BatchName = "Variable v1 Dec 2026", PayMode = "Bank", VarName = "v1", mnth_year = 202612, AccBaseType = accBase })), "status"));
 
-                ScreenSession10.SignedIn("/PaySalary/SalaryPayment/PaymentReport");
-                var report = Assert.IsType<JsonResult>(ScreenSession10.Controller<SalaryPaymentController>("PaySalary", "PaymentReport")
+                ScreenSession.SignedIn("/PaySalary/SalaryPayment/PaymentReport");
+                var report = Assert.IsType<JsonResult>(ScreenSession.Controller<SalaryPaymentController>("PaySalary", "PaymentReport")
                     .PaymentReport(new GenerateStatement { objStandardFilters = new StandardFilters() }, new SingleSelection { Sngl_BatchFromMnthYear = 202612, Sngl_BatchToMnthYear = 202612 }, ""));
                 Assert.Contains((List<Dictionary<string, object>>)Member(report, "data"), r => (string)r["VarName"] == " - v1");
             }

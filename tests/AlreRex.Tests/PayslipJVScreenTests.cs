@@ -10,15 +10,15 @@ using Xunit;
 
 namespace AlreRex.Tests
 {
-    /// <summary>The payslip and JV screens' jobs of issue 18, through their controllers in a signed-in request.</summary>
+    /// <summary>The payslip and JV screens' jobs, through their controllers in a signed-in request.</summary>
     [Collection("db")]
     public class PayslipJVScreenTests
     {
         [Fact]
         public void TheYearlyPayslipListsEachEmployeeOverTheYearAndItsDataIsKeyedByTheFirstMonth()
         {
-            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/Index?payType=y");
-            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "Index");
+            ScreenSession.SignedIn("/PaySalary/PrintPayslip1/Index?payType=y");
+            var controller = ScreenSession.Controller<PrintPayslip1Controller>("PaySalary", "Index");
             var employees = (List<PaySlipFilter>)ScreenRequest.Json(controller.GetSalariedEmployeeList(new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612, GetYearlyPayslip = true }, new StandardFilters { EmployeeStatus = "Current" }), "lstEmp");
             var first = employees.Single(x => x.EmpTCode == "E0001");
             Assert.Equal(new[] { 0, 202612, 202612 }, new[] { first.MnthYr, first.FrmMnthYr, first.ToMnthYr });
@@ -35,8 +35,8 @@ namespace AlreRex.Tests
         [Fact]
         public void YearlyPayslipPdfsGeneratedAtOnceAreZippedFromTheirYearFolder()
         {
-            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/GenratePDFFileNew?payType=y");
-            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "GenratePDFFileNew");
+            ScreenSession.SignedIn("/PaySalary/PrintPayslip1/GenratePDFFileNew?payType=y");
+            var controller = ScreenSession.Controller<PrintPayslip1Controller>("PaySalary", "GenratePDFFileNew");
             var payslip = new PaySlipFilter { EmpCode = 1, EmpTCode = "E0001", EmpName = "First Employee", FrmMnthYr = 202612, ToMnthYr = 202612,
                 templateName = "../Templates/YearlyPaySlip/Format1.html", htmlData = "<html><body><p>Yearly payslip of E0001</p></body></html>" };
 
@@ -45,17 +45,17 @@ namespace AlreRex.Tests
 
             Assert.True((bool)ScreenRequest.Json(generated, "isSuccess"), generated.Data.ToString());
             Assert.True((bool)ScreenRequest.Json(zipped, "iszipFileCreated"), zipped.Data.ToString());
-            Assert.Contains("SpinePay_E0001_202612_202612.pdf", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(ScreenSession10.MapPath("~/Generated/Zip/YearlyTest.zip"))));
+            Assert.Contains("SpinePay_E0001_202612_202612.pdf", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(ScreenSession.MapPath("~/Generated/Zip/YearlyTest.zip"))));
         }
 
         [Fact]
         public void PayslipNotesImportedFromAnUploadedFileShowOnTheListAndAnUnknownCodeIsRefused()
         {
-            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/ImportNote?payType=m");
-            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "ImportNote");
-            Directory.CreateDirectory(ScreenSession10.MapPath("~/Uploads/Import/PaySlip/"));
-            File.WriteAllText(ScreenSession10.MapPath("~/Uploads/Import/PaySlip/notes.csv"), "Employee Code,Month Year,Note\nE0001,202612,Bonus paid separately\n");
-            File.WriteAllText(ScreenSession10.MapPath("~/Uploads/Import/PaySlip/unknown.csv"), "Employee Code,Month Year,Note\nE0999,202612,Nobody\n");
+            ScreenSession.SignedIn("/PaySalary/PrintPayslip1/ImportNote?payType=m");
+            var controller = ScreenSession.Controller<PrintPayslip1Controller>("PaySalary", "ImportNote");
+            Directory.CreateDirectory(ScreenSession.MapPath("~/Uploads/Import/PaySlip/"));
+            File.WriteAllText(ScreenSession.MapPath("~/Uploads/Import/PaySlip/notes.csv"), "Employee Code,Month Year,Note\nE0001,202612,Bonus paid separately\n");
+            File.WriteAllText(ScreenSession.MapPath("~/Uploads/Import/PaySlip/unknown.csv"), "Employee Code,Month Year,Note\nE0999,202612,Nobody\n");
 
             var imported = Assert.IsType<JsonResult>(controller.ImportNote(new FileUploder { savedFileName = "notes.csv" }, "M"));
             var refused = Assert.IsType<JsonResult>(controller.ImportNote(new FileUploder { savedFileName = "unknown.csv" }, "M"));
@@ -76,8 +76,8 @@ namespace AlreRex.Tests
             DalData.Run("INSERT INTO atten (emp_code, mnth_year, mnth, year, PaidIn, BatchId, gradeid, gr_code, BranchId, DeptId, desigid, Mode_Pay, month_daily, Freeze, basic, new_basic, a1, a2, d1, d2, net_sal, NetPaid, tot_day, day_present, day_paid, processed, SupType, SupSubType, UnitId) VALUES (8, 202612, 12, 2026, 202612, 1, 1, 'Staff', 1, 1, 1, 'Bank', 'M', 'N', 20000, 20000, 0, 0, 0, 0, 20000, 20000, 31, 31, 31, 'Y', 'P', 'P', 71)");
             try
             {
-                ScreenSession10.SignedIn("/PaySalary/JV/GetJVData");
-                var controller = ScreenSession10.Controller<JVController>("PaySalary", "GetJVData");
+                ScreenSession.SignedIn("/PaySalary/JV/GetJVData");
+                var controller = ScreenSession.Controller<JVController>("PaySalary", "GetJVData");
 
                 var lines = (List<Dictionary<string, object>>)ScreenRequest.Json(controller.GetJVData(new StandardFilters { EmployeeStatus = "Current" }, new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612, PayslipType = 1 }, "WithEmp", "3", new System.DateTime(2026, 12, 31)), "Yt");
 
@@ -94,10 +94,10 @@ namespace AlreRex.Tests
         [Fact]
         public void AnImportedPayslipNoteKeepsTheCommaOfItsText()
         {
-            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/ImportNote?payType=m");
-            var controller = ScreenSession10.Controller<PrintPayslip1Controller>("PaySalary", "ImportNote");
-            Directory.CreateDirectory(ScreenSession10.MapPath("~/Uploads/Import/PaySlip/"));
-            File.WriteAllText(ScreenSession10.MapPath("~/Uploads/Import/PaySlip/comma.csv"), "Employee Code,Month Year,Note\nE0001,202612,Paid late, by cheque\n");
+            ScreenSession.SignedIn("/PaySalary/PrintPayslip1/ImportNote?payType=m");
+            var controller = ScreenSession.Controller<PrintPayslip1Controller>("PaySalary", "ImportNote");
+            Directory.CreateDirectory(ScreenSession.MapPath("~/Uploads/Import/PaySlip/"));
+            File.WriteAllText(ScreenSession.MapPath("~/Uploads/Import/PaySlip/comma.csv"), "Employee Code,Month Year,Note\nE0001,202612,Paid late, by cheque\n");
 
             var imported = Assert.IsType<JsonResult>(controller.ImportNote(new FileUploder { savedFileName = "comma.csv" }, "M"));
 
@@ -109,18 +109,18 @@ namespace AlreRex.Tests
         [Fact]
         public void TheJsonJournalVoucherNamesEachMasterByItsCaption()
         {
-            ScreenSession10.SignedIn("/AppSettings/Config/Reports");
-            var config = ScreenSession10.Controller<ConfigController>("AppSettings", "Reports");
+            ScreenSession.SignedIn("/AppSettings/Config/Reports");
+            var config = ScreenSession.Controller<ConfigController>("AppSettings", "Reports");
             var shown = (Dictionary<string, AppSetUp>)Assert.IsType<ViewResult>(config.Reports()).Model;
             List<AppSetUp> posted = shown.Values.Select(x => new AppSetUp { SetupType = x.SetupType, DisplayValue = x.DisplayValue, OldSetupValue = x.SetupValue, SetupValue = x.SetupType.StartsWith("Server") ? "http://127.0.0.1/jv" : x.SetupValue, SetupRemark = x.SetupRemark, ValueType = x.ValueType }).ToList();
             config.Reports(posted);
-            ScreenSession10.SignedIn("/PaySalary/JV/SaveJVJson");
-            var controller = ScreenSession10.Controller<JVController>("PaySalary", "SaveJVJson");
+            ScreenSession.SignedIn("/PaySalary/JV/SaveJVJson");
+            var controller = ScreenSession.Controller<JVController>("PaySalary", "SaveJVJson");
 
             var result = Assert.IsType<JsonResult>(controller.SaveJVJson(new StandardFilters { EmployeeStatus = "Current" }, new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, "WithEmp", "4", new System.DateTime(2026, 12, 31)));
 
             Assert.True((bool)ScreenRequest.Json(result, "success"), (string)ScreenRequest.Json(result, "Msg"));
-            string json = File.ReadAllText(ScreenSession10.MapPath("~/Uploads/JV/JV_202612.JSON"));
+            string json = File.ReadAllText(ScreenSession.MapPath("~/Uploads/JV/JV_202612.JSON"));
             Assert.Contains("\"Grade\": \"Staff\"", json);
             Assert.Contains("\"Branch\": \"Head Office\"", json);
             Assert.Contains("\"Department\": \"Administration\"", json);

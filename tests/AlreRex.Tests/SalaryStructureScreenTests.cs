@@ -10,19 +10,19 @@ using Xunit;
 
 namespace AlreRex.Tests
 {
-    /// <summary>Salary structure maker/checker/reviewer and import, payment report, supplementary helpers and import
-    /// (issue 17), through their controllers in a signed-in request. They touch the employees E0041/E0042 only.</summary>
+    /// <summary>Salary structure maker/checker/reviewer and import, payment report, supplementary helpers and import,
+    /// through their controllers in a signed-in request. They touch the employees E0041/E0042 only.</summary>
     [Collection("db")]
     public class SalaryStructureScreenTests
     {
         /// <summary>The controller of a request to url as MVC makes it after routing (the constructor reads the query).</summary>
         private static T Routed<T>(string url, string action) where T : Controller, new()
         {
-            var route = ScreenSession10.SignedIn(url).Request.RequestContext.RouteData;
+            var route = ScreenSession.SignedIn(url).Request.RequestContext.RouteData;
             route.Route = new System.Web.Routing.Route("PaySalary/{controller}/{action}", new MvcRouteHandler());
             route.Values["controller"] = typeof(T).Name.Replace("Controller", "");
             route.Values["action"] = action;
-            return ScreenSession10.Controller<T>("PaySalary", action);
+            return ScreenSession.Controller<T>("PaySalary", action);
         }
 
         private static FarPoint.Mvc.Spread.FpSpread Grid(string type, string mc)
@@ -121,8 +121,8 @@ namespace AlreRex.Tests
         [Fact]
         public void ThePaymentReportListsTheBatchesOfTheChosenMonthsWithTheirBank()
         {
-            ScreenSession10.SignedIn("/PaySalary/SalaryPayment/Report");
-            var controller = ScreenSession10.Controller<SalaryPaymentController>("PaySalary", "Report");
+            ScreenSession.SignedIn("/PaySalary/SalaryPayment/Report");
+            var controller = ScreenSession.Controller<SalaryPaymentController>("PaySalary", "Report");
             foreach (var part in new[] { 1, 2 })
             {
                 var detail = new DraroTro.BO.Salary.PaymentDetail { emp_code = 1, emp_t_code = "E0001", mnth_year = 202612, PayableAmount = 48000, PayAmt = 24000, BankAccNo = "123456789012", VarName = "Net Paid" };

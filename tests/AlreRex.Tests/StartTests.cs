@@ -72,12 +72,12 @@ namespace AlreRex.Tests
             var filter = new OnActionFilter { ValidateRequestType = true, RequestPara1 = "payType", RequestPara1Values = new[] { "m|71|3" },
                 RequestPara2 = "payDel", RequestPara2Values = new[] { "1|73|3" } };
 
-            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m&payDel=1");
+            ScreenSession.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m&payDel=1");
             var granted = new ActionExecutingContext();
             filter.OnActionExecuting(granted);
             Assert.Null(granted.Result);
 
-            ScreenSession10.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m&payDel=0");
+            ScreenSession.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m&payDel=0");
             var refused = new ActionExecutingContext();
             filter.OnActionExecuting(refused);
             Assert.Equal("InvalidRequest", Assert.IsType<RedirectToRouteResult>(refused.Result).RouteValues["action"]);

@@ -24,8 +24,8 @@ namespace AlreRex.Tests
 
         private static TaxProjectorController TaxProjector(string action)
         {
-            ScreenSession10.SignedIn("/TaxManager/TaxProjector/" + action);
-            return ScreenSession10.Controller<TaxProjectorController>("TaxManager", action);
+            ScreenSession.SignedIn("/TaxManager/TaxProjector/" + action);
+            return ScreenSession.Controller<TaxProjectorController>("TaxManager", action);
         }
 
         [Fact]
@@ -74,7 +74,7 @@ namespace AlreRex.Tests
         [Fact]
         public void TheTDSRateImportSetsTheRateAndRefusesAFileWithoutItsColumns()
         {
-            string folder = ScreenSession10.MapPath(AlreRex.Areas.GeneralUtility.Controllers.CommonController.taxProjectionImportFileUploadPath);
+            string folder = ScreenSession.MapPath(AlreRex.Areas.GeneralUtility.Controllers.CommonController.taxProjectionImportFileUploadPath);
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "rates.csv"), "Code,TDS Rate\nE0001,12\n");
             File.WriteAllText(Path.Combine(folder, "wrong.csv"), "Code,Rate\nE0001,30\n");
@@ -90,8 +90,8 @@ namespace AlreRex.Tests
         [Fact]
         public void Form12BAAListsTheEmployeesWithAForm16AndAProjectionOfTheYearOnly()
         {
-            ScreenSession10.SignedIn("/TaxManager/Form12BAA/GetForm16EmployeeList");
-            var controller = ScreenSession10.Controller<Form12BAAController>("TaxManager", "GetForm16EmployeeList");
+            ScreenSession.SignedIn("/TaxManager/Form12BAA/GetForm16EmployeeList");
+            var controller = ScreenSession.Controller<Form12BAAController>("TaxManager", "GetForm16EmployeeList");
 
             var listed = controller.GetForm16EmployeeList(new StandardFilters(), 2026, 2027, 0);
             var none = controller.GetForm16EmployeeList(new StandardFilters(), 2025, 2026, 0);
@@ -103,8 +103,8 @@ namespace AlreRex.Tests
         [Fact]
         public void TheCTCStatementOfAnEmployeeCarriesTheMacrosOfTheTemplate()
         {
-            ScreenSession10.SignedIn("/EmpCTC/CTC/GetEmpCTC");
-            var controller = ScreenSession10.Controller<CTCController>("EmpCTC", "GetEmpCTC");
+            ScreenSession.SignedIn("/EmpCTC/CTC/GetEmpCTC");
+            var controller = ScreenSession.Controller<CTCController>("EmpCTC", "GetEmpCTC");
             var ctc = new DraroTro.BO.Salary.EmployeeCTC { CTCReportType = 1 };
 
             var result = controller.GetEmpCTC(new StandardFilters { EmployeeID = "1", EmployeeStatus = "Current" }, ctc);
@@ -126,8 +126,8 @@ namespace AlreRex.Tests
             DalData.Run("INSERT INTO UA_PageFieldMaster (FieldId, FieldName, FieldCaption, DefaultCaption, TabName, IsActive, IsMendatory) VALUES (9931, 'do_left', 'Left Date', 'Left Date', 'empinfo', 1, 0)");
             try
             {
-                ScreenSession10.SignedIn("/EmpCTC/CTC/GetEmpCTC");
-                var controller = ScreenSession10.Controller<CTCController>("EmpCTC", "GetEmpCTC");
+                ScreenSession.SignedIn("/EmpCTC/CTC/GetEmpCTC");
+                var controller = ScreenSession.Controller<CTCController>("EmpCTC", "GetEmpCTC");
                 var ctc = new DraroTro.BO.Salary.EmployeeCTC { CTCReportType = 1, PrintLeftDate = true };
                 return controller.GetEmpCTC(new StandardFilters { EmployeeID = "1", EmployeeStatus = "Current" }, ctc, isNewReport);
             }
@@ -165,8 +165,8 @@ namespace AlreRex.Tests
         [Fact]
         public void TheCompanyLogoIsUploadedAsLogoOfTheCodeKeptWithTheCompanyAndDeleted()
         {
-            ScreenSession10.SignedIn("/PayMaster/Company/UploadLogo").Request.RequestContext.RouteData.Values["action"] = "UploadLogo";
-            var controller = ScreenSession10.Controller<CompanyController>("PayMaster", "UploadLogo");
+            ScreenSession.SignedIn("/PayMaster/Company/UploadLogo").Request.RequestContext.RouteData.Values["action"] = "UploadLogo";
+            var controller = ScreenSession.Controller<CompanyController>("PayMaster", "UploadLogo");
 
             Assert.Equal("Uploaded File is of zero length.", ScreenRequest.Json(controller.UploadLogo(new Upload(new byte[0]), "SPINE"), "name"));
             var uploaded = controller.UploadLogo(new Upload(new byte[] { 137, 80, 78, 71 }), "SPINE");
@@ -179,7 +179,7 @@ namespace AlreRex.Tests
             Assert.Equal("Logo_SPINE.png", companies.GetItem(1).Logo1);
 
             Assert.True(controller.DeleteLogo("Logo_SPINE.png"));
-            Assert.False(File.Exists(ScreenSession10.MapPath("~/Uploads/CompanyLogo/Logo_SPINE.png")));
+            Assert.False(File.Exists(ScreenSession.MapPath("~/Uploads/CompanyLogo/Logo_SPINE.png")));
         }
     }
 }

@@ -20,8 +20,8 @@ namespace AlreRex.Tests
         [Fact]
         public void TheForm12BAADataOfAnEmployeeFillsTheShippedTemplatesMacros()
         {
-            ScreenSession10.SignedIn("/TaxManager/Form12BAA/GetForm12BAAData");
-            var controller = ScreenSession10.Controller<Form12BAAController>("TaxManager", "GetForm12BAAData");
+            ScreenSession.SignedIn("/TaxManager/Form12BAA/GetForm12BAAData");
+            var controller = ScreenSession.Controller<Form12BAAController>("TaxManager", "GetForm12BAAData");
             var macros = new[] { "@@emp_t_code", "@@EmpName", "@@Form12BAAData", "@@fn_year", "@@place", "@@date" }.Select(x => new SpinePayCommon.BO.MacroTemplate { MacroName = x }).ToList();
 
             var result = controller.GetForm12BAAData(new DraroTro.BO.StandardFilters { EmployeeID = "1" }, macros, 2026, 2027, 0, new System.DateTime(2026, 12, 31), "Pune", "M");
@@ -34,8 +34,8 @@ namespace AlreRex.Tests
 
         private static TaxProjectorController TaxProjector(string action)
         {
-            ScreenSession10.SignedIn("/TaxManager/TaxProjector/" + action);
-            return ScreenSession10.Controller<TaxProjectorController>("TaxManager", action);
+            ScreenSession.SignedIn("/TaxManager/TaxProjector/" + action);
+            return ScreenSession.Controller<TaxProjectorController>("TaxManager", action);
         }
 
         private static StandardFilters Current()
@@ -118,7 +118,7 @@ namespace AlreRex.Tests
         [Fact]
         public void TheTDSRateImportTakesTheRateOfAFileThatListsTheRateBeforeTheCode()
         {
-            string folder = ScreenSession10.MapPath(AlreRex.Areas.GeneralUtility.Controllers.CommonController.taxProjectionImportFileUploadPath);
+            string folder = ScreenSession.MapPath(AlreRex.Areas.GeneralUtility.Controllers.CommonController.taxProjectionImportFileUploadPath);
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "rate-first.csv"), "TDS Rate,Code\n15,E0001\n");
             object before = DalData.Value("SELECT TDSRate FROM empinfo WHERE emp_code = 1");

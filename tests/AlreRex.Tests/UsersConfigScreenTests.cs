@@ -61,8 +61,8 @@ namespace AlreRex.Tests
         [Fact]
         public void MastersOpensAndSavesItsEmployeeDefaultsWithTheLicenceRefused()
         {
-            ScreenSession10.SignedIn("/AppSettings/Config/Masters");
-            var controller = ScreenSession10.Controller<ConfigController>("AppSettings", "Masters");
+            ScreenSession.SignedIn("/AppSettings/Config/Masters");
+            var controller = ScreenSession.Controller<ConfigController>("AppSettings", "Masters");
             List<AppSetUp> posted = MastersForm(controller);
             Assert.False((bool)controller.ViewBag.IsReviewerClient);
             posted.Single(x => x.SetupType == "DefaultShift").SetupValue = "1";
@@ -75,8 +75,8 @@ namespace AlreRex.Tests
         [Fact]
         public void MastersRefusesAnEmployeeCodeShorterThanTheCompanyAliasAndSavesNothing()
         {
-            ScreenSession10.SignedIn("/AppSettings/Config/Masters");
-            var controller = ScreenSession10.Controller<ConfigController>("AppSettings", "Masters");
+            ScreenSession.SignedIn("/AppSettings/Config/Masters");
+            var controller = ScreenSession.Controller<ConfigController>("AppSettings", "Masters");
             List<AppSetUp> posted = MastersForm(controller);
             posted.Single(x => x.SetupType == "EmpCodePrefixSett").SetupValue = "2";
             posted.Single(x => x.SetupType == "EmpCodeLength").SetupValue = "1";
@@ -90,8 +90,8 @@ namespace AlreRex.Tests
         [Fact]
         public void MandatoryFieldsAreSetFromTheMastersPageWithTheLicenceRefused()
         {
-            ScreenSession10.SignedIn("/AppSettings/Config/Masters");
-            var controller = ScreenSession10.Controller<ConfigController>("AppSettings", "SetIsMandatory");
+            ScreenSession.SignedIn("/AppSettings/Config/Masters");
+            var controller = ScreenSession.Controller<ConfigController>("AppSettings", "SetIsMandatory");
 
             var answer = controller.SetIsMandatory(new List<PageField> { new PageField { FieldId = 903, FieldName = "dept", IsMendatory = 1 } });
 
@@ -102,8 +102,8 @@ namespace AlreRex.Tests
         [Fact]
         public void TheReportsServerUserNameIsShownAgainAfterItsSaveAndIsNotStoredAsTyped()
         {
-            ScreenSession10.SignedIn("/AppSettings/Config/Reports");
-            var controller = ScreenSession10.Controller<ConfigController>("AppSettings", "Reports");
+            ScreenSession.SignedIn("/AppSettings/Config/Reports");
+            var controller = ScreenSession.Controller<ConfigController>("AppSettings", "Reports");
             List<AppSetUp> posted = Posted(((Dictionary<string, AppSetUp>)Assert.IsType<ViewResult>(controller.Reports()).Model).Values);
             posted.Single(x => x.SetupType == "ServerUserName").SetupValue = "jvuser";
 
@@ -118,8 +118,8 @@ namespace AlreRex.Tests
         {
             ScreenRequest.Open<UsersController>("Menu", "Users", "Add")
                 .Add(new UserSpine { UserName = "firstlog", UserPass = "first123", objSingleSelection = new DraroTro.BO.SingleSelection() });
-            ScreenSession10.SignedIn("/AppSettings/Config/PasswordPolicy");
-            var config = ScreenSession10.Controller<ConfigController>("AppSettings", "PasswordPolicy");
+            ScreenSession.SignedIn("/AppSettings/Config/PasswordPolicy");
+            var config = ScreenSession.Controller<ConfigController>("AppSettings", "PasswordPolicy");
             List<AppSetUp> policy = Posted(((Dictionary<string, AppSetUp>)Assert.IsType<ViewResult>(config.PasswordPolicy()).Model).Values);
             policy.Single(x => x.SetupType == "FirstLogChangePass").SetupValue = "1";
             policy.Single(x => x.SetupType == "SetPassPolicies").SetupValue = "1";
@@ -167,8 +167,8 @@ namespace AlreRex.Tests
         [Fact]
         public async Task TheSmtpPageSendsATestMailFromThePostedSenderThroughThePostedServer()
         {
-            ScreenSession10.SignedIn("/AppSettings/Config/CheckSMTP");
-            var controller = ScreenSession10.Controller<ConfigController>("AppSettings", "CheckSMTP");
+            ScreenSession.SignedIn("/AppSettings/Config/CheckSMTP");
+            var controller = ScreenSession.Controller<ConfigController>("AppSettings", "CheckSMTP");
 
             var answer = await controller.CheckSMTP(new SMTPSettings { Host = "127.0.0.1", Port = 12525, UserName = "mailer", Password = "secret", FromAddress = "hr.desk@payroll.test" });
 
@@ -179,8 +179,8 @@ namespace AlreRex.Tests
         [Fact]
         public void TheSmtpPageRefusesAMalformedSenderAndSavesNothing()
         {
-            ScreenSession10.SignedIn("/AppSettings/Config/Smtp");
-            var controller = ScreenSession10.Controller<ConfigController>("AppSettings", "Smtp");
+            ScreenSession.SignedIn("/AppSettings/Config/Smtp");
+            var controller = ScreenSession.Controller<ConfigController>("AppSettings", "Smtp");
 
             controller.Smtp(new SMTPSettings { Host = "127.0.0.1", Port = 12525, UserName = "payroll", FromAddress = "not-an-email" });
 

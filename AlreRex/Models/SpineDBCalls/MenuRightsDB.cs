@@ -84,7 +84,7 @@ namespace AlreRex.Models.SpineDBCalls
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch menu rights of the user.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch menu rights of the user.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

@@ -38,7 +38,7 @@ namespace DaldeNix.BLL.Attend
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch DailyAtten list.", ex, t, BelvaVik.BelvaVikType.SpineError);
+                ExceptionHandler.ExceptionLog("Cannot fetch DailyAtten list.", ex, t, ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -55,7 +55,7 @@ namespace DaldeNix.BLL.Attend
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch DailyAtten list.", ex, t, BelvaVik.BelvaVikType.SpineError);
+                ExceptionHandler.ExceptionLog("Cannot fetch DailyAtten list.", ex, t, ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }

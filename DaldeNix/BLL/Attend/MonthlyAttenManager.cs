@@ -62,7 +62,7 @@ namespace DaldeNix.BLL.Attend
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save MonthlyAtten master.", ex, t, SylaTec.BelvaVik.BelvaVikType.OPEN_SAVE_PAGE_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot save MonthlyAtten master.", ex, t, SylaTec.ExceptionHandler.ExceptionType.OPEN_SAVE_PAGE_EXCEPTION);
                 return "Record not saved.";
             }
         }
@@ -88,7 +88,7 @@ namespace DaldeNix.BLL.Attend
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete MonthlyAtten.", ex, t, SylaTec.BelvaVik.BelvaVikType.OPEN_SAVE_PAGE_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot delete MonthlyAtten.", ex, t, SylaTec.ExceptionHandler.ExceptionType.OPEN_SAVE_PAGE_EXCEPTION);
                 return "Record not deleted.";
             }
         }
@@ -111,7 +111,7 @@ namespace DaldeNix.BLL.Attend
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Monthly Atten record.", ex, t, SylaTec.BelvaVik.BelvaVikType.OPEN_SAVE_PAGE_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot fetch Monthly Atten record.", ex, t, SylaTec.ExceptionHandler.ExceptionType.OPEN_SAVE_PAGE_EXCEPTION);
                 return null;
             }
         }
@@ -130,7 +130,7 @@ namespace DaldeNix.BLL.Attend
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch monthly summary list.", ex, t, SylaTec.BelvaVik.BelvaVikType.OPEN_SAVE_PAGE_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot fetch monthly summary list.", ex, t, SylaTec.ExceptionHandler.ExceptionType.OPEN_SAVE_PAGE_EXCEPTION);
                 // Null here means the fetch failed and was logged. It is distinct from an empty
                 // list.
                 return null;
@@ -151,7 +151,7 @@ namespace DaldeNix.BLL.Attend
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch monthly summary list.", ex, t, SylaTec.BelvaVik.BelvaVikType.OPEN_SAVE_PAGE_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot fetch monthly summary list.", ex, t, SylaTec.ExceptionHandler.ExceptionType.OPEN_SAVE_PAGE_EXCEPTION);
                 // Null here means the fetch failed and was logged. It is distinct from an empty
                 // list.
                 return null;
@@ -185,7 +185,7 @@ namespace DaldeNix.BLL.Attend
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error while getting monthly attendance summary data.", ex, t, SylaTec.BelvaVik.BelvaVikType.OPEN_SAVE_PAGE_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Error while getting monthly attendance summary data.", ex, t, SylaTec.ExceptionHandler.ExceptionType.OPEN_SAVE_PAGE_EXCEPTION);
                 // Null signals a logged failure. Callers must check for it before iterating.
                 return null;
             }
@@ -203,7 +203,7 @@ namespace DaldeNix.BLL.Attend
                 string lstValues = ObjMonthlyAtten.emp_t_code.ToString();
                 SalaryMonthManager objSalMonM = new SalaryMonthManager(objSpineUserIdentity);
                 SalaryStructureDB objSalStrucDB = new SalaryStructureDB(SalaryStructure.SalaryPayType.MONTHLY, objSpineUserIdentity);
-                SalaryMonth ObjSalMon = objSalMonM.GetItem(Convert.ToByte(SylaTec.QuameTia.GetMnthFromMnthYear(ObjMonthlyAtten.mnth_year)), SylaTec.QuameTia.GetYearFromMnthYear(ObjMonthlyAtten.mnth_year));
+                SalaryMonth ObjSalMon = objSalMonM.GetItem(Convert.ToByte(SylaTec.CommonFunctions.GetMnthFromMnthYear(ObjMonthlyAtten.mnth_year)), SylaTec.CommonFunctions.GetYearFromMnthYear(ObjMonthlyAtten.mnth_year));
                 // TotDay comes from the salary month record for the month and year split out of
                 // mnth_year. If that record is missing, reading tot_day throws, and the method
                 // logs the error and returns 0.
@@ -263,7 +263,7 @@ namespace DaldeNix.BLL.Attend
                     // message stays on this instance for later calls.
                     if (a < 0)
                     {
-                        ErrorMsg = "failed to execute for employee code: " + lstValues + " for Month-Year: " + SylaTec.QuameTia.GetMonthYearName(ObjMonthlyAtten.mnth_year, "MMM") + ".";
+                        ErrorMsg = "failed to execute for employee code: " + lstValues + " for Month-Year: " + SylaTec.CommonFunctions.GetMonthYearName(ObjMonthlyAtten.mnth_year, "MMM") + ".";
                         a = 0;
                     }
 
@@ -274,7 +274,7 @@ namespace DaldeNix.BLL.Attend
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save monthly attendance record.", ex, t, SylaTec.BelvaVik.BelvaVikType.OPEN_SAVE_PAGE_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot save monthly attendance record.", ex, t, SylaTec.ExceptionHandler.ExceptionType.OPEN_SAVE_PAGE_EXCEPTION);
                 return 0;
             }
         }
@@ -296,7 +296,7 @@ namespace DaldeNix.BLL.Attend
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update TR Flag in  attendance summary.", ex, t, SylaTec.BelvaVik.BelvaVikType.OPEN_SAVE_PAGE_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot update TR Flag in  attendance summary.", ex, t, SylaTec.ExceptionHandler.ExceptionType.OPEN_SAVE_PAGE_EXCEPTION);
                 return 0;
             }
         }
@@ -318,7 +318,7 @@ namespace DaldeNix.BLL.Attend
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update error message in  attendance summary.", ex, t, SylaTec.BelvaVik.BelvaVikType.OPEN_SAVE_PAGE_EXCEPTION);
+                ExceptionHandler.ExceptionLog("Cannot update error message in  attendance summary.", ex, t, SylaTec.ExceptionHandler.ExceptionType.OPEN_SAVE_PAGE_EXCEPTION);
                 return 0;
             }
         }

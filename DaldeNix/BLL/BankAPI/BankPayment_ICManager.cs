@@ -107,7 +107,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Validation failed for Bank Payment master.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineWarning);
+                SylaTec.ExceptionHandler.ExceptionLog("Validation failed for Bank Payment master.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineWarning);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -190,7 +190,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Validation failed for Bank Payment master.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineWarning);
+                SylaTec.ExceptionHandler.ExceptionLog("Validation failed for Bank Payment master.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineWarning);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -207,7 +207,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Payment Master list.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Payment Master list.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -230,7 +230,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot delete Payment master.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot delete Payment master.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -316,8 +316,8 @@ namespace DaldeNix.BLL.BankAPI
                 }
                 else
                 {
-                    objFilterAndFields.Filters.EmpFromDate = SylaTec.QuameTia.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year);
-                    objFilterAndFields.Filters.EmpToDate = SylaTec.QuameTia.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year).AddMonths(1).AddDays(-1);
+                    objFilterAndFields.Filters.EmpFromDate = SylaTec.CommonFunctions.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year);
+                    objFilterAndFields.Filters.EmpToDate = SylaTec.CommonFunctions.GetStartDateOfMonth(objGenerateStatement.objReportFilters.fromMnth_year).AddMonths(1).AddDays(-1);
                 }
 
                 SpinePayCommon.BO.ExtraFilterCondition objExtraFilterCondition = new SpinePayCommon.BO.ExtraFilterCondition();
@@ -367,7 +367,7 @@ namespace DaldeNix.BLL.BankAPI
                             objBankAPI_Trans_IC.IFSC = Convert.ToString(dr["IFSCCode"]);
                             objBankAPI_Trans_IC.TOT_PAY_AMT = Convert.ToDecimal(dtValidatedEmployee.AsEnumerable().Where(x => Convert.ToInt32(x["emp_code"]) == Convert.ToInt32(dr["emp_code"])).Select(x => Convert.ToString(x["Amount"])).FirstOrDefault());
                             objBankAPI_Trans_IC.PAYEENAME = Convert.ToString(dr["BenefiName"]);
-                            objBankAPI_Trans_IC.PAY_AMT = SylaTec.QuameTia.RoundOff(Convert.ToDecimal(objBankAPI_Trans_IC.TOT_PAY_AMT), 2);
+                            objBankAPI_Trans_IC.PAY_AMT = SylaTec.CommonFunctions.RoundOff(Convert.ToDecimal(objBankAPI_Trans_IC.TOT_PAY_AMT), 2);
 
                             int accLen = objBankAPI_Trans_IC.CREDITACC.Length;
                             if (!string.IsNullOrWhiteSpace(objBankAPI_Trans_IC.CREDITACC) && accLen > 4)
@@ -416,7 +416,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch employee for Payment Master list.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch employee for Payment Master list.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -485,7 +485,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Payment Master list.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Payment Master list.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -501,7 +501,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Payment Master list.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Payment Master list.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -591,7 +591,7 @@ namespace DaldeNix.BLL.BankAPI
                                 }
                             }
 
-                            SylaTec.BelvaVik.ExceptionLog(String.Format("Response with Value {0} : Repsonse {1} Status : {2}", item.emp_code, objBankAPI_TransResponse_IC.RESPONSE, objBankAPI_TransResponse_IC.STATUS), null, Type.GetType(MYNAMESPACE), SylaTec.BelvaVik.BelvaVikType.SpineError);
+                            SylaTec.ExceptionHandler.ExceptionLog(String.Format("Response with Value {0} : Repsonse {1} Status : {2}", item.emp_code, objBankAPI_TransResponse_IC.RESPONSE, objBankAPI_TransResponse_IC.STATUS), null, Type.GetType(MYNAMESPACE), SylaTec.ExceptionHandler.ExceptionType.SpineError);
                         }
                     }
 
@@ -631,7 +631,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Payment Detail.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Payment Detail.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -671,7 +671,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot GenerateOTPNumber for Payment Master.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot GenerateOTPNumber for Payment Master.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -694,7 +694,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch account balance for Payment Master.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch account balance for Payment Master.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -730,7 +730,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Error occurred in MakeTransactionOTP method.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Error occurred in MakeTransactionOTP method.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -752,7 +752,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Error occurred in GetTransactionInquiry method.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Error occurred in GetTransactionInquiry method.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -766,7 +766,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch BatchCode for Payment Master", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch BatchCode for Payment Master", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -820,7 +820,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch record of Payment Report.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch record of Payment Report.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -868,7 +868,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception err)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save log of Payment Master.", err, t, SylaTec.BelvaVik.BelvaVikType.SpineError);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save log of Payment Master.", err, t, SylaTec.ExceptionHandler.ExceptionType.SpineError);
                 return false;
             }
         }

@@ -46,7 +46,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Bank Registration details.", ex, t, BelvaVik.BelvaVikType.SpineError);
+                ExceptionHandler.ExceptionLog("Cannot fetch Bank Registration details.", ex, t, ExceptionHandler.ExceptionType.SpineError);
                 return null;
             }
         }
@@ -75,7 +75,7 @@ namespace DaldeNix.BLL.BankAPI
 
                 if (logRequest)
                 {
-                    BelvaVik.ExceptionLog(String.Format("Bank API {0} request {1} : response {2} {3}", apiName, jsonData, (int)response.StatusCode, response.Content), null, Type.GetType(MYNAMESPACE), BelvaVik.BelvaVikType.SpineWarning);
+                    ExceptionHandler.ExceptionLog(String.Format("Bank API {0} request {1} : response {2} {3}", apiName, jsonData, (int)response.StatusCode, response.Content), null, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.SpineWarning);
                 }
 
                 if (response.StatusCode == HttpStatusCode.OK && !string.IsNullOrEmpty(response.Content))
@@ -87,7 +87,7 @@ namespace DaldeNix.BLL.BankAPI
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot post to the bank API (" + apiName + ").", ex, t, BelvaVik.BelvaVikType.SpineError);
+                ExceptionHandler.ExceptionLog("Cannot post to the bank API (" + apiName + ").", ex, t, ExceptionHandler.ExceptionType.SpineError);
                 return SylaTec.Properties.Resources.ContactErrICICI;
             }
         }

@@ -64,7 +64,7 @@ namespace DaldeNix.BLL.ReportWriter
                 // The log records the type found by name from MYNAMESPACE. Renaming the class
                 // without updating that string changes what gets logged.
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch data for report writer.", ex, t);
+                ExceptionHandler.ExceptionLog("Cannot fetch data for report writer.", ex, t);
                 return null;
             }
 
@@ -93,7 +93,7 @@ namespace DaldeNix.BLL.ReportWriter
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Cross Tab Report Column.", ex, t, BelvaVik.BelvaVikType.Warning);
+                ExceptionHandler.ExceptionLog("Can not fetch Cross Tab Report Column.", ex, t, ExceptionHandler.ExceptionType.Warning);
                 return null;
             }
         }
@@ -195,7 +195,7 @@ namespace DaldeNix.BLL.ReportWriter
                             if (previousColName != colName)
                             {
                                 if (obj.column == "mnth_year")
-                                    result.Columns.Add(SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(colName), "MMM"));
+                                    result.Columns.Add(SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(colName), "MMM"));
                                 else
                                     result.Columns.Add(colName);
                                 previousColName = colName;
@@ -300,7 +300,7 @@ namespace DaldeNix.BLL.ReportWriter
                             result.Rows[row + 1][0] = row + 1;
                         }
                         if (obj.row == "mnth_year")
-                            result.Rows[row + 1][serialNoCol] = SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(rowId), "MMM");
+                            result.Rows[row + 1][serialNoCol] = SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(rowId), "MMM");
                         else
                             result.Rows[row + 1][serialNoCol] = rowId;
                         if (rowCount == 2 && dt.Columns.Contains(emp_t_codeCaption ?? ""))
@@ -315,7 +315,7 @@ namespace DaldeNix.BLL.ReportWriter
                             {
                                 if (obj.subRow == "mnth_year")
                                 {
-                                    result.Rows[row + 1][rowCount + serialNoCol] = SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(drSub[obj.subRow]), "MMM");
+                                    result.Rows[row + 1][rowCount + serialNoCol] = SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(drSub[obj.subRow]), "MMM");
                                     // srno receives the month value here but is not read again in
                                     // the lines that follow.
                                     srno = Convert.ToInt32(Conversion.Val(drSub[obj.subRow] + ""));
@@ -350,7 +350,7 @@ namespace DaldeNix.BLL.ReportWriter
                                 DataRow searchDt = dt.AsEnumerable().Where(x => Conversion.Val(string.Concat(x[selectedRow])) == Conversion.Val(lstRowId[row] ?? "") && Conversion.Val(string.Concat(x[selectedSubRow])) == mnthYr).FirstOrDefault();
                                 // This takes the line built for this row id in the first pass when
                                 // its month text matches the formatted month.
-                                DataRow findRow = Convert.ToString(string.Concat(result.Rows[row + 1][selectedSubRow])) == SylaTec.QuameTia.GetMonthYearName(mnthYr, "MMM") ? result.Rows[row + 1] : null;
+                                DataRow findRow = Convert.ToString(string.Concat(result.Rows[row + 1][selectedSubRow])) == SylaTec.CommonFunctions.GetMonthYearName(mnthYr, "MMM") ? result.Rows[row + 1] : null;
                                 if (findRow != null)
                                 {
                                     // The value position restarts after the label columns: 1, or 2
@@ -444,7 +444,7 @@ namespace DaldeNix.BLL.ReportWriter
                                         previousRowId = dt.AsEnumerable().Where(x => Conversion.Val(string.Concat(x[selectedRow])) == Conversion.Val(lstRowId[row])).Select(x => Convert.ToString(x[emp_t_codeCaption])).FirstOrDefault();
                                         result.Rows[rowC + 1][1 + serialNoCol] = previousRowId;
                                     }
-                                    result.Rows[rowC + 1][rowCount + serialNoCol] = SylaTec.QuameTia.GetMonthYearName(mnthYr, "MMM");
+                                    result.Rows[rowC + 1][rowCount + serialNoCol] = SylaTec.CommonFunctions.GetMonthYearName(mnthYr, "MMM");
 
                                     if (obj.row == "EmployeeName" || obj.subRow == "EmployeeName")
                                     {
@@ -830,7 +830,7 @@ namespace DaldeNix.BLL.ReportWriter
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch data for Cross tab report.", ex, t);
+                ExceptionHandler.ExceptionLog("Cannot fetch data for Cross tab report.", ex, t);
                 return null;
             }
         }
@@ -913,7 +913,7 @@ namespace DaldeNix.BLL.ReportWriter
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch data for report writer.", ex, t);
+                ExceptionHandler.ExceptionLog("Cannot fetch data for report writer.", ex, t);
                 return null;
             }
         }

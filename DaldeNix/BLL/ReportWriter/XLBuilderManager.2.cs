@@ -149,7 +149,7 @@ namespace DaldeNix.BLL.ReportWriter
                 prev_month = salaryMonth.mnth == 1 ? salaryMonth.year - 1 : salaryMonth.year;
                 // amt is the previous month's key. It forms part of the cache key for the previous
                 // month's attendance list below.
-                int amt = SylaTec.QuameTia.MonthYear(prev_month, prevmnth_year);
+                int amt = SylaTec.CommonFunctions.MonthYear(prev_month, prevmnth_year);
                 // Validation
                 if (empDt != null && dtable != null && company != null && empDt.Rows.Count != 0 && dtable.Rows.Count != 0)
                 {
@@ -194,7 +194,7 @@ namespace DaldeNix.BLL.ReportWriter
                                             // rest of the cell, including any markup inside it, is
                                             // kept as it is. The same holds in the other
                                             // ReplaceHeaderMacro branches below.
-                                            aNodes1[i1].InnerXml = ReplaceHeaderMacro(aNodes1[i1].InnerXml, "@@MonthYear", SylaTec.QuameTia.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM"));
+                                            aNodes1[i1].InnerXml = ReplaceHeaderMacro(aNodes1[i1].InnerXml, "@@MonthYear", SylaTec.CommonFunctions.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM"));
                                         }
                                         else if (aNodes1[i1].InnerXml.ToUpper().Contains("@@WPS_MNTHYEARYYYYMM".ToUpper()))
                                         {
@@ -364,7 +364,7 @@ namespace DaldeNix.BLL.ReportWriter
                                 salaryMonth = salMnthManager.GetItem(nSrcNo);
                                 prevmnth_year = salaryMonth.mnth == 1 ? 12 : (salaryMonth.mnth - 1);
                                 prev_month = salaryMonth.mnth == 1 ? salaryMonth.year - 1 : salaryMonth.year;
-                                salaryMonthPrev = salMnthManager.GetItem(SylaTec.QuameTia.MonthYear(prev_month, prevmnth_year));
+                                salaryMonthPrev = salMnthManager.GetItem(SylaTec.CommonFunctions.MonthYear(prev_month, prevmnth_year));
                                 // If the previous month is not found, an empty SalaryMonth is
                                 // used, so the reads of dtPrev below do not throw.
                                 if (salaryMonthPrev == null)
@@ -374,15 +374,15 @@ namespace DaldeNix.BLL.ReportWriter
                                 // GetCommonData are kept.
                                 if (objXLBuilder.includeAttendence)
                                 {
-                                    dailyAttendlist = dailyAttenManager.GetList(emp_code, SylaTec.QuameTia.GetStartDateOfMonth(nSrcNo), SylaTec.QuameTia.GetLastDateOfMonth(nSrcNo));
-                                    dailyAttendlistPrev = dailyAttenManager.GetList(emp_code, SylaTec.QuameTia.GetStartDateOfMonth(SylaTec.QuameTia.MonthYear(prev_month, prevmnth_year)), SylaTec.QuameTia.GetLastDateOfMonth(SylaTec.QuameTia.MonthYear(prev_month, prevmnth_year)));
+                                    dailyAttendlist = dailyAttenManager.GetList(emp_code, SylaTec.CommonFunctions.GetStartDateOfMonth(nSrcNo), SylaTec.CommonFunctions.GetLastDateOfMonth(nSrcNo));
+                                    dailyAttendlistPrev = dailyAttenManager.GetList(emp_code, SylaTec.CommonFunctions.GetStartDateOfMonth(SylaTec.CommonFunctions.MonthYear(prev_month, prevmnth_year)), SylaTec.CommonFunctions.GetLastDateOfMonth(SylaTec.CommonFunctions.MonthYear(prev_month, prevmnth_year)));
                                 }
                             }
                             else if (nSrcNo == 0)
                             {
                                 // For rows with mnth_year 0, the month key is built from the
                                 // salary month already loaded.
-                                nSrcNo = SylaTec.QuameTia.MonthYear(salaryMonth.year, (int)salaryMonth.mnth);
+                                nSrcNo = SylaTec.CommonFunctions.MonthYear(salaryMonth.year, (int)salaryMonth.mnth);
                             }
 
                             serialNo++;
@@ -429,12 +429,12 @@ namespace DaldeNix.BLL.ReportWriter
                                             }
                                             else if (strmacroName == "@@DATE")
                                             {
-                                                xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.QuameTia.FormatDate(DateTime.Now, 133));
+                                                xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.CommonFunctions.FormatDate(DateTime.Now, 133));
                                             }
                                             else if (strmacroName == "@@SALARYMONTH")
                                             {
                                                 xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word,
-                                                    objXLBuilder.includeStructure ? SylaTec.QuameTia.GetMonthYearName(nSrcNo, "MMM") : SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(empData["mnth_year"]), "MMM"));
+                                                    objXLBuilder.includeStructure ? SylaTec.CommonFunctions.GetMonthYearName(nSrcNo, "MMM") : SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(empData["mnth_year"]), "MMM"));
                                             }
                                             else if (xmlItem.ChildNodes[0].InnerText.ToUpper() == "@@NOTES")
                                             {
@@ -476,14 +476,14 @@ namespace DaldeNix.BLL.ReportWriter
                                                     // reads its number from column X. A zero amount gets
                                                     // "Zero " put in front of the words.
                                                     fieldName = lstMacro.Where(x => x.MacroName.ToUpper() == strmacroName).Select(x => x.FieldName).FirstOrDefault().ToString().Replace("_AMTINWORDS", "").ToString();
-                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, Convert.ToDecimal(empData[fieldName]) == 0 ? "Zero " + SylaTec.QuameTia.ConvertNumberToWord(currency?.CurrencyId ?? 0, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName) : SylaTec.QuameTia.ConvertNumberToWord(currency?.CurrencyId ?? 0, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName));
+                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, Convert.ToDecimal(empData[fieldName]) == 0 ? "Zero " + SylaTec.CommonFunctions.ConvertNumberToWord(currency?.CurrencyId ?? 0, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName) : SylaTec.CommonFunctions.ConvertNumberToWord(currency?.CurrencyId ?? 0, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName));
                                                     // If the cell still holds the macro, it is filled
                                                     // again from genMacro, and this second write is the
                                                     // one that is kept.
                                                     if (xmlItem.ChildNodes[0].InnerText.ToUpper().Contains("AMTINWORDS"))
                                                     {
                                                         xmlItem.ChildNodes[0].InnerText = genMacro.Replace(string.Format("{0:0}", Convert.ToInt64(empData[fieldName])) + "_AMTINWORDS".ToUpper(), Convert.ToDecimal(empData[fieldName]) == 0 ? "Zero " : strmacroName);
-                                                        xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.QuameTia.ConvertNumberToWord(currency?.CurrencyId ?? 0, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName));
+                                                        xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.CommonFunctions.ConvertNumberToWord(currency?.CurrencyId ?? 0, Convert.ToDouble(empData[fieldName]), currency?.RupeeUnitName, currency?.PaisaUnitName));
                                                     }
                                                 }
                                                 else
@@ -497,7 +497,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                         // copied as text.
                                                         if (objItem.FieldTypeId == 12)
                                                         {
-                                                            xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, Convert.ToString(SylaTec.QuameTia.FormatDate(Convert.ToDateTime(empData[fieldName]), 133)));
+                                                            xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, Convert.ToString(SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empData[fieldName]), 133)));
                                                         }
                                                         else
                                                         {
@@ -547,7 +547,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 }
                                                 if (lstMacro.Where(x => x.MacroName.ToUpper() == strmacroName).Select(x => x.FieldTypeId).FirstOrDefault() == 12)
                                                 {
-                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.QuameTia.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<int>("EMP_CODE") == emp_code).Select(x => x.Field<string>(fieldName)).FirstOrDefault()), 133));
+                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<int>("EMP_CODE") == emp_code).Select(x => x.Field<string>(fieldName)).FirstOrDefault()), 133));
                                                     // The date 01-Jan-1900 stands for no date and is
                                                     // blanked. The Replace works on the current cell
                                                     // text.
@@ -564,7 +564,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 {
                                                     if (objXLBuilder.objReportFilters.fromMnth_year > 0)
                                                     {
-                                                        string strFinancialYear = SylaTec.QuameTia.GetFinancialYear(SylaTec.QuameTia.GetStartDateOfMonth(objXLBuilder.objReportFilters.fromMnth_year));
+                                                        string strFinancialYear = SylaTec.CommonFunctions.GetFinancialYear(SylaTec.CommonFunctions.GetStartDateOfMonth(objXLBuilder.objReportFilters.fromMnth_year));
                                                         // The column name is built from the two-digit years
                                                         // of the financial year. For "2024-2025" this gives
                                                         // TaxRegime_2425. A value of "1" means the new
@@ -610,8 +610,8 @@ namespace DaldeNix.BLL.ReportWriter
                                                 if (currentDailyAttenList != null)
                                                 {
                                                     int srNoNew = Convert.ToInt32(word.Split('_')[1]);
-                                                    dt = GetDate(srNoNew, nSrcNo, SylaTec.QuameTia.GetStartDateOfMonth(nSrcNo), SylaTec.QuameTia.GetLastDateOfMonth(nSrcNo));
-                                                    dtPrev = GetDate(srNoNew, SylaTec.QuameTia.MonthYear(prev_month, prevmnth_year), SylaTec.QuameTia.GetStartDateOfMonth(SylaTec.QuameTia.MonthYear(prev_month, prevmnth_year)), SylaTec.QuameTia.GetLastDateOfMonth(SylaTec.QuameTia.MonthYear(prev_month, prevmnth_year)));
+                                                    dt = GetDate(srNoNew, nSrcNo, SylaTec.CommonFunctions.GetStartDateOfMonth(nSrcNo), SylaTec.CommonFunctions.GetLastDateOfMonth(nSrcNo));
+                                                    dtPrev = GetDate(srNoNew, SylaTec.CommonFunctions.MonthYear(prev_month, prevmnth_year), SylaTec.CommonFunctions.GetStartDateOfMonth(SylaTec.CommonFunctions.MonthYear(prev_month, prevmnth_year)), SylaTec.CommonFunctions.GetLastDateOfMonth(SylaTec.CommonFunctions.MonthYear(prev_month, prevmnth_year)));
                                                     // Non-empty attendance codes get a "/" plus the
                                                     // second code. A second code of "---" or empty is
                                                     // left out.
@@ -771,13 +771,13 @@ namespace DaldeNix.BLL.ReportWriter
                                     }
                                 }
                             }
-                            totAmountInWords = SylaTec.QuameTia.ConvertNumberToWord(currencyId, totAmount, strRupeeName, strPaisaName);
+                            totAmountInWords = SylaTec.CommonFunctions.ConvertNumberToWord(currencyId, totAmount, strRupeeName, strPaisaName);
                         }
 
                         // With a cover page, the file name is replaced by an SIF name built from
                         // the sponsor and the current time. Otherwise the fileName passed in by
                         // the caller is kept.
-                        fileName = "SIF_" + Convert.ToString(sponsor.PayerEID) + "_" + sponsor.PayerBankShortName + "_" + SylaTec.QuameTia.FormatDate(DateTime.Now, "yyyyMMdd_HHmm") + ".xls";
+                        fileName = "SIF_" + Convert.ToString(sponsor.PayerEID) + "_" + sponsor.PayerBankShortName + "_" + SylaTec.CommonFunctions.FormatDate(DateTime.Now, "yyyyMMdd_HHmm") + ".xls";
                         recordCount = dtable.AsEnumerable().Count();
                         if (objXLBuilder.macroList != null && objXLBuilder.macroList.Count > 0)
                         {
@@ -796,7 +796,7 @@ namespace DaldeNix.BLL.ReportWriter
                                 }
                                 else if (strWPSCoverMacro.ToLower() == "@@mnthyear")
                                 {
-                                    objXLBuilder.dic.Add(strWPSCoverMacro, SylaTec.QuameTia.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM").Replace(" - ", "").ToUpper());
+                                    objXLBuilder.dic.Add(strWPSCoverMacro, SylaTec.CommonFunctions.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM").Replace(" - ", "").ToUpper());
                                 }
                                 else if (strWPSCoverMacro.ToLower() == "@@filename")
                                 {
@@ -807,7 +807,7 @@ namespace DaldeNix.BLL.ReportWriter
                                 }
                                 else if (strWPSCoverMacro.ToLower() == "@@date")
                                 {
-                                    objXLBuilder.dic.Add(strWPSCoverMacro, SylaTec.QuameTia.FormatDate(DateTime.Now, "ddMMMyyyy").ToUpper());
+                                    objXLBuilder.dic.Add(strWPSCoverMacro, SylaTec.CommonFunctions.FormatDate(DateTime.Now, "ddMMMyyyy").ToUpper());
                                 }
                                 else if (strWPSCoverMacro.ToLower() == "@@recordcount")
                                 {
@@ -854,7 +854,7 @@ namespace DaldeNix.BLL.ReportWriter
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot generate XL document.", ex, type, SylaTec.BelvaVik.BelvaVikType.Error);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot generate XL document.", ex, type, SylaTec.ExceptionHandler.ExceptionType.Error);
                 return false;
             }
         }

@@ -221,7 +221,7 @@ namespace DaldeNix.BLL.ReportWriter
                                     // without regard to case, and keeps the rest of the cell as it is.
                                     if (amounts[i].InnerXml.ToLower().Contains("@@monthyear") == true)
                                     {
-                                        amounts[i].InnerXml = ReplaceHeaderMacro(amounts[i].InnerXml, "@@monthyear", QuameTia.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM"));
+                                        amounts[i].InnerXml = ReplaceHeaderMacro(amounts[i].InnerXml, "@@monthyear", CommonFunctions.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM"));
                                     }
                                     else if (amounts[i].InnerXml.ToLower().Contains("@@wps_mnthyearyyyymm") == true)
                                     {
@@ -372,11 +372,11 @@ namespace DaldeNix.BLL.ReportWriter
                                     }
                                     else if (cellInnerTextUpper == "@@DATE")
                                     {
-                                        nodeText = QuameTia.FormatDate(DateTime.Now, 133);
+                                        nodeText = CommonFunctions.FormatDate(DateTime.Now, 133);
                                     }
                                     else if (cellInnerTextUpper == "@@SALARYMONTH")
                                     {
-                                        nodeText = QuameTia.GetMonthYearName(Convert.ToInt32(emp["mnth_year"]), "MMM");
+                                        nodeText = CommonFunctions.GetMonthYearName(Convert.ToInt32(emp["mnth_year"]), "MMM");
                                     }
                                     else if (cellInnerTextUpper == "@@Notes")
                                     {
@@ -412,9 +412,9 @@ namespace DaldeNix.BLL.ReportWriter
                                             // converted words. currencyObj.CurrencyId is
                                             // dereferenced directly, so an unknown currency id
                                             // throws here.
-                                            nodeText = Convert.ToDecimal(emp[fieldName]) == decimal.Zero ? "Zero " + QuameTia.ConvertNumberToWord(currencyObj.CurrencyId, Convert.ToDouble(emp[fieldName]),
+                                            nodeText = Convert.ToDecimal(emp[fieldName]) == decimal.Zero ? "Zero " + CommonFunctions.ConvertNumberToWord(currencyObj.CurrencyId, Convert.ToDouble(emp[fieldName]),
                                                     currencyObj?.RupeeUnitName, currencyObj?.PaisaUnitName)
-                                                    : QuameTia.ConvertNumberToWord(currencyObj.CurrencyId, Convert.ToDouble(emp[fieldName]),
+                                                    : CommonFunctions.ConvertNumberToWord(currencyObj.CurrencyId, Convert.ToDouble(emp[fieldName]),
                                                     currencyObj?.RupeeUnitName, currencyObj?.PaisaUnitName);
                                         }
                                         else
@@ -422,7 +422,7 @@ namespace DaldeNix.BLL.ReportWriter
                                             fieldName = lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldName;
                                             if (lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldTypeId == 12)
                                             {
-                                                nodeText = Convert.ToString(QuameTia.FormatDate(Convert.ToDateTime(emp[fieldName]), 133));
+                                                nodeText = Convert.ToString(CommonFunctions.FormatDate(Convert.ToDateTime(emp[fieldName]), 133));
                                             }
                                             else if (lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldTypeId == 11)
                                             {
@@ -448,7 +448,7 @@ namespace DaldeNix.BLL.ReportWriter
                                         fieldName = lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldName;
                                         if (lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldTypeId == 12)
                                         {
-                                            nodeText = QuameTia.FormatDate(Convert.ToDateTime(Convert.ToString(dtEmp[fieldName])), 133);
+                                            nodeText = CommonFunctions.FormatDate(Convert.ToDateTime(Convert.ToString(dtEmp[fieldName])), 133);
                                             // The date "01-Jan-1900" is the sentinel for an empty
                                             // date, checked against the text produced by format
                                             // 133.
@@ -492,10 +492,10 @@ namespace DaldeNix.BLL.ReportWriter
                                             // GetDate turns into a date in the current month and
                                             // in the previous month.
                                             var dTypeNum = Convert.ToInt32((nodeText.Split('_')[1]));
-                                            dt = GetDate(dTypeNum, objXLBuilder.objReportFilters.fromMnth_year, QuameTia.GetStartDateOfMonth(objXLBuilder.objReportFilters.fromMnth_year),
-                                                QuameTia.GetLastDateOfMonth(objXLBuilder.objReportFilters.fromMnth_year));
-                                            dtPrev = GetDate(dTypeNum, QuameTia.MonthYear(prevyear, prevmonth), QuameTia.GetStartDateOfMonth(QuameTia.MonthYear(prevyear, prevmonth)),
-                                                 QuameTia.GetLastDateOfMonth(QuameTia.MonthYear(prevyear, prevmonth)));
+                                            dt = GetDate(dTypeNum, objXLBuilder.objReportFilters.fromMnth_year, CommonFunctions.GetStartDateOfMonth(objXLBuilder.objReportFilters.fromMnth_year),
+                                                CommonFunctions.GetLastDateOfMonth(objXLBuilder.objReportFilters.fromMnth_year));
+                                            dtPrev = GetDate(dTypeNum, CommonFunctions.MonthYear(prevyear, prevmonth), CommonFunctions.GetStartDateOfMonth(CommonFunctions.MonthYear(prevyear, prevmonth)),
+                                                 CommonFunctions.GetLastDateOfMonth(CommonFunctions.MonthYear(prevyear, prevmonth)));
 
                                             if (dt != null || dtPrev != null)
                                             {
@@ -632,12 +632,12 @@ namespace DaldeNix.BLL.ReportWriter
                                 currencyId = objCurrency.CurrencyId;
                             }
                         }
-                        totAmountInWords = QuameTia.ConvertNumberToWord(currencyId, totAmount, rupeeUnit, paisaUnit);
+                        totAmountInWords = CommonFunctions.ConvertNumberToWord(currencyId, totAmount, rupeeUnit, paisaUnit);
                     }
                     // The WPS file name has the form SIF_<PayerEID>_<bank short
                     // name>_yyyyMMdd_HHmm.xls. When there is no cover page, fileName keeps the
                     // caller's value.
-                    fileName = "SIF_" + Convert.ToString(sponsor.PayerEID) + "_" + sponsor.PayerBankShortName + "_" + QuameTia.FormatDate(DateTime.Now, "yyyyMMdd_HHmm") + ".xls";
+                    fileName = "SIF_" + Convert.ToString(sponsor.PayerEID) + "_" + sponsor.PayerBankShortName + "_" + CommonFunctions.FormatDate(DateTime.Now, "yyyyMMdd_HHmm") + ".xls";
                     recordCount = dtPrimary.AsEnumerable().Count();
                     if (objXLBuilder.macroList != null && objXLBuilder.macroList.Count > 0)
                     {
@@ -657,7 +657,7 @@ namespace DaldeNix.BLL.ReportWriter
                             }
                             else if (item.ToLower() == "@@mnthyear")
                             {
-                                objXLBuilder.dic.Add(item, QuameTia.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM").Replace(" - ", "").ToUpper());
+                                objXLBuilder.dic.Add(item, CommonFunctions.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM").Replace(" - ", "").ToUpper());
                             }
                             else if (item.ToLower() == "@@filename")
                             {
@@ -667,7 +667,7 @@ namespace DaldeNix.BLL.ReportWriter
                             }
                             else if (item.ToLower() == "@@date")
                             {
-                                objXLBuilder.dic.Add(item, QuameTia.FormatDate(DateTime.Now, "ddMMMyyyy").ToUpper());
+                                objXLBuilder.dic.Add(item, CommonFunctions.FormatDate(DateTime.Now, "ddMMMyyyy").ToUpper());
                             }
                             else if (item.ToLower() == "@@recordcount")
                             {
@@ -711,7 +711,7 @@ namespace DaldeNix.BLL.ReportWriter
             catch (Exception ex)
             {
                 Type MyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot generate XL document.", ex, MyType, SylaTec.BelvaVik.BelvaVikType.eBelvaVik_general);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot generate XL document.", ex, MyType, SylaTec.ExceptionHandler.ExceptionType.eExceptionHandler_general);
                 return false;
             }
         }

@@ -18,7 +18,7 @@ namespace DaldeNix.BLL.ReportWriter
                 DateTime dtTmp = default(DateTime);
                 // Throws for a day past the month's end, such as 31 in a 30-day month, which the
                 // catch turns into null.
-                DateTime currentDate = new DateTime(QuameTia.GetYearFromMnthYear(mnthYear), QuameTia.GetMnthFromMnthYear(mnthYear), day);
+                DateTime currentDate = new DateTime(CommonFunctions.GetYearFromMnthYear(mnthYear), CommonFunctions.GetMnthFromMnthYear(mnthYear), day);
 
                 // AddMonths clamps the day, so 31 January plus one month gives 28 or 29 February.
                 if (currentDate >= fromDt && currentDate <= toDt || currentDate.AddMonths(1) >= fromDt && currentDate.AddMonths(1) <= toDt || currentDate.AddMonths(-1) >= fromDt && currentDate.AddMonths(-1) <= toDt)

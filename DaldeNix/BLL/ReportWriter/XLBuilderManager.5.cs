@@ -27,11 +27,11 @@ namespace DaldeNix.BLL.ReportWriter
         /// </summary>
         public List<Dictionary<string, object>> GetData(XLBuilder objXLBuilder, ref string msg, ref Dictionary<string, object> headerData)
         {
-            MacroMasterManager objMacroMasterManager = new MacroMasterManager(objDalriTra);
+            MacroMasterManager objMacroMasterManager = new MacroMasterManager(objSpineUserIdentity);
             List<Dictionary<string, dynamic>> lstDicData = new List<Dictionary<string, dynamic>>();
             Dictionary<string, dynamic> dic = new Dictionary<string, dynamic>();
-            CurrencyManager objCurrencyManager = new CurrencyManager(objDalriTra);
-            DailyAttenManager objDailyAttenManager = new DailyAttenManager(objDalriTra);
+            CurrencyManager objCurrencyManager = new CurrencyManager(objSpineUserIdentity);
+            DailyAttenManager objDailyAttenManager = new DailyAttenManager(objSpineUserIdentity);
             Currency objCurrency = new Currency();
             DateTime? dt = default(DateTime), dtPrev = default(DateTime);
             string fieldName = "";
@@ -58,7 +58,7 @@ namespace DaldeNix.BLL.ReportWriter
             List<MacroMaster> objMacroMaserList = new List<MacroMaster>();
             Sponsor objSponsor = new Sponsor();
             List<Bank> lstBank = new List<Bank>();
-            SalaryMonthManager objSalaryMonthManager = new SalaryMonthManager(objDalriTra);
+            SalaryMonthManager objSalaryMonthManager = new SalaryMonthManager(objSpineUserIdentity);
             int currentSalaryMonth = 0;
             if (objXLBuilder.sortingOrder != null && objXLBuilder.sortingOrder.Count() > 0)
             {
@@ -95,19 +95,19 @@ namespace DaldeNix.BLL.ReportWriter
                         prevMonthYear = objSalaryMonth.mnth == 1 ? objSalaryMonth.year - 1 : objSalaryMonth.year;
                         // Passes the year first and the month second, so this resolves the
                         // month-year value of the month before the row's salary month.
-                        SalaryMonthPrev = objSalaryMonthManager.GetItem(SylaTec.QuameTia.MonthYear(prevMonthYear, curMonthYear));
+                        SalaryMonthPrev = objSalaryMonthManager.GetItem(SylaTec.CommonFunctions.MonthYear(prevMonthYear, curMonthYear));
                         if (objXLBuilder.includeAttendence)
                         {
                             // Attendance is fetched for the current and the previous calendar
                             // month of this row's employee. It is only fetched when attendance is
                             // included; otherwise the lists from GetCommonData remain in use.
-                            objDailyAttenList = objDailyAttenManager.GetList(Convert.ToInt32(salaryRow["EMP_CODE"]), SylaTec.QuameTia.GetStartDateOfMonth(currentSalaryMonth), SylaTec.QuameTia.GetLastDateOfMonth(currentSalaryMonth));
-                            objDailyAttenListPrev = objDailyAttenManager.GetList(Convert.ToInt32(salaryRow["EMP_CODE"]), SylaTec.QuameTia.GetStartDateOfMonth(SylaTec.QuameTia.MonthYear(prevMonthYear, curMonthYear)), SylaTec.QuameTia.GetLastDateOfMonth(SylaTec.QuameTia.MonthYear(prevMonthYear, curMonthYear)));
+                            objDailyAttenList = objDailyAttenManager.GetList(Convert.ToInt32(salaryRow["EMP_CODE"]), SylaTec.CommonFunctions.GetStartDateOfMonth(currentSalaryMonth), SylaTec.CommonFunctions.GetLastDateOfMonth(currentSalaryMonth));
+                            objDailyAttenListPrev = objDailyAttenManager.GetList(Convert.ToInt32(salaryRow["EMP_CODE"]), SylaTec.CommonFunctions.GetStartDateOfMonth(SylaTec.CommonFunctions.MonthYear(prevMonthYear, curMonthYear)), SylaTec.CommonFunctions.GetLastDateOfMonth(SylaTec.CommonFunctions.MonthYear(prevMonthYear, curMonthYear)));
                         }
                     }
                     else if (currentSalaryMonth == 0)
                     {
-                        currentSalaryMonth = SylaTec.QuameTia.MonthYear(objSalaryMonth.year, (int)objSalaryMonth.mnth);
+                        currentSalaryMonth = SylaTec.CommonFunctions.MonthYear(objSalaryMonth.year, (int)objSalaryMonth.mnth);
                     }
                     dic = new Dictionary<string, dynamic>();
                     foreach (var macro in objXLBuilder.bodyMacroList)
@@ -132,14 +132,14 @@ namespace DaldeNix.BLL.ReportWriter
                                 // the suffix must be stored in upper case.
                                 fieldName = objMacroMaserList.Where(x => x.MacroName.ToUpper() == macro.ToUpper()).Select(x => x.FieldName).FirstOrDefault().ToString().Replace("_AmtInWords".ToUpper(), "");
                                 // A zero amount gets "Zero " prefixed to the converted words.
-                                dic.Add(macro, Convert.ToDecimal(salaryRow[fieldName]) == 0 ? "Zero " + SylaTec.QuameTia.ConvertNumberToWord(objCurrency.CurrencyId, Convert.ToDouble(salaryRow[fieldName]), (objCurrency?.RupeeUnitName), (objCurrency?.PaisaUnitName)) : SylaTec.QuameTia.ConvertNumberToWord(objCurrency.CurrencyId, Convert.ToDouble(salaryRow[fieldName]), (objCurrency?.RupeeUnitName), (objCurrency?.PaisaUnitName)));
+                                dic.Add(macro, Convert.ToDecimal(salaryRow[fieldName]) == 0 ? "Zero " + SylaTec.CommonFunctions.ConvertNumberToWord(objCurrency.CurrencyId, Convert.ToDouble(salaryRow[fieldName]), (objCurrency?.RupeeUnitName), (objCurrency?.PaisaUnitName)) : SylaTec.CommonFunctions.ConvertNumberToWord(objCurrency.CurrencyId, Convert.ToDouble(salaryRow[fieldName]), (objCurrency?.RupeeUnitName), (objCurrency?.PaisaUnitName)));
                             }
                             else
                             {
                                 // A field type of 12 is rendered as a date using format code 133.
                                 if (objMacroMaserList.Where(x => x.MacroName.ToUpper() == macro.ToUpper()).Select(x => x.FieldTypeId).FirstOrDefault() == 12)
                                 {
-                                    dic.Add(macro, Convert.ToString(SylaTec.QuameTia.FormatDate(Convert.ToDateTime(salaryRow[fieldName]), 133)));
+                                    dic.Add(macro, Convert.ToString(SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(salaryRow[fieldName]), 133)));
                                 }
                                 else if (objMacroMaserList.Where(x => x.MacroName.ToUpper() == macro.ToUpper()).Select(x => x.FieldTypeId).FirstOrDefault() == 11)
                                 {
@@ -175,7 +175,7 @@ namespace DaldeNix.BLL.ReportWriter
                             {
                                 // A date of 01-Jan-1900 is treated as having no value and prints
                                 // as blank.
-                                dic.Add(macro, SylaTec.QuameTia.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<Decimal?>(AppKeyData.AppName + "EmpCode") == objXLBuilder.objReportFilters.empCode).Select(x => Convert.ToString(x[fieldName])).FirstOrDefault()), 133) == "01-Jan-1900" ? "" : SylaTec.QuameTia.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<Decimal?>(AppKeyData.AppName + "EmpCode") == objXLBuilder.objReportFilters.empCode).Select(x => Convert.ToString(x[fieldName])).FirstOrDefault()), 133));
+                                dic.Add(macro, SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<Decimal?>(AppKeyData.AppName + "EmpCode") == objXLBuilder.objReportFilters.empCode).Select(x => Convert.ToString(x[fieldName])).FirstOrDefault()), 133) == "01-Jan-1900" ? "" : SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<Decimal?>(AppKeyData.AppName + "EmpCode") == objXLBuilder.objReportFilters.empCode).Select(x => Convert.ToString(x[fieldName])).FirstOrDefault()), 133));
                             }
                             else if (fieldName.ToLower() == "sex" || fieldName.ToLower() == "marital_status" || fieldName.ToLower() == "empstatus")
                             {
@@ -207,7 +207,7 @@ namespace DaldeNix.BLL.ReportWriter
                             {
                                 if (objXLBuilder.objReportFilters.fromMnth_year > 0)
                                 {
-                                    var FinancialYear = SylaTec.QuameTia.GetFinancialYear(SylaTec.QuameTia.GetStartDateOfMonth(objXLBuilder.objReportFilters.fromMnth_year));
+                                    var FinancialYear = SylaTec.CommonFunctions.GetFinancialYear(SylaTec.CommonFunctions.GetStartDateOfMonth(objXLBuilder.objReportFilters.fromMnth_year));
                                     // Builds a column name from the last two digits of each year
                                     // in the financial year string. For "2023-2024", the result is
                                     // "TaxRegime_2324". Both substrings use the length of the
@@ -239,8 +239,8 @@ namespace DaldeNix.BLL.ReportWriter
                             var objDailyAttenDataPrev = objDailyAttenListPrev?.Where(x => x.AttenDate == Convert.ToInt32(macro.Split('_')[1]))?.ToList();
                             if (objDailyAttenData != null)
                             {
-                                dt = GetDate(Convert.ToInt32(macro.Split('_')[1]), currentSalaryMonth, SylaTec.QuameTia.GetStartDateOfMonth(currentSalaryMonth), SylaTec.QuameTia.GetLastDateOfMonth(currentSalaryMonth));
-                                dtPrev = GetDate(Convert.ToInt32(macro.Split('_')[1]), SylaTec.QuameTia.MonthYear(prevMonthYear, curMonthYear), SylaTec.QuameTia.GetStartDateOfMonth(SylaTec.QuameTia.MonthYear(prevMonthYear, curMonthYear)), SylaTec.QuameTia.GetLastDateOfMonth(SylaTec.QuameTia.MonthYear(prevMonthYear, curMonthYear)));
+                                dt = GetDate(Convert.ToInt32(macro.Split('_')[1]), currentSalaryMonth, SylaTec.CommonFunctions.GetStartDateOfMonth(currentSalaryMonth), SylaTec.CommonFunctions.GetLastDateOfMonth(currentSalaryMonth));
+                                dtPrev = GetDate(Convert.ToInt32(macro.Split('_')[1]), SylaTec.CommonFunctions.MonthYear(prevMonthYear, curMonthYear), SylaTec.CommonFunctions.GetStartDateOfMonth(SylaTec.CommonFunctions.MonthYear(prevMonthYear, curMonthYear)), SylaTec.CommonFunctions.GetLastDateOfMonth(SylaTec.CommonFunctions.MonthYear(prevMonthYear, curMonthYear)));
                                 // When neither date resolves, the macro is left out of this row.
                                 // Later sorting or consumers that expect the key must cope with
                                 // its absence.
@@ -337,12 +337,12 @@ namespace DaldeNix.BLL.ReportWriter
                         }
                         else if (macro.ToUpper() == "@@DATE")
                         {
-                            dic.Add(macro, SylaTec.QuameTia.FormatDate(DateTime.Now, 133));
+                            dic.Add(macro, SylaTec.CommonFunctions.FormatDate(DateTime.Now, 133));
                         }
                         else if (macro.ToUpper() == "@@SALARYMONTH")
                         {
                             // Structure reports have no salary month or notes, so both are blank.
-                            dic.Add(macro, objXLBuilder.includeStructure ? "" : SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(salaryRow["mnth_year"]), "MMM"));
+                            dic.Add(macro, objXLBuilder.includeStructure ? "" : SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(salaryRow["mnth_year"]), "MMM"));
                         }
                         else if (macro.ToUpper() == "@@NOTES")
                         {
@@ -404,7 +404,7 @@ namespace DaldeNix.BLL.ReportWriter
                     // below.
                     if (header.ToUpper().Contains("@@MonthYear".ToUpper()))
                     {
-                        headerData.Add(header.ToLower(), SylaTec.QuameTia.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM"));
+                        headerData.Add(header.ToLower(), SylaTec.CommonFunctions.GetMonthYearName(objXLBuilder.objReportFilters.fromMnth_year, "MMM"));
                     }
                     else if (header.ToUpper() == "@@WPS_MNTHYEARYYYYMM")
                     {

@@ -19,20 +19,20 @@ namespace DaldeNix.BLL.ReportWriter
 
         private void GetCommonData(ReportFilters objReportFilters, DraroTro.BO.StandardFilters objStandardFilters, List<string> macroList, List<string> headerMacroList, bool includeSalary, bool includeStructure, bool includeAttendence, bool includeFNF, ref string msg, ref List<MacroMaster> lstSalaryMacro, ref List<MacroMaster> lstEmployeeMacro, ref List<MacroMaster> headerMacro, ref DataTable salaryDt, ref DataTable empDt, ref List<DraroTro.BO.Salary.ConstantMaster> constList, ref DraroTro.BO.Company objCompany, ref List<DraroTro.BO.Attend.DailyAtten> lstDailyAtten, ref List<DraroTro.BO.Attend.DailyAtten> lstDailyAttenPrev, ref List<DraroTro.BO.Currency> lstCurrency, ref DraroTro.BO.Salary.SalaryMonth objSalaryMonth, ref DraroTro.BO.Salary.SalaryMonth objSalaryMonthPrev, ref List<MacroMaster> lstMacro,ref DraroTro.BO.Sponsor sponsor,ref List<DraroTro.BO.Bank> lstBank)
         {
-            SpinePayCommon.BLL.MacroMasterManager objMacroMasterManager = new SpinePayCommon.BLL.MacroMasterManager(objDalriTra);
-            DaldeNix.BLL.SalaryMonthManager objSalaryMonthManager = new DaldeNix.BLL.SalaryMonthManager(objDalriTra);
-            DraroTro.BLL.EmployeeManager objEmployeeManager = new DraroTro.BLL.EmployeeManager(objDalriTra);
-            DaldeNix.BLL.ReportWriter.ReportWriterManager objReportWriterManager = new DaldeNix.BLL.ReportWriter.ReportWriterManager(objDalriTra);
-            ConstantMasterManager objConstantMasterManager = new ConstantMasterManager(objDalriTra);
-            DraroTro.BLL.CompanyManager objCompanyManager = new DraroTro.BLL.CompanyManager(objDalriTra);
+            SpinePayCommon.BLL.MacroMasterManager objMacroMasterManager = new SpinePayCommon.BLL.MacroMasterManager(objSpineUserIdentity);
+            DaldeNix.BLL.SalaryMonthManager objSalaryMonthManager = new DaldeNix.BLL.SalaryMonthManager(objSpineUserIdentity);
+            DraroTro.BLL.EmployeeManager objEmployeeManager = new DraroTro.BLL.EmployeeManager(objSpineUserIdentity);
+            DaldeNix.BLL.ReportWriter.ReportWriterManager objReportWriterManager = new DaldeNix.BLL.ReportWriter.ReportWriterManager(objSpineUserIdentity);
+            ConstantMasterManager objConstantMasterManager = new ConstantMasterManager(objSpineUserIdentity);
+            DraroTro.BLL.CompanyManager objCompanyManager = new DraroTro.BLL.CompanyManager(objSpineUserIdentity);
             List<Dictionary<string, object>> lstFilterFields = new List<Dictionary<string, object>>();
             Dictionary<string, object> filterValues = new Dictionary<string, object>();
-            DraroTro.BLL.CurrencyManager objCurrencyManager = new DraroTro.BLL.CurrencyManager(objDalriTra);
-            DaldeNix.BLL.Attend.DailyAttenManager objDailyAttenManager = new DaldeNix.BLL.Attend.DailyAttenManager(objDalriTra);
+            DraroTro.BLL.CurrencyManager objCurrencyManager = new DraroTro.BLL.CurrencyManager(objSpineUserIdentity);
+            DaldeNix.BLL.Attend.DailyAttenManager objDailyAttenManager = new DaldeNix.BLL.Attend.DailyAttenManager(objSpineUserIdentity);
 
             DraroTro.BO.Currency oCurrency = new DraroTro.BO.Currency();
-            DraroTro.BLL.SponsorManager objSponsorManager = new DraroTro.BLL.SponsorManager(objDalriTra);
-            DraroTro.BLL.BankManager objBankManager = new DraroTro.BLL.BankManager(objDalriTra);
+            DraroTro.BLL.SponsorManager objSponsorManager = new DraroTro.BLL.SponsorManager(objSpineUserIdentity);
+            DraroTro.BLL.BankManager objBankManager = new DraroTro.BLL.BankManager(objSpineUserIdentity);
             List<string> lstTrfTbl = new List<string>()
             {
              "UnitTrf","DeptTrf","CategoryTrf","DesigTrf","DivisionTrf","GroupTrf","EmpTransfer","promot"
@@ -370,7 +370,7 @@ namespace DaldeNix.BLL.ReportWriter
             cyear = objSalaryMonth.mnth == 1 ? objSalaryMonth.year - 1 : (int)objSalaryMonth.year;
 
 
-            objSalaryMonthPrev = objSalaryMonthManager.GetItem(SylaTec.QuameTia.MonthYear(cyear, cmonth));
+            objSalaryMonthPrev = objSalaryMonthManager.GetItem(SylaTec.CommonFunctions.MonthYear(cyear, cmonth));
 
             if (objSalaryMonthPrev == null)
             {
@@ -418,8 +418,8 @@ namespace DaldeNix.BLL.ReportWriter
                     objStandardFilters.EmployeeID = empCodes;
                 }
 
-                lstDailyAtten = objDailyAttenManager.GetList(objStandardFilters, SylaTec.QuameTia.GetStartDateOfMonth(objReportFilters.fromMnth_year), SylaTec.QuameTia.GetLastDateOfMonth(objReportFilters.toMnth_year));
-                lstDailyAttenPrev = objDailyAttenManager.GetList(objStandardFilters, SylaTec.QuameTia.GetStartDateOfMonth(SylaTec.QuameTia.MonthYear(cyear, cmonth)), SylaTec.QuameTia.GetLastDateOfMonth(SylaTec.QuameTia.MonthYear(cyear, cmonth)));
+                lstDailyAtten = objDailyAttenManager.GetList(objStandardFilters, SylaTec.CommonFunctions.GetStartDateOfMonth(objReportFilters.fromMnth_year), SylaTec.CommonFunctions.GetLastDateOfMonth(objReportFilters.toMnth_year));
+                lstDailyAttenPrev = objDailyAttenManager.GetList(objStandardFilters, SylaTec.CommonFunctions.GetStartDateOfMonth(SylaTec.CommonFunctions.MonthYear(cyear, cmonth)), SylaTec.CommonFunctions.GetLastDateOfMonth(SylaTec.CommonFunctions.MonthYear(cyear, cmonth)));
             }
             lstBank = objBankManager.GetList();
         }

@@ -173,13 +173,13 @@ namespace DaldeNix.BLL.ReportWriter
                                         else if (cell.ChildNodes[0].InnerText.ToUpper() == "@@DATE")
                                         {
                                             // This is the run date, not the salary date.
-                                            sb.Append(QuameTia.FormatDate(System.DateTime.Now, 133));
+                                            sb.Append(CommonFunctions.FormatDate(System.DateTime.Now, 133));
                                             sb.Append("\t");
                                         }
                                         else if (cell.ChildNodes[0].InnerText.ToUpper() == "@@SALARYMONTH")
                                         {
                                             // mnth_year must be convertible to an int.
-                                            sb.Append(QuameTia.GetMonthYearName(Convert.ToInt32(empData["mnth_year"]+""), "MMM"));
+                                            sb.Append(CommonFunctions.GetMonthYearName(Convert.ToInt32(empData["mnth_year"]+""), "MMM"));
                                             sb.Append("\t");
                                         }
                                         else if (cell.ChildNodes[0].InnerText.ToUpper() == "@@NOTES")
@@ -206,7 +206,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 fieldName = listAmtInWords.Where(x => x.MacroName.ToUpper() == cell.ChildNodes[0].InnerText.ToUpper()).Select(x => x.FieldName).FirstOrDefault().ToString().Replace("_AmtInWords".ToUpper(), "");
                                                 // A zero amount gets "Zero " written in front of the
                                                 // converted words.
-                                                sb.Append(Convert.ToDecimal(empData[fieldName]) == 0 ? "Zero " + QuameTia.ConvertNumberToWord(objCur.CurrencyId, Convert.ToDouble(empData[fieldName]), objCur?.RupeeUnitName, objCur?.PaisaUnitName) : QuameTia.ConvertNumberToWord(objCur.CurrencyId, Convert.ToDouble(empData[fieldName]), objCur?.RupeeUnitName, objCur?.PaisaUnitName));
+                                                sb.Append(Convert.ToDecimal(empData[fieldName]) == 0 ? "Zero " + CommonFunctions.ConvertNumberToWord(objCur.CurrencyId, Convert.ToDouble(empData[fieldName]), objCur?.RupeeUnitName, objCur?.PaisaUnitName) : CommonFunctions.ConvertNumberToWord(objCur.CurrencyId, Convert.ToDouble(empData[fieldName]), objCur?.RupeeUnitName, objCur?.PaisaUnitName));
                                                 sb.Append("\t");
                                             }
                                             else
@@ -216,7 +216,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 // number.
                                                 if (listAmtInWords.Where(x => x.MacroName.ToUpper() == cell.ChildNodes[0].InnerText.ToUpper()).Select(x => x.FieldTypeId).FirstOrDefault() == 12)
                                                 {
-                                                    sb.Append(Convert.ToString(QuameTia.FormatDate(Convert.ToDateTime(empData[fieldName]), 133)));
+                                                    sb.Append(Convert.ToString(CommonFunctions.FormatDate(Convert.ToDateTime(empData[fieldName]), 133)));
                                                     sb.Append("\t");
                                                 }
                                                 else if (listAmtInWords.Where(x => x.MacroName.ToUpper() == cell.ChildNodes[0].InnerText.ToUpper()).Select(x => x.FieldTypeId).FirstOrDefault() == 11)
@@ -249,7 +249,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 // Dates for these columns come from the empDt row
                                                 // whose column_name equals the field. They are read
                                                 // from declaration_value, not from the data row.
-                                                sb.Append(QuameTia.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(y => y["column_name"].ToString() == fieldName).Select(x => Convert.ToString(x["declaration_value"])).FirstOrDefault()), 133));
+                                                sb.Append(CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(y => y["column_name"].ToString() == fieldName).Select(x => Convert.ToString(x["declaration_value"])).FirstOrDefault()), 133));
                                                 sb.Append("\t");
                                                 // This compares the template cell's text, not the
                                                 // value written to sb.
@@ -285,8 +285,8 @@ namespace DaldeNix.BLL.ReportWriter
                                                 // cell from the report month and the month before
                                                 // it. The values set per data row are overwritten
                                                 // here.
-                                                dt = GetDate(forCompanId, objReportFilters.fromMnth_year, QuameTia.GetStartDateOfMonth(objReportFilters.fromMnth_year), QuameTia.GetLastDateOfMonth(objReportFilters.fromMnth_year));
-                                                dtPrev = GetDate(forCompanId, QuameTia.MonthYear(p_returnyear, p_returnMonth), QuameTia.GetStartDateOfMonth(QuameTia.MonthYear(p_returnyear, p_returnMonth)), QuameTia.GetLastDateOfMonth(QuameTia.MonthYear(p_returnyear, p_returnMonth)));
+                                                dt = GetDate(forCompanId, objReportFilters.fromMnth_year, CommonFunctions.GetStartDateOfMonth(objReportFilters.fromMnth_year), CommonFunctions.GetLastDateOfMonth(objReportFilters.fromMnth_year));
+                                                dtPrev = GetDate(forCompanId, CommonFunctions.MonthYear(p_returnyear, p_returnMonth), CommonFunctions.GetStartDateOfMonth(CommonFunctions.MonthYear(p_returnyear, p_returnMonth)), CommonFunctions.GetLastDateOfMonth(CommonFunctions.MonthYear(p_returnyear, p_returnMonth)));
 
                                                 // When neither month yields a date, the cell appends
                                                 // nothing and so adds no column.

@@ -20,7 +20,7 @@ using DraroTro.BO.EmployeeInfo;
 using DaldeNix.DAL;
 
 using SylaTec;
-using static SylaTec.BelvaVik;
+using static SylaTec.ExceptionHandler;
 
 namespace DaldeNix.BLL.Tax
 {
@@ -50,8 +50,8 @@ namespace DaldeNix.BLL.Tax
         {
             try
             {
-                int intFromMonth = QuameTia.GetMnthFromMnthYear(FrmMnth);
-                int intFromYear = QuameTia.GetYearFromMnthYear(FrmMnth);
+                int intFromMonth = CommonFunctions.GetMnthFromMnthYear(FrmMnth);
+                int intFromYear = CommonFunctions.GetYearFromMnthYear(FrmMnth);
 
                 CompanyManager objCompanyManager = new CompanyManager(objSpineUserIdentity);
 
@@ -262,9 +262,9 @@ namespace DaldeNix.BLL.Tax
 
                                 // The date is shown only when its month-year is at or before the
                                 // report's start month. A later date leaves the cell blank.
-                                if (QuameTia.MonthYear(lastdate)<= FrmMnth)
+                                if (CommonFunctions.MonthYear(lastdate)<= FrmMnth)
                                 {
-                                    drNew["LastDate"] = QuameTia.FormatDate(lastdate, QuameTia.dd_MM_yyyy_Dash);
+                                    drNew["LastDate"] = CommonFunctions.FormatDate(lastdate, CommonFunctions.dd_MM_yyyy_Dash);
                                 }
                                 else {
                                     drNew["LastDate"] = "";
@@ -301,7 +301,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type t = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch ESIC data", exc, t, BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Can not fetch ESIC data", exc, t, ExceptionType.Error);
                 return null;
             }
         }
@@ -517,7 +517,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type t = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("can not fetch ESIC Declaration Detail.", exc, t, BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("can not fetch ESIC Declaration Detail.", exc, t, ExceptionType.Error);
                 return null;
             }
         }
@@ -591,7 +591,7 @@ namespace DaldeNix.BLL.Tax
                     sbFam.Append("</td>");
                     sbFam.Append("<td class='text-center'>");
                     // A null birth date converts to DateTime.MinValue rather than throwing.
-                    sbFam.Append(QuameTia.FormatDate(Convert.ToDateTime(ninfo.NomineeBirthDate),0));
+                    sbFam.Append(CommonFunctions.FormatDate(Convert.ToDateTime(ninfo.NomineeBirthDate),0));
                     sbFam.Append("</td>");
                     sbFam.Append("<td class='text-center'>");
                     sbFam.Append(WebUtility.HtmlEncode(ninfo.NomineeRel));
@@ -657,7 +657,7 @@ namespace DaldeNix.BLL.Tax
             sbTbl.Append(do_birth.Day);
             sbTbl.Append("</td>");
             sbTbl.Append("<td>");
-            sbTbl.Append(QuameTia.GetMonthID(do_birth.Month));
+            sbTbl.Append(CommonFunctions.GetMonthID(do_birth.Month));
             sbTbl.Append("</td>");
             sbTbl.Append("<td>");
             sbTbl.Append(do_birth.Year);

@@ -97,7 +97,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Employee LTA master", ex, MyType, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Employee LTA master", ex, MyType, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -213,7 +213,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Validation failed for Employee LTA master.", ex, MyType, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Validation failed for Employee LTA master.", ex, MyType, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -279,19 +279,19 @@ namespace DaldeNix.BLL.Tax
                             // of it before comparing to the block year. If nothing matches, the
                             // amount is the type's default.
                             objEmpLta.Amount1 = reimData.Where(x => x.objEmployee.emp_code == objEmpLta.objEmployee.emp_code)
-                                        .Where(y => SylaTec.QuameTia.GetYearFromMnthYear(y.year1) == objEmpLta.ExmpYear1)
+                                        .Where(y => SylaTec.CommonFunctions.GetYearFromMnthYear(y.year1) == objEmpLta.ExmpYear1)
                                         .Select(s => s.SupportingAmt).FirstOrDefault();
 
                             objEmpLta.Amount2 = reimData.Where(x => x.objEmployee.emp_code == objEmpLta.objEmployee.emp_code)
-                                        .Where(y => SylaTec.QuameTia.GetYearFromMnthYear(y.year1) == objEmpLta.ExmpYear2)
+                                        .Where(y => SylaTec.CommonFunctions.GetYearFromMnthYear(y.year1) == objEmpLta.ExmpYear2)
                                         .Select(s => s.SupportingAmt).FirstOrDefault();
 
                             objEmpLta.Amount3 = reimData.Where(x => x.objEmployee.emp_code == objEmpLta.objEmployee.emp_code)
-                                        .Where(y => SylaTec.QuameTia.GetYearFromMnthYear(y.year1) == objEmpLta.ExmpYear3)
+                                        .Where(y => SylaTec.CommonFunctions.GetYearFromMnthYear(y.year1) == objEmpLta.ExmpYear3)
                                         .Select(s => s.SupportingAmt).FirstOrDefault();
 
                             objEmpLta.Amount4 = reimData.Where(x => x.objEmployee.emp_code == objEmpLta.objEmployee.emp_code)
-                                        .Where(y => SylaTec.QuameTia.GetYearFromMnthYear(y.year1) == objEmpLta.ExmpYear4)
+                                        .Where(y => SylaTec.CommonFunctions.GetYearFromMnthYear(y.year1) == objEmpLta.ExmpYear4)
                                         .Select(s => s.SupportingAmt).FirstOrDefault();
 
                             // A row is added to newData only when reimData is non-null. When
@@ -311,7 +311,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Employee LTA list", ex, MyType, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Employee LTA list", ex, MyType, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -333,7 +333,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch dictionary for Employee LTA master", ex, MyType, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch dictionary for Employee LTA master", ex, MyType, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 return null;
             }
         }
@@ -408,7 +408,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch EMPLTA record.", ex, MyType, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch EMPLTA record.", ex, MyType, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 objRecord = null;
                 return null;
             }
@@ -427,7 +427,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot to validate EmpLTA Data.", ex, MyType, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot to validate EmpLTA Data.", ex, MyType, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 return false;
             }
         }
@@ -461,7 +461,7 @@ namespace DaldeNix.BLL.Tax
                     else splitor = ',';
                     string Header;
                     Header = filereader.ReadLine();
-                    string[] HeaderArr = SylaTec.QuameTia.SplitData(Header, splitor);
+                    string[] HeaderArr = SylaTec.CommonFunctions.SplitData(Header, splitor);
 
                     // Only a header with exactly five columns is checked further.
                     if (!string.IsNullOrEmpty(Header) && HeaderArr.Count() == 5)
@@ -512,7 +512,7 @@ namespace DaldeNix.BLL.Tax
                                     List<DraroTro.BO.Tax.EmpLTA> exemData = GetList(objEmpLTAOld);
                                     string itemReaderData = filereader.ReadLine();
 
-                                    string[] itemarr = SylaTec.QuameTia.SplitData(itemReaderData, splitor);
+                                    string[] itemarr = SylaTec.CommonFunctions.SplitData(itemReaderData, splitor);
                                     // A line is processed only when it has five columns. A shorter
                                     // or longer line with any non-empty cell aborts the import. A
                                     // fully blank line is skipped.
@@ -805,7 +805,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Failed to Import LTA Control.", ex, MyType, SylaTec.BelvaVik.BelvaVikType.BLL);
+                SylaTec.ExceptionHandler.ExceptionLog("Failed to Import LTA Control.", ex, MyType, SylaTec.ExceptionHandler.ExceptionType.BLL);
                 ErrMsg = "Failed to Import LTA Control.";
                 return null;
             }

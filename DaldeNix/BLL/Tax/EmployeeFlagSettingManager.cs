@@ -45,7 +45,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type moduleName = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Employee Flag Setting list.", ex, moduleName, BelvaVik.BelvaVikType.UI);
+                ExceptionHandler.ExceptionLog("Cannot fetch Employee Flag Setting list.", ex, moduleName, ExceptionHandler.ExceptionType.UI);
                 lstEmployeeFlagSetting = null;
                 return null;
             }
@@ -223,7 +223,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type moduleName = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Employee Flag Setting.", ex, moduleName, BelvaVik.BelvaVikType.UI);
+                ExceptionHandler.ExceptionLog("Cannot save Employee Flag Setting.", ex, moduleName, ExceptionHandler.ExceptionType.UI);
                 return (SylaTec.Properties.Resources.SaveError);
             }
         }
@@ -281,7 +281,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type moduleName = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for employee flag setting.", ex, moduleName, BelvaVik.BelvaVikType.UI);
+                ExceptionHandler.ExceptionLog("Validation failed for employee flag setting.", ex, moduleName, ExceptionHandler.ExceptionType.UI);
                 // If validation throws, it counts as a failure, and Save reports this text instead
                 // of the generic save error.
                 ErrorMsg = (" failed to validate!");
@@ -435,7 +435,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type moduleName = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Employee Flag Setting Report Data .", ex, moduleName, BelvaVik.BelvaVikType.UI);
+                ExceptionHandler.ExceptionLog("Cannot fetch Employee Flag Setting Report Data .", ex, moduleName, ExceptionHandler.ExceptionType.UI);
                 return (null);
             }
         }

@@ -174,12 +174,12 @@ namespace DaldeNix.BLL.Tax
                 if (pdt.Rows[0]["do_join"] != DBNull.Value)
                 {
                     DateTime pdo_join = Convert.ToDateTime(pdt.Rows[0]["do_join"]);
-                    do_joinMnthYr = QuameTia.MonthYear(pdo_join);
+                    do_joinMnthYr = CommonFunctions.MonthYear(pdo_join);
                 }
                 if (pdt.Rows[0]["do_resign"] != DBNull.Value)
                 {
                     DateTime pdo_resign = Convert.ToDateTime(pdt.Rows[0]["do_resign"]);
-                    do_resignMnthYr = QuameTia.MonthYear(pdo_resign);
+                    do_resignMnthYr = CommonFunctions.MonthYear(pdo_resign);
                 }
             }
             else

@@ -62,7 +62,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not get Employee list of Form12BB master.", ex, thisType, BelvaVik.BelvaVikType.BusinessError);
+                ExceptionHandler.ExceptionLog("Can not get Employee list of Form12BB master.", ex, thisType, ExceptionHandler.ExceptionType.BusinessError);
                 return null;
             }
         }
@@ -136,7 +136,7 @@ namespace DaldeNix.BLL.Tax
                 // year that contains dt.
                 if (ForYear == 0)
                 {
-                    ForYear = Convert.ToInt32(SylaTec.QuameTia.GetFinancialYear(dt).Substring(0,4));
+                    ForYear = Convert.ToInt32(SylaTec.CommonFunctions.GetFinancialYear(dt).Substring(0,4));
                 }
 
                 var sit = objF16Manager.GetItem(emp_code, ForYear);
@@ -168,7 +168,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not get Employee list of Expense master.", ex, thisType, BelvaVik.BelvaVikType.BusinessError);
+                ExceptionHandler.ExceptionLog("Can not get Employee list of Expense master.", ex, thisType, ExceptionHandler.ExceptionType.BusinessError);
                 return null;
             }
         }
@@ -205,8 +205,8 @@ namespace DaldeNix.BLL.Tax
                 {
                     // The same note goes to the report so the non-empty log also makes the result
                     // false.
-                    WarnMsg = "No records found for past FY " + SylaTec.QuameTia.GetFinancialYear(FromDate.AddYears(-1)) + "";
-                    sbLog.Append("No records found for past FY " + SylaTec.QuameTia.GetFinancialYear(FromDate.AddYears(-1)) + "");
+                    WarnMsg = "No records found for past FY " + SylaTec.CommonFunctions.GetFinancialYear(FromDate.AddYears(-1)) + "";
+                    sbLog.Append("No records found for past FY " + SylaTec.CommonFunctions.GetFinancialYear(FromDate.AddYears(-1)) + "");
                 }
                 else
                 {
@@ -238,7 +238,7 @@ namespace DaldeNix.BLL.Tax
                         // year.
                         List<DataRow> lstEmpForm16 = dt.AsEnumerable().Where(x => !form16Emp_Code.Contains(Convert.ToInt32(x.Field<int>("emp_code")))).ToList();
                         if (sbLog.Length > 0) { sbLog.Append(Environment.NewLine); }
-                        sbLog.Append(" Form16 already generated for selected FY " + SylaTec.QuameTia.GetFinancialYear(FromDate) + ", for below employees. ");
+                        sbLog.Append(" Form16 already generated for selected FY " + SylaTec.CommonFunctions.GetFinancialYear(FromDate) + ", for below employees. ");
                         foreach (int code in form16Emp_Code)
                         {
                             if (sbLog.Length > 0) { sbLog.Append(Environment.NewLine); }
@@ -249,7 +249,7 @@ namespace DaldeNix.BLL.Tax
                         }
                         if (lstEmpForm16 == null || lstEmpForm16.Count == 0)
                         {
-                            WarnMsg = "No records found for past FY " + SylaTec.QuameTia.GetFinancialYear(FromDate.AddYears(-1)) + "";
+                            WarnMsg = "No records found for past FY " + SylaTec.CommonFunctions.GetFinancialYear(FromDate.AddYears(-1)) + "";
                             hasRecords = false;
                         }
                         else
@@ -282,8 +282,8 @@ namespace DaldeNix.BLL.Tax
                                 // One audit entry is written per copied employee, taken from the
                                 // filtered dt and not from the caller's full list.
                                 var objPaySlipFilter = lstPaySlipFilter.Where(x => x.EmpCode == Convert.ToInt32(dr["emp_code"])).FirstOrDefault();
-                                remark = " Records copied successfully from past FY " + SylaTec.QuameTia.GetFinancialYear(FromDate.AddYears(-1))
-                                        + " to selected FY " + SylaTec.QuameTia.GetFinancialYear(FromDate) + ", for Employee ("
+                                remark = " Records copied successfully from past FY " + SylaTec.CommonFunctions.GetFinancialYear(FromDate.AddYears(-1))
+                                        + " to selected FY " + SylaTec.CommonFunctions.GetFinancialYear(FromDate) + ", for Employee ("
                                         + objPaySlipFilter.EmpTCode + ") " + objPaySlipFilter.EmpName + ". ";
 
                                 // UploadExcelSheet mode is used so AddLog puts the remark after
@@ -313,7 +313,7 @@ namespace DaldeNix.BLL.Tax
                             {
                                 // The year passed is the part of the selected financial year
                                 // string before the first '-'.
-                                DataTable dtEmp = GetTaxInvestmentDesc(Convert.ToInt32(SylaTec.QuameTia.GetFinancialYear(FromDate).Split('-')[0]), strTypeCode);
+                                DataTable dtEmp = GetTaxInvestmentDesc(Convert.ToInt32(SylaTec.CommonFunctions.GetFinancialYear(FromDate).Split('-')[0]), strTypeCode);
                                 if (dtEmp != null && dtEmp.Rows.Count > 0)
                                 {
                                     // Only the first description row is used, for its InvDetails
@@ -347,7 +347,7 @@ namespace DaldeNix.BLL.Tax
                             {
                                 // The overall heading goes in front only after all types are
                                 // checked, so it appears once above every type.
-                                sbLogHistory.Insert(0, " Investment entries have not found for past FY " + SylaTec.QuameTia.GetFinancialYear(FromDate.AddYears(-1)) + " , for below employees." + Environment.NewLine);
+                                sbLogHistory.Insert(0, " Investment entries have not found for past FY " + SylaTec.CommonFunctions.GetFinancialYear(FromDate.AddYears(-1)) + " , for below employees." + Environment.NewLine);
                                 if (sbLog.Length > 0) { sbLog.Append(Environment.NewLine); }
                                 sbLog.Append(sbLogHistory);
                             }
@@ -379,7 +379,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not save records of Expense master.", ex, thisType, BelvaVik.BelvaVikType.BusinessError);
+                ExceptionHandler.ExceptionLog("Can not save records of Expense master.", ex, thisType, ExceptionHandler.ExceptionType.BusinessError);
                 return false;
             }
         }
@@ -393,7 +393,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch tax slab for expenses.", ex, thisType, BelvaVik.BelvaVikType.BusinessError);
+                ExceptionHandler.ExceptionLog("Can not fetch tax slab for expenses.", ex, thisType, ExceptionHandler.ExceptionType.BusinessError);
                 return false;
             }
         }

@@ -113,7 +113,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Investment Report .", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot fetch Investment Report .", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return null;
             }
         }
@@ -127,7 +127,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Investment List.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Investment List.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return null;
             }
         }
@@ -141,7 +141,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Expenses Details.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot fetch Expenses Details.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return null;
             }
         }
@@ -187,7 +187,7 @@ namespace DaldeNix.BLL.Tax
                     }
                     else
                     {
-                        string[] finYear = QuameTia.GetFinancialYear(obj.dt).Split('-');
+                        string[] finYear = CommonFunctions.GetFinancialYear(obj.dt).Split('-');
 
                         var objTaxInvestments = objExpensesDB.GetTaxInvestmentList(-1, false, Convert.ToInt32(Conversion.Val(finYear[0])));
                         // With no TaxCode, the investment is found by matching type and
@@ -196,7 +196,7 @@ namespace DaldeNix.BLL.Tax
                         objTaxInvestment = objTaxInvestments == null ? null : objTaxInvestments.Where(x => x.Type == obj.type && x.Type_Of_Payment == obj.type_of_payment).FirstOrDefault();
                     }
 
-                    remark = "For Year - " + QuameTia.GetFinancialYear(obj.dt) + ", Employee Name - " + objEmployee.emp_name + " (" + objEmployee.emp_t_code + "), Investment Type - " + (objTaxInvestment == null ? string.Empty : objTaxInvestment.InvDetails);
+                    remark = "For Year - " + CommonFunctions.GetFinancialYear(obj.dt) + ", Employee Name - " + objEmployee.emp_name + " (" + objEmployee.emp_t_code + "), Investment Type - " + (objTaxInvestment == null ? string.Empty : objTaxInvestment.InvDetails);
 
                     AddLog(IsImport ? UserLog.UserLogMode.Import : (iSave == 0) ? UserLog.UserLogMode.Add : UserLog.UserLogMode.Update, remark, false);
 
@@ -219,7 +219,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Expenses.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot save Expenses.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -232,13 +232,13 @@ namespace DaldeNix.BLL.Tax
         {
             try
             {
-                string fin_Year = QuameTia.GetFinancialYear(obj.dt);
+                string fin_Year = CommonFunctions.GetFinancialYear(obj.dt);
                 return Save(obj, Convert.ToInt32(fin_Year.Substring(0, 4)), Convert.ToInt32(fin_Year.Substring(5)));
             }
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Expenses import.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot save Expenses import.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -341,7 +341,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot copy Declared amount to Made amount for Expense entries.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot copy Declared amount to Made amount for Expense entries.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return "Declared Amount not copied to Made Amount.";
             }
         }
@@ -372,7 +372,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update Submit Flag for Expense entries.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot update Submit Flag for Expense entries.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return "Submit Flag not updated.";
             }
         }
@@ -396,7 +396,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update Document for Expense entries.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot update Document for Expense entries.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return "Document not updated.";
             }
         }
@@ -438,7 +438,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not delete Expense record.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Can not delete Expense record.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -479,7 +479,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not delete Expense record.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Can not delete Expense record.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -493,7 +493,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Investment List.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Investment List.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return null;
             }
         }
@@ -507,7 +507,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Investment List.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Investment List.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return null;
             }
         }
@@ -521,7 +521,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 System.Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Investment Description.", Ex, objType, BelvaVik.BelvaVikType.General);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Investment Description.", Ex, objType, ExceptionHandler.ExceptionType.General);
                 return null;
             }
         }
@@ -627,7 +627,7 @@ namespace DaldeNix.BLL.Tax
             dtDummy = new DateTime();
             // ReturnPeriod gives the start of forFinYear and writes its end into dtDummy by ref.
             // obj.dt must lie between the two.
-            fromDate = QuameTia.ReturnPeriod(QuameTia.YearPatternType.Financial, forFinYear, ref dtDummy);
+            fromDate = CommonFunctions.ReturnPeriod(CommonFunctions.YearPatternType.Financial, forFinYear, ref dtDummy);
             if (!SylaTec.Validate.InputDate(obj.dt, ref ErrorMsg, true, true, fromDate, dtDummy))
             {
                 retVal = false;

@@ -40,7 +40,7 @@ namespace DaldeNix.BLL.Tax
                 else { IntMadeOrDec = "amt"; }
                 List<MacroMaster> lstPageMacro = objMacro.GetMacroMaster("Form12BB", false);
                 List<Expenses> lstSalFixed = objExpensesDB.GetList(emp_code, FromDate, ToDate, IntMadeOrDec);
-                int monthYear = SylaTec.QuameTia.MonthYear(FromDate);
+                int monthYear = SylaTec.CommonFunctions.MonthYear(FromDate);
                 List<TaxInvestment> lstTaxInvestment = objExpensesDB.GetTaxInvestmentList(-1 , false, monthYear);
                 List<MacroMaster> pageMacroSelected = null;
                 List<MacroMaster> pageMacros = null;
@@ -157,7 +157,7 @@ namespace DaldeNix.BLL.Tax
                         lstFinal.Add(new MacroTemplate
                         {
                             MacroName = macroName,
-                            MacroValue = SylaTec.QuameTia.FormatDate(Convert.ToDateTime(DateTime.Now), SylaTec.QuameTia.dateFormatNo)
+                            MacroValue = SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(DateTime.Now), SylaTec.CommonFunctions.dateFormatNo)
                         });
                     }
                     if (!pagefixedMacros.Any(x => x.MacroName == "@@Place"))
@@ -1052,7 +1052,7 @@ namespace DaldeNix.BLL.Tax
                 // The failure is logged as a data error and null is returned instead of a partial
                 // macro list.
                 Type thisType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch record of form12bb master", ex, thisType, SylaTec.BelvaVik.BelvaVikType.DataErrorException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch record of form12bb master", ex, thisType, SylaTec.ExceptionHandler.ExceptionType.DataErrorException);
                 return null;
             }
         }

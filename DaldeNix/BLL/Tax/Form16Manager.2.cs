@@ -100,8 +100,8 @@ namespace DaldeNix.BLL.Tax
                 // Age is judged at the month of the period start against do_birth. A missing
                 // employee row (dr null) or a DBNull birth date throws here and sends the method
                 // to the catch.
-                objForm16.IsSeniorCitizen = objTaxProjectionManager.IsSeniorCitizen(QuameTia.MonthYear(objForm16.FromDate), Convert.ToDateTime(dr["do_birth"]));
-                objForm16.IsSuperSeniorCitizen = objTaxProjectionManager.IsSuperSeniorCitizen(QuameTia.MonthYear(objForm16.FromDate), Convert.ToDateTime(dr["do_birth"]));
+                objForm16.IsSeniorCitizen = objTaxProjectionManager.IsSeniorCitizen(CommonFunctions.MonthYear(objForm16.FromDate), Convert.ToDateTime(dr["do_birth"]));
+                objForm16.IsSuperSeniorCitizen = objTaxProjectionManager.IsSuperSeniorCitizen(CommonFunctions.MonthYear(objForm16.FromDate), Convert.ToDateTime(dr["do_birth"]));
 
                 int includePrevSalForm24Q = 0, PrevJob;
 
@@ -309,7 +309,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to get Form 16 details to Preview.", ex, t);
+                ExceptionHandler.ExceptionLog("Failed to get Form 16 details to Preview.", ex, t);
                 return null;
             }
         }

@@ -185,7 +185,7 @@ namespace DaldeNix.BLL.Tax
                 // Any failure, including one from Save12BA, is logged as a database error and
                 // reported as -1.
                 System.Type SourceClass = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Form12BA.", ex, SourceClass, SylaTec.BelvaVik.BelvaVikType.DataBaseException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Form12BA.", ex, SourceClass, SylaTec.ExceptionHandler.ExceptionType.DataBaseException);
                 return -1;
             }
             return retVal;
@@ -205,7 +205,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 System.Type SourceClass = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot delete Form12BA record.", ex, SourceClass, SylaTec.BelvaVik.BelvaVikType.DataBaseException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot delete Form12BA record.", ex, SourceClass, SylaTec.ExceptionHandler.ExceptionType.DataBaseException);
                 return -1;
             }
         }

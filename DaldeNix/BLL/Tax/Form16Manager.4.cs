@@ -54,7 +54,7 @@ namespace DaldeNix.BLL.Tax
                     {
                         // An employee is listed only if a tax projection exists for the period's
                         // start and end months. Form16 records without one are skipped.
-                        TaxProjection objTaxProjection = objTaxProjectionDB.GetItem(objForm16.objEmployee.emp_code, QuameTia.MonthYear(FromDate), QuameTia.MonthYear(ToDate), string.Empty);
+                        TaxProjection objTaxProjection = objTaxProjectionDB.GetItem(objForm16.objEmployee.emp_code, CommonFunctions.MonthYear(FromDate), CommonFunctions.MonthYear(ToDate), string.Empty);
                         if (objTaxProjection != null)
                         {
                             PaySlipFilter objPaySlipFilter = new PaySlipFilter();
@@ -71,7 +71,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type objExType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Form16 Employee list.", ex, objExType, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form16 Employee list.", ex, objExType, ExceptionHandler.ExceptionType.BLL);
                 // Null here means failure, which is different from an empty list meaning no
                 // eligible employees.
                 return null;
@@ -275,7 +275,7 @@ namespace DaldeNix.BLL.Tax
                                         lstMacroDocDefine.Add(new SpinePayCommon.BO.MacroTemplate()
                                         {
                                             MacroName = objDocDefine.MacroName,
-                                            MacroValue = QuameTia.FormatDate(PrintDate, "dd-MMM-yyyy")
+                                            MacroValue = CommonFunctions.FormatDate(PrintDate, "dd-MMM-yyyy")
                                         });
                                     }
                                     if (Convert.ToString(objDocDefine.MacroName ?? "").Trim() == "@@Authority_Name")
@@ -424,7 +424,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type objExType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("can not fetch Form 12BA Detail.", ex, objExType, BelvaVik.BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("can not fetch Form 12BA Detail.", ex, objExType, ExceptionHandler.ExceptionType.BLL);
                 // Callers get null on any failure. The exception is logged, not rethrown.
                 return null;
             }

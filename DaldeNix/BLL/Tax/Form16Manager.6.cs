@@ -107,7 +107,7 @@ namespace DaldeNix.BLL.Tax
                 
                 dtbl = objEmployeeDB.GetList(filterAndFields, 0);
 
-                TaxProjection form16 = ObjTaxProjectionManager.GetItem(Convert.ToInt32(objStandardFilters.EmployeeID), QuameTia.MonthYear(dtFromPeriod), QuameTia.MonthYear(dtToPeriod),string.Empty);
+                TaxProjection form16 = ObjTaxProjectionManager.GetItem(Convert.ToInt32(objStandardFilters.EmployeeID), CommonFunctions.MonthYear(dtFromPeriod), CommonFunctions.MonthYear(dtToPeriod),string.Empty);
                 Form16 objForm16 = objForm16DB.GetItem(Convert.ToInt32(objStandardFilters.EmployeeID), FromPeriod);
 				List<Form12BA> lstForm12BA = objForm12BADB.GetList(Convert.ToInt32(objStandardFilters.EmployeeID));
                 if (dtbl != null && dtbl.Rows.Count > 0)
@@ -147,7 +147,7 @@ namespace DaldeNix.BLL.Tax
 								perk = objForm12BA;
                                 if (Convert.ToString(rset.MacroName ?? "").Trim() == "@@fn_year")
                                 {                                   
-                                    lstMacroTemplate.Add(new MacroTemplate { MacroName = rset.MacroName, MacroValue = string.Format("{0}", QuameTia.GetYearFromMnthYear(ToPeriod)) });
+                                    lstMacroTemplate.Add(new MacroTemplate { MacroName = rset.MacroName, MacroValue = string.Format("{0}", CommonFunctions.GetYearFromMnthYear(ToPeriod)) });
                                 }
 
 
@@ -163,20 +163,20 @@ namespace DaldeNix.BLL.Tax
                                     // <br>31/03/2024".
                                     if (Convert.ToDateTime(rw["do_join"]) <= dtFromPeriod)
                                     {
-                                        yearofempJoin = Convert.ToString(QuameTia.FormatDate(dtFromPeriod, "dd/MM/yyyy"));
+                                        yearofempJoin = Convert.ToString(CommonFunctions.FormatDate(dtFromPeriod, "dd/MM/yyyy"));
                                     }
                                     else
                                     {
-                                        yearofempJoin = Convert.ToString(QuameTia.FormatDate(Convert.ToDateTime(rw["do_join"]), "dd/MM/yyyy"));
+                                        yearofempJoin = Convert.ToString(CommonFunctions.FormatDate(Convert.ToDateTime(rw["do_join"]), "dd/MM/yyyy"));
                                     }
 
                                     if (rw["do_left"] == DBNull.Value || Convert.ToDateTime(rw["do_left"]) >= dtToPeriod)
                                     {
-                                        yearofempLeft = Convert.ToString(QuameTia.FormatDate(dtToPeriod, "dd/MM/yyyy"));
+                                        yearofempLeft = Convert.ToString(CommonFunctions.FormatDate(dtToPeriod, "dd/MM/yyyy"));
                                     }
                                     else
                                     {
-                                        yearofempLeft = Convert.ToString(QuameTia.FormatDate(Convert.ToDateTime(rw["do_left"]), "dd/MM/yyyy"));
+                                        yearofempLeft = Convert.ToString(CommonFunctions.FormatDate(Convert.ToDateTime(rw["do_left"]), "dd/MM/yyyy"));
                                     }
                                     if (!string.IsNullOrWhiteSpace(yearofempJoin) && !string.IsNullOrWhiteSpace(yearofempLeft))
                                     {
@@ -477,7 +477,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("can not fetch Form 12B Detail.", ex, t, BelvaVik.BelvaVikType.ERROR);
+                ExceptionHandler.ExceptionLog("can not fetch Form 12B Detail.", ex, t, ExceptionHandler.ExceptionType.ERROR);
                 return null;
             }
         }

@@ -65,8 +65,8 @@ namespace DaldeNix.BLL.Tax
 
                 // The start year becomes month 4 of that year and the end year becomes month 3 of
                 // the end year. This makes a year running April to March.
-                FromPeriod = QuameTia.MonthYear(FromPeriod, 4);
-                ToPeriod = QuameTia.MonthYear(ToPeriod, 3);
+                FromPeriod = CommonFunctions.MonthYear(FromPeriod, 4);
+                ToPeriod = CommonFunctions.MonthYear(ToPeriod, 3);
                 int fyear = objForm.ForYear;
                 // Only entries of type "P" with payment type "A", a positive InvAmt and no
                 // employer lease feed the perquisite. If none match, the ref outputs are left as
@@ -98,7 +98,7 @@ namespace DaldeNix.BLL.Tax
                     // The earlier year's limits are loaded only for 2023, and only when some entry
                     // is dated before the start of month 202309. Entries before that month are
                     // valued on those limits.
-                    if (fyear == 2023 && expenseListTemp.Any(x => x.dt < QuameTia.GetStartDateOfMonth(202309)))
+                    if (fyear == 2023 && expenseListTemp.Any(x => x.dt < CommonFunctions.GetStartDateOfMonth(202309)))
                     {
                         objOldTaxLimits = objExpensesDB.GetTaxLimit(fyear - 1);
                     }
@@ -113,9 +113,9 @@ namespace DaldeNix.BLL.Tax
                     foreach (Expenses objNew in expenseListTemp)
                     {
 
-                        bool isOldRegime = fyear == 2023 && objOldTaxLimits != null && objNew.dt < QuameTia.GetStartDateOfMonth(202309);
+                        bool isOldRegime = fyear == 2023 && objOldTaxLimits != null && objNew.dt < CommonFunctions.GetStartDateOfMonth(202309);
 
-                        objTaxLimits = objExpensesDB.GetTaxLimit(QuameTia.GetYearFromMnthYear(FromPeriod));
+                        objTaxLimits = objExpensesDB.GetTaxLimit(CommonFunctions.GetYearFromMnthYear(FromPeriod));
 
                         byte taxRegime = 0;
 
@@ -351,7 +351,7 @@ namespace DaldeNix.BLL.Tax
                                     objFormulae.Add(new MacroTemplate()
                                     {
                                         MacroName = objCol.MacroName,
-                                        MacroValue = Convert.ToString(QuameTia.FormatDate(Convert.ToDateTime(PrintDate), QuameTia.dateFormatNo)??"").Trim(),
+                                        MacroValue = Convert.ToString(CommonFunctions.FormatDate(Convert.ToDateTime(PrintDate), CommonFunctions.dateFormatNo)??"").Trim(),
                                     });
                                 }
                             }
@@ -369,7 +369,7 @@ namespace DaldeNix.BLL.Tax
                 // Failures are logged and null is returned rather than rethrown, so callers must
                 // check for null.
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("can not fetch Form 12BAA Detail.", objExp, objType, BelvaVik.BelvaVikType.ExErrorlog);
+                ExceptionHandler.ExceptionLog("can not fetch Form 12BAA Detail.", objExp, objType, ExceptionHandler.ExceptionType.ExErrorlog);
                 return null;
             }
         }

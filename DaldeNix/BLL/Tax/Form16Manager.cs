@@ -29,7 +29,7 @@ namespace DaldeNix.BLL.Tax
          , DateTime PrintDate, int SignId, ref int successCount
          , ref int failedCount, ref int notProcessCount, ref int alreadyExistCount, ref StringBuilder sbWarning)
         {
-            // Both values are packed month-year keys built by QuameTia.MonthYear, and
+            // Both values are packed month-year keys built by CommonFunctions.MonthYear, and
             // every period lookup below takes them.
             int FromMonYear, ToMonYear;            
             EmployeeManager objEmployeeManager;
@@ -50,12 +50,12 @@ namespace DaldeNix.BLL.Tax
             // rest are not attempted.
             try
             {                
-                FromMonYear = QuameTia.MonthYear(FromYear, FromMonth);
+                FromMonYear = CommonFunctions.MonthYear(FromYear, FromMonth);
                 // The period ends one month before FromMonth of the next year, giving twelve
                 // months. For FromMonth 4 and FromYear 2024, it runs from month 4 of 2024 to month
                 // 3 of 2025. FromMonth 1 yields month 0 of the next year, so whether that resolves
                 // to December depends on MonthYear.
-                ToMonYear = QuameTia.MonthYear(FromYear + 1, FromMonth - 1);
+                ToMonYear = CommonFunctions.MonthYear(FromYear + 1, FromMonth - 1);
                 
                 objEmployeeManager = new EmployeeManager(objSpineUserIdentity);
                 objExpensesDB = new ExpensesDB(mCompanyCode, objSpineUserIdentity);                
@@ -133,8 +133,8 @@ namespace DaldeNix.BLL.Tax
                 TaxSlabDB objTaxSlabDB = new TaxSlabDB(mCompanyCode);
                 // The slab lists are loaded once for the starting year. Which list is used is
                 // chosen per employee from the regime (regime 1 takes the Surcharge-type list).
-                List<TaxSlab> TaxSlabList = objTaxSlabDB.GetList(QuameTia.GetYearFromMnthYear(FromMonYear), (byte)TaxSlab.SlabType.Tax);
-                List<TaxSlab> SurChargeSlabList = objTaxSlabDB.GetList(QuameTia.GetYearFromMnthYear(FromMonYear), (byte)TaxSlab.SlabType.Surcharge);
+                List<TaxSlab> TaxSlabList = objTaxSlabDB.GetList(CommonFunctions.GetYearFromMnthYear(FromMonYear), (byte)TaxSlab.SlabType.Tax);
+                List<TaxSlab> SurChargeSlabList = objTaxSlabDB.GetList(CommonFunctions.GetYearFromMnthYear(FromMonYear), (byte)TaxSlab.SlabType.Surcharge);
 
                 List<ColumnSetup> lstColumnSetup = objColumnSetupDB.GetList(false);
                 TaxProjection objTaxProjection = null;
@@ -167,10 +167,10 @@ namespace DaldeNix.BLL.Tax
 
                         // ToMonYear is reset for every employee because a previous employee's
                         // leaving date may have shortened it further down.
-                        ToMonYear = QuameTia.MonthYear(FromYear + 1, FromMonth - 1);
+                        ToMonYear = CommonFunctions.MonthYear(FromYear + 1, FromMonth - 1);
                         // A certificate that already exists for the employee and year is never
                         // regenerated or overwritten.
-                        if (objForm16DB.CheckIfExists(iEmpCode, QuameTia.GetYearFromMnthYear(FromMonYear)) == false)
+                        if (objForm16DB.CheckIfExists(iEmpCode, CommonFunctions.GetYearFromMnthYear(FromMonYear)) == false)
                         {
                             DateTime? DateOfLeaving = null;
                             if (dr["do_left"] != DBNull.Value)
@@ -217,7 +217,7 @@ namespace DaldeNix.BLL.Tax
                             int iTotalProcessedMnth = objSalaryMonthDB.GetTotalProcessedMnth(iEmpCode, FromMonYear, ToMonYear);
                             if (iTotalProcessedMnth > 0)
                             {
-                                TaxLimits objTaxLimits = objExpensesDB.GetTaxLimit(QuameTia.GetYearFromMnthYear(FromMonYear));
+                                TaxLimits objTaxLimits = objExpensesDB.GetTaxLimit(CommonFunctions.GetYearFromMnthYear(FromMonYear));
                                 // The base limits for the year are first adjusted to the
                                 // employee's regime. m80C and m87A below come from this adjusted
                                 // object.
@@ -232,18 +232,18 @@ namespace DaldeNix.BLL.Tax
                                     // The financial year is written as two two-digit years, for
                                     // example "2425" for 2024–25. It is compared numerically with
                                     // 1718 in the 80G restriction below.
-                                    string FinYear = QuameTia.GetStartDateOfMonth(FromMonYear).ToString("yy") + QuameTia.GetStartDateOfMonth(ToMonYear).ToString("yy");
+                                    string FinYear = CommonFunctions.GetStartDateOfMonth(FromMonYear).ToString("yy") + CommonFunctions.GetStartDateOfMonth(ToMonYear).ToString("yy");
 
                                     if (DateOfLeaving != null)
                                     {
                                         // For someone who left partway through the year, the
                                         // expense window ends at the leaving month.
-                                        ToMonYear = Math.Min(ToMonYear, QuameTia.MonthYear(Convert.ToDateTime(DateOfLeaving)));
+                                        ToMonYear = Math.Min(ToMonYear, CommonFunctions.MonthYear(Convert.ToDateTime(DateOfLeaving)));
                                     }
 
                                     DateTime from, to;
-                                    from = new DateTime(QuameTia.GetYearFromMnthYear(FromMonYear), QuameTia.GetMnthFromMnthYear(FromMonYear), 1);
-                                    to = QuameTia.GetLastDateOfMonth(ToMonYear);
+                                    from = new DateTime(CommonFunctions.GetYearFromMnthYear(FromMonYear), CommonFunctions.GetMnthFromMnthYear(FromMonYear), 1);
+                                    to = CommonFunctions.GetLastDateOfMonth(ToMonYear);
 
                                     List<Expenses> lstExpenses = objExpensesDB.GetList(iEmpCode, from, to, "M");
                                     List<Expenses> lstPaidInLieu = lstExpenses?.Where(a => a.type == "M" && a.type_of_payment == "I")?.GroupBy(a => a.nar)?.Select(b => new Expenses { amt = b.Sum(a => a.amt), nar = b.Key })?.ToList();
@@ -268,11 +268,11 @@ namespace DaldeNix.BLL.Tax
                                     objForm16.emp_code = iEmpCode;
                                     objForm16.objEmployee.emp_code = iEmpCode;
                                     objForm16.objEmployee.emp_t_code = EmpTANNo;
-                                    objForm16.ForYear = QuameTia.GetYearFromMnthYear(FromMonYear);
+                                    objForm16.ForYear = CommonFunctions.GetYearFromMnthYear(FromMonYear);
                                     // A null AllowList makes the Sum null, and its empty string
                                     // makes Val return 0, so gross earning becomes 0 instead of
                                     // throwing.
-                                    objForm16.GrossEarning = QuameTia.RoundOff(Conversion.Val(objTaxProjection.AllowList?.Sum(a => a.TotalAmount).ToString()), 0);
+                                    objForm16.GrossEarning = CommonFunctions.RoundOff(Conversion.Val(objTaxProjection.AllowList?.Sum(a => a.TotalAmount).ToString()), 0);
                                     // The Form16-specific previous-job figures replace the
                                     // projection's own value. Every previous-job check below reads
                                     // this replaced value.
@@ -283,12 +283,12 @@ namespace DaldeNix.BLL.Tax
                                     // previous job.
                                     if (iIncPrevSalForm24Q == 1 && iPrevJob == 0 && objTaxProjection.objPreviousJobSalary != null)
                                     {
-                                        objForm16.PrevSal = QuameTia.RoundOff(objTaxProjection.objPreviousJobSalary.TotalBasic + objTaxProjection.objPreviousJobSalary.Totalallow
+                                        objForm16.PrevSal = CommonFunctions.RoundOff(objTaxProjection.objPreviousJobSalary.TotalBasic + objTaxProjection.objPreviousJobSalary.Totalallow
                                             + objTaxProjection.objPreviousJobSalary.TotalHra + objTaxProjection.objPreviousJobSalary.TotalDA, 0);
-                                        objForm16.PrevTds = QuameTia.RoundOff(objTaxProjection.objPreviousJobSalary.Tds, 0);
+                                        objForm16.PrevTds = CommonFunctions.RoundOff(objTaxProjection.objPreviousJobSalary.Tds, 0);
                                     }
-                                    objForm16.Perks = QuameTia.RoundOff(objTaxProjection.TotalPerks, 0);
-                                    objForm16.ProfitInLieu = QuameTia.RoundOff(objTaxProjection.PaidInLieu, 0);
+                                    objForm16.Perks = CommonFunctions.RoundOff(objTaxProjection.TotalPerks, 0);
+                                    objForm16.ProfitInLieu = CommonFunctions.RoundOff(objTaxProjection.PaidInLieu, 0);
                                     // gross_sal excludes the previous-job salary, which is added
                                     // only at bal3.
                                     objForm16.gross_sal = objForm16.GrossEarning + objForm16.Perks + objForm16.ProfitInLieu;
@@ -297,18 +297,18 @@ namespace DaldeNix.BLL.Tax
                                     // down it is also appended to ExemptionList, so the order
                                     // matters: sec10 is computed before that append, which keeps
                                     // it from being counted twice.
-                                    objForm16.sec10 = QuameTia.RoundOff(objTaxProjection.ExemptionList.Sum(a => a.TotalAmount) + objTaxProjection.Exemption, 0);
+                                    objForm16.sec10 = CommonFunctions.RoundOff(objTaxProjection.ExemptionList.Sum(a => a.TotalAmount) + objTaxProjection.Exemption, 0);
                                     objForm16.bal1 = objForm16.gross_sal - objForm16.sec10;
-                                    objForm16.std_ded = QuameTia.RoundOff(objTaxProjection.StandardDeduction, 0);
+                                    objForm16.std_ded = CommonFunctions.RoundOff(objTaxProjection.StandardDeduction, 0);
                                     objForm16.Ea = 0;
-                                    objForm16.Pt = QuameTia.RoundOff(objTaxProjection.PTTotal, 0);
+                                    objForm16.Pt = CommonFunctions.RoundOff(objTaxProjection.PTTotal, 0);
                                     // bal2 is the total deductions under section 16: standard
                                     // deduction, entertainment allowance (always 0 here) and
                                     // professional tax.
                                     objForm16.bal2 = objForm16.std_ded + objForm16.Ea + objForm16.Pt;
                                     objForm16.bal3 = objForm16.bal1 + objForm16.PrevSal - objForm16.bal2;
-                                    objForm16.IncomeReported = QuameTia.RoundOff(objTaxProjection.OtherInvestment + objTaxProjectionManager.CalculatePerk(lstExpenses, "U", "I", "", false), 0);                                    
-                                    objForm16.Loss = QuameTia.RoundOff(objTaxProjection.LossFromHouseProperty, 0);
+                                    objForm16.IncomeReported = CommonFunctions.RoundOff(objTaxProjection.OtherInvestment + objTaxProjectionManager.CalculatePerk(lstExpenses, "U", "I", "", false), 0);                                    
+                                    objForm16.Loss = CommonFunctions.RoundOff(objTaxProjection.LossFromHouseProperty, 0);
                                     objForm16.OthIncomeTotal = objForm16.IncomeReported + objForm16.Loss;
                                     // Loss is subtracted while OthIncomeTotal adds it, so the
                                     // projection is expected to hold the house-property loss as a
@@ -320,7 +320,7 @@ namespace DaldeNix.BLL.Tax
                                     
                                     objForm16.DedVI_Aname1 = "Ded.U/S 80C";
                                     // A negative 80C investment is treated as zero.
-                                    objForm16.DedVI_AGramt1 = QuameTia.RoundOff((objTaxProjection.sec80C_Invest > 0 ? objTaxProjection.sec80C_Invest : 0), 0);
+                                    objForm16.DedVI_AGramt1 = CommonFunctions.RoundOff((objTaxProjection.sec80C_Invest > 0 ? objTaxProjection.sec80C_Invest : 0), 0);
                                     objForm16.DedVI_AQuamt1 = 0;
                                     if (objForm16.bal4 <= 0)
                                     {
@@ -335,7 +335,7 @@ namespace DaldeNix.BLL.Tax
                                     }
 
                                     objForm16.DedVI_Aname2 = "Ded.U/S 80CCC";
-                                    objForm16.DedVI_AGramt2 = QuameTia.RoundOff(objTaxProjection.sec80CCC_Invest, 0);
+                                    objForm16.DedVI_AGramt2 = CommonFunctions.RoundOff(objTaxProjection.sec80CCC_Invest, 0);
                                     objForm16.DedVI_AQuamt2 = 0;
                                     // 80CCC shares the m80C ceiling with 80C and only gets what is
                                     // left. With a limit of 150000, 80C at 120000 and 80CCC at
@@ -344,7 +344,7 @@ namespace DaldeNix.BLL.Tax
                                     objForm16.DedVI_Addamt2 = ((objForm16.DedVI_Addamt1 + objForm16.DedVI_AGramt2) < objTaxLimits.m80C ? objForm16.DedVI_AGramt2 : Math.Min(objForm16.DedVI_AGramt2, objTaxLimits.m80C - (objForm16.DedVI_Addamt1)));
 
                                     objForm16.DedVI_Aname3 = "Ded.U/S 80CCD1";
-                                    objForm16.DedVI_AGramt3 = QuameTia.RoundOff(objTaxProjection.NPSPFTotal, 0);
+                                    objForm16.DedVI_AGramt3 = CommonFunctions.RoundOff(objTaxProjection.NPSPFTotal, 0);
                                     objForm16.DedVI_AQuamt3 = 0;
                                     // 80CCD1 is the third claim on the same ceiling, after the
                                     // allowed 80C and 80CCC amounts. Continuing the example above,
@@ -352,26 +352,26 @@ namespace DaldeNix.BLL.Tax
                                     objForm16.DedVI_Addamt3 = ((objForm16.DedVI_Addamt1 + objForm16.DedVI_Addamt2 + objForm16.DedVI_AGramt3) < objTaxLimits.m80C ? objForm16.DedVI_AGramt3 : Math.Min(objForm16.DedVI_AGramt3, objTaxLimits.m80C - (objForm16.DedVI_Addamt1 + objForm16.DedVI_Addamt2)));
 
                                     objForm16.DedVI_Aname4 = "Ded.U/S 80CCD1B";
-                                    objForm16.DedVI_AGramt4 = QuameTia.RoundOff(objTaxProjection.sec80CCD1B_Invest, 0);
-                                    objForm16.DedVI_AQuamt4 = QuameTia.RoundOff(objTaxProjection.sec80CCD1B, 0);
+                                    objForm16.DedVI_AGramt4 = CommonFunctions.RoundOff(objTaxProjection.sec80CCD1B_Invest, 0);
+                                    objForm16.DedVI_AQuamt4 = CommonFunctions.RoundOff(objTaxProjection.sec80CCD1B, 0);
                                     // From here on, the allowed amount is the projection's
                                     // qualifying figure, with no extra limit applied in this
                                     // method.
                                     objForm16.DedVI_Addamt4 = objForm16.DedVI_AQuamt4;
 
                                     objForm16.DedVI_Aname5 = "Ded.U/S 80CCD2";
-                                    objForm16.DedVI_AGramt5 = QuameTia.RoundOff(objTaxProjection.sec80CCD2_Invest, 0);
-                                    objForm16.DedVI_AQuamt5 = QuameTia.RoundOff(objTaxProjection.sec80CCD2, 0);
+                                    objForm16.DedVI_AGramt5 = CommonFunctions.RoundOff(objTaxProjection.sec80CCD2_Invest, 0);
+                                    objForm16.DedVI_AQuamt5 = CommonFunctions.RoundOff(objTaxProjection.sec80CCD2, 0);
                                     objForm16.DedVI_Addamt5 = objForm16.DedVI_AQuamt5;
 
                                     objForm16.DedVI_Aname6 = "Ded.U/S 80D";
-                                    objForm16.DedVI_AGramt6 = QuameTia.RoundOff(objTaxProjection.sec80D_Invest, 0);
-                                    objForm16.DedVI_AQuamt6 = QuameTia.RoundOff(objTaxProjection.sec80D, 0);
+                                    objForm16.DedVI_AGramt6 = CommonFunctions.RoundOff(objTaxProjection.sec80D_Invest, 0);
+                                    objForm16.DedVI_AQuamt6 = CommonFunctions.RoundOff(objTaxProjection.sec80D, 0);
                                     objForm16.DedVI_Addamt6 = objForm16.DedVI_AQuamt6;
 
                                     objForm16.DedVI_Aname7 = "Ded.U/S 80E";
-                                    objForm16.DedVI_AGramt7 = QuameTia.RoundOff(objTaxProjection.sec80E_Invest, 0);
-                                    objForm16.DedVI_AQuamt7 = QuameTia.RoundOff(objTaxProjection.sec80E, 0);
+                                    objForm16.DedVI_AGramt7 = CommonFunctions.RoundOff(objTaxProjection.sec80E_Invest, 0);
+                                    objForm16.DedVI_AQuamt7 = CommonFunctions.RoundOff(objTaxProjection.sec80E, 0);
                                     objForm16.DedVI_Addamt7 = objForm16.DedVI_AQuamt7;
 
                                     // Row 8 holds either 80GGC or 80G, never both. 80GGC takes
@@ -379,15 +379,15 @@ namespace DaldeNix.BLL.Tax
                                     if (objTaxProjection.sec80GGC_Invest > 0)
                                     {
                                         objForm16.Dedvi_Aname8 = "Ded.U/S 80GGC";
-                                        objForm16.Dedvi_Agramt8 = QuameTia.RoundOff(objTaxProjection.sec80GGC_Invest, 0);
-                                        objForm16.Dedvi_Aquamt8 = QuameTia.RoundOff(objTaxProjection.sec80GGC, 0);
+                                        objForm16.Dedvi_Agramt8 = CommonFunctions.RoundOff(objTaxProjection.sec80GGC_Invest, 0);
+                                        objForm16.Dedvi_Aquamt8 = CommonFunctions.RoundOff(objTaxProjection.sec80GGC, 0);
                                         objForm16.Dedvi_AddAmt8 = objForm16.Dedvi_Aquamt8;
                                     }
                                     else
                                     {
                                         objForm16.Dedvi_Aname8 = "Ded.U/S 80G";
-                                        objForm16.Dedvi_Agramt8 = QuameTia.RoundOff(objTaxProjection.sec80G_Invest, 0);
-                                        objForm16.Dedvi_Aquamt8 = QuameTia.RoundOff(objTaxProjection.sec80G, 0);
+                                        objForm16.Dedvi_Agramt8 = CommonFunctions.RoundOff(objTaxProjection.sec80G_Invest, 0);
+                                        objForm16.Dedvi_Aquamt8 = CommonFunctions.RoundOff(objTaxProjection.sec80G, 0);
                                         objForm16.Dedvi_AddAmt8 = objForm16.Dedvi_Aquamt8;
                                     }
                                     
@@ -397,56 +397,56 @@ namespace DaldeNix.BLL.Tax
                                     if (objTaxProjection.objTaxInfo.IsSeniorCitizen || objTaxProjection.objTaxInfo.IsSuperSeniorCitizen)
                                     {
                                         objForm16.dedvi_aname9 = "Ded.U/S 80TTB";
-                                        objForm16.dedvi_agramt9 = QuameTia.RoundOff(objTaxProjection.sec80TTB_Invest, 0);
-                                        objForm16.dedvi_aquamt9 = QuameTia.RoundOff(objTaxProjection.sec80TTB, 0);
+                                        objForm16.dedvi_agramt9 = CommonFunctions.RoundOff(objTaxProjection.sec80TTB_Invest, 0);
+                                        objForm16.dedvi_aquamt9 = CommonFunctions.RoundOff(objTaxProjection.sec80TTB, 0);
                                         objForm16.dedvi_addamt9 = objForm16.dedvi_aquamt9;
                                     }
                                     else
                                     {
                                         objForm16.dedvi_aname9 = "Ded.U/S 80TTA";
-                                        objForm16.dedvi_agramt9 = QuameTia.RoundOff(objTaxProjection.sec80TTA_Invest, 0);
-                                        objForm16.dedvi_aquamt9 = QuameTia.RoundOff(objTaxProjection.sec80TTA, 0);
+                                        objForm16.dedvi_agramt9 = CommonFunctions.RoundOff(objTaxProjection.sec80TTA_Invest, 0);
+                                        objForm16.dedvi_aquamt9 = CommonFunctions.RoundOff(objTaxProjection.sec80TTA, 0);
                                         objForm16.dedvi_addamt9 = objForm16.dedvi_aquamt9;
                                     }
 
                                     objForm16.dedvi_aname10 = "Ded.U/S 80CCG";
-                                    objForm16.dedvi_agramt10 = QuameTia.RoundOff(objTaxProjection.sec80CCG_Invest, 0);
-                                    objForm16.dedvi_aquamt10 = QuameTia.RoundOff(objTaxProjection.sec80CCG, 0);                                    
+                                    objForm16.dedvi_agramt10 = CommonFunctions.RoundOff(objTaxProjection.sec80CCG_Invest, 0);
+                                    objForm16.dedvi_aquamt10 = CommonFunctions.RoundOff(objTaxProjection.sec80CCG, 0);                                    
                                     objForm16.dedvi_addamt10 = objForm16.dedvi_aquamt10;
 
                                     objForm16.dedvi_aname11 = "Ded.U/S 80EE";
-                                    objForm16.dedvi_agramt11 = QuameTia.RoundOff(objTaxProjection.sec80EE_Invest, 0);
-                                    objForm16.dedvi_aquamt11 = QuameTia.RoundOff(objTaxProjection.sec80EE, 0);                                    
+                                    objForm16.dedvi_agramt11 = CommonFunctions.RoundOff(objTaxProjection.sec80EE_Invest, 0);
+                                    objForm16.dedvi_aquamt11 = CommonFunctions.RoundOff(objTaxProjection.sec80EE, 0);                                    
                                     objForm16.dedvi_addamt11 = objForm16.dedvi_aquamt11;
 
                                     objForm16.dedvi_aname12 = "Ded.U/S 80U";
-                                    objForm16.dedvi_agramt12 = QuameTia.RoundOff(objTaxProjection.sec80U_Invest, 0);
-                                    objForm16.dedvi_aquamt12 = QuameTia.RoundOff(objTaxProjection.sec80U, 0);                                    
+                                    objForm16.dedvi_agramt12 = CommonFunctions.RoundOff(objTaxProjection.sec80U_Invest, 0);
+                                    objForm16.dedvi_aquamt12 = CommonFunctions.RoundOff(objTaxProjection.sec80U, 0);                                    
                                     objForm16.dedvi_addamt12 = objForm16.dedvi_aquamt12;
 
                                     objForm16.dedvi_aname13 = "Ded.U/S 80DDB";
-                                    objForm16.dedvi_agramt13 = QuameTia.RoundOff(objTaxProjection.sec80DDB_Invest, 0);
-                                    objForm16.dedvi_aquamt13 = QuameTia.RoundOff(objTaxProjection.sec80DDB, 0);                                    
+                                    objForm16.dedvi_agramt13 = CommonFunctions.RoundOff(objTaxProjection.sec80DDB_Invest, 0);
+                                    objForm16.dedvi_aquamt13 = CommonFunctions.RoundOff(objTaxProjection.sec80DDB, 0);                                    
                                     objForm16.dedvi_addamt13 = objForm16.dedvi_aquamt13;
 
                                     objForm16.dedvi_aname14 = "Ded.U/S 80GG";
-                                    objForm16.dedvi_agramt14 = QuameTia.RoundOff(objTaxProjection.sec80GG_Invest, 0);
-                                    objForm16.dedvi_aquamt14 = QuameTia.RoundOff(objTaxProjection.sec80GG, 0);                                    
+                                    objForm16.dedvi_agramt14 = CommonFunctions.RoundOff(objTaxProjection.sec80GG_Invest, 0);
+                                    objForm16.dedvi_aquamt14 = CommonFunctions.RoundOff(objTaxProjection.sec80GG, 0);                                    
                                     objForm16.dedvi_addamt14 = objForm16.dedvi_aquamt14;
 
                                     objForm16.dedvi_aname15 = "Ded.U/S 80DD";
-                                    objForm16.dedvi_agramt15 = QuameTia.RoundOff(objTaxProjection.sec80DD_Invest, 0);
-                                    objForm16.dedvi_aquamt15 = QuameTia.RoundOff(objTaxProjection.sec80DD, 0);                                    
+                                    objForm16.dedvi_agramt15 = CommonFunctions.RoundOff(objTaxProjection.sec80DD_Invest, 0);
+                                    objForm16.dedvi_aquamt15 = CommonFunctions.RoundOff(objTaxProjection.sec80DD, 0);                                    
                                     objForm16.dedvi_addamt15 = objForm16.dedvi_aquamt15;
 
                                     objForm16.dedvi_aname16 = "Ded U/S 80EEA";
-                                    objForm16.dedvi_agramt16 = QuameTia.RoundOff(objTaxProjection.sec80EEA_Invest, 0);
-                                    objForm16.dedvi_aquamt16 = QuameTia.RoundOff(objTaxProjection.sec80EEA, 0);                                    
+                                    objForm16.dedvi_agramt16 = CommonFunctions.RoundOff(objTaxProjection.sec80EEA_Invest, 0);
+                                    objForm16.dedvi_aquamt16 = CommonFunctions.RoundOff(objTaxProjection.sec80EEA, 0);                                    
                                     objForm16.dedvi_addamt16 = objForm16.dedvi_aquamt16;
 
                                     objForm16.dedvi_aname17 = "Ded U/S 80EEB";
-                                    objForm16.dedvi_agramt17 = QuameTia.RoundOff(objTaxProjection.sec80EEB_Invest, 0);
-                                    objForm16.dedvi_aquamt17 = QuameTia.RoundOff(objTaxProjection.sec80EEB, 0);                                    
+                                    objForm16.dedvi_agramt17 = CommonFunctions.RoundOff(objTaxProjection.sec80EEB_Invest, 0);
+                                    objForm16.dedvi_aquamt17 = CommonFunctions.RoundOff(objTaxProjection.sec80EEB, 0);                                    
                                     objForm16.dedvi_addamt17 = objForm16.dedvi_aquamt17;
 
                                     // This is the first matching allowance row for the employee,
@@ -460,7 +460,7 @@ namespace DaldeNix.BLL.Tax
                                     if (objTaxProjection.HousingLoan > 0)
                                     {
                                         objForm16.viiianame1 = "Housing Loan Repayment";
-                                        objForm16.viiigramt1 = QuameTia.RoundOff(objTaxProjection.HousingLoan, 0);
+                                        objForm16.viiigramt1 = CommonFunctions.RoundOff(objTaxProjection.HousingLoan, 0);
                                         objForm16.viiiquamt1 = objForm16.viiigramt1;
                                         HeadCnt += 1;
                                     }
@@ -470,13 +470,13 @@ namespace DaldeNix.BLL.Tax
                                         if (HeadCnt == 0)
                                         {
                                             objForm16.viiianame1 = "Provident Fund";
-                                            objForm16.viiigramt1 = QuameTia.RoundOff(objTaxProjection.PFTotal, 0);
+                                            objForm16.viiigramt1 = CommonFunctions.RoundOff(objTaxProjection.PFTotal, 0);
                                             objForm16.viiiquamt1 = objForm16.viiigramt1;
                                         }
                                         else
                                         {
                                             objForm16.viiianame2 = "Provident Fund";
-                                            objForm16.viiigramt2 = QuameTia.RoundOff(objTaxProjection.PFTotal, 0);
+                                            objForm16.viiigramt2 = CommonFunctions.RoundOff(objTaxProjection.PFTotal, 0);
                                             objForm16.viiiquamt2 = objForm16.viiigramt2;
                                         }
                                         HeadCnt += 1;
@@ -497,43 +497,43 @@ namespace DaldeNix.BLL.Tax
                                                     // Narrations are cut to 15 characters to fit the
                                                     // certificate field.
                                                     objForm16.viiianame1 = (objExpenses.nar.Length > 15 ? objExpenses.nar.Substring(0, 15) : objExpenses.nar);
-                                                    objForm16.viiigramt1 = QuameTia.RoundOff(objExpenses.amt, 0);
+                                                    objForm16.viiigramt1 = CommonFunctions.RoundOff(objExpenses.amt, 0);
                                                     objForm16.viiiquamt1 = objForm16.viiigramt1;
                                                     break;
 
                                                 case 2:
                                                     objForm16.viiianame2 = (objExpenses.nar.Length > 15 ? objExpenses.nar.Substring(0, 15) : objExpenses.nar);
-                                                    objForm16.viiigramt2 = QuameTia.RoundOff(objExpenses.amt, 0);
+                                                    objForm16.viiigramt2 = CommonFunctions.RoundOff(objExpenses.amt, 0);
                                                     objForm16.viiiquamt2 = objForm16.viiigramt2;
                                                     break;
 
                                                 case 3:
                                                     objForm16.viiianame3 = (objExpenses.nar.Length > 15 ? objExpenses.nar.Substring(0, 15) : objExpenses.nar);
-                                                    objForm16.viiigramt3 = QuameTia.RoundOff(objExpenses.amt, 0);
+                                                    objForm16.viiigramt3 = CommonFunctions.RoundOff(objExpenses.amt, 0);
                                                     objForm16.viiiquamt3 = objForm16.viiigramt3;
                                                     break;
 
                                                 case 4:
                                                     objForm16.viiianame4 = (objExpenses.nar.Length > 15 ? objExpenses.nar.Substring(0, 15) : objExpenses.nar);
-                                                    objForm16.viiigramt4 = QuameTia.RoundOff(objExpenses.amt, 0);
+                                                    objForm16.viiigramt4 = CommonFunctions.RoundOff(objExpenses.amt, 0);
                                                     objForm16.viiiquamt4 = objForm16.viiigramt4;
                                                     break;
 
                                                 case 5:
                                                     objForm16.viiianame5 = (objExpenses.nar.Length > 15 ? objExpenses.nar.Substring(0, 15) : objExpenses.nar);
-                                                    objForm16.viiigramt5 = QuameTia.RoundOff(objExpenses.amt, 0);
+                                                    objForm16.viiigramt5 = CommonFunctions.RoundOff(objExpenses.amt, 0);
                                                     objForm16.viiiquamt5 = objForm16.viiigramt5;
                                                     break;
 
                                                 case 6:
                                                     objForm16.sec88aname1 = (objExpenses.nar.Length > 15 ? objExpenses.nar.Substring(0, 15) : objExpenses.nar);
-                                                    objForm16.sec88gramt1 = QuameTia.RoundOff(objExpenses.amt, 0);
+                                                    objForm16.sec88gramt1 = CommonFunctions.RoundOff(objExpenses.amt, 0);
                                                     objForm16.sec88quamt1 = objForm16.sec88gramt1;
                                                     break;
 
                                                 case 7:
                                                     objForm16.sec88aname2 = (objExpenses.nar.Length > 15 ? objExpenses.nar.Substring(0, 15) : objExpenses.nar);
-                                                    objForm16.sec88gramt2 = QuameTia.RoundOff(objExpenses.amt, 0);
+                                                    objForm16.sec88gramt2 = CommonFunctions.RoundOff(objExpenses.amt, 0);
                                                     objForm16.sec88quamt2 = objForm16.sec88gramt2;
                                                     break;
                                             }
@@ -547,7 +547,7 @@ namespace DaldeNix.BLL.Tax
                                     if (objForm16.sec88aname2 == string.Empty)
                                     {
                                         objForm16.sec88aname2 = "Ded.U/S 80CCC";
-                                        objForm16.sec88gramt2 = QuameTia.RoundOff(objTaxProjection.sec80CCC, 0);
+                                        objForm16.sec88gramt2 = CommonFunctions.RoundOff(objTaxProjection.sec80CCC, 0);
                                         objForm16.sec88quamt2 = objForm16.sec88gramt2;
                                     }
 
@@ -582,12 +582,12 @@ namespace DaldeNix.BLL.Tax
                                     // and the financial year is 1718 or later.
                                     if (objTaxProjection.sec80GGC_Invest <= 0 && iRestrictDed80G == 1 && objForm16.Dedvi_Agramt8 > 0 && Convert.ToInt32(FinYear) >= Convert.ToInt32("1718"))
                                     {
-                                        double dblAllowedAmt = objForm16.bal4 - dblTotalAmt + QuameTia.RoundOff(objTaxProjection.sec80G, 0);
+                                        double dblAllowedAmt = objForm16.bal4 - dblTotalAmt + CommonFunctions.RoundOff(objTaxProjection.sec80G, 0);
                                         // The cap is 10% of the adjusted income, with 0.49
                                         // subtracted so that rounding goes down. For example,
                                         // 123456 gives 12345.6 − 0.49 = 12345.11, which rounds to
                                         // 12345.
-                                        dblAllowedAmt = QuameTia.RoundOff(((dblAllowedAmt * 10) / 100) - 0.49, 0);
+                                        dblAllowedAmt = CommonFunctions.RoundOff(((dblAllowedAmt * 10) / 100) - 0.49, 0);
                                         // The capped amount never exceeds the qualifying 80G from
                                         // the projection.
                                         dblAllowedAmt = Math.Min(dblAllowedAmt, objTaxProjection.sec80G);
@@ -629,35 +629,35 @@ namespace DaldeNix.BLL.Tax
                                     String LTA_COLCODE = lstColumnSetup.Where(b => b.SetupName == "LTA").FirstOrDefault()?.col_code;
                                     if (!string.IsNullOrEmpty(LTA_COLCODE))
                                     {
-                                        objForm16.LTA_Exem = QuameTia.RoundOff(objTaxProjection.ExemptionList.Where(a => a.col_code == LTA_COLCODE).Sum(c => c.TotalAmount), 0);
+                                        objForm16.LTA_Exem = CommonFunctions.RoundOff(objTaxProjection.ExemptionList.Where(a => a.col_code == LTA_COLCODE).Sum(c => c.TotalAmount), 0);
                                         sbConstCol.Append(LTA_COLCODE);
                                         sbConstCol.Append(",");
                                     }
                                     String GRATUITY_COLCODE = lstColumnSetup.Where(b => b.SetupName == "Gratuity_Form16").FirstOrDefault()?.col_code;
                                     if (!string.IsNullOrEmpty(GRATUITY_COLCODE))
                                     {
-                                        objForm16.Gratuity_Exem = QuameTia.RoundOff(objTaxProjection.ExemptionList.Where(a => a.col_code == GRATUITY_COLCODE).Sum(c => c.TotalAmount), 0);
+                                        objForm16.Gratuity_Exem = CommonFunctions.RoundOff(objTaxProjection.ExemptionList.Where(a => a.col_code == GRATUITY_COLCODE).Sum(c => c.TotalAmount), 0);
                                         sbConstCol.Append(GRATUITY_COLCODE);
                                         sbConstCol.Append(",");
                                     }
                                     String PENSION_COLCODE = lstColumnSetup.Where(b => b.SetupName == "Pension_Form16").FirstOrDefault()?.col_code;
                                     if (!string.IsNullOrEmpty(PENSION_COLCODE))
                                     {
-                                        objForm16.Pension_Exem = QuameTia.RoundOff(objTaxProjection.ExemptionList.Where(a => a.col_code == PENSION_COLCODE).Sum(c => c.TotalAmount), 0);
+                                        objForm16.Pension_Exem = CommonFunctions.RoundOff(objTaxProjection.ExemptionList.Where(a => a.col_code == PENSION_COLCODE).Sum(c => c.TotalAmount), 0);
                                         sbConstCol.Append(PENSION_COLCODE);
                                         sbConstCol.Append(",");
                                     }
                                     String LEAVEENCH_COLCODE = lstColumnSetup.Where(b => b.SetupName == "LeaveEnch_Form16").FirstOrDefault()?.col_code;
                                     if (!string.IsNullOrEmpty(LEAVEENCH_COLCODE))
                                     {
-                                        objForm16.LeaveEnch_Exem = QuameTia.RoundOff(objTaxProjection.ExemptionList.Where(a => a.col_code == LEAVEENCH_COLCODE).Sum(c => c.TotalAmount), 0);
+                                        objForm16.LeaveEnch_Exem = CommonFunctions.RoundOff(objTaxProjection.ExemptionList.Where(a => a.col_code == LEAVEENCH_COLCODE).Sum(c => c.TotalAmount), 0);
                                         sbConstCol.Append(LEAVEENCH_COLCODE);
                                         sbConstCol.Append(",");
                                     }
                                     String HRA_COLCODE = lstColumnSetup.Where(b => b.SetupName == "H.R.A").FirstOrDefault()?.col_code;
                                     if (!string.IsNullOrEmpty(HRA_COLCODE))
                                     {
-                                        objForm16.HRA_Exem = QuameTia.RoundOff(objTaxProjection.ExemptionList.Where(a => a.col_code == HRA_COLCODE).Sum(c => c.TotalAmount), 0);
+                                        objForm16.HRA_Exem = CommonFunctions.RoundOff(objTaxProjection.ExemptionList.Where(a => a.col_code == HRA_COLCODE).Sum(c => c.TotalAmount), 0);
                                         sbConstCol.Append(HRA_COLCODE);
                                         sbConstCol.Append(",");
                                     }
@@ -685,32 +685,32 @@ namespace DaldeNix.BLL.Tax
                                                     // Names get a "# " prefix and are cut to 18
                                                     // characters.
                                                     objForm16.Exe_Name1 = "# " + (objHeadList.col_name.Length > 18 ? objHeadList.col_name.Substring(0, 18) : objHeadList.col_name);
-                                                    objForm16.Exe_Amt1 = QuameTia.RoundOff(objHeadList.TotalAmount, 0);
+                                                    objForm16.Exe_Amt1 = CommonFunctions.RoundOff(objHeadList.TotalAmount, 0);
                                                     break;
 
                                                 case 2:
                                                     objForm16.Exe_Name2 = "# " + (objHeadList.col_name.Length > 18 ? objHeadList.col_name.Substring(0, 18) : objHeadList.col_name);
-                                                    objForm16.Exe_Amt2 = QuameTia.RoundOff(objHeadList.TotalAmount, 0);
+                                                    objForm16.Exe_Amt2 = CommonFunctions.RoundOff(objHeadList.TotalAmount, 0);
                                                     break;
 
                                                 case 3:
                                                     objForm16.Exe_Name3 = "# " + (objHeadList.col_name.Length > 18 ? objHeadList.col_name.Substring(0, 18) : objHeadList.col_name);
-                                                    objForm16.Exe_Amt3 = QuameTia.RoundOff(objHeadList.TotalAmount, 0);
+                                                    objForm16.Exe_Amt3 = CommonFunctions.RoundOff(objHeadList.TotalAmount, 0);
                                                     break;
 
                                                 case 4:
                                                     objForm16.Exe_Name4 = "# " + (objHeadList.col_name.Length > 18 ? objHeadList.col_name.Substring(0, 18) : objHeadList.col_name);
-                                                    objForm16.Exe_Amt4 = QuameTia.RoundOff(objHeadList.TotalAmount, 0);
+                                                    objForm16.Exe_Amt4 = CommonFunctions.RoundOff(objHeadList.TotalAmount, 0);
                                                     break;
 
                                                 case 5:
                                                     objForm16.Exe_Name5 = "# " + (objHeadList.col_name.Length > 18 ? objHeadList.col_name.Substring(0, 18) : objHeadList.col_name);
-                                                    objForm16.Exe_Amt5 = QuameTia.RoundOff(objHeadList.TotalAmount, 0);
+                                                    objForm16.Exe_Amt5 = CommonFunctions.RoundOff(objHeadList.TotalAmount, 0);
                                                     break;
                                             }
                                         }
 
-                                        objForm16.sec10_OtherExem = QuameTia.RoundOff(lstExemptionList.Sum(a => a.TotalAmount), 0);
+                                        objForm16.sec10_OtherExem = CommonFunctions.RoundOff(lstExemptionList.Sum(a => a.TotalAmount), 0);
                                     }
 
                                     // This is the taxable income after all deductions. When the
@@ -719,7 +719,7 @@ namespace DaldeNix.BLL.Tax
                                     objForm16.TotalIncome = objForm16.bal4 - objForm16.bal5;
                                     if (iIncRoundRs10 != 0)
                                     {
-                                        objForm16.TotalIncome = QuameTia.roundRupee(objForm16.TotalIncome, iIncRoundRs10);
+                                        objForm16.TotalIncome = CommonFunctions.roundRupee(objForm16.TotalIncome, iIncRoundRs10);
                                     }
 
                                     IncomeTaxComp objIncomeTaxComp = null;
@@ -740,27 +740,27 @@ namespace DaldeNix.BLL.Tax
                                              , FromMonYear, 0, 0, objTaxLimits.m87A, TaxRegime);
                                     }
                                     
-                                    objForm16.Tax = QuameTia.RoundOff(objIncomeTaxComp.TaxAmt, 0);
-                                    objForm16.SurCharge = QuameTia.RoundOff(objIncomeTaxComp.SurchargeAmt, 0);
-                                    objForm16.Cess = QuameTia.RoundOff(objIncomeTaxComp.TotalCessAmt, 0);
-                                    objForm16.D88 = QuameTia.RoundOff(objIncomeTaxComp.RebateAmt, 0);
-                                    objForm16.sec89 = QuameTia.RoundOff(objTaxProjection.ReliefSec89, 0);
+                                    objForm16.Tax = CommonFunctions.RoundOff(objIncomeTaxComp.TaxAmt, 0);
+                                    objForm16.SurCharge = CommonFunctions.RoundOff(objIncomeTaxComp.SurchargeAmt, 0);
+                                    objForm16.Cess = CommonFunctions.RoundOff(objIncomeTaxComp.TotalCessAmt, 0);
+                                    objForm16.D88 = CommonFunctions.RoundOff(objIncomeTaxComp.RebateAmt, 0);
+                                    objForm16.sec89 = CommonFunctions.RoundOff(objTaxProjection.ReliefSec89, 0);
 
                                     // viiiretot, B88 and C88 are never set in this method, so this
                                     // total comes only from whatever Form16 starts them as.
-                                    objForm16.agg_reb_ref = QuameTia.RoundOff(objForm16.viiiretot, 0) + QuameTia.RoundOff(objForm16.B88, 0) + QuameTia.RoundOff(objForm16.C88, 0);
-                                    objForm16.TdsReported = QuameTia.RoundOff(objTaxProjection.TDSOnOtherIncome, 0);
+                                    objForm16.agg_reb_ref = CommonFunctions.RoundOff(objForm16.viiiretot, 0) + CommonFunctions.RoundOff(objForm16.B88, 0) + CommonFunctions.RoundOff(objForm16.C88, 0);
+                                    objForm16.TdsReported = CommonFunctions.RoundOff(objTaxProjection.TDSOnOtherIncome, 0);
                                     if (iPrevJob == 1 && objTaxProjection.objPreviousJobSalary != null)
                                     {
                                         // When PrevJob is on, the previous job's TDS is moved out
                                         // of reported TDS and added to tds further down.
-                                        objForm16.TdsReported = objForm16.TdsReported - QuameTia.RoundOff(objTaxProjection.objPreviousJobSalary.Tds, 0);
+                                        objForm16.TdsReported = objForm16.TdsReported - CommonFunctions.RoundOff(objTaxProjection.objPreviousJobSalary.Tds, 0);
                                     }
 
-                                    objForm16.TaxCollectedAtSourceTCS = QuameTia.RoundOff(objTaxProjection.TaxCollectedAtSourceTCS,0);
+                                    objForm16.TaxCollectedAtSourceTCS = CommonFunctions.RoundOff(objTaxProjection.TaxCollectedAtSourceTCS,0);
 
                                     // Section 89 relief is subtracted from the total payable.
-                                    objForm16.tax_payable = QuameTia.RoundOff(objIncomeTaxComp.TotalTaxPayableAmt, 0) - objForm16.sec89;
+                                    objForm16.tax_payable = CommonFunctions.RoundOff(objIncomeTaxComp.TotalTaxPayableAmt, 0) - objForm16.sec89;
                                     // Only regime 1 from 2024 onward nets TDS and TCS on other
                                     // income off the payable amount.
                                     if (TaxRegime == 1 && objForm16.ForYear >= 2024)
@@ -770,23 +770,23 @@ namespace DaldeNix.BLL.Tax
 
                                     if (iTdsRndOff != 0)
                                     {
-                                        objForm16.tax_payable = QuameTia.roundRupee(objForm16.tax_payable, iTdsRndOff);
+                                        objForm16.tax_payable = CommonFunctions.roundRupee(objForm16.tax_payable, iTdsRndOff);
                                     }
 
                                     objForm16.tds = objTaxProjection.TDSDeducted;
-                                    objForm16.prk_loan_int = QuameTia.RoundOff(objTaxProjection.LoanPerk, 0);
-                                    objForm16.prk_accomodation = QuameTia.RoundOff(objTaxProjection.AccommodationPerk, 0);
+                                    objForm16.prk_loan_int = CommonFunctions.RoundOff(objTaxProjection.LoanPerk, 0);
+                                    objForm16.prk_accomodation = CommonFunctions.RoundOff(objTaxProjection.AccommodationPerk, 0);
 
-                                    objForm16.prk_car = QuameTia.RoundOff(objTaxProjection.VehiclePerk + objTaxProjection.SmallCar + objTaxProjection.BigCar
+                                    objForm16.prk_car = CommonFunctions.RoundOff(objTaxProjection.VehiclePerk + objTaxProjection.SmallCar + objTaxProjection.BigCar
                                                         + objTaxProjection.OtherVehicle + objTaxProjection.CarExpenseByEmployer - objTaxProjection.CarExpenseByEmployee, 0);
 
-                                    objForm16.prk_NPSPF = QuameTia.RoundOff(objTaxProjection.ActualNPSPF_Cont_Add, 0);
+                                    objForm16.prk_NPSPF = CommonFunctions.RoundOff(objTaxProjection.ActualNPSPF_Cont_Add, 0);
                                     
                                     DateTime tDate = default(DateTime);
                                     // A starting month of 4 selects the April–March year. Any
                                     // other starting month is treated as January–December.
-                                    QuameTia.YearPatternType YType = (FromMonth == 4) ? QuameTia.YearPatternType.Financial : QuameTia.YearPatternType.Calendar;
-                                    DateTime fDateToReturn = QuameTia.ReturnPeriod(YType, QuameTia.GetYearFromMnthYear(FromMonYear), ref tDate);
+                                    CommonFunctions.YearPatternType YType = (FromMonth == 4) ? CommonFunctions.YearPatternType.Financial : CommonFunctions.YearPatternType.Calendar;
+                                    DateTime fDateToReturn = CommonFunctions.ReturnPeriod(YType, CommonFunctions.GetYearFromMnthYear(FromMonYear), ref tDate);
                                     
                                     // For someone who joined mid-year, the certificate starts at
                                     // the joining date. When DateOfJoin is null the comparison is
@@ -795,10 +795,10 @@ namespace DaldeNix.BLL.Tax
                                     objForm16.ToDate = tDate;
                                     
                                     objForm16.dt = PrintDate;                                    
-                                    objForm16.TdsPaidByEmpr = QuameTia.RoundOff(objTaxProjection.TDSByEmployer, 0);
+                                    objForm16.TdsPaidByEmpr = CommonFunctions.RoundOff(objTaxProjection.TDSByEmployer, 0);
                                     objForm16.form16aa = 0;
-                                    objForm16.TaxableLTA = QuameTia.RoundOff(objTaxProjection.TaxableLTA, 0);
-                                    objForm16.AccomodationSalary = QuameTia.RoundOff(objTaxProjection.AccomodationSalary, 0);
+                                    objForm16.TaxableLTA = CommonFunctions.RoundOff(objTaxProjection.TaxableLTA, 0);
+                                    objForm16.AccomodationSalary = CommonFunctions.RoundOff(objTaxProjection.AccomodationSalary, 0);
 
                                     IncomeTaxComp objPrevJobIncomeTaxComp = new IncomeTaxComp();
                                     // When previous-job salary is included, the combined-income
@@ -824,13 +824,13 @@ namespace DaldeNix.BLL.Tax
                                         }
                                         
 
-                                        objForm16.TaxWithPrev = QuameTia.RoundOff(objIncomeTaxComp.TaxAmt, 0);
-                                        objForm16.SurchargeWithPrev = QuameTia.RoundOff(objIncomeTaxComp.SurchargeAmt, 0);
-                                        objForm16.CessWithPrev = QuameTia.RoundOff(objIncomeTaxComp.CessAmt, 0);
+                                        objForm16.TaxWithPrev = CommonFunctions.RoundOff(objIncomeTaxComp.TaxAmt, 0);
+                                        objForm16.SurchargeWithPrev = CommonFunctions.RoundOff(objIncomeTaxComp.SurchargeAmt, 0);
+                                        objForm16.CessWithPrev = CommonFunctions.RoundOff(objIncomeTaxComp.CessAmt, 0);
 
-                                        objForm16.Tax = QuameTia.RoundOff(objPrevJobIncomeTaxComp.TaxAmt, 0);
-                                        objForm16.SurCharge = QuameTia.RoundOff(objPrevJobIncomeTaxComp.SurchargeAmt, 0);
-                                        objForm16.Cess = QuameTia.RoundOff(objPrevJobIncomeTaxComp.CessAmt, 0);
+                                        objForm16.Tax = CommonFunctions.RoundOff(objPrevJobIncomeTaxComp.TaxAmt, 0);
+                                        objForm16.SurCharge = CommonFunctions.RoundOff(objPrevJobIncomeTaxComp.SurchargeAmt, 0);
+                                        objForm16.Cess = CommonFunctions.RoundOff(objPrevJobIncomeTaxComp.CessAmt, 0);
                                     }
                                     else
                                     {
@@ -846,7 +846,7 @@ namespace DaldeNix.BLL.Tax
                                     }
                                     if (iPrevJob == 1 && objTaxProjection.objPreviousJobSalary != null)
                                     {
-                                        objForm16.tds = objForm16.tds + QuameTia.RoundOff(objTaxProjection.objPreviousJobSalary.Tds, 0);
+                                        objForm16.tds = objForm16.tds + CommonFunctions.RoundOff(objTaxProjection.objPreviousJobSalary.Tds, 0);
                                     }
 
                                     objForm16.SignId = SignId;
@@ -893,7 +893,7 @@ namespace DaldeNix.BLL.Tax
             }
             catch (Exception ex)
             {
-                BelvaVik.ExceptionLog("Failed to generate Form 16.", ex, Type.GetType(MYNAMESPACE), BelvaVik.BelvaVikType.OpError);
+                ExceptionHandler.ExceptionLog("Failed to generate Form 16.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.OpError);
                 return false;
             }
             #endregion

@@ -65,7 +65,7 @@ namespace DaldeNix.BLL.Tax
                 Form16Manager form16obj = new Form16Manager(objSpineUserIdentity);
                 // Form 16 rows cover the start of April of FromYear to the end of March of ToYear,
                 // that is, the whole financial year rather than one quarter.
-                List<DraroTro.BO.Tax.Form16> form16 = form16obj.GetList(fl, SylaTec.QuameTia.GetStartDateOfMonth(SylaTec.QuameTia.MonthYear(objForm24Q.FromYear, 4)), SylaTec.QuameTia.GetLastDateOfMonth(SylaTec.QuameTia.MonthYear(objForm24Q.ToYear, 3)));
+                List<DraroTro.BO.Tax.Form16> form16 = form16obj.GetList(fl, SylaTec.CommonFunctions.GetStartDateOfMonth(SylaTec.CommonFunctions.MonthYear(objForm24Q.FromYear, 4)), SylaTec.CommonFunctions.GetLastDateOfMonth(SylaTec.CommonFunctions.MonthYear(objForm24Q.ToYear, 3)));
 
                 // For financial years 2020-21 to 2026-27, employees are ordered by that year's
                 // regime field, which changes the order of the SD records and their recordNo
@@ -992,26 +992,26 @@ namespace DaldeNix.BLL.Tax
                         // that a fractional amount moves toward the next whole unit. The
                         // deductee-annexure columns from line 960 onward use the unrounded values,
                         // so the two groups of totals in one CD record can differ by the rounding.
-                        double chln = SylaTec.QuameTia.RoundOff(form16bObj.amt + 0.49, 0);
+                        double chln = SylaTec.CommonFunctions.RoundOff(form16bObj.amt + 0.49, 0);
 
                         str.Append(string.Format("{0:0.00}", chln));
                         str.Append(sep);
-                        double surcharge = SylaTec.QuameTia.RoundOff(form16bObj.SurCharge + 0.49, 0);
+                        double surcharge = SylaTec.CommonFunctions.RoundOff(form16bObj.SurCharge + 0.49, 0);
                         str.Append(string.Format("{0:0.00}", surcharge));
                         str.Append(sep);
 
                         // Cess and HCess are rounded together, not one by one, so the single cess
                         // column holds both.
-                        double cess = SylaTec.QuameTia.RoundOff(form16bObj.Cess + form16bObj.HCess + 0.49, 0);
+                        double cess = SylaTec.CommonFunctions.RoundOff(form16bObj.Cess + form16bObj.HCess + 0.49, 0);
                         str.Append(string.Format("{0:0.00}", cess));
                         str.Append(sep);
 
 
-                        double interst = SylaTec.QuameTia.RoundOff(form16bObj.Interest + 0.49, 0);
+                        double interst = SylaTec.CommonFunctions.RoundOff(form16bObj.Interest + 0.49, 0);
                         str.Append(string.Format("{0:0.00}", interst));
                         str.Append(sep);
 
-                        double others = SylaTec.QuameTia.RoundOff(form16bObj.Others + 0.49, 0);
+                        double others = SylaTec.CommonFunctions.RoundOff(form16bObj.Others + 0.49, 0);
                         str.Append(string.Format("{0:0.00}", others));
                         str.Append(sep);
 
@@ -1220,7 +1220,7 @@ namespace DaldeNix.BLL.Tax
                                 }
 
                                 errstr.Append("PAN # NOT AVAILABLE : Emp Code :" + obj.objEmployee.emp_name + "-" + obj.objEmployee.emp_t_code +
-                                    ", Challan no : " + form16bObj.ChallanNo + ", Date : " + SylaTec.QuameTia.FormatDate(form16bObj.dt) + ".");
+                                    ", Challan no : " + form16bObj.ChallanNo + ", Date : " + SylaTec.CommonFunctions.FormatDate(form16bObj.dt) + ".");
                             }
 
                             str.Append(""); //PAN Ref No.
@@ -1612,8 +1612,8 @@ namespace DaldeNix.BLL.Tax
 
                         // Both checks are computed here, but the category column below is worked
                         // out separately from do_birth.
-                        bool ss = objTaxProjObj.IsSeniorCitizen(SylaTec.QuameTia.MonthYear(form16Obj.FromDate), form16Obj.objEmployee.do_birth);
-                        bool superss = objTaxProjObj.IsSuperSeniorCitizen(SylaTec.QuameTia.MonthYear(form16Obj.FromDate), form16Obj.objEmployee.do_birth);
+                        bool ss = objTaxProjObj.IsSeniorCitizen(SylaTec.CommonFunctions.MonthYear(form16Obj.FromDate), form16Obj.objEmployee.do_birth);
+                        bool superss = objTaxProjObj.IsSuperSeniorCitizen(SylaTec.CommonFunctions.MonthYear(form16Obj.FromDate), form16Obj.objEmployee.do_birth);
                         string oldRegime = string.Empty;
                         if (form16Obj.ForYear >= 2020)
                         {
@@ -1811,7 +1811,7 @@ namespace DaldeNix.BLL.Tax
                         // A date of birth is therefore compared against the start of the month
                         // after March. For example, a person born 1 May 1944 turns 80 on 1 May
                         // 2024, which is before 1 Apr 2025, so they are categorised "O".
-                        var startDateOfQrt = SylaTec.QuameTia.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}03", objForm24Q.ToYear)));
+                        var startDateOfQrt = SylaTec.CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}03", objForm24Q.ToYear)));
                         if (form16Obj.objEmployee.do_birth.Value.AddYears(80) < startDateOfQrt.AddMonths(1))
                         {
                             str.Append("O");
@@ -1836,7 +1836,7 @@ namespace DaldeNix.BLL.Tax
                         // Anyone who joined on or before the first of April of FromYear gets
                         // 01-04-FromYear as the start date. A later joiner gets their own joining
                         // date, written as day, month, year with no separators.
-                        if (form16Obj.objEmployee.do_join <= SylaTec.QuameTia.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}04", objForm24Q.FromYear))))
+                        if (form16Obj.objEmployee.do_join <= SylaTec.CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}04", objForm24Q.FromYear))))
                         {
                             str.Append(string.Format("0104{0}", objForm24Q.FromYear));
                             str.Append(sep);
@@ -1852,7 +1852,7 @@ namespace DaldeNix.BLL.Tax
                         // only when the chosen resign or leave date falls before it. Which date is
                         // used depends on the Form16Date setup value: 1 selects do_resign and
                         // anything else selects do_left.
-                        qrtDt = SylaTec.QuameTia.GetLastDateOfMonth(3, objForm24Q.ToYear); //LR LAST_QUARTER
+                        qrtDt = SylaTec.CommonFunctions.GetLastDateOfMonth(3, objForm24Q.ToYear); //LR LAST_QUARTER
 
                         // FirstOrDefault().SetupValue expects a Form16Date row to exist in the
                         // "Form16" setup list fetched earlier.
@@ -2708,8 +2708,8 @@ namespace DaldeNix.BLL.Tax
                 // ErrMsg is not set on this path, and files written before the failure are left in
                 // place.
                 Type thisType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot Generate24Q e-TDS.", ex, thisType,
-                    SylaTec.BelvaVik.BelvaVikType.BelvaVikTypeApplication);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot Generate24Q e-TDS.", ex, thisType,
+                    SylaTec.ExceptionHandler.ExceptionType.ExceptionTypeApplication);
                 return false;
             }
         }

@@ -9,7 +9,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
-using static SylaTec.BelvaVik;
+using static SylaTec.ExceptionHandler;
 using BOCompany = DraroTro.BO.Company;
 using BOEmployee = DraroTro.BO.Employee;
 using BOExpenses = DraroTro.BO.Tax.Expenses;
@@ -93,7 +93,7 @@ namespace DaldeNix.BLL.Tax
                 Form16Manager OBJForm16Man = new Form16Manager(objSpineUserIdentity);
                 // Form 16 salary rows for the whole financial year, from 1 April of FromYear to
                 // the last day of March of ToYear.
-                List<DraroTro.BO.Tax.Form16> lstEmp = OBJForm16Man.GetList(ObjStandardFilters, QuameTia.GetStartDateOfMonth(QuameTia.MonthYear(objForm24Q.FromYear, 4)), QuameTia.GetLastDateOfMonth(QuameTia.MonthYear(objForm24Q.ToYear, 3)));
+                List<DraroTro.BO.Tax.Form16> lstEmp = OBJForm16Man.GetList(ObjStandardFilters, CommonFunctions.GetStartDateOfMonth(CommonFunctions.MonthYear(objForm24Q.FromYear, 4)), CommonFunctions.GetLastDateOfMonth(CommonFunctions.MonthYear(objForm24Q.ToYear, 3)));
 
                 // For known years, employees are ordered by that year's tax regime flag, so SD
                 // records come out grouped by regime. Other years keep the order returned by the
@@ -1010,27 +1010,27 @@ namespace DaldeNix.BLL.Tax
                         // fractions upward. For example 100.02 becomes 100.51 before rounding.
                         // Cess and higher cess are combined the same way below.
                         Double temp = (objChalan.amt) + 0.49;
-                        Double val = QuameTia.RoundOff(temp, 0);
+                        Double val = CommonFunctions.RoundOff(temp, 0);
                         sb.Append(string.Format("{0:0.00}", val));
                         sb.Append(delimter);
 
                         Double temp1 = (objChalan.SurCharge) + 0.49;
-                        Double val1 = QuameTia.RoundOff(temp1, 0);
+                        Double val1 = CommonFunctions.RoundOff(temp1, 0);
                         sb.Append(string.Format("{0:0.00}", val1));
                         sb.Append(delimter);
 
                         Double temp3 = objChalan.Cess + objChalan.HCess + 0.49;
-                        Double val3 = QuameTia.RoundOff(temp3, 0);
+                        Double val3 = CommonFunctions.RoundOff(temp3, 0);
                         sb.Append(string.Format("{0:0.00}", val3));
                         sb.Append(delimter);
 
                         Double temp2 = (objChalan.Interest) + 0.49;
-                        Double val2 = QuameTia.RoundOff(temp2, 0);
+                        Double val2 = CommonFunctions.RoundOff(temp2, 0);
                         sb.Append(string.Format("{0:0.00}", val2));
                         sb.Append(delimter);
 
                         Double temp4 = (objChalan.Others) + 0.49;
-                        Double val4 = QuameTia.RoundOff(temp4, 0);
+                        Double val4 = CommonFunctions.RoundOff(temp4, 0);
                         sb.Append(string.Format("{0:0.00}", val4));
                         sb.Append(delimter);
 
@@ -1244,7 +1244,7 @@ namespace DaldeNix.BLL.Tax
                                 {
                                     sb2.Append(Environment.NewLine);
                                 }
-                                sb2.Append("PAN # NOT AVAILABLE : Emp Code :" + objChalan16D.objEmployee.emp_name + "-" + objChalan16D.objEmployee.emp_t_code + ", Challan no : " + objChalan.ChallanNo + ", Date : " + QuameTia.FormatDate(objChalan.dt, 0) + ".");
+                                sb2.Append("PAN # NOT AVAILABLE : Emp Code :" + objChalan16D.objEmployee.emp_name + "-" + objChalan16D.objEmployee.emp_t_code + ", Challan no : " + objChalan.ChallanNo + ", Date : " + CommonFunctions.FormatDate(objChalan.dt, 0) + ".");
 
                             }
                             sb.Append("");//Should be blank
@@ -1661,8 +1661,8 @@ namespace DaldeNix.BLL.Tax
                         List<String> LstPanNameMP = null;
                         List<String> LstPanNoLender = null;
                         List<String> LstPanNameLender = null;
-                        Boolean isSeniorCitizen = otpm.IsSeniorCitizen(QuameTia.MonthYear(objEmp.FromDate), objEmp.objEmployee.do_birth);
-                        Boolean isSuperSeniorCitizen = otpm.IsSuperSeniorCitizen(QuameTia.MonthYear(objEmp.FromDate), objEmp.objEmployee.do_birth);
+                        Boolean isSeniorCitizen = otpm.IsSeniorCitizen(CommonFunctions.MonthYear(objEmp.FromDate), objEmp.objEmployee.do_birth);
+                        Boolean isSuperSeniorCitizen = otpm.IsSuperSeniorCitizen(CommonFunctions.MonthYear(objEmp.FromDate), objEmp.objEmployee.do_birth);
                         string TaxRegime = String.Empty;
                         // TaxRegime is "Y" when the employee's flag for that year is non-zero, and
                         // "N" otherwise. It stays empty for years before 2020 or after 2026. When
@@ -1842,7 +1842,7 @@ namespace DaldeNix.BLL.Tax
                         // Age is tested against 1 April of ToYear (1 March plus one month). For
                         // example, someone born 1 Jan 1944 turns 80 on 1 Jan 2024, which is before
                         // 1 Apr 2024, so they are "O" in the 2023-24 return.
-                        DateTime ageondate = QuameTia.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}03", objForm24Q.ToYear)));
+                        DateTime ageondate = CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}03", objForm24Q.ToYear)));
                         if (objEmp.objEmployee.do_birth.Value.AddYears(80) < ageondate.AddMonths(1))
                         {
                             sb.Append("O");
@@ -1868,7 +1868,7 @@ namespace DaldeNix.BLL.Tax
                         // Anyone who joined on or before 1 April of FromYear is shown from
                         // 0104FromYear. Otherwise the actual joining date is used in ddMMyyyy
                         // format.
-                        if (objEmp.objEmployee.do_join.Value <= QuameTia.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}04", objForm24Q.FromYear))))
+                        if (objEmp.objEmployee.do_join.Value <= CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}04", objForm24Q.FromYear))))
                         {
                             sb.Append(string.Format("0104{0}", objForm24Q.FromYear));
                             sb.Append(delimter);
@@ -1879,7 +1879,7 @@ namespace DaldeNix.BLL.Tax
                             sb.Append(delimter);
                         }
 
-                        DateTime Todt = QuameTia.GetLastDateOfMonth(3, objForm24Q.ToYear);
+                        DateTime Todt = CommonFunctions.GetLastDateOfMonth(3, objForm24Q.ToYear);
 
                         // Setup Form16Date 1 uses the resignation date as the end of employment,
                         // and any other value uses the leaving date. Either is used only if
@@ -2719,7 +2719,7 @@ namespace DaldeNix.BLL.Tax
                 // Any exception is logged and reported as false. Files already written before the
                 // failure are left in place.
                 Type objTyp = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Generate24Q e-TDS.", exc, objTyp, BelvaVikType.BLLException);
+                ExceptionHandler.ExceptionLog("Cannot Generate24Q e-TDS.", exc, objTyp, ExceptionType.BLLException);
                 return false;
             }
         }

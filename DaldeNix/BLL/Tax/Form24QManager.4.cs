@@ -72,7 +72,7 @@ namespace DaldeNix.BLL.Tax
 
                 // Form 16 data covers 1 April of FromYear to the last day of March of ToYear, for
                 // all employees, current and past.
-                var form16 = obj16DB.GetList(objFilter, QuameTia.GetStartDateOfMonth(QuameTia.MonthYear(objForm24Q.FromYear, 4)), QuameTia.GetLastDateOfMonth(QuameTia.MonthYear(objForm24Q.ToYear, 3)), null);
+                var form16 = obj16DB.GetList(objFilter, CommonFunctions.GetStartDateOfMonth(CommonFunctions.MonthYear(objForm24Q.FromYear, 4)), CommonFunctions.GetLastDateOfMonth(CommonFunctions.MonthYear(objForm24Q.ToYear, 3)), null);
 
                 // Rows are sorted by the employee's regime flag for the assessment year, so
                 // salary-detail records come out grouped by regime. iAssYear is FromYear followed
@@ -764,20 +764,20 @@ namespace DaldeNix.BLL.Tax
                         // batch header total keeps the unrounded paise. For example, if RoundOff
                         // rounds half up to whole units, 1000.20 becomes 1000.69 and rounds to
                         // 1001.
-                        double dTaxAmt = QuameTia.RoundOff(form16_1.amt + 0.49);
-                        double dSurchargeAmt = QuameTia.RoundOff(form16_1.SurCharge + 0.49);
-                        double dCessAmt = QuameTia.RoundOff(form16_1.Cess + form16_1.HCess + 0.49);
-                        double dIntAmt = QuameTia.RoundOff(form16_1.Interest + 0.49);
-                        double dOthersAmt = QuameTia.RoundOff(form16_1.Others + 0.49);
-                        double dLateFee = QuameTia.RoundOff(form16_1.latefilefee + 0.49);
+                        double dTaxAmt = CommonFunctions.RoundOff(form16_1.amt + 0.49);
+                        double dSurchargeAmt = CommonFunctions.RoundOff(form16_1.SurCharge + 0.49);
+                        double dCessAmt = CommonFunctions.RoundOff(form16_1.Cess + form16_1.HCess + 0.49);
+                        double dIntAmt = CommonFunctions.RoundOff(form16_1.Interest + 0.49);
+                        double dOthersAmt = CommonFunctions.RoundOff(form16_1.Others + 0.49);
+                        double dLateFee = CommonFunctions.RoundOff(form16_1.latefilefee + 0.49);
                         // The total tax is built from the already rounded tax, surcharge and cess,
                         // with 0.49 added once more. For example, 1001 + 0 + 41 gives 1042.49,
                         // which rounds to 1042 under half-up rounding.
-                        double dTotalTax = QuameTia.RoundOff(dTaxAmt + dSurchargeAmt + dCessAmt + 0.49);
+                        double dTotalTax = CommonFunctions.RoundOff(dTaxAmt + dSurchargeAmt + dCessAmt + 0.49);
                         // The payment total adds interest, others and late fee on top of the
                         // rounded tax parts. Interest and others have already been rounded in
                         // their own lines above.
-                        double dTotalPayment = QuameTia.RoundOff(dTaxAmt + dSurchargeAmt + dCessAmt + dIntAmt + dOthersAmt + form16_1.latefilefee + 0.49);
+                        double dTotalPayment = CommonFunctions.RoundOff(dTaxAmt + dSurchargeAmt + dCessAmt + dIntAmt + dOthersAmt + form16_1.latefilefee + 0.49);
                         // This is the raw, unrounded sum of tax, surcharge, cess and
                         // higher-education cess for the challan.
                         double dTotAmt = form16_1.amt + form16_1.SurCharge + form16_1.Cess + form16_1.HCess;
@@ -967,7 +967,7 @@ namespace DaldeNix.BLL.Tax
                                 sb.Append("PANNOTAVBL");
                                 sb.Append(des);
                                 if (sb1.Length > 0) { sb1.Append(Environment.NewLine); }
-                                sb1.Append("PAN # NOT AVAILABLE : Emp Code :" + row.objEmployee.emp_name + "-" + row.objEmployee.emp_t_code + ", Challan no : " + form16_1.ChallanNo + ", Date : " + QuameTia.FormatDate(form16_1.dt) + ".");
+                                sb1.Append("PAN # NOT AVAILABLE : Emp Code :" + row.objEmployee.emp_name + "-" + row.objEmployee.emp_t_code + ", Challan no : " + form16_1.ChallanNo + ", Date : " + CommonFunctions.FormatDate(form16_1.dt) + ".");
                             }
                             if (!string.IsNullOrWhiteSpace(row.objEmployee.emp_name) && row.objEmployee.emp_name.Length > 75)
                             {
@@ -1288,8 +1288,8 @@ namespace DaldeNix.BLL.Tax
                         List<string> lstLordName16B = null;
                         List<string> lstLordPAN16B = null;
 
-                        bool Senior = objTaxDB.IsSeniorCitizen(QuameTia.MonthYear(form16_1.FromDate), form16_1.objEmployee.do_birth);
-                        bool Super = objTaxDB.IsSuperSeniorCitizen(QuameTia.MonthYear(form16_1.FromDate), form16_1.objEmployee.do_birth);
+                        bool Senior = objTaxDB.IsSeniorCitizen(CommonFunctions.MonthYear(form16_1.FromDate), form16_1.objEmployee.do_birth);
+                        bool Super = objTaxDB.IsSuperSeniorCitizen(CommonFunctions.MonthYear(form16_1.FromDate), form16_1.objEmployee.do_birth);
                         string newTaxSlab = string.Empty;
                         // Regime is "N" when the year's flag is 0 and "Y" for any other value.
                         // Each ForYear from 2020 to 2026 reads its own per-year flag on the
@@ -1494,7 +1494,7 @@ namespace DaldeNix.BLL.Tax
                         sb.Append(des);
                         // This is the first day of March of ToYear. One month is added in the
                         // checks below, so the age cut-off is 1 April of ToYear.
-                        DateTime YearEndDate = QuameTia.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}03", objForm24Q.ToYear)));
+                        DateTime YearEndDate = CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}03", objForm24Q.ToYear)));
                         // The employee is put in category "O" if their 80th birthday falls before
                         // 1 April of ToYear. For example, someone born 15 March 1945 turns 80 on
                         // 15 March 2025, which is before 1 April 2025, so they are "O". do_birth
@@ -1523,7 +1523,7 @@ namespace DaldeNix.BLL.Tax
                         // employed from the start of the year, written as 0104 followed by the
                         // year. Otherwise the joining date is written as ddMMyyyy. A null do_join
                         // makes the comparison false, and .Value then throws.
-                        if ((form16_1.objEmployee.do_join) <= QuameTia.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}04", objForm24Q.FromYear))))
+                        if ((form16_1.objEmployee.do_join) <= CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}04", objForm24Q.FromYear))))
                         {
                             sb.Append(string.Format("0104{0}", objForm24Q.FromYear)); //first date of year
                             sb.Append(des);
@@ -1538,7 +1538,7 @@ namespace DaldeNix.BLL.Tax
                         // decides which exit date can shorten it: 1 means the resignation date,
                         // and any other value, or a missing setting, means the leaving date. A
                         // null exit date compares false, so the default stays.
-                        DateTime dtDateto = QuameTia.GetLastDateOfMonth(3, objForm24Q.ToYear);
+                        DateTime dtDateto = CommonFunctions.GetLastDateOfMonth(3, objForm24Q.ToYear);
                         int dFormat = Convert.ToInt32(lstApp?.FirstOrDefault(x => x.SetupType == "Form16Date")?.SetupValue);
                         if (dFormat == 1)
                         {

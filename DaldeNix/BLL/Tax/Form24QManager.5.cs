@@ -29,7 +29,7 @@ namespace DaldeNix.BLL.Tax
 
             try
             {
-                objExpensesDB = new ExpensesDB(mCompanyCode, objDalriTra);
+                objExpensesDB = new ExpensesDB(mCompanyCode, objSpineUserIdentity);
 
                 StandardFilters oFilters = new StandardFilters();
                 oFilters.CompId = Convert.ToString(objForm24Q.CompId);
@@ -38,11 +38,11 @@ namespace DaldeNix.BLL.Tax
                 // Compact year key from the two calendar years. For FromYear 2023 and ToYear 2024
                 // it is "2023" + "24" = 202324, which is matched against the values below.
                 int forYear = Convert.ToInt32(objForm24Q.FromYear.ToString() + objForm24Q.ToYear.ToString().Substring(2));
-                TaxProjectionManager objTaxManager = new TaxProjectionManager(objDalriTra);
-                var objFrom16 = new Form16Manager(objDalriTra);
+                TaxProjectionManager objTaxManager = new TaxProjectionManager(objSpineUserIdentity);
+                var objFrom16 = new Form16Manager(objSpineUserIdentity);
                 // Form 16 rows run from 1 April of FromYear to 31 March of ToYear, one financial
                 // year.
-                var objForm16List = objFrom16.GetList(oFilters, SylaTec.QuameTia.GetStartDateOfMonth(SylaTec.QuameTia.MonthYear(objForm24Q.FromYear, 4)), SylaTec.QuameTia.GetLastDateOfMonth(SylaTec.QuameTia.MonthYear(objForm24Q.ToYear, 3)), null);
+                var objForm16List = objFrom16.GetList(oFilters, SylaTec.CommonFunctions.GetStartDateOfMonth(SylaTec.CommonFunctions.MonthYear(objForm24Q.FromYear, 4)), SylaTec.CommonFunctions.GetLastDateOfMonth(SylaTec.CommonFunctions.MonthYear(objForm24Q.ToYear, 3)), null);
                 // Only for the four year keys listed here are rows sorted by that year's tax
                 // regime flag, so employees under one regime come out together. For any other year
                 // the list keeps the order GetList returned.
@@ -58,9 +58,9 @@ namespace DaldeNix.BLL.Tax
 
                 // Settings read from the "Form16" group. They control previous-job handling, the
                 // end date used for leavers, and nothing else in this method.
-                List<AppSetUp> lstSetups = new AppSetUpManager(objDalriTra).GetList("Form16", false);
-                List<PreviousJobSalary> objPrevJob = new PreviousJobSalaryManager(objDalriTra).GetList();
-                List<SuperAnnuation> objSuper = new SuperAnnuationManager(objDalriTra).GetList();
+                List<AppSetUp> lstSetups = new AppSetUpManager(objSpineUserIdentity).GetList("Form16", false);
+                List<PreviousJobSalary> objPrevJob = new PreviousJobSalaryManager(objSpineUserIdentity).GetList();
+                List<SuperAnnuation> objSuper = new SuperAnnuationManager(objSpineUserIdentity).GetList();
 
                 int IncPrevSalForm24Q = 0;
                 int.TryParse(AppSetUpManager.GetSetupValue(lstSetups, "IncPrevSalForm24Q"), out IncPrevSalForm24Q);
@@ -503,8 +503,8 @@ namespace DaldeNix.BLL.Tax
                         List<string> D88 = null;
                         // These two flags are computed per employee but the category column below
                         // does its own age test against the end of the year.
-                        bool blnIsSeniorCitizen = objTaxManager.IsSeniorCitizen(SylaTec.QuameTia.MonthYear(obj.FromDate), obj.objEmployee.do_birth);
-                        bool blnIsSuperSeniorCitizen = objTaxManager.IsSuperSeniorCitizen(SylaTec.QuameTia.MonthYear(obj.FromDate), obj.objEmployee.do_birth);
+                        bool blnIsSeniorCitizen = objTaxManager.IsSeniorCitizen(SylaTec.CommonFunctions.MonthYear(obj.FromDate), obj.objEmployee.do_birth);
+                        bool blnIsSuperSeniorCitizen = objTaxManager.IsSuperSeniorCitizen(SylaTec.CommonFunctions.MonthYear(obj.FromDate), obj.objEmployee.do_birth);
                         string FY10D = string.Empty;
                         // FY10D is "Y" when the employee's regime flag for that year is nonzero
                         // and "N" when it is zero. It stays empty before 2020 and after 2026. Many
@@ -671,7 +671,7 @@ namespace DaldeNix.BLL.Tax
 
                         // TaxDate is 1 March of ToYear, so TaxDate.AddMonths(1) is 1 April of
                         // ToYear, the day after the year ends.
-                        DateTime TaxDate = SylaTec.QuameTia.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}03", objForm24Q.ToYear)));
+                        DateTime TaxDate = SylaTec.CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}03", objForm24Q.ToYear)));
                         // Category is decided in a fixed order. O applies when the employee is 80
                         // before 1 April of ToYear. Otherwise S applies at 60, or at 65 when
                         // FromYear is before 2011. Otherwise W applies for sex "F", and G for
@@ -701,7 +701,7 @@ namespace DaldeNix.BLL.Tax
                         // employed from 01-04 of that year. Later joiners get their joining date
                         // as ddMMyyyy, for example 5 Aug 2023 becomes 05082023, since {0:00} still
                         // prints all four year digits.
-                        if (obj.objEmployee.do_join <= SylaTec.QuameTia.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}04", objForm24Q.FromYear))))
+                        if (obj.objEmployee.do_join <= SylaTec.CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(string.Format("{0}04", objForm24Q.FromYear))))
                         {
                             sbHeader.Append(string.Format("0104{0}", objForm24Q.FromYear));
                             sbHeader.Append(delm);
@@ -714,7 +714,7 @@ namespace DaldeNix.BLL.Tax
 
                         // The employment end date defaults to 31 March of ToYear. It is moved
                         // earlier only when the exit date falls before that.
-                        DateTime toDate = SylaTec.QuameTia.GetLastDateOfMonth(3, objForm24Q.ToYear);
+                        DateTime toDate = SylaTec.CommonFunctions.GetLastDateOfMonth(3, objForm24Q.ToYear);
                         // A Form16Date setting of 1 uses the resignation date, and any other value
                         // uses the leaving date. A missing setting converts to 0, so the leaving
                         // date is used.
@@ -1318,7 +1318,7 @@ namespace DaldeNix.BLL.Tax
                 // Any failure, including null dates or names in employee data, is logged and
                 // reported as false, and no new file is written.
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Generate24Q Annexure report.", ex, type, BelvaVik.BelvaVikType.CommunicationError);
+                ExceptionHandler.ExceptionLog("Cannot Generate24Q Annexure report.", ex, type, ExceptionHandler.ExceptionType.CommunicationError);
                 return false;
             }
         }

@@ -77,18 +77,18 @@ namespace DaldeNix.BLL.Tax
                 objFilterAndFields = null;
                 objReportWriter = new DaldeNix.DAL.ReportWriter.ReportWriterDB(mCompanyCode);
                 lstPageField = null;
-                Panel = QuameTia.RoundOff(Panel, 2);
+                Panel = CommonFunctions.RoundOff(Panel, 2);
                 lstMacroValue = string.Empty;
                 lstMacroValue1 = string.Empty;
                 totEECAmt = 0;
                 totERCAmt = 0;
                 totEECAmt1 = 0;
                 totERCAmt1 = 0;
-                toYear = QuameTia.GetYearFromMnthYear(mnth_year);
-                toDay = QuameTia.ReturnMonthDay(mnth_year);
-                toMonth = QuameTia.GetMnthFromMnthYear(mnth_year);
+                toYear = CommonFunctions.GetYearFromMnthYear(mnth_year);
+                toDay = CommonFunctions.ReturnMonthDay(mnth_year);
+                toMonth = CommonFunctions.GetMnthFromMnthYear(mnth_year);
                 toDate = new DateTime(toYear, toMonth, toDay);
-                monthYear = QuameTia.FormatDate(toDate, "dd MMMM yyyy");
+                monthYear = CommonFunctions.FormatDate(toDate, "dd MMMM yyyy");
                 if (lstMacroTemp != null)
                 {
                     SalarySlipDB objSalSlipDB = new SalarySlipDB(mCompanyCode);
@@ -472,7 +472,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type Tx = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not get record of FormA1 master.", ex, Tx, BelvaVik.BelvaVikType.DBException);
+                ExceptionHandler.ExceptionLog("Can not get record of FormA1 master.", ex, Tx, ExceptionHandler.ExceptionType.DBException);
                 lstReplaceTo = null;
             }
             return lstReplaceTo;

@@ -338,7 +338,7 @@ namespace DaldeNix.BLL.Tax
                                         lstMacroTemplate.Add(new MacroTemplate
                                         {
                                             MacroName = macro.MacroName,
-                                            MacroValue = PassportTableBuilder(QuameTia.FormatDate(Convert.ToDateTime(dr["IssuedDate"]), "dd-MM-yyyy"))
+                                            MacroValue = PassportTableBuilder(CommonFunctions.FormatDate(Convert.ToDateTime(dr["IssuedDate"]), "dd-MM-yyyy"))
                                         });
                                     }
                                 }
@@ -349,7 +349,7 @@ namespace DaldeNix.BLL.Tax
                                         lstMacroTemplate.Add(new MacroTemplate
                                         {
                                             MacroName = macro.MacroName,
-                                            MacroValue = PassportTableBuilder(QuameTia.FormatDate(Convert.ToDateTime(dr["ExpiryDate"]), "dd-MM-yyyy"))
+                                            MacroValue = PassportTableBuilder(CommonFunctions.FormatDate(Convert.ToDateTime(dr["ExpiryDate"]), "dd-MM-yyyy"))
                                         });
                                     }
                                 }
@@ -509,8 +509,8 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 System.Type cls = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("can not fetch PF Declaration Detail.", ex, cls
-                    , SylaTec.BelvaVik.BelvaVikType.Critical);
+                SylaTec.ExceptionHandler.ExceptionLog("can not fetch PF Declaration Detail.", ex, cls
+                    , SylaTec.ExceptionHandler.ExceptionType.Critical);
                 // On any failure the error is logged and null is returned instead of a partial
                 // dictionary. Callers must handle null.
                 dictMacro = null;
@@ -939,8 +939,8 @@ namespace DaldeNix.BLL.Tax
                 // The namespace constant resolves this class's type for the log entry.
                 System.Type cls = System.Type.GetType(MYNAMESPACE);
 
-                SylaTec.BelvaVik.ExceptionLog("Can not get Employee list of Form2.", ex, cls
-                    , SylaTec.BelvaVik.BelvaVikType.Critical);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not get Employee list of Form2.", ex, cls
+                    , SylaTec.ExceptionHandler.ExceptionType.Critical);
                 return null;
             }
         }
@@ -1102,8 +1102,8 @@ namespace DaldeNix.BLL.Tax
                                         && Convert.ToDateTime(dr["PF_joindt"]).Year <= 1900)
                                     {
                                         // Predefine Macro
-                                        objMACVal = Convert.ToString(QuameTia
-                                            .FormatDate(Convert.ToDateTime(dr["do_join"]), QuameTia.dateFormatNo) ?? "").Trim();
+                                        objMACVal = Convert.ToString(CommonFunctions
+                                            .FormatDate(Convert.ToDateTime(dr["do_join"]), CommonFunctions.dateFormatNo) ?? "").Trim();
 
                                         MacroBName = "@@PF_joindt";
                                         lstMacroTemp.Add(new MacroTemplate
@@ -1182,8 +1182,8 @@ namespace DaldeNix.BLL.Tax
                         lstMacroTemp.Add(new MacroTemplate
                         {
                             MacroName = MacroBName,
-                            MacroValue = Convert.ToString(QuameTia
-                                        .FormatDate(Convert.ToDateTime(Form2Date), QuameTia.dateFormatNo) ?? "").Trim()
+                            MacroValue = Convert.ToString(CommonFunctions
+                                        .FormatDate(Convert.ToDateTime(Form2Date), CommonFunctions.dateFormatNo) ?? "").Trim()
                         });
                     }
 
@@ -1255,8 +1255,8 @@ namespace DaldeNix.BLL.Tax
                                 // of being parsed.
                                 if (Convert.ToString(objNom.NomineeBirthDate).Trim() != string.Empty)
                                 {
-                                    sbTble.Append(Convert.ToString(QuameTia
-                                        .FormatDate(Convert.ToDateTime(objNom.NomineeBirthDate), QuameTia.dateFormatNo) ?? "").Trim());
+                                    sbTble.Append(Convert.ToString(CommonFunctions
+                                        .FormatDate(Convert.ToDateTime(objNom.NomineeBirthDate), CommonFunctions.dateFormatNo) ?? "").Trim());
                                 }
                                 sbTble.Append("</ span >");
                                 sbTble.Append("</td>");
@@ -1388,8 +1388,8 @@ namespace DaldeNix.BLL.Tax
                                 sbTble.Append("<td class='col-lg-2'><span class='text-black text-center'>");
                                 if (Convert.ToString(Fivestaff.NomineeBirthDate).Trim() != string.Empty)
                                 {
-                                    sbTble.Append(Convert.ToString(QuameTia
-                                        .FormatDate(Convert.ToDateTime(Fivestaff.NomineeBirthDate), QuameTia.dateFormatNo) ?? "").Trim());
+                                    sbTble.Append(Convert.ToString(CommonFunctions
+                                        .FormatDate(Convert.ToDateTime(Fivestaff.NomineeBirthDate), CommonFunctions.dateFormatNo) ?? "").Trim());
                                 }
                                 sbTble.Append("</span></td>");
                                 sbTble.Append("<td class='col-lg-4'><span class='text-black text-center'>");
@@ -1466,8 +1466,8 @@ namespace DaldeNix.BLL.Tax
                                     sbTble.Append("<td class=''><span class='text-black text-center' data-macro='@@NomDOB'>");
                                     if (Convert.ToString(objNom.NomineeBirthDate).Trim() != string.Empty)
                                     {
-                                        sbTble.Append(Convert.ToString(QuameTia
-                                            .FormatDate(Convert.ToDateTime(objNom.NomineeBirthDate), QuameTia.dateFormatNo) ?? "").Trim());
+                                        sbTble.Append(Convert.ToString(CommonFunctions
+                                            .FormatDate(Convert.ToDateTime(objNom.NomineeBirthDate), CommonFunctions.dateFormatNo) ?? "").Trim());
                                     }
                                     sbTble.Append(" </span></td>");
                                     sbTble.Append("<td class=''><span class='text-black text-center' data-macro='@@NomRel'>");
@@ -1521,8 +1521,8 @@ namespace DaldeNix.BLL.Tax
                 // Errors are logged and null is returned, so a partial Form 2 list is never handed
                 // back.
                 System.Type cls = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not get nominee information of Form2 details.", ex, cls
-                    , SylaTec.BelvaVik.BelvaVikType.Critical);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not get nominee information of Form2 details.", ex, cls
+                    , SylaTec.ExceptionHandler.ExceptionType.Critical);
                 return null;
             }
         }
@@ -1679,8 +1679,8 @@ namespace DaldeNix.BLL.Tax
                         lstMacroTemp.Add(new MacroTemplate
                         {
                             MacroName = MacroBName,
-                            MacroValue = Convert.ToString(QuameTia
-                                        .FormatDate(Convert.ToDateTime(Date), QuameTia.dateFormatNo) ?? "").Trim()
+                            MacroValue = Convert.ToString(CommonFunctions
+                                        .FormatDate(Convert.ToDateTime(Date), CommonFunctions.dateFormatNo) ?? "").Trim()
                         });
                     }
 
@@ -1736,8 +1736,8 @@ namespace DaldeNix.BLL.Tax
                                 sbTble.Append("<td width='15%'><p class='text-black text-center'>");
                                 if (Convert.ToString(objNom.NomineeBirthDate).Trim() != string.Empty)
                                 {
-                                    sbTble.Append(Convert.ToString(QuameTia
-                                        .FormatDate(Convert.ToDateTime(objNom.NomineeBirthDate), QuameTia.dateFormatNo) ?? "").Trim());
+                                    sbTble.Append(Convert.ToString(CommonFunctions
+                                        .FormatDate(Convert.ToDateTime(objNom.NomineeBirthDate), CommonFunctions.dateFormatNo) ?? "").Trim());
                                 }
                                 sbTble.Append("</p></td>");
                                 sbTble.Append("<td width='15%'><p class='text-black text-center'>");
@@ -1852,8 +1852,8 @@ namespace DaldeNix.BLL.Tax
                 // Failures are logged as critical and surface to the caller only as a null result.
                 System.Type cls = System.Type.GetType(MYNAMESPACE);
 
-                SylaTec.BelvaVik.ExceptionLog("Can not get nominee information of Form F details.", ex, cls
-                    , SylaTec.BelvaVik.BelvaVikType.Critical);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not get nominee information of Form F details.", ex, cls
+                    , SylaTec.ExceptionHandler.ExceptionType.Critical);
                 return null;
             }
         }

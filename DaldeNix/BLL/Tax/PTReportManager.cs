@@ -19,7 +19,7 @@ namespace DaldeNix.BLL.Tax
         public static string MODULENAME = "PT Report";
 
         // CompanyCode is required to track database
-        private SpineUserIdentity objDalriTra = null;
+        private SpineUserIdentity objSpineUserIdentity = null;
         private ReportWriterDB objReportWriterDB = null;
         private SlabMastDB objSlabMastDB = null;
         private GradeDB objGradeDB = null;
@@ -27,12 +27,12 @@ namespace DaldeNix.BLL.Tax
         private string mCompanyCode = string.Empty;
         private SalaryColumnDB objSalaryColumnDB = null;
 
-        public PTReportManager(SpineUserIdentity objDalriTra)
+        public PTReportManager(SpineUserIdentity objSpineUserIdentity)
         {
-            this.objDalriTra = objDalriTra;
+            this.objSpineUserIdentity = objSpineUserIdentity;
             // The company code is transformed once here, and every DB object built later is given
             // this derived value.
-            mCompanyCode = GlobalFunctions.SpineDecrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
+            mCompanyCode = GlobalFunctions.SpineDecrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), objSpineUserIdentity.CompanyCode);
             objReportWriterDB = new ReportWriterDB(mCompanyCode);
         }
        
@@ -50,7 +50,7 @@ namespace DaldeNix.BLL.Tax
                 Data.DataTable dtEmployeeSalary = null;
                 Data.DataTable dtAllSalary = new Data.DataTable();
                 objSlabMastDB = new SlabMastDB(mCompanyCode);
-                objGradeDB = new GradeDB(mCompanyCode, objDalriTra);
+                objGradeDB = new GradeDB(mCompanyCode, objSpineUserIdentity);
                 List<PageField> lstPageField = new List<PageField>();
                 List<Grade> lstGrade = objGradeDB.GetList();
                 dtEmployeeList = GetEmployeeList(objStandardFilters, mnth_year, ref errMsg);
@@ -93,7 +93,7 @@ namespace DaldeNix.BLL.Tax
                         // fetch.
                         objStandardFilters = new DraroTro.BO.StandardFilters();
                         objStandardFilters.EmployeeID = Convert.ToString(dremployee["emp_code"]);
-                        dtEmployeeSalary = objReportWriterDB.GetReportWriter(lstPageField, objStandardFilters, objDalriTra, null, null, mnth_year, mnth_year);
+                        dtEmployeeSalary = objReportWriterDB.GetReportWriter(lstPageField, objStandardFilters, objSpineUserIdentity, null, null, mnth_year, mnth_year);
                         AddSlabValueColumns(dtEmployeeSalary);
 
                         // Merge appends each employee's rows into one table, and that table's
@@ -161,7 +161,7 @@ namespace DaldeNix.BLL.Tax
                 // The failure is logged and hidden from the caller, which sees only a null result;
                 // errMsg is not set here.
                 Type objMyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch PT Report Data .", ex, objMyType, SylaTec.BelvaVik.BelvaVikType.DB);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch PT Report Data .", ex, objMyType, SylaTec.ExceptionHandler.ExceptionType.DB);
 
                 return null;
             }
@@ -182,7 +182,7 @@ namespace DaldeNix.BLL.Tax
                 Data.DataTable dtEmployeeSalary = null;
                 Data.DataTable dtAllSalary = new Data.DataTable();
                 objSlabMastDB = new SlabMastDB(mCompanyCode);
-                objGradeDB = new GradeDB(mCompanyCode, objDalriTra);
+                objGradeDB = new GradeDB(mCompanyCode, objSpineUserIdentity);
                 List<Int32> stateIds = null;
                 List<Int32> gradeIds = null;
                 #endregion Declaration
@@ -237,7 +237,7 @@ namespace DaldeNix.BLL.Tax
                         // because the new object would otherwise lose it.
                         bool IncludesArrearInPTReport = objStandardFilters.IncludeArrearInPTReport;
                         objStandardFilters = new DraroTro.BO.StandardFilters { EmployeeID = Convert.ToString(dremployee["emp_code"]), IncludeArrearInPTReport= IncludesArrearInPTReport };
-                        dtEmployeeSalary = objReportWriterDB.GetReportWriter(lstPageField, objStandardFilters, objDalriTra, null, null, mnth_year, mnth_year);
+                        dtEmployeeSalary = objReportWriterDB.GetReportWriter(lstPageField, objStandardFilters, objSpineUserIdentity, null, null, mnth_year, mnth_year);
                         AddSlabValueColumns(dtEmployeeSalary);
 
                         dtAllSalary.Merge(dtEmployeeSalary);
@@ -445,7 +445,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type objMyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch PT Report Data .", ex, objMyType, SylaTec.BelvaVik.BelvaVikType.DB);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch PT Report Data .", ex, objMyType, SylaTec.ExceptionHandler.ExceptionType.DB);
 
                 return null;
             }
@@ -461,8 +461,8 @@ namespace DaldeNix.BLL.Tax
                 Data.DataTable dtemployee = null;
                 List<PageField> lstPageField = new List<PageField>();
                 objSlabMastDB = new SlabMastDB(mCompanyCode);
-                objSalaryColumnDB = new SalaryColumnDB(mCompanyCode, objDalriTra);
-                objGradeDB = new GradeDB(mCompanyCode, objDalriTra);
+                objSalaryColumnDB = new SalaryColumnDB(mCompanyCode, objSpineUserIdentity);
+                objGradeDB = new GradeDB(mCompanyCode, objSpineUserIdentity);
                 objStateDB = new StateDB(mCompanyCode);
                 List<Int32> stateIds = null;
                 List<Int32> gradeIds = null;
@@ -514,7 +514,7 @@ namespace DaldeNix.BLL.Tax
                         string grade = lstGrade.Where(x => x.GradeId == lstSlabMast[i].objGrade.GradeId).FirstOrDefault()?.grade;
                         dtemployee.Rows[i]["Grade"] = grade;
                         // The month of each slab is shown as a short month name.
-                        string monthYear = QuameTia.GetMonthYearName(lstSlabMast[i].mnth_yr, "MMM");
+                        string monthYear = CommonFunctions.GetMonthYearName(lstSlabMast[i].mnth_yr, "MMM");
                         dtemployee.Rows[i]["MonthYear"] = monthYear;
                         string column = lstSalaryColumn.Where(x => x.col_code == lstSlabMast[i].for_col).FirstOrDefault()?.col_name;
                         dtemployee.Rows[i]["Column"] = column;
@@ -542,7 +542,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type objMyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Slab Report Data .", ex, objMyType, SylaTec.BelvaVik.BelvaVikType.DB);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Slab Report Data .", ex, objMyType, SylaTec.ExceptionHandler.ExceptionType.DB);
 
                 return null;
             }
@@ -591,7 +591,7 @@ namespace DaldeNix.BLL.Tax
             // limits the employee list. An empty StateID gives 0.
             objFilterAndFields.ExtraFilterCondition.FilterCondition = " and EMPBRANCH.STATE_ID = " + Microsoft.VisualBasic.Conversion.Val(objStandardFilters.StateID + string.Empty).ToString(CultureInfo.InvariantCulture);
             objFilterAndFields.ExtraFilterCondition.FilterCondition += " and empinfo.LAB_FLAG = 1 ";
-            dtemployee = objReportWriterDB.GetReportWriterData(objFilterAndFields, objDalriTra, ref errMsg);
+            dtemployee = objReportWriterDB.GetReportWriterData(objFilterAndFields, objSpineUserIdentity, ref errMsg);
             return dtemployee;
         }
         /// <summary>
@@ -625,7 +625,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type objMyType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch PT Report Data .", ex, objMyType, SylaTec.BelvaVik.BelvaVikType.DB);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch PT Report Data .", ex, objMyType, SylaTec.ExceptionHandler.ExceptionType.DB);
 
                 return null;
             }

@@ -62,7 +62,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Signature list.", ex, myType, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Signature list.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return null;
             }
         }
@@ -110,7 +110,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Signature master.", ex, myType, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Signature master.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -137,7 +137,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Signature record.", ex, myType, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Signature record.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return null;
             }
         }
@@ -164,7 +164,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot delete Signature master.", ex, myType, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot delete Signature master.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -355,7 +355,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type myType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Validation failed for Signature master.", ex, myType, SylaTec.BelvaVik.BelvaVikType.BLLException);
+                SylaTec.ExceptionHandler.ExceptionLog("Validation failed for Signature master.", ex, myType, SylaTec.ExceptionHandler.ExceptionType.BLLException);
                 // Any exception during validation, such as a null page-field list, becomes a
                 // generic validation failure instead of propagating to Save.
                 ErrorMsg = " failed to validate!";

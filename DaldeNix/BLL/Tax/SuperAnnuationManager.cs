@@ -18,7 +18,7 @@ namespace DaldeNix.BLL.Tax
         // Common Variables
         private const string MYNAMESPACE = "DaldeNix.BLL.Tax.SuperAnnuationManager";
         SuperAnnuationDB objSuperAnnuationDB = null;
-        SpineUserIdentity objDalriTra = null;
+        SpineUserIdentity objSpineUserIdentity = null;
         DraroTro.BLL.EmployeeManager objEmployeeManager = null;
         public bool IsImport = false;
 
@@ -30,20 +30,20 @@ namespace DaldeNix.BLL.Tax
         #endregion
 
         #region "Methods..."
-        public SuperAnnuationManager(SpineUserIdentity objDalriTra)
+        public SuperAnnuationManager(SpineUserIdentity objSpineUserIdentity)
         {
-            this.objDalriTra = objDalriTra;
+            this.objSpineUserIdentity = objSpineUserIdentity;
             // The company code is transformed with a hash key before it is given to the DB layer
             // and the user log. The second constructor does not set mCompanyCode, so AddLog then
             // gets an empty code.
-            mCompanyCode = GlobalFunctions.SpineDecrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), objDalriTra.CompanyCode);
-            objSuperAnnuationDB = new SuperAnnuationDB(mCompanyCode, objDalriTra);
+            mCompanyCode = GlobalFunctions.SpineDecrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), objSpineUserIdentity.CompanyCode);
+            objSuperAnnuationDB = new SuperAnnuationDB(mCompanyCode, objSpineUserIdentity);
         }
 
-        public SuperAnnuationManager(string provider, SpineUserIdentity objDalriTra, int dbType)
+        public SuperAnnuationManager(string provider, SpineUserIdentity objSpineUserIdentity, int dbType)
         {
-            this.objDalriTra = objDalriTra;
-            objSuperAnnuationDB = new SuperAnnuationDB(provider, objDalriTra, dbType);
+            this.objSpineUserIdentity = objSpineUserIdentity;
+            objSuperAnnuationDB = new SuperAnnuationDB(provider, objSpineUserIdentity, dbType);
         }
 
         public List<SuperAnnuation> GetList()
@@ -57,7 +57,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception e)
             {
                 Type pType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Super Annuation list.", e, pType, BelvaVik.BelvaVikType.FATAL);
+                ExceptionHandler.ExceptionLog("Cannot fetch Super Annuation list.", e, pType, ExceptionHandler.ExceptionType.FATAL);
                 return null;
             }
         }
@@ -87,7 +87,7 @@ namespace DaldeNix.BLL.Tax
                     // ValidateData loads its own copy, which does not replace this parameter.
                     if (lstPageField == null)
                     {
-                        SpinePayCommon.BLL.PageFieldManager objPageFieldManager = new SpinePayCommon.BLL.PageFieldManager(objDalriTra);
+                        SpinePayCommon.BLL.PageFieldManager objPageFieldManager = new SpinePayCommon.BLL.PageFieldManager(objSpineUserIdentity);
                         lstPageField = objPageFieldManager.GetList("SuperAnnuation", false, false);
                     }
                     string addLogMsg = FieldCaption(lstPageField, "emp_code") + " " + objSuperAnnuation.emp_t_code + " - " + objSuperAnnuation.emp_name + " for period Apr " + objSuperAnnuation.FromYear + " - Mar " + objSuperAnnuation.ToYear;
@@ -102,7 +102,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception e)
             {
                 Type pType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Super Annuation master.", e, pType, BelvaVik.BelvaVikType.FATAL);
+                ExceptionHandler.ExceptionLog("Cannot save Super Annuation master.", e, pType, ExceptionHandler.ExceptionType.FATAL);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -123,7 +123,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception e)
             {
                 Type pType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Super Annuation record.", e, pType, BelvaVik.BelvaVikType.FATAL);
+                ExceptionHandler.ExceptionLog("Cannot fetch Super Annuation record.", e, pType, ExceptionHandler.ExceptionType.FATAL);
                 return null;
             }
         }
@@ -139,7 +139,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception e)
             {
                 Type pType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Super Annuation record.", e, pType, BelvaVik.BelvaVikType.FATAL);
+                ExceptionHandler.ExceptionLog("Cannot fetch Super Annuation record.", e, pType, ExceptionHandler.ExceptionType.FATAL);
                 return null;
             }
         }
@@ -154,7 +154,7 @@ namespace DaldeNix.BLL.Tax
 
                 if (retVal > 0)
                 {
-                    SpinePayCommon.BLL.PageFieldManager objPageFieldManager = new SpinePayCommon.BLL.PageFieldManager(objDalriTra);
+                    SpinePayCommon.BLL.PageFieldManager objPageFieldManager = new SpinePayCommon.BLL.PageFieldManager(objSpineUserIdentity);
                     List<PageField> lstPageField = objPageFieldManager.GetList("SuperAnnuation", false, false);
                     string delLogMsg = FieldCaption(lstPageField, "emp_t_code") + objSuperAnnuation.emp_t_code + " - " + objSuperAnnuation.emp_name + " for period Apr " + objSuperAnnuation.FromYear + " - Mar " + objSuperAnnuation.ToYear;
                     AddLog(UserLog.UserLogMode.DELETE, delLogMsg);
@@ -166,7 +166,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception e)
             {
                 Type pType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Super Annuation master.", e, pType, BelvaVik.BelvaVikType.FATAL);
+                ExceptionHandler.ExceptionLog("Cannot delete Super Annuation master.", e, pType, ExceptionHandler.ExceptionType.FATAL);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -190,7 +190,7 @@ namespace DaldeNix.BLL.Tax
                 objStandardFilters = new DraroTro.BO.StandardFilters();
                 objStandardFilters.EmployeeID = Convert.ToString(objSuperAnnuation.emp_code);
 
-                objEmployeeManager = new DraroTro.BLL.EmployeeManager(objDalriTra);
+                objEmployeeManager = new DraroTro.BLL.EmployeeManager(objSpineUserIdentity);
                 dtEmp = objEmployeeManager.GetList(objStandardFilters, dic, 0);
 
                 // Columns 1 and 2 follow the order of the keys added to dic (emp_code, do_join,
@@ -209,7 +209,7 @@ namespace DaldeNix.BLL.Tax
                 toDate = new DateTime(Convert.ToInt32(objSuperAnnuation.ToYear), 3, 31);
                 if (lstPageField == null)
                 {
-                    SpinePayCommon.BLL.PageFieldManager objPageFieldManager = new SpinePayCommon.BLL.PageFieldManager(objDalriTra);
+                    SpinePayCommon.BLL.PageFieldManager objPageFieldManager = new SpinePayCommon.BLL.PageFieldManager(objSpineUserIdentity);
                     lstPageField = objPageFieldManager.GetList("SuperAnnuation", false, false);
                 }
 
@@ -327,7 +327,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception e)
             {
                 Type pType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for Super Annuation master.", e, pType, BelvaVik.BelvaVikType.FATAL);
+                ExceptionHandler.ExceptionLog("Validation failed for Super Annuation master.", e, pType, ExceptionHandler.ExceptionType.FATAL);
                 // Any exception during validation, including a bad year or a missing employee row,
                 // ends up here and makes Save return this text.
                 ErrorMsg = " failed to validate!";
@@ -352,7 +352,7 @@ namespace DaldeNix.BLL.Tax
             // Convert.ToByte throws for a user id above 255. That exception is not caught in
             // AddLog and reaches the caller's catch, so the record is already saved when Save
             // returns SaveError.
-            objUserLog.UserId = Convert.ToByte(objDalriTra.UserId);
+            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = ModuleID;
             // Only ADD, IMPORT, EDIT and DELETE get a remark. Any other action is logged with no
@@ -371,7 +371,7 @@ namespace DaldeNix.BLL.Tax
             {
                 objUserLog.Remarks = objUserLog.ModuleId + " Record deleted: " + pRemark;
             }
-            SpinePayCommon.BLL.UserLogManager objMgr = new SpinePayCommon.BLL.UserLogManager(objDalriTra);
+            SpinePayCommon.BLL.UserLogManager objMgr = new SpinePayCommon.BLL.UserLogManager(objSpineUserIdentity);
             if (objMgr.Save(objUserLog) == string.Empty)
                 return true;
             else

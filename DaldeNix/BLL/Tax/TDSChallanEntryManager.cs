@@ -139,7 +139,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Form16B.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Cannot save Form16B.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return "Record not saved.";
             }
         }
@@ -172,7 +172,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Form16D.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Cannot save Form16D.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return "Record not saved.";
             }
         }
@@ -203,7 +203,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete TDS Challan.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Cannot delete TDS Challan.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return "Record not deleted.";
             }
         }
@@ -217,7 +217,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Form16B list.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form16B list.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return null;
             }
         }
@@ -231,7 +231,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Form16B list.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form16B list.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return null;
             }
         }
@@ -247,7 +247,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Form16B list.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form16B list.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 list = null;
                 return null;
             }
@@ -264,7 +264,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Form16B list.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form16B list.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 list = null;
                 return null;
             }
@@ -279,7 +279,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Form16B record.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form16B record.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return null;
             }
         }
@@ -385,7 +385,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for Form16B master.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Validation failed for Form16B master.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -404,7 +404,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for Form16B master.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Validation failed for Form16B master.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -520,7 +520,7 @@ namespace DaldeNix.BLL.Tax
             FpSpread1.ActiveSheetView.Columns[C_FORM16D_SR_NO].Visible = false;
 
             //Set Number Type
-            var dt = ValreTo.DoubleCellType(2);
+            var dt = SpreadFunctions.DoubleCellType(2);
             FpSpread1.ActiveSheetView.Columns[C_YEARLY_TAX_DEDUCTED].CellType = dt;
             FpSpread1.ActiveSheetView.Columns[C_YEARLY_TAX_DEPOSITED].CellType = dt;
             FpSpread1.ActiveSheetView.Columns[C_YEARLY_TAX_BALANCE].CellType = dt;
@@ -579,7 +579,7 @@ namespace DaldeNix.BLL.Tax
             }
 
             //Set Cell Type
-            FpSpread1.ActiveSheetView.Columns[C_PAN_IS_VALID].CellType = ValreTo.Yes_NoComboBoxCellType();
+            FpSpread1.ActiveSheetView.Columns[C_PAN_IS_VALID].CellType = SpreadFunctions.Yes_NoComboBoxCellType();
 
             for (int i = 0; i < FpSpread1.ActiveSheetView.Columns.Count; i++)
             {
@@ -656,9 +656,9 @@ namespace DaldeNix.BLL.Tax
             // column leaves the row's figures as they are.
             if (activeColumnIndex == C_AMT_TO_PAY || activeColumnIndex == C_SURCHARGE)
             {
-                int emp_code = ValreTo.GetCellValue<int>(FpSpread1, activeRowIndex, C_EMP_CODE);
-                double amttopay = ValreTo.GetCellValue<double>(FpSpread1, activeRowIndex, C_AMT_TO_PAY);
-                double balTax = ValreTo.GetCellValue<double>(FpSpread1, activeRowIndex, C_RANGE_TAX_BALANCE);
+                int emp_code = SpreadFunctions.GetCellValue<int>(FpSpread1, activeRowIndex, C_EMP_CODE);
+                double amttopay = SpreadFunctions.GetCellValue<double>(FpSpread1, activeRowIndex, C_AMT_TO_PAY);
+                double balTax = SpreadFunctions.GetCellValue<double>(FpSpread1, activeRowIndex, C_RANGE_TAX_BALANCE);
 
                 double cess = 0;
                 double surcharge = 0;
@@ -711,81 +711,81 @@ namespace DaldeNix.BLL.Tax
                 // The From Year cell selects the split formula. From 2018 the employee's rates
                 // apply, from 2007 it is a fixed 3 and 1 out of 103, and before 2007 it is 2 out
                 // of 102 with no higher cess.
-                var currFY = ValreTo.GetCellValue<int>(FpSpread1, activeRowIndex, C_FROM_FY);
+                var currFY = SpreadFunctions.GetCellValue<int>(FpSpread1, activeRowIndex, C_FROM_FY);
                 if (currFY >= 2018)
                 {
-                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_CESS].Value = QuameTia.RoundOff((amttopay * cessRate) / TaxRateHundredPercentSum, 0);
-                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_HCESS].Value = QuameTia.RoundOff((amttopay * hcessRate) / TaxRateHundredPercentSum, 0);
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_CESS].Value = CommonFunctions.RoundOff((amttopay * cessRate) / TaxRateHundredPercentSum, 0);
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_HCESS].Value = CommonFunctions.RoundOff((amttopay * hcessRate) / TaxRateHundredPercentSum, 0);
                 }
                 else if (currFY >= 2007)
                 {
                     //cess calc
-                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_CESS].Value = QuameTia.RoundOff((amttopay * 3) / 103, 0);
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_CESS].Value = CommonFunctions.RoundOff((amttopay * 3) / 103, 0);
                     //hcess calc
-                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_HCESS].Value = QuameTia.RoundOff((amttopay * 1) / 103, 0);
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_HCESS].Value = CommonFunctions.RoundOff((amttopay * 1) / 103, 0);
                 }
                 else
                 {
                     //cess calc
-                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_CESS].Value = QuameTia.RoundOff((amttopay * 2) / 102, 0);
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_CESS].Value = CommonFunctions.RoundOff((amttopay * 2) / 102, 0);
                     //hcess calc
                     FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_HCESS].Value = 0;
                 }
 
                 // The cess and higher cess are read back from the cells after rounding, so TDS is
                 // worked out from the same whole-rupee values the grid shows.
-                cess += ValreTo.GetCellValue<double>(FpSpread1, activeRowIndex, C_CESS);
-                cess += ValreTo.GetCellValue<double>(FpSpread1, activeRowIndex, C_HCESS);
+                cess += SpreadFunctions.GetCellValue<double>(FpSpread1, activeRowIndex, C_CESS);
+                cess += SpreadFunctions.GetCellValue<double>(FpSpread1, activeRowIndex, C_HCESS);
 
                 // For From Year 2009 through 2017 neither branch runs, so the surcharge cell keeps
                 // its current value and TDS is worked out from that value.
                 if (currFY < 2009)
                 {
                     //surcharge calc
-                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_SURCHARGE].Value = QuameTia.RoundOff(((amttopay - cess) * surchargeRate) / TaxRateHundredPercentSum2, 0);
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_SURCHARGE].Value = CommonFunctions.RoundOff(((amttopay - cess) * surchargeRate) / TaxRateHundredPercentSum2, 0);
                 }
                 else if (currFY >= 2018)
                 {
                     double sur_calc = 0;
-                    double CES_VAL = ValreTo.GetCellValue<double>(FpSpread1, activeRowIndex, C_CESS);
+                    double CES_VAL = SpreadFunctions.GetCellValue<double>(FpSpread1, activeRowIndex, C_CESS);
                     // When the user edited the surcharge itself, the entered figure is kept.
                     // Otherwise it is derived from the amount to pay. Sur. App. becomes "Y" only
                     // when the rounded surcharge is above zero.
-                    sur_calc = activeColumnIndex == C_SURCHARGE ? ValreTo.GetCellValue<double>(FpSpread1, activeRowIndex, C_SURCHARGE) : ((amttopay - CES_VAL) * surchargeRate) / TaxRateHundredPercentSum2;
+                    sur_calc = activeColumnIndex == C_SURCHARGE ? SpreadFunctions.GetCellValue<double>(FpSpread1, activeRowIndex, C_SURCHARGE) : ((amttopay - CES_VAL) * surchargeRate) / TaxRateHundredPercentSum2;
 
-                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_SURCHARGE].Value = QuameTia.RoundOff(sur_calc, 0);
-                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_SUR_APP].Value = QuameTia.RoundOff(sur_calc, 0) > 0 ? "Y" : "N";
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_SURCHARGE].Value = CommonFunctions.RoundOff(sur_calc, 0);
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_SUR_APP].Value = CommonFunctions.RoundOff(sur_calc, 0) > 0 ? "Y" : "N";
                 }
 
-                surcharge = ValreTo.GetCellValue<double>(FpSpread1, activeRowIndex, C_SURCHARGE);
+                surcharge = SpreadFunctions.GetCellValue<double>(FpSpread1, activeRowIndex, C_SURCHARGE);
 
                 //tds calc
-                FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_TDS].Value = QuameTia.RoundOff(amttopay - cess - surcharge, 0);
+                FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_TDS].Value = CommonFunctions.RoundOff(amttopay - cess - surcharge, 0);
 
                 //adjusted tds section
-                amttopay = ValreTo.GetCellValue<double>(FpSpread1, activeRowIndex, C_ADJUST_AMT);
+                amttopay = SpreadFunctions.GetCellValue<double>(FpSpread1, activeRowIndex, C_ADJUST_AMT);
 
                 if (currFY >= 2018)
                 {
                     //cess calc
-                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_ADJUST_CESS].Value = QuameTia.RoundOff((amttopay * (cessRate + hcessRate)) / TaxRateHundredPercentSum, 0);
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_ADJUST_CESS].Value = CommonFunctions.RoundOff((amttopay * (cessRate + hcessRate)) / TaxRateHundredPercentSum, 0);
                 }
                 else if (currFY >= 2007)
                 {
                     //cess calc
-                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_ADJUST_CESS].Value = QuameTia.RoundOff((amttopay * 3) / 103, 0);
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_ADJUST_CESS].Value = CommonFunctions.RoundOff((amttopay * 3) / 103, 0);
 
                 }
                 else
                 {
                     //cess calc
-                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_ADJUST_CESS].Value = QuameTia.RoundOff((amttopay * 2) / 102, 0);
+                    FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_ADJUST_CESS].Value = CommonFunctions.RoundOff((amttopay * 2) / 102, 0);
                 }
 
-                cess = ValreTo.GetCellValue<double>(FpSpread1, activeRowIndex, C_ADJUST_CESS);
+                cess = SpreadFunctions.GetCellValue<double>(FpSpread1, activeRowIndex, C_ADJUST_CESS);
                 // Adjusted TDS is the adjusted amount less its rounded cess. For example, 1030
                 // gives a cess of 30 and TDS of 1000.
-                FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_ADJUST_TDS].Value = QuameTia.RoundOff(amttopay - cess, 0);
+                FpSpread1.ActiveSheetView.Cells[activeRowIndex, C_ADJUST_TDS].Value = CommonFunctions.RoundOff(amttopay - cess, 0);
             }
         }
 
@@ -808,8 +808,8 @@ namespace DaldeNix.BLL.Tax
 
                 // The range runs from April of fromYear to March of toYear, following the
                 // financial year.
-                int from_mnth_year = QuameTia.MonthYear(objTDSChallanEntry.fromYear, 4);
-                int to_mnth_year = QuameTia.MonthYear(objTDSChallanEntry.toYear, 3);
+                int from_mnth_year = CommonFunctions.MonthYear(objTDSChallanEntry.fromYear, 4);
+                int to_mnth_year = CommonFunctions.MonthYear(objTDSChallanEntry.toYear, 3);
 
                 List<Form16D> lstForm16D = objTDSChallanEntryDB.GetList16D(objForm16B.sr_no);
 
@@ -1073,12 +1073,12 @@ namespace DaldeNix.BLL.Tax
                         FpSpread1.ActiveSheetView.Cells[p, C_COL_CODE].Value = Convert.ToString(dr["col_code"]);
                         FpSpread1.ActiveSheetView.Cells[p, C_EMP_T_CODE].Value = Convert.ToString(dr["emp_t_code"]);
                         FpSpread1.ActiveSheetView.Cells[p, C_EMP_NAME].Value = Convert.ToString(dr["emp_name"]);
-                        FpSpread1.ActiveSheetView.Cells[p, C_YEARLY_TAX_DEDUCTED].Value = QuameTia.RoundOff(prevYearTax, 0);
-                        FpSpread1.ActiveSheetView.Cells[p, C_YEARLY_TAX_DEPOSITED].Value = QuameTia.RoundOff(prevPaidTax, 0);
-                        FpSpread1.ActiveSheetView.Cells[p, C_YEARLY_TAX_BALANCE].Value = QuameTia.RoundOff(balAmt, 0);
-                        FpSpread1.ActiveSheetView.Cells[p, C_RANGE_TAX_DEDUCTED].Value = QuameTia.RoundOff(thisYearTax, 0);
-                        FpSpread1.ActiveSheetView.Cells[p, C_RANGE_TAX_DEPOSITED].Value = QuameTia.RoundOff(prevDoneTax, 0);
-                        FpSpread1.ActiveSheetView.Cells[p, C_RANGE_TAX_BALANCE].Value = QuameTia.RoundOff(TaxDeposited, 0);
+                        FpSpread1.ActiveSheetView.Cells[p, C_YEARLY_TAX_DEDUCTED].Value = CommonFunctions.RoundOff(prevYearTax, 0);
+                        FpSpread1.ActiveSheetView.Cells[p, C_YEARLY_TAX_DEPOSITED].Value = CommonFunctions.RoundOff(prevPaidTax, 0);
+                        FpSpread1.ActiveSheetView.Cells[p, C_YEARLY_TAX_BALANCE].Value = CommonFunctions.RoundOff(balAmt, 0);
+                        FpSpread1.ActiveSheetView.Cells[p, C_RANGE_TAX_DEDUCTED].Value = CommonFunctions.RoundOff(thisYearTax, 0);
+                        FpSpread1.ActiveSheetView.Cells[p, C_RANGE_TAX_DEPOSITED].Value = CommonFunctions.RoundOff(prevDoneTax, 0);
+                        FpSpread1.ActiveSheetView.Cells[p, C_RANGE_TAX_BALANCE].Value = CommonFunctions.RoundOff(TaxDeposited, 0);
 
                         if (objForm16B.sr_no == 0)
                         {
@@ -1086,25 +1086,25 @@ namespace DaldeNix.BLL.Tax
                             // then splits it at once.
                             amt = thisYearTax - prevDoneTax;
 
-                            FpSpread1.ActiveSheetView.Cells[p, C_AMT_TO_PAY].Value = QuameTia.RoundOff(amt, 0);
+                            FpSpread1.ActiveSheetView.Cells[p, C_AMT_TO_PAY].Value = CommonFunctions.RoundOff(amt, 0);
                             SpreadCalculations(FpSpread1, p, C_AMT_TO_PAY);
                         }
                         else
                         {
-                            FpSpread1.ActiveSheetView.Cells[p, C_AMT_TO_PAY].Value = QuameTia.RoundOff(amt, 0);
-                            FpSpread1.ActiveSheetView.Cells[p, C_ADJUST_AMT].Value = QuameTia.RoundOff(adj_amt, 0);
-                            FpSpread1.ActiveSheetView.Cells[p, C_ADJUST_TDS].Value = QuameTia.RoundOff(adjTds, 0);
-                            FpSpread1.ActiveSheetView.Cells[p, C_ADJUST_SUCHAGRE].Value = QuameTia.RoundOff(adjSurcharge, 0);
-                            FpSpread1.ActiveSheetView.Cells[p, C_ADJUST_CESS].Value = QuameTia.RoundOff(adjCess, 0);
-                            FpSpread1.ActiveSheetView.Cells[p, C_TDS].Value = QuameTia.RoundOff(tds, 0);
-                            FpSpread1.ActiveSheetView.Cells[p, C_SURCHARGE].Value = QuameTia.RoundOff(sur, 0);
-                            FpSpread1.ActiveSheetView.Cells[p, C_CESS].Value = QuameTia.RoundOff(cess, 0);
-                            FpSpread1.ActiveSheetView.Cells[p, C_HCESS].Value = QuameTia.RoundOff(hcess, 0);
+                            FpSpread1.ActiveSheetView.Cells[p, C_AMT_TO_PAY].Value = CommonFunctions.RoundOff(amt, 0);
+                            FpSpread1.ActiveSheetView.Cells[p, C_ADJUST_AMT].Value = CommonFunctions.RoundOff(adj_amt, 0);
+                            FpSpread1.ActiveSheetView.Cells[p, C_ADJUST_TDS].Value = CommonFunctions.RoundOff(adjTds, 0);
+                            FpSpread1.ActiveSheetView.Cells[p, C_ADJUST_SUCHAGRE].Value = CommonFunctions.RoundOff(adjSurcharge, 0);
+                            FpSpread1.ActiveSheetView.Cells[p, C_ADJUST_CESS].Value = CommonFunctions.RoundOff(adjCess, 0);
+                            FpSpread1.ActiveSheetView.Cells[p, C_TDS].Value = CommonFunctions.RoundOff(tds, 0);
+                            FpSpread1.ActiveSheetView.Cells[p, C_SURCHARGE].Value = CommonFunctions.RoundOff(sur, 0);
+                            FpSpread1.ActiveSheetView.Cells[p, C_CESS].Value = CommonFunctions.RoundOff(cess, 0);
+                            FpSpread1.ActiveSheetView.Cells[p, C_HCESS].Value = CommonFunctions.RoundOff(hcess, 0);
                         }
-                        FpSpread1.ActiveSheetView.Cells[p, C_ACT_TAX_INCOME].Value = QuameTia.RoundOff(netPaid, 0);
+                        FpSpread1.ActiveSheetView.Cells[p, C_ACT_TAX_INCOME].Value = CommonFunctions.RoundOff(netPaid, 0);
                         FpSpread1.ActiveSheetView.Cells[p, C_REASON].Value = reason;
                         FpSpread1.ActiveSheetView.Cells[p, C_SUR_APP].Value = Convert.ToString(dr["surchargeapp"]);
-                        FpSpread1.ActiveSheetView.Cells[p, C_TAX_INCOME].Value = QuameTia.RoundOff(taxIncome, 0);
+                        FpSpread1.ActiveSheetView.Cells[p, C_TAX_INCOME].Value = CommonFunctions.RoundOff(taxIncome, 0);
                         FpSpread1.ActiveSheetView.Cells[p, C_PAN_NO].Value = Convert.ToString(dr["Pan_no_new"]);
                         FpSpread1.ActiveSheetView.Cells[p, C_PAN_IS_VALID].Value = panValidated;
                         FpSpread1.ActiveSheetView.Cells[p, C_U_TRANS_NO].Value = transno;
@@ -1155,7 +1155,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Fill Spread.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Cannot Fill Spread.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
             }
         }
 
@@ -1198,8 +1198,8 @@ namespace DaldeNix.BLL.Tax
             List<SalaryMonth> list = salaryMonthManager.GetList(fromYear, toYear);
             // Both bounds are excluded, so the months kept run from after March of fromYear to
             // before April of toYear.
-            int mnth_year = QuameTia.MonthYear(fromYear, 3);
-            int tmnth_year = QuameTia.MonthYear(toYear, 4);
+            int mnth_year = CommonFunctions.MonthYear(fromYear, 3);
+            int tmnth_year = CommonFunctions.MonthYear(toYear, 4);
             list = list.Where(a => a.mnth_year > mnth_year && a.mnth_year < tmnth_year).ToList();
             return list.OrderBy(a => a.mnth_year).ToList();
         }
@@ -1246,23 +1246,23 @@ namespace DaldeNix.BLL.Tax
                                 // When the balance-tax filter is on, Amt to Pay must also be
                                 // positive. The grand total row also passes through this loop but
                                 // is skipped, as it has no employee code.
-                                if (ValreTo.GetCellValue<int>(FpSpread1, i, C_EMP_CODE) > 0 && ValreTo.GetCellValue<double>(FpSpread1, i, C_TAX_INCOME) > 0 && ((ValreTo.GetCellValue<double>(FpSpread1, i, C_AMT_TO_PAY) > 0 & empWithBalTax) || !empWithBalTax))
+                                if (SpreadFunctions.GetCellValue<int>(FpSpread1, i, C_EMP_CODE) > 0 && SpreadFunctions.GetCellValue<double>(FpSpread1, i, C_TAX_INCOME) > 0 && ((SpreadFunctions.GetCellValue<double>(FpSpread1, i, C_AMT_TO_PAY) > 0 & empWithBalTax) || !empWithBalTax))
                                 {
                                     formOBj = new Form16D();
                                     formOBj.form16b_sr_no = objForm16B.sr_no;
-                                    formOBj.Sr_no = ValreTo.GetCellValue<int>(FpSpread1, i, C_FORM16D_SR_NO);
-                                    formOBj.emp_code = ValreTo.GetCellValue<int>(FpSpread1, i, C_EMP_CODE);
-                                    formOBj.Amt = ValreTo.GetCellValue<double>(FpSpread1, i, C_TDS);
-                                    formOBj.SurCharge = ValreTo.GetCellValue<double>(FpSpread1, i, C_SURCHARGE);
-                                    formOBj.Cess = ValreTo.GetCellValue<double>(FpSpread1, i, C_CESS);
-                                    formOBj.TaxIncome = ValreTo.GetCellValue<double>(FpSpread1, i, C_TAX_INCOME);
-                                    formOBj.TaxRate = ValreTo.GetCellValue<double>(FpSpread1, i, C_TAX_RATE);
-                                    formOBj.Reason = ValreTo.GetCellValue<string>(FpSpread1, i, C_REASON);
-                                    formOBj.Adjamt = ValreTo.GetCellValue<double>(FpSpread1, i, C_ADJUST_AMT);
-                                    formOBj.Adjcess = ValreTo.GetCellValue<double>(FpSpread1, i, C_ADJUST_CESS);
-                                    formOBj.HCess = ValreTo.GetCellValue<double>(FpSpread1, i, C_HCESS);
-                                    formOBj.TransNo = ValreTo.GetCellValue<string>(FpSpread1, i, C_U_TRANS_NO);
-                                    formOBj.PanValidated = ValreTo.GetCellValue<string>(FpSpread1, i, C_PAN_IS_VALID);
+                                    formOBj.Sr_no = SpreadFunctions.GetCellValue<int>(FpSpread1, i, C_FORM16D_SR_NO);
+                                    formOBj.emp_code = SpreadFunctions.GetCellValue<int>(FpSpread1, i, C_EMP_CODE);
+                                    formOBj.Amt = SpreadFunctions.GetCellValue<double>(FpSpread1, i, C_TDS);
+                                    formOBj.SurCharge = SpreadFunctions.GetCellValue<double>(FpSpread1, i, C_SURCHARGE);
+                                    formOBj.Cess = SpreadFunctions.GetCellValue<double>(FpSpread1, i, C_CESS);
+                                    formOBj.TaxIncome = SpreadFunctions.GetCellValue<double>(FpSpread1, i, C_TAX_INCOME);
+                                    formOBj.TaxRate = SpreadFunctions.GetCellValue<double>(FpSpread1, i, C_TAX_RATE);
+                                    formOBj.Reason = SpreadFunctions.GetCellValue<string>(FpSpread1, i, C_REASON);
+                                    formOBj.Adjamt = SpreadFunctions.GetCellValue<double>(FpSpread1, i, C_ADJUST_AMT);
+                                    formOBj.Adjcess = SpreadFunctions.GetCellValue<double>(FpSpread1, i, C_ADJUST_CESS);
+                                    formOBj.HCess = SpreadFunctions.GetCellValue<double>(FpSpread1, i, C_HCESS);
+                                    formOBj.TransNo = SpreadFunctions.GetCellValue<string>(FpSpread1, i, C_U_TRANS_NO);
+                                    formOBj.PanValidated = SpreadFunctions.GetCellValue<string>(FpSpread1, i, C_PAN_IS_VALID);
                                     ErrorMsg = SaveForm16D(formOBj);
                                     if (ErrorMsg != string.Empty)
                                     {
@@ -1270,14 +1270,14 @@ namespace DaldeNix.BLL.Tax
                                         break;
                                     }
                                 }
-                                else if (ValreTo.GetCellValue<int>(FpSpread1, i, C_FORM16D_SR_NO) > 0 && ValreTo.GetCellValue<double>(FpSpread1, i, C_TAX_INCOME) <= 0)
+                                else if (SpreadFunctions.GetCellValue<int>(FpSpread1, i, C_FORM16D_SR_NO) > 0 && SpreadFunctions.GetCellValue<double>(FpSpread1, i, C_TAX_INCOME) <= 0)
                                 {
-                                    DeleteForm16DBySrNo(ValreTo.GetCellValue<int>(FpSpread1, i, C_FORM16D_SR_NO));
+                                    DeleteForm16DBySrNo(SpreadFunctions.GetCellValue<int>(FpSpread1, i, C_FORM16D_SR_NO));
                                 }
                             }
                             else
                             {
-                                ErrorMsg = "Amount To Pay cannot be greater than Balance TDS for Emp. Code: " + ValreTo.GetCellValue<string>(FpSpread1, i, C_EMP_T_CODE);
+                                ErrorMsg = "Amount To Pay cannot be greater than Balance TDS for Emp. Code: " + SpreadFunctions.GetCellValue<string>(FpSpread1, i, C_EMP_T_CODE);
                                 flag = false;
                             }
                         }
@@ -1304,7 +1304,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to Save TDS Challan.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Failed to Save TDS Challan.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return "Cannot save TDS Challan.";
             }
         }
@@ -1327,7 +1327,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("can not fetch Tds Adjustment List", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("can not fetch Tds Adjustment List", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return null;
             }
         }
@@ -1418,7 +1418,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Save Tds Adjustment detail", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Can not Save Tds Adjustment detail", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -1458,7 +1458,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for TDS Adjustment Entry.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Validation failed for TDS Adjustment Entry.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -1498,7 +1498,7 @@ namespace DaldeNix.BLL.Tax
                 {
                     str = "- Arr";
                 }
-                objUserLog.Remarks = objTDSAdjustment.emp_name + " (" + objTDSAdjustment.Grade + ") " + QuameTia.GetMonthYearName(objTDSAdjustment.paidin, "MMM") + str +
+                objUserLog.Remarks = objTDSAdjustment.emp_name + " (" + objTDSAdjustment.Grade + ") " + CommonFunctions.GetMonthYearName(objTDSAdjustment.paidin, "MMM") + str +
                                      string.Format(" TDS Amt. {0} to {1}", oldobj.TDSAmt, objTDSAdjustment.TDSAmt) + " and" +
                                      string.Format(" TDS Adj. {0} to {1}", oldobj.TDSAdj, objTDSAdjustment.TDSAdj);
 
@@ -1521,7 +1521,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Form16D list.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form16D list.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return null;
             }
         }
@@ -1538,7 +1538,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Form16D.", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("Cannot delete Form16D.", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return -1;
             }
         }
@@ -1575,14 +1575,14 @@ namespace DaldeNix.BLL.Tax
                 objFilterAndFields.ExtraFilterCondition = new ExtraFilterCondition();
                 // Only employees with a leaving date on or after the first day of the start month
                 // are taken.
-                objFilterAndFields.ExtraFilterCondition.FilterCondition = " AND empinfo.do_left >= '" + QuameTia.GetStartDateOfMonth(fromMnthYear).ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) + "' ";
+                objFilterAndFields.ExtraFilterCondition.FilterCondition = " AND empinfo.do_left >= '" + CommonFunctions.GetStartDateOfMonth(fromMnthYear).ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) + "' ";
                 DataTable dtEmp = objEmployeeReportWriterDB.GetDataForReport(objFilterAndFields);
                 if (dtEmp != null && dtEmp.Rows.Count > 0)
                 {
-                    List<Form16> lstForm16 = objForm16Manager.GetList(objStdFilter, QuameTia.GetStartDateOfMonth(fromMnthYear), QuameTia.GetLastDateOfMonth(toMnthYear));
+                    List<Form16> lstForm16 = objForm16Manager.GetList(objStdFilter, CommonFunctions.GetStartDateOfMonth(fromMnthYear), CommonFunctions.GetLastDateOfMonth(toMnthYear));
                     // The year key joins the two years as digits. From 2023 and to 2024 give
                     // 20232024, the same form as ForFY.
-                    int year = Convert.ToInt32(QuameTia.GetYearFromMnthYear(fromMnthYear).ToString() + QuameTia.GetYearFromMnthYear(toMnthYear).ToString());
+                    int year = Convert.ToInt32(CommonFunctions.GetYearFromMnthYear(fromMnthYear).ToString() + CommonFunctions.GetYearFromMnthYear(toMnthYear).ToString());
                     List<Form16B> lstForm16B = GetList(year, Convert.ToInt32(objStdFilter.CompId));
                     List<PreviousJobSalary> lstPreviousJob = objPreviousJobSalaryDB.GetList();
                     List<Form16D> lstForm16D = new List<Form16D>();
@@ -1640,7 +1640,7 @@ namespace DaldeNix.BLL.Tax
 
                     if (lstPreviousJob != null && lstPreviousJob.Count > 0 && dtEmp != null && dtEmp.Rows.Count > 0)
                     {
-                        lstPreviousJob = lstPreviousJob.Where(x => dtEmp.AsEnumerable().Any(y => Convert.ToString(y["emp_code"]) == x.objEmployee.emp_code.ToString()) && x.FromFy == QuameTia.GetYearFromMnthYear(fromMnthYear) && x.ToFy == QuameTia.GetYearFromMnthYear(toMnthYear)).ToList();
+                        lstPreviousJob = lstPreviousJob.Where(x => dtEmp.AsEnumerable().Any(y => Convert.ToString(y["emp_code"]) == x.objEmployee.emp_code.ToString()) && x.FromFy == CommonFunctions.GetYearFromMnthYear(fromMnthYear) && x.ToFy == CommonFunctions.GetYearFromMnthYear(toMnthYear)).ToList();
                     }
 
                     if (dtdata != null && dtdata.Rows.Count > 0)
@@ -1714,7 +1714,7 @@ namespace DaldeNix.BLL.Tax
 
                             // With isUpdateInMarch set, only a latest challan that ends in March
                             // is updated. Otherwise the latest challan is always updated.
-                            if (isUpdateInMarch && QuameTia.GetMnthFromMnthYear(Convert.ToInt32(lstForm16B.Where(x => x.sr_no == lastSrNo).FirstOrDefault().tmnth_year)) == 3)
+                            if (isUpdateInMarch && CommonFunctions.GetMnthFromMnthYear(Convert.ToInt32(lstForm16B.Where(x => x.sr_no == lastSrNo).FirstOrDefault().tmnth_year)) == 3)
                             {
                                 sr_no = lastSrNo;
                                 form16d = lstForm16D.Where(x => x.emp_code == emp_code && x.form16b_sr_no == lastSrNo).FirstOrDefault();
@@ -1763,7 +1763,7 @@ namespace DaldeNix.BLL.Tax
                                 objUserLog.EntryTime = System.DateTime.Now;
                                 objUserLog.ModuleId = "TDS Utility";
                                 objUserLog.ActionId = (byte)UserLog.UserLogMode.EDIT;
-                                objUserLog.Remarks = string.Format("{0} run for employee {1}-{2} for {3} Year.", objUserLog.ModuleId, emp["emp_name"], emp["emp_t_code"], QuameTia.GetFinancialYear(QuameTia.GetStartDateOfMonth(fromMnthYear)));
+                                objUserLog.Remarks = string.Format("{0} run for employee {1}-{2} for {3} Year.", objUserLog.ModuleId, emp["emp_name"], emp["emp_t_code"], CommonFunctions.GetFinancialYear(CommonFunctions.GetStartDateOfMonth(fromMnthYear)));
                                 objUserLogManager.Save(objUserLog);
                             }
                             else
@@ -1785,7 +1785,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("fail to execute RunTDSUtility", ex, MethodBase, BelvaVik.BelvaVikType.LOG_FILE);
+                ExceptionHandler.ExceptionLog("fail to execute RunTDSUtility", ex, MethodBase, ExceptionHandler.ExceptionType.LOG_FILE);
                 return false;
             }
         }

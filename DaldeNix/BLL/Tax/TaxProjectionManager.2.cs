@@ -54,7 +54,7 @@ namespace DaldeNix.BLL.Tax
 
         /// <summary>
         /// Builds one employee's income-tax projection for the period FromPeriod..ToPeriod. Both
-        /// periods are month-year values as read and built by QuameTia. MadeOrDec picks
+        /// periods are month-year values as read and built by CommonFunctions. MadeOrDec picks
         /// which expense amount is used: "M" for made and "D" for declared. Reimbursement zeroes
         /// the projected exemption on reimbursement heads. NegativeTax allows a negative balance
         /// tax and keeps zero or negative monthly TDS entries. ProjectWith chooses
@@ -207,7 +207,7 @@ namespace DaldeNix.BLL.Tax
 
             // This year comes from the start period. It is passed to the 80G calculation as
             // SalaryYear.
-            int SalaryYear = QuameTia.GetYearFromMnthYear(FromPeriod);
+            int SalaryYear = CommonFunctions.GetYearFromMnthYear(FromPeriod);
 
             bool flagNotprocessedOldEmp = false;
 
@@ -218,7 +218,7 @@ namespace DaldeNix.BLL.Tax
                 // The financial-year key is the two-digit start year followed by the two-digit end
                 // year. Later it is converted with Convert.ToInt32 and compared as a number, for
                 // example "1819" >= "1516". This ordering holds only inside one century.
-                objTaxInfo.FinYear = QuameTia.GetStartDateOfMonth(FromPeriod).ToString("yy") + QuameTia.GetStartDateOfMonth(ToPeriod).ToString("yy");
+                objTaxInfo.FinYear = CommonFunctions.GetStartDateOfMonth(FromPeriod).ToString("yy") + CommonFunctions.GetStartDateOfMonth(ToPeriod).ToString("yy");
 
                 // For an employee who has left, ToPeriod is cut back to the salary month that
                 // contains the leaving date, or to the leaving date's own month when no salary
@@ -228,12 +228,12 @@ namespace DaldeNix.BLL.Tax
                 {
                     DraroTro.BO.Salary.SalaryMonth objSalMonth = objSalaryMonthDB.GetList(0, 0, 0, 0, objEmp.do_left, objEmp.do_left, false)?.FirstOrDefault();
 
-                    ToPeriod = Math.Min(ToPeriod, objSalMonth != null ? QuameTia.MonthYear(objSalMonth.year, (int)objSalMonth.mnth) : QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_left)));
+                    ToPeriod = Math.Min(ToPeriod, objSalMonth != null ? CommonFunctions.MonthYear(objSalMonth.year, (int)objSalMonth.mnth) : CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_left)));
                 }
 
-                objTaxInfo.FinStartDate = new DateTime(QuameTia.GetYearFromMnthYear(FromPeriod), QuameTia.GetMnthFromMnthYear(FromPeriod), 1);
+                objTaxInfo.FinStartDate = new DateTime(CommonFunctions.GetYearFromMnthYear(FromPeriod), CommonFunctions.GetMnthFromMnthYear(FromPeriod), 1);
 
-                objTaxInfo.FinEndDate = QuameTia.GetLastDateOfMonth(ToPeriod);
+                objTaxInfo.FinEndDate = CommonFunctions.GetLastDateOfMonth(ToPeriod);
 
 
 
@@ -253,7 +253,7 @@ namespace DaldeNix.BLL.Tax
                 // The employee joined after the first month of the range and has never been
                 // processed. This flag makes the code skip the last-processed-month branches and
                 // use the structure-based figures instead.
-                if (QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_join)) > FromPeriod && QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_join)) <= ToPeriod && mnthProcessed == 0)
+                if (CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_join)) > FromPeriod && CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_join)) <= ToPeriod && mnthProcessed == 0)
 
                 {
 
@@ -292,7 +292,7 @@ namespace DaldeNix.BLL.Tax
 
                 //Salary Ever Processed
 
-                if (QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_join)) > FromPeriod && QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_join)) <= ToPeriod)
+                if (CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_join)) > FromPeriod && CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_join)) <= ToPeriod)
 
                 {
 
@@ -300,7 +300,7 @@ namespace DaldeNix.BLL.Tax
                     // count starts from the last processed month. If they have not been processed,
                     // the count starts from the month before joining, so that the joining month is
                     // included.
-                    if (mnthProcessed >= QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_join)))
+                    if (mnthProcessed >= CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_join)))
 
                     {
 
@@ -314,7 +314,7 @@ namespace DaldeNix.BLL.Tax
 
                     {
 
-                        objTaxInfo.SalaryMonth = CalculateProjectMonths(QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_join).AddMonths(-1)), ToPeriod, 0, 0);
+                        objTaxInfo.SalaryMonth = CalculateProjectMonths(CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_join).AddMonths(-1)), ToPeriod, 0, 0);
 
                     }
 
@@ -329,11 +329,11 @@ namespace DaldeNix.BLL.Tax
 
                 // The resignation-date branch compares mnthProcessed with the joining month, not
                 // with the resignation month.
-                if (QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_resign)) > FromPeriod && QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_resign)) <= ToPeriod)
+                if (CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_resign)) > FromPeriod && CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_resign)) <= ToPeriod)
 
                 {
 
-                    if (mnthProcessed > QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_join)))
+                    if (mnthProcessed > CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_join)))
 
                     {
 
@@ -345,7 +345,7 @@ namespace DaldeNix.BLL.Tax
 
                     {
 
-                        objTaxInfo.SalaryMonth = CalculateProjectMonths(QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_join)), ToPeriod, 0, 0);
+                        objTaxInfo.SalaryMonth = CalculateProjectMonths(CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_join)), ToPeriod, 0, 0);
 
                     }
 
@@ -500,7 +500,7 @@ namespace DaldeNix.BLL.Tax
 
                 lstProjReimMast = objReimManager.GetList(FromPeriod, emp_code);
 
-                ObjTaxLimits = objExpensesDB.GetTaxLimit(QuameTia.GetYearFromMnthYear(FromPeriod));
+                ObjTaxLimits = objExpensesDB.GetTaxLimit(CommonFunctions.GetYearFromMnthYear(FromPeriod));
 
                 objSetup = objAppSetUpDB.GetList(new List<string> { "TaxProjection", "Form16" }, false);
 
@@ -528,7 +528,7 @@ namespace DaldeNix.BLL.Tax
 
                 // A missing previous-employer record is replaced with an empty one. Later code
                 // reads its fields without checking for null.
-                objPrevJob = objPrevJobSal.GetItem(emp_code, QuameTia.GetYearFromMnthYear(FromPeriod));
+                objPrevJob = objPrevJobSal.GetItem(emp_code, CommonFunctions.GetYearFromMnthYear(FromPeriod));
 
                 if (objPrevJob == null)
                 {
@@ -572,7 +572,7 @@ namespace DaldeNix.BLL.Tax
 
                 // This is the first day of the month after the last processed month. Rent and HRA
                 // expense entries dated on or after this day count as future months.
-                objTaxInfo.LastProcessedDate = new DateTime(QuameTia.GetYearFromMnthYear(mnthProcessed), QuameTia.GetMnthFromMnthYear(mnthProcessed), 1).AddMonths(1);
+                objTaxInfo.LastProcessedDate = new DateTime(CommonFunctions.GetYearFromMnthYear(mnthProcessed), CommonFunctions.GetMnthFromMnthYear(mnthProcessed), 1).AddMonths(1);
 
 
 
@@ -1660,7 +1660,7 @@ namespace DaldeNix.BLL.Tax
                             // Rent paid is grouped by metro flag for the month that matches the
                             // row's PaidIn. Each group adds a CalculateHRA result to that month's
                             // exemption.
-                            var rowActual = LstExpSaved.Where(a => a.type == "P" && a.type_of_payment == "R" && a.dt.Month == QuameTia.GetMnthFromMnthYear(Convert.ToInt32(dvAllow[i]["paidin"]))).
+                            var rowActual = LstExpSaved.Where(a => a.type == "P" && a.type_of_payment == "R" && a.dt.Month == CommonFunctions.GetMnthFromMnthYear(Convert.ToInt32(dvAllow[i]["paidin"]))).
                                 GroupBy(a => a.stayingin).Select(b => new { RentPaid = b.Sum(a => a.InvAmt), Stay = b.Key });
                             if (rowActual != null)
                             {
@@ -1760,7 +1760,7 @@ namespace DaldeNix.BLL.Tax
                                 if (projHRAEx != null)
                                 {
                                     var rowActual2 = projHRAEx.Where(a => a.dt >= objTaxInfo.LastProcessedDate);
-                                    var rowActual1 = rowActual2 != null ? rowActual2.Select(b => QuameTia.MonthYear(b.dt)).Distinct().ToList() : null;
+                                    var rowActual1 = rowActual2 != null ? rowActual2.Select(b => CommonFunctions.MonthYear(b.dt)).Distinct().ToList() : null;
                                     if (rowActual1 != null && rowActual1.Count > 0)
                                     {
                                         // Each future month that has rent recorded adds one
@@ -1877,13 +1877,13 @@ namespace DaldeNix.BLL.Tax
 
 
 
-                    objTaxProjection.HRAExemption = QuameTia.RoundOff(exemptionHRA, 0);
+                    objTaxProjection.HRAExemption = CommonFunctions.RoundOff(exemptionHRA, 0);
 
                 }
 
                 else
                 {
-                    objTaxProjection.HRAExemption = QuameTia.RoundOff(ActulaHRAExemption(HRAExempt, dvAllow.Table, LstExpSaved, HRACode, DACode, objTaxProjection.objPreviousJobSalary), 0);
+                    objTaxProjection.HRAExemption = CommonFunctions.RoundOff(ActulaHRAExemption(HRAExempt, dvAllow.Table, LstExpSaved, HRACode, DACode, objTaxProjection.objPreviousJobSalary), 0);
                 }
 
 
@@ -2020,7 +2020,7 @@ namespace DaldeNix.BLL.Tax
                 {
 
                     // Projection keeps two decimals. Actual mode rounds to whole rupees.
-                    objTaxProjection.VehiclePerk = QuameTia.RoundOff(CarPerk, 2);
+                    objTaxProjection.VehiclePerk = CommonFunctions.RoundOff(CarPerk, 2);
 
                 }
 
@@ -2028,7 +2028,7 @@ namespace DaldeNix.BLL.Tax
 
                 {
 
-                    objTaxProjection.VehiclePerk = QuameTia.RoundOff(CarPerk, 0);
+                    objTaxProjection.VehiclePerk = CommonFunctions.RoundOff(CarPerk, 0);
 
                 }
 
@@ -2635,7 +2635,7 @@ namespace DaldeNix.BLL.Tax
 
                         objExpGrat.decamt = Gratuity;
 
-                        objExpGrat.dt = QuameTia.GetLastDateOfMonth(mnthProcessed);
+                        objExpGrat.dt = CommonFunctions.GetLastDateOfMonth(mnthProcessed);
 
                         // InvAmt follows MadeOrDec: declared, made, or otherwise WebDecAmt.
                         objExpGrat.InvAmt = MadeOrDec == "D" ? objExpGrat.decamt : MadeOrDec == "M" ? objExpGrat.amt : objExpGrat.WebDecAmt;
@@ -2936,7 +2936,7 @@ namespace DaldeNix.BLL.Tax
 
                         objExpGrat.decamt = Retrencehment;
 
-                        objExpGrat.dt = QuameTia.GetLastDateOfMonth(mnthProcessed);
+                        objExpGrat.dt = CommonFunctions.GetLastDateOfMonth(mnthProcessed);
 
                         objExpGrat.InvAmt = MadeOrDec == "D" ? objExpGrat.decamt : MadeOrDec == "M" ? objExpGrat.amt : objExpGrat.WebDecAmt;
 
@@ -3601,7 +3601,7 @@ namespace DaldeNix.BLL.Tax
 
                 {
 
-                    objTaxProjection.AccommodationPerk = QuameTia.RoundOff(perkValue, 2);
+                    objTaxProjection.AccommodationPerk = CommonFunctions.RoundOff(perkValue, 2);
 
                 }
 
@@ -3609,7 +3609,7 @@ namespace DaldeNix.BLL.Tax
 
                 {
 
-                    objTaxProjection.AccommodationPerk = QuameTia.RoundOff(perkValue, 0);
+                    objTaxProjection.AccommodationPerk = CommonFunctions.RoundOff(perkValue, 0);
 
                 }
 
@@ -3643,7 +3643,7 @@ namespace DaldeNix.BLL.Tax
 
                 }
 
-                objTaxProjection.HotelAccommodationPerk = QuameTia.RoundOff(HotelPerk, 0);
+                objTaxProjection.HotelAccommodationPerk = CommonFunctions.RoundOff(HotelPerk, 0);
 
 
 
@@ -3724,9 +3724,9 @@ namespace DaldeNix.BLL.Tax
 
                             {
 
-                                bool Huglone = false;
+                                bool isHousingLoan = false;
 
-                                YearMastLoan = QuameTia.MonthYear(Convert.ToDateTime(loanMast.date_taken));
+                                YearMastLoan = CommonFunctions.MonthYear(Convert.ToDateTime(loanMast.date_taken));
 
                                 // The interest start is the later of the loan date and the start
                                 // of the range.
@@ -3742,7 +3742,7 @@ namespace DaldeNix.BLL.Tax
 
                                 {
 
-                                    Huglone = true;
+                                    isHousingLoan = true;
 
                                 }
 
@@ -3750,7 +3750,7 @@ namespace DaldeNix.BLL.Tax
 
                                 List<LoanTransaction> lsTLoanTrans1 = lsTLoanTrans.Where(a => a.Loan_No == loanMast.loan_no).ToList();
 
-                                objTaxProjection.LoanPerk = objTaxProjection.LoanPerk + LoanInterestProj(loanMast, lsTLoanTrans1, YearMastLoan, ToPeriod, Huglone, MadeOrDec, ref LstExpSaved);
+                                objTaxProjection.LoanPerk = objTaxProjection.LoanPerk + LoanInterestProj(loanMast, lsTLoanTrans1, YearMastLoan, ToPeriod, isHousingLoan, MadeOrDec, ref LstExpSaved);
 
                             }
 
@@ -3885,7 +3885,7 @@ namespace DaldeNix.BLL.Tax
 
 
 
-                objTaxProjection.TaxableIncome = QuameTia.RoundOff(objTaxProjection.TaxableIncome, 0);
+                objTaxProjection.TaxableIncome = CommonFunctions.RoundOff(objTaxProjection.TaxableIncome, 0);
 
                 // After whole-rupee rounding, taxable income can be rounded to the configured
                 // multiple of rupees.
@@ -3893,7 +3893,7 @@ namespace DaldeNix.BLL.Tax
 
                 {
 
-                    objTaxProjection.TaxableIncome = QuameTia.roundRupee(objTaxProjection.TaxableIncome, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "IncRoundRs10")));
+                    objTaxProjection.TaxableIncome = CommonFunctions.roundRupee(objTaxProjection.TaxableIncome, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "IncRoundRs10")));
 
                 }
 
@@ -3912,7 +3912,7 @@ namespace DaldeNix.BLL.Tax
 
 
 
-                List<TaxSlab> lstTaxSlab = objTaxSlabDB.GetList(QuameTia.GetYearFromMnthYear(FromPeriod), 0);
+                List<TaxSlab> lstTaxSlab = objTaxSlabDB.GetList(CommonFunctions.GetYearFromMnthYear(FromPeriod), 0);
 
 
 
@@ -3922,7 +3922,7 @@ namespace DaldeNix.BLL.Tax
 
                 {
 
-                    objTaxProjection.objIncomeTaxComp.TotalTaxPayableAmt = QuameTia.roundRupee(objTaxProjection.objIncomeTaxComp.TotalTaxPayableAmt, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff")));
+                    objTaxProjection.objIncomeTaxComp.TotalTaxPayableAmt = CommonFunctions.roundRupee(objTaxProjection.objIncomeTaxComp.TotalTaxPayableAmt, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff")));
 
                 }
 
@@ -3930,7 +3930,7 @@ namespace DaldeNix.BLL.Tax
 
                 {
 
-                    objTaxProjection.objIncomeTaxComp.TotalTaxPayableAmt = QuameTia.RoundOff(objTaxProjection.objIncomeTaxComp.TotalTaxPayableAmt, 0);
+                    objTaxProjection.objIncomeTaxComp.TotalTaxPayableAmt = CommonFunctions.RoundOff(objTaxProjection.objIncomeTaxComp.TotalTaxPayableAmt, 0);
 
                 }
 
@@ -3955,13 +3955,13 @@ namespace DaldeNix.BLL.Tax
                         {
                             if (NegativeTax)
                             {
-                                objTaxProjection.objIncomeTaxComp.TDSMonthly.Add(QuameTia.GetMonthName(QuameTia.GetMnthFromMnthYear(Convert.ToInt32(Conversion.Val(rs.Mnth))), "MMM"), rs.TDSAmt);
+                                objTaxProjection.objIncomeTaxComp.TDSMonthly.Add(CommonFunctions.GetMonthName(CommonFunctions.GetMnthFromMnthYear(Convert.ToInt32(Conversion.Val(rs.Mnth))), "MMM"), rs.TDSAmt);
                             }
                             else
                             {
                                 if (rs.TDSAmt > 0)
                                 {
-                                    objTaxProjection.objIncomeTaxComp.TDSMonthly.Add(QuameTia.GetMonthName(QuameTia.GetMnthFromMnthYear(Convert.ToInt32(Conversion.Val(rs.Mnth))), "MMM"), rs.TDSAmt);
+                                    objTaxProjection.objIncomeTaxComp.TDSMonthly.Add(CommonFunctions.GetMonthName(CommonFunctions.GetMnthFromMnthYear(Convert.ToInt32(Conversion.Val(rs.Mnth))), "MMM"), rs.TDSAmt);
                                 }
                             }
                         }
@@ -4010,9 +4010,9 @@ namespace DaldeNix.BLL.Tax
                     if (AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff") != "0")
 
                     {
-                        objTaxProjection.MonthlyBalanceTax = QuameTia.roundRupee(objTaxProjection.MonthlyBalanceTax, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff")));
+                        objTaxProjection.MonthlyBalanceTax = CommonFunctions.roundRupee(objTaxProjection.MonthlyBalanceTax, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff")));
 
-                        objTaxProjection.MonthlyBalanceTax = QuameTia.RoundOff(objTaxProjection.MonthlyBalanceTax, 0);
+                        objTaxProjection.MonthlyBalanceTax = CommonFunctions.RoundOff(objTaxProjection.MonthlyBalanceTax, 0);
 
                     }
 
@@ -4069,7 +4069,7 @@ namespace DaldeNix.BLL.Tax
 
                     {
 
-                        objTaxProjection.objIncomeTaxComp.BalTaxLiability = TaxableSalary > 0 ? QuameTia.roundRupee(Math.Max(0, QuameTia.RoundOff((ActualSal / TaxableSalary * objTaxProjection.TotalTaxPayableAmt), 0) - (objTaxProjection.TDSDeducted + objTaxProjection.objPreviousJobSalary.Tds)), Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff"))) : 0;
+                        objTaxProjection.objIncomeTaxComp.BalTaxLiability = TaxableSalary > 0 ? CommonFunctions.roundRupee(Math.Max(0, CommonFunctions.RoundOff((ActualSal / TaxableSalary * objTaxProjection.TotalTaxPayableAmt), 0) - (objTaxProjection.TDSDeducted + objTaxProjection.objPreviousJobSalary.Tds)), Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff"))) : 0;
 
                     }
 
@@ -4077,7 +4077,7 @@ namespace DaldeNix.BLL.Tax
 
                     {
 
-                        objTaxProjection.objIncomeTaxComp.BalTaxLiability = TaxableSalary > 0 ? Math.Max(0, QuameTia.RoundOff((ActualSal / TaxableSalary * objTaxProjection.TotalTaxPayableAmt), 0) - (objTaxProjection.TDSDeducted + objTaxProjection.objPreviousJobSalary.Tds)) : 0;
+                        objTaxProjection.objIncomeTaxComp.BalTaxLiability = TaxableSalary > 0 ? Math.Max(0, CommonFunctions.RoundOff((ActualSal / TaxableSalary * objTaxProjection.TotalTaxPayableAmt), 0) - (objTaxProjection.TDSDeducted + objTaxProjection.objPreviousJobSalary.Tds)) : 0;
 
                     }
 
@@ -4174,7 +4174,7 @@ namespace DaldeNix.BLL.Tax
 
                 objTaxProjection.ExpenseList = LstExpSaved;
 
-                objTaxProjection.LastPaid = QuameTia.RoundOff(SalaryMonths, 0);
+                objTaxProjection.LastPaid = CommonFunctions.RoundOff(SalaryMonths, 0);
 
                 objTaxProjection.TotalPerks = CalculateTotalPerk(objTaxProjection, isProject);
 
@@ -4190,7 +4190,7 @@ namespace DaldeNix.BLL.Tax
             }
             catch (Exception ex)
             {
-                BelvaVik.ExceptionLog("Failed to Generate TaxProjection.", ex, Type.GetType(MYNAMESPACE), BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Failed to Generate TaxProjection.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Error);
 
                 return null;
             }

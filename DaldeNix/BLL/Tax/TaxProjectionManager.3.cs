@@ -267,8 +267,8 @@ namespace DaldeNix.BLL.Tax
                         // shown as Made and anything else as Declare.
                         if (sbHraNote != null)
                         {
-                            sbHraNote.Append("\n Dec/Made : " + (MadeOrDec == "M" ? "Made" : "Declare") + " For Month : " + mnth.Month_year + " HRA Salary : " + QuameTia.RoundOff(Paid, 2) + " HRA Paid : " + QuameTia.RoundOff(HraPaid, 2) + " Rent Paid : " + QuameTia.RoundOff(Convert.ToDouble(RentPaid), 2) + " Stay In : " + MaintCharge + " ");
-                            sbHraNote.Append(" HRA Exemption Actual : " + QuameTia.RoundOff(HraExmp, 2) + " ");
+                            sbHraNote.Append("\n Dec/Made : " + (MadeOrDec == "M" ? "Made" : "Declare") + " For Month : " + mnth.Month_year + " HRA Salary : " + CommonFunctions.RoundOff(Paid, 2) + " HRA Paid : " + CommonFunctions.RoundOff(HraPaid, 2) + " Rent Paid : " + CommonFunctions.RoundOff(Convert.ToDouble(RentPaid), 2) + " Stay In : " + MaintCharge + " ");
+                            sbHraNote.Append(" HRA Exemption Actual : " + CommonFunctions.RoundOff(HraExmp, 2) + " ");
                         }
 
                         colname = "";
@@ -387,11 +387,11 @@ namespace DaldeNix.BLL.Tax
             // percentage taken from limits by "M", "S" or "N", and any other code gives 0.
             if (RentPaid > 0)
             {
-                Accomodation = Math.Min(RentPaid, SylaTec.QuameTia.RoundOff(AccommodationSalary * AccoSalaryPercentage / 100, 0));
+                Accomodation = Math.Min(RentPaid, SylaTec.CommonFunctions.RoundOff(AccommodationSalary * AccoSalaryPercentage / 100, 0));
             }
             else
             {
-                Accomodation = SylaTec.QuameTia.RoundOff(AccommodationSalary * AccoSalaryPercentage / 100, 0);
+                Accomodation = SylaTec.CommonFunctions.RoundOff(AccommodationSalary * AccoSalaryPercentage / 100, 0);
             }
 
 
@@ -419,7 +419,7 @@ namespace DaldeNix.BLL.Tax
                 Accomodation = Accomodation * DecOrMadeAmt;
                 Accomodation = Accomodation / (NoOfMnoth < 12 ? NoOfMnoth : 12);
             }
-            return SylaTec.QuameTia.RoundOff(Accomodation, 0);
+            return SylaTec.CommonFunctions.RoundOff(Accomodation, 0);
         }
 
 
@@ -440,7 +440,7 @@ namespace DaldeNix.BLL.Tax
                     // the start of month 202309. InvAmt acts as the month count. Example: gross
                     // 1200000 over 12 months for 3 months at 10 percent gives 30000.
                     LeasePer = 0.15;
-                    if(objExp.dt >= SylaTec.QuameTia.GetStartDateOfMonth(202309))
+                    if(objExp.dt >= SylaTec.CommonFunctions.GetStartDateOfMonth(202309))
                     {
                         LeasePer = 0.1;
                     }
@@ -467,12 +467,12 @@ namespace DaldeNix.BLL.Tax
                 }
             }
 
-            return SylaTec.QuameTia.RoundOff(LeaseRentAmt, 0);
+            return SylaTec.CommonFunctions.RoundOff(LeaseRentAmt, 0);
         }
 
         public double CalulateHotelAccommodationPerk(double AccommodationRate, double AccommodationSalary, double RentPaid)
         {
-            return Math.Min(RentPaid, SylaTec.QuameTia.RoundOff(AccommodationSalary * AccommodationRate, 0));
+            return Math.Min(RentPaid, SylaTec.CommonFunctions.RoundOff(AccommodationSalary * AccommodationRate, 0));
         }
 
         #region Vehicle GPF
@@ -681,7 +681,7 @@ namespace DaldeNix.BLL.Tax
                 objIncomeTaxComp.LastTaxRate = objIncomeTaxComp.LastTaxRate + (objIncomeTaxComp.LastTaxRate * (Cess + HCess)) / 100;
 
 
-                objIncomeTaxComp.TaxAmt = QuameTia.RoundOff(Tax, 0);
+                objIncomeTaxComp.TaxAmt = CommonFunctions.RoundOff(Tax, 0);
 
                 Tax = objIncomeTaxComp.TaxAmt;
 
@@ -707,7 +707,7 @@ namespace DaldeNix.BLL.Tax
                             Tax = Tax - objIncomeTaxComp.RebateAmt;
                         }
 
-                        objIncomeTaxComp.RebateAmt = QuameTia.RoundOff(objIncomeTaxComp.RebateAmt, 0);
+                        objIncomeTaxComp.RebateAmt = CommonFunctions.RoundOff(objIncomeTaxComp.RebateAmt, 0);
                     }
                     else
                     {
@@ -725,7 +725,7 @@ namespace DaldeNix.BLL.Tax
                             // Surcharge is capped by the income above the last slab start less the
                             // extra tax over the previous slabs, so crossing a surcharge threshold
                             // cannot cost more than the extra income earned.
-                            objIncomeTaxComp.SurchargeAmt = QuameTia.RoundOff(Math.Min((Tax * SurChargeRate / 100), (taxableIncome - objIncomeTaxComp.LastIncomeSlab - (Tax - objIncomeTaxComp.LastTaxCharged))), 0);
+                            objIncomeTaxComp.SurchargeAmt = CommonFunctions.RoundOff(Math.Min((Tax * SurChargeRate / 100), (taxableIncome - objIncomeTaxComp.LastIncomeSlab - (Tax - objIncomeTaxComp.LastTaxCharged))), 0);
                             // For the 15, 25 and 37 rates, part of the tax charged on earlier
                             // slabs (10, 15 or 25 percent of it) is added back to the capped
                             // surcharge. The result is limited to the full rate on Tax.
@@ -772,7 +772,7 @@ namespace DaldeNix.BLL.Tax
                                 }
                             }
 
-                            objIncomeTaxComp.SurchargeAmt = QuameTia.RoundOff(objIncomeTaxComp.SurchargeAmt, 0);
+                            objIncomeTaxComp.SurchargeAmt = CommonFunctions.RoundOff(objIncomeTaxComp.SurchargeAmt, 0);
                         }
                     }
                 }
@@ -786,9 +786,9 @@ namespace DaldeNix.BLL.Tax
                             // Cess and health cess are levied on tax plus surcharge, each rounded
                             // on its own, so TotalCessAmt can differ by one from rounding the
                             // combined rate.
-                            objIncomeTaxComp.CessAmt = QuameTia.RoundOff((Tax + objIncomeTaxComp.SurchargeAmt) * Cess / 100, 0);
+                            objIncomeTaxComp.CessAmt = CommonFunctions.RoundOff((Tax + objIncomeTaxComp.SurchargeAmt) * Cess / 100, 0);
 
-                            objIncomeTaxComp.HCessAmt = QuameTia.RoundOff((Tax + objIncomeTaxComp.SurchargeAmt) * HCess / 100, 0);
+                            objIncomeTaxComp.HCessAmt = CommonFunctions.RoundOff((Tax + objIncomeTaxComp.SurchargeAmt) * HCess / 100, 0);
 
                             objIncomeTaxComp.TotalCessAmt = objIncomeTaxComp.CessAmt + objIncomeTaxComp.HCessAmt;
                         }
@@ -804,9 +804,9 @@ namespace DaldeNix.BLL.Tax
                     // Effective rates are back-derived from the rounded amounts and kept to 4
                     // decimals. They are only set when Tax is positive, which also avoids dividing
                     // by zero.
-                    objIncomeTaxComp.SurchargeRate = QuameTia.RoundOff(((objIncomeTaxComp.SurchargeAmt / Tax) * 100), 4);
-                    objIncomeTaxComp.CessRate = QuameTia.RoundOff(((objIncomeTaxComp.CessAmt / (Tax + objIncomeTaxComp.SurchargeAmt)) * 100), 4);
-                    objIncomeTaxComp.HCessRate = QuameTia.RoundOff(((objIncomeTaxComp.HCessAmt / (Tax + objIncomeTaxComp.SurchargeAmt)) * 100), 4);
+                    objIncomeTaxComp.SurchargeRate = CommonFunctions.RoundOff(((objIncomeTaxComp.SurchargeAmt / Tax) * 100), 4);
+                    objIncomeTaxComp.CessRate = CommonFunctions.RoundOff(((objIncomeTaxComp.CessAmt / (Tax + objIncomeTaxComp.SurchargeAmt)) * 100), 4);
+                    objIncomeTaxComp.HCessRate = CommonFunctions.RoundOff(((objIncomeTaxComp.HCessAmt / (Tax + objIncomeTaxComp.SurchargeAmt)) * 100), 4);
                 }
 
                 if (objIncomeTaxComp.TotalTaxPayableAmt > 0)
@@ -839,7 +839,7 @@ namespace DaldeNix.BLL.Tax
                                 // CessAmt so that tax, surcharge and total cess still add up to
                                 // TotalTaxPayableAmt.
                                 double regTaxx = objIncomeTaxComp.TotalTaxPayableAmt;
-                                objIncomeTaxComp.TotalTaxPayableAmt = QuameTia.roundRupee(objIncomeTaxComp.TotalTaxPayableAmt, Convert.ToInt32(objappsetup.SetupValue));
+                                objIncomeTaxComp.TotalTaxPayableAmt = CommonFunctions.roundRupee(objIncomeTaxComp.TotalTaxPayableAmt, Convert.ToInt32(objappsetup.SetupValue));
                                 objIncomeTaxComp.CessAmt = objIncomeTaxComp.CessAmt + (objIncomeTaxComp.TotalTaxPayableAmt - regTaxx);
                                 objIncomeTaxComp.TotalCessAmt = objIncomeTaxComp.CessAmt + objIncomeTaxComp.HCessAmt;
                             }

@@ -188,7 +188,7 @@ namespace DaldeNix.BLL.Tax
 
                 // Slab tax is rounded to whole rupees before the rebate. TaxAmt keeps the
                 // pre-rebate figure, while dblTaxOnIncome goes on to carry the post-rebate tax.
-                objIncomeTaxComp.TaxAmt = SylaTec.QuameTia.RoundOff(dblTaxOnIncome, 0);
+                objIncomeTaxComp.TaxAmt = SylaTec.CommonFunctions.RoundOff(dblTaxOnIncome, 0);
                 dblTaxOnIncome = objIncomeTaxComp.TaxAmt;
 
                 // Rebate u/s 87A
@@ -216,7 +216,7 @@ namespace DaldeNix.BLL.Tax
                         dblTaxOnIncome -= objIncomeTaxComp.RebateAmt;
                     }
 
-                    objIncomeTaxComp.RebateAmt = SylaTec.QuameTia.RoundOff(objIncomeTaxComp.RebateAmt, 0);
+                    objIncomeTaxComp.RebateAmt = SylaTec.CommonFunctions.RoundOff(objIncomeTaxComp.RebateAmt, 0);
                 }
                 else
                 {
@@ -233,7 +233,7 @@ namespace DaldeNix.BLL.Tax
                         // above the previous slab threshold less the extra tax in the top slab.
                         // For example, at income 5000100 with a threshold of 5000000 the cap is
                         // about 100 minus the top-slab tax.
-                        objIncomeTaxComp.SurchargeAmt = SylaTec.QuameTia.RoundOff(Math.Min(dblTaxOnIncome * dblSurchargeRate / 100, taxableIncome - objIncomeTaxComp.LastIncomeSlab - (dblTaxOnIncome - objIncomeTaxComp.LastTaxCharged)), 0);
+                        objIncomeTaxComp.SurchargeAmt = SylaTec.CommonFunctions.RoundOff(Math.Min(dblTaxOnIncome * dblSurchargeRate / 100, taxableIncome - objIncomeTaxComp.LastIncomeSlab - (dblTaxOnIncome - objIncomeTaxComp.LastTaxCharged)), 0);
 
                         // For the 15, 25 and 37 rates, a surcharge cut by the cap gets back the
                         // step between this rate and the one below it, applied to the tax up to
@@ -274,7 +274,7 @@ namespace DaldeNix.BLL.Tax
 
                         // The surcharge is rounded only at the end, so the relief comparisons
                         // above use unrounded figures.
-                        objIncomeTaxComp.SurchargeAmt = SylaTec.QuameTia.RoundOff(objIncomeTaxComp.SurchargeAmt, 0);
+                        objIncomeTaxComp.SurchargeAmt = SylaTec.CommonFunctions.RoundOff(objIncomeTaxComp.SurchargeAmt, 0);
                     }
                 }
 
@@ -284,8 +284,8 @@ namespace DaldeNix.BLL.Tax
                     {
                         // Cess is charged on tax after the rebate plus the surcharge. For example,
                         // 100000 + 10000 at 4% gives 4400.
-                        objIncomeTaxComp.CessAmt = SylaTec.QuameTia.RoundOff(((dblTaxOnIncome + objIncomeTaxComp.SurchargeAmt) * dblCessRate / 100), 0);
-                        objIncomeTaxComp.HCessAmt = SylaTec.QuameTia.RoundOff(((dblTaxOnIncome + objIncomeTaxComp.SurchargeAmt) * dblHCessRate / 100), 0);
+                        objIncomeTaxComp.CessAmt = SylaTec.CommonFunctions.RoundOff(((dblTaxOnIncome + objIncomeTaxComp.SurchargeAmt) * dblCessRate / 100), 0);
+                        objIncomeTaxComp.HCessAmt = SylaTec.CommonFunctions.RoundOff(((dblTaxOnIncome + objIncomeTaxComp.SurchargeAmt) * dblHCessRate / 100), 0);
                         objIncomeTaxComp.TotalCessAmt = objIncomeTaxComp.CessAmt + objIncomeTaxComp.HCessAmt;
                     }
                 }
@@ -296,9 +296,9 @@ namespace DaldeNix.BLL.Tax
                     // The effective rates are back-calculated from the rounded amounts, and
                     // CalculateTDSRate uses them. They stay 0 when tax after the rebate is zero,
                     // which also avoids dividing by zero.
-                    objIncomeTaxComp.SurchargeRate = SylaTec.QuameTia.RoundOff(objIncomeTaxComp.SurchargeAmt / dblTaxOnIncome * 100, 4);
-                    objIncomeTaxComp.CessRate = SylaTec.QuameTia.RoundOff(objIncomeTaxComp.CessAmt / (dblTaxOnIncome + objIncomeTaxComp.SurchargeAmt) * 100, 4);
-                    objIncomeTaxComp.HCessRate = SylaTec.QuameTia.RoundOff(objIncomeTaxComp.HCessAmt / (dblTaxOnIncome + objIncomeTaxComp.SurchargeAmt) * 100, 4);
+                    objIncomeTaxComp.SurchargeRate = SylaTec.CommonFunctions.RoundOff(objIncomeTaxComp.SurchargeAmt / dblTaxOnIncome * 100, 4);
+                    objIncomeTaxComp.CessRate = SylaTec.CommonFunctions.RoundOff(objIncomeTaxComp.CessAmt / (dblTaxOnIncome + objIncomeTaxComp.SurchargeAmt) * 100, 4);
+                    objIncomeTaxComp.HCessRate = SylaTec.CommonFunctions.RoundOff(objIncomeTaxComp.HCessAmt / (dblTaxOnIncome + objIncomeTaxComp.SurchargeAmt) * 100, 4);
                 }
 
                 // round off total Tax if setup exists
@@ -327,7 +327,7 @@ namespace DaldeNix.BLL.Tax
                         {
                             double dblTotalTax = objIncomeTaxComp.TotalTaxPayableAmt;
 
-                            objIncomeTaxComp.TotalTaxPayableAmt = SylaTec.QuameTia.roundRupee(objIncomeTaxComp.TotalTaxPayableAmt, Convert.ToInt32(objAppSetUp.SetupValue));
+                            objIncomeTaxComp.TotalTaxPayableAmt = SylaTec.CommonFunctions.roundRupee(objIncomeTaxComp.TotalTaxPayableAmt, Convert.ToInt32(objAppSetUp.SetupValue));
 
                             // The rounding difference is put into CessAmt so that total cess and
                             // total payable stay consistent.
@@ -409,9 +409,9 @@ namespace DaldeNix.BLL.Tax
             }
 
 
-            List<TaxSlab> objTaxSlabList = objTaxSlabDB.GetList(SylaTec.QuameTia.GetYearFromMnthYear(FromPeriod), regimeRType);
+            List<TaxSlab> objTaxSlabList = objTaxSlabDB.GetList(SylaTec.CommonFunctions.GetYearFromMnthYear(FromPeriod), regimeRType);
 
-            TaxLimits taxlimit = objExpensesDP.GetTaxLimit(SylaTec.QuameTia.GetYearFromMnthYear(FromPeriod));
+            TaxLimits taxlimit = objExpensesDP.GetTaxLimit(SylaTec.CommonFunctions.GetYearFromMnthYear(FromPeriod));
 
             objModEmployee.sex = objEmpListView.sex;
             objModEmployee.do_birth = objEmpListView.do_birth;
@@ -466,7 +466,7 @@ namespace DaldeNix.BLL.Tax
         {
             // From tax year 2011 the senior age is 60, and before that it is 65.
             int age = 0;
-            if (SylaTec.QuameTia.GetYearFromMnthYear(mFromPeriod) >= 2011)
+            if (SylaTec.CommonFunctions.GetYearFromMnthYear(mFromPeriod) >= 2011)
                 age = 60;
             else
                 age = 65;
@@ -474,7 +474,7 @@ namespace DaldeNix.BLL.Tax
             // A person counts as senior if the birthday at that age falls before the first day of
             // the month after the period month. A null date of birth becomes DateTime.MinValue and
             // so reads as senior.
-            if (Convert.ToDateTime(do_birth).AddYears(age) < Microsoft.VisualBasic.DateAndTime.DateAdd(Microsoft.VisualBasic.DateInterval.Month, 1, Convert.ToDateTime(new DateTime(SylaTec.QuameTia.GetYearFromMnthYear(mFromPeriod), SylaTec.QuameTia.GetMnthFromMnthYear(mFromPeriod), 1))))
+            if (Convert.ToDateTime(do_birth).AddYears(age) < Microsoft.VisualBasic.DateAndTime.DateAdd(Microsoft.VisualBasic.DateInterval.Month, 1, Convert.ToDateTime(new DateTime(SylaTec.CommonFunctions.GetYearFromMnthYear(mFromPeriod), SylaTec.CommonFunctions.GetMnthFromMnthYear(mFromPeriod), 1))))
                 return true;
             else
                 return false;
@@ -483,7 +483,7 @@ namespace DaldeNix.BLL.Tax
         public bool IsSuperSeniorCitizen(int mFromPeriod, DateTime? do_birth)
         {
             // Same test at age 80. A null date of birth is also treated as super senior.
-            if (Convert.ToDateTime(do_birth).AddYears(80) < Microsoft.VisualBasic.DateAndTime.DateAdd(Microsoft.VisualBasic.DateInterval.Month, 1, Convert.ToDateTime(new DateTime(SylaTec.QuameTia.GetYearFromMnthYear(mFromPeriod), SylaTec.QuameTia.GetMnthFromMnthYear(mFromPeriod), 1))))
+            if (Convert.ToDateTime(do_birth).AddYears(80) < Microsoft.VisualBasic.DateAndTime.DateAdd(Microsoft.VisualBasic.DateInterval.Month, 1, Convert.ToDateTime(new DateTime(SylaTec.CommonFunctions.GetYearFromMnthYear(mFromPeriod), SylaTec.CommonFunctions.GetMnthFromMnthYear(mFromPeriod), 1))))
                 return true;
             else
                 return false;
@@ -497,7 +497,7 @@ namespace DaldeNix.BLL.Tax
         {
             int months = 0;
 
-            months = processCount == 0 ? SylaTec.QuameTia.GetMonthDiff(toPeriod, lastProcessMnthYear, true) : SylaTec.QuameTia.GetMonthDiff(toPeriod, lastProcessMnthYear, false);
+            months = processCount == 0 ? SylaTec.CommonFunctions.GetMonthDiff(toPeriod, lastProcessMnthYear, true) : SylaTec.CommonFunctions.GetMonthDiff(toPeriod, lastProcessMnthYear, false);
 
             if (months < 0)
                 months = 0;

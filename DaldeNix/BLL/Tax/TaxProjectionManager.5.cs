@@ -166,14 +166,14 @@ namespace DaldeNix.BLL.Tax
                             // The cap is 10% of income before 80G, with 0.49 taken off before
                             // rounding so halves round down. Example: income 100005 gives 10000.5
                             // - 0.49 = 10000.01, which rounds to 10000.
-                            deduct80G = QuameTia.RoundOff(((taxableInc * 10) / 100) - .49, 0);
+                            deduct80G = CommonFunctions.RoundOff(((taxableInc * 10) / 100) - .49, 0);
 
                             //consider 100% deduction 80G capping restriction
                             if (objTaxProjection.objEmployee.Sec80GCapPer != 0 && deduct80G != 0)
                             {
                                 // A non-zero Sec80GCapPer scales the 10% cap by that percentage.
                                 // Example: cap 10000 with 50 gives 5000.
-                                deduct80G = QuameTia.RoundOff((deduct80G * objTaxProjection.objEmployee.Sec80GCapPer) / 100, 0);
+                                deduct80G = CommonFunctions.RoundOff((deduct80G * objTaxProjection.objEmployee.Sec80GCapPer) / 100, 0);
                             }
 
                             // The result never exceeds the declared 80G.
@@ -235,11 +235,11 @@ namespace DaldeNix.BLL.Tax
                     notIncludeNotProcessedMonthEmp = true;
                 }
 
-                DateTime fromDt = QuameTia.GetStartDateOfMonth(year1);
+                DateTime fromDt = CommonFunctions.GetStartDateOfMonth(year1);
                 DateTime LastProcessedDate = new DateTime().Date;
                 // When year2 is the current month, today's date is used as the last processed
                 // date. Any other month uses its first day.
-                LastProcessedDate = QuameTia.MonthYear(DateTime.Now) != year2 ? QuameTia.GetStartDateOfMonth(year2) : DateTime.Now.Date;
+                LastProcessedDate = CommonFunctions.MonthYear(DateTime.Now) != year2 ? CommonFunctions.GetStartDateOfMonth(year2) : DateTime.Now.Date;
 
                 // monthArr is split on commas, so the default empty string passes a single empty
                 // entry, not an empty array.
@@ -248,7 +248,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to GenerateTaxProjection.", Ex, t, BelvaVik.BelvaVikType.GeneralException);
+                ExceptionHandler.ExceptionLog("Failed to GenerateTaxProjection.", Ex, t, ExceptionHandler.ExceptionType.GeneralException);
                 return null;
             }
         }
@@ -267,7 +267,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to Get Employee Tax Projection Details.", Ex, t, BelvaVik.BelvaVikType.GeneralException);
+                ExceptionHandler.ExceptionLog("Failed to Get Employee Tax Projection Details.", Ex, t, ExceptionHandler.ExceptionType.GeneralException);
                 return null;
             }
         }
@@ -289,7 +289,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception Ex)
             {
                 // Any failure is logged and null is returned instead of throwing.
-                Type t = Type.GetType(MYNAMESPACE); BelvaVik.ExceptionLog("Cannot fetch Tax Projection Employee list [Generate].", Ex, t, BelvaVik.BelvaVikType.GeneralException);
+                Type t = Type.GetType(MYNAMESPACE); ExceptionHandler.ExceptionLog("Cannot fetch Tax Projection Employee list [Generate].", Ex, t, ExceptionHandler.ExceptionType.GeneralException);
                 return null;
             }
         }
@@ -343,7 +343,7 @@ namespace DaldeNix.BLL.Tax
                         {
                             if (objtax.objIncomeTaxComp != null)
                             {
-                                mTDS = QuameTia.RoundOff(objtax.objIncomeTaxComp.BalTaxLiability, 0);
+                                mTDS = CommonFunctions.RoundOff(objtax.objIncomeTaxComp.BalTaxLiability, 0);
                             }
                             else
                             {
@@ -365,7 +365,7 @@ namespace DaldeNix.BLL.Tax
                             // The remaining balance is spread evenly over SalaryMonth months.
                             // Example: a balance of 24000 with 4 months left gives 6000.
                             // SalaryMonth 0 is caught just above, which avoids dividing by zero.
-                            mTDS = QuameTia.RoundOff(objtax.BalanceTaxAmt / objtax.SalaryMonth, 0);
+                            mTDS = CommonFunctions.RoundOff(objtax.BalanceTaxAmt / objtax.SalaryMonth, 0);
                         }
                         // Negative monthly TDS is clamped to 0, so an over-deducted balance never
                         // writes a negative amount.
@@ -403,13 +403,13 @@ namespace DaldeNix.BLL.Tax
                 if (mNetPaid > 0)
                 {
                     retVal = true;
-                    strAction = "Utility - Transfer TDS to Salary Setting run successfully [" + QuameTia.GetMonthYearName(year1, "MMM") + " - " + QuameTia.GetMonthYearName(year2, "MMM") + "]";
+                    strAction = "Utility - Transfer TDS to Salary Setting run successfully [" + CommonFunctions.GetMonthYearName(year1, "MMM") + " - " + CommonFunctions.GetMonthYearName(year2, "MMM") + "]";
                     strAction += string.Format(" Total Count: {0}, Success Count: {1}, Fail Count: {2} for Employee(s).", objList?.Count, mNetPaid, mSuccessTDScount);
                     msg = strAction;
                 }
                 else
                 {
-                    strAction = "Utility - Transfer TDS to Salary Setting failed [" + QuameTia.GetMonthYearName(year1, "MMM") + " - " + QuameTia.GetMonthYearName(year2, "MMM") + "]";
+                    strAction = "Utility - Transfer TDS to Salary Setting failed [" + CommonFunctions.GetMonthYearName(year1, "MMM") + " - " + CommonFunctions.GetMonthYearName(year2, "MMM") + "]";
                 }
 
                 this.UtilityAddLog(strAction, null);
@@ -428,7 +428,7 @@ namespace DaldeNix.BLL.Tax
                 msg = Ex.Message;
                 Type t = Type.GetType(MYNAMESPACE);
 
-                BelvaVik.ExceptionLog("Error occured while running utility - Transfer TDS to Salary Setting.", Ex, t, BelvaVik.BelvaVikType.GeneralException);
+                ExceptionHandler.ExceptionLog("Error occured while running utility - Transfer TDS to Salary Setting.", Ex, t, ExceptionHandler.ExceptionType.GeneralException);
                 return false;
             }
         }
@@ -481,7 +481,7 @@ namespace DaldeNix.BLL.Tax
                 var objTaxSetup = (objAppSetupDB.GetItem("Process", "RoundNetSalary"))?.SetupValue;
                 byte RoundNetSalary = Convert.ToByte(objTaxSetup);
 
-                var salaryMonthList = objSalaryMonthDB.GetList(QuameTia.GetYearFromMnthYear(year1), QuameTia.GetYearFromMnthYear(year2), 0, 0, null, null, false);
+                var salaryMonthList = objSalaryMonthDB.GetList(CommonFunctions.GetYearFromMnthYear(year1), CommonFunctions.GetYearFromMnthYear(year2), 0, 0, null, null, false);
 
                 string _err = string.Empty;
 
@@ -535,7 +535,7 @@ namespace DaldeNix.BLL.Tax
                             {
                                 if (objtax.objIncomeTaxComp != null)
                                 {
-                                    mTDS = QuameTia.RoundOff(objtax.objIncomeTaxComp.BalTaxLiability, 0);
+                                    mTDS = CommonFunctions.RoundOff(objtax.objIncomeTaxComp.BalTaxLiability, 0);
                                 }
                                 else
                                 {
@@ -577,7 +577,7 @@ namespace DaldeNix.BLL.Tax
                                     // With projectionFactorMinusOneMonth set to 1 and SalaryMonth
                                     // above 0, the balance is spread over SalaryMonth months.
                                     // Example: balance 12000 with SalaryMonth 3 gives 4000.
-                                    mTDS = QuameTia.RoundOff(objtax.BalanceTaxAmt / objtax.SalaryMonth, 0);
+                                    mTDS = CommonFunctions.RoundOff(objtax.BalanceTaxAmt / objtax.SalaryMonth, 0);
                                 }
                                 else
                                 {
@@ -585,7 +585,7 @@ namespace DaldeNix.BLL.Tax
                                     // SalaryMonth + 1 months. This is also the fallback when
                                     // SalaryMonth is 0, so the divisor is never zero. Example:
                                     // balance 12000 with SalaryMonth 2 gives 12000 / 3 = 4000.
-                                    mTDS = QuameTia.RoundOff(objtax.BalanceTaxAmt / (objtax.SalaryMonth + 1), 0);
+                                    mTDS = CommonFunctions.RoundOff(objtax.BalanceTaxAmt / (objtax.SalaryMonth + 1), 0);
                                 }
                             }
 
@@ -598,7 +598,7 @@ namespace DaldeNix.BLL.Tax
                                 // The latest processed month must appear in the salary month list
                                 // for the years of year1 and year2. If it does not, the employee
                                 // is treated as not processed.
-                                var existMonth = salaryMonthList.Where(x => QuameTia.MonthYear(x.year, (int)x.mnth) == mLatestProcessedMnthYr).FirstOrDefault();
+                                var existMonth = salaryMonthList.Where(x => CommonFunctions.MonthYear(x.year, (int)x.mnth) == mLatestProcessedMnthYr).FirstOrDefault();
                                 if (existMonth != null)
                                 {
                                     // A locked month is never changed. The employee is listed
@@ -609,7 +609,7 @@ namespace DaldeNix.BLL.Tax
                                         {
                                             strShowAlertLocked.AppendLine(" Employee List whose last processed month is locked : ");
                                         }
-                                        strShowAlertLocked.AppendLine(string.Format(" Month Year: {0}, {1} ", QuameTia.MonthYear(existMonth.year, (int)existMonth.mnth), objtax.objEmployee.emp_t_code + "-" + objtax.objEmployee.emp_name));
+                                        strShowAlertLocked.AppendLine(string.Format(" Month Year: {0}, {1} ", CommonFunctions.MonthYear(existMonth.year, (int)existMonth.mnth), objtax.objEmployee.emp_t_code + "-" + objtax.objEmployee.emp_name));
                                         Processed = 0;
                                         mShowAlertLockedCount++;
                                         mSuccessTDScount++;
@@ -679,7 +679,7 @@ namespace DaldeNix.BLL.Tax
                                     }
                                     else
                                     {
-                                        mstr.Append(String.Format("TDS Transfer For Salary Month : {0} For Employee : {1} - {2} with TDS Amount : {3} for Head : {4} ", QuameTia.GetMonthYearName(mLatestProcessedMnthYr, "MMM"), objtax.objEmployee.emp_name, objtax.objEmployee.emp_t_code, mTDS, mColCode.ToUpper()));
+                                        mstr.Append(String.Format("TDS Transfer For Salary Month : {0} For Employee : {1} - {2} with TDS Amount : {3} for Head : {4} ", CommonFunctions.GetMonthYearName(mLatestProcessedMnthYr, "MMM"), objtax.objEmployee.emp_name, objtax.objEmployee.emp_t_code, mTDS, mColCode.ToUpper()));
                                         this.UtilityAddLog(mstr.ToString(), objtax.emp_code);
                                         mNetPaid++;
                                     }
@@ -722,7 +722,7 @@ namespace DaldeNix.BLL.Tax
                 if (mNetPaid > 0)
                 {
                     retVal = true;
-                    strAction = "Utility - Transfer TDS in Last Month run successfully [" + QuameTia.GetMonthYearName(year1, "MMM") + " - " + QuameTia.GetMonthYearName(year2, "MMM") + "]";
+                    strAction = "Utility - Transfer TDS in Last Month run successfully [" + CommonFunctions.GetMonthYearName(year1, "MMM") + " - " + CommonFunctions.GetMonthYearName(year2, "MMM") + "]";
                     // The fail count counts every employee not saved: already run, zero tax,
                     // locked, not processed, net paid too low, or failed updates. Employees
                     // skipped because LastMonthTDS is positive are not included.
@@ -731,7 +731,7 @@ namespace DaldeNix.BLL.Tax
                 }
                 else
                 {
-                    strAction = "Utility - Transfer TDS in Last Month failed [" + QuameTia.GetMonthYearName(year1, "MMM") + " - " + QuameTia.GetMonthYearName(year2, "MMM") + "]";
+                    strAction = "Utility - Transfer TDS in Last Month failed [" + CommonFunctions.GetMonthYearName(year1, "MMM") + " - " + CommonFunctions.GetMonthYearName(year2, "MMM") + "]";
                 }
 
                 this.UtilityAddLog(strAction, null);
@@ -750,7 +750,7 @@ namespace DaldeNix.BLL.Tax
                 msg = Ex.Message;
                 Type t = Type.GetType(MYNAMESPACE);
 
-                BelvaVik.ExceptionLog("Error occured while running utility - Transfer TDS in Last Month.", Ex, t, BelvaVik.BelvaVikType.GeneralException);
+                ExceptionHandler.ExceptionLog("Error occured while running utility - Transfer TDS in Last Month.", Ex, t, ExceptionHandler.ExceptionType.GeneralException);
                 return false;
             }
         }

@@ -21,7 +21,7 @@ using DaldeNix.DAL.Tax;
 using DaldeNix.DAL.ReportWriter;
 using static SpinePayCommon.BO.Enums;
 using static DraroTro.BO.Tax.TaxProjection;
-using static SylaTec.BelvaVik;
+using static SylaTec.ExceptionHandler;
 using Microsoft.VisualBasic;
 using System.Security.Policy;
 
@@ -71,7 +71,7 @@ namespace DaldeNix.BLL.Tax
                 // or a non-numeric value throws and is reported through the catch block.
                 byte roundNetSalary = Convert.ToByte(objappSetUpDB.GetItem("Process", "RoundNetSalary")?.SetupValue);
 
-                var salMonthList = objSalaryMonthDB.GetList(QuameTia.GetYearFromMnthYear(year1), QuameTia.GetYearFromMnthYear(year2));
+                var salMonthList = objSalaryMonthDB.GetList(CommonFunctions.GetYearFromMnthYear(year1), CommonFunctions.GetYearFromMnthYear(year2));
 
                 string sInformation = string.Empty;
                 Dictionary<string, object> sColumnValues = new Dictionary<string, object>();
@@ -107,7 +107,7 @@ namespace DaldeNix.BLL.Tax
                                 // The processed month must also appear in the month list loaded
                                 // for the year range. A month found for the employee but missing
                                 // from that list is treated as not processed.
-                                var salMonth = salMonthList.Where(x => QuameTia.MonthYear(x.year, x.mnth).Equals(latestProcessedMnthYr)).FirstOrDefault();
+                                var salMonth = salMonthList.Where(x => CommonFunctions.MonthYear(x.year, x.mnth).Equals(latestProcessedMnthYr)).FirstOrDefault();
 
                                 if (salMonth != null)
                                 {
@@ -141,7 +141,7 @@ namespace DaldeNix.BLL.Tax
                                 }
                                 else
                                 {
-                                    sbLog.Append($"TDS Updated As Zero For Salary Month : {QuameTia.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} for Head : {sTdsColCode.ToUpper()} ");
+                                    sbLog.Append($"TDS Updated As Zero For Salary Month : {CommonFunctions.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} for Head : {sTdsColCode.ToUpper()} ");
                                     UtilityAddLog(sbLog.ToString(), obj.emp_code);
                                 }
                                 recCount++;
@@ -169,14 +169,14 @@ namespace DaldeNix.BLL.Tax
                 if (recCount > 0)
                 {
                     success = true;
-                    log = $"Utility - Reset Latest Processed Month TDS to Zero run successfully [{QuameTia.GetMonthYearName(year1, "MMM")} - {QuameTia.GetMonthYearName(year2, "MMM")}]";
+                    log = $"Utility - Reset Latest Processed Month TDS to Zero run successfully [{CommonFunctions.GetMonthYearName(year1, "MMM")} - {CommonFunctions.GetMonthYearName(year2, "MMM")}]";
                     log += $" Total Count: { taxProjectionList?.Count }, Success Count: {recCount}, Fail Count: {recFailed} for Employee(s).";
 
                     msg = log;
                 }
                 else
                 {
-                    log = $"Utility - Reset Latest Processed Month TDS to Zero failed [{QuameTia.GetMonthYearName(year1, "MMM")} - {QuameTia.GetMonthYearName(year2, "MMM")}]";
+                    log = $"Utility - Reset Latest Processed Month TDS to Zero failed [{CommonFunctions.GetMonthYearName(year1, "MMM")} - {CommonFunctions.GetMonthYearName(year2, "MMM")}]";
                 }
 
                 UtilityAddLog(log);
@@ -197,7 +197,7 @@ namespace DaldeNix.BLL.Tax
                 // earlier ones stay in place, because each employee is committed separately.
                 msg = ex.Message;
                 Type t = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error occured while running utility - Reset Latest Processed Month TDS to Zero.", ex, t, BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Error occured while running utility - Reset Latest Processed Month TDS to Zero.", ex, t, ExceptionType.BLL);
                 return false;
             }
         }        
@@ -266,7 +266,7 @@ namespace DaldeNix.BLL.Tax
 
                 byte roundNetSalary = Convert.ToByte(objappSetUpDB.GetItem("Process", "RoundNetSalary")?.SetupValue);
 
-                var salMonthList = objSalaryMonthDB.GetList(QuameTia.GetYearFromMnthYear(year1), QuameTia.GetYearFromMnthYear(year2));
+                var salMonthList = objSalaryMonthDB.GetList(CommonFunctions.GetYearFromMnthYear(year1), CommonFunctions.GetYearFromMnthYear(year2));
 
                 string sInformation = string.Empty;
 
@@ -323,7 +323,7 @@ namespace DaldeNix.BLL.Tax
                                 // The flat share of last pay, rounded to whole units through
                                 // RoundOff with 0 places. For example, a last paid of 45,678 at
                                 // 20% gives 9,135.6, which becomes 9,136.
-                                dTdsValue = QuameTia.RoundOff(obj.LastPaid * tdsRateConsideration / 100, 0);
+                                dTdsValue = CommonFunctions.RoundOff(obj.LastPaid * tdsRateConsideration / 100, 0);
 
                                 sColumnValues.Clear();
                                 sColumnValues.Add(sTdsColCode, dTdsValue);
@@ -332,7 +332,7 @@ namespace DaldeNix.BLL.Tax
 
                                 if (latestProcessedMnthYr > 0)
                                 {
-                                    var salMonth = salMonthList.Where(x => QuameTia.MonthYear(x.year, x.mnth).Equals(latestProcessedMnthYr)).FirstOrDefault();
+                                    var salMonth = salMonthList.Where(x => CommonFunctions.MonthYear(x.year, x.mnth).Equals(latestProcessedMnthYr)).FirstOrDefault();
 
                                     if (salMonth != null)
                                     {
@@ -348,7 +348,7 @@ namespace DaldeNix.BLL.Tax
                                             {
                                                 sbLockedEmployeeList.AppendLine(" Employee List whose last processed month is locked : ");
                                             }
-                                            sbLockedEmployeeList.AppendLine($" Month Year: {QuameTia.MonthYear(salMonth.year, salMonth.mnth)}, {obj.objEmployee.emp_t_code}-{obj.objEmployee.emp_name} ");
+                                            sbLockedEmployeeList.AppendLine($" Month Year: {CommonFunctions.MonthYear(salMonth.year, salMonth.mnth)}, {obj.objEmployee.emp_t_code}-{obj.objEmployee.emp_name} ");
                                             lockedEmployeeCount++;
                                             recFailed++;
                                             continue;
@@ -428,7 +428,7 @@ namespace DaldeNix.BLL.Tax
                                     }
                                     else
                                     {
-                                        sbLog.Append($"TDS Transfer @ {tdsRateConsideration}% For Salary Month : {QuameTia.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} with TDS Amount : {dTdsValue} for Head : {sTdsColCode.ToUpper()} ");
+                                        sbLog.Append($"TDS Transfer @ {tdsRateConsideration}% For Salary Month : {CommonFunctions.GetMonthYearName(latestProcessedMnthYr, "MMM")} For Employee : {obj.objEmployee.emp_name} - {obj.objEmployee.emp_t_code} with TDS Amount : {dTdsValue} for Head : {sTdsColCode.ToUpper()} ");
                                         UtilityAddLog(sbLog.ToString(), obj.emp_code);
                                     }
 
@@ -495,7 +495,7 @@ namespace DaldeNix.BLL.Tax
                 if (recCount > 0)
                 {
                     success = true;
-                    log = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid run successfully [{QuameTia.GetMonthYearName(year1, "MMM")} - {QuameTia.GetMonthYearName(year2, "MMM")}]";
+                    log = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid run successfully [{CommonFunctions.GetMonthYearName(year1, "MMM")} - {CommonFunctions.GetMonthYearName(year2, "MMM")}]";
                     log += $" Total Count: { taxProjectionList.Count }, Success Count: {recCount}, Fail Count: {recFailed} for Employee(s).";
 
                     // On success the summary overwrites msg. Per-employee failure details survive
@@ -511,7 +511,7 @@ namespace DaldeNix.BLL.Tax
                 }
                 else
                 {
-                    log = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed [{QuameTia.GetMonthYearName(year1, "MMM")} - {QuameTia.GetMonthYearName(year2, "MMM")}]";
+                    log = $"Utility - Transfer {tdsRateConsideration}% TDS in last month based on last paid failed [{CommonFunctions.GetMonthYearName(year1, "MMM")} - {CommonFunctions.GetMonthYearName(year2, "MMM")}]";
                 }
 
                 UtilityAddLog(log);
@@ -522,7 +522,7 @@ namespace DaldeNix.BLL.Tax
                 msg = ex.Message;
                 Type t = Type.GetType(MYNAMESPACE);
                 // This string is not interpolated, so the braces are logged as literal text.
-                BelvaVik.ExceptionLog("Error occured while running utility - Transfer {ConsiderTDSRate}% TDS in last month based on last paid.", ex, t, BelvaVikType.BLL);
+                ExceptionHandler.ExceptionLog("Error occured while running utility - Transfer {ConsiderTDSRate}% TDS in last month based on last paid.", ex, t, ExceptionType.BLL);
                 return false;
             }
         }

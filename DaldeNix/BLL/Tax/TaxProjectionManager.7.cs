@@ -69,12 +69,12 @@ namespace DaldeNix.BLL.Tax
 
             // Interest runs from the later of the month start and the date the loan was taken, so
             // a loan taken mid-month is not charged for the days before it existed.
-            DateTime IntFromDate = SylaTec.QuameTia.GetStartDateOfMonth(loan_mnthyear);
+            DateTime IntFromDate = SylaTec.CommonFunctions.GetStartDateOfMonth(loan_mnthyear);
             if (objLoanMaster.date_taken > IntFromDate)
             {
                 IntFromDate = Convert.ToDateTime(objLoanMaster.date_taken);
             }
-            DateTime dtTillDate = SylaTec.QuameTia.GetLastDateOfMonth(last_mnthyear);
+            DateTime dtTillDate = SylaTec.CommonFunctions.GetLastDateOfMonth(last_mnthyear);
 
             if (lstLoanTrans != null)
             {
@@ -260,7 +260,7 @@ namespace DaldeNix.BLL.Tax
                         }
                         else
                         {
-                            MthYear = SylaTec.QuameTia.MonthYear(loanTrans.Dt);
+                            MthYear = SylaTec.CommonFunctions.MonthYear(loanTrans.Dt);
                             int.TryParse(MthYear.ToString().Substring(4, 2), out mth);
                             int.TryParse(MthYear.ToString().Substring(0, 4), out yr1);
                         }
@@ -317,10 +317,10 @@ namespace DaldeNix.BLL.Tax
                         TotalDaysLeft = 0;
                         for (int i = 0; i < TiltDatePlus30Days; i++)
                         {
-                            days = SylaTec.QuameTia.GetLastDateOfMonth(IntFromDate.Month, IntFromDate.Year).Day;
+                            days = SylaTec.CommonFunctions.GetLastDateOfMonth(IntFromDate.Month, IntFromDate.Year).Day;
                             // If IntFromDate is mid-month, only the days to month end are used, so
                             // the first projected month is partial.
-                            TotalDaysLeft = SylaTec.QuameTia.GetDaysDiff(SylaTec.QuameTia.GetLastDateOfMonth(IntFromDate.Month, IntFromDate.Year), IntFromDate, true);
+                            TotalDaysLeft = SylaTec.CommonFunctions.GetDaysDiff(SylaTec.CommonFunctions.GetLastDateOfMonth(IntFromDate.Month, IntFromDate.Year), IntFromDate, true);
                             if (TotalDaysLeft > 0)
                                 days = TotalDaysLeft;
                             if (setupvalue == "0")
@@ -358,7 +358,7 @@ namespace DaldeNix.BLL.Tax
                                     objLoanPerkSumm.Loan_no = objLoanMaster.loan_no;
                                     objLoanPerkSumm.mnth = IntFromDate.Month;
                                     objLoanPerkSumm.yr = IntFromDate.Year;
-                                    objLoanPerkSumm.mnth_year = SylaTec.QuameTia.MonthYear(IntFromDate.Year, IntFromDate.Month);
+                                    objLoanPerkSumm.mnth_year = SylaTec.CommonFunctions.MonthYear(IntFromDate.Year, IntFromDate.Month);
                                     objLoanPerkSumm.balamt = tempBalAmt;
                                     objLoanPerkSumm.intdays = days;
                                     objLoanPerkSumm.intper = tempIntAmt;
@@ -383,8 +383,8 @@ namespace DaldeNix.BLL.Tax
                             if (BalAmtForLoanDed >= BalForIntCalc)
                             {
                                 {
-                                    days = SylaTec.QuameTia.GetLastDateOfMonth(IntFromDate.Month, IntFromDate.Year).Day;
-                                    TotalDaysLeft = SylaTec.QuameTia.GetDaysDiff(SylaTec.QuameTia.GetLastDateOfMonth(IntFromDate.Month, IntFromDate.Year), IntFromDate, true);
+                                    days = SylaTec.CommonFunctions.GetLastDateOfMonth(IntFromDate.Month, IntFromDate.Year).Day;
+                                    TotalDaysLeft = SylaTec.CommonFunctions.GetDaysDiff(SylaTec.CommonFunctions.GetLastDateOfMonth(IntFromDate.Month, IntFromDate.Year), IntFromDate, true);
                                     if (TotalDaysLeft > 0)
                                         days = TotalDaysLeft;
                                     if (setupval1 == "1")
@@ -405,7 +405,7 @@ namespace DaldeNix.BLL.Tax
                                         objLoanPerkSumm.Loan_no = objLoanMaster.loan_no;
                                         objLoanPerkSumm.mnth = IntFromDate.Month;
                                         objLoanPerkSumm.yr = IntFromDate.Year;
-                                        objLoanPerkSumm.mnth_year = SylaTec.QuameTia.MonthYear(IntFromDate.Year, IntFromDate.Month);
+                                        objLoanPerkSumm.mnth_year = SylaTec.CommonFunctions.MonthYear(IntFromDate.Year, IntFromDate.Month);
                                         objLoanPerkSumm.balamt = tempBalAmt;
                                         objLoanPerkSumm.intdays = days;
                                         objLoanPerkSumm.intper = tempIntAmt;
@@ -430,8 +430,8 @@ namespace DaldeNix.BLL.Tax
                         {
                             if (BalIntBeforeTaxFiscalYear >= BalForIntCalc)
                             {
-                                days = SylaTec.QuameTia.GetLastDateOfMonth(PrevTransDate.AddDays(1).Month, PrevTransDate.AddDays(1).Year).Day;
-                                TotalDaysLeft = SylaTec.QuameTia.GetDaysDiff(SylaTec.QuameTia.GetLastDateOfMonth(PrevTransDate.AddDays(1).Month, PrevTransDate.AddDays(1).Year), PrevTransDate.AddDays(1), true);
+                                days = SylaTec.CommonFunctions.GetLastDateOfMonth(PrevTransDate.AddDays(1).Month, PrevTransDate.AddDays(1).Year).Day;
+                                TotalDaysLeft = SylaTec.CommonFunctions.GetDaysDiff(SylaTec.CommonFunctions.GetLastDateOfMonth(PrevTransDate.AddDays(1).Month, PrevTransDate.AddDays(1).Year), PrevTransDate.AddDays(1), true);
                                 if (TotalDaysLeft > 0)
                                     days = TotalDaysLeft;
                                 // From here on, the loan's own rate int_amount is used and not the
@@ -468,7 +468,7 @@ namespace DaldeNix.BLL.Tax
                                     objLoanPerkSumm.Loan_no = objLoanMaster.loan_no;
                                     objLoanPerkSumm.mnth = PrevTransDate.AddDays(1).Month;
                                     objLoanPerkSumm.yr = PrevTransDate.AddDays(1).Year;
-                                    objLoanPerkSumm.mnth_year = SylaTec.QuameTia.MonthYear(PrevTransDate.AddDays(1).Year, PrevTransDate.AddDays(1).Month);
+                                    objLoanPerkSumm.mnth_year = SylaTec.CommonFunctions.MonthYear(PrevTransDate.AddDays(1).Year, PrevTransDate.AddDays(1).Month);
                                     objLoanPerkSumm.balamt = BalIntBeforeTaxFiscalYear;
                                     objLoanPerkSumm.intdays = days;
                                     objLoanPerkSumm.intper = rateint;
@@ -501,8 +501,8 @@ namespace DaldeNix.BLL.Tax
                         {
                             if (BalIntBeforeTaxFiscalYear >= BalForIntCalc)
                             {
-                                days = SylaTec.QuameTia.GetLastDateOfMonth(PrevTransDate.AddDays(1).Month, PrevTransDate.AddDays(1).Year).Day;
-                                TotalDaysLeft = SylaTec.QuameTia.GetDaysDiff(SylaTec.QuameTia.GetLastDateOfMonth(PrevTransDate.AddDays(1).Month, PrevTransDate.AddDays(1).Year), PrevTransDate.AddDays(1), true);
+                                days = SylaTec.CommonFunctions.GetLastDateOfMonth(PrevTransDate.AddDays(1).Month, PrevTransDate.AddDays(1).Year).Day;
+                                TotalDaysLeft = SylaTec.CommonFunctions.GetDaysDiff(SylaTec.CommonFunctions.GetLastDateOfMonth(PrevTransDate.AddDays(1).Month, PrevTransDate.AddDays(1).Year), PrevTransDate.AddDays(1), true);
                                 if (TotalDaysLeft > 0)
                                     days = TotalDaysLeft;
                                 rateint = objLoanMaster.int_amount;
@@ -532,7 +532,7 @@ namespace DaldeNix.BLL.Tax
                                     objLoanPerkSumm.Loan_no = objLoanMaster.loan_no;
                                     objLoanPerkSumm.mnth = PrevTransDate.AddDays(1).Month;
                                     objLoanPerkSumm.yr = PrevTransDate.AddDays(1).Year;
-                                    objLoanPerkSumm.mnth_year = SylaTec.QuameTia.MonthYear(PrevTransDate.AddDays(1).Year, PrevTransDate.AddDays(1).Month);
+                                    objLoanPerkSumm.mnth_year = SylaTec.CommonFunctions.MonthYear(PrevTransDate.AddDays(1).Year, PrevTransDate.AddDays(1).Month);
                                     objLoanPerkSumm.balamt = BalIntBeforeTaxFiscalYear;
                                     objLoanPerkSumm.intdays = days;
                                     objLoanPerkSumm.intper = rateint;

@@ -278,7 +278,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception ex)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(Resources.ImportFailed, ex, objtype, BelvaVik.BelvaVikType.SpinpayLog);
+                ExceptionHandler.ExceptionLog(Resources.ImportFailed, ex, objtype, ExceptionHandler.ExceptionType.SpinpayLog);
                 // The file path is removed from the exception text before it is returned to the
                 // caller. lineCounter and columnName show where reading stopped.
                 return string.Format("Error: Line no. {0} column name {1}, {2}", lineCounter, columnName, ex.Message?.Replace(FileWithPath, ""));
@@ -343,8 +343,8 @@ namespace DaldeNix.BLL.Tax
                     // Sorting by projtype first lists every projtype 0 (income-tax) row before the
                     // actual-interest rows, each group in month order.
                     List<LoanPerkSummary> o_LoanPerk = objloanmaster.Where(x => x.Loan_no == LoanNo).OrderBy(x => x.projtype).ThenBy(x => x.mnth_year).ToList();
-                    double IT_IntAmt = QuameTia.RoundOff(o_LoanPerk.Where(x => x.projtype == 0).Sum(x => x.intamt), 2);
-                    double Act_IntAmt = QuameTia.RoundOff(o_LoanPerk.Where(x => x.projtype != 0).Sum(x => x.intamt), 2);
+                    double IT_IntAmt = CommonFunctions.RoundOff(o_LoanPerk.Where(x => x.projtype == 0).Sum(x => x.intamt), 2);
+                    double Act_IntAmt = CommonFunctions.RoundOff(o_LoanPerk.Where(x => x.projtype != 0).Sum(x => x.intamt), 2);
                     // Perquisite interest is the excess, floored at zero. For example, IT 1200.50
                     // and actual 800.25 give 400.25, while IT 500 and actual 600 give 0.
                     double PerkInt = IT_IntAmt - Act_IntAmt > 0 ? IT_IntAmt - Act_IntAmt : 0;
@@ -369,20 +369,20 @@ namespace DaldeNix.BLL.Tax
                             sb.AppendLine("	<tr>");
                             sb.AppendFormat("		<td >{0}</td>\n", v_row.Loan_no);
                             // A mnth_year of zero or less prints "0" instead of a month name.
-                            sb.AppendFormat("		<td >{0}</td>\n", v_row.mnth_year > 0 ? QuameTia.GetMonthYearName(v_row.mnth_year, "MMM") : "0");
+                            sb.AppendFormat("		<td >{0}</td>\n", v_row.mnth_year > 0 ? CommonFunctions.GetMonthYearName(v_row.mnth_year, "MMM") : "0");
                             sb.AppendFormat("		<td >{0}</td>\n", v_row.projTypeDesc);
-                            sb.AppendFormat("		<td class='text-right'>{0}</td>\n", QuameTia.RoundOff(v_row.balamt, 2));
+                            sb.AppendFormat("		<td class='text-right'>{0}</td>\n", CommonFunctions.RoundOff(v_row.balamt, 2));
                             sb.AppendFormat("		<td class='text-right'>{0}</td>\n", v_row.intdays);
-                            sb.AppendFormat("		<td class='text-right'>{0}</td>\n", QuameTia.RoundOff(v_row.intper, 2));
+                            sb.AppendFormat("		<td class='text-right'>{0}</td>\n", CommonFunctions.RoundOff(v_row.intper, 2));
                             if (v_row.projtype == 0)
                             {
-                                sb.AppendFormat("		<td class='text-right'>{0}</td>\n", QuameTia.RoundOff(v_row.intamt, 2));
+                                sb.AppendFormat("		<td class='text-right'>{0}</td>\n", CommonFunctions.RoundOff(v_row.intamt, 2));
                                 sb.AppendFormat("		<td class='text-right'></td>\n");
                             }
                             else
                             {
                                 sb.AppendFormat("		<td class='text-right'></td>\n");
-                                sb.AppendFormat("		<td class='text-right'>{0}</td>\n", QuameTia.RoundOff(v_row.intamt, 2));
+                                sb.AppendFormat("		<td class='text-right'>{0}</td>\n", CommonFunctions.RoundOff(v_row.intamt, 2));
                             }
                             // The per-row perquisite cell is left blank on purpose. Only the total
                             // row carries the perquisite amount.
@@ -396,9 +396,9 @@ namespace DaldeNix.BLL.Tax
                         sb.AppendFormat("		<td >{0}</td>\n", string.Empty);
                         sb.AppendFormat("		<td >{0}</td>\n", string.Empty);
                         sb.AppendFormat("		<td >{0}</td>\n", string.Empty);
-                        sb.AppendFormat("		<td class='text-right'>{0}</td>\n", QuameTia.RoundOff(IT_IntAmt, 2));
-                        sb.AppendFormat("		<td class='text-right'>{0}</td>\n", QuameTia.RoundOff(Act_IntAmt, 2));
-                        sb.AppendFormat("		<td class='text-right'>{0}</td>\n", QuameTia.RoundOff(PerkInt, 2));
+                        sb.AppendFormat("		<td class='text-right'>{0}</td>\n", CommonFunctions.RoundOff(IT_IntAmt, 2));
+                        sb.AppendFormat("		<td class='text-right'>{0}</td>\n", CommonFunctions.RoundOff(Act_IntAmt, 2));
+                        sb.AppendFormat("		<td class='text-right'>{0}</td>\n", CommonFunctions.RoundOff(PerkInt, 2));
 
                         sb.AppendLine("	</tr>");
                         sb.AppendLine("	</tbody>");
@@ -424,8 +424,8 @@ namespace DaldeNix.BLL.Tax
                 List<int> mnthYearList = new List<int>();
                 if (FromPeriod > 0 && ToPeriod > 0)
                 {
-                    DateTime startDate = QuameTia.GetStartDateOfMonth(FromPeriod);
-                    DateTime endDate = QuameTia.GetLastDateOfMonth(ToPeriod);
+                    DateTime startDate = CommonFunctions.GetStartDateOfMonth(FromPeriod);
+                    DateTime endDate = CommonFunctions.GetLastDateOfMonth(ToPeriod);
                     // The previous-job months are skipped only when nothing has been processed
                     // yet. For example, April to March with previousJobMonths 3 starts in July and
                     // yields 9 months. A null value means no offset.
@@ -438,7 +438,7 @@ namespace DaldeNix.BLL.Tax
                     // end yields nothing.
                     for (DateTime d = startDate.Date; d <= endDate; d = d.AddMonths(1))
                     {
-                        mnthYear = QuameTia.MonthYear(d.Year, d.Month);
+                        mnthYear = CommonFunctions.MonthYear(d.Year, d.Month);
                         mnthYearList.Add(mnthYear);
                     }
                 }

@@ -62,7 +62,7 @@ namespace DaldeNix.BLL.Tax
                 objTaxProjection.TaxRegimeFY = regime;
                 objTaxProjection.Taxregime = isNewRegime ? "New Regime" : "Old Regime";
 
-                int year = QuameTia.GetYearFromMnthYear(FromPeriod);
+                int year = CommonFunctions.GetYearFromMnthYear(FromPeriod);
                 List<AppSetUp> objSetup = objAppSetUpDB.GetList(new List<string> { "TaxProjection", "Form16" }, false);
                 TaxLimits objTaxLimits = GetTaxLimitAsPerNewRegime(objExpensesDB.GetTaxLimit(year), regime);
 
@@ -92,10 +92,10 @@ namespace DaldeNix.BLL.Tax
                     objTaxProjection.StandardDeduction = Math.Min(objTaxProjection.StandardDeduction, objTaxLimits.StandardDed);
 
                     objTaxProjection.TaxableSalary = CalculateTaxableSalary(objTaxProjection);
-                    objTaxProjection.TaxableIncome = QuameTia.RoundOff(CalculateTaxableIncome(objTaxProjection), 0);
+                    objTaxProjection.TaxableIncome = CommonFunctions.RoundOff(CalculateTaxableIncome(objTaxProjection), 0);
                     if (AppSetUpManager.GetSetupValue(objSetup, "IncRoundRs10") != "0")
                     {
-                        objTaxProjection.TaxableIncome = QuameTia.roundRupee(objTaxProjection.TaxableIncome, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "IncRoundRs10")));
+                        objTaxProjection.TaxableIncome = CommonFunctions.roundRupee(objTaxProjection.TaxableIncome, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "IncRoundRs10")));
                     }
                     objTaxProjection.Deduction6A = CalculateDeduction6A(objTaxProjection);
                 }
@@ -113,11 +113,11 @@ namespace DaldeNix.BLL.Tax
                 }
                 if (AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff") != "0")
                 {
-                    objIncomeTaxComp.TotalTaxPayableAmt = QuameTia.roundRupee(objIncomeTaxComp.TotalTaxPayableAmt, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff")));
+                    objIncomeTaxComp.TotalTaxPayableAmt = CommonFunctions.roundRupee(objIncomeTaxComp.TotalTaxPayableAmt, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff")));
                 }
                 else
                 {
-                    objIncomeTaxComp.TotalTaxPayableAmt = QuameTia.RoundOff(objIncomeTaxComp.TotalTaxPayableAmt, 0);
+                    objIncomeTaxComp.TotalTaxPayableAmt = CommonFunctions.RoundOff(objIncomeTaxComp.TotalTaxPayableAmt, 0);
                 }
                 // The TDS already deducted month by month does not depend on the regime.
                 objIncomeTaxComp.TDSMonthly = objTaxProjection.objIncomeTaxComp?.TDSMonthly;
@@ -141,8 +141,8 @@ namespace DaldeNix.BLL.Tax
                     objTaxProjection.MonthlyBalanceTax = objTaxProjection.BalanceTaxAmt / objTaxProjection.SalaryMonth;
                     if (AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff") != "0")
                     {
-                        objTaxProjection.MonthlyBalanceTax = QuameTia.roundRupee(objTaxProjection.MonthlyBalanceTax, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff")));
-                        objTaxProjection.MonthlyBalanceTax = QuameTia.RoundOff(objTaxProjection.MonthlyBalanceTax, 0);
+                        objTaxProjection.MonthlyBalanceTax = CommonFunctions.roundRupee(objTaxProjection.MonthlyBalanceTax, Convert.ToInt32(AppSetUpManager.GetSetupValue(objSetup, "TdsRndOff")));
+                        objTaxProjection.MonthlyBalanceTax = CommonFunctions.RoundOff(objTaxProjection.MonthlyBalanceTax, 0);
                     }
                 }
 
@@ -154,7 +154,7 @@ namespace DaldeNix.BLL.Tax
             }
             catch (Exception ex)
             {
-                BelvaVik.ExceptionLog("Failed to Generate TaxProjection as per tax regime.", ex, Type.GetType(MYNAMESPACE), BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Failed to Generate TaxProjection as per tax regime.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Error);
                 return null;
             }
         }
@@ -170,7 +170,7 @@ namespace DaldeNix.BLL.Tax
             {
                 return Convert.ToByte(CommonConstants.TaxRegime.Old);
             }
-            switch (QuameTia.GetYearFromMnthYear(FromPeriod))
+            switch (CommonFunctions.GetYearFromMnthYear(FromPeriod))
             {
                 case 2020: return objEmp.Taxregime_2021;
                 case 2021: return objEmp.Taxregime_2122;

@@ -108,7 +108,7 @@ namespace DaldeNix.BLL.Tax
                     objExpensesDB = new ExpensesDB(mCompanyCode, objSpineUserIdentity);
                 }
 
-                int year = SylaTec.QuameTia.GetYearFromMnthYear(ToPeriod);
+                int year = SylaTec.CommonFunctions.GetYearFromMnthYear(ToPeriod);
                 List<SpinePayCommon.BO.AppSetUp> lstAppsetup = objAppSetUpDB.GetList("TaxProjection");
 
                 // The setup type is matched without regard to case. Only the exact value "1" turns
@@ -116,7 +116,7 @@ namespace DaldeNix.BLL.Tax
                 if (lstAppsetup.Where(x => Convert.ToString(x.SetupType??"").ToLower() == "notincludeempmnthnotprocess").Select(x => x.SetupValue).FirstOrDefault() == "1")
                     Consider_Not_Process_Month = true;
 
-                DateTime EmpFromDate = SylaTec.QuameTia.GetStartDateOfMonth(FromPeriod);
+                DateTime EmpFromDate = SylaTec.CommonFunctions.GetStartDateOfMonth(FromPeriod);
                 DateTime ToDate = DateAndTime.Today.Date;
 
                 objStandardFilters.EmpFromDate = DateAndTime.Today.Date;
@@ -126,7 +126,7 @@ namespace DaldeNix.BLL.Tax
 
                 // For the current month, income is taken up to today; for any other month, up to
                 // the first day of ToPeriod.
-                ToDate = Convert.ToInt32(SylaTec.QuameTia.MonthYear(DateTime.Now)) == ToPeriod ? DateTime.Now.Date : SylaTec.QuameTia.GetStartDateOfMonth(ToPeriod);
+                ToDate = Convert.ToInt32(SylaTec.CommonFunctions.MonthYear(DateTime.Now)) == ToPeriod ? DateTime.Now.Date : SylaTec.CommonFunctions.GetStartDateOfMonth(ToPeriod);
 
 
                 if (DispLastProcessData == false)
@@ -163,8 +163,8 @@ namespace DaldeNix.BLL.Tax
                     Dictionary<string, object> dic = new Dictionary<string, object>();
                     string surcharge = "N";
                     objTaxLimit = null;
-                    objTaxLimit = objExpensesDB.GetTaxLimit(SylaTec.QuameTia.GetYearFromMnthYear(FromPeriod));
-                    int currentYear = SylaTec.QuameTia.GetYearFromMnthYear(FromPeriod); ;
+                    objTaxLimit = objExpensesDB.GetTaxLimit(SylaTec.CommonFunctions.GetYearFromMnthYear(FromPeriod));
+                    int currentYear = SylaTec.CommonFunctions.GetYearFromMnthYear(FromPeriod); ;
                     byte taxRegimFY = 0;
 
                     // Tax limits are read for the year of FromPeriod. With no limits for that
@@ -405,7 +405,7 @@ namespace DaldeNix.BLL.Tax
             {
                 Type type = Type.GetType(MYNAMESPACE);
                 errMsg = ex.Message;
-                BelvaVik.ExceptionLog("Some Error occured while generating tax projection.", ex, type, BelvaVik.BelvaVikType.Error);
+                ExceptionHandler.ExceptionLog("Some Error occured while generating tax projection.", ex, type, ExceptionHandler.ExceptionType.Error);
                 return null;
             }
         }

@@ -143,7 +143,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type objErr = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Count of Tax Deposit Report .", exc, objErr, BelvaVik.BelvaVikType.GenericException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Count of Tax Deposit Report .", exc, objErr, ExceptionHandler.ExceptionType.GenericException);
                 return null;
             }
         }
@@ -224,7 +224,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type objErr = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Count of Tax Deduct Report .", exc, objErr, BelvaVik.BelvaVikType.GenericException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Count of Tax Deduct Report .", exc, objErr, ExceptionHandler.ExceptionType.GenericException);
                 return null;
             }
         }
@@ -250,7 +250,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type objErr = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Comparison Report .", exc, objErr, BelvaVik.BelvaVikType.GenericException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Comparison Report .", exc, objErr, ExceptionHandler.ExceptionType.GenericException);
                 return null;
             }
         }
@@ -293,7 +293,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type objErr = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Income Tax Report .", exc, objErr, BelvaVik.BelvaVikType.GenericException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Income Tax Report .", exc, objErr, ExceptionHandler.ExceptionType.GenericException);
                 return null;
             }
         }
@@ -345,7 +345,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type objErr = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Income Tax Slab Report .", exc, objErr, BelvaVik.BelvaVikType.GenericException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Income Tax Slab Report .", exc, objErr, ExceptionHandler.ExceptionType.GenericException);
                 return null;
             }
         }
@@ -365,7 +365,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type objErr = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch ChallanNo list.", exc, objErr, BelvaVik.BelvaVikType.GenericException);
+                ExceptionHandler.ExceptionLog("Cannot fetch ChallanNo list.", exc, objErr, ExceptionHandler.ExceptionType.GenericException);
                 return null;
             }
         }

@@ -64,7 +64,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type objErr = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Section list.", exc, objErr, BelvaVik.BelvaVikType.GenericException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Section list.", exc, objErr, ExceptionHandler.ExceptionType.GenericException);
                 return null;
             }
         }
@@ -120,7 +120,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type objErr = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Tax Section.", exc, objErr, BelvaVik.BelvaVikType.GenericException);
+                ExceptionHandler.ExceptionLog("Cannot save Tax Section.", exc, objErr, ExceptionHandler.ExceptionType.GenericException);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -152,7 +152,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type objErr = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Validation failed for Tax Section.", exc, objErr, BelvaVik.BelvaVikType.GenericException);
+                ExceptionHandler.ExceptionLog("Validation failed for Tax Section.", exc, objErr, ExceptionHandler.ExceptionType.GenericException);
                 this.ErrorMsg = " failed to validate!";
                 return false;
             }

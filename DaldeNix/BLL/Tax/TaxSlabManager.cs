@@ -56,7 +56,7 @@ namespace DaldeNix.BLL.Tax
             catch (Exception exc)
             {
                 Type objErr = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax slab list.", exc, objErr, BelvaVik.BelvaVikType.GenericException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax slab list.", exc, objErr, ExceptionHandler.ExceptionType.GenericException);
                 return null;
             }
         }

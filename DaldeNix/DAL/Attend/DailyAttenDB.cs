@@ -251,7 +251,7 @@ namespace DaldeNix.DAL.Attend
                 Type aClassType = System.Type.GetType(MYNAMESPACE);
                 // Callers can tell a failure from an empty result: an error returns null after
                 // logging, while no matching rows returns an empty list.
-                BelvaVik.ExceptionLog("Cannot fetch DailyAtten.", ex, aClassType, BelvaVik.BelvaVikType.BOException);
+                ExceptionHandler.ExceptionLog("Cannot fetch DailyAtten.", ex, aClassType, ExceptionHandler.ExceptionType.BOException);
                 return null;
             }
             finally
@@ -435,7 +435,7 @@ namespace DaldeNix.DAL.Attend
                 Type aClassType = System.Type.GetType(MYNAMESPACE);
                 // On any failure the exception is logged and null is returned. An empty list means
                 // only that no rows matched.
-                BelvaVik.ExceptionLog("Cannot fetch DailyAtten.", ex, aClassType, BelvaVik.BelvaVikType.BOException);
+                ExceptionHandler.ExceptionLog("Cannot fetch DailyAtten.", ex, aClassType, ExceptionHandler.ExceptionType.BOException);
                 return null;
             }
             finally

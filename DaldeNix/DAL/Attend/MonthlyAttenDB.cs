@@ -332,7 +332,7 @@ namespace DaldeNix.DAL.Attend
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save MonthlyAtten.", ex, thisType);
+                ExceptionHandler.ExceptionLog("Cannot save MonthlyAtten.", ex, thisType);
                 // -1 marks a logged failure. This is separate from 0, which the database layer may
                 // return when an update matches no row.
                 return -1;
@@ -358,7 +358,7 @@ namespace DaldeNix.DAL.Attend
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete MonthlyAtten.", ex, thisType);
+                ExceptionHandler.ExceptionLog("Cannot delete MonthlyAtten.", ex, thisType);
                 return -1;
             }
         }
@@ -582,7 +582,7 @@ namespace DaldeNix.DAL.Attend
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch MonthlyAtten.", ex, thisType);
+                ExceptionHandler.ExceptionLog("Cannot fetch MonthlyAtten.", ex, thisType);
                 return null;
             }
             finally
@@ -833,7 +833,7 @@ namespace DaldeNix.DAL.Attend
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch MonthlyAtten.", ex, thisType);
+                ExceptionHandler.ExceptionLog("Cannot fetch MonthlyAtten.", ex, thisType);
                 return null;
             }
             finally
@@ -856,7 +856,7 @@ namespace DaldeNix.DAL.Attend
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch MonthlyAtten.", ex, thisType);
+                ExceptionHandler.ExceptionLog("Cannot fetch MonthlyAtten.", ex, thisType);
                 return null;
             }
             finally
@@ -879,7 +879,7 @@ namespace DaldeNix.DAL.Attend
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch MonthlyAtten.", ex, thisType);
+                ExceptionHandler.ExceptionLog("Cannot fetch MonthlyAtten.", ex, thisType);
                 return null;
             }
             finally
@@ -973,7 +973,7 @@ namespace DaldeNix.DAL.Attend
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Monthly Atten OT.", ex, thisType);
+                ExceptionHandler.ExceptionLog("Cannot fetch Monthly Atten OT.", ex, thisType);
                 return null;
             }
             finally
@@ -1003,7 +1003,7 @@ namespace DaldeNix.DAL.Attend
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete MonthlyAtten.", ex, thisType);
+                ExceptionHandler.ExceptionLog("Cannot delete MonthlyAtten.", ex, thisType);
                 return -1;
             }
         }
@@ -1050,7 +1050,7 @@ namespace DaldeNix.DAL.Attend
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Save MonthlyAtten.", ex, thisType);
+                ExceptionHandler.ExceptionLog("Cannot Save MonthlyAtten.", ex, thisType);
                 return -1;
             }
         }
@@ -1468,7 +1468,7 @@ namespace DaldeNix.DAL.Attend
             catch (Exception ex)
             {
                 Type thisType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save MonthlyAtten.", ex, thisType);
+                ExceptionHandler.ExceptionLog("Cannot save MonthlyAtten.", ex, thisType);
                 // -1 here causes the caller's transaction to be rolled back by SaveMonthlyAtten.
                 return -1;
             }

@@ -104,7 +104,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Payment Master list.", ex, MethodBase, SylaTec.BelvaVik.BelvaVikType.Error);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Payment Master list.", ex, MethodBase, SylaTec.ExceptionHandler.ExceptionType.Error);
                 return null;
             }
             finally
@@ -176,7 +176,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Payment Master list.", ex, MethodBase, SylaTec.BelvaVik.BelvaVikType.Error);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Payment Master list.", ex, MethodBase, SylaTec.ExceptionHandler.ExceptionType.Error);
                 return null;
             }
             finally
@@ -237,7 +237,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot delete Payment Master.", ex, MethodBase, SylaTec.BelvaVik.BelvaVikType.Error);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot delete Payment Master.", ex, MethodBase, SylaTec.ExceptionHandler.ExceptionType.Error);
                 objDB.RollbackTrans(true);
                 return -1;
             }
@@ -330,7 +330,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Payment Master list.", ex, MethodBase, SylaTec.BelvaVik.BelvaVikType.Error);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Payment Master list.", ex, MethodBase, SylaTec.ExceptionHandler.ExceptionType.Error);
                 return null;
             }
             finally
@@ -603,7 +603,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception exp)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Payment Detail master.", exp, MethodBase, SylaTec.BelvaVik.BelvaVikType.Error);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Payment Detail master.", exp, MethodBase, SylaTec.ExceptionHandler.ExceptionType.Error);
                 objDB.RollbackTrans(true);
 
                 if (exp.Message.Contains("Violation of UNIQUE KEY constraint 'uk_BankAPI_Batch_IC_BatchName'"))
@@ -646,7 +646,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception exp)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save log for Payment Master.", exp, MethodBase, SylaTec.BelvaVik.BelvaVikType.Error);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save log for Payment Master.", exp, MethodBase, SylaTec.ExceptionHandler.ExceptionType.Error);
             }
         }
 
@@ -700,7 +700,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Can not fetch BatchCode for Payment Master.", ex, MethodBase, SylaTec.BelvaVik.BelvaVikType.Error);
+                SylaTec.ExceptionHandler.ExceptionLog("Can not fetch BatchCode for Payment Master.", ex, MethodBase, SylaTec.ExceptionHandler.ExceptionType.Error);
                 return null;
             }
             finally
@@ -781,7 +781,7 @@ namespace DaldeNix.DAL.BankAPI
                                 BatchId = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(dr["Batchid"] + "")),
                                 Name = Convert.ToString(dr["Name"] + ""),
                                 BatchRemark = Convert.ToString(dr["BatchRemark"] + ""),
-                                MnthYear = QuameTia.GetMonthYearName(Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(dr["mnthyear"] + "")), "MMM"),
+                                MnthYear = CommonFunctions.GetMonthYearName(Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(dr["mnthyear"] + "")), "MMM"),
                                 Txntype = Convert.ToString(dr["TXNTYPE"] + ""),
                                 TotalRows = dr[dr.GetOrdinal("TotalRows")]
                             });
@@ -801,7 +801,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Bank Payment Batch list.", ex, MethodBase, SylaTec.BelvaVik.BelvaVikType.Error);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Bank Payment Batch list.", ex, MethodBase, SylaTec.ExceptionHandler.ExceptionType.Error);
                 return null;
             }
             finally
@@ -887,7 +887,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch record of Payment Report.", ex, MethodBase, SylaTec.BelvaVik.BelvaVikType.Error);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch record of Payment Report.", ex, MethodBase, SylaTec.ExceptionHandler.ExceptionType.Error);
 
                 return null;
             }

@@ -134,7 +134,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 System.Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Bank Registration master.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.BLLException_);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Bank Registration master.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.BLLException_);
                 return -1;
             }
         }
@@ -200,7 +200,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 System.Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Bank Registration details.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.BLLException_);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Bank Registration details.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.BLLException_);
                 return null;
             }
             finally
@@ -268,7 +268,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 System.Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Bank Registration details.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.BLLException_);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Bank Registration details.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.BLLException_);
                 return null;
             }
             finally
@@ -300,7 +300,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 System.Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot find record of Bank Registration Master.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.BLLException_);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot find record of Bank Registration Master.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.BLLException_);
                 return false;
             }
         } 
@@ -322,7 +322,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 System.Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot find record of Bank Registration Master.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.BLLException_);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot find record of Bank Registration Master.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.BLLException_);
                 return false;
             }
         }
@@ -354,7 +354,7 @@ namespace DaldeNix.DAL.BankAPI
             catch (Exception ex)
             {
                 System.Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Token for Bank Registration master.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.BLLException_);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Token for Bank Registration master.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.BLLException_);
                 return -1;
             }
         }

@@ -389,12 +389,12 @@ namespace DaldeNix.DAL.ReportWriter
                                 int end = field.FieldValue.IndexOf("}", i);
                                 string strdateFormat = field.FieldValue.Substring(i, end - i).ToLower();
 
-                                strvalue = "'" + field.FieldValue.ToLower().Replace("@@salarymonth", QuameTia.FormatDate(QuameTia.GetStartDateOfMonth(obj.ReportFilters.fromMnth_year), strdateFormat.ToLower().Replace("m", "M"))) + "'";
+                                strvalue = "'" + field.FieldValue.ToLower().Replace("@@salarymonth", CommonFunctions.FormatDate(CommonFunctions.GetStartDateOfMonth(obj.ReportFilters.fromMnth_year), strdateFormat.ToLower().Replace("m", "M"))) + "'";
                                 strvalue = strvalue.Replace("{" + strdateFormat + "}", "");
                             }
                             else
                             {
-                                strvalue = "'" + field.FieldValue.ToLower().Replace("@@salarymonth", QuameTia.FormatDate(QuameTia.GetStartDateOfMonth(obj.ReportFilters.fromMnth_year), "MMM yy")) + "'";
+                                strvalue = "'" + field.FieldValue.ToLower().Replace("@@salarymonth", CommonFunctions.FormatDate(CommonFunctions.GetStartDateOfMonth(obj.ReportFilters.fromMnth_year), "MMM yy")) + "'";
                             }
                         }
                         else
@@ -1057,7 +1057,7 @@ namespace DaldeNix.DAL.ReportWriter
             {
                 errMsg = ex.Message;
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to build query for Report Writer.", ex, objtype, BelvaVik.BelvaVikType.Ignore);
+                ExceptionHandler.ExceptionLog("Failed to build query for Report Writer.", ex, objtype, ExceptionHandler.ExceptionType.Ignore);
                 return null;
             }
         }
@@ -1134,7 +1134,7 @@ namespace DaldeNix.DAL.ReportWriter
                                     List<string> lstSalMonthAndDayPaid = new List<string>();
                                     for (int i = 0; i < lstMonthYear.Count; i++)
                                     {
-                                        string strMonth = QuameTia.GetMonthYearName(lstMonthYear[i], "MMM");
+                                        string strMonth = CommonFunctions.GetMonthYearName(lstMonthYear[i], "MMM");
                                         int strDay = tableOut.AsEnumerable().Where(x => Convert.ToInt32(x["paidin"]) == lstMonthYear[i])
                                                                             .Select(a => Convert.ToInt32(a["day_paid"]))
                                                                            .FirstOrDefault();
@@ -1160,7 +1160,7 @@ namespace DaldeNix.DAL.ReportWriter
                             {
                                 objFilterAndFields.PageFieldList = lstSummaryRptWriterFields;
                                 tableOut = ExecuteReportWriterQuery(objFilterAndFields, objSpineUserIdentity, ref errMsg);
-                                errMsg += "The above details are shown as per the last salary paid for the month " + QuameTia.GetMonthYearName(objFilterAndFields.ReportFilters.fromMnth_year, "MMM") + ".";
+                                errMsg += "The above details are shown as per the last salary paid for the month " + CommonFunctions.GetMonthYearName(objFilterAndFields.ReportFilters.fromMnth_year, "MMM") + ".";
 
                             }
                         }
@@ -1274,11 +1274,11 @@ namespace DaldeNix.DAL.ReportWriter
                                     var fieldvalue = obj.PageFieldList.Where(a => a.FieldName.ToLower() == "todays_date" && a.TabName == "calctxtfld").FirstOrDefault().FieldValue;
                                     if (string.IsNullOrWhiteSpace(fieldvalue))
                                     {
-                                        dtDetails.Rows[i][dtRows] = QuameTia.FormatDate(DateTime.Now.Date, "yyyy-MM-dd");
+                                        dtDetails.Rows[i][dtRows] = CommonFunctions.FormatDate(DateTime.Now.Date, "yyyy-MM-dd");
                                     }
                                     else
                                     {
-                                        dtDetails.Rows[i][dtRows] = QuameTia.FormatDate(DateTime.Now.Date, fieldvalue.ToLower().Replace("m", "M"));
+                                        dtDetails.Rows[i][dtRows] = CommonFunctions.FormatDate(DateTime.Now.Date, fieldvalue.ToLower().Replace("m", "M"));
                                     }
 
                                 }
@@ -1287,11 +1287,11 @@ namespace DaldeNix.DAL.ReportWriter
                                     var fieldvalue = obj.PageFieldList.Where(a => a.FieldName.ToLower() == "salarymonth" && a.TabName == "calctxtfld").FirstOrDefault().FieldValue;
                                     if (string.IsNullOrWhiteSpace(fieldvalue))
                                     {
-                                        dtDetails.Rows[i][dtCols] = QuameTia.FormatDate(QuameTia.GetStartDateOfMonth(obj.ReportFilters.fromMnth_year), "MMM yy");
+                                        dtDetails.Rows[i][dtCols] = CommonFunctions.FormatDate(CommonFunctions.GetStartDateOfMonth(obj.ReportFilters.fromMnth_year), "MMM yy");
                                     }
                                     else
                                     {
-                                        dtDetails.Rows[i][dtCols] = QuameTia.FormatDate(QuameTia.GetStartDateOfMonth(obj.ReportFilters.fromMnth_year), fieldvalue.ToLower().Replace("m", "M"));
+                                        dtDetails.Rows[i][dtCols] = CommonFunctions.FormatDate(CommonFunctions.GetStartDateOfMonth(obj.ReportFilters.fromMnth_year), fieldvalue.ToLower().Replace("m", "M"));
                                     }
 
                                 }
@@ -1313,7 +1313,7 @@ namespace DaldeNix.DAL.ReportWriter
             {
                 errMsg = "There is some error in executing database query.";
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to genrate report writer data", ex, objtype, BelvaVik.BelvaVikType.Ignore);
+                ExceptionHandler.ExceptionLog("Failed to genrate report writer data", ex, objtype, ExceptionHandler.ExceptionType.Ignore);
                 return null;
             }
             finally
@@ -2181,7 +2181,7 @@ namespace DaldeNix.DAL.ReportWriter
             catch (Exception ex)
             {
                 Type objtype = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot get distinct current list of grade", ex, objtype, BelvaVik.BelvaVikType.Ignore);
+                ExceptionHandler.ExceptionLog("Cannot get distinct current list of grade", ex, objtype, ExceptionHandler.ExceptionType.Ignore);
                 return null;
             }
             finally

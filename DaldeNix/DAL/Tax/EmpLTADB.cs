@@ -242,7 +242,7 @@ namespace DaldeNix.DAL.Tax
                 // MYNAMESPACE holds this class's full name and is used to resolve the type for the
                 // log entry.
                 System.Type tp = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Employee LTA list.", Err, tp, BelvaVik.BelvaVikType.NONQUERY);
+                ExceptionHandler.ExceptionLog("Cannot fetch Employee LTA list.", Err, tp, ExceptionHandler.ExceptionType.NONQUERY);
                 // Callers get null on error, and also when the query returns no rows and objList
                 // was never assigned in this call.
                 return null;
@@ -390,7 +390,7 @@ namespace DaldeNix.DAL.Tax
                 // This also undoes any deletes or inserts already run in this transaction.
                 objDB.RollbackTrans(true);
                 Type tp = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Employee LTA  master", Err, tp, BelvaVik.BelvaVikType.NONQUERY);
+                ExceptionHandler.ExceptionLog("Cannot save Employee LTA  master", Err, tp, ExceptionHandler.ExceptionType.NONQUERY);
                 return -1;
             }
         }
@@ -425,7 +425,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception Err)
             {
                 Type tp = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Employee LTA  Master", Err, tp, BelvaVik.BelvaVikType.NONQUERY);
+                ExceptionHandler.ExceptionLog("Cannot delete Employee LTA  Master", Err, tp, ExceptionHandler.ExceptionType.NONQUERY);
                 return -1;
             }
         }
@@ -495,7 +495,7 @@ namespace DaldeNix.DAL.Tax
             catch (System.Exception Err)
             {
                 System.Type tp = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch EmpLTA Data.", Err, tp, BelvaVik.BelvaVikType.NONQUERY);
+                ExceptionHandler.ExceptionLog("Cannot fetch EmpLTA Data.", Err, tp, ExceptionHandler.ExceptionType.NONQUERY);
                 return null;
             }
             finally
@@ -592,7 +592,7 @@ namespace DaldeNix.DAL.Tax
             catch (System.Exception Err)
             {
                 System.Type tp = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot to validate EmpLTA Data.", Err, tp, BelvaVik.BelvaVikType.NONQUERY);
+                ExceptionHandler.ExceptionLog("Cannot to validate EmpLTA Data.", Err, tp, ExceptionHandler.ExceptionType.NONQUERY);
                 // An error returns false, which callers cannot tell apart from "not used".
                 return false;
             }

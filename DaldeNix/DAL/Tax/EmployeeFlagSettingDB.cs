@@ -133,7 +133,7 @@ namespace DaldeNix.DAL.Tax
                 // The type is resolved from the MYNAMESPACE string for the log entry. A name that
                 // does not resolve gives null here.
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee Flag Setting List.", ex, objType, BelvaVik.BelvaVikType.BOException);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee Flag Setting List.", ex, objType, ExceptionHandler.ExceptionType.BOException);
                 return null;
             }
             finally
@@ -305,7 +305,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot Save employee flag setting.", ex, objType, BelvaVik.BelvaVikType.BOException);
+                ExceptionHandler.ExceptionLog("Cannot Save employee flag setting.", ex, objType, ExceptionHandler.ExceptionType.BOException);
                 // This rolls back any work from an exception in either update, after the failure
                 // has been logged.
                 objDB.RollbackTrans(true);

@@ -418,7 +418,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Expenses.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot save Expenses.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return -1;
             }
         }
@@ -442,7 +442,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Expense Entries.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot delete Expense Entries.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return -1;
             }
         }
@@ -550,7 +550,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch expenses.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch expenses.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
             finally
@@ -654,7 +654,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch expenses list.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch expenses list.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
             finally
@@ -723,7 +723,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch expenses DataTable.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch expenses DataTable.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
         }
@@ -900,7 +900,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Taxlimit.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Taxlimit.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
             finally
@@ -967,7 +967,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch TaxInvestment.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch TaxInvestment.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
             finally
@@ -992,7 +992,7 @@ namespace DaldeNix.DAL.Tax
                 TaxInvestment objTaxInvesment = null;
 
                 // Year suffix for the IsActive_ column, derived from the month-year value pFrmYr.
-                int year = QuameTia.GetYearFromMnthYear(pFrmYr);
+                int year = CommonFunctions.GetYearFromMnthYear(pFrmYr);
 
                 DBCommon.GetCommand(ref mCmd1);
                 mCmd1.Parameters.Clear();
@@ -1063,7 +1063,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Investment List.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Investment List.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
             finally
@@ -1088,12 +1088,12 @@ namespace DaldeNix.DAL.Tax
                 DataTable dt = null;
                 DateTime frmDt, toDt;
 
-                int year = QuameTia.GetYearFromMnthYear(pFrmYr);
+                int year = CommonFunctions.GetYearFromMnthYear(pFrmYr);
 
                 // The range runs from the first day of pFrmYr's month to the last day of pToYr's
                 // month.
-                frmDt = QuameTia.GetStartDateOfMonth(pFrmYr);
-                toDt = QuameTia.GetLastDateOfMonth(pToYr);
+                frmDt = CommonFunctions.GetStartDateOfMonth(pFrmYr);
+                toDt = CommonFunctions.GetLastDateOfMonth(pToYr);
 
                 DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
@@ -1181,7 +1181,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Expenses Summary List.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Expenses Summary List.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
             finally
@@ -1206,10 +1206,10 @@ namespace DaldeNix.DAL.Tax
                 DateTime frmDt, toDt;
 
                 // As in the summary, the exemption-limit column is chosen by the year of pFrmYr.
-                int year = QuameTia.GetYearFromMnthYear(pFrmYr);
+                int year = CommonFunctions.GetYearFromMnthYear(pFrmYr);
 
-                frmDt = QuameTia.GetStartDateOfMonth(pFrmYr);
-                toDt = QuameTia.GetLastDateOfMonth(pToYr);
+                frmDt = CommonFunctions.GetStartDateOfMonth(pFrmYr);
+                toDt = CommonFunctions.GetLastDateOfMonth(pToYr);
 
                 DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
@@ -1260,7 +1260,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Expenses Detail List.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Expenses Detail List.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
         }
@@ -1276,7 +1276,7 @@ namespace DaldeNix.DAL.Tax
                 DataSet ds = null;
                 DataTable dt = null;
 
-                int year = QuameTia.GetYearFromMnthYear(pFrmYr);
+                int year = CommonFunctions.GetYearFromMnthYear(pFrmYr);
 
                 DBCommon.GetCommand(ref mCmd1);
                 sb = new StringBuilder();
@@ -1303,7 +1303,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Investment Description.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Investment Description.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
         }
@@ -1355,7 +1355,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update " + forField + " for Expense entries.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot update " + forField + " for Expense entries.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return -1;
             }
 
@@ -1398,7 +1398,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update document for Expense entries.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot update document for Expense entries.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return -1;
             }
 
@@ -1427,7 +1427,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Expense Entries.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot delete Expense Entries.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return -1;
             }
 
@@ -1550,7 +1550,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Investment Report.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Investment Report.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
 
@@ -1603,7 +1603,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch expenses list.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch expenses list.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
             finally
@@ -1672,7 +1672,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee for Expenses.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee for Expenses.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
         }
@@ -1703,8 +1703,8 @@ namespace DaldeNix.DAL.Tax
                         // The message names the source FY from FromDate and the target as the
                         // following year.
                         errMsg = " Record Failed to copied from past FY " +
-                                     QuameTia.GetFinancialYear(FromDate) + " to selected FY " +
-                                     QuameTia.GetFinancialYear(FromDate.AddYears(1)) +
+                                     CommonFunctions.GetFinancialYear(FromDate) + " to selected FY " +
+                                     CommonFunctions.GetFinancialYear(FromDate.AddYears(1)) +
                                      ", for Employee (" + objPaySlipFilter.EmpTCode + ") " + objPaySlipFilter.EmpName
                                      + ". ";
                         break;
@@ -1728,7 +1728,7 @@ namespace DaldeNix.DAL.Tax
             {
                 objDB.RollbackTrans(true);
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Expenses.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot save Expenses.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return false;
             }
         }
@@ -1763,7 +1763,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch tax slab data.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch tax slab data.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return false;
             }
             finally
@@ -1911,7 +1911,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch expenses list.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch expenses list.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
             finally
@@ -2029,7 +2029,7 @@ namespace DaldeNix.DAL.Tax
                             FirstOrDefault();
 
                         errMsg = " Record Failed to delete expenses FY " +
-                                     QuameTia.GetFinancialYear(FromDate) + 
+                                     CommonFunctions.GetFinancialYear(FromDate) + 
                                      ", for Employee (" + objPaySlipFilter.EmpTCode + ") " + objPaySlipFilter.EmpName
                                      + ". ";
                         break;
@@ -2055,7 +2055,7 @@ namespace DaldeNix.DAL.Tax
             {
                 objDB.RollbackTrans(true);
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Expenses.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot delete Expenses.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return false;
             }
 
@@ -2114,7 +2114,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type rfType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Variance Report.", ex, rfType, BelvaVik.BelvaVikType.DataAccessException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Variance Report.", ex, rfType, ExceptionHandler.ExceptionType.DataAccessException);
                 return null;
             }
 

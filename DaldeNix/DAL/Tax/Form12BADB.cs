@@ -98,7 +98,7 @@ namespace DaldeNix.DAL.Tax
                 // Resolves the logging type by its name string, which differs from this class's
                 // actual namespace; Type.GetType then returns null.
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Form12BA.", ex, MethodBase, BelvaVik.BelvaVikType.CustomException);
+                ExceptionHandler.ExceptionLog("Cannot save Form12BA.", ex, MethodBase, ExceptionHandler.ExceptionType.CustomException);
                 return -1;
             }
         }
@@ -140,7 +140,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete record in form12BA.", ex, MethodBase, BelvaVik.BelvaVikType.CustomException);
+                ExceptionHandler.ExceptionLog("Cannot delete record in form12BA.", ex, MethodBase, ExceptionHandler.ExceptionType.CustomException);
                 return -1;
             }
         }
@@ -207,7 +207,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Form12BA list.", ex, MethodBase, BelvaVik.BelvaVikType.CustomException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form12BA list.", ex, MethodBase, ExceptionHandler.ExceptionType.CustomException);
                 return null;
             }
             finally {
@@ -277,7 +277,7 @@ namespace DaldeNix.DAL.Tax
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
 
-                BelvaVik.ExceptionLog("Cannot fetch Form16 Detail.", ex, MethodBase, BelvaVik.BelvaVikType.CustomException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form16 Detail.", ex, MethodBase, ExceptionHandler.ExceptionType.CustomException);
                 return null;
             }
         }
@@ -331,7 +331,7 @@ namespace DaldeNix.DAL.Tax
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
 
-                BelvaVik.ExceptionLog("Cannot fetch Form16 Detail.", ex, MethodBase, BelvaVik.BelvaVikType.CustomException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form16 Detail.", ex, MethodBase, ExceptionHandler.ExceptionType.CustomException);
                 return null;
             }
             #endregion

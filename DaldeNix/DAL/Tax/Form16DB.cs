@@ -430,7 +430,7 @@ namespace  DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Form16.", ex, MethodBase, BelvaVik.BelvaVikType.SpineSystemException);
+                ExceptionHandler.ExceptionLog("Cannot save Form16.", ex, MethodBase, ExceptionHandler.ExceptionType.SpineSystemException);
                 return -1;
             }
         }
@@ -485,7 +485,7 @@ namespace  DaldeNix.DAL.Tax
                 // Undoes the form16a delete as well when the form16 delete fails, so the two
                 // tables stay in step.
                 objDB.RollbackTrans(true);
-                BelvaVik.ExceptionLog("Cannot delete record in form16.", ex, MethodBase, BelvaVik.BelvaVikType.SpineSystemException);
+                ExceptionHandler.ExceptionLog("Cannot delete record in form16.", ex, MethodBase, ExceptionHandler.ExceptionType.SpineSystemException);
                 return -1;
             }
         }
@@ -754,7 +754,7 @@ namespace  DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch form16.", ex, MethodBase, BelvaVik.BelvaVikType.SpineSystemException);
+                ExceptionHandler.ExceptionLog("Cannot fetch form16.", ex, MethodBase, ExceptionHandler.ExceptionType.SpineSystemException);
                 return null;
             }
             finally { if (dr != null) { if (!dr.IsClosed) dr.Close(); } }
@@ -788,7 +788,7 @@ namespace  DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check employee exist in form16.", ex, MethodBase, BelvaVik.BelvaVikType.SpineSystemException);
+                ExceptionHandler.ExceptionLog("Cannot check employee exist in form16.", ex, MethodBase, ExceptionHandler.ExceptionType.SpineSystemException);
                 return false;
             }
             finally
@@ -1128,7 +1128,7 @@ namespace  DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch form16 list.", ex, MethodBase, BelvaVik.BelvaVikType.SpineSystemException);
+                ExceptionHandler.ExceptionLog("Cannot fetch form16 list.", ex, MethodBase, ExceptionHandler.ExceptionType.SpineSystemException);
                 return null;
             }
             finally { if (dr != null) { if (!dr.IsClosed) dr.Close(); } }
@@ -1185,7 +1185,7 @@ namespace  DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Count of Tax Deposit Report.", ex, MethodBase, BelvaVik.BelvaVikType.SpineSystemException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Count of Tax Deposit Report.", ex, MethodBase, ExceptionHandler.ExceptionType.SpineSystemException);
                 return null;
             }
         }
@@ -1235,7 +1235,7 @@ namespace  DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Comparison Report.", ex, MethodBase, BelvaVik.BelvaVikType.SpineSystemException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Comparison Report.", ex, MethodBase, ExceptionHandler.ExceptionType.SpineSystemException);
                 return null;
             }
         }
@@ -1292,7 +1292,7 @@ namespace  DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Income Tax Report.", ex, MethodBase, BelvaVik.BelvaVikType.SpineSystemException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Income Tax Report.", ex, MethodBase, ExceptionHandler.ExceptionType.SpineSystemException);
                 return null;
             }
         }
@@ -1332,7 +1332,7 @@ namespace  DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch ChallanNo List.", ex, MethodBase, BelvaVik.BelvaVikType.SpineSystemException);
+                ExceptionHandler.ExceptionLog("Cannot fetch ChallanNo List.", ex, MethodBase, ExceptionHandler.ExceptionType.SpineSystemException);
                 return null;
             }
             finally { if (dr != null) { if (!dr.IsClosed) { dr.Close(); } } }
@@ -1380,7 +1380,7 @@ namespace  DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Allowances Total.", ex, MethodBase, BelvaVik.BelvaVikType.SpineSystemException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Allowances Total.", ex, MethodBase, ExceptionHandler.ExceptionType.SpineSystemException);
                 return null;
             }
         }
@@ -1426,7 +1426,7 @@ namespace  DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type MethodBase = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check GetOldFormatEmpCount in form16.", ex, MethodBase, BelvaVik.BelvaVikType.SpineSystemException);
+                ExceptionHandler.ExceptionLog("Cannot check GetOldFormatEmpCount in form16.", ex, MethodBase, ExceptionHandler.ExceptionType.SpineSystemException);
                 return 0;
             }
             finally

@@ -91,7 +91,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch form24Q.", ex, objType, SylaTec.BelvaVik.BelvaVikType.DataException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch form24Q.", ex, objType, SylaTec.ExceptionHandler.ExceptionType.DataException);
                 return 0;
             }
             finally

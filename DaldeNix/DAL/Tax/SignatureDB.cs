@@ -109,7 +109,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Signature list.", ex, objType, SylaTec.BelvaVik.BelvaVikType.DataException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Signature list.", ex, objType, SylaTec.ExceptionHandler.ExceptionType.DataException);
                                 return null;
             }
             finally
@@ -358,7 +358,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Signature master.", ex, objType, SylaTec.BelvaVik.BelvaVikType.DataException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Signature master.", ex, objType, SylaTec.ExceptionHandler.ExceptionType.DataException);
                                 return -1;
             }
         }
@@ -432,7 +432,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Signature details.", ex, objType, SylaTec.BelvaVik.BelvaVikType.DataException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Signature details.", ex, objType, SylaTec.ExceptionHandler.ExceptionType.DataException);
                                 return null;
             }
             finally
@@ -468,7 +468,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type objType = Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot delete Signature Master.", ex, objType, SylaTec.BelvaVik.BelvaVikType.DataException);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot delete Signature Master.", ex, objType, SylaTec.ExceptionHandler.ExceptionType.DataException);
                                 return -1;
             }
         }

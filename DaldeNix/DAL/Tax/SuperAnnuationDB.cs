@@ -34,9 +34,9 @@ namespace DaldeNix.DAL.Tax
         string mProvider = "";
         int mGDatabaseType = 0;
 
-        SpinePayCommon.BO.SpineUserIdentity objDalriTra = null;
+        SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity = null;
 
-        public SuperAnnuationDB(string mCompanyCode, SpinePayCommon.BO.SpineUserIdentity objDalriTra)
+        public SuperAnnuationDB(string mCompanyCode, SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity)
         {
             this.mCompanyCode = mCompanyCode;
             mProvider = ConfigurationManager.ConnectionStrings[mCompanyCode].ConnectionString;
@@ -46,16 +46,16 @@ namespace DaldeNix.DAL.Tax
             // mProvider, where Save later uses it to fetch the next TransNo.
             mProvider = GlobalFunctions.EncodeData(mProvider);
             objDB = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(mProvider, mGDatabaseType);
-            this.objDalriTra = objDalriTra;
+            this.objSpineUserIdentity = objSpineUserIdentity;
         }
 
         /// <summary>
         /// Here the connection string and database type come straight from the caller, with no
         /// configuration lookup or encoding.
         /// </summary>
-        public SuperAnnuationDB(string mProvider, SpinePayCommon.BO.SpineUserIdentity objDalriTra, int dbType)
+        public SuperAnnuationDB(string mProvider, SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity, int dbType)
         {
-            this.objDalriTra = objDalriTra;
+            this.objSpineUserIdentity = objSpineUserIdentity;
             objDB = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(mProvider, dbType);
 
         }
@@ -74,9 +74,9 @@ namespace DaldeNix.DAL.Tax
                 sb.Append(" SuperAnnuation.EndDate, SuperAnnuation.dt, SuperAnnuation.Amt, SuperAnnuation.AvgRate, SuperAnnuation.TdsDeduct, SuperAnnuation.IncludeTds,empinfo.emp_name, empinfo.emp_t_code ");
                 // The inner join drops any record whose emp_code has no matching empinfo row.
                 sb.Append(" from SuperAnnuation  inner join empinfo on SuperAnnuation.emp_code=empinfo.emp_code ");
-                // Appends the standard condition built from objDalriTra against empinfo, which
+                // Appends the standard condition built from objSpineUserIdentity against empinfo, which
                 // limits the rows to what the user may see.
-                sb.Append(SpineDBHelper.SpinePayFilters.BuildStdCondition(null, objDalriTra, "empinfo"));
+                sb.Append(SpineDBHelper.SpinePayFilters.BuildStdCondition(null, objSpineUserIdentity, "empinfo"));
                 mCmd1.CommandText = sb.ToString();
                 mCmd1.Parameters.Clear();
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
@@ -140,7 +140,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception Ex)
             {
                 Type ct = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Super Annuation list.", Ex, ct, BelvaVik.BelvaVikType.StandardErrorMsg);
+                ExceptionHandler.ExceptionLog("Cannot fetch Super Annuation list.", Ex, ct, ExceptionHandler.ExceptionType.StandardErrorMsg);
                 return null;
             }
             finally
@@ -249,7 +249,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception Ex)
             {
                 Type ct = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Super Annuation Master.", Ex, ct, BelvaVik.BelvaVikType.StandardErrorMsg);
+                ExceptionHandler.ExceptionLog("Cannot save Super Annuation Master.", Ex, ct, ExceptionHandler.ExceptionType.StandardErrorMsg);
                 return -1;
             }
         }
@@ -320,7 +320,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception Ex)
             {
                 Type ct = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Super Annuation details.", Ex, ct, BelvaVik.BelvaVikType.StandardErrorMsg);
+                ExceptionHandler.ExceptionLog("Cannot fetch Super Annuation details.", Ex, ct, ExceptionHandler.ExceptionType.StandardErrorMsg);
                 return null;
             }
             finally
@@ -352,7 +352,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception Ex)
             {
                 Type ct = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Super Annuation Master.", Ex, ct, BelvaVik.BelvaVikType.StandardErrorMsg);
+                ExceptionHandler.ExceptionLog("Cannot delete Super Annuation Master.", Ex, ct, ExceptionHandler.ExceptionType.StandardErrorMsg);
                 return -1;
             }
         }
@@ -398,7 +398,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception Ex)
             {
                 Type ct = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot find record present or not", Ex, ct, BelvaVik.BelvaVikType.StandardErrorMsg);
+                ExceptionHandler.ExceptionLog("Cannot find record present or not", Ex, ct, ExceptionHandler.ExceptionType.StandardErrorMsg);
                 return false;
             }
             finally
@@ -484,7 +484,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception Ex)
             {
                 Type ct = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Super Annuation details.", Ex, ct, BelvaVik.BelvaVikType.StandardErrorMsg);
+                ExceptionHandler.ExceptionLog("Cannot fetch Super Annuation details.", Ex, ct, ExceptionHandler.ExceptionType.StandardErrorMsg);
                 return null;
             }
             finally

@@ -166,7 +166,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Form16B.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Cannot save Form16B.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 // Failures are logged and signalled by -1 instead of being rethrown.
                 return -1;
             }
@@ -238,7 +238,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Form16D.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Cannot save Form16D.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return -1;
             }
         }
@@ -268,7 +268,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Form16b.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Cannot delete Form16b.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return -1;
             }
         }
@@ -297,7 +297,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Form16D.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Cannot delete Form16D.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return -1;
             }
         }
@@ -403,7 +403,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Form16B details.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form16B details.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return null;
             }
             finally
@@ -484,7 +484,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Form16B details.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Cannot fetch Form16B details.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return null;
             }
             finally
@@ -538,7 +538,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Employee Details.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Can not fetch Employee Details.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return null;
             }
         }
@@ -617,7 +617,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Employee Details.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Can not fetch Employee Details.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return null;
             }
         }
@@ -730,7 +730,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch Employee Details.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Can not fetch Employee Details.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return null;
             }
         }
@@ -817,7 +817,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Calculate TDS Amount And NetPaid.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Can not Calculate TDS Amount And NetPaid.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return "";
             }
         }
@@ -847,7 +847,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Calculate TDS Amount And NetPaid.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Can not Calculate TDS Amount And NetPaid.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return null;
             }
             finally
@@ -916,7 +916,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Calculate Deposited TDS.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Can not Calculate Deposited TDS.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return null;
             }
             finally
@@ -969,7 +969,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not Calculate TotalTaxIncome.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Can not Calculate TotalTaxIncome.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return null;
             }
             finally
@@ -1086,7 +1086,7 @@ namespace DaldeNix.DAL.Tax
                             obj.GradeId = Convert.ToInt32(dr["GradeId"]);
                             // The month label comes from paidin, not mnth_year. For 'S' and 'A'
                             // rows it therefore shows the period in which they were paid.
-                            obj.Month = QuameTia.GetMonthYearName(Convert.ToInt32(dr["paidin"]), "MMM");
+                            obj.Month = CommonFunctions.GetMonthYearName(Convert.ToInt32(dr["paidin"]), "MMM");
                             obj.paidin = Convert.ToInt32(dr["paidin"]);
                             obj.mnth_year = Convert.ToInt32(dr["mnth_year"]);
                             obj.BatchId = Convert.ToInt32(dr["BatchId"]);
@@ -1108,7 +1108,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch TDS Adjustment  List.", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Can not fetch TDS Adjustment  List.", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return null;
             }
             finally
@@ -1144,7 +1144,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type CurrentClass = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not delete Form16D By Sr No", ex, CurrentClass, BelvaVik.BelvaVikType.System_Error);
+                ExceptionHandler.ExceptionLog("Can not delete Form16D By Sr No", ex, CurrentClass, ExceptionHandler.ExceptionType.System_Error);
                 return -1;
             }
         }

@@ -18,7 +18,7 @@ using DraroTro.BO.EmployeeInfo;
 using PelriZa.Interface;
 using SpineDBHelper;
 using Microsoft.VisualBasic;
-using static SylaTec.BelvaVik;
+using static SylaTec.ExceptionHandler;
 
 #endregion NameSpaces
 namespace DaldeNix.DAL.Tax
@@ -112,7 +112,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch AllowancesAsPerStructure for TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch AllowancesAsPerStructure for TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
         }
@@ -215,7 +215,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch AllowanceList for TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch AllowanceList for TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
         }
@@ -360,7 +360,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch AllowanceList for TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch AllowanceList for TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
         }
@@ -416,7 +416,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Allowance List for HRA for TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Allowance List for HRA for TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
         }
@@ -514,7 +514,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch DeductionList for TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch DeductionList for TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
         }
@@ -661,7 +661,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch GetStatutoryList for TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch GetStatutoryList for TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
         }
@@ -707,7 +707,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch ColumnAsPerStructure for TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch ColumnAsPerStructure for TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
         }
@@ -750,9 +750,9 @@ namespace DaldeNix.DAL.Tax
                 mCmd1.Parameters["@EmpCode1"].Value = objEmp.emp_code;
                 // The leaving month is taken from the resign date and the joining month from
                 // the join date.
-                mCmd1.Parameters["@LeaveMonth"].Value = QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_resign));
+                mCmd1.Parameters["@LeaveMonth"].Value = CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_resign));
                 mCmd1.Parameters["@EmpCode2"].Value = objEmp.emp_code;
-                mCmd1.Parameters["@JoinMonth"].Value = QuameTia.MonthYear(Convert.ToDateTime(objEmp.do_join));
+                mCmd1.Parameters["@JoinMonth"].Value = CommonFunctions.MonthYear(Convert.ToDateTime(objEmp.do_join));
                 dr = objDB.ExecReader(mCmd1.CommandText, mCmd1.Parameters);
                 if (dr != null)
                 {
@@ -809,7 +809,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch EmpLeftJoinDetails for TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch EmpLeftJoinDetails for TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
             }
             finally
             {
@@ -1219,7 +1219,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not save TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Can not save TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
                 return -1;
             }
         }
@@ -1259,7 +1259,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not check TaxProject Exist.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Can not check TaxProject Exist.", e, clsType, ExceptionType.BussinessLogicException);
                 return false;
             }
             finally
@@ -1387,7 +1387,7 @@ namespace DaldeNix.DAL.Tax
                     mCmd1.Parameters.Add("@do_left3", OleDbType.Date).Value = fromDt;
                     mCmd1.Parameters.Add("@do_left4", OleDbType.Date).Value = DateTime.Now.Date.AddDays(-1);
                     mCmd1.Parameters.Add("@do_left5", OleDbType.Date).Value = DateTime.Now.Date;
-                    mCmd1.Parameters.Add("@do_left6", OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(year2);
+                    mCmd1.Parameters.Add("@do_left6", OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(year2);
                 }
                 else if (currentShowLeft)
                 {
@@ -1400,7 +1400,7 @@ namespace DaldeNix.DAL.Tax
 
                     sb.Append(" AND ( do_left >= ? and do_join <= ?) ");
                     mCmd1.Parameters.Add("@do_left3", OleDbType.Date).Value = DateTime.Now.Date;
-                    mCmd1.Parameters.Add("@do_left5", OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(year2);
+                    mCmd1.Parameters.Add("@do_left5", OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(year2);
                 }
                 else if (newLiveEmp)
                 {
@@ -1409,10 +1409,10 @@ namespace DaldeNix.DAL.Tax
                     // Includes employees still on the rolls after year2's month end, or who left
                     // between fromDt and that month end, and who joined by then.
                     sb.Append(" and (do_left >= ? or (do_left <= ? and do_left >= ? ) ) and do_join <= ? ");
-                    mCmd1.Parameters.Add("@do_left3", OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(year2);
-                    mCmd1.Parameters.Add("@do_left4", OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(year2);
+                    mCmd1.Parameters.Add("@do_left3", OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(year2);
+                    mCmd1.Parameters.Add("@do_left4", OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(year2);
                     mCmd1.Parameters.Add("@do_left5", OleDbType.Date).Value = fromDt;
-                    mCmd1.Parameters.Add("@do_join", OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(year2);
+                    mCmd1.Parameters.Add("@do_join", OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(year2);
                 }
                 else if (newLeftEmp)
                 {
@@ -1438,7 +1438,7 @@ namespace DaldeNix.DAL.Tax
                             {
                                 year = year2;
                             }
-                            DraroTro.BO.Salary.SalaryMonth monthPeriod = objSalaryMonthDB.GetItem(Convert.ToByte(porocess), QuameTia.GetYearFromMnthYear(year));
+                            DraroTro.BO.Salary.SalaryMonth monthPeriod = objSalaryMonthDB.GetItem(Convert.ToByte(porocess), CommonFunctions.GetYearFromMnthYear(year));
                             // A configured salary month supplies its own date range. Otherwise the
                             // calendar month is used, built from the year and the month number.
                             if (monthPeriod != null)
@@ -1448,9 +1448,9 @@ namespace DaldeNix.DAL.Tax
                             }
                             else
                             {
-                                string newMonthYear = QuameTia.GetYearFromMnthYear(year).ToString() + porocess;
-                                mCmd1.Parameters.Add("@monthLeft1" + counter, OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(data, QuameTia.GetYearFromMnthYear(year));
-                                mCmd1.Parameters.Add("@monthLeft2" + counter, OleDbType.Date).Value = QuameTia.GetStartDateOfMonth(Convert.ToInt32(newMonthYear));
+                                string newMonthYear = CommonFunctions.GetYearFromMnthYear(year).ToString() + porocess;
+                                mCmd1.Parameters.Add("@monthLeft1" + counter, OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(data, CommonFunctions.GetYearFromMnthYear(year));
+                                mCmd1.Parameters.Add("@monthLeft2" + counter, OleDbType.Date).Value = CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(newMonthYear));
                             }
                             counter++;
                         }
@@ -1683,7 +1683,7 @@ namespace DaldeNix.DAL.Tax
             {
                 errMsg = e.Message;
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fetch TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Can not fetch TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
             finally
@@ -1928,7 +1928,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not fatch TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Can not fatch TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
                 return objTax;
             }
             finally
@@ -1961,7 +1961,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Tax Projection data.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot delete Tax Projection data.", e, clsType, ExceptionType.BussinessLogicException);
                 return -1;
             }
         }
@@ -2013,7 +2013,7 @@ namespace DaldeNix.DAL.Tax
                     mCmd1.Parameters.Add("@do_left3", OleDbType.Date).Value = fromDt;
                     mCmd1.Parameters.Add("@do_left4", OleDbType.Date).Value = DateTime.Now.Date.AddDays(-1);
                     mCmd1.Parameters.Add("@do_left5", OleDbType.Date).Value = DateTime.Now.Date;
-                    mCmd1.Parameters.Add("@do_left6", OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(toMnthYear);
+                    mCmd1.Parameters.Add("@do_left6", OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(toMnthYear);
                 }
                 else if (currentShowLeft)
                 {
@@ -2026,17 +2026,17 @@ namespace DaldeNix.DAL.Tax
 
                     sb.Append(" AND ( do_left >= ? and do_join <= ?) ");
                     mCmd1.Parameters.Add("@do_left3", OleDbType.Date).Value = DateTime.Now.Date;
-                    mCmd1.Parameters.Add("@do_left5", OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(toMnthYear);
+                    mCmd1.Parameters.Add("@do_left5", OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(toMnthYear);
                 }
                 else if (newLiveEmp)
                 {
 
 
                     sb.Append(" and (do_left >= ? or (do_left <= ? and do_left >= ? ) ) and do_join <= ? ");
-                    mCmd1.Parameters.Add("@do_left3", OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(toMnthYear);
-                    mCmd1.Parameters.Add("@do_left4", OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(toMnthYear);
+                    mCmd1.Parameters.Add("@do_left3", OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(toMnthYear);
+                    mCmd1.Parameters.Add("@do_left4", OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(toMnthYear);
                     mCmd1.Parameters.Add("@do_left5", OleDbType.Date).Value = fromDt;
-                    mCmd1.Parameters.Add("@do_join", OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(toMnthYear);
+                    mCmd1.Parameters.Add("@do_join", OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(toMnthYear);
                 }
                 else if (newLeftEmp)
                 {
@@ -2054,9 +2054,9 @@ namespace DaldeNix.DAL.Tax
                             int data = Convert.ToInt32(porocess);
                             // The year pattern of the start month decides which months belong to
                             // the later year; see GetToMonthYear.
-                            int yearpattern = QuameTia.GetYearPattern(frmMnthYear);
+                            int yearpattern = CommonFunctions.GetYearPattern(frmMnthYear);
                             int Year = GetToMonthYear(data, frmMnthYear, toMnthYear, yearpattern);
-                            DraroTro.BO.Salary.SalaryMonth monthPeriod = objSalaryMonthDB.GetItem(Convert.ToByte(porocess), QuameTia.GetYearFromMnthYear(Year));
+                            DraroTro.BO.Salary.SalaryMonth monthPeriod = objSalaryMonthDB.GetItem(Convert.ToByte(porocess), CommonFunctions.GetYearFromMnthYear(Year));
                             if (monthPeriod != null)
                             {
                                 mCmd1.Parameters.Add("@monthLeft1" + counter, OleDbType.Date).Value = monthPeriod.DtTo1;
@@ -2064,9 +2064,9 @@ namespace DaldeNix.DAL.Tax
                             }
                             else
                             {
-                                string newMonthYear = QuameTia.GetYearFromMnthYear(Year).ToString() + porocess;
-                                mCmd1.Parameters.Add("@monthLeft1" + counter, OleDbType.Date).Value = QuameTia.GetLastDateOfMonth(data, QuameTia.GetYearFromMnthYear(Year));
-                                mCmd1.Parameters.Add("@monthLeft2" + counter, OleDbType.Date).Value = QuameTia.GetStartDateOfMonth(Convert.ToInt32(newMonthYear));
+                                string newMonthYear = CommonFunctions.GetYearFromMnthYear(Year).ToString() + porocess;
+                                mCmd1.Parameters.Add("@monthLeft1" + counter, OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(data, CommonFunctions.GetYearFromMnthYear(Year));
+                                mCmd1.Parameters.Add("@monthLeft2" + counter, OleDbType.Date).Value = CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(newMonthYear));
                             }
 
                             counter++;
@@ -2143,7 +2143,7 @@ namespace DaldeNix.DAL.Tax
             {
                 errMsg = e.Message;
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Projection Employee list [Generate].", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Projection Employee list [Generate].", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
         }
@@ -2175,7 +2175,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Projection Basic Amount Sal structure", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Projection Basic Amount Sal structure", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
         }
@@ -2212,7 +2212,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Tax Projection Basic Amount Allowance", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch Tax Projection Basic Amount Allowance", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
         }
@@ -2298,7 +2298,7 @@ namespace DaldeNix.DAL.Tax
             {
                 objDB.RollbackTrans(true);
                 Type clsType = Type.GetType("DaldeNix.DAL.TaxProjectionDB");
-                BelvaVik.ExceptionLog("Can not save Employee Master with TDS Rate.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Can not save Employee Master with TDS Rate.", e, clsType, ExceptionType.BussinessLogicException);
                 return -1;
             }
             return res;
@@ -2379,7 +2379,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch DeductionAsPerStructure for TaxProjection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot fetch DeductionAsPerStructure for TaxProjection.", e, clsType, ExceptionType.BussinessLogicException);
                 return null;
             }
         }
@@ -2447,7 +2447,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception e)
             {
                 Type clsType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save partial tax projection.", e, clsType, BelvaVikType.BussinessLogicException);
+                ExceptionHandler.ExceptionLog("Cannot save partial tax projection.", e, clsType, ExceptionType.BussinessLogicException);
                 return -1;
             }
             return res;

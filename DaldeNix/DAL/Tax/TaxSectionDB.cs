@@ -95,7 +95,7 @@ namespace DaldeNix.DAL.Tax
             {
                 Type objErrorType = System.Type.GetType(MYNAMESPACE);
                 // Errors are logged and swallowed, so the caller only sees a null result.
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Tax Section list.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.DATABASE);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Tax Section list.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.DATABASE);
                 return null;
             }
             finally
@@ -156,7 +156,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot save Tax Section.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.DATABASE);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot save Tax Section.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.DATABASE);
                 return false;
             }
         }

@@ -104,7 +104,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Income Tax Slab List.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.DATABASE);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Income Tax Slab List.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.DATABASE);
 
                 return null;
             }
@@ -173,7 +173,7 @@ namespace DaldeNix.DAL.Tax
             catch (Exception ex)
             {
                 Type objErrorType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.BelvaVik.ExceptionLog("Cannot fetch Income Tax Slab Report.", ex, objErrorType, SylaTec.BelvaVik.BelvaVikType.DATABASE);
+                SylaTec.ExceptionHandler.ExceptionLog("Cannot fetch Income Tax Slab Report.", ex, objErrorType, SylaTec.ExceptionHandler.ExceptionType.DATABASE);
                 return null;
             }
         }

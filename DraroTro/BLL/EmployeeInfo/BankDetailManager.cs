@@ -37,7 +37,7 @@ namespace DraroTro.BLL.EmployeeInfo
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch account base list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch account base list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }

@@ -39,7 +39,7 @@ namespace DraroTro.BLL.EmployeeInfo
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch family members.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch family members.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }

@@ -44,7 +44,7 @@ namespace DraroTro.BLL.EmployeeInfo
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete personal details.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot delete personal details.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }

@@ -41,7 +41,7 @@ namespace DraroTro.BLL.EmployeeInfo
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch policy premium amounts.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch policy premium amounts.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }

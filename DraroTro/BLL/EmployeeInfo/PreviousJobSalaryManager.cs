@@ -51,7 +51,7 @@ namespace DraroTro.BLL.EmployeeInfo
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch previous job salary list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch previous job salary list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -69,7 +69,7 @@ namespace DraroTro.BLL.EmployeeInfo
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch previous job salary.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch previous job salary.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }

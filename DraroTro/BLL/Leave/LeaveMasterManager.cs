@@ -60,7 +60,7 @@ namespace DraroTro.BLL.Leave
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave master list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave master list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -93,7 +93,7 @@ namespace DraroTro.BLL.Leave
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check leave master.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot check leave master.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return false;
             }
         }
@@ -113,7 +113,7 @@ namespace DraroTro.BLL.Leave
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave balance summary report.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave balance summary report.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -132,7 +132,7 @@ namespace DraroTro.BLL.Leave
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave balance detail report.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave balance detail report.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -150,7 +150,7 @@ namespace DraroTro.BLL.Leave
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave year patterns.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave year patterns.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -169,7 +169,7 @@ namespace DraroTro.BLL.Leave
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee wise leave settings.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee wise leave settings.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -200,7 +200,7 @@ namespace DraroTro.BLL.Leave
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete leave master records.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot delete leave master records.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 retMesg = SylaTec.Properties.Resources.DeleteError;
                 return false;
             }
@@ -222,7 +222,7 @@ namespace DraroTro.BLL.Leave
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save leave master history.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot save leave master history.", ex, objType, ExceptionHandler.ExceptionType.Minor);
             }
         }
 
@@ -250,7 +250,7 @@ namespace DraroTro.BLL.Leave
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update leave master from standard leave master.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot update leave master from standard leave master.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 ErrorMsg = "Failed to update leave master from standard leave master.";
                 return false;
             }
@@ -441,7 +441,7 @@ namespace DraroTro.BLL.Leave
         private bool UtilityFailed(string utilityName, Exception ex, ref string retMesg, ref List<EmpInfoListView> empNonEffectedList)
         {
             System.Type objType = System.Type.GetType(MYNAMESPACE);
-            BelvaVik.ExceptionLog(utilityName + " failed.", ex, objType, BelvaVik.BelvaVikType.Major);
+            ExceptionHandler.ExceptionLog(utilityName + " failed.", ex, objType, ExceptionHandler.ExceptionType.Major);
             retMesg = utilityName + " failed.";
             empNonEffectedList = empNonEffectedList ?? new List<EmpInfoListView>();
             return false;

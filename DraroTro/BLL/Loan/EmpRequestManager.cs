@@ -78,13 +78,13 @@ namespace DraroTro.BLL.Loan
                 if (pSetUpLoanProcDate == 1)
                 {
                     dtForProcess = objSalaryMonth.ProcessDT == DateTime.MinValue
-                                    ? (QuameTia.GetStartDateOfMonth(mnth_year).AddDays(28))
+                                    ? (CommonFunctions.GetStartDateOfMonth(mnth_year).AddDays(28))
                                     : objSalaryMonth.ProcessDT;
                 }
                 else
                 {
 
-                    dtForProcess = QuameTia.GetLastDateOfMonth(objSalaryMonth.mnth_year);
+                    dtForProcess = CommonFunctions.GetLastDateOfMonth(objSalaryMonth.mnth_year);
                 }
 
                 LoanProcessDB objLoanProcessDB = new LoanProcessDB(mCompanyCode, objSpineUserIdentity);
@@ -113,7 +113,7 @@ namespace DraroTro.BLL.Loan
                                 , emp_name
                                 , objEmpRequest.emp_name
                                 , objEmpRequest.loan_no
-                                , QuameTia.FormatDate(objEmpRequest.RequestDt, QuameTia.dateFormatNo)
+                                , CommonFunctions.FormatDate(objEmpRequest.RequestDt, CommonFunctions.dateFormatNo)
                                 , objEmpRequest.mnth_year);
                         // Entry type "E" logs the remark under the "EmpRequest" page header. Other
                         // types use the "LoanProcess" header.
@@ -166,7 +166,7 @@ namespace DraroTro.BLL.Loan
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to get loan data for processing.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Failed to get loan data for processing.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -207,7 +207,7 @@ namespace DraroTro.BLL.Loan
                                                 , emp_name
                                                 , objEmpRequest.emp_name
                                                 , objEmpRequest.loan_no
-                                                , QuameTia.FormatDate(objEmpRequest.RequestDt, QuameTia.dateFormatNo)
+                                                , CommonFunctions.FormatDate(objEmpRequest.RequestDt, CommonFunctions.dateFormatNo)
                                                 , objEmpRequest.mnth_year
                                                 , objEmpRequest.Amount, objEmpRequest.IntAmt);
 
@@ -223,7 +223,7 @@ namespace DraroTro.BLL.Loan
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to save loan request for processing.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Failed to save loan request for processing.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -249,7 +249,7 @@ namespace DraroTro.BLL.Loan
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to get EmpRequest for processing.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Failed to get EmpRequest for processing.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return null;
             }
         }
@@ -272,7 +272,7 @@ namespace DraroTro.BLL.Loan
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete loan adjustment.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot delete loan adjustment.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -350,7 +350,7 @@ namespace DraroTro.BLL.Loan
                 // The lock check uses the month taken from RequestDt before validation sets
                 // mnth_year. If no salary month row exists for that date, reading lock_st throws
                 // and a save error is returned.
-                if (mnDB.GetItem(QuameTia.MonthYear(obj.RequestDt)).lock_st == "Y")
+                if (mnDB.GetItem(CommonFunctions.MonthYear(obj.RequestDt)).lock_st == "Y")
                 {
                     return "Month is locked";
                 }
@@ -387,7 +387,7 @@ namespace DraroTro.BLL.Loan
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Can not save Loan Adjustment master", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Can not save Loan Adjustment master", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -405,7 +405,7 @@ namespace DraroTro.BLL.Loan
                 bool Isvalid = true;
                 // mnth_year is always recalculated from RequestDt, so any value passed in is
                 // replaced.
-                obj.mnth_year = QuameTia.MonthYear(obj.RequestDt);
+                obj.mnth_year = CommonFunctions.MonthYear(obj.RequestDt);
                 LoanMasterManager objEmpLoanManager = new LoanMasterManager(objSpineUserIdentity);
                 LoanMaster objLoanNo = objEmpLoanManager.GetItem(obj.loan_no);
 
@@ -449,7 +449,7 @@ namespace DraroTro.BLL.Loan
                 else if (objEmpRequest.Processed == "Y" || objEmpRequest.Locked == 1)
                 {
                     Isvalid = false;
-                    ErrorMsg = $"Loan processing has already been completed for Loan No. {obj.loan_no} for the month of {QuameTia.GetMonthYearName(obj.mnth_year, "MMM")}";
+                    ErrorMsg = $"Loan processing has already been completed for Loan No. {obj.loan_no} for the month of {CommonFunctions.GetMonthYearName(obj.mnth_year, "MMM")}";
                 }
 
 
@@ -458,7 +458,7 @@ namespace DraroTro.BLL.Loan
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to Validate!", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Failed to Validate!", ex, objType, ExceptionHandler.ExceptionType.Major);
                 ErrorMsg = " failed to validate!";
                 return false;
             }
@@ -485,7 +485,7 @@ namespace DraroTro.BLL.Loan
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to get EmpRequest for processing.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Failed to get EmpRequest for processing.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return null;
             }
         }

@@ -51,7 +51,7 @@ namespace DraroTro.BLL.Loan
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch loan perquisite summary.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch loan perquisite summary.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -71,7 +71,7 @@ namespace DraroTro.BLL.Loan
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save loan perquisite summary.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot save loan perquisite summary.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }

@@ -56,7 +56,7 @@ namespace DraroTro.BLL.Loan
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot calculate slab interest.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot calculate slab interest.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return 0;
             }
         }

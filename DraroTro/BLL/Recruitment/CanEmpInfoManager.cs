@@ -47,7 +47,7 @@ namespace DraroTro.BLL.Recruitment
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch selected candidates.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch selected candidates.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -91,7 +91,7 @@ namespace DraroTro.BLL.Recruitment
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot transfer candidates to employee master.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot transfer candidates to employee master.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 duplicateLogs = sbDuplicate.ToString();
                 sbError.AppendLine(SylaTec.Properties.Resources.SaveError);
                 return sbError.ToString();

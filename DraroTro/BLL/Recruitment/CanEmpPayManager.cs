@@ -68,7 +68,7 @@ namespace DraroTro.BLL.Recruitment
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save candidate Employee Pay.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot save candidate Employee Pay.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -98,7 +98,7 @@ namespace DraroTro.BLL.Recruitment
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Candidate Employee Pay.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot delete Candidate Employee Pay.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -117,7 +117,7 @@ namespace DraroTro.BLL.Recruitment
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch candidate employee Pay.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch candidate employee Pay.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 // Errors are logged and null is returned, so callers must handle null both for
                 // "not found" and for a failed read.
                 return null;
@@ -137,7 +137,7 @@ namespace DraroTro.BLL.Recruitment
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("cCannot fetch candidate employee Pay List", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("cCannot fetch candidate employee Pay List", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }

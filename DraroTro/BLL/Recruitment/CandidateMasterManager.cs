@@ -38,7 +38,7 @@ namespace DraroTro.BLL.Recruitment
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch candidate details.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch candidate details.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }

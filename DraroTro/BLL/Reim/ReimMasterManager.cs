@@ -58,7 +58,7 @@ namespace DraroTro.BLL.Reim
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch reimbursement list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch reimbursement list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -79,7 +79,7 @@ namespace DraroTro.BLL.Reim
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch reimbursement list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch reimbursement list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -98,7 +98,7 @@ namespace DraroTro.BLL.Reim
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch reimbursement balance.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch reimbursement balance.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return 0;
             }
         }
@@ -125,7 +125,7 @@ namespace DraroTro.BLL.Reim
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee CTC reimbursement amounts.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee CTC reimbursement amounts.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -152,7 +152,7 @@ namespace DraroTro.BLL.Reim
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update reimbursement values.", ex, objType, BelvaVik.BelvaVikType.Major);
+                ExceptionHandler.ExceptionLog("Cannot update reimbursement values.", ex, objType, ExceptionHandler.ExceptionType.Major);
                 ErrorMsg = "Failed to update Reimbursement values.";
                 return false;
             }

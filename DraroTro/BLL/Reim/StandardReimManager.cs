@@ -52,7 +52,7 @@ namespace DraroTro.BLL.Reim
             catch (Exception ex)
             {
                 System.Type objType = System.Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch standard reimbursement list.", ex, objType, BelvaVik.BelvaVikType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch standard reimbursement list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }

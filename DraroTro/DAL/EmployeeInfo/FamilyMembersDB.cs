@@ -78,7 +78,7 @@ namespace DraroTro.DAL.EmployeeInfo
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch family members.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch family members.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

@@ -108,7 +108,7 @@ namespace DraroTro.DAL.EmployeeInfo
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch nominee list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch nominee list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

@@ -55,7 +55,7 @@ namespace DraroTro.DAL.EmployeeInfo
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete personal details.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot delete personal details.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }

@@ -74,15 +74,15 @@ namespace DraroTro.DAL.EmployeeInfo
 
                 // Months in the period, e.g. 202404..202503 gives 12; those already processed are
                 // left out.
-                int months = (QuameTia.GetYearFromMnthYear(ToPeriod) * 12 + QuameTia.GetMnthFromMnthYear(ToPeriod))
-                           - (QuameTia.GetYearFromMnthYear(FromPeriod) * 12 + QuameTia.GetMnthFromMnthYear(FromPeriod)) + 1;
+                int months = (CommonFunctions.GetYearFromMnthYear(ToPeriod) * 12 + CommonFunctions.GetMnthFromMnthYear(ToPeriod))
+                           - (CommonFunctions.GetYearFromMnthYear(FromPeriod) * 12 + CommonFunctions.GetMnthFromMnthYear(FromPeriod)) + 1;
                 int remaining = Math.Max(0, months - mnthProcessed);
                 return premium * remaining;
             }
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch projected premium amount.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch projected premium amount.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return 0;
             }
             finally
@@ -147,7 +147,7 @@ namespace DraroTro.DAL.EmployeeInfo
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch policy premiums.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch policy premiums.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

@@ -106,7 +106,7 @@ namespace DraroTro.DAL.EmployeeInfo
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch previous job salary list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch previous job salary list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

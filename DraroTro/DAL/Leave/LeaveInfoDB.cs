@@ -85,7 +85,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave info of grade.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave info of grade.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -159,7 +159,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave info list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave info list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

@@ -146,7 +146,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave master.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave master.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -246,7 +246,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave master list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave master list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -334,7 +334,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave balance summary.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave balance summary.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -379,12 +379,12 @@ namespace DraroTro.DAL.Leave
             if (forYear > 9999)
             {
                 year1 = forYear;
-                int months = QuameTia.GetYearFromMnthYear(forYear) * 12 + QuameTia.GetMnthFromMnthYear(forYear) - 1 + 11;
+                int months = CommonFunctions.GetYearFromMnthYear(forYear) * 12 + CommonFunctions.GetMnthFromMnthYear(forYear) - 1 + 11;
                 year2 = (months / 12) * 100 + months % 12 + 1;
             }
             else
             {
-                year1 = QuameTia.ReturnPeriod((QuameTia.YearPatternType)cal, forYear, ref year2);
+                year1 = CommonFunctions.ReturnPeriod((CommonFunctions.YearPatternType)cal, forYear, ref year2);
             }
         }
 
@@ -510,7 +510,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave balance details.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave balance details.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -544,7 +544,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave years.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave years.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -613,7 +613,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee wise leave settings.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee wise leave settings.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -649,7 +649,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete leave master records.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot delete leave master records.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -677,7 +677,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot keep leave master history.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot keep leave master history.", ex, type, ExceptionHandler.ExceptionType.BOL);
             }
         }
 
@@ -711,7 +711,7 @@ namespace DraroTro.DAL.Leave
                     if (mnth_year > 0)
                     {
                         year2 = 0;
-                        year1 = QuameTia.ReturnPeriod((QuameTia.YearPatternType)cal, QuameTia.GetYearAsPerYearPatternFromMnthYear(mnth_year, cal), ref year2);
+                        year1 = CommonFunctions.ReturnPeriod((CommonFunctions.YearPatternType)cal, CommonFunctions.GetYearAsPerYearPatternFromMnthYear(mnth_year, cal), ref year2);
                     }
                     else
                     {
@@ -759,7 +759,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update leave master from standard leave settings.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot update leave master from standard leave settings.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -832,7 +832,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot carry forward last year's leave.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot carry forward last year's leave.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -910,7 +910,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot recalculate used leave from process data.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot recalculate used leave from process data.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -940,7 +940,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update used leave from muster.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot update used leave from muster.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -970,7 +970,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot calculate PL on last year's attendance.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot calculate PL on last year's attendance.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -1017,7 +1017,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete leave master records.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot delete leave master records.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -1036,7 +1036,7 @@ namespace DraroTro.DAL.Leave
                 {
                     empNonEffectedList = new List<EmpInfoListView>();
                 }
-                int calendarYear = forYear > 9999 ? QuameTia.GetYearFromMnthYear(forYear) : forYear;
+                int calendarYear = forYear > 9999 ? CommonFunctions.GetYearFromMnthYear(forYear) : forYear;
                 foreach (DataRow row in GetLeaveEmployees(objStandardFilters, objSpineUserIdentity, "").Rows)
                 {
                     int count = 0;
@@ -1067,7 +1067,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot adjust leave year pattern.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot adjust leave year pattern.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -1099,7 +1099,7 @@ namespace DraroTro.DAL.Leave
                     }
                     int cal = Convert.ToInt32(Conversion.Val(row["cal"] + ""));
                     int year2 = 0;
-                    int year1 = QuameTia.ReturnPeriod((QuameTia.YearPatternType)cal, QuameTia.GetYearAsPerYearPatternFromMnthYear(mnth_year, cal), ref year2);
+                    int year1 = CommonFunctions.ReturnPeriod((CommonFunctions.YearPatternType)cal, CommonFunctions.GetYearAsPerYearPatternFromMnthYear(mnth_year, cal), ref year2);
                     NewLeaveCommand();
                     mCmd1.Parameters.Add("@emp_code", OleDbType.Integer).Value = Convert.ToInt32(Conversion.Val(row["emp_code"] + ""));
                     mCmd1.Parameters.Add("@year1", OleDbType.Integer).Value = year1;
@@ -1113,7 +1113,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot define leave for resigned employees.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot define leave for resigned employees.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }

@@ -90,7 +90,7 @@ namespace DraroTro.DAL.Leave
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch leave used entries.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch leave used entries.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

@@ -58,7 +58,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Loan Transaction master", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save Loan Transaction master", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -144,7 +144,7 @@ namespace DraroTro.DAL.Loan
             {
                 obj.RequestID = mOrigID;
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Loan Transaction master", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save Loan Transaction master", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -229,7 +229,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to get EmpRequest for processing.", ex, type, BelvaVik.BelvaVikType.Data);
+                ExceptionHandler.ExceptionLog("Failed to get EmpRequest for processing.", ex, type, ExceptionHandler.ExceptionType.Data);
                 return null;
             }
         }
@@ -342,7 +342,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to get EmpRequest for processing.", ex, type, BelvaVik.BelvaVikType.Data);
+                ExceptionHandler.ExceptionLog("Failed to get EmpRequest for processing.", ex, type, ExceptionHandler.ExceptionType.Data);
                 return null;
             }
         }
@@ -413,7 +413,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Failed to get EmpRequest.", ex, type, BelvaVik.BelvaVikType.Data);
+                ExceptionHandler.ExceptionLog("Failed to get EmpRequest.", ex, type, ExceptionHandler.ExceptionType.Data);
                 return null;
             }
         }
@@ -452,7 +452,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete loan adjustment.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot delete loan adjustment.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }

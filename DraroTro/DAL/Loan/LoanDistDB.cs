@@ -75,7 +75,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fech Loan distribution list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fech Loan distribution list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -127,7 +127,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save Loan distribution master.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save Loan distribution master.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -156,7 +156,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot delete Loan distribution master.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot delete Loan distribution master.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -199,7 +199,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch Loan distribution details.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch Loan distribution details.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -235,7 +235,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch record of Loan distribution master.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch record of Loan distribution master.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }

@@ -126,7 +126,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch loan list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch loan list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -182,7 +182,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update loan balance.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot update loan balance.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -246,7 +246,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot repair loan balances.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot repair loan balances.", ex, type, ExceptionHandler.ExceptionType.BOL);
             }
         }
 
@@ -286,7 +286,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save loan values.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save loan values.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }

@@ -107,7 +107,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch loan perquisite summary.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch loan perquisite summary.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -171,7 +171,7 @@ namespace DraroTro.DAL.Loan
                     objDB.RollbackTrans(true);
                 }
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot save loan perquisite summary.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save loan perquisite summary.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }

@@ -117,7 +117,7 @@ namespace DraroTro.DAL.Loan
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch loan basket.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch loan basket.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -196,7 +196,7 @@ namespace DraroTro.DAL.Loan
                     objDB.RollbackTrans(true);
                 }
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot lock loan basket.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot lock loan basket.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }

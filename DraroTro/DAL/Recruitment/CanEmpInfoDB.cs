@@ -84,7 +84,7 @@ namespace DraroTro.DAL.Recruitment
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch selected candidates.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch selected candidates.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -143,7 +143,7 @@ namespace DraroTro.DAL.Recruitment
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot check candidate numbers.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot check candidate numbers.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return string.Empty;
             }
             finally
@@ -192,7 +192,7 @@ namespace DraroTro.DAL.Recruitment
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot transfer candidate to employee master.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot transfer candidate to employee master.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }

@@ -75,7 +75,7 @@ namespace DraroTro.DAL.Recruitment
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch candidate.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch candidate.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

@@ -169,7 +169,7 @@ namespace DraroTro.DAL.Reim
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch reimbursement list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch reimbursement list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -192,7 +192,7 @@ namespace DraroTro.DAL.Reim
         public List<ReimbursementMaster> GetList(int fromYear, int toYear, string col_code, bool supportedOnly)
         {
             List<ReimbursementMaster> objList = GetList(0, null, 0, null, 0, 0, 0, col_code, false);
-            return objList == null ? null : objList.Where(x => QuameTia.GetYearFromMnthYear(x.year1) >= fromYear && QuameTia.GetYearFromMnthYear(x.year1) <= toYear
+            return objList == null ? null : objList.Where(x => CommonFunctions.GetYearFromMnthYear(x.year1) >= fromYear && CommonFunctions.GetYearFromMnthYear(x.year1) <= toYear
                                                              && (!supportedOnly || x.SupportingAmt > 0)).ToList();
         }
 
@@ -245,7 +245,7 @@ namespace DraroTro.DAL.Reim
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch last reimbursement months.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch last reimbursement months.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -306,7 +306,7 @@ namespace DraroTro.DAL.Reim
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch employee CTC reimbursement amounts.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee CTC reimbursement amounts.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -387,7 +387,7 @@ namespace DraroTro.DAL.Reim
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot update reimbursement values.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot update reimbursement values.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }

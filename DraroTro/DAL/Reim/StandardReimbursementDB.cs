@@ -108,7 +108,7 @@ namespace DraroTro.DAL.Reim
             catch (Exception ex)
             {
                 Type type = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Cannot fetch standard reimbursement list.", ex, type, BelvaVik.BelvaVikType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch standard reimbursement list.", ex, type, ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally

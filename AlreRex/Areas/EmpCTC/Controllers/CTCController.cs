@@ -356,7 +356,7 @@ namespace AlreRex.Areas.EmpCTC.Controllers
             if (forMnthYr == "")
                 year = DateTime.Now.Date.ToString("yyyy");
             else
-                year = Convert.ToString(SylaTec.QuameTia.GetYearFromMnthYear(Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(forMnthYr ?? ""))));
+                year = Convert.ToString(SylaTec.CommonFunctions.GetYearFromMnthYear(Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(forMnthYr ?? ""))));
 
 
             List<Dictionary<string, object>>

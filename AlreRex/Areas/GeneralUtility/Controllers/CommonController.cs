@@ -172,7 +172,7 @@ namespace AlreRex.Areas.GeneralUtility.Controllers
         /// </summary>
         public static List<SelectListItem> ListMonths()
         {
-            return Enumerable.Range(1, 12).Select(x => new SelectListItem { Value = x.ToString(), Text = QuameTia.GetMonthName(x, "MMMM") }).ToList();
+            return Enumerable.Range(1, 12).Select(x => new SelectListItem { Value = x.ToString(), Text = CommonFunctions.GetMonthName(x, "MMMM") }).ToList();
         }
 
         public static SelectList GetMonths(int selectedMonth)
@@ -226,7 +226,7 @@ namespace AlreRex.Areas.GeneralUtility.Controllers
         /// </summary>
         public static bool AllowToRun()
         {
-            return !QuameTia.IsUpgradeStarted;
+            return !CommonFunctions.IsUpgradeStarted;
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace AlreRex.Areas.GeneralUtility.Controllers
         /// </summary>
         public static bool AllowUpgrade()
         {
-            return !QuameTia.IsUpgradeStarted;
+            return !CommonFunctions.IsUpgradeStarted;
         }
 
         /// <summary>

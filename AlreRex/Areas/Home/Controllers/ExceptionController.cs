@@ -5,7 +5,7 @@ namespace AlreRex.Areas.Home.Controllers
 {
     /// <summary>
     /// The pages the ExceptionLog filter sends a failed request to: a plain error page, and (for
-    /// sign-in and upgrade errors) the day's exception log that BelvaVik writes under ErrorInfo.
+    /// sign-in and upgrade errors) the day's exception log that ExceptionHandler writes under ErrorInfo.
     /// </summary>
     public class ExceptionController : Controller
     {

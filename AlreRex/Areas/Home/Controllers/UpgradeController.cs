@@ -47,7 +47,7 @@ namespace AlreRex.Areas.Home.Controllers
                 Session["IsAllowUpgrade"] = IsalreadyUpgraded;
 				// This is a shared static flag rather than per-session state. While another
 				// request is upgrading, users see the InProgress view instead of the form.
-				if (QuameTia.IsUpgradeStarted)
+				if (CommonFunctions.IsUpgradeStarted)
 				{
 					return View("InProgress");
 				}
@@ -82,11 +82,11 @@ namespace AlreRex.Areas.Home.Controllers
                 // UpgradeDatabase throws.
                 lock (upgradeLock)
                 {
-                    if (QuameTia.IsUpgradeStarted)
+                    if (CommonFunctions.IsUpgradeStarted)
                     {
                         return Json(new { Isupgraded = false, Msg = SylaTec.Properties.Resources.AllowUpgradeMsg }, JsonRequestBehavior.AllowGet);
                     }
-                    QuameTia.IsUpgradeStarted = true;
+                    CommonFunctions.IsUpgradeStarted = true;
                 }
                 IsUpgraded = true;
                 try
@@ -97,7 +97,7 @@ namespace AlreRex.Areas.Home.Controllers
                 }
                 finally
                 {
-                    QuameTia.IsUpgradeStarted = false;
+                    CommonFunctions.IsUpgradeStarted = false;
                 }
             }
             // Isupgraded reports only whether the upgrade was allowed and attempted. isSuccess is

@@ -220,8 +220,8 @@ namespace AlreRex.Areas.LeaveMaster.Controllers
                         // Each stored pattern is shown as two month names, e.g. the value "4-3"
                         // becomes a "MMM To MMM" label while Value keeps the raw pattern string
                         // that LeaveSummaryReport and LeaveDetailReport later split.
-                        string fromMnthName = SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(yrPattern[0])), "MMM");
-                        string toMnthName = SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(yrPattern[1])), "MMM");
+                        string fromMnthName = SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(yrPattern[0])), "MMM");
+                        string toMnthName = SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(yrPattern[1])), "MMM");
 
                         lstYearPattern.Add(new SelectListItem { Text = fromMnthName + " To " + toMnthName, Value = item });
                     }

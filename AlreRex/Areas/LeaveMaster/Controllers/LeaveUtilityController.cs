@@ -177,7 +177,7 @@ namespace AlreRex.Areas.LeaveMaster.Controllers
                             List<LeaveMasterListView> lstEmpwiseLeaveExistingList = new List<LeaveMasterListView>();
 
                             lstEmpwiseLeaveExistingList = objLeaveMasterManager.GetEmpWiseLeaveSettingList(0, 0, -1, objStandardFilters);
-                            lstEmpwiseLeaveExistingList = lstEmpwiseLeaveExistingList?.Where(x => QuameTia.GetYearFromMnthYear(x.year1) == forYear)?.ToList();
+                            lstEmpwiseLeaveExistingList = lstEmpwiseLeaveExistingList?.Where(x => CommonFunctions.GetYearFromMnthYear(x.year1) == forYear)?.ToList();
 
                             var filteredLeave = lstEmpwiseLeaveExistingList?
                                 .GroupBy(x => x.emp_code)

@@ -264,7 +264,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
                             // and cnt 3 give (1.2^(1/2) - 1) * 100 = 9.54 percent. Both values
                             // must be positive, which avoids dividing by zero and taking a root of
                             // a negative number.
-                            increment = QuameTia.RoundOff(Convert.ToDouble((Math.Pow(yearly_ctc / min_yearly_ctc, 1d / (cnt - 1d)) - 1d) * 100), 2);
+                            increment = CommonFunctions.RoundOff(Convert.ToDouble((Math.Pow(yearly_ctc / min_yearly_ctc, 1d / (cnt - 1d)) - 1d) * 100), 2);
                         }
                         // The rank is asked for the month of the first entry, which is the same
                         // entry whose CTC feeds the growth rate.

@@ -152,7 +152,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
             if (!string.IsNullOrWhiteSpace(Result) && Result.Length > 0) {
                 string errPath = CommonController.GetServerMapPath(CommonController.CompanyTransferErrFilePath);
                 msg = this.GetResStrValue("msgEmpDataNaveBeenSaved");//"For some employees data is/are not saved please refer error file";
-                BelvaVik.LogErrorInFile(errPath, Path.GetFileNameWithoutExtension(file), Result.ToString());
+                ExceptionHandler.LogErrorInFile(errPath, Path.GetFileNameWithoutExtension(file), Result.ToString());
             }
 
             if (!string.IsNullOrWhiteSpace(duplicateLogs) && duplicateLogs.Length > 0)
@@ -245,7 +245,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
 
         public JsonResult CalculateAge(DateTime Date)
         {
-            int Age = QuameTia.CalculateAge(Date);
+            int Age = CommonFunctions.CalculateAge(Date);
             return Json(Age);
         }
 

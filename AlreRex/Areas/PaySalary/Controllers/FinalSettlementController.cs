@@ -193,7 +193,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             
             if (sbErr.Length > 0 & GenerateFile)
             {
-                SylaTec.BelvaVik.LogErrorInFile(errFilePath, Path.GetFileNameWithoutExtension(errLogFileName), sbErr.ToString());
+                SylaTec.ExceptionHandler.LogErrorInFile(errFilePath, Path.GetFileNameWithoutExtension(errLogFileName), sbErr.ToString());
 
             }
 
@@ -219,7 +219,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             {
                 string message = "Error: In downloading file";
                 Type currentType = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(string.Format("Error in downloading file {0}.", FileName), ex, currentType, BelvaVik.BelvaVikType.Critical);
+                ExceptionHandler.ExceptionLog(string.Format("Error in downloading file {0}.", FileName), ex, currentType, ExceptionHandler.ExceptionType.Critical);
                 return Json(message, JsonRequestBehavior.AllowGet);
             }
         }

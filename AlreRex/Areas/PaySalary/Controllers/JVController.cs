@@ -61,7 +61,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                 string LabelText = "";
                 if (formatNo == "1")
                 {
-                    LabelText = string.Format("<h2> For the Month of {0} </h2><h2>Journal Entry for Salaries & Allowances</h2>", SylaTec.QuameTia.GetMonthYearName(Convert.ToInt32(ForMonthYear), "MMM"));
+                    LabelText = string.Format("<h2> For the Month of {0} </h2><h2>Journal Entry for Salaries & Allowances</h2>", SylaTec.CommonFunctions.GetMonthYearName(Convert.ToInt32(ForMonthYear), "MMM"));
                     dicColumns.Add("DR/CR", "DR/CR");
                     dicColumns.Add("AccountCode", "Account Code");
                     dicColumns.Add("Particular", "Particular");

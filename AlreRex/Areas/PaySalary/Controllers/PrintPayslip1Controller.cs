@@ -108,7 +108,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             if (isDelete)
             {
                 SalaryMonthManager objSalaryMonthManager = new SalaryMonthManager(objSpineUserIdentity);
-                List<SalaryMonth> lstSalaryMonth = objSalaryMonthManager.GetList(QuameTia.GetYearFromMnthYear(objReportFilters.fromMnth_year), QuameTia.GetYearFromMnthYear(objReportFilters.toMnth_year));
+                List<SalaryMonth> lstSalaryMonth = objSalaryMonthManager.GetList(CommonFunctions.GetYearFromMnthYear(objReportFilters.fromMnth_year), CommonFunctions.GetYearFromMnthYear(objReportFilters.toMnth_year));
                 if (lstSalaryMonth != null)
                 {
                     lstSalaryMonth = lstSalaryMonth.Where(x => x.mnth_year >= objReportFilters.fromMnth_year && x.mnth_year <= objReportFilters.toMnth_year && (Convert.ToString(x.lock_st ?? "")).ToUpper()== "Y").ToList();
@@ -216,7 +216,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
 
                                 if (val.Key.MnthYr > 0)
                                 {
-                                    string[] years = QuameTia.GetFinancialYear(QuameTia.GetStartDateOfMonth(val.Key.MnthYr)).Split('-');
+                                    string[] years = CommonFunctions.GetFinancialYear(CommonFunctions.GetStartDateOfMonth(val.Key.MnthYr)).Split('-');
                                     objFilterAndFields.ReportFilters.objTaxProjectionFilters.FromYear = Convert.ToInt32(years[0]);
                                     objFilterAndFields.ReportFilters.objTaxProjectionFilters.ToYear = Convert.ToInt32(years[1]);
 
@@ -587,7 +587,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                     {
                         if (isMonthPayslip)
                         {
-                            string strMonthYr = SylaTec.QuameTia.GetMonthYearName(item.MnthYr, "MMM");
+                            string strMonthYr = SylaTec.CommonFunctions.GetMonthYearName(item.MnthYr, "MMM");
                             message = $"{PageHeader} Generated For Employee : {item.EmpTCode}-{item.EmpName} For The Month : {strMonthYr}";
                             objEmployeeManager.AddLog((byte)UserAction.Export, message, PageHeader);
                         }
@@ -612,7 +612,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             catch (Exception ex)
             {
                 Type thisPage = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error while Generate files.", ex, thisPage, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Error while Generate files.", ex, thisPage, ExceptionHandler.ExceptionType.ApplicationException);
                 return Json("Some error occured while Generate files", JsonRequestBehavior.AllowGet);
             }
         }
@@ -658,7 +658,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             catch (Exception ex)
             {
                 Type thisPage = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error while deleting files.", ex, thisPage, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog("Error while deleting files.", ex, thisPage, ExceptionHandler.ExceptionType.ApplicationException);
                 return Json("Some error occured while deleting files", JsonRequestBehavior.AllowGet);
             }
         }
@@ -679,7 +679,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             catch (Exception ex)
             {
                 Type thisPage = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog($"Error in zip file of {fileName}.", ex, thisPage, BelvaVik.BelvaVikType.ApplicationException);
+                ExceptionHandler.ExceptionLog($"Error in zip file of {fileName}.", ex, thisPage, ExceptionHandler.ExceptionType.ApplicationException);
                 return Json("Some error occured in zip file", JsonRequestBehavior.AllowGet);
             }
 
@@ -778,11 +778,11 @@ namespace AlreRex.Areas.PaySalary.Controllers
                                 string monthYr = string.Empty;
                                 if (item.MnthYr > 0)
                                 {
-                                    monthYr = QuameTia.GetMonthYearName(item.MnthYr, "MMM");
+                                    monthYr = CommonFunctions.GetMonthYearName(item.MnthYr, "MMM");
                                 }
                                 else
                                 {
-                                    monthYr = $"{QuameTia.GetMonthYearName(item.FrmMnthYr, "MMM")} to {QuameTia.GetMonthYearName(item.ToMnthYr, "MMM")}";
+                                    monthYr = $"{CommonFunctions.GetMonthYearName(item.FrmMnthYr, "MMM")} to {CommonFunctions.GetMonthYearName(item.ToMnthYr, "MMM")}";
                                 }
                                 sb.AppendLine($"{item.EmpName} ({item.EmpTCode}) for {monthYr} ");
                             }
@@ -999,8 +999,8 @@ namespace AlreRex.Areas.PaySalary.Controllers
 
         private string GetEmpTaxProjDetails(TaxProjectionFilters objTaxProjectionFilters)
         {
-            int FromMnthYr = QuameTia.MonthYear(objTaxProjectionFilters.FromYear, 04);
-            int ToMnthYr = QuameTia.MonthYear(objTaxProjectionFilters.ToYear, objTaxProjectionFilters.ToMonth);
+            int FromMnthYr = CommonFunctions.MonthYear(objTaxProjectionFilters.FromYear, 04);
+            int ToMnthYr = CommonFunctions.MonthYear(objTaxProjectionFilters.ToYear, objTaxProjectionFilters.ToMonth);
             TaxProjectionManager objTaxProjectionManager = new TaxProjectionManager(objSpineUserIdentity);
             TaxProjection objtaxproj = objTaxProjectionManager.GetItem(objTaxProjectionFilters.empcode, FromMnthYr, ToMnthYr, string.Empty);
             if (objtaxproj != null)

@@ -464,7 +464,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                     li.Add(new SelectListItem()
                     {
                         Value = Convert.ToString(item),
-                        Text = sclb.QuameTia.GetMonthYearName(item, "")
+                        Text = sclb.CommonFunctions.GetMonthYearName(item, "")
                     });
                 }
             }
@@ -678,7 +678,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             scbo.FilterAndFields objFaf = new scbo.FilterAndFields();
             List<scbo.PageField> lstPageFields = new List<scbo.PageField>();
             objFaf.ReportFilters.fromMnth_year = 0;
-            objFaf.ReportFilters.toMnth_year = sclb.QuameTia.MonthYear(DateTime.Now);
+            objFaf.ReportFilters.toMnth_year = sclb.CommonFunctions.MonthYear(DateTime.Now);
             objFaf.ReportFilters.ExclusiveAmt = false;
             objFaf.ReportFilters.ArrearsPaidIn = false;
 

@@ -172,11 +172,11 @@ namespace AlreRex.Areas.PaySalary.Controllers
                 var chk = string.Empty;
                 if (mnth == null)
                 {
-                    chk = QuameTia.GetMonthYearName(objPaySalaryBO.mnth_year, "MMM");
+                    chk = CommonFunctions.GetMonthYearName(objPaySalaryBO.mnth_year, "MMM");
                 }
                 else
                 {
-                    chk = QuameTia.GetMonthYearName(objPaySalaryBO.AdjustInMnth_Year, "MMM");
+                    chk = CommonFunctions.GetMonthYearName(objPaySalaryBO.AdjustInMnth_Year, "MMM");
                 }
                 return Json(new
                 {
@@ -194,7 +194,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
 
 
 
-            BatchMast objBatchMast = objBatchMastManager.GetBatchCode(string.Format("S_{0}_", QuameTia.GetMonthYearName(objPaySalaryBO.mnth_year, "MMM").Replace(" - ", "_")), objPaySalaryBO.mnth_year, (byte)BatchType.SUPPT);
+            BatchMast objBatchMast = objBatchMastManager.GetBatchCode(string.Format("S_{0}_", CommonFunctions.GetMonthYearName(objPaySalaryBO.mnth_year, "MMM").Replace(" - ", "_")), objPaySalaryBO.mnth_year, (byte)BatchType.SUPPT);
 
 
             return this.Json(new
@@ -463,7 +463,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
 
         private void FillDropDowns()
         {
-            var batchList = GetBatchList(QuameTia.MonthYear(DateTime.Now.Year, DateTime.Now.Month));
+            var batchList = GetBatchList(CommonFunctions.MonthYear(DateTime.Now.Year, DateTime.Now.Month));
             var selectList = new SelectList(CommonController.ListMonths(), "Value", "Text", DateTime.Now.Month);
             var adjustList = new SelectList(CommonController.ListMonths(), "Value", "Text", DateTime.Now.Month + 1);
 
@@ -500,7 +500,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
             List<PageField> lstFields = new List<PageField>();
 
             objFilterAndFields.ReportFilters.fromMnth_year = 0;
-            objFilterAndFields.ReportFilters.toMnth_year = mnth_year == 0 ? QuameTia.MonthYear(DateTime.Now) : mnth_year;
+            objFilterAndFields.ReportFilters.toMnth_year = mnth_year == 0 ? CommonFunctions.MonthYear(DateTime.Now) : mnth_year;
             objFilterAndFields.ReportFilters.ExclusiveAmt = false;
             objFilterAndFields.ReportFilters.ArrearsPaidIn = false;
             objFilterAndFields.ReportFilters.GetSupplementaryPayslipData = true;
@@ -530,7 +530,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                         items.Add(new SelectListItem()
                         {
                             Value = Convert.ToString(item),
-                            Text = QuameTia.GetMonthYearName(item, "")
+                            Text = CommonFunctions.GetMonthYearName(item, "")
                         });
                     }
                 }
@@ -561,7 +561,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
                         items.Add(new SelectListItem()
                         {
                             Value = Convert.ToString(item),
-                            Text = QuameTia.GetMonthYearName(item, "")
+                            Text = CommonFunctions.GetMonthYearName(item, "")
                         });
                     }
                 }

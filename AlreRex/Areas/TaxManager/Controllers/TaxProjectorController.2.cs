@@ -32,8 +32,8 @@ namespace AlreRex.Areas.TaxManager.Controllers
 
             // The financial year always starts in April of FromYear, e.g. FromYear 2023 with
             // ToMonth 3, ToYear 2024 covers April 2023 to March 2024.
-            int fromMonthYear = SylaTec.QuameTia.MonthYear(FromYear, 4);//default from month April
-            int toMonthYear = SylaTec.QuameTia.MonthYear(ToYear, ToMonth);
+            int fromMonthYear = SylaTec.CommonFunctions.MonthYear(FromYear, 4);//default from month April
+            int toMonthYear = SylaTec.CommonFunctions.MonthYear(ToYear, ToMonth);
             
             this.objTaxProjectionManager = new TaxProjectionManager(this.objSpineUserIdentity);
             StringBuilder errorLog = new StringBuilder();            

@@ -77,8 +77,8 @@ namespace AlreRex.Areas.TaxManager.Controllers
         {
             if (empcode > 0)
             {
-                int frommy = QuameTia.MonthYear(FromYear, FromMonth);
-                int tomy = QuameTia.MonthYear(ToYear, ToMonth);
+                int frommy = CommonFunctions.MonthYear(FromYear, FromMonth);
+                int tomy = CommonFunctions.MonthYear(ToYear, ToMonth);
                 objTaxProjectionManager = new TaxProjectionManager(objSpineUserIdentity);
                 TaxProjection objTaxProj = objTaxProjectionManager.GetItem(empcode, frommy, tomy, string.Empty);
 
@@ -176,8 +176,8 @@ namespace AlreRex.Areas.TaxManager.Controllers
             bool currentLiveEmp, bool currentShowLeft, bool newLiveEmp, bool newLeftEmp, string monthArr, bool showAdharPanNotLink = false, bool showReportForVariance = false, string taxProjNotes = "")
         {
             int recordCount = 0;
-            int frommy = QuameTia.MonthYear(FromYear, FromMonth);
-            int tomy = QuameTia.MonthYear(ToYear, ToMonth);
+            int frommy = CommonFunctions.MonthYear(FromYear, FromMonth);
+            int tomy = CommonFunctions.MonthYear(ToYear, ToMonth);
             string sessionId = string.Empty;
             string msg = string.Empty;
             List<object> returnList = new List<object>();
@@ -328,8 +328,8 @@ namespace AlreRex.Areas.TaxManager.Controllers
         [MenuAccessFilter(new UserAction[] { UserAction.Add, UserAction.Edit }, (int)OtherPages.TaxProjection)]
         public ActionResult TransferTDStoSalarySetting(DraroTro.BO.StandardFilters objStandardFilters, int FromYear, int FromMonth, int ToMonth, int ToYear, bool ShowTaxableEmp)
         {
-            int frommy = QuameTia.MonthYear(FromYear, FromMonth);
-            int tomy = QuameTia.MonthYear(ToYear, ToMonth);
+            int frommy = CommonFunctions.MonthYear(FromYear, FromMonth);
+            int tomy = CommonFunctions.MonthYear(ToYear, ToMonth);
             bool issave = false;
             string msg = string.Empty;
             string msgForHtml = string.Empty;
@@ -342,8 +342,8 @@ namespace AlreRex.Areas.TaxManager.Controllers
         [MenuAccessFilter(new UserAction[] { UserAction.Add, UserAction.Edit }, (int)OtherPages.TaxProjection)]
         public ActionResult TransferTDSinLastMonth(DraroTro.BO.StandardFilters objStandardFilters, int FromYear, int FromMonth, int ToMonth, int ToYear, bool ShowTaxableEmp)
         {
-            int frommy = QuameTia.MonthYear(FromYear, FromMonth);
-            int tomy = QuameTia.MonthYear(ToYear, ToMonth);
+            int frommy = CommonFunctions.MonthYear(FromYear, FromMonth);
+            int tomy = CommonFunctions.MonthYear(ToYear, ToMonth);
             bool issave = false;
             string msg = string.Empty;
             string msgForHtml = string.Empty;
@@ -381,8 +381,8 @@ namespace AlreRex.Areas.TaxManager.Controllers
         {
             try
             {
-                int frommy = QuameTia.MonthYear(FromYear, FromMonth);
-                int tomy = QuameTia.MonthYear(ToYear, ToMonth);
+                int frommy = CommonFunctions.MonthYear(FromYear, FromMonth);
+                int tomy = CommonFunctions.MonthYear(ToYear, ToMonth);
                 string fileName = string.Empty;
                 string msg = string.Empty;
                 string password = string.Empty;
@@ -424,8 +424,8 @@ namespace AlreRex.Areas.TaxManager.Controllers
              bool currentLiveEmp, bool currentShowLeft, bool newLiveEmp, bool newLeftEmp, string monthArr, bool showAdharPanNotLink = false, bool showReportForVariance = false)
         {
             int recordCount = 0;
-            int frommy = QuameTia.MonthYear(FromYear, FromMonth);
-            int tomy = QuameTia.MonthYear(ToYear, ToMonth);
+            int frommy = CommonFunctions.MonthYear(FromYear, FromMonth);
+            int tomy = CommonFunctions.MonthYear(ToYear, ToMonth);
             string sessionId = string.Empty;
             string msg = string.Empty;
             List<object> returnList = new List<object>();
@@ -498,7 +498,7 @@ namespace AlreRex.Areas.TaxManager.Controllers
             catch (Exception ex)
             {
                 Type currentController = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog(String.Format("Error in zip file of {0}.", fileName), ex, currentController, BelvaVik.BelvaVikType.Warning);
+                ExceptionHandler.ExceptionLog(String.Format("Error in zip file of {0}.", fileName), ex, currentController, ExceptionHandler.ExceptionType.Warning);
                 return Json("Some error occured in zip file", JsonRequestBehavior.AllowGet);
             }
         }
@@ -534,7 +534,7 @@ namespace AlreRex.Areas.TaxManager.Controllers
             catch (Exception ex)
             {
                 Type currentController = Type.GetType(MYNAMESPACE);
-                BelvaVik.ExceptionLog("Error while deleting files.", ex, currentController, BelvaVik.BelvaVikType.Warning);
+                ExceptionHandler.ExceptionLog("Error while deleting files.", ex, currentController, ExceptionHandler.ExceptionType.Warning);
                 return Json("Some error occured while deleting files", JsonRequestBehavior.AllowGet);
             }
         }
@@ -555,8 +555,8 @@ namespace AlreRex.Areas.TaxManager.Controllers
         public ActionResult ResetLastMonthTDS(DraroTro.BO.StandardFilters objStandardFilters, int FromYear, int FromMonth,
             int ToMonth, int ToYear, bool ShowTaxableEmp)
         {
-            int frommy = QuameTia.MonthYear(FromYear, FromMonth);
-            int tomy = QuameTia.MonthYear(ToYear, ToMonth);
+            int frommy = CommonFunctions.MonthYear(FromYear, FromMonth);
+            int tomy = CommonFunctions.MonthYear(ToYear, ToMonth);
             bool issave = false;
             string msg = string.Empty;
             string msgForHtml = string.Empty;

@@ -9,7 +9,7 @@ using System.Drawing;
 
 namespace SylaTec
 {
-    public class ValreTo
+    public class SpreadFunctions
     {
         /// <summary>
         /// Shared range limits for the amount and number cell types below; the currency type

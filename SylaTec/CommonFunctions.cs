@@ -16,7 +16,7 @@ using System.Security;
 
 namespace SylaTec
 {
-    public class QuameTia
+    public class CommonFunctions
     {
         public static int dateFormatNo = 133;
         public static int timeFormat24Hr = 108;
@@ -31,7 +31,7 @@ namespace SylaTec
         public static string ICICIIFSCIntercode = "ICIC0000011";
 
 
-        public QuameTia()
+        public CommonFunctions()
         {
             Default_DataFormat = dd_MMM_yyyy_Dash;
         }
@@ -580,7 +580,7 @@ namespace SylaTec
             int mYear = 0;
             int mMonth = 0;
 
-            int month_year = QuameTia.MonthYear(date);
+            int month_year = CommonFunctions.MonthYear(date);
             if (month_year.ToString().Length == 6)
             {
                 mYear = Convert.ToInt32(month_year.ToString().Substring(0, 4));
@@ -638,8 +638,8 @@ namespace SylaTec
         public static int GetMonthDiff(int toMnthYear, int fromMnthYear, Boolean DayBase = true)
         {
             DateTime todate, fromdate;
-            todate = QuameTia.GetLastDateOfMonth(toMnthYear);
-            fromdate = QuameTia.GetStartDateOfMonth(fromMnthYear);
+            todate = CommonFunctions.GetLastDateOfMonth(toMnthYear);
+            fromdate = CommonFunctions.GetStartDateOfMonth(fromMnthYear);
             int mMon = 12 * (todate.Year - fromdate.Year) + todate.Month - fromdate.Month;
             if (DayBase)
             {
@@ -702,7 +702,7 @@ namespace SylaTec
             DateTime returnDate;
             int mYear = 0;
             int mMonth = 0;
-            int month_year = QuameTia.MonthYear(date);
+            int month_year = CommonFunctions.MonthYear(date);
             if (month_year.ToString().Length == 6)
             {
                 mYear = Convert.ToInt32(month_year.ToString().Substring(0, 4));
@@ -743,7 +743,7 @@ namespace SylaTec
         public static int ReturnWklyOff(string WeekId, int day, int monthId, int yearId)
         {
             DateTime fromDt = new DateTime(yearId, monthId, day);
-            DateTime toDt = QuameTia.GetLastDateOfMonth(monthId, yearId).AddDays(1);
+            DateTime toDt = CommonFunctions.GetLastDateOfMonth(monthId, yearId).AddDays(1);
 
             int nCount = 0;
             DateTime tDt = fromDt;
@@ -1028,8 +1028,8 @@ namespace SylaTec
                     toYear = new DateTime(yr + 1, 9, 30);
                     break;
                 case YearPatternType.February:
-                    retDate = GetStartDateOfMonth(QuameTia.MonthYear(yr, 3));
-                    toYear = GetLastDateOfMonth(QuameTia.MonthYear(yr + 1, 2));
+                    retDate = GetStartDateOfMonth(CommonFunctions.MonthYear(yr, 3));
+                    toYear = GetLastDateOfMonth(CommonFunctions.MonthYear(yr + 1, 2));
                     break;
                 case YearPatternType.May:
                     retDate = new DateTime(yr, 5, 1);
@@ -1134,7 +1134,7 @@ namespace SylaTec
                 System.IFormatProvider mProvider = new System.Globalization.CultureInfo("en-US", false);
                 // Format 133 always gives dd-MMM-yyyy. An unparseable date gives an empty string
                 // here, but other format numbers throw on bad input.
-                if (formatNo == QuameTia.dateFormatNo)
+                if (formatNo == CommonFunctions.dateFormatNo)
                 {
                     DateTime _rtnDate;
                     if (DateTime.TryParse(mDate, out _rtnDate))
@@ -1332,7 +1332,7 @@ namespace SylaTec
                     returnValue = Math.Round(Math.Round(value - 0.50, 0) / 10, 0) * 10;
                     break;
                 case RndOffNetSalary.NextTo10Rupee:
-                    returnValue = QuameTia.Ceiling(value, 10);
+                    returnValue = CommonFunctions.Ceiling(value, 10);
                     break;
                 default:
                     returnValue = value;
@@ -1359,7 +1359,7 @@ namespace SylaTec
                     { return false; }
 
                     Convert.ToInt32(tmp[1]);
-                    mnth_year = QuameTia.MonthYear(Convert.ToDateTime(data));
+                    mnth_year = CommonFunctions.MonthYear(Convert.ToDateTime(data));
                     return true;
                 }
                 else

@@ -11,11 +11,11 @@ using AlreRex.Areas.Home.Controllers;
 namespace AlreRex.Tests
 {
     /// <summary>
-    /// A signed-in request for the screens of issue 10 (AppSettings, PaySalary, TaxManager): the admin of
+    /// A signed-in request for the screens: the admin of
     /// the seeded company signs in through the Home area's LoginController, as the program does, and each
     /// controller is then made in that request, as MVC makes it.
     /// </summary>
-    internal static class ScreenSession10
+    internal static class ScreenSession
     {
         /// <summary>The tests' configuration (App.config), kept before System.Web starts: once it has started,
         /// Mono reads web configuration, which does not read App.config.</summary>
