@@ -437,9 +437,9 @@ namespace DaldeNix.BLL
             result.Add(new SalaryColumn() { col_code = "basic", col_name = "SYS_Basic" });
             SalaryColumnManager objMaster = new SalaryColumnManager(objSpineUserIdentity);
             var reqTypeList = new List<SalaryColumnType>() { SalaryColumnType.Allow, SalaryColumnType.Variable, SalaryColumnType.ctcComp, SalaryColumnType.deduct, SalaryColumnType.reimb }.Cast<object>().ToList();
-            // Distinct removes exact duplicates only if q compares by value. The Exists check
+            // Distinct removes exact duplicates only if ColCodeAndName compares by value. The Exists check
             // below also skips any code already in the list, such as basic.
-            var tempColumn = objMaster.GetList<object>(0, reqTypeList)?.Select(a => new q<string, string>(a.col_code, a.col_name)).Distinct().ToList();
+            var tempColumn = objMaster.GetList<object>(0, reqTypeList)?.Select(a => new ColCodeAndName<string, string>(a.col_code, a.col_name)).Distinct().ToList();
             // When the column lookup returns null, only the fixed columns are returned.
             if (tempColumn != null)
             {

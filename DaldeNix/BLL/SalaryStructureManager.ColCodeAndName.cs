@@ -3,9 +3,9 @@ namespace DaldeNix.BLL
     public partial class SalaryStructureManager
     {
         /// <summary>A salary column's code and name (GetMultipleStructImportCol).</summary>
-        private class q<TCode, TName>
+        private class ColCodeAndName<TCode, TName>
         {
-            public q(TCode col_code, TName col_name)
+            public ColCodeAndName(TCode col_code, TName col_name)
             {
                 this.col_code = col_code;
                 this.col_name = col_name;
