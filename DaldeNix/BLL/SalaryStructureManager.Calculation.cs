@@ -509,7 +509,7 @@ namespace DaldeNix.BLL
                 // the numeric read.
                 if (modifiedIndex == 7)
                 {
-                    monthDaily = SpreadFunctions.GetCellValue<String>(FpSpread1, activeRowIndex, 7);
+                    monthDaily = SpreadFunctions.GetCellValue<String>(FpSpread1, activeRowIndex, S_MONTH_DAILY);
                     cellValue = monthDaily;
                 }
                 int cnt = 0;

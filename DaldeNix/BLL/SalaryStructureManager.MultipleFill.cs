@@ -320,8 +320,7 @@ namespace DaldeNix.BLL
                 if (objSalaryPayType == DraroTro.BO.Salary.SalaryStructure.SalaryPayType.Salary)
                 {
                     DataTable dtpro = objSalaryStructureDB.GetProposedEmployeeList(objStandardFilters);
-                    DefaultSheetDataModel spreadModel = FpSpread1.ActiveSheetView.DataModel as DefaultSheetDataModel;
-                    DataTable dtSpread = spreadModel != null ? spreadModel.DataSource as DataTable : null;
+                    DataTable dtSpread = (FpSpread1.ActiveSheetView.DataModel as DefaultSheetDataModel)?.DataSource as DataTable;
 
                     if (dtpro != null && dtpro.Rows.Count > 0 && dtSpread != null && dtSpread.Rows.Count > 0)
                     {

@@ -329,8 +329,7 @@ namespace DaldeNix.BLL
             }
             catch (Exception ex)
             {
-                Type t = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.SalaryStructureLoadFail, ex, t, ExceptionHandler.ExceptionType.Custom);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.SalaryStructureLoadFail, ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Custom);
                 ErrorMsg = SylaTec.Properties.Resources.SalaryStructureLoadFail;
                 return false;
             }
