@@ -173,7 +173,7 @@ namespace DaldeNix.BLL.ReportWriter
                                         else if (cell.ChildNodes[0].InnerText.ToUpper() == "@@DATE")
                                         {
                                             // This is the run date, not the salary date.
-                                            sb.Append(CommonFunctions.FormatDate(System.DateTime.Now, 133));
+                                            sb.Append(CommonFunctions.FormatDate(System.DateTime.Now, CommonFunctions.dateFormatNo));
                                             sb.Append("\t");
                                         }
                                         else if (cell.ChildNodes[0].InnerText.ToUpper() == "@@SALARYMONTH")
@@ -216,7 +216,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 // number.
                                                 if (listAmtInWords.Where(x => x.MacroName.ToUpper() == cell.ChildNodes[0].InnerText.ToUpper()).Select(x => x.FieldTypeId).FirstOrDefault() == 12)
                                                 {
-                                                    sb.Append(Convert.ToString(CommonFunctions.FormatDate(Convert.ToDateTime(empData[fieldName]), 133)));
+                                                    sb.Append(Convert.ToString(CommonFunctions.FormatDate(Convert.ToDateTime(empData[fieldName]), CommonFunctions.dateFormatNo)));
                                                     sb.Append("\t");
                                                 }
                                                 else if (listAmtInWords.Where(x => x.MacroName.ToUpper() == cell.ChildNodes[0].InnerText.ToUpper()).Select(x => x.FieldTypeId).FirstOrDefault() == 11)
@@ -249,7 +249,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 // Dates for these columns come from the empDt row
                                                 // whose column_name equals the field. They are read
                                                 // from declaration_value, not from the data row.
-                                                sb.Append(CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(y => y["column_name"].ToString() == fieldName).Select(x => Convert.ToString(x["declaration_value"])).FirstOrDefault()), 133));
+                                                sb.Append(CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(y => y["column_name"].ToString() == fieldName).Select(x => Convert.ToString(x["declaration_value"])).FirstOrDefault()), CommonFunctions.dateFormatNo));
                                                 sb.Append("\t");
                                                 // This compares the template cell's text, not the
                                                 // value written to sb.

@@ -139,7 +139,7 @@ namespace DaldeNix.BLL.ReportWriter
                                 // A field type of 12 is rendered as a date using format code 133.
                                 if (objMacroMaserList.Where(x => x.MacroName.ToUpper() == macro.ToUpper()).Select(x => x.FieldTypeId).FirstOrDefault() == 12)
                                 {
-                                    dic.Add(macro, Convert.ToString(SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(salaryRow[fieldName]), 133)));
+                                    dic.Add(macro, Convert.ToString(SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(salaryRow[fieldName]), SylaTec.CommonFunctions.dateFormatNo)));
                                 }
                                 else if (objMacroMaserList.Where(x => x.MacroName.ToUpper() == macro.ToUpper()).Select(x => x.FieldTypeId).FirstOrDefault() == 11)
                                 {
@@ -175,7 +175,7 @@ namespace DaldeNix.BLL.ReportWriter
                             {
                                 // A date of 01-Jan-1900 is treated as having no value and prints
                                 // as blank.
-                                dic.Add(macro, SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<Decimal?>(AppKeyData.AppName + "EmpCode") == objXLBuilder.objReportFilters.empCode).Select(x => Convert.ToString(x[fieldName])).FirstOrDefault()), 133) == "01-Jan-1900" ? "" : SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<Decimal?>(AppKeyData.AppName + "EmpCode") == objXLBuilder.objReportFilters.empCode).Select(x => Convert.ToString(x[fieldName])).FirstOrDefault()), 133));
+                                dic.Add(macro, SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<Decimal?>(AppKeyData.AppName + "EmpCode") == objXLBuilder.objReportFilters.empCode).Select(x => Convert.ToString(x[fieldName])).FirstOrDefault()), SylaTec.CommonFunctions.dateFormatNo) == "01-Jan-1900" ? "" : SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<Decimal?>(AppKeyData.AppName + "EmpCode") == objXLBuilder.objReportFilters.empCode).Select(x => Convert.ToString(x[fieldName])).FirstOrDefault()), SylaTec.CommonFunctions.dateFormatNo));
                             }
                             else if (fieldName.ToLower() == "sex" || fieldName.ToLower() == "marital_status" || fieldName.ToLower() == "empstatus")
                             {
@@ -337,7 +337,7 @@ namespace DaldeNix.BLL.ReportWriter
                         }
                         else if (macro.ToUpper() == "@@DATE")
                         {
-                            dic.Add(macro, SylaTec.CommonFunctions.FormatDate(DateTime.Now, 133));
+                            dic.Add(macro, SylaTec.CommonFunctions.FormatDate(DateTime.Now, SylaTec.CommonFunctions.dateFormatNo));
                         }
                         else if (macro.ToUpper() == "@@SALARYMONTH")
                         {

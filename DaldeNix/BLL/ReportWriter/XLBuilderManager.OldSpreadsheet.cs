@@ -276,7 +276,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 // type 14.
                                                 if (item.TabName.ToLower() == "sponsormaster" && (SpineDBHelper.SpinePayFilters.CountryCode == "974" || SpineDBHelper.SpinePayFilters.CountryCode == "973"))
                                                 {
-                                                    aNodes1[i1].InnerXml = ReplaceHeaderMacro(aNodes1[i1].InnerXml, item.MacroName, Convert.ToString(objSalarySlipDB.formatData(sponsor.GetType().GetProperty(item.FieldName).GetValue(sponsor, null), item.FieldTypeId == 0 ? 14 : item.FieldTypeId, item.FieldName, true, 133)));
+                                                    aNodes1[i1].InnerXml = ReplaceHeaderMacro(aNodes1[i1].InnerXml, item.MacroName, Convert.ToString(objSalarySlipDB.formatData(sponsor.GetType().GetProperty(item.FieldName).GetValue(sponsor, null), item.FieldTypeId == 0 ? 14 : item.FieldTypeId, item.FieldName, true, SylaTec.CommonFunctions.dateFormatNo)));
                                                 }
                                                 else
                                                 {
@@ -429,7 +429,7 @@ namespace DaldeNix.BLL.ReportWriter
                                             }
                                             else if (strmacroName == "@@DATE")
                                             {
-                                                xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.CommonFunctions.FormatDate(DateTime.Now, 133));
+                                                xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.CommonFunctions.FormatDate(DateTime.Now, SylaTec.CommonFunctions.dateFormatNo));
                                             }
                                             else if (strmacroName == "@@SALARYMONTH")
                                             {
@@ -497,7 +497,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                         // copied as text.
                                                         if (objItem.FieldTypeId == 12)
                                                         {
-                                                            xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, Convert.ToString(SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empData[fieldName]), 133)));
+                                                            xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, Convert.ToString(SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empData[fieldName]), SylaTec.CommonFunctions.dateFormatNo)));
                                                         }
                                                         else
                                                         {
@@ -547,7 +547,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 }
                                                 if (lstMacro.Where(x => x.MacroName.ToUpper() == strmacroName).Select(x => x.FieldTypeId).FirstOrDefault() == 12)
                                                 {
-                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<int>("EMP_CODE") == emp_code).Select(x => x.Field<string>(fieldName)).FirstOrDefault()), 133));
+                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<int>("EMP_CODE") == emp_code).Select(x => x.Field<string>(fieldName)).FirstOrDefault()), SylaTec.CommonFunctions.dateFormatNo));
                                                     // The date 01-Jan-1900 stands for no date and is
                                                     // blanked. The Replace works on the current cell
                                                     // text.

@@ -262,7 +262,7 @@ namespace DaldeNix.BLL.ReportWriter
                                             {
                                                 amounts[i].InnerXml = ReplaceHeaderMacro(amounts[i].InnerXml, macro.MacroName,
                                                     Convert.ToString(objSalSlipDB.formatData(sponsor.GetType().GetProperty(macro.FieldName).GetValue(sponsor, null),
-                                                    macro.FieldTypeId == 0 ? 14 : macro.FieldTypeId, macro.FieldName, true, 133)));
+                                                    macro.FieldTypeId == 0 ? 14 : macro.FieldTypeId, macro.FieldName, true, CommonFunctions.dateFormatNo)));
                                             }
                                             else
                                             {
@@ -372,7 +372,7 @@ namespace DaldeNix.BLL.ReportWriter
                                     }
                                     else if (cellInnerTextUpper == "@@DATE")
                                     {
-                                        nodeText = CommonFunctions.FormatDate(DateTime.Now, 133);
+                                        nodeText = CommonFunctions.FormatDate(DateTime.Now, CommonFunctions.dateFormatNo);
                                     }
                                     else if (cellInnerTextUpper == "@@SALARYMONTH")
                                     {
@@ -422,7 +422,7 @@ namespace DaldeNix.BLL.ReportWriter
                                             fieldName = lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldName;
                                             if (lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldTypeId == 12)
                                             {
-                                                nodeText = Convert.ToString(CommonFunctions.FormatDate(Convert.ToDateTime(emp[fieldName]), 133));
+                                                nodeText = Convert.ToString(CommonFunctions.FormatDate(Convert.ToDateTime(emp[fieldName]), CommonFunctions.dateFormatNo));
                                             }
                                             else if (lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldTypeId == 11)
                                             {
@@ -448,7 +448,7 @@ namespace DaldeNix.BLL.ReportWriter
                                         fieldName = lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldName;
                                         if (lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldTypeId == 12)
                                         {
-                                            nodeText = CommonFunctions.FormatDate(Convert.ToDateTime(Convert.ToString(dtEmp[fieldName])), 133);
+                                            nodeText = CommonFunctions.FormatDate(Convert.ToDateTime(Convert.ToString(dtEmp[fieldName])), CommonFunctions.dateFormatNo);
                                             // The date "01-Jan-1900" is the sentinel for an empty
                                             // date, checked against the text produced by format
                                             // 133.
