@@ -192,7 +192,7 @@ namespace DaldeNix.BLL
 
         public double GetDays_Paid(FarPoint.Mvc.Spread.FpSpread FpSpread1, int RowIndex)
         {
-            double DTotalPaidDays = Convert.ToDouble(SpreadFunctions.GetCellTag(FpSpread1, RowIndex, 8));
+            double DTotalPaidDays = Convert.ToDouble(SpreadFunctions.GetCellTag(FpSpread1, RowIndex, D_DAY_PAID));
             double DLeaveWOPay = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_LEAVE_WO_PAY);
             double DDayAbsent = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_DAY_ABSENT);
             double DProcHol = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_HR_RATE);
@@ -204,7 +204,7 @@ namespace DaldeNix.BLL
 
             // Column 2 must hold a valid grade id. If GetItem returns null, reading WklyOff on the
             // next line throws, and this method has no catch.
-            Grade objGradeEnt= objGrade.GetItem(SpreadFunctions.GetCellValue<int>(FpSpread1, RowIndex, 2));
+            Grade objGradeEnt= objGrade.GetItem(SpreadFunctions.GetCellValue<int>(FpSpread1, RowIndex, D_GRADEID));
 
             string weeklyOffType = objGradeEnt.WklyOff;
             // Paid days are the total from the cell tag in column 8, minus unpaid leave, absence
@@ -219,7 +219,7 @@ namespace DaldeNix.BLL
 
         public double GetDay_Present(FarPoint.Mvc.Spread.FpSpread FpSpread1, int RowIndex)
         {
-            double DTotalPaidDays = Convert.ToDouble(SpreadFunctions.GetCellTag(FpSpread1, RowIndex, 9));
+            double DTotalPaidDays = Convert.ToDouble(SpreadFunctions.GetCellTag(FpSpread1, RowIndex, D_DAY_PRESENT));
             double DSkLeave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_SK_LEAVE);
             double DPrivLeave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_PRIV_LEAVE);
             double DCasLeave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_CAS_LEAVE);
@@ -231,12 +231,10 @@ namespace DaldeNix.BLL
             double DProcHol = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_HR_RATE);
 
             double DL1Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_L1);
-            // The L2 to L5 cells are fixed column indexes 3 apart, unlike the named D_L1 constant.
-            // Moving grid columns means changing these numbers too.
-            double DL2Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, 39);
-            double DL3Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, 42);
-            double DL4Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, 45);
-            double DL5Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, 48);
+            double DL2Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_L2);
+            double DL3Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_L3);
+            double DL4Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_L4);
+            double DL5Leave = SpreadFunctions.GetCellValue<double>(FpSpread1, RowIndex, D_L5);
 
             // Present days are the total from the tag in column 9 minus every leave kind, unpaid
             // leave, absence, the D_HR_RATE cell and L1 to L5. Example: total 30 with 2 sick days

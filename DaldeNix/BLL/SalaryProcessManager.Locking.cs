@@ -194,12 +194,12 @@ namespace DaldeNix.BLL
                     saveResult = 0;
                     // Only rows whose month-year cell (column 3) matches the requested month are
                     // saved or have loans calculated; rows for other months are skipped entirely.
-                    if (SpreadFunctions.GetCellValue<int>(FpSpread1, i, 3) == mnth_year)
+                    if (SpreadFunctions.GetCellValue<int>(FpSpread1, i, D_MNTH_YEAR) == mnth_year)
                     {
-                        int emp_id = SpreadFunctions.GetCellValue<int>(FpSpread1, i, 1);
-                        var emp_name = SpreadFunctions.GetCellValue<string>(FpSpread1, i, 6);
+                        int emp_id = SpreadFunctions.GetCellValue<int>(FpSpread1, i, D_EMP_CODE);
+                        var emp_name = SpreadFunctions.GetCellValue<string>(FpSpread1, i, D_EMP_NAME);
 
-                        var emp_Raw_code = SpreadFunctions.GetCellValue<string>(FpSpread1, i, 5);
+                        var emp_Raw_code = SpreadFunctions.GetCellValue<string>(FpSpread1, i, D_EMP_T_CODE);
                         Dictionary<string, object> columnWithValues = new Dictionary<string, object>();
                         // Entry columns start at index 8, the same start used when building the
                         // structure field list, so the first eight columns (ids, month, codes,
@@ -361,10 +361,10 @@ namespace DaldeNix.BLL
                 {
                     // Cells are read for every row, but only rows of the requested month are
                     // processed.
-                    int emp_id = SpreadFunctions.GetCellValue<int>(FpSpread1, i, 1);
-                    var emp_Raw_code = SpreadFunctions.GetCellValue<string>(FpSpread1, i, 5);
-                    var emp_name = SpreadFunctions.GetCellValue<string>(FpSpread1, i, 6);
-                    if (SpreadFunctions.GetCellValue<int>(FpSpread1, i, 3) == mnth_year)
+                    int emp_id = SpreadFunctions.GetCellValue<int>(FpSpread1, i, D_EMP_CODE);
+                    var emp_Raw_code = SpreadFunctions.GetCellValue<string>(FpSpread1, i, D_EMP_T_CODE);
+                    var emp_name = SpreadFunctions.GetCellValue<string>(FpSpread1, i, D_EMP_NAME);
+                    if (SpreadFunctions.GetCellValue<int>(FpSpread1, i, D_MNTH_YEAR) == mnth_year)
                     {
                         if (CalculateLoanAmountAndInterest(lstLoanTransaction, lstEmpRequest, emp_id, mnth_year) < 0)
                         {

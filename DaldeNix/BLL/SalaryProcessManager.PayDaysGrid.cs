@@ -109,13 +109,13 @@ namespace DaldeNix.BLL
                     for (Int32 intRowCtr = 0; intRowCtr < FpSpread1.ActiveSheetView.RowCount; intRowCtr++)
                     {
                         // Column 4 holds a flag that locks the whole row against editing.
-                        if (SpreadFunctions.GetCellValue<bool>(FpSpread1, intRowCtr, 4))
+                        if (SpreadFunctions.GetCellValue<bool>(FpSpread1, intRowCtr, D_REDPROC))
                     {
                         SpreadFunctions.LockRow(FpSpread1, intRowCtr);
                     }
                         if (lstUsers != null)
                     {
-                            var x = lstUsers.Where(a => a.emp_code == SpreadFunctions.GetCellValue<int>(FpSpread1, intRowCtr, 1))?.ToList();
+                            var x = lstUsers.Where(a => a.emp_code == SpreadFunctions.GetCellValue<int>(FpSpread1, intRowCtr, D_EMP_CODE))?.ToList();
                             if (x != null)
                             {
                                 // A leave type is locked only when the employee's first record of
@@ -166,8 +166,8 @@ namespace DaldeNix.BLL
                         // defaultDays is reassigned on every row. A row whose emp_code has no
                         // entry in dctDays therefore inherits the previous row's total, not the
                         // month's tot_day. Only rows before the first match get the month value.
-                        defaultDays = dctDays != null && dctDays.ContainsKey(SpreadFunctions.GetCellValue<Int32>(FpSpread1, intRowCtr, 1))
-                                         ? dctDays[SpreadFunctions.GetCellValue<Int32>(FpSpread1, intRowCtr, 1)]
+                        defaultDays = dctDays != null && dctDays.ContainsKey(SpreadFunctions.GetCellValue<Int32>(FpSpread1, intRowCtr, D_EMP_CODE))
+                                         ? dctDays[SpreadFunctions.GetCellValue<Int32>(FpSpread1, intRowCtr, D_EMP_CODE)]
                                          : defaultDays;
                         // Both the paid and present cells carry the employee's total days in their
                         // Tag, set before their values are computed for the row.
@@ -180,7 +180,7 @@ namespace DaldeNix.BLL
                             // An employee with no netpaid row, or a null or non-numeric netpaid,
                             // becomes an empty or unparsable string, which
                             // Conversion.Val turns into 0, so that row is not highlighted.
-                            Double NetPaid = Conversion.Val(string.Concat(dtNetPaidTable.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == SpreadFunctions.GetCellValue<int>(FpSpread1, intRowCtr, 1)).FirstOrDefault()?["netpaid"]));
+                            Double NetPaid = Conversion.Val(string.Concat(dtNetPaidTable.AsEnumerable().Where(a => Convert.ToInt32(a["emp_code"]) == SpreadFunctions.GetCellValue<int>(FpSpread1, intRowCtr, D_EMP_CODE)).FirstOrDefault()?["netpaid"]));
                             if (NetPaid < 0)
                             {
                                 // Negative net pay is flagged on both visible identity columns of
@@ -347,10 +347,10 @@ namespace DaldeNix.BLL
                         // A return value above 0 counts as saved. Only then is the per-employee
                         // audit entry written, using the name from column 6 and the code from
                         // column 5.
-                        int Ret = objSalaryAtPayDB.Save(colDictionary, mnth_year, SpreadFunctions.GetCellValue<int>(FpSpread1, rowCounter, 1), 0);
+                        int Ret = objSalaryAtPayDB.Save(colDictionary, mnth_year, SpreadFunctions.GetCellValue<int>(FpSpread1, rowCounter, D_EMP_CODE), 0);
                         if (Ret > 0)
                         {
-                            SaveUserLog(colDictionary, dsLog, SpreadFunctions.GetCellValue<int>(FpSpread1, rowCounter, 1), objStandardFilters, mnth_year, SpreadFunctions.GetCellValue<string>(FpSpread1, rowCounter, 6), false, false, false, true, false, objBatchMast.BatchCode, false, SpreadFunctions.GetCellValue<string>(FpSpread1, rowCounter, 5));
+                            SaveUserLog(colDictionary, dsLog, SpreadFunctions.GetCellValue<int>(FpSpread1, rowCounter, D_EMP_CODE), objStandardFilters, mnth_year, SpreadFunctions.GetCellValue<string>(FpSpread1, rowCounter, D_EMP_NAME), false, false, false, true, false, objBatchMast.BatchCode, false, SpreadFunctions.GetCellValue<string>(FpSpread1, rowCounter, D_EMP_T_CODE));
                         }
                         else
                         {
