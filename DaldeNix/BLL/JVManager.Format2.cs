@@ -121,12 +121,12 @@ namespace DaldeNix.BLL
                     lstFieldsAll.Add(new PageField() { TabName = "EmpGroup", FieldName = "GroupName", FieldCaption = "GroupName" });
                     lstFieldsAll.Add(new PageField() { TabName = "EmpUnit", FieldName = "UnitName", FieldCaption = "UnitName" });
 
-                    SpinePayCommon.BO.FilterAndFields SpinePayCommon = null;
-                    SpinePayCommon = new SpinePayCommon.BO.FilterAndFields();
-                    SpinePayCommon.PageFieldList = lstFieldsAll;
-                    SpinePayCommon.Filters = objStandardFilters;
+                    SpinePayCommon.BO.FilterAndFields objFilterAndFields = null;
+                    objFilterAndFields = new SpinePayCommon.BO.FilterAndFields();
+                    objFilterAndFields.PageFieldList = lstFieldsAll;
+                    objFilterAndFields.Filters = objStandardFilters;
 
-                    SpinePayCommon.ReportFilters = new SpinePayCommon.BO.ReportFilters
+                    objFilterAndFields.ReportFilters = new SpinePayCommon.BO.ReportFilters
                     {
                         fromMnth_year = objReportFilters.fromMnth_year,
                         toMnth_year = objReportFilters.fromMnth_year,
@@ -166,14 +166,14 @@ namespace DaldeNix.BLL
                     // Units and groups are the distinct UnitName and GroupName values in the
                     // fetched rows, compared as exact strings. A null cell becomes "", which forms
                     // its own bucket.
-                    var units = GetData(objStandardFilters, SpinePayCommon, C_TOTAL_SAL, false, deductionColumns).AsEnumerable().Select(x => Convert.ToString(x["UnitName"])).Distinct()?.ToList();
-                    var deptGroups = GetData(objStandardFilters, SpinePayCommon, C_TOTAL_SAL, false, deductionColumns).AsEnumerable().Select(x => Convert.ToString(x["GroupName"])).Distinct()?.ToList();
+                    var units = GetData(objStandardFilters, objFilterAndFields, C_TOTAL_SAL, false, deductionColumns).AsEnumerable().Select(x => Convert.ToString(x["UnitName"])).Distinct()?.ToList();
+                    var deptGroups = GetData(objStandardFilters, objFilterAndFields, C_TOTAL_SAL, false, deductionColumns).AsEnumerable().Select(x => Convert.ToString(x["GroupName"])).Distinct()?.ToList();
 
                     if (jvFormat == "2")
                     {
                         // Format 2 writes one line per employee row, using RefDoc from the data as
                         // the reference.
-                        var empDt = GetData(objStandardFilters, SpinePayCommon, C_TOTAL_SAL, false, deductionColumns);
+                        var empDt = GetData(objStandardFilters, objFilterAndFields, C_TOTAL_SAL, false, deductionColumns);
 
                         foreach (DataRow dtr in empDt.Rows)
                         {
@@ -195,7 +195,7 @@ namespace DaldeNix.BLL
                                 // returns null.
                                 var salaryheadName = lstcols.Where(x => x.col_code.ToLower() == allowance.ToLower()).FirstOrDefault().col_name;
                                 var accCode = lstcols.Where(x => x.col_code.ToLower() == allowance.ToLower()).FirstOrDefault().AccountCode;
-                                foreach (DataRow dtr in GetData(objStandardFilters, SpinePayCommon, C_TOTAL_SAL, false, deductionColumns).AsEnumerable())
+                                foreach (DataRow dtr in GetData(objStandardFilters, objFilterAndFields, C_TOTAL_SAL, false, deductionColumns).AsEnumerable())
                                 {
                                     Row_JVEntry = BindJVTable(dtJVEntry, selectedDate, dtr["RefDoc"].ToString(), accCode, (objReportFilters.PayslipType == 1) ? "40" : "50", salaryheadName, Conversion.Val(dtr[allowance].ToString()), dtr["UnitName"].ToString());
                                     dtJVEntry.Rows.Add(Row_JVEntry);
@@ -209,7 +209,7 @@ namespace DaldeNix.BLL
                             {
                                 var salaryheadName = lstcols.Where(x => x.col_code.ToLower() == deduction.ToLower()).FirstOrDefault().col_name;
                                 var accCode = lstcols.Where(x => x.col_code.ToLower() == deduction.ToLower()).FirstOrDefault().AccountCode;
-                                foreach (DataRow dtr in GetData(objStandardFilters, SpinePayCommon, C_TOTAL_SAL, false, deductionColumns).AsEnumerable())
+                                foreach (DataRow dtr in GetData(objStandardFilters, objFilterAndFields, C_TOTAL_SAL, false, deductionColumns).AsEnumerable())
                                 {
                                     Row_JVEntry = BindJVTable(dtJVEntry, selectedDate, dtr["RefDoc"].ToString(), accCode, "50", salaryheadName, Conversion.Val(dtr[deduction].ToString()), dtr["UnitName"].ToString());
                                     dtJVEntry.Rows.Add(Row_JVEntry);
@@ -226,7 +226,7 @@ namespace DaldeNix.BLL
                                 var salaryheadName = lstcols.Where(x => x.col_code.ToLower() == allowance.ToLower()).FirstOrDefault().col_name;
                                 var accCode = lstcols.Where(x => x.col_code.ToLower() == allowance.ToLower()).FirstOrDefault().AccountCode;
 
-                                DataTable dtf = GetData(objStandardFilters, SpinePayCommon, C_TOTAL_SAL, false, deductionColumns);
+                                DataTable dtf = GetData(objStandardFilters, objFilterAndFields, C_TOTAL_SAL, false, deductionColumns);
                                 // Format 1 posts one summed line per bucket for each allowance
                                 // head. The same fetch is repeated for every head.
                                 if (dtf != null && dtf.Rows.Count > 0) {
@@ -258,7 +258,7 @@ namespace DaldeNix.BLL
                                 var salaryheadName = lstcols.Where(x => x.col_code.ToLower() == deduction.ToLower()).FirstOrDefault().col_name;
                                 var accCode = lstcols.Where(x => x.col_code.ToLower() == deduction.ToLower()).FirstOrDefault().AccountCode;
 
-                                DataTable dtf = GetData(objStandardFilters, SpinePayCommon, C_TOTAL_SAL, false, deductionColumns);
+                                DataTable dtf = GetData(objStandardFilters, objFilterAndFields, C_TOTAL_SAL, false, deductionColumns);
                                 if (dtf != null && dtf.Rows.Count > 0)
                                 {
                                     
@@ -288,7 +288,7 @@ namespace DaldeNix.BLL
                             {
                                 foreach (var group in deptGroups)
                                 {
-                                    var netSalaryDt = GetData(objStandardFilters, SpinePayCommon, C_TOTAL_SAL, false, deductionColumns).AsEnumerable().Where(x => Convert.ToString(x["UnitName"]) == unit && Convert.ToString(x["GroupName"]) == group);
+                                    var netSalaryDt = GetData(objStandardFilters, objFilterAndFields, C_TOTAL_SAL, false, deductionColumns).AsEnumerable().Where(x => Convert.ToString(x["UnitName"]) == unit && Convert.ToString(x["GroupName"]) == group);
                                     if (netSalaryDt != null)
                                     {
                                         var netSalary = netSalaryDt.Select(x => Microsoft.VisualBasic.Conversion.Val(x[C_TOTAL_SAL].ToString())).Sum();
@@ -307,8 +307,8 @@ namespace DaldeNix.BLL
                         {
                             // This changes PayslipType to 3 on the shared filter object, so later
                             // fetches in this branch run with type 3, not with the caller's type.
-                            SpinePayCommon.ReportFilters.PayslipType = 3;
-                            dtArrears = objReportWriterDB.GetReportWriterData(SpinePayCommon, objSpineUserIdentity, ref errMsg, false, false);
+                            objFilterAndFields.ReportFilters.PayslipType = 3;
+                            dtArrears = objReportWriterDB.GetReportWriterData(objFilterAndFields, objSpineUserIdentity, ref errMsg, false, false);
                         }
 
                         if ((deductionColumns != null) && (deductionColumns.Count() > 0) && (lstDCols != null))
@@ -321,9 +321,9 @@ namespace DaldeNix.BLL
                             // This replaces the shared field list, so dtDeds holds only the
                             // deduction columns, the employee code and name (captioned Code and
                             // Name), and the group and unit columns.
-                            SpinePayCommon.PageFieldList = lstDColsNew;
+                            objFilterAndFields.PageFieldList = lstDColsNew;
 
-                            dtDeds = objReportWriterDB.GetReportWriterData(SpinePayCommon, objSpineUserIdentity, ref errMsg, false, false);
+                            dtDeds = objReportWriterDB.GetReportWriterData(objFilterAndFields, objSpineUserIdentity, ref errMsg, false, false);
                         }
 
 
