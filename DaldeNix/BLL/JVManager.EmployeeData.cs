@@ -23,8 +23,7 @@ namespace DaldeNix.BLL
             {
                 string errMsg = string.Empty;
                 objFilterAndFields.Filters = objStandardFilters;
-                ReportWriterDB objReportWriterDB = new ReportWriterDB(mCompanyCode);
-                DataTable dt = objReportWriterDB.GetReportWriterData(objFilterAndFields, objSpineUserIdentity, ref errMsg, false, false);
+                DataTable dt = new ReportWriterDB(mCompanyCode).GetReportWriterData(objFilterAndFields, objSpineUserIdentity, ref errMsg, false, false);
                 if (dt == null)
                 {
                     return null;
@@ -56,8 +55,7 @@ namespace DaldeNix.BLL
             }
             catch (Exception ex)
             {
-                Type currentType = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Can not fetch JV employee data.", ex, currentType, ExceptionHandler.ExceptionType.User);
+                ExceptionHandler.ExceptionLog("Can not fetch JV employee data.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.User);
                 return null;
             }
         }
