@@ -2064,7 +2064,7 @@ namespace DaldeNix.BLL.Tax
                         str.Append(sep);
                         str.Append(string.Format("{0:0.00}", prevTDS) ?? "");
                         str.Append(sep);
-                        // This reads Pan_no_new, which may be null or empty as line 1641 allows.
+                        // Pan_no_new may be null or empty here, as the PAN check above allows.
                         // "Y" is written for a blank value or for the placeholder "PANNOTAVBL".
                         str.Append((string.IsNullOrWhiteSpace(form16Obj.objEmployee.Pan_no_new) || form16Obj.objEmployee.Pan_no_new.Trim() == "PANNOTAVBL") ? "Y" : "N");
                         str.Append(sep);
