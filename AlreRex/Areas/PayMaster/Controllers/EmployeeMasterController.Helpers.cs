@@ -20,7 +20,7 @@ using AlreRex.Models;
 namespace AlreRex.Areas.PayMaster.Controllers
 {
     /// <summary>
-    /// The declarations and private methods the other pieces of EmployeeMasterController use: the
+    /// The declarations and private methods the actions of EmployeeMasterController use: the
     /// signed-in identity, the managers, the folders, reading and saving an employee and its
     /// sections, and the drop-down lists of the form.
     /// </summary>
