@@ -14,7 +14,7 @@ using AlreRex.Areas.GeneralUtility.Controllers;
 namespace AlreRex.Areas.TaxManager.Controllers
 {
     /// <summary>
-    /// What the other pieces of TaxProjectorController use: the import folder, the rights of the
+    /// What the actions of TaxProjectorController use: the import folder, the rights of the
     /// page, the generated file of an employee's projection, and the projection and computation
     /// tables that are put in the tax projection template (also the payslip's @@TaxProj).
     /// </summary>
