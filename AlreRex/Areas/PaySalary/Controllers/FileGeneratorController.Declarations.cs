@@ -7,7 +7,7 @@ using SpinePayCommon.BO;
 namespace AlreRex.Areas.PaySalary.Controllers
 {
     /// <summary>
-    /// The declarations the other piece of FileGeneratorController uses: the signed-in identity,
+    /// The declarations the actions of FileGeneratorController use: the signed-in identity,
     /// the page field manager, the report type whose extra filter fields are read, and the hidden
     /// controls of the page.
     /// </summary>
