@@ -120,8 +120,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
 
         private List<PageField> GethdnCtrlsList(string module)
         {
-            PageFieldManager objPageFieldManager = new PageFieldManager(objSpineUserIdentity);
-            return objPageFieldManager.GetList(string.IsNullOrEmpty(module) ? "empinfo" : module, false, false);
+            return new PageFieldManager(objSpineUserIdentity).GetList(string.IsNullOrEmpty(module) ? "empinfo" : module, false, false);
         }
 
         /// <summary>
@@ -145,7 +144,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
             try
             {
                 objEmployeeManager = new EmployeeManager(objSpineUserIdentity);
-                string result = Convert.ToString(objEmployeeManager.Save(obj) ?? "").Trim();
+                string result = (objEmployeeManager.Save(obj) ?? "").Trim();
                 if (result == string.Empty)
                 {
                     this.AddToastMessage("Success", SylaTec.Properties.Resources.SaveSuccess, ToastType.Success);
@@ -211,7 +210,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
         private bool SaveSection(Employee obj, string tabName)
         {
             objEmployeeManager = new EmployeeManager(objSpineUserIdentity);
-            string result = Convert.ToString(objEmployeeManager.SaveDetails(obj, tabName) ?? "").Trim();
+            string result = (objEmployeeManager.SaveDetails(obj, tabName) ?? "").Trim();
             if (result == string.Empty)
             {
                 this.AddToastMessage("Success", SylaTec.Properties.Resources.SaveSuccess, ToastType.Success);
@@ -256,20 +255,20 @@ namespace AlreRex.Areas.PayMaster.Controllers
         /// </summary>
         private bool SaveSatutoryDetails(Employee obj)
         {
-            Employee x = GetDetails(obj.emp_code);
-            if (x == null)
+            Employee objStored = GetDetails(obj.emp_code);
+            if (objStored == null)
             {
                 this.AddToastMessage("Error", SylaTec.Properties.Resources.SaveError, ToastType.Error);
                 return false;
             }
-            x.pf_flag = obj.pf_flag;
-            x.pf_no = obj.pf_no;
-            x.pf_noncont = obj.pf_noncont;
-            x.esic_flag = obj.esic_flag;
-            x.EsicRemarks = obj.EsicRemarks;
-            x.lab_flag = obj.lab_flag;
-            x.pan_no = obj.pan_no;
-            return SaveEmployee(x);
+            objStored.pf_flag = obj.pf_flag;
+            objStored.pf_no = obj.pf_no;
+            objStored.pf_noncont = obj.pf_noncont;
+            objStored.esic_flag = obj.esic_flag;
+            objStored.EsicRemarks = obj.EsicRemarks;
+            objStored.lab_flag = obj.lab_flag;
+            objStored.pan_no = obj.pan_no;
+            return SaveEmployee(objStored);
         }
 
         /// <summary>
@@ -308,8 +307,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
 
         private SelectList FillBankDropDown(int bankId)
         {
-            BankManager objBankManager = new BankManager(objSpineUserIdentity);
-            return new SelectList(objBankManager.GetList(), "Bankid", "BankName", bankId);
+            return new SelectList(new BankManager(objSpineUserIdentity).GetList(), "Bankid", "BankName", bankId);
         }
 
         /// <summary>
@@ -317,8 +315,7 @@ namespace AlreRex.Areas.PayMaster.Controllers
         /// </summary>
         private SelectList FillUserInfo(int? compId, ref string eCode)
         {
-            CompanyManager objCompanyManager = new CompanyManager(objSpineUserIdentity);
-            List<Company> lstCompany = objCompanyManager.GetList();
+            List<Company> lstCompany = new CompanyManager(objSpineUserIdentity).GetList();
             eCode = lstCompany?.FirstOrDefault(x => x.CompId == compId)?.CompCode ?? "";
             return new SelectList(lstCompany ?? new List<Company>(), "CompId", "com_name", compId);
         }
