@@ -27,8 +27,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
 
         private List<PageField> GethdnCtrlsList()
         {
-            PageFieldManager objPageFieldManager = new PageFieldManager(objSpineUserIdentity);
-            return objPageFieldManager.GetList("empinfo", false, false);
+            return new PageFieldManager(objSpineUserIdentity).GetList("empinfo", false, false);
         }
     }
 }
