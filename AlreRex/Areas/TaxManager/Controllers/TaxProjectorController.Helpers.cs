@@ -30,10 +30,11 @@ namespace AlreRex.Areas.TaxManager.Controllers
         #region Generated files
 
         /// <summary>
-        /// The generated projection of the employee for the year starting in year1 (GenratePDFFile
-        /// writes it to a "frommy-tomy" folder), as a path under the application; null when there is none.
+        /// The folder of the generated projection of the employee for the year starting in year1
+        /// (GenratePDFFile writes it to a "frommy-tomy" folder), as a path under the application;
+        /// null when there is none.
         /// </summary>
-        private string GetTaxProjectionFile(string emp_t_code, int year1)
+        private string GetTaxProjectionFolder(string emp_t_code, int year1)
         {
             string root = CommonController.GetServerMapPath(taxProjectionGenratePath);
             if (!Directory.Exists(root))
@@ -53,7 +54,7 @@ namespace AlreRex.Areas.TaxManager.Controllers
 
         private void DeleteTaxProjectionFile(string emp_t_code, int year1)
         {
-            string path = GetTaxProjectionFile(emp_t_code, year1);
+            string path = GetTaxProjectionFolder(emp_t_code, year1);
             if (path != null)
             {
                 System.IO.File.Delete(CommonController.GetServerMapPath(path + string.Format("{0}-Tax-{1}.pdf", mDbName, emp_t_code)));
@@ -62,7 +63,7 @@ namespace AlreRex.Areas.TaxManager.Controllers
 
         private void SetDownloadLink(string emp_t_code, FileUploder objFileUploader, int year1)
         {
-            string path = GetTaxProjectionFile(emp_t_code, year1);
+            string path = GetTaxProjectionFolder(emp_t_code, year1);
             if (path != null)
             {
                 objFileUploader.userFileName = string.Format("{0}-Tax-{1}.pdf", mDbName, emp_t_code);
