@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace DraroTro.BO
 {
     /// <summary>
-    /// An employee (EmpInfo) with the details the pages and reports use. The callers name it DraroTro.BO.Employee,
-    /// so it is a class of this namespace; DraroTro.BO.EmployeeInfo holds its detail records.
+    /// An employee (EmpInfo) with the details the pages and reports use; DraroTro.BO.EmployeeInfo holds its
+    /// detail records.
     /// </summary>
     public class Employee
     {
