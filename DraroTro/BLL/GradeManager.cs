@@ -98,8 +98,8 @@ namespace DraroTro.BLL
             try
             {
                 Dictionary<string, object> newVals = new Dictionary<string, object>();
-                newVals.Add("TlyBasicName", Convert.ToString(objGrade.TlyBasicName ?? ""));
-                newVals.Add("TlyNetSalName", Convert.ToString(objGrade.TlyNetSalName ?? ""));
+                newVals.Add("TlyBasicName", objGrade.TlyBasicName ?? "");
+                newVals.Add("TlyNetSalName", objGrade.TlyNetSalName ?? "");
                 retVal = objGradeDB.Save(newVals, objGrade.GradeId);
                 if (retVal >= 1)
                     return string.Empty;

@@ -78,7 +78,7 @@ namespace DraroTro.BLL.Loan
                 foreach (LoanMaster obj in lstLoanMaster)
                 {
                     newVals = new Dictionary<string, object>();
-                    obj.TlyLoanAcName = Convert.ToString(obj.TlyLoanAcName ?? "").Trim();
+                    obj.TlyLoanAcName = (obj.TlyLoanAcName ?? "").Trim();
                     newVals.Add("TlyLoanAcName", obj.TlyLoanAcName);
                     retVal = objLoanMasterDB.Save(newVals, obj.loan_no, gradeId);
                     if (retVal <= 0)
