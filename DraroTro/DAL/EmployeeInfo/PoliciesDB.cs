@@ -76,8 +76,7 @@ namespace DraroTro.DAL.EmployeeInfo
                 // left out.
                 int months = (CommonFunctions.GetYearFromMnthYear(ToPeriod) * 12 + CommonFunctions.GetMnthFromMnthYear(ToPeriod))
                            - (CommonFunctions.GetYearFromMnthYear(FromPeriod) * 12 + CommonFunctions.GetMnthFromMnthYear(FromPeriod)) + 1;
-                int remaining = Math.Max(0, months - mnthProcessed);
-                return premium * remaining;
+                return premium * Math.Max(0, months - mnthProcessed);
             }
             catch (Exception ex)
             {

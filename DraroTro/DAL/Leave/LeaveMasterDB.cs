@@ -852,16 +852,14 @@ namespace DraroTro.DAL.Leave
                 empNonEffectedList = new List<EmpInfoListView>();
             }
             string stdCondition = SpineDBHelper.SpinePayFilters.BuildStdCondition(objStandardFilters, objSpineUserIdentity, "empinfo");
-            string yearCond = LeaveYearCond(forYear);
-            mCmd1.CommandText = " UPDATE leave_mast SET " + setList + " WHERE " + yearCond + extraCondition
+            mCmd1.CommandText = " UPDATE leave_mast SET " + setList + " WHERE " + LeaveYearCond(forYear) + extraCondition
                               + " AND leave_mast.emp_code IN (SELECT emp_code FROM empinfo WHERE 1=1 " + stdCondition + ") ";
             totEffEmp += Math.Max(0, objDB.ExecNonQuery(mCmd1.CommandText, mCmd1.Parameters));
 
             PelriZa.DBCommon.GetCommand(ref mCmd1);
             mCmd1.Parameters.Clear();
             string notCond = " AND NOT EXISTS (SELECT 1 FROM leave_mast WHERE leave_mast.emp_code = empinfo.emp_code AND " + LeaveYearCond(forYear) + extraCondition + ") ";
-            DataTable dtNot = GetLeaveEmployeesWith(objStandardFilters, objSpineUserIdentity, notCond);
-            foreach (DataRow row in dtNot.Rows)
+            foreach (DataRow row in GetLeaveEmployeesWith(objStandardFilters, objSpineUserIdentity, notCond).Rows)
             {
                 totNonEffEmp++;
                 empNonEffectedList.Add(ToListView(row));
