@@ -73,8 +73,7 @@ namespace DraroTro.BLL.Reim
             {
                 StandardFilters objStandardFilters = new StandardFilters();
                 objStandardFilters.BatchID = Convert.ToString(batchId);
-                List<ReimbursementMaster> lstReim = objReimbursementMasterDB.GetList(0, objStandardFilters, 0, null, 0, 0, 0, null);
-                return lstReim?.Where(x => x.year1 <= toMnthYear && x.year2 >= fromMnthYear).ToList();
+                return objReimbursementMasterDB.GetList(0, objStandardFilters, 0, null, 0, 0, 0, null)?.Where(x => x.year1 <= toMnthYear && x.year2 >= fromMnthYear).ToList();
             }
             catch (Exception ex)
             {
