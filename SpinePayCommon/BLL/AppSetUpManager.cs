@@ -117,8 +117,7 @@ namespace SpinePayCommon.BLL
         public string SetIsMandatory(List<PageField> lstPageField, bool multiGroup)
         {
             List<PageField> lstToSave = lstPageField.Where(x => multiGroup || !string.Equals(x.FieldName, "GroupId", StringComparison.OrdinalIgnoreCase)).ToList();
-            PageFieldDB objPageFieldDB = new PageFieldDB(mCompanyCode);
-            if (objPageFieldDB.SetIsMandatory(lstToSave) < 0)
+            if (new PageFieldDB(mCompanyCode).SetIsMandatory(lstToSave) < 0)
             {
                 return string.Format(SylaTec.Properties.Resources.SaveError, "mandatory fields");
             }

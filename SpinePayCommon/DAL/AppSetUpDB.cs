@@ -71,8 +71,7 @@ namespace SpinePayCommon.DAL
                 mCmd1.Parameters.Add("@DisplayValue", OleDbType.VarChar).Value = module;
                 mCmd1.Parameters.Add("@SetupType", OleDbType.VarChar).Value = setupType;
 
-                List<AppSetUp> lst = ReadList(sb.ToString());
-                return lst?.FirstOrDefault();
+                return ReadList(sb.ToString())?.FirstOrDefault();
             }
             catch (Exception ex)
             {
