@@ -66,8 +66,7 @@ namespace DaldeNix.BLL
             objUserLog.ModuleId = moduleText;
             objUserLog.ActionId = (byte)pAction;
             objUserLog.Remarks = remarks;
-            UserLogManager objUserLogMgr = new UserLogManager(objSpineUserIdentity);
-            return objUserLogMgr.Save(objUserLog) == string.Empty;
+            return new UserLogManager(objSpineUserIdentity).Save(objUserLog) == string.Empty;
         }
     }
 }
