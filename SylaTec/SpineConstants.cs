@@ -34,7 +34,7 @@ namespace SylaTec
 
         public static class DateFormat
         {
-            public const int DD_MM_YYYY = 133;
+            public static readonly int DD_MM_YYYY = CommonFunctions.dateFormatNo;
         }
     }
 
