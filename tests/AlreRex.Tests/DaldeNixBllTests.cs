@@ -26,13 +26,13 @@ namespace AlreRex.Tests
             {
                 UserId = 1,
                 UserName = "admin",
-                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), SqlServerFixture.CompanyCode)
             };
         }
 
         public static IDatabase Db()
         {
-            return SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+            return SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(SqlServerFixture.ConnectionString));
         }
 
         public static void Exec(string sql)
@@ -341,7 +341,7 @@ namespace AlreRex.Tests
             try
             {
                 Assert.Equal(1, new Form16Manager(Bll.Admin()).FillForm12BA(1, 2026, 2027));
-                List<Form12BA> rows = new DaldeNix.DAL.Tax.Form12BADB(StandIn.CompanyCode, Bll.Admin()).GetList(1);
+                List<Form12BA> rows = new DaldeNix.DAL.Tax.Form12BADB(SqlServerFixture.CompanyCode, Bll.Admin()).GetList(1);
                 Assert.Equal(22, rows.Count);
                 Assert.Equal(5000, rows.Find(x => x.PerkName == "Total value of perquisites").PerkValue);
             }

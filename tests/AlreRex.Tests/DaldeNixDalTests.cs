@@ -18,7 +18,7 @@ namespace AlreRex.Tests
     {
         private static IDatabase Db
         {
-            get { return SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString), (int)GlobalFunctions.GetDatabaseType.SqlServer); }
+            get { return SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(SqlServerFixture.ConnectionString), (int)GlobalFunctions.GetDatabaseType.SqlServer); }
         }
 
         public static void Run(string sql) { Db.ExecNonQuery(sql, null); }
@@ -43,7 +43,7 @@ namespace AlreRex.Tests
         [Fact]
         public void SalaryMonthSaveAddsAMonthOnceAndThenEditsIt()
         {
-            var db = new SalaryMonthDB(StandIn.CompanyCode);
+            var db = new SalaryMonthDB(SqlServerFixture.CompanyCode);
             var march = Month(2031, 3);
             Assert.False(db.IsMonthExist(3, 2031));
 
@@ -60,8 +60,8 @@ namespace AlreRex.Tests
         [Fact]
         public void SalaryMonthDeleteIsRefusedWhileALoanRequestUsesTheMonth()
         {
-            var months = new SalaryMonthDB(StandIn.CompanyCode);
-            var requests = new EmpRequestDB(StandIn.CompanyCode);
+            var months = new SalaryMonthDB(SqlServerFixture.CompanyCode);
+            var requests = new EmpRequestDB(SqlServerFixture.CompanyCode);
             var may = Month(2032, 5);
             months.Save(may);
             var request = new DraroTro.BO.Loan.EmpRequest { emp_code = 9301, loan_no = 9301, mnth_year = 203205, RequestDt = new DateTime(2032, 5, 10), Amount = 500, Processed = "N", EntryType = "R", Narration = "" };
@@ -80,14 +80,14 @@ namespace AlreRex.Tests
         {
             DalData.Run("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Checker) VALUES (9401, 'T9401', 'Payslip Test', 'Y')");
             DalData.Run("INSERT INTO atten (emp_code, mnth, year, mnth_year, PaidIn) VALUES (9401, 1, 2033, 203301, 203301), (9401, 2, 2033, 203302, 203302)");
-            var months = new SalaryMonthDB(StandIn.CompanyCode);
+            var months = new SalaryMonthDB(SqlServerFixture.CompanyCode);
             var january = Month(2033, 1);
             months.Save(january);
             months.Save(Month(2033, 2));
             january.lock_st = "Y";
             Assert.Equal(1, months.LockUnlockMonth(january));
 
-            var slips = new SalarySlipDB(StandIn.CompanyCode);
+            var slips = new SalarySlipDB(SqlServerFixture.CompanyCode);
             var period = new ReportFilters { fromMnth_year = 203301, toMnth_year = 203302 };
             string err = "";
             List<PaySlipFilter> printable = slips.GetSalariedEmployeesList(period, new StandardFilters { EmployeeID = "9401" }, null, false, ref err);
@@ -105,7 +105,7 @@ namespace AlreRex.Tests
             DalData.Run("INSERT INTO Suplimen (emp_code, mnth, year, mnth_year, PaidIn, SupType, SupSubType) VALUES (9402, 2, 2034, 203402, 203403, 'A', 'A')");
 
             string err = "";
-            List<PaySlipFilter> preview = new SalarySlipDB(StandIn.CompanyCode).GetSalariedEmployeesListforPreview(new ReportFilters { fromMnth_year = 203403, toMnth_year = 203403 }, new StandardFilters { EmployeeID = "9402" }, null, null, false, ref err);
+            List<PaySlipFilter> preview = new SalarySlipDB(SqlServerFixture.CompanyCode).GetSalariedEmployeesListforPreview(new ReportFilters { fromMnth_year = 203403, toMnth_year = 203403 }, new StandardFilters { EmployeeID = "9402" }, null, null, false, ref err);
 
             Assert.Equal(new[] { 203403 }, preview.Select(p => p.MnthYr));
         }
@@ -113,7 +113,7 @@ namespace AlreRex.Tests
         [Fact]
         public void ConstantMasterSaveOnAnExistingKeyChangesItsValue()
         {
-            var db = new ConstantMasterDB(StandIn.CompanyCode);
+            var db = new ConstantMasterDB(SqlServerFixture.CompanyCode);
             var item = new ConstantMaster { TabName = "DALTEST", FieldName = "KEYED", ItemText = "Weekly", ItemVal = "W" };
             Assert.True(db.IsRecordUnique(item));
 
@@ -128,7 +128,7 @@ namespace AlreRex.Tests
         [Fact]
         public void ConstantMasterListGivesOneFieldsItemsInValueOrder()
         {
-            var db = new ConstantMasterDB(StandIn.CompanyCode);
+            var db = new ConstantMasterDB(SqlServerFixture.CompanyCode);
             db.Save(new ConstantMaster { TabName = "DALLIST", FieldName = "KIND", ItemText = "Second", ItemVal = "2" });
             db.Save(new ConstantMaster { TabName = "DALLIST", FieldName = "KIND", ItemText = "First", ItemVal = "1" });
             db.Save(new ConstantMaster { TabName = "DALLIST", FieldName = "OTHER", ItemText = "Other", ItemVal = "0" });
@@ -153,7 +153,7 @@ namespace AlreRex.Tests
         [Fact]
         public void SlabSaveOnAnExistingBandUpdatesIt()
         {
-            var db = new SlabMastDB(StandIn.CompanyCode);
+            var db = new SlabMastDB(SqlServerFixture.CompanyCode);
             Assert.Equal(1, db.Save(Band("d52", 203204, 0, 99999, 200)));
             Assert.Equal(1, db.Save(Band("d52", 203204, 0, 99999, 210)));
 
@@ -166,7 +166,7 @@ namespace AlreRex.Tests
         {
             DalData.Run("INSERT INTO StateMast (State_ID, State_name) VALUES (91, 'Slab Test State')");
             DalData.Run("INSERT INTO EmpPay (emp_code, a1) VALUES (9201, 15000), (9202, 5000)");
-            var db = new SlabMastDB(StandIn.CompanyCode);
+            var db = new SlabMastDB(SqlServerFixture.CompanyCode);
             db.Save(Band("d51", 203004, 0, 9999.99, 50));
             SlabMast upper = Band("d51", 203004, 10000, 999999, 200);
             upper.frmla_02 = 100;
@@ -185,7 +185,7 @@ namespace AlreRex.Tests
         {
             // E0001 has a form16 row for ForYear 2026 only; the same DB object then asked for 2025
             // (or for a list of dates no row falls in) has nothing to give.
-            var db = new DaldeNix.DAL.Tax.Form16DB(StandIn.CompanyCode, new SpineUserIdentity());
+            var db = new DaldeNix.DAL.Tax.Form16DB(SqlServerFixture.CompanyCode, new SpineUserIdentity());
             Assert.Equal(2026, db.GetItem(1, 2026).ForYear);
             Assert.Null(db.GetItem(1, 2025));
             Assert.NotNull(db.GetList(new StandardFilters(), new DateTime(2026, 4, 1), new DateTime(2027, 3, 31), null));
@@ -195,7 +195,7 @@ namespace AlreRex.Tests
         [Fact]
         public void ExpensesBuiltOnAProviderStringSaveANewEntryUnderANewSerialNumber()
         {
-            var db = new DaldeNix.DAL.Tax.ExpensesDB(GlobalFunctions.EncodeData(StandIn.ConnectionString), new SpineUserIdentity(), (int)GlobalFunctions.GetDatabaseType.SqlServer);
+            var db = new DaldeNix.DAL.Tax.ExpensesDB(GlobalFunctions.EncodeData(SqlServerFixture.ConnectionString), new SpineUserIdentity(), (int)GlobalFunctions.GetDatabaseType.SqlServer);
             var entry = new DraroTro.BO.Tax.Expenses { emp_code = 9401, dt = new DateTime(2036, 4, 1), type = "P", type_of_payment = "R", amt = 1000, decamt = 1000 };
             try
             {
@@ -214,7 +214,7 @@ namespace AlreRex.Tests
             DalData.Run("INSERT INTO DivisionMaster (DivisionId, DivisionName) VALUES (9401, 'Prop Division')");
             DalData.Run("INSERT INTO PropSummary (emp_code, MasterType, MasterVal, mnth_year, DayFactor, ReportFactor, UploadID, UploadType, SheetMastId, UserId) VALUES (1, 4, 9401, 203801, 31, 100, 9401, 'D', 0, 1)");
 
-            var list = new PropSummaryDB(StandIn.CompanyCode, new SpineUserIdentity()).GetList(4, null, "", "division");
+            var list = new PropSummaryDB(SqlServerFixture.CompanyCode, new SpineUserIdentity()).GetList(4, null, "", "division");
 
             Assert.NotNull(list);
             Assert.Equal("Prop Division", Assert.Single(list).MasterText);
@@ -226,7 +226,7 @@ namespace AlreRex.Tests
             DalData.Run("INSERT INTO atten (emp_code, mnth, mnth_year, PaidIn, BatchId, GradeId, d5, d6) VALUES (9301, 5, 203505, 203505, 0, 1, 900, 100)");
             DalData.Run("INSERT INTO Suplimen (emp_code, mnth, mnth_year, PaidIn, BatchId, SupType, SupSubType, processed, GradeId, d5, d6) VALUES (9301, 6, 203506, 203507, 1, 'S', 'S', 'Y', 1, 300, 0)");
 
-            var list = new DaldeNix.DAL.Tax.TDSChallanEntryDB(StandIn.CompanyCode, new SpineUserIdentity()).GetTdsAdjList("9301", "d6", "2035", "2036", "d5");
+            var list = new DaldeNix.DAL.Tax.TDSChallanEntryDB(SqlServerFixture.CompanyCode, new SpineUserIdentity()).GetTdsAdjList("9301", "d6", "2035", "2036", "d5");
 
             Assert.NotNull(list);
             Assert.Equal(new[] { 203506, 203505 }, list.Select(x => x.mnth_year).ToArray());
@@ -239,7 +239,7 @@ namespace AlreRex.Tests
         {
             DalData.Run("INSERT INTO atten (emp_code, mnth, mnth_year, PaidIn, BatchId, GradeId, new_basic) VALUES (9311, 5, 203605, 203605, 0, 1, 10.01)");
 
-            Assert.Equal(1, new SalaryProcessDB(StandIn.CompanyCode).UpdateNetSalary(203605, 9311, (byte)CommonFunctions.RndOffNetSalary.NextToRupee, "atten"));
+            Assert.Equal(1, new SalaryProcessDB(SqlServerFixture.CompanyCode).UpdateNetSalary(203605, 9311, (byte)CommonFunctions.RndOffNetSalary.NextToRupee, "atten"));
 
             Assert.Equal(11, Convert.ToDouble(DalData.Value("SELECT net_sal FROM atten WHERE emp_code = 9311 AND mnth_year = 203605")));
         }
@@ -257,9 +257,9 @@ namespace AlreRex.Tests
             for (int i = 0; i < names.Length; i++) columns.Add(new ColumnSetup { SetupName = names[i], col_code = "d" + (41 + i) });
             var setup = new List<AppSetUp> { new AppSetUp { SetupType = "RestrictPF", SetupValue = "1" }, new AppSetUp { SetupType = "RestrictPFStatBasedOn", SetupValue = "1" } };
 
-            IDatabase db = SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString), (int)GlobalFunctions.GetDatabaseType.SqlServer);
+            IDatabase db = SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(SqlServerFixture.ConnectionString), (int)GlobalFunctions.GetDatabaseType.SqlServer);
             db.BeginTrans();
-            Assert.Equal(1, new SalaryProcessDB(StandIn.CompanyCode).RestrictStatutoryPF(columns, setup, 9701, 203601, 203601, 0, db));
+            Assert.Equal(1, new SalaryProcessDB(SqlServerFixture.CompanyCode).RestrictStatutoryPF(columns, setup, 9701, 203601, 203601, 0, db));
             db.CommitTrans(true);
 
             Assert.NotEqual(0, Convert.ToDouble(DalData.Value("SELECT d43 FROM atten WHERE emp_code = 9701 AND mnth_year = 203601")));

@@ -91,7 +91,7 @@ namespace AlreRex.Tests
         private static void OpenMonth(int year, byte mnth)
         {
             var from = new DateTime(year, mnth, 1);
-            new DaldeNix.DAL.SalaryMonthDB(StandIn.CompanyCode).Save(new DraroTro.BO.Salary.SalaryMonth
+            new DaldeNix.DAL.SalaryMonthDB(SqlServerFixture.CompanyCode).Save(new DraroTro.BO.Salary.SalaryMonth
             {
                 year = year, mnth = mnth, tot_day = DateTime.DaysInMonth(year, mnth), lock_st = "N", Checker = "", mnth_pass = "",
                 ProcessDT = from, DTFrom = from, DTto = from.AddMonths(1).AddDays(-1), DtFrom1 = from, DtTo1 = from.AddMonths(1).AddDays(-1)

@@ -20,7 +20,7 @@ namespace AlreRex.Tests
         [Fact]
         public void EmpRequestSaveAddsWithANewNumberEditsByThatNumberAndRefusesARequestWithoutALoan()
         {
-            var db = new EmpRequestDB(StandIn.CompanyCode);
+            var db = new EmpRequestDB(SqlServerFixture.CompanyCode);
             EmpRequest request = Request(9501, "N");
             Assert.Equal(1, db.Save(request));
             Assert.True(request.RequestID > 0);
@@ -38,7 +38,7 @@ namespace AlreRex.Tests
         {
             DalData.Run("INSERT INTO EmpRequest (RequestID, emp_code, loan_no, mnth_year, Amount, Processed) VALUES "
                 + "(950001, 9502, 9502, 203402, 100, 'N'), (950002, 9502, 9502, 203402, 200, ''), (950003, 9502, 9502, 203402, 300, NULL), (950004, 9502, 9502, 203402, 400, 'Y')");
-            var db = new EmpRequestDB(StandIn.CompanyCode);
+            var db = new EmpRequestDB(SqlServerFixture.CompanyCode);
 
             Assert.Equal(new[] { 100.0, 200, 300 }, db.GetList(203402, "N").Select(r => r.Amount).OrderBy(a => a));
             Assert.Equal(400, Assert.Single(db.GetList(203402, "Y")).Amount);

@@ -62,7 +62,7 @@ namespace AlreRex.Tests
         [Fact]
         public void AUserLinkedToNoEmployeeSubmitsAnEmployeeAndIsToldItIsDone()
         {
-            var db = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+            var db = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(SqlServerFixture.ConnectionString));
             db.ExecNonQuery("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, GradeId, BranchId, DeptId, Checker) VALUES (9802, 'TA1', 'Approved Employee', 1, 1, 1, 1, 'Y')", null);
             try
             {
@@ -71,7 +71,7 @@ namespace AlreRex.Tests
                     UserId = 1,
                     UserName = "admin",
                     UserMapId = 999,
-                    CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+                    CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), SqlServerFixture.CompanyCode)
                 });
                 Assert.True(unlinked.ApproveEmployee(new System.Collections.Generic.List<int> { 9802 }, "M"));
                 Assert.Equal(new object[] { "N", "M", 999 }, new object[] { Manager().GetItem(9802).Checker, Manager().GetItem(9802).MakerCheckerType, Manager().GetItem(9802).MakerCode });
@@ -85,7 +85,7 @@ namespace AlreRex.Tests
         [Fact]
         public void AnEmployeeWithNoLeavingDateIsEditableOnEveryStageAndOneWhoLeftInAnEarlierYearIsNot()
         {
-            var db = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+            var db = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(SqlServerFixture.ConnectionString));
             db.ExecNonQuery("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, GradeId, BranchId, DeptId, do_join, do_left, Checker) VALUES (9801, 'TL1', 'Left Employee', 1, 1, 1, 1, '2019-04-01', '2020-03-31', 'Y')", null);
             try
             {
@@ -106,7 +106,7 @@ namespace AlreRex.Tests
         [Fact]
         public void EsicRemarkOptionsWithAndWithoutAHyphenAreOfferedInTheOrderOfTheirNumbers()
         {
-            var db = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+            var db = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(SqlServerFixture.ConnectionString));
             db.ExecNonQuery("INSERT INTO ConstMast (TabName, FieldName, ItemVal, ItemText) VALUES ('EMPINFO', 'EsicRemarks', '11', 'Non-implemented area'), ('EMPINFO', 'EsicRemarks', '10-Retired', 'Retired'), ('EMPINFO', 'EsicRemarks', '2-Left service', 'Left service')", null);
             try
             {
@@ -229,7 +229,7 @@ namespace AlreRex.Tests
                 UserId = 1,
                 UserName = "admin",
                 UserMapId = 1,
-                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), SqlServerFixture.CompanyCode)
             });
         }
     }

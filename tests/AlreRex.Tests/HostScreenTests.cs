@@ -46,8 +46,8 @@ namespace AlreRex.Tests
             string msg = "";
 
             // the first save makes table JVData; the next widens its SalaryHead and looks for OppAccountCode in sys.columns
-            Assert.True(jv.SaveJVSql(data, StandIn.ConnectionString, ref msg), msg);
-            Assert.True(jv.SaveJVSql(data, StandIn.ConnectionString, ref msg), msg);
+            Assert.True(jv.SaveJVSql(data, SqlServerFixture.ConnectionString, ref msg), msg);
+            Assert.True(jv.SaveJVSql(data, SqlServerFixture.ConnectionString, ref msg), msg);
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace AlreRex.Tests
             {
                 UserId = 2,
                 UserName = "clerk",
-                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), SqlServerFixture.CompanyCode)
             });
             var screen = new UsersController();
             screen.ControllerContext = new ControllerContext(context.Request.RequestContext, screen);

@@ -57,7 +57,7 @@ namespace AlreRex.Tests
         [Fact]
         public void MergingAGradeMovesItsEmployeesAndRemovesIt()
         {
-            var db = SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+            var db = SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(SqlServerFixture.ConnectionString));
             db.ExecNonQuery("INSERT INTO empgrade (GradeId, grade) VALUES (77, 'Merged Grade')", null);
             db.ExecNonQuery("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, GradeId, Compid) VALUES (77, 'TM1', 'Merged Employee', 77, 1)", null);
 
@@ -72,7 +72,7 @@ namespace AlreRex.Tests
         [Fact]
         public void TheMergeMasterPageOffersAMasterWhoseCaptionIsNotConfiguredUnderItsName()
         {
-            var db = SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(StandIn.ConnectionString));
+            var db = SpineDatabaseFactory.CreateFactory(GlobalFunctions.EncodeData(SqlServerFixture.ConnectionString));
             db.ExecNonQuery("DELETE FROM UA_PageFieldMaster WHERE FieldId = 908", null);
             try
             {
@@ -143,7 +143,7 @@ namespace AlreRex.Tests
             {
                 UserId = 1,
                 UserName = "admin",
-                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), SqlServerFixture.CompanyCode)
             };
         }
     }

@@ -28,7 +28,7 @@ namespace AlreRex.Tests
         /// <summary>A shipped template with its macros replaced as the screen's page does (any letter case).</summary>
         private static string Fill(string template, IEnumerable<MacroTemplate> macros)
         {
-            string html = File.ReadAllText(Path.Combine(StandIn.Root, "AlreRex", template));
+            string html = File.ReadAllText(Path.Combine(SqlServerFixture.Root, "AlreRex", template));
             foreach (MacroTemplate m in macros.OrderByDescending(x => x.MacroName.Length))
             {
                 html = Regex.Replace(html, Regex.Escape(m.MacroName), (m.MacroValue ?? "").ToString().Replace("$", "$$"), RegexOptions.IgnoreCase);

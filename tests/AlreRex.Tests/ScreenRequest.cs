@@ -20,7 +20,7 @@ namespace AlreRex.Tests
             {
                 UserId = 1,
                 UserName = "admin",
-                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), SqlServerFixture.CompanyCode)
             };
             context.Session["SpineUserIdentity" + context.Session.SessionID] = Validate.Serialize_Encrypt_Object(identity);
             RouteData routeData = context.Request.RequestContext.RouteData;

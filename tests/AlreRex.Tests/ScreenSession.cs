@@ -31,7 +31,7 @@ namespace AlreRex.Tests
             HttpContext context = NewRequest("http://127.0.0.1/Home/Login", "");
             var login = new LoginController();
             login.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), login);
-            login.Index(StandIn.CompanyCode, "admin", "admin123");
+            login.Index(SqlServerFixture.CompanyCode, "admin", "admin123");
             HttpSessionStateBase session = new HttpSessionStateWrapper(context.Session);
 
             Uri uri = new Uri(new Uri("http://127.0.0.1"), url);

@@ -17,7 +17,7 @@ namespace AlreRex.Tests
 
         public ServicesFixture()
         {
-            string dll = Path.Combine(StandIn.Root, "stubs/Services/bin/Release/net10.0/ServicesStandIn.dll");
+            string dll = Path.Combine(SqlServerFixture.Root, "stubs/Services/bin/Release/net10.0/ServicesStandIn.dll");
             var info = new ProcessStartInfo("dotnet", $"\"{dll}\" --dir \"{Dir}\" --bank-port 18191 --sms-port 18192 --smtp-port 12525 --api1-port off")
             {
                 UseShellExecute = false,

@@ -25,7 +25,7 @@ namespace AlreRex.Tests
 
         private static SpineUserIdentity SignedIn(int userId)
         {
-            return new SpineUserIdentity { UserId = userId, CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode) };
+            return new SpineUserIdentity { UserId = userId, CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), SqlServerFixture.CompanyCode) };
         }
 
         private static BankAPI_Trans_IC Payment(string debitAcc, string creditAcc, string payee, decimal amount)
@@ -40,7 +40,7 @@ namespace AlreRex.Tests
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
             string debitAcc = "0001" + tag;
             var registration = new Registration_IC { AGGRNAME = "PAYROLL", AGGRID = "AGGR0001", CORPID = "CORP" + tag, USERID = "user01", URN = "URN" + tag, STATUS = "Registered", AccountNo = debitAcc };
-            Assert.Equal(1, new Registration_ICDB(StandIn.CompanyCode).Save(registration));
+            Assert.Equal(1, new Registration_ICDB(SqlServerFixture.CompanyCode).Save(registration));
             var manager = new BankPayment_ICManager(SignedIn(1));
             Assert.Equal("10000000.00", manager.GetBalanceInquiry(new BalanceInquiry { ACCOUNTNO = debitAcc }).EFFECTIVEBAL);
 
@@ -70,7 +70,7 @@ namespace AlreRex.Tests
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
             string debitAcc = "0002" + tag;
             var registration = new Registration_IC { AGGRNAME = "PAYROLL", AGGRID = "AGGR0001", CORPID = "CORP" + tag, USERID = "user01", URN = "URN" + tag, STATUS = "Registered", AccountNo = debitAcc };
-            Assert.Equal(1, new Registration_ICDB(StandIn.CompanyCode).Save(registration));
+            Assert.Equal(1, new Registration_ICDB(SqlServerFixture.CompanyCode).Save(registration));
             var manager = new BankPayment_ICManager(SignedIn(1));
             var otp = manager.GenerateOTPNumber(registration.ID);
             var payment = Payment(debitAcc, "700800900", "Only Payee", 1000m);
@@ -89,7 +89,7 @@ namespace AlreRex.Tests
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
             var maker = new UserSpine { UserName = "maker" + tag, UserPass = "x", Email = "maker" + tag + "@payroll.test", Checker_Email_Id = "checker" + tag + "@payroll.test" };
-            Assert.Equal(1, new UserSpineDB(StandIn.CompanyCode).Save(maker));
+            Assert.Equal(1, new UserSpineDB(SqlServerFixture.CompanyCode).Save(maker));
 
             Assert.True(new EmployeeManager(SignedIn(maker.UserId)).SendApprovalEmail(new Dictionary<string, string> { { "E0001", "First Employee" } }, "M"));
 

@@ -13,7 +13,7 @@ namespace AlreRex.Tests
     [Collection("db")]
     public class SpineMsSQLTests
     {
-        private static string Provider { get { return GlobalFunctions.EncodeData(StandIn.ConnectionString); } }
+        private static string Provider { get { return GlobalFunctions.EncodeData(SqlServerFixture.ConnectionString); } }
 
         [Fact]
         public void GetMaxIDIssuesOneTwoThree()

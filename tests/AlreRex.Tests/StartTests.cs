@@ -20,7 +20,7 @@ namespace AlreRex.Tests
             var context = WebRequest.New();
             var controller = new LoginController();
             controller.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), controller);
-            return controller.Index(StandIn.CompanyCode, "admin", password);
+            return controller.Index(SqlServerFixture.CompanyCode, "admin", password);
         }
 
         [Fact]

@@ -128,7 +128,7 @@ namespace AlreRex.Tests
             HttpContext context = WebRequest.New();
             var login = new LoginController();
             login.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), login);
-            Assert.Equal("ChangePassword", Assert.IsType<RedirectToRouteResult>(login.Index(StandIn.CompanyCode, "firstlog", "first123")).RouteValues["action"]);
+            Assert.Equal("ChangePassword", Assert.IsType<RedirectToRouteResult>(login.Index(SqlServerFixture.CompanyCode, "firstlog", "first123")).RouteValues["action"]);
 
             context.Request.RequestContext.RouteData.Values["action"] = "ChangePassword";
             var users = new UsersController();
@@ -140,7 +140,7 @@ namespace AlreRex.Tests
             Assert.Equal("Congratulations", ScreenRequest.Json(changed, "errState"));
 
             login.ControllerContext = new ControllerContext(new HttpContextWrapper(WebRequest.New()), new RouteData(), login);
-            Assert.Equal("Dashboard", Assert.IsType<RedirectToRouteResult>(login.Index(StandIn.CompanyCode, "firstlog", "second123")).RouteValues["controller"]);
+            Assert.Equal("Dashboard", Assert.IsType<RedirectToRouteResult>(login.Index(SqlServerFixture.CompanyCode, "firstlog", "second123")).RouteValues["controller"]);
         }
 
         [Fact]
@@ -151,7 +151,7 @@ namespace AlreRex.Tests
             HttpContext context = WebRequest.New();
             var login = new LoginController();
             login.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), login);
-            login.Index(StandIn.CompanyCode, "bracepw", "first123");
+            login.Index(SqlServerFixture.CompanyCode, "bracepw", "first123");
 
             context.Request.RequestContext.RouteData.Values["action"] = "ChangePassword";
             var users = new UsersController();
@@ -161,7 +161,7 @@ namespace AlreRex.Tests
             Assert.Equal("Congratulations", ScreenRequest.Json(changed, "errState"));
 
             login.ControllerContext = new ControllerContext(new HttpContextWrapper(WebRequest.New()), new RouteData(), login);
-            Assert.Equal("Dashboard", Assert.IsType<RedirectToRouteResult>(login.Index(StandIn.CompanyCode, "bracepw", "Pa{ss}123")).RouteValues["controller"]);
+            Assert.Equal("Dashboard", Assert.IsType<RedirectToRouteResult>(login.Index(SqlServerFixture.CompanyCode, "bracepw", "Pa{ss}123")).RouteValues["controller"]);
         }
 
         [Fact]

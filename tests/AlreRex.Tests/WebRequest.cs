@@ -40,7 +40,7 @@ namespace AlreRex.Tests
             {
                 UserId = 1,
                 UserName = "admin",
-                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), StandIn.CompanyCode)
+                CompanyCode = GlobalFunctions.SpineEncrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), SqlServerFixture.CompanyCode)
             };
             context.Session["SpineUserIdentity" + context.Session.SessionID] = Validate.Serialize_Encrypt_Object(identity);
             controller.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), controller);

@@ -10,13 +10,13 @@ namespace AlreRex.Tests
     /// from the application's App_Data scripts, on the port that App.config's connection string
     /// names. Every test class that touches the database joins the "db" collection.
     /// </summary>
-    public class StandIn : IDisposable
+    public class SqlServerFixture : IDisposable
     {
         public const string CompanyCode = "SPINE";
         public static readonly string Root = FindRoot();
         private readonly Process process;
 
-        public StandIn()
+        public SqlServerFixture()
         {
             string dll = Path.Combine(Root, "stubs/SqlServer/bin/Release/net10.0/SqlServerStandIn.dll");
             string db = Path.Combine(Path.GetTempPath(), "alrerex-tests-" + Guid.NewGuid().ToString("N") + ".db");
@@ -54,5 +54,5 @@ namespace AlreRex.Tests
     }
 
     [CollectionDefinition("db")]
-    public class DbCollection : ICollectionFixture<StandIn> { }
+    public class DbCollection : ICollectionFixture<SqlServerFixture> { }
 }
