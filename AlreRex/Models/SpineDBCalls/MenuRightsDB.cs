@@ -83,8 +83,7 @@ namespace AlreRex.Models.SpineDBCalls
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch menu rights of the user.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch menu rights of the user.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
