@@ -295,10 +295,10 @@ static class TSql
 
     // ---------------------------------------------------------------- text rewriting
 
-    enum K { Ws, Str, Word, QIdent, Num, Punct }
-    record Tok(K Kind, string Text)
+    enum TokenKind { Ws, Str, Word, QIdent, Num, Punct }
+    record Tok(TokenKind Kind, string Text)
     {
-        public bool Is(string s) => (Kind == K.Word || Kind == K.Punct) && string.Equals(Text, s, StringComparison.OrdinalIgnoreCase);
+        public bool Is(string s) => (Kind == TokenKind.Word || Kind == TokenKind.Punct) && string.Equals(Text, s, StringComparison.OrdinalIgnoreCase);
     }
 
     static List<Tok> Lex(string s)
@@ -309,29 +309,29 @@ static class TSql
         {
             char c = s[i];
             int st = i;
-            if (char.IsWhiteSpace(c)) { while (i < s.Length && char.IsWhiteSpace(s[i])) i++; t.Add(new(K.Ws, s[st..i])); }
-            else if (c == '-' && i + 1 < s.Length && s[i + 1] == '-') { while (i < s.Length && s[i] != '\n') i++; t.Add(new(K.Ws, " ")); }
-            else if (c == '/' && i + 1 < s.Length && s[i + 1] == '*') { int e = s.IndexOf("*/", i + 2); i = e < 0 ? s.Length : e + 2; t.Add(new(K.Ws, " ")); }
+            if (char.IsWhiteSpace(c)) { while (i < s.Length && char.IsWhiteSpace(s[i])) i++; t.Add(new(TokenKind.Ws, s[st..i])); }
+            else if (c == '-' && i + 1 < s.Length && s[i + 1] == '-') { while (i < s.Length && s[i] != '\n') i++; t.Add(new(TokenKind.Ws, " ")); }
+            else if (c == '/' && i + 1 < s.Length && s[i + 1] == '*') { int e = s.IndexOf("*/", i + 2); i = e < 0 ? s.Length : e + 2; t.Add(new(TokenKind.Ws, " ")); }
             else if (c == '\'' || ((c == 'N' || c == 'n') && i + 1 < s.Length && s[i + 1] == '\'' && (i == 0 || !IsWordChar(s[i - 1]))))
             {
                 if (c != '\'') { i++; st = i; }   // N'..' -> '..'
                 i++;
                 while (i < s.Length) { if (s[i] == '\'') { if (i + 1 < s.Length && s[i + 1] == '\'') i += 2; else break; } else i++; }
                 i = Math.Min(i + 1, s.Length);
-                t.Add(new(K.Str, s[st..i]));
+                t.Add(new(TokenKind.Str, s[st..i]));
             }
-            else if (c == '"' || c == '[') { char e = c == '"' ? '"' : ']'; int end = s.IndexOf(e, i + 1); i = end < 0 ? s.Length : end + 1; t.Add(new(K.QIdent, s[st..i])); }
+            else if (c == '"' || c == '[') { char e = c == '"' ? '"' : ']'; int end = s.IndexOf(e, i + 1); i = end < 0 ? s.Length : end + 1; t.Add(new(TokenKind.QIdent, s[st..i])); }
             else if (char.IsDigit(c) || (c == '.' && i + 1 < s.Length && char.IsDigit(s[i + 1])))
             {
                 while (i < s.Length && (char.IsLetterOrDigit(s[i]) || s[i] == '.' || ((s[i] == '+' || s[i] == '-') && (s[i - 1] == 'e' || s[i - 1] == 'E')))) i++;
-                t.Add(new(K.Num, s[st..i]));
+                t.Add(new(TokenKind.Num, s[st..i]));
             }
-            else if (IsWordChar(c)) { while (i < s.Length && IsWordChar(s[i])) i++; t.Add(new(K.Word, s[st..i])); }
+            else if (IsWordChar(c)) { while (i < s.Length && IsWordChar(s[i])) i++; t.Add(new(TokenKind.Word, s[st..i])); }
             else
             {
                 string two = i + 1 < s.Length ? s.Substring(i, 2) : "";
                 i += two is "<=" or ">=" or "<>" or "!=" or "||" or "!<" or "!>" ? 2 : 1;
-                t.Add(new(K.Punct, s[st..i]));
+                t.Add(new(TokenKind.Punct, s[st..i]));
             }
         }
         return t;
@@ -339,8 +339,8 @@ static class TSql
 
     static bool IsWordChar(char c) => char.IsLetterOrDigit(c) || c == '_' || c == '@' || c == '#' || c == '$';
 
-    static int Next(List<Tok> t, int i) { for (i++; i < t.Count; i++) if (t[i].Kind != K.Ws) return i; return t.Count; }
-    static int Prev(List<Tok> t, int i) { for (i--; i >= 0; i--) if (t[i].Kind != K.Ws) return i; return -1; }
+    static int Next(List<Tok> t, int i) { for (i++; i < t.Count; i++) if (t[i].Kind != TokenKind.Ws) return i; return t.Count; }
+    static int Prev(List<Tok> t, int i) { for (i--; i >= 0; i--) if (t[i].Kind != TokenKind.Ws) return i; return -1; }
     static bool At(List<Tok> t, int i, string s) => i >= 0 && i < t.Count && t[i].Is(s);
     static string Join(List<Tok> t, int from, int to) => string.Concat(t.Skip(from).Take(to - from).Select(x => x.Text)).Trim();
 
@@ -376,7 +376,7 @@ static class TSql
     public static string Rewrite(string sql)
     {
         var t = Lex(sql);
-        t.Add(new(K.Punct, ""));            // end mark: t[Next(t, i)] always exists
+        t.Add(new(TokenKind.Punct, ""));            // end mark: t[Next(t, i)] always exists
         for (int i = 0; i < t.Count; i++)
         {
             var tk = t[i];
@@ -385,7 +385,7 @@ static class TSql
             if ((tk.Is("dbo") || tk.Text.Equals("[dbo]", StringComparison.OrdinalIgnoreCase)) && At(t, i + 1, ".")) { t.RemoveRange(i, 2); i--; }
             // sys.tables, sys.views, sys.objects, sys.columns (the catalog, as a table of a FROM) -> SQLite's catalog
             else if (tk.Is("sys") && At(t, i + 1, ".") && i + 2 < t.Count && Catalog.TryGetValue(t[i + 2].Text, out string view) && !At(t, i + 3, "."))
-            { string name = t[i + 2].Text.ToLowerInvariant(); t.RemoveRange(i, 3); t.Insert(i, new(K.Word, $"({view}) AS {name}")); }
+            { string name = t[i + 2].Text.ToLowerInvariant(); t.RemoveRange(i, 3); t.Insert(i, new(TokenKind.Word, $"({view}) AS {name}")); }
             // ALTER TABLE t ALTER COLUMN c <text type> -> nothing: SQLite keeps text of any length in a text column
             else if (tk.Is("alter") && At(t, n, "table") && Find(t, Next(t, n), StatementEnd(t, i), "alter") is int at && At(t, Next(t, at), "column")
                      && Next(t, Next(t, Next(t, at))) is int to && to < t.Count && CharTypes.Contains(t[to].Text))
@@ -393,17 +393,17 @@ static class TSql
             // WITH (NOLOCK) -> nothing
             else if (tk.Is("with") && At(t, n, "(") && At(t, Next(t, n), "nolock")) { t.RemoveRange(i, Match(t, n) - i + 1); i--; }
             // SET NOCOUNT ON, SET IDENTITY_INSERT t ON, SET ANSI_NULLS OFF ... -> nothing
-            else if (tk.Is("set") && t[n].Kind is K.Word or K.QIdent && (At(t, Next(t, n), "on") || At(t, Next(t, n), "off")))
+            else if (tk.Is("set") && t[n].Kind is TokenKind.Word or TokenKind.QIdent && (At(t, Next(t, n), "on") || At(t, Next(t, n), "off")))
             { t.RemoveRange(i, Next(t, n) - i + 1); i--; }
-            else if (tk.Is("set") && t[n].Kind == K.Word && t[Next(t, n)].Kind is K.Word or K.QIdent && (At(t, Next(t, Next(t, n)), "on") || At(t, Next(t, Next(t, n)), "off")))
+            else if (tk.Is("set") && t[n].Kind == TokenKind.Word && t[Next(t, n)].Kind is TokenKind.Word or TokenKind.QIdent && (At(t, Next(t, Next(t, n)), "on") || At(t, Next(t, Next(t, n)), "off")))
             { t.RemoveRange(i, Next(t, Next(t, n)) - i + 1); i--; }
             // ISNULL(a, b) -> IFNULL(a, b): ISNULL is an operator keyword in SQLite
-            else if (tk.Is("isnull") && At(t, n, "(")) t[i] = new(K.Word, "IFNULL");
-            else if (tk.Is("@@identity")) t[i] = new(K.Word, "last_insert_rowid()");
-            else if (tk.Is("@@rowcount")) t[i] = new(K.Word, "changes()");
+            else if (tk.Is("isnull") && At(t, n, "(")) t[i] = new(TokenKind.Word, "IFNULL");
+            else if (tk.Is("@@identity")) t[i] = new(TokenKind.Word, "last_insert_rowid()");
+            else if (tk.Is("@@rowcount")) t[i] = new(TokenKind.Word, "changes()");
             // DATEDIFF(dd, a, b) -> DATEDIFF('dd', a, b): the date part becomes a string argument
-            else if (tk.Kind == K.Word && DatePartFunctions.Contains(tk.Text) && At(t, n, "(") && t[Next(t, n)].Kind == K.Word)
-                t[Next(t, n)] = new(K.Str, "'" + t[Next(t, n)].Text + "'");
+            else if (tk.Kind == TokenKind.Word && DatePartFunctions.Contains(tk.Text) && At(t, n, "(") && t[Next(t, n)].Kind == TokenKind.Word)
+                t[Next(t, n)] = new(TokenKind.Str, "'" + t[Next(t, n)].Text + "'");
             // CAST(x AS type) -> CONVERT('type', x)
             else if (tk.Is("cast") && At(t, n, "("))
             {
@@ -416,11 +416,11 @@ static class TSql
                 if (asAt < 0) continue;
                 string type = Join(t, asAt + 1, close);
                 t.RemoveRange(asAt, close - asAt);
-                t.InsertRange(n + 1, new Tok[] { new(K.Str, Quote(type)), new(K.Punct, ",") });
-                t[i] = new(K.Word, "CONVERT");
+                t.InsertRange(n + 1, new Tok[] { new(TokenKind.Str, Quote(type)), new(TokenKind.Punct, ",") });
+                t[i] = new(TokenKind.Word, "CONVERT");
             }
             // CONVERT(type, x[, style]) -> CONVERT('type', x[, style])
-            else if (tk.Is("convert") && At(t, n, "(") && t[Next(t, n)].Kind != K.Str)
+            else if (tk.Is("convert") && At(t, n, "(") && t[Next(t, n)].Kind != TokenKind.Str)
             {
                 int depth = 0, j = n + 1;
                 for (; j < t.Count; j++)
@@ -430,7 +430,7 @@ static class TSql
                 }
                 string type = Join(t, n + 1, j);
                 t.RemoveRange(n + 1, j - n - 1);
-                t.Insert(n + 1, new(K.Str, Quote(type)));
+                t.Insert(n + 1, new(TokenKind.Str, Quote(type)));
             }
             // SELECT [DISTINCT] TOP n ... -> SELECT ... LIMIT n (at the end of that SELECT)
             else if (tk.Is("top") && (At(t, Prev(t, i), "select") || At(t, Prev(t, i), "distinct") || At(t, Prev(t, i), "all")))
@@ -445,7 +445,7 @@ static class TSql
                     else if (t[j].Is(")") && --depth < 0) break;
                     else if (depth == 0 && t[j].Is(";")) break;
                 }
-                t.InsertRange(j, new Tok[] { new(K.Ws, " "), new(K.Word, "LIMIT"), new(K.Ws, " "), new(K.Word, count), new(K.Ws, " ") });
+                t.InsertRange(j, new Tok[] { new(TokenKind.Ws, " "), new(TokenKind.Word, "LIMIT"), new(TokenKind.Ws, " "), new(TokenKind.Word, count), new(TokenKind.Ws, " ") });
             }
             // OFFSET a ROWS FETCH NEXT b ROWS ONLY -> LIMIT b OFFSET a
             else if (tk.Is("offset"))
@@ -457,17 +457,17 @@ static class TSql
                 int only = Next(t, rows2);
                 string offset = Join(t, n, rows), limit = Join(t, next + 1, rows2);
                 t.RemoveRange(i, (At(t, only, "only") ? only : rows2) - i + 1);
-                t.Insert(i, new(K.Word, $"LIMIT {limit} OFFSET {offset}"));
+                t.Insert(i, new(TokenKind.Word, $"LIMIT {limit} OFFSET {offset}"));
             }
             // nvarchar(max) -> nvarchar: SQLite type names take numbers only
-            else if (tk.Is("(") && At(t, n, "max") && At(t, Next(t, n), ")") && t[Prev(t, i)].Kind == K.Word && CharTypes.Contains(t[Prev(t, i)].Text))
+            else if (tk.Is("(") && At(t, n, "max") && At(t, Next(t, n), ")") && t[Prev(t, i)].Kind == TokenKind.Word && CharTypes.Contains(t[Prev(t, i)].Text))
                 t.RemoveRange(i, Next(t, n) - i + 1);
             else if (tk.Is("create") && At(t, n, "table")) CreateTable(t, Next(t, n));
             // INSERT t (..) -> INSERT INTO t (..); DELETE t WHERE -> DELETE FROM t WHERE
-            else if ((tk.Is("insert") || tk.Is("delete")) && StatementStart(t, i) && t[n].Kind is K.Word or K.QIdent && !At(t, n, "into") && !At(t, n, "from"))
+            else if ((tk.Is("insert") || tk.Is("delete")) && StatementStart(t, i) && t[n].Kind is TokenKind.Word or TokenKind.QIdent && !At(t, n, "into") && !At(t, n, "from"))
             {
                 if (tk.Is("delete") && At(t, Next(t, n), "from")) DeleteFrom(t, i, n);
-                else t.Insert(n, new(K.Word, tk.Is("insert") ? "INTO " : "FROM "));
+                else t.Insert(n, new(TokenKind.Word, tk.Is("insert") ? "INTO " : "FROM "));
             }
             else if (tk.Is("delete") && StatementStart(t, i) && At(t, n, "from") && At(t, Next(t, Next(t, n)), "from")) DeleteFrom(t, i, Next(t, n));
             else if (tk.Is("update") && StatementStart(t, i)) UpdateFrom(t, i);
@@ -506,10 +506,10 @@ static class TSql
             var names = new List<string>();
             foreach (var (a, b) in Items(t, listStart, listEnd))
             {
-                var words = t.Skip(a).Take(b - a).Where(w => w.Kind != K.Ws).ToList();
+                var words = t.Skip(a).Take(b - a).Where(w => w.Kind != TokenKind.Ws).ToList();
                 int n = words.Count;
-                bool named = n > 0 && words[^1].Kind is K.Word or K.QIdent                   // c, t.c, x AS c, x c
-                    && (n == 1 || (n == 3 && words[1].Is(".")) || words[^2].Is("as") || words[^2].Kind is K.Word or K.QIdent or K.Num or K.Str || words[^2].Is(")"));
+                bool named = n > 0 && words[^1].Kind is TokenKind.Word or TokenKind.QIdent                   // c, t.c, x AS c, x c
+                    && (n == 1 || (n == 3 && words[1].Is(".")) || words[^2].Is("as") || words[^2].Kind is TokenKind.Word or TokenKind.QIdent or TokenKind.Num or TokenKind.Str || words[^2].Is(")"));
                 names.Add(named ? words[^1].Text.Trim('[', ']', '"') : null);
             }
             // the terms: up to the end of the statement (";", the closing ")", LIMIT)
@@ -522,11 +522,11 @@ static class TSql
             }
             foreach (var (a, b) in Items(t, Next(t, Next(t, o)), termsEnd))
             {
-                int name = a; while (name < b && t[name].Kind == K.Ws) name++;
+                int name = a; while (name < b && t[name].Kind == TokenKind.Ws) name++;
                 int after = Next(t, name);
-                if (name >= b || t[name].Kind is not (K.Word or K.QIdent) || !(after >= b || t[after].Is("asc") || t[after].Is("desc"))) continue;
+                if (name >= b || t[name].Kind is not (TokenKind.Word or TokenKind.QIdent) || !(after >= b || t[after].Is("asc") || t[after].Is("desc"))) continue;
                 int at = names.FindIndex(x => string.Equals(x, t[name].Text.Trim('[', ']', '"'), StringComparison.OrdinalIgnoreCase));
-                if (at >= 0) t[name] = new(K.Num, (at + 1).ToString(Inv));
+                if (at >= 0) t[name] = new(TokenKind.Num, (at + 1).ToString(Inv));
             }
         }
     }
@@ -550,11 +550,11 @@ static class TSql
         for (int i = 0, depth = 0; i < t.Count; i++)
         {
             if (t[i].Is("(")) depth++; else if (t[i].Is(")")) depth--;
-            if (depth != 0 || t[i].Kind != K.Word) { if (depth == 0 && t[i].Is(";")) current = null; continue; }
+            if (depth != 0 || t[i].Kind != TokenKind.Word) { if (depth == 0 && t[i].Is(";")) current = null; continue; }
             bool dml = t[i].Is("insert") || t[i].Is("update") || t[i].Is("delete");
             bool select = t[i].Is("select") && (current == "update" || current == "delete");
             if (!(dml || select) || !StatementStart(t, i)) continue;
-            if (current != null) { t.Insert(i, new(K.Punct, ";")); i++; }
+            if (current != null) { t.Insert(i, new(TokenKind.Punct, ";")); i++; }
             current = t[i].Text.ToLowerInvariant();
         }
     }
@@ -581,7 +581,7 @@ static class TSql
     {
         int name = At(t, nameAt + 1, ".") ? Next(t, nameAt + 1) : nameAt;          // [dbo.]name
         if (t[name].Text.Trim('[', ']', '"').Equals(CounterTable, StringComparison.OrdinalIgnoreCase) && !t[nameAt].Is(CounterSchema))
-            t.Insert(name, new(K.Word, CounterSchema + "."));                       // see CounterTable
+            t.Insert(name, new(TokenKind.Word, CounterSchema + "."));                       // see CounterTable
         int open = nameAt; while (open < t.Count && !t[open].Is("(")) open++;
         if (open >= t.Count) return;
         int close = Match(t, open);
@@ -600,10 +600,10 @@ static class TSql
             var (from, to) = segments[s];
             for (int j = to - 1; j >= from; j--)
                 if (t[j].Is("clustered") || t[j].Is("nonclustered")) { t.RemoveAt(j); to--; }
-            int first = from; while (first < to && t[first].Kind == K.Ws) first++;
+            int first = from; while (first < to && t[first].Kind == TokenKind.Ws) first++;
             if (first >= to || t[first].Is("constraint") || t[first].Is("primary") || t[first].Is("unique") || t[first].Is("foreign") || t[first].Is("check")) continue;
             int typeAt = Next(t, first), typeEnd = typeAt;
-            while (typeEnd < to && (t[typeEnd].Kind is K.Word or K.QIdent or K.Ws) && !IsConstraintWord(t[typeEnd])) typeEnd++;
+            while (typeEnd < to && (t[typeEnd].Kind is TokenKind.Word or TokenKind.QIdent or TokenKind.Ws) && !IsConstraintWord(t[typeEnd])) typeEnd++;
             if (typeEnd < to && t[typeEnd].Is("(")) typeEnd = Match(t, typeEnd) + 1;
             int idAt = -1, pk = -1, collate = -1;
             for (int j = typeEnd; j < to; j++)
@@ -619,19 +619,19 @@ static class TSql
                 if (pk >= 0) cut.Add((pk, Next(t, pk)));
                 foreach (var (a, b) in cut.OrderByDescending(x => x.a)) t.RemoveRange(a, b - a + 1);
                 t.RemoveRange(typeAt, typeEnd - typeAt);
-                t.Insert(typeAt, new(K.Word, "INTEGER PRIMARY KEY AUTOINCREMENT "));
+                t.Insert(typeAt, new(TokenKind.Word, "INTEGER PRIMARY KEY AUTOINCREMENT "));
                 continue;
             }
             for (int j = to - 1; j >= typeEnd; j--)  // DEFAULT GETDATE() -> DEFAULT (GETDATE())
-                if (t[j].Is("default") && t[Next(t, j)].Kind == K.Word && At(t, Next(t, Next(t, j)), "("))
+                if (t[j].Is("default") && t[Next(t, j)].Kind == TokenKind.Word && At(t, Next(t, Next(t, j)), "("))
                 {
                     int fn = Next(t, j), fnClose = Match(t, Next(t, fn));
-                    t.Insert(fnClose + 1, new(K.Punct, ")"));
-                    t.Insert(fn, new(K.Punct, "("));
+                    t.Insert(fnClose + 1, new(TokenKind.Punct, ")"));
+                    t.Insert(fn, new(TokenKind.Punct, "("));
                 }
-            if (collate >= 0) t[Next(t, collate)] = new(K.Word, "NOCASE");
-            else if (t[typeAt].Kind is K.Word or K.QIdent && CharTypes.Contains(t[typeAt].Text.Trim('[', ']')) && !t[typeAt].Text.Contains("binary", StringComparison.OrdinalIgnoreCase))
-                t.Insert(typeEnd, new(K.Word, " COLLATE NOCASE "));
+            if (collate >= 0) t[Next(t, collate)] = new(TokenKind.Word, "NOCASE");
+            else if (t[typeAt].Kind is TokenKind.Word or TokenKind.QIdent && CharTypes.Contains(t[typeAt].Text.Trim('[', ']')) && !t[typeAt].Text.Contains("binary", StringComparison.OrdinalIgnoreCase))
+                t.Insert(typeEnd, new(TokenKind.Word, " COLLATE NOCASE "));
         }
         // a table-level PRIMARY KEY on the IDENTITY column alone is already said by the column
         if (identity == null) return;
@@ -700,11 +700,11 @@ static class TSql
             if (t[j].Is("(")) depth++; else if (t[j].Is(")")) depth--;
             if (depth != 0 || !(t[j].Is("from") || t[j].Is("join"))) continue;
             int tb = Next(t, j), al = At(t, Next(t, tb), "as") ? Next(t, Next(t, tb)) : Next(t, tb);
-            bool hasAlias = al < end && t[al].Kind is K.Word or K.QIdent && !IsJoinWord(t[al]);
+            bool hasAlias = al < end && t[al].Kind is TokenKind.Word or TokenKind.QIdent && !IsJoinWord(t[al]);
             if (hasAlias ? t[al].Text.Equals(x, StringComparison.OrdinalIgnoreCase) : t[tb].Text.Equals(x, StringComparison.OrdinalIgnoreCase))
             { table = t[tb].Text; break; }
         }
-        t.Insert(end, new(K.Punct, ")"));
+        t.Insert(end, new(TokenKind.Punct, ")"));
         t.RemoveRange(del, from - del);
         t.InsertRange(del, Lex($"DELETE FROM {table} WHERE rowid IN (SELECT {x}.rowid "));
     }
@@ -730,14 +730,14 @@ static class TSql
             }
             foreach (var (a, b) in items)
             {
-                var words = t.Skip(a).Take(b - a).Where(w => w.Kind != K.Ws && !w.Is("as")).ToList();
-                if (words.Count == 0 || words.Count > 2 || words.Any(w => w.Kind is not (K.Word or K.QIdent))) continue;
+                var words = t.Skip(a).Take(b - a).Where(w => w.Kind != TokenKind.Ws && !w.Is("as")).ToList();
+                if (words.Count == 0 || words.Count > 2 || words.Any(w => w.Kind is not (TokenKind.Word or TokenKind.QIdent))) continue;
                 if (!words.Any(w => w.Text.Equals(x, StringComparison.OrdinalIgnoreCase))) continue;
                 string table = words[0].Text, alias = words[^1].Text;
                 if (items.Count == 1) t.RemoveRange(from, where - from);                 // FROM had only the target
-                else if (b < where) { t.RemoveRange(a, b - a + 1); t.Insert(a, new(K.Ws, " ")); } // "t x," (and its comma)
+                else if (b < where) { t.RemoveRange(a, b - a + 1); t.Insert(a, new(TokenKind.Ws, " ")); } // "t x," (and its comma)
                 else t.RemoveRange(a - 1, b - a + 1);                                     // ", t x" at the end
-                t[target] = new(K.Word, table + " AS " + alias);
+                t[target] = new(TokenKind.Word, table + " AS " + alias);
                 break;
             }
         }
@@ -746,7 +746,7 @@ static class TSql
         {
             if (t[j].Is("(")) depth++; else if (t[j].Is(")") && --depth < 0) break;
             bool first = j == Next(t, set) || (depth == 0 && At(t, Prev(t, j), ","));
-            if (first && At(t, j + 1, ".") && t[j].Kind is K.Word or K.QIdent && At(t, Next(t, j + 2), "=")) t.RemoveRange(j, 2);
+            if (first && At(t, j + 1, ".") && t[j].Kind is TokenKind.Word or TokenKind.QIdent && At(t, Next(t, j + 2), "=")) t.RemoveRange(j, 2);
         }
     }
 
@@ -769,12 +769,12 @@ static class TSql
             int i = plus[k];
             // left operand
             int l = Prev(t, i), ls = l;
-            if (l >= 0 && t[l].Is(")")) { ls = Match(t, l, -1); int f = Prev(t, ls); if (f >= 0 && t[f].Kind == K.Word) ls = f; }
+            if (l >= 0 && t[l].Is(")")) { ls = Match(t, l, -1); int f = Prev(t, ls); if (f >= 0 && t[f].Kind == TokenKind.Word) ls = f; }
             while (At(t, ls - 1, ".") && ls - 2 >= 0) ls -= 2;
             // right operand
             int r = Next(t, i), re = r;
             while (At(t, re + 1, ".") && re + 2 < t.Count) re += 2;
-            if (re < t.Count && t[re].Kind == K.Word && At(t, Next(t, re), "(")) re = Match(t, Next(t, re));
+            if (re < t.Count && t[re].Kind == TokenKind.Word && At(t, Next(t, re), "(")) re = Match(t, Next(t, re));
             else if (At(t, re, "(")) re = Match(t, re);
             leftStart[k] = ls; rightEnd[k] = re;
             textual[k] = IsText(t, ls) || IsText(t, r);
@@ -785,16 +785,16 @@ static class TSql
             for (int k = 0; k + 1 < plus.Count; k++)
                 if (textual[k] != textual[k + 1] && Next(t, rightEnd[k]) == plus[k + 1]) { textual[k] = textual[k + 1] = true; changed = true; }
         }
-        for (int k = 0; k < plus.Count; k++) if (textual[k]) t[plus[k]] = new(K.Punct, "||");
+        for (int k = 0; k < plus.Count; k++) if (textual[k]) t[plus[k]] = new(TokenKind.Punct, "||");
     }
 
     static bool IsText(List<Tok> t, int i)
     {
         if (i < 0 || i >= t.Count) return false;
-        if (t[i].Kind == K.Str) return true;
-        if (t[i].Kind != K.Word || !At(t, Next(t, i), "(")) return false;
+        if (t[i].Kind == TokenKind.Str) return true;
+        if (t[i].Kind != TokenKind.Word || !At(t, Next(t, i), "(")) return false;
         if (TextFunctions.Contains(t[i].Text)) return true;
         int arg = Next(t, Next(t, i));
-        return t[i].Is("convert") && arg < t.Count && t[arg].Kind == K.Str && CharTypes.Contains(ParseType(t[arg].Text.Trim('\'')).name);
+        return t[i].Is("convert") && arg < t.Count && t[arg].Kind == TokenKind.Str && CharTypes.Contains(ParseType(t[arg].Text.Trim('\'')).name);
     }
 }
