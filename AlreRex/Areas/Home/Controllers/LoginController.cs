@@ -27,8 +27,8 @@ namespace AlreRex.Areas.Home.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult Index(string CompanyCode, string UserName, string UserPass)
         {
-            CompanyCode = Convert.ToString(CompanyCode ?? "").Trim();
-            UserName = Convert.ToString(UserName ?? "").Trim();
+            CompanyCode = (CompanyCode ?? "").Trim();
+            UserName = (UserName ?? "").Trim();
 
             if (CompanyCode == string.Empty || UserName == string.Empty || string.IsNullOrEmpty(UserPass))
             {
