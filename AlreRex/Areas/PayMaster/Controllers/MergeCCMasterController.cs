@@ -149,30 +149,30 @@ namespace AlreRex.Areas.PayMaster.Controllers
                 // Each caption comes from the field whose name and table match,
                 // case-insensitively. If a caption is not configured, FirstOrDefault returns null
                 // and the entry is shown under its master's name (its Value) instead.
-                strfield = Convert.ToString(lstPageField.Where(x => x.FieldName.ToLower() == "grade" && x.TabName.ToLower() == "empgrade").Select(y => y.FieldCaption).FirstOrDefault());
+                strfield = lstPageField.Where(x => x.FieldName.ToLower() == "grade" && x.TabName.ToLower() == "empgrade").Select(y => y.FieldCaption).FirstOrDefault();
                 // The Value strings must match entries in the hidden-filter list used by
                 // RenderFilterView, or choosing that master reveals no filter.
                 item.Add(new SelectListItem { Text = strfield, Value = "Grade" });
 
-                strfield = Convert.ToString(lstPageField.Where(x => x.FieldName.ToLower() == "branch" && x.TabName.ToLower() == "empbranch").Select(y => y.FieldCaption).FirstOrDefault());
+                strfield = lstPageField.Where(x => x.FieldName.ToLower() == "branch" && x.TabName.ToLower() == "empbranch").Select(y => y.FieldCaption).FirstOrDefault();
                 item.Add(new SelectListItem { Text = strfield, Value = "Branch" });
 
-                strfield = Convert.ToString(lstPageField.Where(x => x.FieldName.ToLower() == "dept" && x.TabName.ToLower() == "empdept").Select(y => y.FieldCaption).FirstOrDefault());
+                strfield = lstPageField.Where(x => x.FieldName.ToLower() == "dept" && x.TabName.ToLower() == "empdept").Select(y => y.FieldCaption).FirstOrDefault();
                 item.Add(new SelectListItem { Text = strfield, Value = "Department" });
 
-                strfield = Convert.ToString(lstPageField.Where(x => x.FieldName.ToLower() == "designame" && x.TabName.ToLower() == "desigmaster").Select(y => y.FieldCaption).FirstOrDefault());
+                strfield = lstPageField.Where(x => x.FieldName.ToLower() == "designame" && x.TabName.ToLower() == "desigmaster").Select(y => y.FieldCaption).FirstOrDefault();
                 item.Add(new SelectListItem { Text = strfield, Value = "Designation" });
 
-                strfield = Convert.ToString(lstPageField.Where(x => x.FieldName.ToLower() == "divisionname" && x.TabName.ToLower() == "divisionmaster").Select(y => y.FieldCaption).FirstOrDefault());
+                strfield = lstPageField.Where(x => x.FieldName.ToLower() == "divisionname" && x.TabName.ToLower() == "divisionmaster").Select(y => y.FieldCaption).FirstOrDefault();
                 item.Add(new SelectListItem { Text = strfield, Value = "Division" });
 
-                strfield = Convert.ToString(lstPageField.Where(x => x.FieldName.ToLower() == "unitname" && x.TabName.ToLower() == "empunit").Select(y => y.FieldCaption).FirstOrDefault());
+                strfield = lstPageField.Where(x => x.FieldName.ToLower() == "unitname" && x.TabName.ToLower() == "empunit").Select(y => y.FieldCaption).FirstOrDefault();
                 item.Add(new SelectListItem { Text = strfield, Value = "Unit" });
 
-                strfield = Convert.ToString(lstPageField.Where(x => x.FieldName.ToLower() == "categoryname" && x.TabName.ToLower() == "empcategory").Select(y => y.FieldCaption).FirstOrDefault());
+                strfield = lstPageField.Where(x => x.FieldName.ToLower() == "categoryname" && x.TabName.ToLower() == "empcategory").Select(y => y.FieldCaption).FirstOrDefault();
                 item.Add(new SelectListItem { Text = strfield, Value = "Category" });
 
-                strfield = Convert.ToString(lstPageField.Where(x => x.FieldName.ToLower() == "groupname" && x.TabName.ToLower() == "empgroup").Select(y => y.FieldCaption).FirstOrDefault());
+                strfield = lstPageField.Where(x => x.FieldName.ToLower() == "groupname" && x.TabName.ToLower() == "empgroup").Select(y => y.FieldCaption).FirstOrDefault();
                 item.Add(new SelectListItem { Text = strfield, Value = "Group" });
                 item.Where(x => string.IsNullOrEmpty(x.Text)).ToList().ForEach(x => x.Text = x.Value);
             }
