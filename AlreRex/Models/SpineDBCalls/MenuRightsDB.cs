@@ -64,11 +64,11 @@ namespace AlreRex.Models.SpineDBCalls
                             GroupMenuRights obj = new GroupMenuRights();
                             obj.objMenuInfo = new MenuInfo();
                             obj.objMenuInfo.MenuId = Convert.ToInt32(Conversion.Val(dr["MenuId"] + ""));
-                            obj.objMenuInfo.MenuName = Convert.ToString(dr["MenuName"] + "");
-                            obj.objMenuInfo.menu_area = Convert.ToString(dr["menu_area"] + "");
-                            obj.objMenuInfo.menu_contrl = Convert.ToString(dr["menu_contrl"] + "");
-                            obj.objMenuInfo.menu_action = Convert.ToString(dr["menu_action"] + "");
-                            obj.objMenuInfo.menu_para = Convert.ToString(dr["menu_para"] + "");
+                            obj.objMenuInfo.MenuName = Convert.ToString(dr["MenuName"]);
+                            obj.objMenuInfo.menu_area = Convert.ToString(dr["menu_area"]);
+                            obj.objMenuInfo.menu_contrl = Convert.ToString(dr["menu_contrl"]);
+                            obj.objMenuInfo.menu_action = Convert.ToString(dr["menu_action"]);
+                            obj.objMenuInfo.menu_para = Convert.ToString(dr["menu_para"]);
                             obj.AllowAdd = Convert.ToInt32(Conversion.Val(dr["AllowAdd"] + ""));
                             obj.AllowEdit = Convert.ToInt32(Conversion.Val(dr["AllowEdit"] + ""));
                             obj.AllowDel = Convert.ToInt32(Conversion.Val(dr["AllowDel"] + ""));
