@@ -251,7 +251,7 @@ INSERT INTO ConstMast (TabName, FieldName, ItemVal, ItemText) VALUES ('EMPINFO',
 INSERT INTO leave_info (gradeid, gr_code, cal, y_sk_leave, y_priv_leave, y_cas_leave, y_compen_leave, y_oth_leave, y_l1_leave, y_l2_leave, y_l3_leave, y_l4_leave, y_l5_leave) VALUES (1, 'Staff', 0, 7, 15, 7, 0, 0, 0, 0, 0, 0, 0);
 INSERT INTO NomineeInfo (emp_code, NomineeType, NomineeName, NomineeRel, NomineeBirthDate, NomineePer, NomineeAddress) VALUES (1, 'PF', 'Asha Devi', 'Mother', '1965-03-10', '100', 'Pune');
 
--- Issue 10 screens (payslip, final settlement, JV, salary payment, Form 12BAA): the employee's salary of
+-- Payslip, final settlement, JV, salary payment and Form 12BAA screens: the employee's salary of
 -- December 2026 as the salary process leaves it (batch 1; EmpPayHis; atten, which the views DAYSSAL, ALLOWSAL, DEDSAL show), and the
 -- attendance row (atten) that marks the month processed, and the macros the shipped templates (Templates/PaySlip, FinalSettlement, Form12BAA) name.
 INSERT INTO BatchMast (batchId, BatchCode, BatchFor, Batchsrno, mnth_year, Remark, Date_of_process, FromDate, ToDate, TotalEmps, SettledEmp, Userid, Emp_codes, GradeIds) VALUES (1, 'P_Dec_2026_1', 0, 1, 202612, 'December 2026', '2026-12-31', '2026-12-01', '2026-12-31', 1, 0, 1, '1', '1');
@@ -287,7 +287,7 @@ INSERT INTO EntityConstant (TabName, FieldName, ItemText, ItemVal) VALUES ('Bank
 INSERT INTO CountryMaster (CountryId, CountryName) VALUES (1, 'India');
 INSERT INTO CountryMaster (CountryId, CountryName) VALUES (2, 'UAE');
 INSERT INTO BankDetail (EMP_CODE, ACCBASETYPE, BankId, BenefiName, TransType, CardNo, IFSCCode, BranchName) VALUES (1, 0, 0, 'First Employee', 'NEFT', '123456789012', 'ABCD0000001', 'Main Branch');
--- Pages of issue 10 that no filter attribute names, linked from the menu page.
+-- The gratuity slab list and the final settlement projection, pages that no filter attribute names, linked from the menu page.
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (210, 'Gratuity Slabs', 'PaySalary', 'GratuitySlab_UAE', 'List', '', 'Y');
 INSERT INTO UA_MenuInfo (MenuId, MenuName, menu_area, menu_contrl, menu_action, menu_para, menu_allow) VALUES (211, 'Final Settlement Projection', 'PaySalary', 'FinalSettlement', 'Projection', '', 'Y');
 INSERT INTO UA_GroupMenuRights (GroupId, MenuId, AllowAdd, AllowEdit, AllowDel, AllowView, AllowPrint) VALUES (1, 210, 1, 1, 1, 1, 1);
@@ -338,7 +338,7 @@ INSERT INTO BankMaster (Bankid, BankName, IFSCCode) VALUES (1, 'State Bank', 'AB
 UPDATE BankDetail SET BankId = 1 WHERE EMP_CODE = 1;
 INSERT INTO BankDetail (EMP_CODE, ACCBASETYPE, BankId, BenefiName, TransType, CardNo, IFSCCode, BranchName) VALUES (41, 0, 1, 'Second Employee', 'NEFT', '223456789012', 'ABCD0000001', 'Main Branch');
 INSERT INTO BankDetail (EMP_CODE, ACCBASETYPE, BankId, BenefiName, TransType, CardNo, IFSCCode, BranchName) VALUES (42, 0, 1, 'Third Employee', 'NEFT', '323456789012', 'ABCD0000001', 'Main Branch');
--- Issue 18 (payslips, JV, final settlement, file generator): the page headers of these screens; the captions of the employee, salary head
+-- Payslips, JV, final settlement, file generator: the page headers of these screens; the captions of the employee, salary head
 -- and bank fields that JV names its columns by; the payslip note fields (atten1, its employee code
 -- through emp_code's reference) that the note import reads; the file generator's page, whose fields
 -- (number or text by field type) its extra filter condition offers; and an employee who left in
