@@ -8,7 +8,7 @@ using System.Data.OleDb;
 namespace DraroTro.DAL
 {
     /// <summary>
-    /// Database upgrade steps: the fields and constructor shared by the DataUpgradeDB pieces.
+    /// Database upgrade steps: the fields and the constructor.
     /// </summary>
     public partial class DataUpgradeDB
     {
