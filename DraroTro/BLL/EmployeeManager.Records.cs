@@ -16,8 +16,7 @@ using DraroTro.DAL;
 namespace DraroTro.BLL
 {
     /// <summary>
-    /// The employee master: the fields and constructors shared by the EmployeeManager pieces, and
-    /// the members of the class that the other pieces do not hold.
+    /// The employee master: the fields, the constructors and the employee records.
     /// </summary>
     public partial class EmployeeManager
     {

@@ -15,8 +15,7 @@ using DraroTro.BO.ListView;
 namespace DraroTro.DAL
 {
     /// <summary>
-    /// Data access for employees (empinfo): the fields, constructors and the members of the class
-    /// that the other piece (EmployeeDB.cs) does not hold.
+    /// Data access for employees (empinfo): the fields, the constructors and the employee records.
     /// </summary>
     public partial class EmployeeDB
     {
