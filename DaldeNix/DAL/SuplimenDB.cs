@@ -770,7 +770,7 @@ namespace DaldeNix.DAL
 
                             // Column positions 0–8 match the grid. Position 0 is an empty
                             // placeholder for the check box.
-                            lstSupplimen.Add(new o<string, int, string, string, string, int, int, int, string>(
+                            lstSupplimen.Add(new GridRow<string, int, string, string, string, int, int, int, string>(
                                 "",        //0  Disabled Check Box
                                 Convert.ToInt32(Conversion.Val(dr["emp_code"] + "")),       //1 emp_code
                                 Convert.ToString(dr["emp_t_code"] + ""),           //2 emp_t_code
