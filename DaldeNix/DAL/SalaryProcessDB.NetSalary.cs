@@ -84,7 +84,7 @@ namespace DaldeNix.DAL
                 DataTable dtPerk = objDBTrans.TransDataSet(" SELECT col_code FROM col_mast WHERE GradeId = ? AND perk = 1 ", mCmd1.Parameters).Tables[0];
                 List<string> lstPerk = dtPerk.AsEnumerable().Select(p => Convert.ToString(p["col_code"]).Trim().ToLower()).Where(p => p.StartsWith("a")).ToList();
 
-                string roundOffCol = Convert.ToString(roundOffColCode ?? "").Trim().ToLower();
+                string roundOffCol = (roundOffColCode ?? "").Trim().ToLower();
                 if (!Regex.IsMatch(roundOffCol, "^[ad][0-9]+$"))
                 {
                     roundOffCol = "";

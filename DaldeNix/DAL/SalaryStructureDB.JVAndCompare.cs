@@ -303,8 +303,7 @@ namespace DaldeNix.DAL
             }
             catch (Exception ex)
             {
-                Type t = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot check IsRecordExist .", ex, t, ExceptionHandler.ExceptionType.MethodException);
+                ExceptionHandler.ExceptionLog("Cannot check IsRecordExist .", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.MethodException);
                 throw;
             }
         } 

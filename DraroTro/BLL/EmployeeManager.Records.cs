@@ -80,8 +80,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot save employee.", ex, objType, ExceptionHandler.ExceptionType.Major);
+                ExceptionHandler.ExceptionLog("Cannot save employee.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -106,8 +105,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot delete employee.", ex, objType, ExceptionHandler.ExceptionType.Major);
+                ExceptionHandler.ExceptionLog("Cannot delete employee.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.DeleteError;
             }
         }
@@ -123,8 +121,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -140,8 +137,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee details.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee details.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -178,8 +174,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot save employee details.", ex, objType, ExceptionHandler.ExceptionType.Major);
+                ExceptionHandler.ExceptionLog("Cannot save employee details.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Major);
                 return SylaTec.Properties.Resources.SaveError;
             }
         }
@@ -195,8 +190,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee details.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee details.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -212,8 +206,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee master details.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee master details.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -229,8 +222,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -246,8 +238,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -264,8 +255,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -282,8 +272,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee data.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee data.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -300,8 +289,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee data.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee data.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -319,8 +307,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee grid list.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee grid list.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -354,8 +341,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch salary card.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch salary card.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -373,8 +359,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee rank.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee rank.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -390,8 +375,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch HRMS roles.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch HRMS roles.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return null;
             }
         }
@@ -421,8 +405,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot calculate confirmation date.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot calculate confirmation date.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return do_join;
             }
         }
@@ -507,7 +490,7 @@ namespace DraroTro.BLL
                         {
                             SpineEmail objSpineMail = new SpineEmail();
                             // The send is not awaited, so a failed mail does not block the check.
-                            System.Threading.Tasks.Task<bool> mailFlag = objSpineMail.SendEmail(fromAddress, string.Empty, "Budget Limit", strMessage, true);
+                            objSpineMail.SendEmail(fromAddress, string.Empty, "Budget Limit", strMessage, true);
                         }
                         return false;
                     }
@@ -516,8 +499,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot validate budget limit.", ex, objType, ExceptionHandler.ExceptionType.Major);
+                ExceptionHandler.ExceptionLog("Cannot validate budget limit.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Major);
                 strMessage = SylaTec.Properties.Resources.SaveError;
                 return false;
             }
@@ -547,8 +529,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot update employee name as per format.", ex, objType, ExceptionHandler.ExceptionType.Major);
+                ExceptionHandler.ExceptionLog("Cannot update employee name as per format.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Major);
                 return false;
             }
         }
@@ -600,8 +581,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot make attachment password.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot make attachment password.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return string.Empty;
             }
         }
@@ -635,8 +615,7 @@ namespace DraroTro.BLL
             }
             catch (Exception ex)
             {
-                System.Type objType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch menu rights.", ex, objType, ExceptionHandler.ExceptionType.Minor);
+                ExceptionHandler.ExceptionLog("Cannot fetch menu rights.", ex, System.Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.Minor);
                 return objRights;
             }
         }

@@ -195,8 +195,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee details.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee details.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -217,8 +216,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee by name and birth date.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee by name and birth date.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -237,8 +235,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee by employee code.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee by employee code.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -257,8 +254,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -279,8 +275,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch current employee list.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch current employee list.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -298,8 +293,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -404,8 +398,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot save employee.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save employee.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -432,8 +425,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot delete employee.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot delete employee.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -472,8 +464,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot save employee values.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save employee values.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -522,8 +513,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee data.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee data.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -560,8 +550,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch budget limit.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch budget limit.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return 0;
             }
             finally
@@ -656,8 +645,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch pending applications.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch pending applications.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -683,8 +671,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type mType = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot save maker checker.", ex, mType, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save maker checker.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -733,8 +720,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type mType = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot approve employees.", ex, mType, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot approve employees.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -772,8 +758,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch table record.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch table record.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return string.Empty;
             }
             finally
@@ -819,8 +804,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch company employee count.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch company employee count.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return 0;
             }
             finally
@@ -861,8 +845,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee master details.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee master details.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -938,8 +921,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot save employee details.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save employee details.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -1007,8 +989,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee grid list.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee grid list.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -1055,8 +1036,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch salary card.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch salary card.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -1143,8 +1123,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee rank.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee rank.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -1195,8 +1174,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch HRMS user groups.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch HRMS user groups.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -1236,8 +1214,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot update employee names.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot update employee names.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
