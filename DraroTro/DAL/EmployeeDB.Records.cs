@@ -98,22 +98,22 @@ namespace DraroTro.DAL
                         {
                             obj = new Employee();
                             obj.emp_code = Convert.ToInt32(Conversion.Val(dr["emp_code"] + ""));
-                            obj.emp_t_code = Convert.ToString(dr["emp_t_code"] + "");
-                            obj.emp_name = Convert.ToString(dr["emp_name"] + "");
+                            obj.emp_t_code = dr["emp_t_code"] + "";
+                            obj.emp_name = dr["emp_name"] + "";
                             obj.GradeId = Convert.ToInt32(Conversion.Val(dr["GradeId"] + ""));
-                            obj.gr_code = Convert.ToString(dr["gr_code"] + "");
+                            obj.gr_code = dr["gr_code"] + "";
                             obj.BranchId = Convert.ToInt32(Conversion.Val(dr["BranchId"] + ""));
-                            obj.br_code = Convert.ToString(dr["br_code"] + "");
+                            obj.br_code = dr["br_code"] + "";
                             obj.DeptId = Convert.ToInt32(Conversion.Val(dr["DeptId"] + ""));
-                            obj.dept = Convert.ToString(dr["dept"] + "");
+                            obj.dept = dr["dept"] + "";
                             obj.DesigId = NullableInt(dr["DesigId"]);
-                            obj.DesigName = Convert.ToString(dr["DesigName"] + "");
+                            obj.DesigName = dr["DesigName"] + "";
                             obj.DivisionId = NullableInt(dr["DivisionId"]);
                             obj.UnitID = NullableInt(dr["UnitId"]);
                             obj.CategoryID = NullableInt(dr["CategoryId"]);
                             obj.GroupId = NullableInt(dr["GroupId"]);
                             obj.Compid = NullableInt(dr["Compid"]);
-                            obj.Com_name = Convert.ToString(dr["com_name"] + "");
+                            obj.Com_name = dr["com_name"] + "";
                             obj.BankId = Convert.ToInt32(Conversion.Val(dr["BankId"] + ""));
                             obj.do_birth = NullableDate(dr["DO_BIRTH"]);
                             obj.do_join = NullableDate(dr["do_join"]);
@@ -121,37 +121,37 @@ namespace DraroTro.DAL
                             obj.do_resign = Convert.ToDateTime(dr["do_resign"] == DBNull.Value ? null : dr["do_resign"]);
                             obj.dt_promot = NullableDate(dr["dt_promot"]);
                             obj.ProcessStartDt = Convert.ToDateTime(dr["ProcessStartDt"] == DBNull.Value ? null : dr["ProcessStartDt"]);
-                            obj.EmpStatus = Convert.ToString(dr["EmpStatus"] + "");
-                            obj.Emp_Type = Convert.ToString(dr["Emp_Type"] + "");
-                            obj.Checker = Convert.ToString(dr["Checker"] + "");
-                            obj.MakerCheckerType = Convert.ToString(dr["MakerCheckerType"] + "");
+                            obj.EmpStatus = dr["EmpStatus"] + "";
+                            obj.Emp_Type = dr["Emp_Type"] + "";
+                            obj.Checker = dr["Checker"] + "";
+                            obj.MakerCheckerType = dr["MakerCheckerType"] + "";
                             obj.MakerCode = NullableInt(dr["MakerCode"]);
                             obj.ReviewerCode = NullableInt(dr["ReviewerCode"]);
-                            obj.Email = Convert.ToString(dr["email"] + "");
-                            obj.AltEmailID = Convert.ToString(dr["AltEmailID"] + "");
-                            obj.sex = Convert.ToString(dr["sex"] + "");
-                            obj.pan_no = Convert.ToString(dr["pan_no"] + "");
-                            obj.esic_flag = Convert.ToString(dr["esic_flag"] + "");
-                            obj.pf_flag = Convert.ToString(dr["pf_flag"] + "");
-                            obj.lab_flag = Convert.ToString(dr["lab_flag"] + "");
-                            obj.NRIFlag = Convert.ToString(dr["NRIFlag"] + "");
-                            obj.IsProfessional = Convert.ToString(dr["IsProfessional"] + "");
-                            obj.SurchargeApp = Convert.ToString(dr["surchargeapp"] + "");
+                            obj.Email = dr["email"] + "";
+                            obj.AltEmailID = dr["AltEmailID"] + "";
+                            obj.sex = dr["sex"] + "";
+                            obj.pan_no = dr["pan_no"] + "";
+                            obj.esic_flag = dr["esic_flag"] + "";
+                            obj.pf_flag = dr["pf_flag"] + "";
+                            obj.lab_flag = dr["lab_flag"] + "";
+                            obj.NRIFlag = dr["NRIFlag"] + "";
+                            obj.IsProfessional = dr["IsProfessional"] + "";
+                            obj.SurchargeApp = dr["surchargeapp"] + "";
                             obj.TDSRate = dr["TDSRate"] == DBNull.Value ? (decimal?)null : Convert.ToDecimal(Conversion.Val(dr["TDSRate"] + ""));
-                            obj.WebFlag = Convert.ToString(dr["webflag"] + "");
-                            obj.mode = Convert.ToString(dr["mode"] + "");
-                            obj.Freeze = Convert.ToString(dr["Freeze"] + "");
+                            obj.WebFlag = dr["webflag"] + "";
+                            obj.mode = dr["mode"] + "";
+                            obj.Freeze = dr["Freeze"] + "";
                             obj.ticket_no = Convert.ToInt32(Conversion.Val(dr["ticket_no"] + ""));
                             obj.pf_noncont = Convert.ToInt32(Conversion.Val(dr["pf_noncont"] + ""));
                             obj.Old_Emp_Code = Convert.ToInt32(Conversion.Val(dr["Old_Emp_Code"] + ""));
-                            obj.pf_no = Convert.ToString(dr["pf_no"] + "");
-                            obj.NameTitle = Convert.ToString(dr["NameTitle"] + "");
-                            obj.marital_status = Convert.ToString(dr["marital_status"] + "");
-                            obj.EsicRemarks = Convert.ToString(dr["EsicRemarks"] + "");
+                            obj.pf_no = dr["pf_no"] + "";
+                            obj.NameTitle = dr["NameTitle"] + "";
+                            obj.marital_status = dr["marital_status"] + "";
+                            obj.EsicRemarks = dr["EsicRemarks"] + "";
                             obj.child = Convert.ToInt32(Conversion.Val(dr["child"] + ""));
                             obj.ChildInHostel = Convert.ToInt32(Conversion.Val(dr["ChildInHostel"] + ""));
-                            obj.VaccineName = Convert.ToString(dr["VaccineName"] + "");
-                            obj.photo = Convert.ToString(dr["photo"] + "");
+                            obj.VaccineName = dr["VaccineName"] + "";
+                            obj.photo = dr["photo"] + "";
                             objList.Add(obj);
                         }
                     }
@@ -750,7 +750,7 @@ namespace DraroTro.DAL
                     if (dr.HasRows)
                     {
                         dr.Read();
-                        value = Convert.ToString(dr[0] + "");
+                        value = dr[0] + "";
                     }
                     dr.Close();
                 }
@@ -1165,7 +1165,7 @@ namespace DraroTro.DAL
                     {
                         while (dr.Read())
                         {
-                            dict[Convert.ToString(dr["GroupName"] + "")] = Convert.ToString(dr["GroupId"] + "");
+                            dict[dr["GroupName"] + ""] = dr["GroupId"] + "";
                         }
                     }
                     dr.Close();
