@@ -15,8 +15,7 @@ using DraroTro.BO.ListView;
 namespace DraroTro.DAL
 {
     /// <summary>
-    /// Data access for employees (empinfo): the fields, constructors and the members of the class
-    /// that the other piece (EmployeeDB.cs) does not hold.
+    /// Data access for employees (empinfo): the fields, the constructors and the employee records.
     /// </summary>
     public partial class EmployeeDB
     {
@@ -99,22 +98,22 @@ namespace DraroTro.DAL
                         {
                             obj = new Employee();
                             obj.emp_code = Convert.ToInt32(Conversion.Val(dr["emp_code"] + ""));
-                            obj.emp_t_code = Convert.ToString(dr["emp_t_code"] + "");
-                            obj.emp_name = Convert.ToString(dr["emp_name"] + "");
+                            obj.emp_t_code = dr["emp_t_code"] + "";
+                            obj.emp_name = dr["emp_name"] + "";
                             obj.GradeId = Convert.ToInt32(Conversion.Val(dr["GradeId"] + ""));
-                            obj.gr_code = Convert.ToString(dr["gr_code"] + "");
+                            obj.gr_code = dr["gr_code"] + "";
                             obj.BranchId = Convert.ToInt32(Conversion.Val(dr["BranchId"] + ""));
-                            obj.br_code = Convert.ToString(dr["br_code"] + "");
+                            obj.br_code = dr["br_code"] + "";
                             obj.DeptId = Convert.ToInt32(Conversion.Val(dr["DeptId"] + ""));
-                            obj.dept = Convert.ToString(dr["dept"] + "");
+                            obj.dept = dr["dept"] + "";
                             obj.DesigId = NullableInt(dr["DesigId"]);
-                            obj.DesigName = Convert.ToString(dr["DesigName"] + "");
+                            obj.DesigName = dr["DesigName"] + "";
                             obj.DivisionId = NullableInt(dr["DivisionId"]);
                             obj.UnitID = NullableInt(dr["UnitId"]);
                             obj.CategoryID = NullableInt(dr["CategoryId"]);
                             obj.GroupId = NullableInt(dr["GroupId"]);
                             obj.Compid = NullableInt(dr["Compid"]);
-                            obj.Com_name = Convert.ToString(dr["com_name"] + "");
+                            obj.Com_name = dr["com_name"] + "";
                             obj.BankId = Convert.ToInt32(Conversion.Val(dr["BankId"] + ""));
                             obj.do_birth = NullableDate(dr["DO_BIRTH"]);
                             obj.do_join = NullableDate(dr["do_join"]);
@@ -122,37 +121,37 @@ namespace DraroTro.DAL
                             obj.do_resign = Convert.ToDateTime(dr["do_resign"] == DBNull.Value ? null : dr["do_resign"]);
                             obj.dt_promot = NullableDate(dr["dt_promot"]);
                             obj.ProcessStartDt = Convert.ToDateTime(dr["ProcessStartDt"] == DBNull.Value ? null : dr["ProcessStartDt"]);
-                            obj.EmpStatus = Convert.ToString(dr["EmpStatus"] + "");
-                            obj.Emp_Type = Convert.ToString(dr["Emp_Type"] + "");
-                            obj.Checker = Convert.ToString(dr["Checker"] + "");
-                            obj.MakerCheckerType = Convert.ToString(dr["MakerCheckerType"] + "");
+                            obj.EmpStatus = dr["EmpStatus"] + "";
+                            obj.Emp_Type = dr["Emp_Type"] + "";
+                            obj.Checker = dr["Checker"] + "";
+                            obj.MakerCheckerType = dr["MakerCheckerType"] + "";
                             obj.MakerCode = NullableInt(dr["MakerCode"]);
                             obj.ReviewerCode = NullableInt(dr["ReviewerCode"]);
-                            obj.Email = Convert.ToString(dr["email"] + "");
-                            obj.AltEmailID = Convert.ToString(dr["AltEmailID"] + "");
-                            obj.sex = Convert.ToString(dr["sex"] + "");
-                            obj.pan_no = Convert.ToString(dr["pan_no"] + "");
-                            obj.esic_flag = Convert.ToString(dr["esic_flag"] + "");
-                            obj.pf_flag = Convert.ToString(dr["pf_flag"] + "");
-                            obj.lab_flag = Convert.ToString(dr["lab_flag"] + "");
-                            obj.NRIFlag = Convert.ToString(dr["NRIFlag"] + "");
-                            obj.IsProfessional = Convert.ToString(dr["IsProfessional"] + "");
-                            obj.SurchargeApp = Convert.ToString(dr["surchargeapp"] + "");
+                            obj.Email = dr["email"] + "";
+                            obj.AltEmailID = dr["AltEmailID"] + "";
+                            obj.sex = dr["sex"] + "";
+                            obj.pan_no = dr["pan_no"] + "";
+                            obj.esic_flag = dr["esic_flag"] + "";
+                            obj.pf_flag = dr["pf_flag"] + "";
+                            obj.lab_flag = dr["lab_flag"] + "";
+                            obj.NRIFlag = dr["NRIFlag"] + "";
+                            obj.IsProfessional = dr["IsProfessional"] + "";
+                            obj.SurchargeApp = dr["surchargeapp"] + "";
                             obj.TDSRate = dr["TDSRate"] == DBNull.Value ? (decimal?)null : Convert.ToDecimal(Conversion.Val(dr["TDSRate"] + ""));
-                            obj.WebFlag = Convert.ToString(dr["webflag"] + "");
-                            obj.mode = Convert.ToString(dr["mode"] + "");
-                            obj.Freeze = Convert.ToString(dr["Freeze"] + "");
+                            obj.WebFlag = dr["webflag"] + "";
+                            obj.mode = dr["mode"] + "";
+                            obj.Freeze = dr["Freeze"] + "";
                             obj.ticket_no = Convert.ToInt32(Conversion.Val(dr["ticket_no"] + ""));
                             obj.pf_noncont = Convert.ToInt32(Conversion.Val(dr["pf_noncont"] + ""));
                             obj.Old_Emp_Code = Convert.ToInt32(Conversion.Val(dr["Old_Emp_Code"] + ""));
-                            obj.pf_no = Convert.ToString(dr["pf_no"] + "");
-                            obj.NameTitle = Convert.ToString(dr["NameTitle"] + "");
-                            obj.marital_status = Convert.ToString(dr["marital_status"] + "");
-                            obj.EsicRemarks = Convert.ToString(dr["EsicRemarks"] + "");
+                            obj.pf_no = dr["pf_no"] + "";
+                            obj.NameTitle = dr["NameTitle"] + "";
+                            obj.marital_status = dr["marital_status"] + "";
+                            obj.EsicRemarks = dr["EsicRemarks"] + "";
                             obj.child = Convert.ToInt32(Conversion.Val(dr["child"] + ""));
                             obj.ChildInHostel = Convert.ToInt32(Conversion.Val(dr["ChildInHostel"] + ""));
-                            obj.VaccineName = Convert.ToString(dr["VaccineName"] + "");
-                            obj.photo = Convert.ToString(dr["photo"] + "");
+                            obj.VaccineName = dr["VaccineName"] + "";
+                            obj.photo = dr["photo"] + "";
                             objList.Add(obj);
                         }
                     }
@@ -196,8 +195,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee details.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee details.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -218,8 +216,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee by name and birth date.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee by name and birth date.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -238,8 +235,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee by employee code.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee by employee code.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -258,8 +254,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -280,8 +275,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch current employee list.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch current employee list.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -299,8 +293,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee list.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -405,8 +398,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot save employee.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save employee.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -433,8 +425,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot delete employee.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot delete employee.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -473,8 +464,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot save employee values.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save employee values.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -523,8 +513,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee data.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee data.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -561,8 +550,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch budget limit.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch budget limit.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return 0;
             }
             finally
@@ -657,8 +645,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch pending applications.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch pending applications.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -684,8 +671,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type mType = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot save maker checker.", ex, mType, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save maker checker.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -734,8 +720,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type mType = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot approve employees.", ex, mType, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot approve employees.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return false;
             }
         }
@@ -765,7 +750,7 @@ namespace DraroTro.DAL
                     if (dr.HasRows)
                     {
                         dr.Read();
-                        value = Convert.ToString(dr[0] + "");
+                        value = dr[0] + "";
                     }
                     dr.Close();
                 }
@@ -773,8 +758,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch table record.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch table record.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return string.Empty;
             }
             finally
@@ -820,8 +804,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch company employee count.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch company employee count.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return 0;
             }
             finally
@@ -862,8 +845,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee master details.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee master details.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -939,8 +921,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot save employee details.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot save employee details.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
@@ -1008,8 +989,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee grid list.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee grid list.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
         }
@@ -1056,8 +1036,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch salary card.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch salary card.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -1144,8 +1123,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch employee rank.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch employee rank.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -1187,7 +1165,7 @@ namespace DraroTro.DAL
                     {
                         while (dr.Read())
                         {
-                            dict[Convert.ToString(dr["GroupName"] + "")] = Convert.ToString(dr["GroupId"] + "");
+                            dict[dr["GroupName"] + ""] = dr["GroupId"] + "";
                         }
                     }
                     dr.Close();
@@ -1196,8 +1174,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot fetch HRMS user groups.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot fetch HRMS user groups.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return null;
             }
             finally
@@ -1237,8 +1214,7 @@ namespace DraroTro.DAL
             }
             catch (Exception ex)
             {
-                Type type = Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog("Cannot update employee names.", ex, type, ExceptionHandler.ExceptionType.BOL);
+                ExceptionHandler.ExceptionLog("Cannot update employee names.", ex, Type.GetType(MYNAMESPACE), ExceptionHandler.ExceptionType.BOL);
                 return -1;
             }
         }
