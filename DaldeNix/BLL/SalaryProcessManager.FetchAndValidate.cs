@@ -96,8 +96,8 @@ namespace DaldeNix.BLL
             }
             catch (Exception ex)
             {
-                Type objClotherType = System.Type.GetType(MYNAMESPACE);
-                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.FillSalaryStructureValuesError, ex, objClotherType, ExceptionHandler.ExceptionType.DBException);
+                Type objCallerType = System.Type.GetType(MYNAMESPACE);
+                ExceptionHandler.ExceptionLog(SylaTec.Properties.Resources.FillSalaryStructureValuesError, ex, objCallerType, ExceptionHandler.ExceptionType.DBException);
                 ErrorMsg = SylaTec.Properties.Resources.FillSalaryStructureValuesError;
             }
             return FpSpread1;
@@ -282,8 +282,8 @@ namespace DaldeNix.BLL
             }
             catch (Exception ex)
             {
-                Type objClotherType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.ExceptionHandler.ExceptionLog("Failed to fetch and validate.", ex, objClotherType, ExceptionHandler.ExceptionType.DBException);
+                Type objCallerType = System.Type.GetType(MYNAMESPACE);
+                SylaTec.ExceptionHandler.ExceptionLog("Failed to fetch and validate.", ex, objCallerType, ExceptionHandler.ExceptionType.DBException);
                 ErrorMsg = "Some error occurred while fetching and validating.";
                 SylaTec.ExceptionHandler.LogErrorInFile(ErrorLogFilePath, sErrorLogFileName, ErrorMsg);
                 return false;
@@ -305,8 +305,8 @@ namespace DaldeNix.BLL
             }
             catch (Exception ex)
             {
-                Type objClotherType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.ExceptionHandler.ExceptionLog("Failed to check is employee having loan or not", ex, objClotherType, ExceptionHandler.ExceptionType.DBException);
+                Type objCallerType = System.Type.GetType(MYNAMESPACE);
+                SylaTec.ExceptionHandler.ExceptionLog("Failed to check is employee having loan or not", ex, objCallerType, ExceptionHandler.ExceptionType.DBException);
                 return false;
             }
         }
@@ -490,8 +490,8 @@ namespace DaldeNix.BLL
                                 }
                                 catch (Exception ex)
                                 {
-                                    Type objClotherType = System.Type.GetType(MYNAMESPACE);
-                                    SylaTec.ExceptionHandler.ExceptionLog("failed to execute UploadAttendanceFromTextFile.", ex, objClotherType, ExceptionHandler.ExceptionType.DBException);
+                                    Type objCallerType = System.Type.GetType(MYNAMESPACE);
+                                    SylaTec.ExceptionHandler.ExceptionLog("failed to execute UploadAttendanceFromTextFile.", ex, objCallerType, ExceptionHandler.ExceptionType.DBException);
                                     // Any error in a single row, including a number that cannot be
                                     // parsed or a save exception, ends the upload with this
                                     // message.
@@ -517,8 +517,8 @@ namespace DaldeNix.BLL
             }
             catch (Exception ex)
             {
-                Type objClotherType = System.Type.GetType(MYNAMESPACE);
-                SylaTec.ExceptionHandler.ExceptionLog("failed to execute UploadAttendanceFromTextFile.", ex, objClotherType, ExceptionHandler.ExceptionType.DBException);
+                Type objCallerType = System.Type.GetType(MYNAMESPACE);
+                SylaTec.ExceptionHandler.ExceptionLog("failed to execute UploadAttendanceFromTextFile.", ex, objCallerType, ExceptionHandler.ExceptionType.DBException);
                 ErrorMsg = "failed to execute.";
                 return false;
             }

@@ -33,7 +33,6 @@ namespace DaldeNix.BLL
         }
 
         /// <summary>
-        /// ch13553
         ///Retains the data in all the unlocked (editable) fields of the spread,
         ///even though the sheet might get rebuilt (because of the spread studio bug we have to rebuild 
         ///the full sheet every time).        

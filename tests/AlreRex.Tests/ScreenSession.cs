@@ -72,7 +72,7 @@ namespace AlreRex.Tests
             typeof(System.Web.Hosting.SimpleWorkerRequest).GetField("hosted", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(worker, true);
             var context = new HttpContext(worker);
             typeof(ConfigurationManager).GetMethod("ChangeConfigurationSystem", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { TestConfig });
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test10", new SessionStateItemCollection(),
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("screen", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
             return context;
