@@ -228,6 +228,9 @@ namespace DaldeNix.BLL
                                                     else
                                                     {
                                                         isSalaryStrucExist = false;
+                                                        // A new record's days are worked out from its own
+                                                        // values, which the row sets on objBO below.
+                                                        objSalaryStructure = objBO;
                                                     }
                                                     intMonthYear = mnth_year;
                                                     intEmp = objEmployee.emp_code;
@@ -373,7 +376,8 @@ namespace DaldeNix.BLL
                                                 // A value given in the file takes priority. Any
                                                 // leave or day column missing from the row falls
                                                 // back to the value already stored for that employee
-                                                // and month.
+                                                // and month, or for a new record to the value the row
+                                                // set on it.
                                                 double sk_leave = dicKeyValues.ContainsKey("sk_leave") ? (double)dicKeyValues["sk_leave"] : objSalaryStructure.sk_leave;
                                                 double priv_leave = dicKeyValues.ContainsKey("priv_leave") ? (double)dicKeyValues["priv_leave"] : objSalaryStructure.priv_leave;
                                                 double cas_leave = dicKeyValues.ContainsKey("cas_leave") ? (double)dicKeyValues["cas_leave"] : objSalaryStructure.cas_leave;

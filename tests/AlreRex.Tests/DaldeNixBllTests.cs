@@ -170,6 +170,18 @@ namespace AlreRex.Tests
             // 13,00,000 is above 12,70,588.2: 60,000 + 1,00,000 at 15 % = 15,000 -> 75,000, no relief.
             Assert.Equal(75000, tax(1300000).TotalTaxPayableAmt);
         }
+
+        [Fact]
+        public void TheTDSRateOfA2025ResultCarriesItsSurchargeAndCessOnce()
+        {
+            // 2025-26 new regime, 4 % cess, 10 % surcharge above 50 lakh. Income 60,00,000 ends in the top slab
+            // at 30 %: the rate with surcharge and cess is 30 x 1.10 x 1.04 = 34.32, and the withholding rate is that.
+            var slabs = new List<TaxSlab> { Bll.Slab(0, 400000, 0, 0, 4), Bll.Slab(400001, 800000, 5, 0, 4), Bll.Slab(800001, 1200000, 10, 0, 4), Bll.Slab(1200001, 1600000, 15, 0, 4), Bll.Slab(1600001, 2000000, 20, 0, 4), Bll.Slab(2000001, 2400000, 25, 0, 4), Bll.Slab(2400001, 5000000, 30, 0, 4), Bll.Slab(5000001, 999999999, 30, 10, 4) };
+            var manager = new TaxProjectionManager(Bll.Admin());
+            IncomeTaxComp tax = manager.CalculateIncomeTax_2025_26(6000000, slabs, new TaxInfo(), 202504, 0, 0, 2500, 1);
+            Assert.Equal(34.32, tax.LastTaxRate, 6);
+            Assert.Equal(34.32, manager.CalculateTDSRate(tax), 6);
+        }
     }
 
     /// <summary>Rules of DaldeNix.BLL that need the database, through the real managers and the stand-in.</summary>
@@ -566,6 +578,52 @@ namespace AlreRex.Tests
             var month = new SalaryMonth { mnth = 4, year = 2025, mnth_year = 202504, tot_day = 30, status = 1, lock_st = "N", DTFrom = new DateTime(2025, 4, 1), DTto = new DateTime(2025, 4, 30), DtFrom1 = new DateTime(2025, 4, 1), DtTo1 = new DateTime(2025, 4, 30) };
             Assert.Equal("Invalid license key !!", manager.Save(month, false, new List<PageField>()));
             Assert.Null(manager.GetItem((byte)4, 2025));
+        }
+
+        [Fact]
+        public void Form12BATotalIncludesTheTaxableLtaClaimedAboveItsAllowedValue()
+        {
+            // E0001 claimed 12,000 of LTA (L/T) in 2026-27 against an allowed 10,000: the LTA row shows 12,000,
+            // 2,000 of it taxable, and the total row adds that 2,000 to its own 10,000.
+            Bll.Exec("INSERT INTO expenses (sr_no, emp_code, dt, type, type_of_payment, nar, amt, decamt) VALUES (9403, 1, '2026-09-30', 'L', 'T', 'LTA', 12000, 12000)");
+            try
+            {
+                var rows = new List<Form12BA> { new Form12BA { PerkName = "Taxable LTA", PerkValue = 10000 }, new Form12BA { PerkName = "Total value of perquisites", PerkValue = 10000 } };
+                string html = (string)typeof(Form16Manager).GetMethod("TableBuilder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(new Form16Manager(Bll.Admin()), new object[] { new StandardFilters { EmployeeID = "1" }, rows, 2026, 2027 });
+                Func<string, string> value = perk => System.Text.RegularExpressions.Regex.Match(html, perk + "</p></td><td class='col-lg-2'><p class='text-black text-center'>([^<]*)<").Groups[1].Value;
+                Assert.Equal(new DaldeNix.DAL.SalarySlipDB(SqlServerFixture.CompanyCode).formatData(12000.0, 11, ""), value("Taxable LTA"));
+                Assert.Equal(value("Taxable LTA"), value("Total value of perquisites"));
+            }
+            finally
+            {
+                Bll.Exec("DELETE FROM expenses WHERE sr_no = 9403");
+            }
+        }
+
+        [Fact]
+        public void AnAttendanceImportForAnEmployeeWithoutAStoredRecordSavesANewOneWithItsDays()
+        {
+            // E0001 has no attendance row for May 2031; the file gives 30 total days and 2 days of sick leave:
+            // a new row is saved with 30 - 2 = 28 days present.
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "atpay-" + Guid.NewGuid().ToString("N") + ".txt");
+            System.IO.File.WriteAllText(file, "Code\tTotal Days\tSick Leave\nE0001\t30\t2\n");
+            var employees = new System.Data.DataTable();
+            employees.Columns.Add("emp_t_code");
+            employees.Columns.Add("emp_code");
+            employees.Rows.Add("E0001", 1);
+            var columns = new List<SalaryColumn> { new SalaryColumn { col_code = "tot_day", col_name = "Total Days" }, new SalaryColumn { col_code = "sk_leave", col_name = "Sick Leave" } };
+            try
+            {
+                Assert.Equal("", new SalaryProcessManager(Bll.Admin()).ImportAtPayDaysOrSalary(file, DraroTro.BO.Salary.Enum.ImportType.AttendanceStructure, 203105, false, columns, employees));
+                Func<string, double> saved = column => Convert.ToDouble(DalData.Value("SELECT " + column + " FROM Atten_Basket WHERE emp_code = 1 AND mnth_year = 203105"));
+                Assert.Equal(new[] { 30.0, 2, 28 }, new[] { saved("tot_day"), saved("sk_leave"), saved("day_present") });
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+                Bll.Exec("DELETE FROM Atten_Basket WHERE mnth_year = 203105");
+            }
         }
     }
 }

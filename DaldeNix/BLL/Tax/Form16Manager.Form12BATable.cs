@@ -98,12 +98,14 @@ namespace DaldeNix.BLL.Tax
             sb.Append("</tr>");
 
             double _ACT_LTAAmt_M = 0; double _ACT_MedAmt_M = 0;
+            // The taxable LTA and medical excess builds up across the rows, so that the total row
+            // after them includes it.
+            double Wages_Perks_TaxableAmt = 0;
 
             for (int i = 0; i < lstForm12BA.Count; i++)
             {
                 double Wages_Perks_Amt = 0;
                 double Wages_Perks_RecrAmt = 0;
-                double Wages_Perks_TaxableAmt = 0;
 
                 // Perk names are matched exactly, so a row whose name differs in case or spacing
                 // falls through to the general branch.

@@ -293,9 +293,9 @@ namespace DaldeNix.BLL.Tax
 
                 if (dblTaxOnIncome > 0)
                 {
-                    // The effective rates are back-calculated from the rounded amounts, and
-                    // CalculateTDSRate uses them. They stay 0 when tax after the rebate is zero,
-                    // which also avoids dividing by zero.
+                    // The effective rates are back-calculated from the rounded amounts, and the
+                    // projection stores them with the employee. They stay 0 when tax after the
+                    // rebate is zero, which also avoids dividing by zero.
                     objIncomeTaxComp.SurchargeRate = SylaTec.CommonFunctions.RoundOff(objIncomeTaxComp.SurchargeAmt / dblTaxOnIncome * 100, 4);
                     objIncomeTaxComp.CessRate = SylaTec.CommonFunctions.RoundOff(objIncomeTaxComp.CessAmt / (dblTaxOnIncome + objIncomeTaxComp.SurchargeAmt) * 100, 4);
                     objIncomeTaxComp.HCessRate = SylaTec.CommonFunctions.RoundOff(objIncomeTaxComp.HCessAmt / (dblTaxOnIncome + objIncomeTaxComp.SurchargeAmt) * 100, 4);
@@ -444,14 +444,15 @@ namespace DaldeNix.BLL.Tax
             return objIncomeTaxComp;
         }
         /// <summary>
-        /// This gives the compounded withholding rate: surcharge is applied to the last slab rate,
-        /// then cess to that result. For example, 30 with 10 and 4 gives 34.32.
+        /// This gives the compounded withholding rate. The tax calculation has already applied
+        /// surcharge to the last slab rate, then cess to that result, in LastTaxRate. For example,
+        /// 30 with 10 and 4 gives 34.32.
         /// </summary>
         public double CalculateTDSRate(IncomeTaxComp objIncomeTaxComp)
         {
             double dblTaxRate = 0.0;
 
-            dblTaxRate = objIncomeTaxComp.LastTaxRate + objIncomeTaxComp.LastTaxRate * objIncomeTaxComp.SurchargeRate / 100 + (objIncomeTaxComp.LastTaxRate + objIncomeTaxComp.LastTaxRate * objIncomeTaxComp.SurchargeRate / 100) * (objIncomeTaxComp.CessRate + objIncomeTaxComp.HCessRate) / 100;
+            dblTaxRate = objIncomeTaxComp.LastTaxRate;
 
             return dblTaxRate;
         }
