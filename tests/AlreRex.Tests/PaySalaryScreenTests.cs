@@ -246,5 +246,23 @@ namespace AlreRex.Tests
                 DalData.Run("UPDATE AppSetUp SET SetupValue = 'Net Paid,Net Salary,Non Salary' WHERE SetupType = 'PaymentCol'");
             }
         }
+
+        [Fact]
+        public void AZipNameLeftEmptyIsRefusedAndTheOtherZipsAreKept()
+        {
+            ScreenSession.SignedIn("/PaySalary/PrintPayslip1/GetListFileUploader?payType=m");
+            var controller = ScreenSession.Controller<PrintPayslip1Controller>("PaySalary", "GetListFileUploader");
+            Directory.CreateDirectory(ScreenSession.MapPath("~/Generated/Zip/"));
+            File.WriteAllText(ScreenSession.MapPath("~/Generated/Zip/Kept.zip"), "kept");
+
+            var zipped = controller.GetListFileUploader(new List<PaySlipFilter> { new PaySlipFilter { EmpCode = 1, EmpTCode = "E0001", MnthYr = 202612 } }, "");
+            var deleted = (JsonResult)controller.DeleteAllFiles("");
+            var downloaded = Assert.IsType<JsonResult>(controller.DownloadZip(""));
+
+            Assert.Equal("Invalid file name.", Member(zipped, "message"));
+            Assert.Equal("Invalid file name.", Member(deleted, "message"));
+            Assert.Equal("Invalid file name.", downloaded.Data);
+            Assert.True(File.Exists(ScreenSession.MapPath("~/Generated/Zip/Kept.zip")));
+        }
     }
 }

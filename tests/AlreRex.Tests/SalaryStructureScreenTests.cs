@@ -183,5 +183,20 @@ namespace AlreRex.Tests
             Assert.Equal(202612, ScreenRequest.Json(forMonths, "min"));
             Assert.Equal(202612, ScreenRequest.Json(forMonths, "max"));
         }
+
+        [Fact]
+        public void AnImportWithoutThePagesTokenIsRefusedAsTheGridsSaveIs()
+        {
+            var controller = Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/Import?type=s", "Import");
+            var descriptor = new ReflectedControllerDescriptor(typeof(SalaryStructureMultipleController));
+            foreach (string action in new[] { "Save", "Import" })
+            {
+                ActionDescriptor found = descriptor.GetCanonicalActions().Single(a => a.ActionName == action);
+                var context = new AuthorizationContext(controller.ControllerContext, found);
+                var refused = Assert.ThrowsAny<System.Web.HttpException>(() => FilterProviders.Providers.GetFilters(controller.ControllerContext, found)
+                    .Select(f => f.Instance).OfType<IAuthorizationFilter>().ToList().ForEach(f => f.OnAuthorization(context)));
+                Assert.Contains("anti-forgery", refused.Message);
+            }
+        }
     }
 }

@@ -130,9 +130,7 @@ namespace AlreRex.Areas.AppSettings.Controllers
                 foreach (AppSetUp item in lstAppSetUp_Log)
                 {
                     objUserLog = new UserLog();
-                    // Convert.ToByte throws for user ids above 255, which aborts the remaining log
-                    // entries.
-                    objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                    objUserLog.UserId = objSpineUserIdentity.UserId;
                     objUserLog.EntryTime = System.DateTime.Now;
                     objUserLog.ModuleId = forModule;
                     objUserLog.ActionId = (int)enumUserActionPage.ViewEdit;

@@ -640,6 +640,11 @@ namespace AlreRex.Areas.PaySalary.Controllers
             try
             {
                 bool isSuccess = true;
+                fileName = Path.GetFileName(fileName ?? string.Empty);
+                if (fileName.Trim('.', ' ').Length == 0)
+                {
+                    return Json(new { isSuccess = false, message = "Invalid file name." }, JsonRequestBehavior.AllowGet);
+                }
 
                 string filePath = $"{commonZipPath}{fileName}.zip";
                 string directoryPath = $"{commonZipPath}{fileName}/";
@@ -670,6 +675,11 @@ namespace AlreRex.Areas.PaySalary.Controllers
         {
             try
             {
+                fileName = Path.GetFileName(fileName ?? string.Empty);
+                if (fileName.Trim('.', ' ').Length == 0)
+                {
+                    return Json("Invalid file name.", JsonRequestBehavior.AllowGet);
+                }
                 string filePath = Path.Combine(CommonController.GetServerMapPath(commonZipPath), $"{fileName}.zip");
 
                 string directoryPath = $"{commonZipPath}{fileName}/";
@@ -711,6 +721,11 @@ namespace AlreRex.Areas.PaySalary.Controllers
         {
             try
             {
+                zipFileName = Path.GetFileName(zipFileName ?? string.Empty);
+                if (zipFileName.Trim('.', ' ').Length == 0)
+                {
+                    return Json(new { isSuccess = false, message = "Invalid file name." }, JsonRequestBehavior.AllowGet);
+                }
                 string filePath = $"{commonZipPath}{zipFileName}.zip";
                 string directoryPath = $"{commonZipPath}{zipFileName}/";
                 string fullZipFilePath = Path.Combine(CommonController.GetServerMapPath(commonZipPath), $"{zipFileName}.zip");

@@ -382,6 +382,7 @@ namespace AlreRex.Areas.PaySalary.Controllers
         [OnActionFilter(ValidateRequestType = true, RequestPara1 = "type", RequestPara1Values = new string[] { "p|149|0", "p|133|0", "p|196|0", "s|64|0" },
        RequestPara2 = "makerCheckerType", RequestPara2Values = new string[] { "M", "C", "R", "" })]
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Import([MvcSpread(true)] FpSpread FpSpread1, FileUploder objFileUploder)
         {
             string result = "";
