@@ -393,7 +393,7 @@ namespace DaldeNix.BLL
         private bool AddLog(UserLog.UserLogMode pAction, BatchMast objBatchMast)
         {
             UserLog objUserLog = new UserLog();
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = "Batch Master";
             objUserLog.ActionId = (byte)pAction;
@@ -831,7 +831,7 @@ namespace DaldeNix.BLL
 
                 objUserLog = new SpinePayCommon.BO.UserLog();
            
-                objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                objUserLog.UserId = objSpineUserIdentity.UserId;
                 objUserLog.EntryTime = System.DateTime.Now;
                 objUserLog.ModuleId = "Batch Process";
                 objUserLog.ActionId = (byte)SpinePayCommon.BO.UserLog.UserLogMode.DELETE;

@@ -419,7 +419,7 @@ namespace DaldeNix.BLL
             String mModuleId = mUserPageDB.GetPageHeader("Gratuity");
             UserLogManager objUserLog = new UserLogManager(objSpineUserIdentity);
             UserLog objUserLogEnt = new UserLog();
-            objUserLogEnt.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLogEnt.UserId = objSpineUserIdentity.UserId;
             objUserLogEnt.EntryTime = DateTime.Now;
             objUserLogEnt.ModuleId = mModuleId;
             objUserLogEnt.ActionId = (byte)pAction;

@@ -251,7 +251,7 @@ namespace DaldeNix.BLL
 
             // UserId and the action are converted to byte, so values above 255 throw an
             // OverflowException.
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             objUserLog.ModuleId = "Gratuity Slab UAE";
             objUserLog.ActionId = Convert.ToByte(pAction);

@@ -61,7 +61,7 @@ namespace DaldeNix.BLL
         public bool AddLog(UserLog.UserLogMode pAction, string remarks, string moduleText)
         {
             UserLog objUserLog = new UserLog();
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             objUserLog.ModuleId = moduleText;
             objUserLog.ActionId = (byte)pAction;

@@ -469,7 +469,7 @@ namespace DaldeNix.BLL
             SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
             // Convert.ToByte throws for a user id outside 0 to 255. That exception reaches the
             // catch in SaveTallyTransData after the saves have finished.
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             objUserLog.ModuleId = "Tally Transfer Setting";
             objUserLog.ActionId = (byte)SpinePayCommon.BO.UserLog.ActionType.Save;

@@ -1112,7 +1112,7 @@ namespace DaldeNix.BLL
             SpinePayCommon.BO.UserLog ulog = new SpinePayCommon.BO.UserLog();
             // Convert.ToByte throws when the user id is above 255. AddLog has no catch of its own,
             // so callers receive that exception.
-            ulog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            ulog.UserId = objSpineUserIdentity.UserId;
             ulog.EntryTime = DateTime.Now;
             ulog.ModuleId = pageDB.GetPageHeader("PropSummary");
             ulog.ActionId = (byte)pAction;

@@ -340,7 +340,7 @@ namespace DaldeNix.BLL
             SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
             // Convert.ToByte throws for a UserId outside 0-255. AddLog, AddLogForOrder and
             // DetailedLog all depend on this.
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = pageId;
             objUserLog.ActionId = (byte)pAction;
@@ -381,7 +381,7 @@ namespace DaldeNix.BLL
             string pageId = SalaryColumnManager.MODULENAME;
 
             SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = pageId;
             objUserLog.ActionId = (byte)pAction;
@@ -413,11 +413,11 @@ namespace DaldeNix.BLL
         {
             UserLog objUserLog = new UserLog();
             UserLogManager logMgr = new UserLogManager(objSpineUserIdentity);
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = "Salary Heads";
             objUserLog.ActionId = (byte)pAction;
-            objUserLog.EntryBy = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.EntryBy = objSpineUserIdentity.UserId;
             if (objNew.col_name != objOld.col_name)
             {
                 isChange = true;
@@ -1538,7 +1538,7 @@ namespace DaldeNix.BLL
                 string pageId = SalaryColumnManager.MODULENAME;
 
                 SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
-                objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                objUserLog.UserId = objSpineUserIdentity.UserId;
                 objUserLog.EntryTime = System.DateTime.Now;
                 objUserLog.ModuleId = pageId;
                 objUserLog.ActionId = (byte)pAction;

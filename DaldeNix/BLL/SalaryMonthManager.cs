@@ -566,7 +566,7 @@ namespace DaldeNix.BLL
             UserLog objUserActivity = new UserLog();
             // Convert.ToByte throws OverflowException for a user id above 255. The caller's
             // try/catch then reports the failure.
-            objUserActivity.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserActivity.UserId = objSpineUserIdentity.UserId;
             objUserActivity.EntryTime = System.DateTime.Now;
             objUserActivity.ModuleId = ModuleId;
             objUserActivity.ActionId = (byte)pAction;
@@ -616,7 +616,7 @@ namespace DaldeNix.BLL
                 foreach (String Remark in lstRemark)
                 {
                     UserLog objUserActivity = new UserLog();
-                    objUserActivity.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                    objUserActivity.UserId = objSpineUserIdentity.UserId;
                     objUserActivity.EntryTime = System.DateTime.Now;
                     objUserActivity.ModuleId = ModuleId;
                     objUserActivity.ActionId = (byte)pAction;
@@ -816,7 +816,7 @@ namespace DaldeNix.BLL
             // own title.
             String ModuleId = objUserPageDB.GetPageHeader(moduleName);
             UserLog objUserActivity = new UserLog();
-            objUserActivity.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserActivity.UserId = objSpineUserIdentity.UserId;
             objUserActivity.EntryTime = System.DateTime.Now;
             objUserActivity.ModuleId = ModuleId;
             objUserActivity.ActionId = (byte)pAction;

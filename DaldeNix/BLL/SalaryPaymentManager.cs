@@ -864,7 +864,7 @@ namespace DaldeNix.BLL
             UserLog objUserLog = new UserLog();
 
             // Convert.ToByte throws for a user id above 255.
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             objUserLog.ModuleId = module;
             objUserLog.ActionId = (byte)pAction;

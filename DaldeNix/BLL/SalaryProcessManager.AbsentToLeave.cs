@@ -441,7 +441,7 @@ namespace DaldeNix.BLL
                         if (obj.Value.ToString() != colDataValue[obj.Key].ToString() )
                         {
                             objLog = new UserLog();
-                            objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                            objLog.UserId = objSpineUserIdentity.UserId;
                             objLog.EntryTime = DateTime.Now;
                             objLog.ModuleId = "Batch Process";
                             objLog.ActionId = Convert.ToByte(DataAction.DataSaved);
@@ -458,7 +458,7 @@ namespace DaldeNix.BLL
                 if (isLocked)
                 {
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                    objLog.UserId = objSpineUserIdentity.UserId;
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
                     objLog.ActionId = Convert.ToByte(DataAction.DataSaved);
@@ -468,7 +468,7 @@ namespace DaldeNix.BLL
                 else if (isUnlocked)
                 {
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                    objLog.UserId = objSpineUserIdentity.UserId;
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
                     objLog.ActionId = Convert.ToByte(DataAction.DataSaved);
@@ -478,7 +478,7 @@ namespace DaldeNix.BLL
                 else if (isRevoke)
                 {
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                    objLog.UserId = objSpineUserIdentity.UserId;
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
                     objLog.ActionId = Convert.ToByte(DataAction.DataDeleted);
@@ -488,7 +488,7 @@ namespace DaldeNix.BLL
                 else if (isSaveNLock)
                 {
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                    objLog.UserId = objSpineUserIdentity.UserId;
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
                     objLog.ActionId = Convert.ToByte(DataAction.DataSaved);
@@ -501,7 +501,7 @@ namespace DaldeNix.BLL
                     // field for later calls too.
                     objUserLogManager = new UserLogManager(objSpineUserIdentity);
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                    objLog.UserId = objSpineUserIdentity.UserId;
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
                     objLog.ActionId = Convert.ToByte(DataAction.DataAdded);
@@ -514,7 +514,7 @@ namespace DaldeNix.BLL
                 else
                 {
                     objLog = new UserLog();
-                    objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                    objLog.UserId = objSpineUserIdentity.UserId;
                     objLog.EntryTime = DateTime.Now;
                     objLog.ModuleId = "Batch Process";
                     objLog.ActionId = Convert.ToByte(DataAction.DataSaved);

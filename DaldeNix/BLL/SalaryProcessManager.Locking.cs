@@ -602,7 +602,7 @@ namespace DaldeNix.BLL
         /// </summary> 
         private bool AddLog(UserLog objUserLog)
         {
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.EntryBy = 1;
 

@@ -1039,7 +1039,7 @@ namespace DaldeNix.BLL
 		private bool AddLog(UserLog objUserLog, string pRemark)
 		{
 
-			objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+			objUserLog.UserId = objSpineUserIdentity.UserId;
 			objUserLog.EntryTime = DateTime.Now;
 			objUserLog.ActionId = objUserLog.ActionId;
 			if (objUserLog.ActionId == 1)

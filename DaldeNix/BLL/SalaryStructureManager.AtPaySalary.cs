@@ -259,7 +259,7 @@ namespace DaldeNix.BLL
         /// </summary>
         private bool AddLog(SpinePayCommon.BO.UserLog objUserLog)
         {
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             // EntryBy always ends up as 1. The 0 assigned first is overwritten immediately.
             objUserLog.EntryBy = 0;

@@ -408,7 +408,7 @@ namespace DaldeNix.BLL
             // Convert.ToByte throws OverflowException for user ids above 255, which makes the
             // calling save or delete report an error after the database change has already
             // happened.
-            obj1.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            obj1.UserId = objSpineUserIdentity.UserId;
             obj1.EntryTime = DateTime.Now;
             // Every remark is prefixed with the page header of the "semicol_mast" page.
             obj1.ModuleId = obj.GetPageHeader("semicol_mast");

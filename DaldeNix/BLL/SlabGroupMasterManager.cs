@@ -422,7 +422,7 @@ namespace DaldeNix.BLL
 
             // The user id is narrowed to a byte, so Convert.ToByte throws OverflowException for
             // ids above 255.
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             // Logs from both slab groups and standard slabs are filed under the slab_mast page
             // header.

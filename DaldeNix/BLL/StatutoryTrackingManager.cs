@@ -226,7 +226,7 @@ namespace DaldeNix.BLL
             SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
             // Convert.ToByte throws OverflowException for a user id above 255, and nothing in this
             // method catches it.
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = "Statutory Tracking Master";
             objUserLog.ActionId = (byte)pAction;

@@ -877,7 +877,7 @@ namespace DaldeNix.DAL
                 }
                 // The user id is stored as a byte, so an id above 255 throws OverflowException
                 // here.
-                saveLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                saveLog.UserId = objSpineUserIdentity.UserId;
                 saveLog.EntryTime = DateTime.Now;
                 saveLog.ModuleId = "Salary Payment";
                 saveLog.ActionId = (byte)2;

@@ -397,7 +397,7 @@ namespace DaldeNix.DAL
                                 objUserLog = new SpinePayCommon.BO.UserLog();
                                 objUserLog.ActionId = (Byte)SpinePayCommon.BO.UserLog.OTypeNo_Action.Process;
                                 objUserLog.ModuleId = "At Pay Days";
-                                objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                                objUserLog.UserId = objSpineUserIdentity.UserId;
                                 objUserLog.Remarks = "Update Atten_basket failed in GenerateSalaryData.";
                                 objUserLogDB.Save(objUserLog);
 
@@ -879,7 +879,7 @@ namespace DaldeNix.DAL
                 objUserLog = new SpinePayCommon.BO.UserLog();
                 objUserLog.ActionId = (Byte)SpinePayCommon.BO.UserLog.OTypeNo_Action.Process;
                 objUserLog.ModuleId = "At Pay Days";
-                objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                objUserLog.UserId = objSpineUserIdentity.UserId;
                 objUserLog.Remarks = "Update Atten_basket failed in GenerateSalaryData.";
                 objUserLogDB.Save(objUserLog);
 

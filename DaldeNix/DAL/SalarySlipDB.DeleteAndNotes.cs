@@ -372,7 +372,7 @@ namespace DaldeNix.DAL
         {
             UserLog objUserLog = new UserLog();
             // UserId must fit in a byte (0 to 255), or Convert.ToByte throws.
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = "Payslip Delete";
             objUserLog.ActionId = 3;

@@ -514,7 +514,7 @@ namespace DaldeNix.DAL
                 var userLog = new UserLog();
                 // UserId must fit in 0..255 or Convert.ToByte throws an OverflowException. That
                 // exception reaches the catch below after the commit.
-                userLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                userLog.UserId = objSpineUserIdentity.UserId;
                 userLog.EntryTime = DateTime.Now;
                 userLog.ModuleId = "Batch Process";
                 userLog.ActionId = 2;

@@ -710,7 +710,7 @@ namespace DaldeNix.DAL
         private void AddLog(UserLog objUserLog)
         {
             // Convert.ToByte throws OverflowException for user ids above 255.
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             UserLogDB objUserLogDB = new UserLogDB(mCompanyCode);
             objUserLogDB.Save(objUserLog);

@@ -115,7 +115,7 @@ namespace DraroTro.BLL
         private void AddLog(string remark)
         {
             SpinePayCommon.BO.UserLog ul = new SpinePayCommon.BO.UserLog();
-            ul.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            ul.UserId = objSpineUserIdentity.UserId;
             ul.EntryTime = System.DateTime.Now;
             ul.ModuleId = "Upgrade";
             ul.ActionId = (byte)SpinePayCommon.BO.UserLog.UserLogMode.Update;

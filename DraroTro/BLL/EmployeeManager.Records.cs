@@ -627,7 +627,7 @@ namespace DraroTro.BLL
         public bool AddLog(int pAction, string pRemark, string pModule)
         {
             SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             objUserLog.ModuleId = pModule;
             objUserLog.ActionId = pAction;

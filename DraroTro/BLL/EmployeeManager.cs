@@ -229,7 +229,7 @@ namespace DraroTro.BLL
         {
             SpinePayCommon.BO.UserLog ObjUserLog = new SpinePayCommon.BO.UserLog();
             // Convert.ToByte throws on a user id above 255.
-            ObjUserLog.UserId = Convert.ToByte((objSpineUserIdentity.UserId));
+            ObjUserLog.UserId = objSpineUserIdentity.UserId;
             ObjUserLog.EntryTime = DateTime.Now;
             ObjUserLog.ModuleId = "Employee Master";
             ObjUserLog.ActionId = 2;

@@ -71,7 +71,7 @@ namespace DraroTro.BLL
         {
             SpinePayCommon.DAL.UserPageDB userpageDB = new SpinePayCommon.DAL.UserPageDB(mCompanyCode);
             SpinePayCommon.BO.UserLog ul = new SpinePayCommon.BO.UserLog();
-            ul.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            ul.UserId = objSpineUserIdentity.UserId;
             ul.EntryTime = System.DateTime.Now;
             ul.ModuleId = userpageDB.GetPageHeader("Merge Master");
             ul.ActionId = (byte)SpinePayCommon.BO.UserLog.UserLogMode.Edit;

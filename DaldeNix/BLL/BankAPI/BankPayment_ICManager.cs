@@ -833,7 +833,7 @@ namespace DaldeNix.BLL.BankAPI
                 string moduleName = pageDB.GetPageHeader("BankAPI_Batch_IC");
 
                 UserLog objUserlog = new UserLog();
-                objUserlog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                objUserlog.UserId = objSpineUserIdentity.UserId;
                 objUserlog.EntryTime = DateTime.Now;
                 objUserlog.ModuleId = moduleName;
                 objUserlog.ActionId = (byte)pAction;

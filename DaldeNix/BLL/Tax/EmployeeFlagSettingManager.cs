@@ -312,7 +312,7 @@ namespace DaldeNix.BLL.Tax
 
                 // Convert.ToByte throws OverflowException for a UserId above 255. SaveLog has no
                 // catch of its own, so that exception reaches Save's catch.
-                objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                objUserLog.UserId = objSpineUserIdentity.UserId;
                 objUserLog.EntryTime = DateTime.Now; ;
                 objUserLog.ModuleId = forModule;
                 objUserLog.ActionId = ((byte)SpinePayCommon.BO.UserLog.UserLogMode.Modify);

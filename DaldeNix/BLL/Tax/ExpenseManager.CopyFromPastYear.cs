@@ -87,7 +87,7 @@ namespace DaldeNix.BLL.Tax
             SpinePayCommon.BLL.UserLogManager objLogManager = new UserLogManager(this.objSpineUserIdentity);
             SpinePayCommon.BLL.UserPageManager objUserPageManager = new UserPageManager(this.objSpineUserIdentity);
             // Convert.ToByte throws OverflowException for a UserId above 255.
-            objLog.UserId = Convert.ToByte(this.objSpineUserIdentity.UserId);
+            objLog.UserId = this.objSpineUserIdentity.UserId;
             objLog.ModuleId = objUserPageManager.GetPageHeader("expenses");
             objLog.EntryTime = DateTime.Now;
             objLog.ActionId = (byte)pAction;

@@ -388,7 +388,7 @@ namespace DaldeNix.BLL.Tax
             string ModuleId = objUserPage.GetPageHeader("SignatureMaster");
             UserLog objUserLog = new UserLog
             {
-                UserId = Convert.ToByte(objSpineUserIdentity.UserId),
+                UserId = objSpineUserIdentity.UserId,
                 EntryTime = DateTime.Now,
                 ModuleId = ModuleId,
                 ActionId = (byte)pAction,

@@ -352,7 +352,7 @@ namespace DaldeNix.BLL.Tax
             // Convert.ToByte throws for a user id above 255. That exception is not caught in
             // AddLog and reaches the caller's catch, so the record is already saved when Save
             // returns SaveError.
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = ModuleID;
             // Only ADD, IMPORT, EDIT and DELETE get a remark. Any other action is logged with no

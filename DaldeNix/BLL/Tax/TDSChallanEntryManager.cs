@@ -419,7 +419,7 @@ namespace DaldeNix.BLL.Tax
         {
             UserPageDB objUserPageDB = new UserPageDB(mCompanyCode);
             UserLog objLog = new UserLog();
-            objLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objLog.UserId = objSpineUserIdentity.UserId;
             objLog.EntryTime = System.DateTime.Now;
             objLog.ModuleId = objUserPageDB.GetPageHeader("Form16b");
             objLog.ActionId = (byte)pAction;
@@ -1485,7 +1485,7 @@ namespace DaldeNix.BLL.Tax
                 }
 
                 objUserLog = new UserLog();
-                objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                objUserLog.UserId = objSpineUserIdentity.UserId;
                 objUserLog.EntryTime = System.DateTime.Now;
                 objUserLog.ModuleId = forModule;
                 objUserLog.ActionId = (byte)UserLog.UserLogMode.EDIT;
@@ -1759,7 +1759,7 @@ namespace DaldeNix.BLL.Tax
                             if (retVal > 0)
                             {
                                 objUserLog = new UserLog();
-                                objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                                objUserLog.UserId = objSpineUserIdentity.UserId;
                                 objUserLog.EntryTime = System.DateTime.Now;
                                 objUserLog.ModuleId = "TDS Utility";
                                 objUserLog.ActionId = (byte)UserLog.UserLogMode.EDIT;

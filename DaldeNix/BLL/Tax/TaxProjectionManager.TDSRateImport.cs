@@ -297,7 +297,7 @@ namespace DaldeNix.BLL.Tax
             //drawing the log and adding it.
             UserLog objlog = new UserLog();
             // Convert.ToByte throws for a user id above 255.
-            objlog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objlog.UserId = objSpineUserIdentity.UserId;
             objlog.EntryTime = System.DateTime.Now;
             objlog.ModuleId = objuserpagedb.GetPageHeader("taxprojection");
             objlog.ActionId = 7;

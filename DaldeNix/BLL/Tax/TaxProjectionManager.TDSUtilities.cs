@@ -573,7 +573,7 @@ namespace DaldeNix.BLL.Tax
             UserPageDB objUserPageDB = new UserPageDB(mCompanyCode);
             // The user id is narrowed to a byte. An id above 255 throws here, and the exception
             // escapes to the calling utility.
-            obj_UserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            obj_UserLog.UserId = objSpineUserIdentity.UserId;
             obj_UserLog.EntryTime = DateTime.Now;
             // Log entries are grouped under the TaxProjection page header with " Utility"
             // appended, so they can be told apart from edits made on the page itself.

@@ -172,7 +172,7 @@ namespace DaldeNix.BLL.Tax
                 objUserLog = new UserLog();
                 // A user id above 255 makes Convert.ToByte throw. The exception reaches Save's
                 // catch, which reports SaveError even though the row was already saved.
-                objUserLog.UserId = Convert.ToByte(this.objSpineUserIdentity.UserId);
+                objUserLog.UserId = this.objSpineUserIdentity.UserId;
                 objUserLog.EntryTime = DateTime.Now;
                 objUserLog.ModuleId = objUsrPgMgr.GetPageHeader("TaxSectionMaster");
                 objUserLog.ActionId = 2;

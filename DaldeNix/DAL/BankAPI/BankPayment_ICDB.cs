@@ -636,7 +636,7 @@ namespace DaldeNix.DAL.BankAPI
                 {
                     typename = "rejected";
                 }
-                objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+                objUserLog.UserId = objSpineUserIdentity.UserId;
                 objUserLog.EntryTime = DateTime.Now;
                 objUserLog.ModuleId = "Salary Payment";
                 objUserLog.ActionId = 2;

@@ -1955,7 +1955,7 @@ namespace DaldeNix.DAL.Tax
         {
             UserLog objUserLog = new UserLog();
             UserPageDB objUserPageDB = new UserPageDB(mCompanyCode);
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = objUserPageDB.GetPageHeader("expenses");
             objUserLog.ActionId = 006;

@@ -53,7 +53,7 @@ namespace DraroTro.BLL.EmployeeInfo
         {
             SpinePayCommon.DAL.UserPageDB userpageDB = new SpinePayCommon.DAL.UserPageDB(mCompanyCode);
             SpinePayCommon.BO.UserLog ul = new SpinePayCommon.BO.UserLog();
-            ul.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            ul.UserId = objSpineUserIdentity.UserId;
             ul.EntryTime = System.DateTime.Now;
             ul.ModuleId = userpageDB.GetPageHeader("PersonalDetail");
             ul.ActionId = (byte)SpinePayCommon.BO.UserLog.UserLogMode.Delete;

@@ -451,7 +451,7 @@ namespace DraroTro.BLL.Leave
         {
             SpinePayCommon.DAL.UserPageDB userpageDB = new SpinePayCommon.DAL.UserPageDB(mCompanyCode);
             SpinePayCommon.BO.UserLog ul = new SpinePayCommon.BO.UserLog();
-            ul.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            ul.UserId = objSpineUserIdentity.UserId;
             ul.EntryTime = System.DateTime.Now;
             ul.ModuleId = userpageDB.GetPageHeader("leave_mast");
             ul.ActionId = (byte)pAction;

@@ -293,7 +293,7 @@ namespace DraroTro.BLL.Loan
             // The header for LoanAdjModuleName is looked up on every call, even when it is an
             // empty string. It is only used for new entries that are loan adjustments.
             string fieldName = userpageDB.GetPageHeader(LoanAdjModuleName);
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = userpageDB.GetPageHeader(pTabName);
             objUserLog.ActionId = (byte)pAction;

@@ -101,7 +101,7 @@ namespace DraroTro.BLL.Recruitment
         private void AddLog(CanEmpInfo obj)
         {
             SpinePayCommon.BO.UserLog ul = new SpinePayCommon.BO.UserLog();
-            ul.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            ul.UserId = objSpineUserIdentity.UserId;
             ul.EntryTime = System.DateTime.Now;
             ul.ModuleId = DraroTro.BLL.EmployeeManager.MODULENAME;
             ul.ActionId = (byte)SpinePayCommon.BO.UserLog.UserLogMode.New;

@@ -166,7 +166,7 @@ namespace DraroTro.BLL.Recruitment
             // candidate still being found after a save or delete.
             CandidateMaster objcand = sc.GetItem(objCanEmpPay.CandidateID);
             SpinePayCommon.BO.UserLog ul = new SpinePayCommon.BO.UserLog();
-            ul.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            ul.UserId = objSpineUserIdentity.UserId;
             ul.EntryTime = System.DateTime.Now;
             // The module id is the page header stored for "CanEmpPays", and it prefixes every
             // remark.

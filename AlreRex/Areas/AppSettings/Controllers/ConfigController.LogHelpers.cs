@@ -69,7 +69,7 @@ namespace AlreRex.Areas.AppSettings.Controllers
         private bool AddLog(UserLog objUserLog)
         {
             //Fill user log entity
-            objUserLog.UserId = Convert.ToByte(objSpineUserIdentity.UserId);
+            objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
 
             //Save Manager call for log
