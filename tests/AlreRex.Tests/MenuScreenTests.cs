@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using AlreRex.Areas.Menu.Controllers;
@@ -59,6 +60,34 @@ namespace AlreRex.Tests
         {
             AsAnotherUser("Delete").Delete(new List<UserSpine> { new UserSpine { UserId = 1, UserName = "someone" } });
             Assert.Equal("admin", new UserSpineManager(Bll.Admin()).GetItem(1)?.UserName);
+        }
+
+        [Fact]
+        public void TheEditFormCarriesNoPasswordAndAnEditSavedWithoutOneKeepsIt()
+        {
+            ScreenRequest.Open<UsersController>("Menu", "Users", "Add")
+                .Add(new UserSpine { UserName = "editkeep", UserPass = "keep1234", objSingleSelection = new DraroTro.BO.SingleSelection() });
+            int id = new UserSpineManager(Bll.Admin()).GetItem("editkeep").UserId;
+            var screen = ScreenRequest.Open<UsersController>("Menu", "Users", "Edit");
+
+            var form = Assert.IsType<UserSpine>(Assert.IsType<ViewResult>(screen.Edit(id, "editkeep")).Model);
+            Assert.DoesNotContain("keep1234", form.UserPass ?? "");
+
+            var saved = screen.Edit(new UserSpine { UserId = id, UserName = "editkeep", UserPass = form.UserPass, Email = "editkeep@payroll.test", objSingleSelection = new DraroTro.BO.SingleSelection() });
+            Assert.Equal("List", Assert.IsType<RedirectToRouteResult>(saved).RouteValues["action"]);
+            UserSpine stored = new UserSpineManager(Bll.Admin()).GetItem(id);
+            Assert.Equal("editkeep@payroll.test", stored.Email);
+            Assert.Equal("keep1234", GlobalFunctions.SpineDecrypt(GlobalFunctions.getHashKey(GlobalFunctions._DOTNETCOSNT), stored.UserPass));
+        }
+
+        [Fact]
+        public void UsersAreDeletedOnlyByAPostCarryingThePageToken()
+        {
+            var screen = ScreenRequest.Open<UsersController>("Menu", "Users", "Delete");
+            var descriptor = new ReflectedControllerDescriptor(typeof(UsersController));
+
+            Assert.Null(descriptor.FindAction(screen.ControllerContext, "Delete"));   // a plain GET
+            Assert.Contains(descriptor.GetCanonicalActions().Single(a => a.ActionName == "Delete").GetFilterAttributes(true), f => f is ValidateAntiForgeryTokenAttribute);
         }
     }
 }

@@ -131,7 +131,8 @@ namespace AlreRex.Areas.Menu.Controllers
             else
             {
                 objUserSpine = GetDetails(UserId);
-                objUserSpine.UserPass = SylaTec.GlobalFunctions.SpineDecrypt(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), objUserSpine.UserPass);
+                // The form shows no password: left empty, the post keeps the stored one.
+                objUserSpine.UserPass = string.Empty;
                 objUserSpine.objSingleSelection.Sngl_EmployeeID = objUserSpine.UserMapId.ToString();
                 TempData["Users"] = objUserSpine;
                 return View("Add", objUserSpine);
@@ -153,6 +154,10 @@ namespace AlreRex.Areas.Menu.Controllers
                 obj.UserName = data.UserName;
                 obj.UserPass = SylaTec.GlobalFunctions.SpineDecrypt(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), data.UserPass);
                 obj.objUserPassPolicy.PassLock = data.objUserPassPolicy.PassLock;
+            }
+            else if (string.IsNullOrEmpty(obj.UserPass))
+            {
+                obj.UserPass = SylaTec.GlobalFunctions.SpineDecrypt(SylaTec.GlobalFunctions.getHashKey(SylaTec.GlobalFunctions._DOTNETCOSNT), GetDetails(obj.UserId)?.UserPass);
             }
 
             UserSpine objempMapId = TempData["Users"] as UserSpine;   
@@ -185,6 +190,8 @@ namespace AlreRex.Areas.Menu.Controllers
         }
 
         [MenuAccessFilter(UserAction.Delete, 6)]
+        [ValidateAntiForgeryToken]
+        [HttpPost]
         public ActionResult Delete(List<UserSpine> UserList)
         {
             string strDeleteResult = String.Empty;
