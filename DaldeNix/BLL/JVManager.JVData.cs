@@ -454,13 +454,13 @@ namespace DaldeNix.BLL
                     // For Round off difference
                     if (totalCredit != totalDebit)
                     {
-                        // Debits exceed credits here, so the difference is posted as DR and added
+                        // Debits exceed credits here, so the difference is posted as CR and added
                         // to totalCredit so that both totals match.
                         if (totalCredit < totalDebit)
                         {
                             Row_JVEntry = dtData.NewRow();
 
-                            Row_JVEntry[remarksCol] = "DR";
+                            Row_JVEntry[remarksCol] = "CR";
                             Row_JVEntry[accountCodeCol] = "Round Off Diff.";
                             Row_JVEntry[particularCol] = "";
                             Row_JVEntry[creditAmtCol] = objSalarySlipDB.formatData((totalDebit - totalCredit),10,"",true) ;
@@ -469,14 +469,14 @@ namespace DaldeNix.BLL
                         }
                         else
                         {
-                            // Credits exceed debits here, so the difference is posted as CR and
+                            // Credits exceed debits here, so the difference is posted as DR and
                             // added to totalDebit.
                             Row_JVEntry = dtData.NewRow();
 
-                            Row_JVEntry[remarksCol] = "CR";
+                            Row_JVEntry[remarksCol] = "DR";
                             Row_JVEntry[accountCodeCol] = "Round Off Diff.";
                             Row_JVEntry[particularCol] = "";
-                            Row_JVEntry[creditAmtCol] = objSalarySlipDB.formatData((totalCredit - totalDebit), 10,"", true);
+                            Row_JVEntry[debitAmtCol] = objSalarySlipDB.formatData((totalCredit - totalDebit), 10,"", true);
                             totalDebit = totalDebit + (totalCredit - totalDebit);
                             dtData.Rows.Add(Row_JVEntry);
                         }

@@ -567,5 +567,41 @@ namespace AlreRex.Tests
             Assert.Equal("Invalid license key !!", manager.Save(month, false, new List<PageField>()));
             Assert.Null(manager.GetItem((byte)4, 2025));
         }
+
+        [Fact]
+        public void AnXLTemplateRowWithAnEmptyStyledCellIsFilledAndAnUnfilledHeaderMacroIsLeftAsItIs()
+        {
+            // December 2026 pay, one row for E0001: its serial, an empty styled cell, its month and its payslip note. The header
+            // names a listed macro that is no company field (a sponsor's outside Qatar and Bahrain): it stays as it is.
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "xlbuilder-" + Guid.NewGuid().ToString("N")) + System.IO.Path.DirectorySeparatorChar;
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.WriteAllText(folder + "template.xml", "<?xml version=\"1.0\"?><Workbook xmlns=\"urn:schemas-microsoft-com:office:spreadsheet\" xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\"><Worksheet ss:Name=\"Pay\"><Table ss:ExpandedRowCount=\"3\">"
+                + "<Row><Cell><Data ss:Type=\"String\">Sponsor @@sponsorname</Data></Cell></Row>"
+                + "<Row><Cell><Data ss:Type=\"String\">No.</Data></Cell><Cell ss:StyleID=\"s1\"/><Cell><Data ss:Type=\"String\">Month</Data></Cell></Row>"
+                + "<Row><Cell><Data ss:Type=\"String\">@@SRNO</Data></Cell><Cell ss:StyleID=\"s1\"/><Cell><Data ss:Type=\"String\">@@SalaryMonth</Data></Cell><Cell><Data ss:Type=\"String\">@@Notes</Data></Cell></Row>"
+                + "</Table></Worksheet></Workbook>");
+            Bll.Exec("INSERT INTO atten1 (emp_code, mnth_year, Notes, NoteType) VALUES (1, 202612, 'Sent to the bank on the 2nd', 'M')");
+            Bll.Exec("INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldAlias, IsPrintable, Srno) VALUES ('XLBuilder', '@@sponsorname', 'SponsorMaster', 'SponsorName', 'Header', 1, 1), ('XLBuilder', '@@emp_t_code', 'empinfo', 'emp_t_code', 'Details', 1, 2)");
+            try
+            {
+                var request = new SpinePayCommon.BO.Helpers.XLBuilder { objReportFilters = new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, objStandardFilters = new StandardFilters { EmployeeStatus = "Current" } };
+                string msg = "", fileName = "pay.xml", words = "";
+                double total = 0;
+                int count = 0;
+                var sponsor = new Sponsor();
+
+                Assert.True(new DaldeNix.BLL.ReportWriter.XLBuilderManager(Bll.Admin()).GenerateFile(request, folder + "template.xml", folder, ref msg, ref fileName, ref total, ref words, ref sponsor, ref count), msg);
+                string written = System.IO.File.ReadAllText(folder + fileName);
+                Assert.Contains("Sponsor @@sponsorname", written);
+                Assert.Contains(">1</Data></Cell><Cell ss:StyleID=\"s1\" /><Cell><Data ss:Type=\"String\">" + CommonFunctions.GetMonthYearName(202612, "MMM") + "<", written);
+                Assert.Contains(">Sent to the bank on the 2nd<", written);
+            }
+            finally
+            {
+                Bll.Exec("DELETE FROM MacroMaster WHERE ModuleName = 'XLBuilder'");
+                Bll.Exec("DELETE FROM atten1 WHERE emp_code = 1 AND Notes = 'Sent to the bank on the 2nd'");
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
     }
 }

@@ -126,5 +126,34 @@ namespace AlreRex.Tests
             Assert.Contains("\"Department\": \"Administration\"", json);
             Assert.Contains("\"Designation\": \"Manager\"", json);
         }
+
+        [Fact]
+        public void TheSummaryJournalVoucherPostsTheRoundOffOnTheSideThatBalancesIt()
+        {
+            // December 2026 pay of E0001 (seeded, 50,000 on each side) and of E0008, earning 20,004: a net pay rounded
+            // down to 20,000 leaves 4 to credit, one rounded up to 20,010 leaves 6 to debit.
+            DalData.Run("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, deptId, DesigId, do_join, sex, EmpStatus, Checker) VALUES (8, 'E0008', 'Eighth Employee', 1, 1, 'Staff', 1, 1, 1, '2024-04-01', 'F', 'E', 'Y')");
+            DalData.Run("INSERT INTO atten (emp_code, mnth_year, mnth, year, PaidIn, BatchId, gradeid, gr_code, BranchId, DeptId, desigid, Mode_Pay, month_daily, Freeze, basic, new_basic, a1, a2, d1, d2, net_sal, NetPaid, tot_day, day_present, day_paid, processed, SupType, SupSubType) VALUES (8, 202612, 12, 2026, 202612, 1, 1, 'Staff', 1, 1, 1, 'Bank', 'M', 'N', 20004, 20004, 0, 0, 0, 0, 20000, 20000, 31, 31, 31, 'Y', 'P', 'P')");
+            try
+            {
+                ScreenSession.SignedIn("/PaySalary/JV/GetJVData");
+                var controller = ScreenSession.Controller<JVController>("PaySalary", "GetJVData");
+                System.Func<string[]> roundOff = () =>
+                {
+                    var lines = (List<Dictionary<string, object>>)ScreenRequest.Json(controller.GetJVData(new StandardFilters { EmployeeStatus = "Current" }, new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, "WithEmp", "1", new System.DateTime(2026, 12, 31)), "Yt");
+                    var line = lines.Single(x => (string)x["AccountCode"] == "Round Off Diff.");
+                    return new[] { line["DR/CR"], line["DebitAmt"], line["CreditAmt"], lines.Last()["DebitAmt"], lines.Last()["CreditAmt"] }.Select(x => System.Convert.ToString(x)).ToArray();
+                };
+
+                Assert.Equal(new[] { "CR", "", "4", "<b>70004</b>", "<b>70004</b>" }, roundOff());
+                DalData.Run("UPDATE atten SET net_sal = 20010, NetPaid = 20010 WHERE emp_code = 8 AND mnth_year = 202612");
+                Assert.Equal(new[] { "DR", "6", "", "<b>70010</b>", "<b>70010</b>" }, roundOff());
+            }
+            finally
+            {
+                DalData.Run("DELETE FROM atten WHERE emp_code = 8 AND mnth_year = 202612");
+                DalData.Run("DELETE FROM empinfo WHERE emp_code = 8");
+            }
+        }
     }
 }

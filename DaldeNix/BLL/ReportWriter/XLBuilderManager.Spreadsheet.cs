@@ -348,9 +348,9 @@ namespace DaldeNix.BLL.ReportWriter
                             {
                                 XmlNode cell = cloneRow1.ChildNodes[j];
 
-                                // This assumes every cell has a first child. A cell with no child
-                                // throws before the HasChildNodes check below is reached.
-                                string nodeText = cell.ChildNodes[0].InnerText;
+                                // A cell with no child, such as an empty styled cell, has no text
+                                // and is left as it is.
+                                string nodeText = cell.HasChildNodes ? cell.ChildNodes[0].InnerText : "";
 
                                 string cellInnerTextUpper = nodeText.ToUpper();
 
@@ -378,7 +378,7 @@ namespace DaldeNix.BLL.ReportWriter
                                     {
                                         nodeText = CommonFunctions.GetMonthYearName(Convert.ToInt32(emp["mnth_year"]), "MMM");
                                     }
-                                    else if (cellInnerTextUpper == "@@Notes")
+                                    else if (cellInnerTextUpper == "@@NOTES")
                                     {
                                         nodeText = objXLBuilder.includeStructure ? "" : Convert.ToString(emp["Notes"]);
                                     }
@@ -409,12 +409,11 @@ namespace DaldeNix.BLL.ReportWriter
                                             // column whose value is spelled out.
                                             fieldName = lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldName.ToString().Replace("_AmtInWords".ToUpper(), "");
                                             // For a zero amount, "Zero " is prefixed to the
-                                            // converted words. currencyObj.CurrencyId is
-                                            // dereferenced directly, so an unknown currency id
-                                            // throws here.
-                                            nodeText = Convert.ToDecimal(emp[fieldName]) == decimal.Zero ? "Zero " + CommonFunctions.ConvertNumberToWord(currencyObj.CurrencyId, Convert.ToDouble(emp[fieldName]),
+                                            // converted words. An unknown currency id gives
+                                            // currency id 0 with empty unit names.
+                                            nodeText = Convert.ToDecimal(emp[fieldName]) == decimal.Zero ? "Zero " + CommonFunctions.ConvertNumberToWord(currencyObj?.CurrencyId ?? 0, Convert.ToDouble(emp[fieldName]),
                                                     currencyObj?.RupeeUnitName, currencyObj?.PaisaUnitName)
-                                                    : CommonFunctions.ConvertNumberToWord(currencyObj.CurrencyId, Convert.ToDouble(emp[fieldName]),
+                                                    : CommonFunctions.ConvertNumberToWord(currencyObj?.CurrencyId ?? 0, Convert.ToDouble(emp[fieldName]),
                                                     currencyObj?.RupeeUnitName, currencyObj?.PaisaUnitName);
                                         }
                                         else
@@ -583,7 +582,8 @@ namespace DaldeNix.BLL.ReportWriter
                                         }
                                     }
                                 }
-                                cloneRow1.ChildNodes[j].ChildNodes[0].InnerText = nodeText;
+                                if (cell.HasChildNodes)
+                                    cloneRow1.ChildNodes[j].ChildNodes[0].InnerText = nodeText;
                             }
                             // Each new row goes directly after the previously inserted one, which
                             // keeps employees and their template rows in order.
