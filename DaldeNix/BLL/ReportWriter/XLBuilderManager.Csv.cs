@@ -206,7 +206,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 fieldName = listAmtInWords.Where(x => x.MacroName.ToUpper() == cell.ChildNodes[0].InnerText.ToUpper()).Select(x => x.FieldName).FirstOrDefault().ToString().Replace("_AmtInWords".ToUpper(), "");
                                                 // A zero amount gets "Zero " written in front of the
                                                 // converted words.
-                                                sb.Append(Convert.ToDecimal(empData[fieldName]) == 0 ? "Zero " + CommonFunctions.ConvertNumberToWord(objCur.CurrencyId, Convert.ToDouble(empData[fieldName]), objCur?.RupeeUnitName, objCur?.PaisaUnitName) : CommonFunctions.ConvertNumberToWord(objCur.CurrencyId, Convert.ToDouble(empData[fieldName]), objCur?.RupeeUnitName, objCur?.PaisaUnitName));
+                                                sb.Append(Convert.ToDecimal(empData[fieldName]) == 0 ? "Zero " + CommonFunctions.ConvertNumberToWord(objCur?.CurrencyId ?? 0, Convert.ToDouble(empData[fieldName]), objCur?.RupeeUnitName, objCur?.PaisaUnitName) : CommonFunctions.ConvertNumberToWord(objCur?.CurrencyId ?? 0, Convert.ToDouble(empData[fieldName]), objCur?.RupeeUnitName, objCur?.PaisaUnitName));
                                                 sb.Append("\t");
                                             }
                                             else

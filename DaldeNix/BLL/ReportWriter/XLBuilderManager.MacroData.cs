@@ -132,7 +132,7 @@ namespace DaldeNix.BLL.ReportWriter
                                 // the suffix must be stored in upper case.
                                 fieldName = objMacroMaserList.Where(x => x.MacroName.ToUpper() == macro.ToUpper()).Select(x => x.FieldName).FirstOrDefault().ToString().Replace("_AmtInWords".ToUpper(), "");
                                 // A zero amount gets "Zero " prefixed to the converted words.
-                                dic.Add(macro, Convert.ToDecimal(salaryRow[fieldName]) == 0 ? "Zero " + SylaTec.CommonFunctions.ConvertNumberToWord(objCurrency.CurrencyId, Convert.ToDouble(salaryRow[fieldName]), (objCurrency?.RupeeUnitName), (objCurrency?.PaisaUnitName)) : SylaTec.CommonFunctions.ConvertNumberToWord(objCurrency.CurrencyId, Convert.ToDouble(salaryRow[fieldName]), (objCurrency?.RupeeUnitName), (objCurrency?.PaisaUnitName)));
+                                dic.Add(macro, Convert.ToDecimal(salaryRow[fieldName]) == 0 ? "Zero " + SylaTec.CommonFunctions.ConvertNumberToWord(objCurrency?.CurrencyId ?? 0, Convert.ToDouble(salaryRow[fieldName]), (objCurrency?.RupeeUnitName), (objCurrency?.PaisaUnitName)) : SylaTec.CommonFunctions.ConvertNumberToWord(objCurrency?.CurrencyId ?? 0, Convert.ToDouble(salaryRow[fieldName]), (objCurrency?.RupeeUnitName), (objCurrency?.PaisaUnitName)));
                             }
                             else
                             {
