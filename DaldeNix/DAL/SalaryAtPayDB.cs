@@ -137,9 +137,9 @@ namespace DaldeNix.DAL
                 sb.Append(" AND emploan.date_taken <= (select DtTo1 from month where mnth = ? and year = ?) ");
                 sb.Append(" AND emploan.loan_no NOT IN (select loan_no from LoanTrans ");
                 sb.Append(" where 1=1 ");
-                // Both bounds use DtTo1, so only LoanTrans rows dated exactly on that day exclude
+                // A LoanTrans row dated anywhere from the month's DtFrom1 to its DtTo1 excludes
                 // a loan.
-                sb.Append(" and dt >= (select DtTo1 from month where mnth = ? and year = ?) ");
+                sb.Append(" and dt >= (select DtFrom1 from month where mnth = ? and year = ?) ");
                 sb.Append(" and dt <= (select DtTo1 from month where mnth = ? and year = ?)) ");
                 sb.Append(" AND emploan.loan_no NOT IN (select loan_no from LoanBasket where loan_mnth_year = ? and Locked = 1) ");
                 sb.Append(" AND batchtrans.batchId = ? ");

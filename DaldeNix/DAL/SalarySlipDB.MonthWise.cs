@@ -121,6 +121,10 @@ namespace DaldeNix.DAL
                         {
                             lstMacro.Add(new MacroTemplate() { MacroName = "@@do_join" });
                         }
+                        if (!lstMacro.Any(x => Convert.ToString(x.MacroName ?? "").ToLower() == "@@DO_RESIGN".ToLower()))
+                        {
+                            lstMacro.Add(new MacroTemplate() { MacroName = "@@do_resign" });
+                        }
                     }
                     // The status placeholder needs the left date, the resignation date and a
                     // freeze flag. Which freeze source is added depends on the master basis.
@@ -678,18 +682,18 @@ namespace DaldeNix.DAL
 
                                     DataTable objDTArrearDetail = GetArrearDataMonthwiseReportWriterNew(objFilterArrear, objSpineUserIdentity, TabAllow, ref errMsg);
 
-                                    // Taking Min and Max on this list throws
-                                    // InvalidOperationException when the arrear table has no rows,
-                                    // so the whole call then ends in the catch block and returns
-                                    // null. Nothing after this point is reached for an empty
-                                    // arrear result.
                                     List<int> lstArrearsMonths = objDTArrearDetail.AsEnumerable().Select(al => al.Field<int>("mnth_year")).Distinct().ToList();
 
                                     // The process-data query is widened to cover every month that
                                     // has arrears. The paid figures for earlier months can only be
-                                    // found in the process table when that range is used.
-                                    objFilterArrear.ReportFilters.fromMnth_year = lstArrearsMonths.Min();
-                                    objFilterArrear.ReportFilters.toMnth_year = lstArrearsMonths.Max();
+                                    // found in the process table when that range is used. With no
+                                    // arrear rows the range stays on the payslip month, and no
+                                    // employee of this grade gets a slip for the month (see below).
+                                    if (lstArrearsMonths.Count > 0)
+                                    {
+                                        objFilterArrear.ReportFilters.fromMnth_year = lstArrearsMonths.Min();
+                                        objFilterArrear.ReportFilters.toMnth_year = lstArrearsMonths.Max();
+                                    }
 
                                     objFilterArrear.PageFieldList = existing_Pagefield;
 
@@ -1237,10 +1241,10 @@ namespace DaldeNix.DAL
                                                     if (hasServiceMonth)
                                                     {
                                                         DateTime dtpLastDate = System.DateTime.Now;
-                                                        // Service is counted up to today when the
-                                                        // resignation date is in the future. When it is in
-                                                        // the past, the resignation date itself is used.
-                                                        if (Convert.ToDateTime(dr["do_resign"]) >= DateTime.Today)
+                                                        // Service is counted up to today when there is no
+                                                        // resignation date or it is in the future. When it is
+                                                        // in the past, the resignation date itself is used.
+                                                        if (dr["do_resign"] == DBNull.Value || Convert.ToDateTime(dr["do_resign"]) >= DateTime.Today)
                                                         {
                                                             dtpLastDate = DateTime.Today;
                                                         }

@@ -265,5 +265,41 @@ namespace AlreRex.Tests
             Assert.NotEqual(0, Convert.ToDouble(DalData.Value("SELECT d43 FROM atten WHERE emp_code = 9701 AND mnth_year = 203601")));
             Assert.Equal(0, Convert.ToDouble(DalData.Value("SELECT d43 FROM atten WHERE emp_code = 9702 AND mnth_year = 203601")));
         }
+
+        [Fact]
+        public void SuperAnnuationBuiltOnAProviderStringSavesNewEntriesUnderNewTransNumbers()
+        {
+            var db = new DaldeNix.DAL.Tax.SuperAnnuationDB(GlobalFunctions.EncodeData(SqlServerFixture.ConnectionString), new SpineUserIdentity(), (int)GlobalFunctions.GetDatabaseType.SqlServer);
+            var first = new DraroTro.BO.Tax.SuperAnnuation { emp_code = 9501, FromYear = "2040", ToYear = "2041", FundName = "Fund One", Amt = 1000 };
+            var second = new DraroTro.BO.Tax.SuperAnnuation { emp_code = 9501, FromYear = "2040", ToYear = "2041", FundName = "Fund Two", Amt = 2000 };
+            try
+            {
+                Assert.Equal(1, db.Save(first));
+                Assert.Equal(1, db.Save(second));
+                Assert.True(first.TransNo > 0);
+                Assert.NotEqual(first.TransNo, second.TransNo);
+            }
+            finally
+            {
+                DalData.Run("DELETE FROM SuperAnnuation WHERE emp_code = 9501");
+            }
+        }
+
+        [Fact]
+        public void LoanCheckCountsADeductionDatedWithinTheMonthAndReportsALoanWithout()
+        {
+            // March 2041: batch 9511's loan was deducted on the 15th, batch 9512's loan not at all.
+            DalData.Run("INSERT INTO month (mnth, year, DtFrom1, DtTo1) VALUES (3, 2041, '2041-03-01', '2041-03-31')");
+            DalData.Run("INSERT INTO empinfo (emp_code, emp_t_code, emp_name) VALUES (9511, 'T9511', 'Loan Paid'), (9512, 'T9512', 'Loan Unpaid')");
+            DalData.Run("INSERT INTO emploan (emp_code, loan_no, bal_loan, date_taken) VALUES (9511, 9511, 5000, '2041-01-05'), (9512, 9512, 5000, '2041-01-05')");
+            DalData.Run("INSERT INTO BatchTrans (BatchId, emp_code, mnth_year) VALUES (9511, 9511, 204103), (9512, 9512, 204103)");
+            DalData.Run("INSERT INTO LoanTrans (Loan_No, loan_mnth_year, Dt, entrytype, amt) VALUES (9511, 204103, '2041-03-15', 'S', 1000)");
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "loancheck-" + Guid.NewGuid().ToString("N")) + "/";
+            var db = new SalaryAtPayDB(SqlServerFixture.CompanyCode);
+
+            Assert.False(db.CheckEmployeeHavingLoan(3, 2041, 9511, folder, "paid"));
+            Assert.True(db.CheckEmployeeHavingLoan(3, 2041, 9512, folder, "unpaid"));
+            Assert.Contains("T9512", System.IO.File.ReadAllText(folder + "unpaid_error.txt"));
+        }
     }
 }

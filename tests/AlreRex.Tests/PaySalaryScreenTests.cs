@@ -246,5 +246,45 @@ namespace AlreRex.Tests
                 DalData.Run("UPDATE AppSetUp SET SetupValue = 'Net Paid,Net Salary,Non Salary' WHERE SetupType = 'PaymentCol'");
             }
         }
+
+        [Fact]
+        public void MonthWisePayslipsOfTwoMonthsAreMadeWhereAGradeHasNobodyPaidInOneMonth()
+        {
+            // Grade 96's heads print on the month-wise payslip; its employee 9601 (no resignation date) is paid in Jan 2042,
+            // employee 9602 of grade Staff in Feb 2042. The template has @@Service_Months; @@do_resign is a macro of the company, not of the template.
+            DalData.Run("INSERT INTO empgrade (GradeId, grade, WklyOff) VALUES (96, 'Arrear Grade', 'Y')");
+            DalData.Run("INSERT INTO col_mast (GradeId, gr_code, col_code, col_name, col_amt, f_slab, f_slab_Arrears, slip, loan_part, taxable, tax_percent, round_to, p_day, w_day, perk, ex_limit, FBTFlag, LIBFlag, PrintOrder, IsMatrix) "
+                + "VALUES (96, 'Arrear Grade', 'a1', 'HRA', 0, 'F', 'F', 2, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 1, 0)");
+            DalData.Run("INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldCaption, ColType, Srno, IsPrintable) VALUES ('PaySlip', '@@do_join', 'EMPINFO', 'do_join', 'Joining Date', 'MASTER', 90, 1), ('PaySlip', '@@do_resign', 'EMPINFO', 'do_resign', 'Resignation Date', 'MASTER', 91, 1)");
+            DalData.Run("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, br_code, deptId, dept, DesigId, desig, do_join, EmpStatus, Checker, Freeze) "
+                + "VALUES (9601, 'E9601', 'Month Wise One', 1, 96, 'Arrear Grade', 1, 'Head Office', 1, 'Administration', 1, 'Manager', '2020-01-01', 'E', 'Y', 'N'), (9602, 'E9602', 'Month Wise Two', 1, 1, 'Staff', 1, 'Head Office', 1, 'Administration', 1, 'Manager', '2020-01-01', 'E', 'Y', 'N')");
+            DalData.Run("INSERT INTO atten (emp_code, mnth, year, mnth_year, PaidIn, BatchId, GradeId, BranchId, DeptId, DesigId, Mode_Pay, month_daily, Freeze, a1, new_basic, processed) "
+                + "VALUES (9601, 1, 2042, 204201, 204201, 0, 96, 1, 1, 1, 'Bank', 'M', 'N', 12000, 30000, 'Y'), (9602, 2, 2042, 204202, 204202, 0, 1, 1, 1, 1, 'Bank', 'M', 'N', 12000, 30000, 'Y')");
+            try
+            {
+                ScreenSession.SignedIn("/PaySalary/PrintPayslip1/Index?payType=m");
+                var controller = ScreenSession.Controller<PrintPayslip1Controller>("PaySalary", "Index");
+                var macros = new List<MacroTemplate> { new MacroTemplate { MacroName = "@@EmpCode", MacroField = "emp_t_code", MacroTabName = "EMPINFO" },
+                    new MacroTemplate { MacroName = "@@EmpName", MacroField = "emp_name", MacroTabName = "EMPINFO" }, new MacroTemplate { MacroName = "@@MonthlyAllEarnings" }, new MacroTemplate { MacroName = "@@Service_Months" } };
+                var employees = new List<PaySlipFilter> { new PaySlipFilter { EmpCode = 9601, EmpTCode = "E9601", MnthYr = 204201 }, new PaySlipFilter { EmpCode = 9602, EmpTCode = "E9602", MnthYr = 204202 } };
+                var filter = new FilterAndFields();
+                filter.ReportFilters.fromMnth_year = 204201;
+                filter.ReportFilters.toMnth_year = 204202;
+                filter.ReportFilters.shwMonthWisePaySlip = true;
+
+                var result = controller.GetSalarySlipData(macros, employees, filter);
+
+                Assert.True((bool)Member(result, "isSuccess"), result.Data.ToString());
+                var slip = ((Dictionary<string, List<MacroTemplate>>)Member(result, "lstMacrowithEmp"))["9601|204201"];
+                Assert.Contains("<td class='col-md-10'>HRA</td><td class='col-md-2 text-right'>12000.00</td>", (string)slip.Single(x => x.MacroName == "@@MonthlyAllEarnings").MacroValue);
+                Assert.Equal(SylaTec.CommonFunctions.CalculateServiceMonth(System.DateTime.Today, new System.DateTime(2020, 1, 1)), slip.Single(x => x.MacroName == "@@service_months").MacroValue);
+            }
+            finally
+            {
+                DalData.Run("DELETE FROM MacroMaster WHERE MacroName IN ('@@do_join', '@@do_resign')");
+                DalData.Run("DELETE FROM col_mast WHERE GradeId = 96");
+                DalData.Run("DELETE FROM empgrade WHERE GradeId = 96");
+            }
+        }
     }
 }

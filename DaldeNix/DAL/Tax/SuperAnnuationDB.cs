@@ -55,6 +55,7 @@ namespace DaldeNix.DAL.Tax
         /// </summary>
         public SuperAnnuationDB(string mProvider, SpinePayCommon.BO.SpineUserIdentity objSpineUserIdentity, int dbType)
         {
+            this.mProvider = mProvider;
             this.objSpineUserIdentity = objSpineUserIdentity;
             objDB = PelriZa.Factory.SpineDatabaseFactory.CreateFactory(mProvider, dbType);
 
