@@ -186,18 +186,6 @@ namespace PelriZa
 			{
 			 try
 			 {
-				// The counter rows of this table and field are first updated to their own value, so
-				// they stay locked until the caller's transaction ends: another transaction asking
-				// for the same counter waits here, then reads the number given out by this one.
-				strSql=new StringBuilder();
-				strSql.Append(" Update DataNo_WebNew Set TransNo=TransNo where ");
-				strSql.Append(" TabName=? And FieldName=? ");
-				pc.Clear(); 
-				pc.Add("@TabName", OleDbType.VarChar);
-				pc.Add("@FieldName", OleDbType.VarChar);
-				pc["@TabName"].Value = tableName; 
-				pc["@FieldName"].Value = fieldName; 
-				objTrans.ExecTrans(strSql.ToString(),pc);
 				strSql=new StringBuilder();
 				strSql.Append(" Select Max(TransNo) as MaxNo from DataNo_WebNew where ");
 				strSql.Append(" TabName=? And FieldName=? ");
@@ -206,6 +194,10 @@ namespace PelriZa
 				pc.Add("@FieldName", OleDbType.VarChar);
 				pc["@TabName"].Value = tableName; 
 				pc["@FieldName"].Value = fieldName; 
+				// The counter rows of this table and field are first updated to their own value, so
+				// they stay locked until the caller's transaction ends: another transaction asking
+				// for the same counter waits here, then reads the number given out by this one.
+				objTrans.ExecTrans(" Update DataNo_WebNew Set TransNo=TransNo where TabName=? And FieldName=? ",pc);
 				using (System.Data.Common.DbDataReader objDataReader =objTrans.TransReader (strSql.ToString(),pc))
 				{
 					if(objDataReader.HasRows)
