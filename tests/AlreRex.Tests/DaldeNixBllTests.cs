@@ -661,5 +661,68 @@ namespace AlreRex.Tests
                 System.IO.Directory.Delete(folder, true);
             }
         }
+
+        /// <summary>Writes the one-row template of cells into a fresh folder and fills it for E0001's December 2026 pay, by the old or the present builder; null when no file is written.</summary>
+        private static string FillXLTemplate(string cells, bool old)
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "xlbuilder-" + Guid.NewGuid().ToString("N")) + System.IO.Path.DirectorySeparatorChar;
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.WriteAllText(folder + "template.xml", "<?xml version=\"1.0\"?><Workbook xmlns=\"urn:schemas-microsoft-com:office:spreadsheet\" xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\"><Worksheet ss:Name=\"Pay\"><Table ss:ExpandedRowCount=\"2\">"
+                + "<Row><Cell><Data ss:Type=\"String\">No.</Data></Cell></Row><Row>" + cells + "</Row></Table></Worksheet></Workbook>");
+            try
+            {
+                var request = new SpinePayCommon.BO.Helpers.XLBuilder { objReportFilters = new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 }, objStandardFilters = new StandardFilters { EmployeeStatus = "Current" } };
+                string msg = "", fileName = "pay.xml", words = "";
+                double total = 0;
+                int count = 0;
+                var sponsor = new Sponsor();
+                var manager = new DaldeNix.BLL.ReportWriter.XLBuilderManager(Bll.Admin());
+                bool written = old ? manager.GenerateFileOld(request, folder + "template.xml", folder, ref msg, ref fileName, ref total, ref words, ref sponsor, ref count)
+                    : manager.GenerateFile(request, folder + "template.xml", folder, ref msg, ref fileName, ref total, ref words, ref sponsor, ref count);
+                return written ? System.IO.File.ReadAllText(folder + fileName) : null;
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void AnXLTemplateEmployeeDateThatIsEmptyIsWrittenBlank()
+        {
+            // E0001's PF joining date, first as the empty-date sentinel 1900-01-01, then missing: the cell is blank both times.
+            Bll.Exec("INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldAlias, IsPrintable, Srno, FieldTypeId) VALUES ('XLBuilder', '@@emp_t_code', 'empinfo', 'emp_t_code', 'Details', 1, 1, 0), ('XLBuilder', '@@PFJoinDate', 'empinfo', 'PF_joindt', 'Details', 1, 2, 12)");
+            try
+            {
+                string cells = "<Cell><Data ss:Type=\"String\">@@SRNO</Data></Cell><Cell><Data ss:Type=\"String\">@@PFJoinDate</Data></Cell>";
+                Bll.Exec("UPDATE empinfo SET PF_joindt = '1900-01-01' WHERE emp_code = 1");
+                Assert.Contains(">1</Data></Cell><Cell><Data ss:Type=\"String\"></Data></Cell></Row>", FillXLTemplate(cells, false));
+                Bll.Exec("UPDATE empinfo SET PF_joindt = NULL WHERE emp_code = 1");
+                Assert.Contains(">1</Data></Cell><Cell><Data ss:Type=\"String\"></Data></Cell></Row>", FillXLTemplate(cells, false));
+            }
+            finally
+            {
+                Bll.Exec("UPDATE empinfo SET PF_joindt = NULL WHERE emp_code = 1");
+                Bll.Exec("DELETE FROM MacroMaster WHERE ModuleName = 'XLBuilder'");
+            }
+        }
+
+        [Fact]
+        public void TheOldXLTemplateWritesTheEmployeesOwnSexAndItsDateAndNumberColumns()
+        {
+            // E0001 (ticket 1) recorded as female, PF joining date 1 April 2025: Female (not the first constant, Male), the date and the number.
+            Bll.Exec("INSERT INTO MacroMaster (ModuleName, MacroName, TabName, FieldName, FieldAlias, IsPrintable, Srno, FieldTypeId) VALUES ('XLBuilder', '@@emp_t_code', 'empinfo', 'emp_t_code', 'Details', 1, 1, 0), ('XLBuilder', '@@Sex', 'empinfo', 'sex', 'Details', 1, 2, 0), ('XLBuilder', '@@PFJoinDate', 'empinfo', 'PF_joindt', 'Details', 1, 3, 12), ('XLBuilder', '@@Ticket', 'empinfo', 'ticket_no', 'Details', 1, 4, 0)");
+            Bll.Exec("UPDATE empinfo SET sex = 'F', PF_joindt = '2025-04-01' WHERE emp_code = 1");
+            try
+            {
+                string written = FillXLTemplate("<Cell><Data ss:Type=\"String\">@@Sex</Data></Cell><Cell><Data ss:Type=\"String\">@@PFJoinDate</Data></Cell><Cell><Data ss:Type=\"String\">@@Ticket</Data></Cell>", true);
+                Assert.Contains(">Female</Data></Cell><Cell><Data ss:Type=\"String\">01-Apr-2025</Data></Cell><Cell><Data ss:Type=\"String\">1</Data></Cell></Row>", written);
+            }
+            finally
+            {
+                Bll.Exec("UPDATE empinfo SET sex = 'M', PF_joindt = NULL WHERE emp_code = 1");
+                Bll.Exec("DELETE FROM MacroMaster WHERE ModuleName = 'XLBuilder'");
+            }
+        }
     }
 }

@@ -547,7 +547,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 }
                                                 if (lstMacro.Where(x => x.MacroName.ToUpper() == strmacroName).Select(x => x.FieldTypeId).FirstOrDefault() == 12)
                                                 {
-                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.CommonFunctions.FormatDate(Convert.ToDateTime(empDt.AsEnumerable().Where(x => x.Field<int>("EMP_CODE") == emp_code).Select(x => x.Field<string>(fieldName)).FirstOrDefault()), SylaTec.CommonFunctions.dateFormatNo));
+                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, SylaTec.CommonFunctions.FormatDate(empDt.AsEnumerable().Where(x => x.Field<int>("EMP_CODE") == emp_code).Select(x => Convert.ToString(x[fieldName])).FirstOrDefault(), SylaTec.CommonFunctions.dateFormatNo));
                                                     // The date 01-Jan-1900 stands for no date and is
                                                     // blanked. The Replace works on the current cell
                                                     // text.
@@ -558,7 +558,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 }
                                                 else if (fieldName.ToLower() == "sex" || fieldName.ToLower() == "marital_status" || fieldName.ToLower() == "empstatus")
                                                 {
-                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, lstConstant.Where(x => x.ConstType == fieldName).Select(y => y.ItemText).FirstOrDefault());
+                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, lstConstant.Where(x => x.FieldName.ToLower() == fieldName.ToLower() && x.ItemVal.ToLower() == empDt.AsEnumerable().Where(y => y.Field<int>("EMP_CODE") == emp_code).Select(y => Convert.ToString(y[fieldName]).ToLower()).FirstOrDefault()).Select(y => y.ItemText).FirstOrDefault());
                                                 }
                                                 else if (fieldName.ToLower() == "taxregime_")
                                                 {
@@ -579,7 +579,7 @@ namespace DaldeNix.BLL.ReportWriter
                                                 }
                                                 else
                                                 {
-                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, empDt.AsEnumerable().Where(x => x.Field<int>("EMP_CODE") == emp_code).Select(x => x.Field<string>(fieldName)).FirstOrDefault());
+                                                    xmlItem.ChildNodes[0].InnerText = genMacro.Replace(word, empDt.AsEnumerable().Where(x => x.Field<int>("EMP_CODE") == emp_code).Select(x => Convert.ToString(x[fieldName])).FirstOrDefault());
                                                 }
                                             }
                                             else if (strmacroName.Contains("@@DTYPE") || strmacroName.Contains("@@PREVDTYPE")

@@ -447,13 +447,13 @@ namespace DaldeNix.BLL.ReportWriter
                                         fieldName = lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldName;
                                         if (lstPrimaryMacros.FirstOrDefault(x => x.MacroName.ToUpper() == cellInnerTextUpper)?.FieldTypeId == 12)
                                         {
-                                            nodeText = CommonFunctions.FormatDate(Convert.ToDateTime(Convert.ToString(dtEmp[fieldName])), CommonFunctions.dateFormatNo);
+                                            nodeText = CommonFunctions.FormatDate(Convert.ToString(dtEmp[fieldName]), CommonFunctions.dateFormatNo);
                                             // The date "01-Jan-1900" is the sentinel for an empty
                                             // date, checked against the text produced by format
-                                            // 133.
+                                            // 133. It is blanked, as a missing date is.
                                             if (nodeText == "01-Jan-1900")
                                             {
-                                                cellInnerTextUpper = "";
+                                                nodeText = "";
                                             }
                                         }
                                         else
