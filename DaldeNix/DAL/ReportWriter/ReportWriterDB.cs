@@ -1686,6 +1686,7 @@ namespace DaldeNix.DAL.ReportWriter
                 objCurrEmpFil.StartDate = pFirstDateofYear;
                 objCurrEmpFil.EndDate = pLastDateofYear;
                 objCurrEmpFil.SettledEmp = EmpSettleType;
+                obj.CurrentEmpFilter = objCurrEmpFil;
             }
 
             string errMsg = string.Empty;
@@ -1792,6 +1793,7 @@ namespace DaldeNix.DAL.ReportWriter
                 objCurrEmpFil.StartDate = pFirstDateofYear;
                 objCurrEmpFil.EndDate = pLastDateofYear;
                 objCurrEmpFil.SettledEmp = EmpSettleType;
+                obj.CurrentEmpFilter = objCurrEmpFil;
             }
 
             string errMsg = string.Empty;
