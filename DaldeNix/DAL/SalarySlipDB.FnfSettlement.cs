@@ -260,6 +260,7 @@ namespace DaldeNix.DAL
                                     {
                                         dictMacroData = new Dictionary<PaySlipFilter, List<MacroTemplate>>();
                                         foreach (var ColumnMast_Grade1 in ColumnMast_Grade)
+                                        foreach (int gradeMnth_year in (objFilter != null && objFilter.ReportFilters.GetYearlyPayslip) ? new List<int>() { fromMnth_year } : empSal.Where(x => x.GradeId == Convert.ToInt32(ColumnMast_Grade1.Key)).Select(x => x.mnth_year).Distinct().ToList())
                                         {
                                             //fetch the columns mapped with current grade
                                             List<PageField> pageFieldLists = null;
@@ -275,12 +276,11 @@ namespace DaldeNix.DAL
                                             // get employee by grade
                                             var empListbyGrade = empSal.Where(x => x.GradeId == Convert.ToInt32(ColumnMast_Grade1.Key)).Select(x => x.emp_code).ToList();
 
-                                            // Outside yearly mode, each grade is processed for a
-                                            // single month: the month of the first employee row
-                                            // found for that grade.
+                                            // Outside yearly mode, each grade is processed once for
+                                            // each of its months.
                                             if (objFilter == null || !objFilter.ReportFilters.GetYearlyPayslip)
                                             {
-                                                fromMnth_year = empSal.Where(x => x.GradeId == Convert.ToInt32(ColumnMast_Grade1.Key)).Select(x => x.mnth_year).FirstOrDefault();
+                                                fromMnth_year = gradeMnth_year;
                                                 toMnth_year = fromMnth_year;
                                             }
                                             objFilterAndFields = new FilterAndFields();

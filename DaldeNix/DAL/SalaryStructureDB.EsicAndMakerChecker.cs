@@ -104,7 +104,7 @@ namespace DaldeNix.DAL
                                 if (dr.HasRows)
                                 {
                                     dr.Read();
-                                    if (objSalaryEmp.esic_flag == 1 && (Conversion.Val(dr[esic_wages_code].ToString()) <= ESIC_Limit)
+                                    if (objSalaryEmp.esic_flag == 0 && (Conversion.Val(dr[esic_wages_code].ToString()) <= ESIC_Limit)
                                         && (CommonFunctions.GetMnthFromMnthYear
                                         (CommonFunctions.CheckForDecember(adjustInMnthYear, "S")) == 4 || CommonFunctions.GetMnthFromMnthYear
                                         (CommonFunctions.CheckForDecember(adjustInMnthYear, "S")) == 10))

@@ -263,14 +263,20 @@ namespace DaldeNix.DAL
                     {
                         sb.Append(" LEFT OUTER JOIN emppay_proposed ON empinfo.emp_code = emppay_proposed.emp_code ");
                     }
-                    sb.Append(" LEFT OUTER JOIN Emppay_Proposed_Mkr_Ckr ON Emppay_Proposed_Mkr_Ckr.SlipSrNo = emppay_proposed.SlipSrNo ");
+                    if (tabName.ToLower() != "emppay")
+                    {
+                        sb.Append(" LEFT OUTER JOIN Emppay_Proposed_Mkr_Ckr ON Emppay_Proposed_Mkr_Ckr.SlipSrNo = emppay_proposed.SlipSrNo ");
+                    }
                     sb.Append(" LEFT OUTER JOIN CTEDATA ON CTEDATA.SlipSrNo = Emppay_Proposed_Mkr_Ckr.SlipSrNo ");
 
                     if (!sbextrcond.ToString().ToUpper().Contains("LEFT OUTER JOIN EMPPAY_PROPOSED ON EMPINFO.EMP_CODE = EMPPAY_PROPOSED.EMP_CODE"))
                     {
                         sbextrcond.Append(" LEFT OUTER JOIN emppay_proposed ON empinfo.emp_code = emppay_proposed.emp_code ");
                     }
-                    sbextrcond.Append(" LEFT OUTER JOIN Emppay_Proposed_Mkr_Ckr ON Emppay_Proposed_Mkr_Ckr.SlipSrNo = emppay_proposed.SlipSrNo ");
+                    if (tabName.ToLower() != "emppay")
+                    {
+                        sbextrcond.Append(" LEFT OUTER JOIN Emppay_Proposed_Mkr_Ckr ON Emppay_Proposed_Mkr_Ckr.SlipSrNo = emppay_proposed.SlipSrNo ");
+                    }
                     sbextrcond.Append(" LEFT OUTER JOIN CTEDATA ON CTEDATA.SlipSrNo = Emppay_Proposed_Mkr_Ckr.SlipSrNo ");
 
                 }

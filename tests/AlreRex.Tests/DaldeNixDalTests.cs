@@ -301,5 +301,34 @@ namespace AlreRex.Tests
             Assert.True(db.CheckEmployeeHavingLoan(3, 2041, 9512, folder, "unpaid"));
             Assert.Contains("T9512", System.IO.File.ReadAllText(folder + "unpaid_error.txt"));
         }
+
+        [Fact]
+        public void SettlementDataOfTwoMonthsGivesEachMonthOfAGrade()
+        {
+            // Both employees are of grade Staff: 9421 is paid in Jan 2043, 9422 in Feb 2043.
+            DalData.Run("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, do_join, EmpStatus, Checker) VALUES (9421, 'T9421', 'Settle One', 1, 1, 'Staff', '2020-01-01', 'E', 'Y'), (9422, 'T9422', 'Settle Two', 1, 1, 'Staff', '2020-01-01', 'E', 'Y')");
+            DalData.Run("INSERT INTO atten (emp_code, mnth, year, mnth_year, PaidIn, BatchId, GradeId, new_basic, processed) VALUES (9421, 1, 2043, 204301, 204301, 0, 1, 30000, 'Y'), (9422, 2, 2043, 204302, 204302, 0, 1, 30000, 'Y')");
+            string err = "", paid = "";
+            var macros = new List<MacroTemplate> { new MacroTemplate { MacroName = "@@EmpCode" } };
+            var employees = new List<PaySlipFilter> { new PaySlipFilter { EmpCode = 9421, MnthYr = 204301 }, new PaySlipFilter { EmpCode = 9422, MnthYr = 204302 } };
+
+            var data = new SalarySlipDB(SqlServerFixture.CompanyCode).GetfnfSettlementData(new FilterAndFields(), Bll.Admin(), macros, employees, false, "", ref paid, ref err);
+
+            Assert.True(data != null, err);
+            Assert.Equal(new[] { "9421|204301", "9422|204302" }, data.Keys.Select(k => k.EmpCode + "|" + k.MnthYr).OrderBy(k => k));
+        }
+
+        [Fact]
+        public void EsicGoesOnForWagesWithinTheLimitInThePeriodsFirstMonth()
+        {
+            // April 2045 opens a contribution period: 9441 was present with no ESIC, and its wages (v7) are within the limit.
+            DalData.Run("INSERT INTO empinfo (emp_code, emp_t_code, emp_name) VALUES (9441, 'T9441', 'Esic Period')");
+            DalData.Run("INSERT INTO atten (emp_code, mnth, year, mnth_year, PaidIn, d5, day_present, net_sal) VALUES (9441, 4, 2045, 204504, 204504, 0, 30, 15000)");
+            DalData.Run("INSERT INTO EmpPay (emp_code, v7) VALUES (9441, 15000)");
+            var setup = new List<ColumnSetup> { new ColumnSetup { SetupName = "ESIC Gross", col_code = "v7" }, new ColumnSetup { SetupName = "ESIC", col_code = "d5" } };
+            var employee = new DraroTro.BO.Salary.ListView.SalaryProcessEmployeeListView { emp_code = 9441, esic_flag = 1 };
+
+            Assert.Equal(1, new SalaryStructureDB(SalaryStructure.SalaryPayType.EMPPAY, Bll.Admin()).RestrictEsic(setup, "ESIC", 21000, false, 204505, employee));
+        }
     }
 }

@@ -67,6 +67,17 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void TheRegularStructureGridListsTheEmployeesWithAMakerCheckerType()
+        {
+            var grid = new FarPoint.Mvc.Spread.FpSpread();
+            Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple/LoadForm?type=s&makerCheckerType=M", "LoadForm")
+                .LoadFormPostMethod(grid, new StandardFilters { EmployeeStatus = "Current", EmployeeID = "1", PageSize = 100 });
+
+            // E0001 has no proposed structure, so the maker's list holds its regular one.
+            Assert.Equal(1, grid.ActiveSheetView.RowCount);
+        }
+
+        [Fact]
         public void TheReviewerStepRefusesWhileTheSettingIsOff()
         {
             var controller = Routed<SalaryStructureMultipleController>("/PaySalary/SalaryStructureMultiple?type=p&makerCheckerType=R", "Index");
