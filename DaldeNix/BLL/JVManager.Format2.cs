@@ -48,7 +48,7 @@ namespace DaldeNix.BLL
                 DaldeNix.DAL.SalarySlipDB objSalarySlipDb = null;
                 ReportWriterDB objReportWriterDB = null;
                 GradeManager objGradeManager = new GradeManager(objSpineUserIdentity);
-                Grade objGrade = objGradeManager.GetList().FirstOrDefault();
+                Grade objGrade = objGradeManager.GetList(objStandardFilters.GradeID.ConvertToListInt()).FirstOrDefault();
                 DataTable dtJVEntry = null;
                 DataTable dtArrears = null;
                 DataTable dtDeds = null;
@@ -79,8 +79,9 @@ namespace DaldeNix.BLL
                 {
                     var new_basicname = (!String.IsNullOrEmpty(objGrade?.TlyBasicName)) ? objGrade?.TlyBasicName : "New Basic";
                     // The basic-pay head is not a stored salary column, so it is put first by
-                    // hand. The first grade's TlyBasicName is its caption when set; otherwise "New
-                    // Basic" is used. objGrade may be null here, which the ?. allows.
+                    // hand. The TlyBasicName of the filter's first grade (of all grades when the
+                    // filter names none) is its caption when set; otherwise "New Basic" is used.
+                    // objGrade may be null here, which the ?. allows.
                     lstcols.Insert(0, new SalaryColumn() { col_code = "new_basic", col_name = new_basicname, PrintOrder = 0, slip = SalaryColumn.PrintInPayslip.Print });
 
 

@@ -44,10 +44,10 @@ namespace DaldeNix.BLL
             objLoanMasterDB = new LoanMasterDB(mCompanyCode, objSpineUserIdentity);
 
             var gradeMgr = new GradeManager(objSpineUserIdentity);
-            // The summary format takes its labels and account codes from the first grade returned,
-            // even when the filter covers several grades. The detailed formats look up each
-            // employee's own grade instead.
-            var objGrade = gradeMgr.GetList()?.FirstOrDefault();
+            // The summary format takes its labels and account codes from the first grade of the
+            // filter (of all grades when the filter names none), even when the filter covers
+            // several grades. The detailed formats look up each employee's own grade instead.
+            var objGrade = gradeMgr.GetList(CsharpHelper.ConvertToListInt(objStandardFilters.GradeID))?.FirstOrDefault();
 
             System.Data.DataTable dtData = null;
             System.Data.DataTable dtReportData = null;

@@ -212,11 +212,12 @@ namespace DaldeNix.BLL
                                     mResult = objsaldb1.Save(colcontainer, mnth_year, emp_code, "", 0, 0);
                                 }
                             }
-                            // A failed save only records the message and processing continues. A
-                            // later failure overwrites it, and the method still returns true.
+                            // A failed save stops the step, naming the employee and month. Saves
+                            // made before it remain.
                             if (mResult < 0)
                             {
                                 ErrorMsg = $"failed to execute for employee code: {emp_code} and month - year: {mnth_year}.";
+                                return false;
                             }
                         }
                     }

@@ -262,6 +262,9 @@ namespace AlreRex.Tests
                 Assert.Equal(97000, manager.GetTDSAmount(1000000, emp(0, 20000, 0), 202502));          // 1,17,000 - 20,000
                 Assert.Equal(27000, manager.GetTDSAmount(1000000, emp(1, 20000, 25000), 202502));      // 32,000 - (25,000 - 20,000)
                 Assert.Equal(0, manager.GetTDSAmount(1000000, emp(1, 60000, 0), 202502));              // 52,000 - 60,000 < 0
+                var nri = emp(1, 0, 0);
+                nri.IsNRI = true;
+                Assert.Equal(0, manager.GetTDSAmount(1000000, nri, 202502));                           // a non-resident gets no slab tax
             }
             finally
             {

@@ -92,6 +92,34 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void TheNetPayOfAJournalVoucherForAChosenGradeGoesToThatGradesLedger()
+        {
+            // December 2026 pay of E0001 (seeded, grade Staff, net 48,000); grade Contract, listed before Staff, has
+            // ledgers of its own. With Staff chosen in the filter, format 3 and the combined format 1 post the net
+            // pay to Staff's net salary ledger.
+            DalData.Run("UPDATE empgrade SET JVOppAccCode = 'Staff Net A/c', TlyNetSalName = 'Staff Net Salary' WHERE GradeId = 1");
+            DalData.Run("INSERT INTO empgrade (GradeId, grade, WklyOff, JVOppAccCode, TlyNetSalName) VALUES (2, 'Contract', 'Y', 'Contract Net A/c', 'Contract Net Salary')");
+            try
+            {
+                ScreenSession.SignedIn("/PaySalary/JV/GetJVData");
+                var controller = ScreenSession.Controller<JVController>("PaySalary", "GetJVData");
+                System.Func<string, string, ReportFilters, List<Dictionary<string, object>>> jv = (format, jvWith, report) => (List<Dictionary<string, object>>)ScreenRequest.Json(
+                    controller.GetJVData(new StandardFilters { EmployeeStatus = "Current", GradeID = "1" }, report, jvWith, format, new System.DateTime(2026, 12, 31)), "Yt");
+
+                var format3 = jv("3", "WithEmp", new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612, PayslipType = 1 });
+                var format1 = jv("1", "CombineJV", new ReportFilters { fromMnth_year = 202612, toMnth_year = 202612 });
+
+                Assert.Equal(new[] { "Staff Net A/c|Staff Net Salary|48000" }, format3.Select(x => x["GlCd"] + "|" + x["SalHead"] + "|" + x["Amount"]));
+                Assert.Equal("Staff Net A/c|Staff Net Salary", format1.Where(x => (string)x["DR/CR"] == "CR" && System.Convert.ToString(x["CreditAmt"]) == "48000").Select(x => x["AccountCode"] + "|" + x["Particular"]).Single());
+            }
+            finally
+            {
+                DalData.Run("DELETE FROM empgrade WHERE GradeId = 2");
+                DalData.Run("UPDATE empgrade SET JVOppAccCode = NULL, TlyNetSalName = NULL WHERE GradeId = 1");
+            }
+        }
+
+        [Fact]
         public void AnImportedPayslipNoteKeepsTheCommaOfItsText()
         {
             ScreenSession.SignedIn("/PaySalary/PrintPayslip1/ImportNote?payType=m");

@@ -420,9 +420,7 @@ namespace DaldeNix.BLL.Tax
             bool mWoman = objModEmployee.sex.ToUpper() == "F";
             bool mSeniorCitizen = IsSeniorCitizen(FromPeriod, objModEmployee.do_birth);
             bool mSuperSeniorCitizen = IsSuperSeniorCitizen(FromPeriod, objModEmployee.do_birth);
-            // NRIFlag is read from a newly created Employee and is never copied from the list
-            // view.
-            bool mNRI = objModEmployee.NRIFlag == "Y";
+            bool mNRI = objEmpListView.IsNRI;
 
             // With TaxMarchToFeb, a March start from 2025 on also uses the 2025-26 method.
             if (FromPeriod >= 202504 || (TaxMarchToFeb && FromPeriod >= 202503))
