@@ -387,8 +387,7 @@ namespace DaldeNix.BLL
 
         #region Logging Methods
         /// <summary>
-        /// Returns true only when the log manager reports an empty error string. UserId is
-        /// converted to a byte, so ids above 255 throw OverflowException here.
+        /// Returns true only when the log manager reports an empty error string.
         /// </summary>
         private bool AddLog(UserLog.UserLogMode pAction, BatchMast objBatchMast)
         {

@@ -249,8 +249,6 @@ namespace DaldeNix.BLL
             UserLog objUserLog = new UserLog();
             UserPageManager objUserPageManager = new UserPageManager(objSpineUserIdentity);
 
-            // UserId and the action are converted to byte, so values above 255 throw an
-            // OverflowException.
             objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             objUserLog.ModuleId = "Gratuity Slab UAE";

@@ -468,8 +468,6 @@ namespace DaldeNix.BLL
         {
             SpinePayCommon.DAL.UserPageDB objUserPageDB = new SpinePayCommon.DAL.UserPageDB(mCompanyCode);
             SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
-            // Convert.ToByte throws for a user id outside 0 to 255. That exception reaches the
-            // catch in SaveTallyTransData after the saves have finished.
             objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             objUserLog.ModuleId = "Tally Transfer Setting";

@@ -1110,8 +1110,6 @@ namespace DaldeNix.BLL
         {
             SpinePayCommon.DAL.UserPageDB pageDB = new SpinePayCommon.DAL.UserPageDB(mCompanyCode);
             SpinePayCommon.BO.UserLog ulog = new SpinePayCommon.BO.UserLog();
-            // Convert.ToByte throws when the user id is above 255. AddLog has no catch of its own,
-            // so callers receive that exception.
             ulog.UserId = objSpineUserIdentity.UserId;
             ulog.EntryTime = DateTime.Now;
             ulog.ModuleId = pageDB.GetPageHeader("PropSummary");

@@ -338,8 +338,6 @@ namespace DaldeNix.BLL
             string pageId = objUserPageDB.GetPageHeader("col_mast");
 
             SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
-            // Convert.ToByte throws for a UserId outside 0-255. AddLog, AddLogForOrder and
-            // DetailedLog all depend on this.
             objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = pageId;

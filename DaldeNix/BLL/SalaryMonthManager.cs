@@ -564,8 +564,6 @@ namespace DaldeNix.BLL
             String ModuleId = objUserPageDB.GetPageHeader("month");
             String MonthYear = CommonFunctions.GetMonthYearName(objSalaryMonth.mnth, objSalaryMonth.year, "MMM");
             UserLog objUserActivity = new UserLog();
-            // Convert.ToByte throws OverflowException for a user id above 255. The caller's
-            // try/catch then reports the failure.
             objUserActivity.UserId = objSpineUserIdentity.UserId;
             objUserActivity.EntryTime = System.DateTime.Now;
             objUserActivity.ModuleId = ModuleId;

@@ -863,7 +863,6 @@ namespace DaldeNix.BLL
             string module = objUserPageDB.GetPageHeader("PaymentMast");
             UserLog objUserLog = new UserLog();
 
-            // Convert.ToByte throws for a user id above 255.
             objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             objUserLog.ModuleId = module;

@@ -254,8 +254,7 @@ namespace DaldeNix.BLL
         }
 
         /// <summary>
-        /// Returns true only when UserLogManager.Save returns an empty string. Convert.ToByte
-        /// throws an OverflowException for a UserId above 255.
+        /// Returns true only when UserLogManager.Save returns an empty string.
         /// </summary>
         private bool AddLog(SpinePayCommon.BO.UserLog objUserLog)
         {

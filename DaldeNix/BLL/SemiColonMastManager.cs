@@ -405,9 +405,6 @@ namespace DaldeNix.BLL
         {
             UserPageDB obj = new UserPageDB(this.mCompanyCode);
             UserLog obj1 = new UserLog();
-            // Convert.ToByte throws OverflowException for user ids above 255, which makes the
-            // calling save or delete report an error after the database change has already
-            // happened.
             obj1.UserId = objSpineUserIdentity.UserId;
             obj1.EntryTime = DateTime.Now;
             // Every remark is prefixed with the page header of the "semicol_mast" page.

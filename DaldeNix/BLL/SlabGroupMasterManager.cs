@@ -420,8 +420,6 @@ namespace DaldeNix.BLL
             SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
             SpinePayCommon.BLL.UserPageManager objUserPageManager = new SpinePayCommon.BLL.UserPageManager(objSpineUserIdentity);
 
-            // The user id is narrowed to a byte, so Convert.ToByte throws OverflowException for
-            // ids above 255.
             objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             // Logs from both slab groups and standard slabs are filed under the slab_mast page

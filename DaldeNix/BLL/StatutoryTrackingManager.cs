@@ -224,8 +224,6 @@ namespace DaldeNix.BLL
         private bool AddLog(SpinePayCommon.BO.UserLog.UserLogMode pAction, StatutoryTracking objStatutoryTracking)
         {
             SpinePayCommon.BO.UserLog objUserLog = new SpinePayCommon.BO.UserLog();
-            // Convert.ToByte throws OverflowException for a user id above 255, and nothing in this
-            // method catches it.
             objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = "Statutory Tracking Master";

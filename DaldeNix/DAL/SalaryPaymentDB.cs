@@ -875,8 +875,6 @@ namespace DaldeNix.DAL
                 {
                     actionType = "rejected";
                 }
-                // The user id is stored as a byte, so an id above 255 throws OverflowException
-                // here.
                 saveLog.UserId = objSpineUserIdentity.UserId;
                 saveLog.EntryTime = DateTime.Now;
                 saveLog.ModuleId = "Salary Payment";

@@ -371,7 +371,6 @@ namespace DaldeNix.DAL
         private bool AddLog(SpineUserIdentity objSpineUserIdentity, string pMsg)
         {
             UserLog objUserLog = new UserLog();
-            // UserId must fit in a byte (0 to 255), or Convert.ToByte throws.
             objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = "Payslip Delete";

@@ -512,8 +512,6 @@ namespace DaldeNix.DAL
                 objDB.CommitTrans(true);
 
                 var userLog = new UserLog();
-                // UserId must fit in 0..255 or Convert.ToByte throws an OverflowException. That
-                // exception reaches the catch below after the commit.
                 userLog.UserId = objSpineUserIdentity.UserId;
                 userLog.EntryTime = DateTime.Now;
                 userLog.ModuleId = "Batch Process";

@@ -709,7 +709,6 @@ namespace DaldeNix.DAL
         }
         private void AddLog(UserLog objUserLog)
         {
-            // Convert.ToByte throws OverflowException for user ids above 255.
             objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = DateTime.Now;
             UserLogDB objUserLogDB = new UserLogDB(mCompanyCode);

@@ -228,7 +228,6 @@ namespace DraroTro.BLL
         private bool AddLogEmployeeGroup(string GroupColumnName, int GroupColValue, string empname)
         {
             SpinePayCommon.BO.UserLog ObjUserLog = new SpinePayCommon.BO.UserLog();
-            // Convert.ToByte throws on a user id above 255.
             ObjUserLog.UserId = objSpineUserIdentity.UserId;
             ObjUserLog.EntryTime = DateTime.Now;
             ObjUserLog.ModuleId = "Employee Master";

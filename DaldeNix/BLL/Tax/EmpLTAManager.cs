@@ -349,7 +349,6 @@ namespace DaldeNix.BLL.Tax
         {
             SpinePayCommon.BO.UserLog objLog = new SpinePayCommon.BO.UserLog();
             string remarksHolder = "";
-            // Convert.ToByte throws for a UserId above 255.
             objLog.UserId = objSpineUserIdentity.UserId;
             objLog.EntryTime = DateTime.Now;
             objLog.ModuleId = "L.T.A Control System";

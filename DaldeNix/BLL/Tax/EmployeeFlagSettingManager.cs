@@ -310,8 +310,6 @@ namespace DaldeNix.BLL.Tax
                 UserLogManager objUserLogManager = new UserLogManager(objSpineUserIdentity);
                 objUserLog = new UserLog();
 
-                // Convert.ToByte throws OverflowException for a UserId above 255. SaveLog has no
-                // catch of its own, so that exception reaches Save's catch.
                 objUserLog.UserId = objSpineUserIdentity.UserId;
                 objUserLog.EntryTime = DateTime.Now; ;
                 objUserLog.ModuleId = forModule;

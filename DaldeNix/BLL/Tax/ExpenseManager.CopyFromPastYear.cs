@@ -86,7 +86,6 @@ namespace DaldeNix.BLL.Tax
             SpinePayCommon.BO.UserLog objLog = new SpinePayCommon.BO.UserLog();
             SpinePayCommon.BLL.UserLogManager objLogManager = new UserLogManager(this.objSpineUserIdentity);
             SpinePayCommon.BLL.UserPageManager objUserPageManager = new UserPageManager(this.objSpineUserIdentity);
-            // Convert.ToByte throws OverflowException for a UserId above 255.
             objLog.UserId = this.objSpineUserIdentity.UserId;
             objLog.ModuleId = objUserPageManager.GetPageHeader("expenses");
             objLog.EntryTime = DateTime.Now;

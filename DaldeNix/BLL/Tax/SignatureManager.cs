@@ -378,9 +378,7 @@ namespace DaldeNix.BLL.Tax
         #region AddLog
         /// <summary>
         /// Builds an audit entry for an add, edit or delete, with the signatory name in the
-        /// remarks. Convert.ToByte throws if UserId is above 255. That exception propagates, so
-        /// Save and Delete would then report an error even though the database change already
-        /// happened.
+        /// remarks.
         /// </summary>
         private bool AddLog(UserLog.UserLogMode pAction, DraroTro.BO.Tax.Signature objSignature)
         {

@@ -349,9 +349,6 @@ namespace DaldeNix.BLL.Tax
             string ModuleID = objUserPageDB.GetPageHeader("SuperAnnuation");
             UserLog objUserLog = new UserLog();
 
-            // Convert.ToByte throws for a user id above 255. That exception is not caught in
-            // AddLog and reaches the caller's catch, so the record is already saved when Save
-            // returns SaveError.
             objUserLog.UserId = objSpineUserIdentity.UserId;
             objUserLog.EntryTime = System.DateTime.Now;
             objUserLog.ModuleId = ModuleID;

@@ -296,7 +296,6 @@ namespace DaldeNix.BLL.Tax
             UserPageDB objuserpagedb = new UserPageDB(mCompanyCode);
             //drawing the log and adding it.
             UserLog objlog = new UserLog();
-            // Convert.ToByte throws for a user id above 255.
             objlog.UserId = objSpineUserIdentity.UserId;
             objlog.EntryTime = System.DateTime.Now;
             objlog.ModuleId = objuserpagedb.GetPageHeader("taxprojection");

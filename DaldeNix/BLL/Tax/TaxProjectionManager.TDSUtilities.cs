@@ -571,8 +571,6 @@ namespace DaldeNix.BLL.Tax
         {
             UserLog obj_UserLog = new UserLog();
             UserPageDB objUserPageDB = new UserPageDB(mCompanyCode);
-            // The user id is narrowed to a byte. An id above 255 throws here, and the exception
-            // escapes to the calling utility.
             obj_UserLog.UserId = objSpineUserIdentity.UserId;
             obj_UserLog.EntryTime = DateTime.Now;
             // Log entries are grouped under the TaxProjection page header with " Utility"

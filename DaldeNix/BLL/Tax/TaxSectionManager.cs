@@ -170,8 +170,6 @@ namespace DaldeNix.BLL.Tax
                 UserPageManager objUsrPgMgr = new UserPageManager(this.objSpineUserIdentity);
 
                 objUserLog = new UserLog();
-                // A user id above 255 makes Convert.ToByte throw. The exception reaches Save's
-                // catch, which reports SaveError even though the row was already saved.
                 objUserLog.UserId = this.objSpineUserIdentity.UserId;
                 objUserLog.EntryTime = DateTime.Now;
                 objUserLog.ModuleId = objUsrPgMgr.GetPageHeader("TaxSectionMaster");

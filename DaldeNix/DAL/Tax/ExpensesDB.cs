@@ -1948,8 +1948,7 @@ namespace DaldeNix.DAL.Tax
         }
 
         /// <summary>
-        /// Writes a user log entry under the "expenses" page with action 6. UserId must fit a byte
-        /// (0–255), or Convert.ToByte throws.
+        /// Writes a user log entry under the "expenses" page with action 6.
         /// </summary>
         private bool AddLog(SpineUserIdentity objSpineUserIdentity, string pMsg)
         {
