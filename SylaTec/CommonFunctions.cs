@@ -1449,8 +1449,8 @@ namespace SylaTec
         }
 
         /// <summary>
-        /// Maps a starting month to its YearPatternType number. April, May and other unlisted
-        /// months give 0, which is the Financial pattern.
+        /// Maps a starting month to its YearPatternType number. April and other unlisted months
+        /// give 0, which is the Financial pattern.
         /// </summary>
         public static int GetYearPattern(int mnthYear)
         {
@@ -1465,6 +1465,10 @@ namespace SylaTec
             else if (_mnth == 3)
             {
                 _yrPattern = 8;
+            }
+            else if (_mnth == 5)
+            {
+                _yrPattern = 9;
             }
             else if (_mnth == 6)
             {

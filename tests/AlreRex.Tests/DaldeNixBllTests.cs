@@ -297,6 +297,31 @@ namespace AlreRex.Tests
         }
 
         [Fact]
+        public void TheNewLeftEmployeesOfAprilInAProjectionFromMayAreThoseWhoLeftInTheLastAprilOfTheYear()
+        {
+            // May 2026 to April 2027 is the May year pattern: its April (month "4", as the page asks for it, with no
+            // salary month defined) is 1 to 30 April 2027, so E9851 (left 15 April 2027) is listed, and neither E9852
+            // (left 15 April 2026, before the year) nor E9853 (left 10 January 2027).
+            Bll.Exec("INSERT INTO empinfo (emp_code, emp_t_code, emp_name, Compid, gradeid, gr_code, branchId, deptId, DesigId, do_join, do_left, sex, EmpStatus, Checker, IsProfessional) VALUES "
+                + "(9851, 'E9851', 'Left April 2027', 1, 1, 'Staff', 1, 1, 1, '2024-04-01', '2027-04-15', 'F', 'E', 'Y', 'N'), (9852, 'E9852', 'Left April 2026', 1, 1, 'Staff', 1, 1, 1, '2024-04-01', '2026-04-15', 'M', 'E', 'Y', 'N'), "
+                + "(9853, 'E9853', 'Left January 2027', 1, 1, 'Staff', 1, 1, 1, '2024-04-01', '2027-01-10', 'F', 'E', 'Y', 'N')");
+            Bll.Exec("INSERT INTO EmpUserLogin (emp_code) VALUES (9851), (9852), (9853)");
+            try
+            {
+                string errMsg = "";
+                System.Data.DataTable listed = new TaxProjectionManager(Bll.Admin()).GetEmployeeList(new StandardFilters(), false, new DateTime(2027, 4, 30), new DateTime(2026, 5, 1),
+                    false, 202605, 202704, false, false, false, false, false, false, true, "4", ref errMsg);
+                Assert.True(listed != null, errMsg);
+                Assert.Equal(new[] { "E9851" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Data.DataRow>(listed.Rows), r => (string)r["emp_t_code"])));
+            }
+            finally
+            {
+                Bll.Exec("DELETE FROM EmpUserLogin WHERE emp_code IN (9851, 9852, 9853)");
+                Bll.Exec("DELETE FROM empinfo WHERE emp_code IN (9851, 9852, 9853)");
+            }
+        }
+
+        [Fact]
         public void TallyJvPostsTheNetPayOfEachGradeOrOfEachEmployeeAsOneDebitAndOneBankCredit()
         {
             // May 2024 processed pay (atten): E0001 grade 1 net 40,000, E0008 grade 1 net 20,000, E0009 grade 2 net 10,000.

@@ -1448,7 +1448,7 @@ namespace DaldeNix.DAL.Tax
                             }
                             else
                             {
-                                string newMonthYear = CommonFunctions.GetYearFromMnthYear(year).ToString() + porocess;
+                                string newMonthYear = CommonFunctions.GetYearFromMnthYear(year).ToString() + data.ToString("00");
                                 mCmd1.Parameters.Add("@monthLeft1" + counter, OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(data, CommonFunctions.GetYearFromMnthYear(year));
                                 mCmd1.Parameters.Add("@monthLeft2" + counter, OleDbType.Date).Value = CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(newMonthYear));
                             }
@@ -2064,7 +2064,7 @@ namespace DaldeNix.DAL.Tax
                             }
                             else
                             {
-                                string newMonthYear = CommonFunctions.GetYearFromMnthYear(Year).ToString() + porocess;
+                                string newMonthYear = CommonFunctions.GetYearFromMnthYear(Year).ToString() + data.ToString("00");
                                 mCmd1.Parameters.Add("@monthLeft1" + counter, OleDbType.Date).Value = CommonFunctions.GetLastDateOfMonth(data, CommonFunctions.GetYearFromMnthYear(Year));
                                 mCmd1.Parameters.Add("@monthLeft2" + counter, OleDbType.Date).Value = CommonFunctions.GetStartDateOfMonth(Convert.ToInt32(newMonthYear));
                             }
@@ -2309,8 +2309,8 @@ namespace DaldeNix.DAL.Tax
         /// pattern. Pattern 0 sends months 1 to 3 to toMnthYear, as with a year running from month
         /// 4. For example, cal 0 with month 2 gives toMnthYear, and with month 5 gives
         /// fromMnthYear. Other patterns move the cut-off: 8 covers months 1 to 2, 2 covers 1 to 5,
-        /// 4 covers 1 to 6, 5 covers 1 to 7, 6 covers 1 to 8, 7 covers 1 to 9 and 3 covers 1 to 10.
-        /// Any other pattern always gives fromMnthYear.
+        /// 9 covers 1 to 4, 4 covers 1 to 6, 5 covers 1 to 7, 6 covers 1 to 8, 7 covers 1 to 9 and 3
+        /// covers 1 to 10. Any other pattern always gives fromMnthYear.
         /// </summary>
         public int GetToMonthYear(int monthData, int fromMnthYear, int toMnthYear, int cal)
         {
@@ -2320,6 +2320,10 @@ namespace DaldeNix.DAL.Tax
                 Year = toMnthYear;
             }
             else if (cal == 8 && monthData >= 1 && monthData <= 2)
+            {
+                Year = toMnthYear;
+            }
+            else if (cal == 9 && monthData >= 1 && monthData <= 4)
             {
                 Year = toMnthYear;
             }
