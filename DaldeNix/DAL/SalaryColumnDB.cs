@@ -903,17 +903,19 @@ namespace DaldeNix.DAL
                         int LoanparatCount = 1;
                         foreach (T loanpart in loancalCol)
                         {
+                            // PF_ADVANCE is matched as Save stores it: loan_part 0 with LoanInt 1.
+                            bool pfAdvance = (DraroTro.BO.Salary.SalaryColumn.AttachAs)(object)loanpart == DraroTro.BO.Salary.SalaryColumn.AttachAs.PF_ADVANCE;
                             if (loancalCol.Count == 1)
                             {
-                                sb.Append(" loan_part = ? ");
-                                mCmd1.Parameters.Add("@loan_part" + LoanparatCount.ToString(), OleDbType.TinyInt).Value = (byte)(DraroTro.BO.Salary.SalaryColumn.AttachAs)(object)loanpart;
+                                sb.Append(pfAdvance ? " loan_part = ? AND LoanInt = 1 " : " loan_part = ? ");
+                                mCmd1.Parameters.Add("@loan_part" + LoanparatCount.ToString(), OleDbType.TinyInt).Value = pfAdvance ? Convert.ToByte(0) : (byte)(DraroTro.BO.Salary.SalaryColumn.AttachAs)(object)loanpart;
                             }
                             else
                             {
                                 if (sb.ToString().Contains("AND ( loan_part"))
                                     sb.Append(" OR ");
-                                sb.Append(" loan_part = ? ");
-                                mCmd1.Parameters.Add("@loan_part" + LoanparatCount.ToString(), OleDbType.TinyInt).Value = (byte)(DraroTro.BO.Salary.SalaryColumn.AttachAs)(object)loanpart;
+                                sb.Append(pfAdvance ? " loan_part = ? AND LoanInt = 1 " : " loan_part = ? ");
+                                mCmd1.Parameters.Add("@loan_part" + LoanparatCount.ToString(), OleDbType.TinyInt).Value = pfAdvance ? Convert.ToByte(0) : (byte)(DraroTro.BO.Salary.SalaryColumn.AttachAs)(object)loanpart;
                             }
                             LoanparatCount++;
                         }

@@ -301,5 +301,23 @@ namespace AlreRex.Tests
             Assert.True(db.CheckEmployeeHavingLoan(3, 2041, 9512, folder, "unpaid"));
             Assert.Contains("T9512", System.IO.File.ReadAllText(folder + "unpaid_error.txt"));
         }
+
+        [Fact]
+        public void AHeadSavedAsPFAdvanceIsListedByThePFAdvanceFilter()
+        {
+            // PF_ADVANCE (1000) does not fit loan_part, so Save keeps it as loan_part 0 with LoanInt 1.
+            var db = new SalaryColumnDB(SqlServerFixture.CompanyCode, Bll.Admin());
+            Assert.Equal(1, db.Save(new SalaryColumn { col_code = "d91", col_name = "PF Advance", loan_part = SalaryColumn.AttachAs.PF_ADVANCE, objGrade = new Grade { GradeId = 1, grade = "Staff" } }));
+            try
+            {
+                SalaryColumn listed = Assert.Single(db.GetList<object>(1, new List<object> { SalaryColumn.AttachAs.PF_ADVANCE }) ?? new List<SalaryColumn>());
+                Assert.Equal("d91", listed.col_code);
+                Assert.Equal(SalaryColumn.AttachAs.PF_ADVANCE, listed.loan_part);
+            }
+            finally
+            {
+                DalData.Run("DELETE FROM col_mast WHERE col_code = 'd91'");
+            }
+        }
     }
 }
