@@ -637,11 +637,12 @@ namespace PelriZa
                         }
 
                     }
+                    sqlCommand.CommandType = commandType;
                     sqlCommand.CommandText = cmdText;
                     sqlCommand.CommandTimeout = queryTimeOut;
                     SqlDataAdapter sqlAda = new SqlDataAdapter(sqlCommand);
                     // With SchemaType.Source, only column metadata is read and no rows are
-                    // returned. CommandType is not set here, so the text runs as plain SQL.
+                    // returned.
                     mTable = sqlAda.FillSchema(mTable, SchemaType.Source);
                 }
                 return mTable;
@@ -747,7 +748,6 @@ namespace PelriZa
         /// <summary>
         /// As with the other ExecReader, CloseConnection is always added to the behavior, so the
         /// connection closes with the reader.
-        /// CommandType is not set here either, so the text always runs as plain SQL.
         /// </summary>
         public DbDataReader ExecReader(string cmdText, DbParameterCollection paraList, CommandBehavior behavior)
         {
@@ -788,6 +788,7 @@ namespace PelriZa
                     }
 
                 }
+                sqlCmd.CommandType = commandType;
                 sqlCmd.CommandText = cmdText;
                 sqlCmd.CommandTimeout = queryTimeOut;
                 sqlCmd.Connection.Open();

@@ -51,5 +51,20 @@ namespace AlreRex.Tests
                 i => numbers.Add(DBCommon.GetMaxID(table, "code", Provider)));
             Assert.Equal(24, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(numbers)));
         }
+
+        [Fact]
+        public void AStoredProcedureReadWithABehaviorOrForItsSchemaGoesToTheServerAsTheSameProcedureCall()
+        {
+            // The stand-in holds no procedures, so it answers a call of one that it cannot find it; the name run as
+            // SQL text would fail otherwise.
+            var db = (SpineMsSQL)SpineDatabaseFactory.CreateFactory(Provider);
+            db.commandType = System.Data.CommandType.StoredProcedure;
+            var pc = new OleDbCommand().Parameters;
+            pc.Add("@code", OleDbType.Integer).Value = 1;
+            var plain = Assert.Throws<System.Data.SqlClient.SqlException>(() => db.ExecReader("TestProc", pc));
+            var withBehavior = Assert.Throws<System.Data.SqlClient.SqlException>(() => db.ExecReader("TestProc", pc, System.Data.CommandBehavior.SingleResult));
+            Assert.Equal(plain.Message, withBehavior.Message);
+            Assert.Equal(plain.Message, Assert.Throws<System.Data.SqlClient.SqlException>(() => db.FillSchema("TestProc", pc)).Message);
+        }
     }
 }
